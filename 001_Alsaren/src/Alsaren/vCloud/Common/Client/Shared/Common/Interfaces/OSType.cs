@@ -1,0 +1,14 @@
+namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
+{
+    /// <summary>
+    /// Operating system kind.
+    /// </summary>
+    public enum OSType
+    {
+        Android,
+
+        PC,
+
+        IOS
+    }
+}

@@ -1,0 +1,21 @@
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
+{
+    /// <summary>
+    /// What is being shared, a live session or an exam record.
+    /// </summary>
+    public enum ShareType
+    {
+        Live,
+        ExamRecord
+    }
+
+    /// <summary>
+    /// Text and type of a share message sent to a target.
+    /// </summary>
+    public interface IShareMessageParameter
+    {
+        string TextMessage { get; }
+
+        ShareType ShareType { get; }
+    }
+}

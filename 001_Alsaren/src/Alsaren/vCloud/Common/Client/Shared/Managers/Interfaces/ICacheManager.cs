@@ -1,0 +1,10 @@
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
+{
+    /// <summary>
+    /// Clears cached data.
+    /// </summary>
+    public interface ICacheManager
+    {
+        void ClearCache();
+    }
+}

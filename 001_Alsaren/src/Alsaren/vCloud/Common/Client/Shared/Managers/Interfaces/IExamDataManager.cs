@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Alsaren.vCloud.Common.Client.Shared.Common.Args;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
+
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
+{
+    /// <summary>
+    /// Manages the image data of the selected exam record and its comments.
+    /// </summary>
+    public interface IExamDataManager : IClientManager
+    {
+        event EventHandler<CollectionChangedArgs<ExamData>> ExamDataCollectionChanged;
+
+        event EventHandler<ExamDataDownloadArgs> ExamDataDownloadInfoChanged;
+
+        IEnumerable<ExamData> ExamDatas { get; }
+
+        void DownLoad();
+
+        Task CreateCommentAsync(ExamDataComment dataComment);
+
+        Task UpdateCommentAsync(ExamDataComment dataComment);
+
+        /// <summary>
+        /// Deletes by exam data id, since each exam data item has at most one comment.
+        /// </summary>
+        Task DeleteCommentAsync(string examDataId);
+
+        Task<IEnumerable<ExamData>> GetExamDatasByExamRecordIdAsync(string examRecordId);
+
+        /// <summary>
+        /// Pass true to reload from the server instead of reusing loaded data.
+        /// </summary>
+        Task GetSelectedExamDatasAsync(bool isRefresh = false);
+
+        /// <summary>
+        /// Keeps the local cache folder in step with the exam data item.
+        /// </summary>
+        void SyncExamDataCache(ExamData examData, string cacheFolder);
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Alsaren.vCloud.Common.Client.Shared.Common.Controls;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Local.Storage;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Network;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
+
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
+{
+    /// <summary>
+    /// Exam record list manager, with paging and a local cache.
+    /// </summary>
+    interface IExamRecordManager : IClientManager, ICacheManager
+    {
+        event EventHandler SelectedExamRecordChanged;
+
+        event EventHandler<ExamRecordFinishedArgs> ExamRecordFinished;
+
+        ExamRecord SelectedExamRecord { get; set; }
+
+        IExamRecordFilter ExamRecordFilter { get; }
+
+        IReadOnlyList<ExamRecord> ExamRecords { get; }
+
+        bool ExamRecordsLoaded { get; }
+
+        /// <summary>
+        /// force defaults to true, which reloads even when ExamRecordsLoaded is already set.
+        /// </summary>
+        Task GetLatestExamRecordsAsync(bool force = true);
+
+        /// <summary>
+        /// startIndex is the count already loaded, so the next page continues from there.
+        /// </summary>
+        Task GetMoreExamReocordsAsync(int startIndex);
+
+        Task FinishRecordAsync(string examRecordId);
+
+        /// <summary>
+        /// Reverses FinishRecordAsync for the same record id.
+        /// </summary>
+        Task RecoverFinishedRecordAsync(string examRecordId);
+
+        /// <summary>
+        /// Reads only loaded records; use the async overload to fetch from the server.
+        /// </summary>
+        ExamRecord GetExamRecordById(string examRecordId);
+
+        Task<ExamRecord> GetExamRecordByIdAsync(string examRecordId);
+
+        Task<IEnumerable<ExamRecord>> GetExamRecordsAsync(IExamRecordFilter filter);
+
+        Task GetMoreExamReocordsAsync(IExamRecordFilter filter);
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Local.Storage;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Network;
+
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
+{
+    /// <summary>
+    /// UI-side manager for scanner terminals and live video playback.
+    /// </summary>
+    public interface ILiveUSManager : IClientManager
+    {
+        event EventHandler TerminalsChanged;
+
+        event EventHandler<IEnumerable<UrlNotification>> LiveUrlActived;
+
+        IReadOnlyList<TerminalInfo> Terminals { get; }
+
+        /// <summary>
+        /// Id of the terminal now playing; only one terminal plays at a time.
+        /// </summary>
+        string PlayingTerminalId { get; }
+
+        /// <summary>
+        /// Pass true for changed to force a reload even when the search word is unchanged.
+        /// </summary>
+        Task<bool> RefreshTerminalsAsync(string searchWord, bool changed = false);
+
+        void ShareTerminalVideo(ISharedTarget sharedTarget, string text, string terminalId, string terminalDisplayName);
+
+        Task<byte[]> GetCoverImage(string fileToken, bool isThumb);
+
+        /// <summary>
+        /// timeoutAction runs if the stream does not start in time.
+        /// </summary>
+        Task<bool> PlayTerminalVideoAsync(string terminalId, Action timeoutAction);
+
+        Task CloseTerminalVideoAsync();
+
+        /// <summary>
+        /// Replays the terminal in PlayingTerminalId.
+        /// </summary>
+        Task<bool> Retry(Action timeoutAction);
+    }
+}

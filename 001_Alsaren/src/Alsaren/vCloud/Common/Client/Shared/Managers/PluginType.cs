@@ -1,0 +1,28 @@
+namespace Alsaren.vCloud.Common.Client.Shared.Managers
+{
+    /// <summary>
+    /// Kinds of plugin; My is the default at zero.
+    /// </summary>
+    public enum PluginType
+    {
+        My,
+
+        System,
+
+        Community,
+
+        Lorvizo,
+
+        ReportTemplate,
+
+        Live,
+
+        Training,
+
+        Teaching,
+
+        WorkOrderStystem,
+
+        DiagnosisTerm,
+    }
+}

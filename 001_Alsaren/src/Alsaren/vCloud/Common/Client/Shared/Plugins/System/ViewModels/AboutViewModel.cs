@@ -1,0 +1,26 @@
+using System.Reflection;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+
+namespace Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels
+{
+    /// <summary>
+    /// Read-only tab; the version comes from the executing assembly and the other texts from the
+    /// system settings.
+    /// </summary>
+    public class AboutViewModel : SettingOptionGroupViewModel
+    {
+        public string Version { get; }
+        public string License { get; }
+        public string Contact { get; }
+        public string Copyright { get; }
+
+        public AboutViewModel(ISystemManager systemManager)
+        {
+            Version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            License = systemManager.GetValue<string>("License");
+            Contact = systemManager.GetValue<string>("Contact");
+            Copyright = systemManager.GetValue<string>("Copyright");
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Alsaren.vCloud.Common.Vid2
+{
+    /// <summary>
+    /// Undefined is zero and is therefore the default for an unset probe.
+    /// </summary>
+    public enum AlsarenProbeType
+    {
+        Undefined,
+        Linear,
+        Convex,
+        Sector
+    }
+}

@@ -1,0 +1,27 @@
+using System.Drawing;
+using System.IO;
+using Alsaren.Arthenica.Viddy;
+
+namespace Alsaren.vCloud.Common.Vid2.Codec
+{
+    /// <summary>
+    /// Turns stored image bytes back into a bitmap, which the caller must dispose.
+    /// </summary>
+    public class AlsarenImageDecoder
+    {
+        private Bitmap AlsarenImageToImage(AlsarenImage image)
+        {
+            using (var memoryStream = new MemoryStream(image.ImageData))
+            {
+                // Throws ArgumentException when ImageData is not in a format GDI+ can read.
+                var bitmap = new Bitmap(memoryStream);
+                return bitmap;
+            }
+        }
+
+        public Bitmap Decode(AlsarenImage image)
+        {
+            return AlsarenImageToImage(image);
+        }
+    }
+}

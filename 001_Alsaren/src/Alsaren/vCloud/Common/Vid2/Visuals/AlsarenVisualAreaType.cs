@@ -1,0 +1,19 @@
+namespace Alsaren.vCloud.Common.Vid2.Visuals
+{
+    /// <summary>
+    /// ZoomTissue and ZoomFlow share a line but keep separate consecutive values.
+    /// </summary>
+    public enum AlsarenVisualAreaType
+    {
+        Tissue,
+        Flow,
+        TimeMotion,
+        Doppler,
+        TissueTimeMotion,
+        Trace,
+        Colorbar,
+        Tissue3D,
+        ZoomTissue, ZoomFlow,
+        AssociateTissue, AssociateFlow
+    }
+}

@@ -1,0 +1,14 @@
+namespace Alsaren.vCloud.Protocol.Infrastructures
+{
+    /// <summary>
+    /// HasEnded is 4 here but 2 in CourseState, so match the two by name.
+    /// </summary>
+    public enum CourseFilter
+    {
+        MyCourse,
+        MyCreated,
+        OtherCourse,
+        Subscribed,
+        HasEnded
+    }
+}

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using Alsaren.vCloud.Protocol.Messages;
+using Alsaren.IUS.Common.Transfer;
+using System.Linq;
+
+namespace Alsaren.vCloud.Protocol.Messages.Admin
+{
+	/// <summary>
+	/// Request to reassign a user to a list of administrators; the list keeps the order of the
+	/// input.
+	/// </summary>
+	class ChangeUserOwnersRequest : DictionaryMessage
+	{
+		public string Id { get; }
+		public IReadOnlyList<string> AdminIds { get; }
+
+		public ChangeUserOwnersRequest(string adminId, IEnumerable<string> adminIds)
+			: base(AdminTags.ChangeUserOwnersRequest)
+		{
+			Id = adminId;
+			this.AddMessage(AdminTags.ID, new StringElement(adminId));
+			// Copied before the loop enumerates adminIds again, so a one-shot sequence would give
+			// an empty wire list.
+			AdminIds = new List<string>(adminIds);
+			ListElement admins = new ListElement();
+			foreach (string admin in adminIds)
+				admins.AddMessage(AdminTags.AdminId, new StringElement(admin));
+			this.AddMessage(AdminTags.AdminIds, admins);
+		}
+
+		public ChangeUserOwnersRequest(Message message)
+			: base(message)
+		{
+			Id = GetElement<StringElement>(AdminTags.ID).Value;
+			// Entries are cast to StringElement, so an entry of any other type throws.
+			AdminIds = new List<string>(GetElement<ListElement>(AdminTags.AdminIds).Value.Select(x => ((StringElement)x.Element).Value));
+		}
+
+		public static ChangeUserOwnersRequest Convert(Message message)
+		{
+			if (message.Tag != AdminTags.ChangeUserOwnersRequest) return null;
+
+			return new ChangeUserOwnersRequest(message);
+		}
+	}
+}

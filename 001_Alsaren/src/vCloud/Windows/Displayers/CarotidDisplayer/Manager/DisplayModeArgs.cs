@@ -1,0 +1,18 @@
+using System;
+using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+
+namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
+{
+    public class DisplayModeArgs : EventArgs
+    {
+        public DisplayMode DisplayMode { get; }
+
+        public bool IsAiClip { get; }
+
+        public DisplayModeArgs(DisplayMode displayMode, bool isAiClip)
+        {
+            DisplayMode = displayMode;
+            IsAiClip = isAiClip;
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Alsaren.IUS.Common.Args;
+using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features.ResultNode;
+using Rectangle = System.Windows.Shapes.Rectangle;
+
+namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results
+{
+    /// <summary>
+    /// Result row for an automatic measurement, holding a nested list of its inner result rows.
+    /// </summary>
+    public class CarotidIMTNodeViewModel : CarotidBaseNodeViewModel
+    {
+        public ObservableCollection<CarotidFeatureNodeViewModel> Results { get; }
+
+        public CarotidIMTNodeViewModel(string briefName, AutoMeasureFeature measureFeature) : base(briefName, measureFeature)
+        {
+            Results = new ObservableCollection<CarotidFeatureNodeViewModel>();
+            foreach (CarotidInnerNode node in measureFeature.AutoMeasureInnerResults)
+            {
+                // Inner nodes without a feature become fixed-value rows; the rest follow their
+                // feature.
+                if (node.MeasureFeature == null)
+                {
+                    Results.Add(new CarotidFeatureNodeViewModel(node.BriefName, node.DisplayValue, node.MeasureUnit));
+                }
+                else
+                {
+                    Results.Add(new CarotidFeatureNodeViewModel(node.BriefName, node.MeasureFeature));
+                }               
+            }
+
+            ((AutoMeasureFeature)MeasureFeature).InnerResultCollectionChanged += OnInnerResultCollectionChanged;
+        }
+
+        private void OnInnerResultCollectionChanged(object sender,CollectionChangedArgs<CarotidInnerNode> e)
+        {
+            if (e.RemovedItems != null)
+            {
+                foreach (var innerNode in e.RemovedItems)
+                {
+                    // Rows are matched by feature, so removing an inner node without a feature
+                    // removes the first feature-less row, which may not be the row that node
+                    // created.
+                    var removeItem = Results.FirstOrDefault(r => r.MeasureFeature == innerNode.MeasureFeature);
+                    if (removeItem != null)
+                    {
+                        Results.Remove(removeItem);
+                    }
+                }
+            }
+            if (e.AddedItems != null)
+            {
+                foreach (var add in e.AddedItems)
+                {
+                    if (add.MeasureFeature == null)
+                    {
+                        Results.Add(new CarotidFeatureNodeViewModel(add.BriefName, add.DisplayValue, add.MeasureUnit));
+                    }
+                    else
+                    {
+                        Results.Add(new CarotidFeatureNodeViewModel(add.BriefName, add.MeasureFeature));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The cast relies on the constructor having taken an AutoMeasureFeature.
+        /// </summary>
+        protected override void DoDispose()
+        {
+            ((AutoMeasureFeature)MeasureFeature).InnerResultCollectionChanged -= OnInnerResultCollectionChanged;
+            base.DoDispose();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+
+namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes
+{
+    /// <summary>
+    /// Area measurement shape; all behaviour is in the base class.
+    /// </summary>
+    public class AreaShapeViewModel : MeasureShapeBaseViewModel
+    {
+        public AreaShapeViewModel(CarotidMeasureFeature feature) : base(feature)
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+
+namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes
+{
+    /// <summary>
+    /// Auto-measure shape; all behaviour is in the base class.
+    /// </summary>
+    public class AutoMeasureShapeViewModel : MeasureShapeBaseViewModel
+    {
+        public AutoMeasureShapeViewModel(CarotidMeasureFeature feature) : base(feature)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using Alsaren.IUS.Common.Log;
+using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Utilities;
+
+namespace vCloud.Windows.Utilities
+{
+    public class QrCodeImageCreator : IQrCodeImageCreator
+    {
+        /// <summary>
+        /// Explicit implementation, so it is reachable only through the interface.
+        /// </summary>
+        void IQrCodeImageCreator.CreateQrCodeImage(string text, string savePath)
+        {
+                ImageHelper.CreateQrCodeImage(text, savePath);    
+        }
+    }
+}

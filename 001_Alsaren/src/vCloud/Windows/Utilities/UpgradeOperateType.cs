@@ -1,0 +1,8 @@
+namespace vCloud.Windows.Utilities
+{
+    public enum UpgradeOperateType
+    {
+        Add,
+        Remove
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using Alsaren.vCloud.Common.Client.Common.Models;
+using Alsaren.vCloud.Common.Client.DB.Managers;
+using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using vCloud.Windows.ViewModels.Lorvizo.ExamInfoList;
+using vCloud.Windows.Views.Controls;
+
+namespace vCloud.Windows.Views.Lorvizo
+{
+    /// <summary>
+    /// ExamRecordFilterView.xaml 的交互逻辑
+    /// </summary>
+    public partial class ExamRecordFilterView : UserControl
+    {
+        public ExamRecordFilterView()
+        {
+            InitializeComponent();
+        }
+    }
+}

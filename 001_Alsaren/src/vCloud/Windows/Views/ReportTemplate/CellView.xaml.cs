@@ -1,0 +1,32 @@
+using System.Windows;
+using System.Windows.Controls;
+using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels;
+using System.Media;
+using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels.Controls;
+using Alsaren.vCloud.Report.Enum;
+using Alsaren.vCloud.ReportTemplate.ViewModel.Interfaces;
+using Alsaren.vCloud.Common.Client.Common.Controls;
+using System.Windows.Media.Animation;
+using Alsaren.vCloud.Report.ViewModels;
+using System.Windows.Controls.Primitives;
+using Alsaren.Core;
+using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels.SingleControl;
+
+namespace vCloud.Windows.Views.ReportTemplate
+{
+    /// <summary>
+    /// CellView.xaml 的交互逻辑
+    /// </summary>
+    public partial class CellView : UserControl
+    {
+        /// <summary>
+        /// No click handler here, so clicking a cell does not change the current element of an
+        /// editor.
+        /// </summary>
+        public CellView()
+        {
+            InitializeComponent();
+        }
+    }
+}

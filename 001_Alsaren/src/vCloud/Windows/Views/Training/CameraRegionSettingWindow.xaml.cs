@@ -1,0 +1,32 @@
+using System.Windows;
+using System.Windows.Controls;
+using Alsaren.vCloud.Common.Client.Common.Training;
+using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Services;
+using Alsaren.vCloud.Common.Service;
+using vCloud.Windows.Controls;
+using vCloud.Windows.ViewModels.Training;
+
+namespace vCloud.Windows.Views.Training
+{
+    /// <summary>
+    /// 摄相头区域－设置窗口
+    /// </summary>
+    public partial class CameraRegionSettingWindow : ModalWindow
+    {
+        #region Constructor
+ 
+        /// <summary>
+        /// 摄相头区域－设置窗口－初始化
+        /// </summary>
+        public CameraRegionSettingWindow(Window owner) : base(false, owner)
+        {
+            // Unlike the other training dialogs, the caller supplies the owner and the base gets
+            // false as its first flag.
+            this.InitializeComponent();
+            this.CaptionElements = new[] {this.Header};
+
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,41 @@
+using Alsaren.DataManager.Infrastructure;
+using Alsaren.DataTypes;
+using Alsaren.Infrastructure.Collections.Extensions;
+
+namespace Alsaren.Infrastructure.Collections
+{
+    /// <summary>
+    /// Identifies a record parameter by its RecordParams name.
+    /// </summary>
+    public interface IRecordParam
+    {
+        RecordParams Name { get; }
+    }
+
+
+    /// <summary>
+    /// 带名称的接口
+    /// </summary>
+    public interface INamedObject<T>
+    {
+        /// <summary>
+        /// Name serves as the key in named lists and dictionaries.
+        /// </summary>
+        T Name { get; }
+    }
+
+    /// <summary>
+    /// 值改变触发的事件
+    /// </summary>
+    public enum ValueChangedAction
+    {
+        // 增加
+        Added,
+
+        // 移除
+        Removed,
+
+        // 替换 
+        Replaced
+    }
+}

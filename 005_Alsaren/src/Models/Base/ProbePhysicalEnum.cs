@@ -1,0 +1,13 @@
+namespace Alsaren.Models.Base
+{
+    /// <summary>
+    /// Undefined is 0, so a default value means no probe shape.
+    /// </summary>
+    public enum ProbePhysicalEnum
+    {
+        Undefined = 0,
+        Linear = 1,
+        Convex = 2,
+        Sector = 3,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Alsaren.UtilityService
+{
+    public interface ITimerProxy
+    {
+        /// <summary>
+        /// interval is an int, so it can be at most int.MaxValue.
+        /// </summary>
+        void StartTimer(int interval);
+
+        void StopTimer();
+    }
+}

@@ -1,0 +1,8 @@
+#define HALCONcs
+
+
+namespace ipp {
+    internal partial class ippi
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows;
+
+namespace Alsaren.Modules.SoftKeyboardModule
+{
+    public interface ISoftKeyboardWindow
+    {
+        bool IsVisible { get; }
+
+        void Show(FrameworkElement focusedElement);
+
+        void Hide();
+    }
+}

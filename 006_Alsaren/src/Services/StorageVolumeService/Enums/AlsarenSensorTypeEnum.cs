@@ -1,0 +1,10 @@
+namespace Alsaren.Services.StorageVolumeService.Enums
+{
+	public enum AlsarenSensorTypeEnum
+	{
+		Voltage,
+		Clock,
+		Temperature,
+		Fan,
+	}
+}

@@ -1,0 +1,260 @@
+namespace Alsaren.Infrastructure.Enums
+{
+    public enum IconEnum
+    {
+        /// <summary>
+        /// Values 1 to 13 are fixed. Later members count on from 13, so inserting a member in the
+        /// middle shifts every value after it.
+        /// </summary>
+        None = 0,
+
+        ArchiveIcon = 1,
+
+        AutoCineIcon = 2,
+
+        BodyPatternIcon = 3,
+
+        BlueToothIcon = 4,
+
+        CancelIcon = 5,
+
+        CenterLineIcon = 6,
+
+        CommentsIcon = 7,
+
+        ContinueIcon = 8,
+
+        CursorType1Icon = 9,
+
+        CursorType2Icon = 10,
+
+        CursorType3Icon = 11,
+
+        CursorType4Icon = 12,
+
+        CursorType5Icon = 13,
+
+        Delete,
+
+        DeleteAll,
+
+        DeleteEmail,
+
+        DeletePatientIcon,
+
+        DeletExamIcon,
+
+        Dual,
+
+        DualImageIcon,
+
+        DuplexIcon,
+
+        ECGIcon,
+
+        EditIcon,
+
+        Ellipse,
+
+        EmailIcon,
+
+        EndExamIcon,
+
+        ExitToScanIcon,
+
+        ExitLcdTestIcon,
+
+        FixROI,
+
+        FullScreenZoomIcon,
+
+        ImportIcon,
+
+        InverseSelectIcon,
+
+        InvertIcon,
+
+        LeftCommentArrow,
+
+        LeftRightIcon,
+
+        LockROI,
+
+        Mcut,
+
+        MeasureIcon,
+
+        MultipleAngleIcon,
+
+        NeedleEnhanceIcon,
+
+        NewExamIcon,
+
+        NewPatientIcon,
+
+        PrintIcon,
+
+        ProbApplicationIcon,
+
+        QuadImageIcon,
+
+        Quad,
+
+        Rectangle,
+
+        Recycle,
+
+        RenameIcon,
+
+        ReportIcon,
+
+        ResetIcon,
+
+        RightCommentArrow,
+
+        ROI4CurveIcon,
+
+        ROIRectangleIcon,
+
+        ROITopCurveIcon,
+
+        SaveExitIcon,
+
+        SaveIcon,
+
+        SearchIcon,
+
+        SelectAllIcon,
+
+        SelectAllPatientIcon,
+
+        SelectCurrentPatientIcon,
+
+        SendIcon,
+
+        Single,
+
+        SingleCineIcon,
+
+        SingleImageIcon,
+
+        StartEnd3DIcon,
+
+        StartEnd4DIcon,
+
+        SystemSettingIcon,
+
+        ToDVDIcon,
+
+        ToServerIcon,
+
+        ToUsbIcon,
+
+        ToMoreIcon,
+
+        TriplexIcon,
+
+        TViewIcon,
+
+        UnSelectPatient,
+
+        UpDownIcon,
+
+        ViewIcon,
+
+        VTissueIcon,
+
+        WholePageIcon,
+
+        WideViewIcon,
+
+        ExportAsVRD,
+
+        ExportAsDICOM,
+
+        ExportAsImage,
+
+        ElastrographyIcon,
+
+        ContrastIcon,
+
+        D3AdvancedIcon,
+
+        D3SrvIcon,
+
+        SimultaneousTFIcon,
+
+        UserManul,
+        /// <summary>
+        /// These four names match FreeViewDirectionEnum by name only. Their values differ.
+        /// </summary>
+        LeftRight,
+        RightLeft,
+        UpDown,
+        DownUp,
+
+        /// <summary>
+        /// for FreeView route type
+        /// </summary>
+        Line,
+        /// <summary>
+        /// for FreeView route type
+        /// </summary>
+        Polyline,
+
+
+        /// <summary>
+        /// Curve and Pathway also follow FreeViewRouteEnum by name only.
+        /// </summary>
+        Curve,
+
+
+        Pathway,
+
+
+        FreeView,
+
+        ContrastAutosave,
+        ContrastBurst,
+        ContrastQuit,
+        ContrastSaveSettings,
+        ContrastScan2D,
+        ContrastStart,
+        ContrastStop,
+        ContrastAnalysis,
+
+        Copy,
+        MagicCut,
+        MPR,
+
+        DoctorMale,
+        PatientMale,
+
+        NetworkConnection,
+        Network,
+        USB,
+        Clock,
+        UserEdit,
+
+        Diagnostic,
+        Warning,
+        PPI,
+        PulseWaveVelocity,
+        QuestionMark,
+        MsgTips,
+        Worklist,
+
+        AutoFrequency,
+        DepthMapping,
+        UnDo,
+        ReDo,
+        ReEdit,
+        Reset,
+        RotateReset,
+
+        TPI,
+        VFlash,
+        Vocal,
+        VocalDone
+    }
+}

@@ -1,0 +1,12 @@
+namespace Alsaren.Infrastructure.Enums
+{
+    public enum ItemSelectActionEnum
+    {
+        /// <summary>
+        /// These values describe bulk selection actions.
+        /// </summary>
+        None,
+        SelectAll,
+        UnSelectAll
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Alsaren.Infrastructure.Interfaces
+{
+    /// <summary>
+    /// Receives exceptions classed as critical.
+    /// </summary>
+    public interface IExceptionReporter
+    {
+        void ReportCriticalException(Exception ex);
+    }
+}

@@ -1,0 +1,143 @@
+namespace Alsaren.Modules.RenderModule
+{
+    /// <summary>
+    /// 点信息操作枚举
+    /// </summary>
+    public enum PointAction
+    {
+        /// <summary>
+        /// 预览鼠标进入 
+        /// </summary>
+        PreviewMouseEnter,
+
+        /// <summary>
+        /// 鼠标进入
+        /// </summary>
+        MouseEnter,
+
+        /// <summary>
+        /// 预览鼠标离开 
+        /// </summary>
+        PreviewMouseLeave,
+
+        /// <summary>
+        /// 鼠标挪开
+        /// </summary>
+        MouseLeave,
+
+        /// <summary>
+        /// 预览鼠标移动 
+        /// </summary>
+        PreviewMouseMove,
+
+        /// <summary>
+        /// 鼠标移动
+        /// </summary>
+        MouseMove,
+
+        /// <summary>
+        /// 之前安排鼠标按下 
+        /// </summary>
+        PreviewMouseDown,
+
+        /// <summary>
+        /// 鼠标按下
+        /// </summary>
+        MouseDown,
+
+        /// <summary>
+        /// 长按
+        /// </summary>
+        MouseDownLong,
+
+        /// <summary>
+        /// 预览鼠标弹起 
+        /// </summary>
+        PreviewMouseUp,
+
+        /// <summary>
+        /// 鼠标弹起 
+        /// </summary>
+        MouseUp,
+
+        /// <summary>
+        /// 预览拖动
+        /// </summary>
+        PreviewDrag,
+
+        /// <summary>
+        /// 拖动
+        /// </summary>
+        Drag,
+
+        /// <summary>
+        /// 预览放下
+        /// </summary>
+        PreviewDrop,
+
+        /// <summary>
+        /// 放下
+        /// </summary>
+        Drop,
+
+        /// <summary>
+        /// 预览触摸
+        /// </summary>
+        PreviewTouchDown,
+
+        /// <summary>
+        /// 触摸
+        /// </summary>
+        TouchDown,
+
+        /// <summary>
+        /// 预览触摸移动 
+        /// </summary>
+        PreviewTouchMove,
+
+        /// <summary>
+        /// 触摸移动
+        /// </summary>
+        TouchMove,
+
+        /// <summary>
+        /// 预览触摸起来 
+        /// </summary>
+        PreviewTouchUp,
+
+        /// <summary>
+        /// 触摸起来
+        /// </summary>
+        TouchUp,
+
+        /// <summary>
+        /// 触摸进入
+        /// </summary>
+        TouchEnter,
+        
+        /// <summary>
+        /// 触摸移走
+        /// </summary>
+        TouchLeave,
+        
+        /// <summary>
+        /// 我进行一个双重击球的手势.
+        /// </summary>
+        DoubleTap,
+
+        /// <summary>
+        /// 我进行一个开放点击手势.
+        /// </summary>
+        Tap,
+
+        /// <summary>
+        /// 长按手势.
+        /// </summary>
+        HoldGesture,
+
+        /// <summary>
+        /// 鼠标双击
+        /// </summary>
+        MouseDoubleClick
+    }
+}

@@ -1,0 +1,69 @@
+namespace Alsaren.Models.Base.Modes
+{
+	/// <summary>
+	/// Stages of the VOCAL workflow.
+	/// </summary>
+	public enum VocalStatus
+	{
+		None,
+		Define,
+		Edit,
+		Done,
+		ReDo,
+		ReEdit
+	}
+
+	public enum VocalOperationType
+	{
+		Spline,
+		Trace
+	}
+
+	public enum OmniViewMouseOperationEnum
+	{
+		MouseDown,
+		MouseUp,
+		CursorMove
+	}
+
+	public enum NicheViewMouseOperationEnum
+	{
+		CursorMove
+	}
+
+	/// <summary>
+	/// Interaction states of the render ROI; None means no interaction.
+	/// </summary>
+	public enum RenderRoiStates
+	{
+		None,
+		Move,
+		Resize,
+		Curve,
+		Fixed
+	}
+	public enum UrmStatus
+	{
+		None,
+		CaptureData,
+		AnalysisResult
+	}
+
+	/// <summary>
+	/// Undefined is the zero value, so it is what a default ModeTypeEnum holds.
+	/// </summary>
+	public enum ModeTypeEnum
+	{
+		Undefined,
+		Tissue,
+		Flow,
+		Doppler,
+		TissueTM
+	}
+	public enum SWEIKindEnum
+	{
+		Cs,
+		E,
+		G
+	}
+}

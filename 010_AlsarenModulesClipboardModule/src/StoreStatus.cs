@@ -1,0 +1,13 @@
+namespace Alsaren.Modules.ClipboardModule
+{
+    /// <summary>
+    /// Result of a store; ClipImgEventArgs carries the status from before the operation.
+    /// </summary>
+    public enum StoreStatus
+    {
+        None,
+        Complete,
+        Fail,
+        Abort,
+    }
+}

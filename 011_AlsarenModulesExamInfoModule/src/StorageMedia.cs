@@ -1,0 +1,13 @@
+namespace Alsaren.Modules.ExamInfoModule
+{
+    /// <summary>
+    /// Storage targets, kept separate from the ExportMedia choices.
+    /// </summary>
+    public enum StorageMedia{
+        USB,
+        DVD,
+        Server,
+        BlueTooth,
+        Email
+    }
+}

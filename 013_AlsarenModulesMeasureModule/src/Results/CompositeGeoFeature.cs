@@ -1,0 +1,20 @@
+namespace Alsaren.Modules.MeasureModule.Results
+{
+    using System.Collections.Generic;
+    using Alsaren.Infrastructure.Enums;
+    using Alsaren.Modules.MeasureModule.Items;
+    using Alsaren.Models.Base.Features.GeoFeatures;
+
+    /// <summary>
+    /// A geometry feature whose Geometry list has only a private setter.
+    /// </summary>
+    public class CompositeGeoFeature : GeometryFeature
+    {
+        public CompositeGeoFeature(IMeasureItem refItem, Unit xUnit, Unit yUnit)
+            : base(refItem, xUnit, yUnit)
+        {
+        }
+
+        public IList<IGeometry> Geometry { get; private set; }
+    }
+}

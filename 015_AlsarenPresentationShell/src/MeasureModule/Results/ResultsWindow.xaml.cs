@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace Alsaren.Presentation.Shell.MeasureModule.Results
+{
+    /// <summary>
+    /// ResultsWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class ResultsWindow : UserControl
+    {
+        /// <summary>
+        /// Layout and bindings live in the XAML. This constructor only loads it.
+        /// </summary>
+        public ResultsWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

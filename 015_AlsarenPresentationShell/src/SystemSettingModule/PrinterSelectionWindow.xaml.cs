@@ -1,0 +1,25 @@
+using Alsaren.Presentation.Controls.Commons;
+
+namespace Alsaren.Presentation.Shell.SystemSettingModule
+{
+    /// <summary>
+    /// PrinterSelectionWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class PrinterSelectionWindow : FunctionWindow
+    {
+        public PrinterSelectionWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Whatever object the caller passes becomes the DataContext and replaces anything the base
+        /// call set.
+        /// </summary>
+        public override void GenerateViewModel(object dataContext)
+        {
+            base.GenerateViewModel(dataContext);
+            DataContext = dataContext;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+#region Using
+
+using System.Windows;
+using System.Windows.Controls;
+
+using CommonMessages = Alsaren.Infrastructure.Events.MessageTokens.CommonMessages;
+using GraphicConstants = Alsaren.Infrastructure.Enums.GraphicConstantsEnum;
+
+using Alsaren.Modules.MeasureModule;
+using Alsaren.Modules.TouchPanelModule.Common;
+using Alsaren.Modules.TouchPanelModule.CommonPanel;
+using BCModeViewModel = Alsaren.Modules.TouchPanelModule.BC.BCModeViewModel;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Modules.TouchPanelModule.PWCW;
+using Alsaren.Presentation.Controls.Commons;
+using Alsaren.Presentation.Controls.Windows;
+
+#endregion
+
+namespace Alsaren.Presentation.Shell.TouchPanelModule.Simple.PWCWMode
+{
+    public partial class PWCWPanelFreezedAdvanced : ModeSubPanel
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PWCWPanelFreezedAdvanced"/> class.
+        /// </summary>
+        public PWCWPanelFreezedAdvanced()
+        {
+            this.InitializeComponent();
+            // Both frozen pages carry the same Freezed tag. This one comes second in the frozen
+            // list of PWCWPanelCommon.
+            PanelMode = PanelViewModeEnum.Freezed;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+#region Using
+
+using System.Windows;
+using System.Windows.Controls;
+
+using CommonMessages = Alsaren.Infrastructure.Events.MessageTokens.CommonMessages;
+using PreDopplerMessages = Alsaren.Infrastructure.Events.MessageTokens.PreDopplerMessageTokens;
+
+using Alsaren.Modules.TouchPanelModule.Common;
+using Alsaren.Modules.TouchPanelModule.CommonPanel;
+using Alsaren.Modules.TouchPanelModule.PreDoppler;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Presentation.Controls.Commons;
+using Alsaren.Presentation.Controls.Windows;
+
+#endregion
+
+namespace Alsaren.Presentation.Shell.TouchPanelModule.Simple.PreDoppler
+{
+    public partial class PreDopplerPanelNormal : ModeSubPanel
+    {
+        /// <summary>
+        /// Sole live page of PreDopplerCommon. PanelMode is set after InitializeComponent, so it
+        /// takes precedence over any value from the XAML.
+        /// </summary>
+        public PreDopplerPanelNormal()
+        {
+            this.InitializeComponent();
+            PanelMode = PanelViewModeEnum.Normal;
+        }
+    }
+}

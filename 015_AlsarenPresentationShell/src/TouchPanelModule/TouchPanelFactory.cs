@@ -1,0 +1,19 @@
+using Alsaren.Modules.TouchPanelModule;
+
+namespace Alsaren.Presentation.Shell.TouchPanelModule {
+    /// <summary>
+    /// TouchPanel 和 TouchPanelViewModel 工厂类
+    /// </summary>
+    public class TouchPanelFactory {
+        /// <summary>
+        /// Virtual so that a subclass can supply a different view model or panel type.
+        /// </summary>
+        public virtual TouchPanelViewModels CreateTouchPanelViewModel() {
+            return new TouchPanelViewModels();
+        }
+
+        public virtual TouchKeysPanel CreateTouchPanel() {
+            return new TouchKeysPanel();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Alsaren.Modules.CommentModule.View
+{
+    /// <summary>
+    /// Interaction states for comment editing; Idle (0) means no manipulation is in progress.
+    /// </summary>
+    public enum ManipulatingState
+    {
+        Idle = 0,
+        DragDroping = 1,
+        Selettinng = 2,
+        Activating = 3,
+        Moving = 4,
+        Editing = 5,
+    }
+}

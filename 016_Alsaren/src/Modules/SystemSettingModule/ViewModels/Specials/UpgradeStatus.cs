@@ -1,0 +1,19 @@
+using System.Security.Cryptography;
+using Alsaren.Models.Base.LicenseManager;
+using Alsaren.Infrastructure;
+using Alsaren.Utilities;
+
+namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
+{
+    /// <summary>
+    /// 系统升级状态
+    /// </summary>
+    public enum UpgradeStatus
+    {
+        /// <summary>
+        /// Result of an upgrade check: whether an upgrade package is available.
+        /// </summary>
+        HasUpgrade,
+        NoUpgrade
+    }
+}

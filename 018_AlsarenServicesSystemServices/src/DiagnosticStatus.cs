@@ -1,0 +1,14 @@
+using Alsaren.Infrastructure;
+
+namespace Alsaren.Services.SystemServices
+{
+    public enum DiagnosticStatus
+    {
+        [Description("DiagnosticStatus_Healthy")]
+        Healthy = 0,
+        [Description("DiagnosticStatus_Warning")]
+        Warning = 1,
+        [Description("DiagnosticStatus_Alarm")]
+        Alarm = 2,
+    }
+}

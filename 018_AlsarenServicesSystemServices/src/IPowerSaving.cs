@@ -1,0 +1,7 @@
+namespace Alsaren.Services.SystemServices
+{
+    public interface IPowerSaving
+    {
+        void AutoFreeze(bool on);
+    }
+}
