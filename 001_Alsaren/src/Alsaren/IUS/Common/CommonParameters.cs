@@ -3,9 +3,9 @@ using Alsaren.IUS.Common.Log;
 namespace Alsaren.IUS.Common
 {
     /// <summary>
-    /// Process-wide settings written by CommonInitializer.Initialize and not set anywhere else.
+    /// Process-wide settings written by CommonInitializer.Initialize.
     /// </summary>
-    internal class CommonParameters
+    public class CommonParameters
     {
         public static string DataFolder { get; set; }
         public static LogEngine LogEngine { get; set; }

@@ -109,7 +109,7 @@ namespace Alsaren.IUS.Common.IO
             }
 
             // Check the buffer hashcode.
-            var hashCode = await ReadBinaryAsync(16);
+            var hashCode = await ReadBinaryAsync(16).ConfigureAwait(false);
             if (!hashCode.SequenceEqual(buffer.HashCode))
             {
                 throw new ErrorDataException("Hash error");

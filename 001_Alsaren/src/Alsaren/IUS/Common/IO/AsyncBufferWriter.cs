@@ -90,7 +90,7 @@ namespace Alsaren.IUS.Common.IO
                 }
 
                 //Write buffer hash code
-                await WriteBinaryAsync(buffer.HashCode);
+                await WriteBinaryAsync(buffer.HashCode).ConfigureAwait(false);
             }
         }
 
