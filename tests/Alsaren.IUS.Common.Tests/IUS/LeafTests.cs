@@ -38,7 +38,7 @@ namespace Alsaren.IUS.Common.Tests.IUS
 
         /// <summary>
         /// The server end: each connection's handshake names its leaf, the first builds it, the second
-        /// joins it. "slow" is answered after 2 s, "parts" with a sequence of three.
+        /// joins it.
         /// </summary>
         private void Accept()
         {
@@ -53,24 +53,35 @@ namespace Alsaren.IUS.Common.Tests.IUS
                         else leaf.UpdateOutputChannel((OutputChannelContext)context);
                         continue;
                     }
-                    leaf = new ServerLeaf(context.LeafId, context.Mode, context);
-                    leaf.MessageArrived += (sender, e) =>
-                    {
-                        if (e.Message.Tag != Ask) return;
-                        var text = ((StringElement)e.Message.Element).Value;
-                        if (text == "slow") Thread.Sleep(2000);
-                        if (text == "parts")
-                        {
-                            for (var i = 0; i < 3; i++) e.Reply(new SequenceMessage(i, 3, new Message(Part, new IntegerElement(i * 10))));
-                            return;
-                        }
-                        e.Reply(new Message(Ask, new StringElement(text.ToUpper())));
-                    };
+                    leaf = new EchoServerLeaf(context);
                     _leaves[context.LeafId] = leaf;
                 }
             }
-            catch (SocketException)
+            catch (Exception)
             {
+            }
+        }
+
+        /// <summary>
+        /// Answers from its first request on: "slow" late, "parts" with a sequence of
+        /// three, anything else in capitals.
+        /// </summary>
+        private class EchoServerLeaf : ServerLeaf
+        {
+            public EchoServerLeaf(ChannelContext context) : base(context.LeafId, context.Mode, context)
+            {
+            }
+
+            protected override void OnMessageArrived(MessageArrivedEventArgs e)
+            {
+                var text = (e.Message.Element as StringElement)?.Value;
+                if (e.Message.Tag != Ask) base.OnMessageArrived(e);
+                else if (text == "slow") Thread.Sleep(1000);
+                else if (text == "parts")
+                {
+                    for (var i = 0; i < 3; i++) e.Reply(new SequenceMessage(i, 3, new Message(Part, new IntegerElement(i * 10))));
+                }
+                else e.Reply(new Message(Ask, new StringElement(text.ToUpper())));
             }
         }
 
