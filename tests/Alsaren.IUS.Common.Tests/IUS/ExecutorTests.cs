@@ -51,5 +51,24 @@ namespace Alsaren.IUS.Common.Tests.IUS
             Assert.True(WaitFor(() => done.Count == 3));
             Assert.Equal(new[] { "fails", "waits", "next" }, done.ToArray());
         }
+
+        [Fact]
+        public void CloseRunsTheLeftJobsOnce()
+        {
+            var executor = new SequenceExecutor<string>("test");
+            var done = new ConcurrentQueue<string>();
+            var release = new ManualResetEvent(false);
+            executor.Add(x => { release.WaitOne(); done.Enqueue(x); return true; }, "running");
+            executor.Add(x => { done.Enqueue(x); return true; }, "left");
+            var closing = System.Threading.Tasks.Task.Run(() => executor.Close());
+            Thread.Sleep(50);
+            release.Set();
+            Assert.True(closing.Wait(5000));
+
+            executor.Add(x => { done.Enqueue(x); return true; }, "after");
+            Assert.True(WaitFor(() => done.Count >= 3));
+            Thread.Sleep(100);
+            Assert.Equal(new[] { "running", "left", "after" }, done.ToArray());
+        }
     }
 }

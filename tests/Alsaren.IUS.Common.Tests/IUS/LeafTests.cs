@@ -97,6 +97,7 @@ namespace Alsaren.IUS.Common.Tests.IUS
             var client = new ClientLeaf(new LeafIdContext(), LeafMode.Dual, Creator);
             Assert.True(client.Online);
             Assert.True(client.Echo());
+            Assert.True(_leaves[client.Id].Online);
 
             var reply = client.Send(new Message(Ask, new StringElement("hello")), 5000);
             Assert.Equal("HELLO", ((StringElement)reply.Element).Value);

@@ -13,8 +13,9 @@ namespace Alsaren.IUS.Common.Network.Leaf
 {
     /// <summary>
     /// Client side of a leaf. It connects in the constructor: its output channel carries its requests,
-    /// and in Dual mode a second connection is its input channel, on which the server pushes. A leaf
-    /// that cannot connect stays offline and closed.
+    /// and in Dual mode a first connection is its input channel, on which the server pushes, so the
+    /// server's leaf starts from its output channel and is online at once. A leaf that cannot connect
+    /// stays offline and closed.
     /// </summary>
     public class ClientLeaf : Leaf, IClientLeafProxy
     {
@@ -30,28 +31,24 @@ namespace Alsaren.IUS.Common.Network.Leaf
         {
             try
             {
-                var outputContext = new OutputChannelContext(Id, Mode, ApplyChannelId(), tcpCreator.CreateTcp());
-                if (outputContext.OutputChannel != null)
-                {
-                    RegisterOutputChannel(outputContext.OutputChannel, true);
-                }
-                else
-                {
-                    outputContext.Tcp.Disconnect();
-                }
-
-                if (Mode == LeafMode.Dual && MainOutputChannel != null)
+                if (Mode == LeafMode.Dual)
                 {
                     var inputContext = new InputChannelContext(Id, Mode, ApplyChannelId(), tcpCreator.CreateTcp());
-                    if (inputContext.InputChannel != null)
-                    {
-                        RegisterInputChannel(inputContext.InputChannel, true);
-                    }
-                    else
+                    if (inputContext.InputChannel == null)
                     {
                         inputContext.Tcp.Disconnect();
+                        throw new ErrorDataException("Handshake error");
                     }
+                    RegisterInputChannel(inputContext.InputChannel, true);
                 }
+
+                var outputContext = new OutputChannelContext(Id, Mode, ApplyChannelId(), tcpCreator.CreateTcp());
+                if (outputContext.OutputChannel == null)
+                {
+                    outputContext.Tcp.Disconnect();
+                    throw new ErrorDataException("Handshake error");
+                }
+                RegisterOutputChannel(outputContext.OutputChannel, true);
             }
             catch (Exception ex)
             {

@@ -126,8 +126,7 @@ namespace Alsaren.IUS.Common.Utilities.Executors
         public void Close()
         {
             // The running chain is stopped first, then the jobs still queued run synchronously on
-            // the caller's thread. They are not removed from the queue, so a later Add will run
-            // them again.
+            // the caller's thread and leave the queue.
             StopExecuting();
 
             lock (WorkersLocker)
@@ -136,6 +135,7 @@ namespace Alsaren.IUS.Common.Utilities.Executors
                 {
                     worker?.Run();
                 }
+                CancelWorkers();
             }
         }
 
@@ -184,10 +184,10 @@ namespace Alsaren.IUS.Common.Utilities.Executors
                     _closed = false;
                     return;
                 }
-                // Waits while holding WorkersLocker. The runner ends its step without taking the
-                // lock because it sees closed and signals at that point.
-                _executingStatus.Wait();
             }
+            // Waits after leaving WorkersLocker: a runner that read closed as false just before it
+            // was set still takes the lock to end its step and signal.
+            _executingStatus.Wait();
             _closed = false;
         }
     }
