@@ -48,7 +48,7 @@ namespace PushApp
             doubleAnimationUsingKeyFrames.KeyFrames.Add(easingDoubleKeyFrame);
             this._storyboardShow.Children.Add(doubleAnimationUsingKeyFrames);
             Storyboard.SetTarget(doubleAnimationUsingKeyFrames, this);
-            Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(Canvas.Left)"));
+            Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(Window.Left)"));
 
             this._storyboardHide = new Storyboard();
             doubleAnimationUsingKeyFrames =new DoubleAnimationUsingKeyFrames();
@@ -57,7 +57,7 @@ namespace PushApp
             doubleAnimationUsingKeyFrames.KeyFrames.Add(easingDoubleKeyFrame);
             this._storyboardHide.Children.Add(doubleAnimationUsingKeyFrames);
             Storyboard.SetTarget(doubleAnimationUsingKeyFrames, this);
-            Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(Canvas.Left)"));
+            Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(Window.Left)"));
             this._storyboardHide.Completed += this.StoryboardHideOnCompleted;
 
             this.Loaded += this.OnLoaded;

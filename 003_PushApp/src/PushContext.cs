@@ -269,7 +269,6 @@ namespace PushApp
             this._pusher = CreatePusher(videoSource);
             if (!IsPusherAvailable(_pusher))
             {
-                this._pusher = IntPtr.Zero;
                 this.ClosePusher();
                 return false;
             }
