@@ -36,7 +36,7 @@ namespace Alsaren.vCloud.Common.Vid2
         /// Opening checks the header string, then reads version, probe, image format, extended data
         /// and the position index in that order.
         /// </summary>
-        public AlsarenImageData(string filePath, OperationMode mode)
+        public AlsarenImageData(string filePath, OperationMode mode = OperationMode.Open)
         {
             this.ImageFormat = VidImageFormat.Jpeg;
             this._filePath = filePath;

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.IO;
-using Alsaren.Arthenica.Viddy;
 
 namespace Alsaren.vCloud.Common.Vid2.Codec
 {

@@ -1,12 +1,12 @@
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 {
-    using System;
-    using System.Collections;
-    using System.Collections.Generic;
-    using System.Collections.ObjectModel;
-    using System.ComponentModel;
-    using System.Linq;
-    using System.Windows.Input;
+    using global::System;
+    using global::System.Collections;
+    using global::System.Collections.Generic;
+    using global::System.Collections.ObjectModel;
+    using global::System.ComponentModel;
+    using global::System.Linq;
+    using global::System.Windows.Input;
 
     using Alsaren.IUS.Common.Log;
     using Alsaren.IUS.Common.Utilities;

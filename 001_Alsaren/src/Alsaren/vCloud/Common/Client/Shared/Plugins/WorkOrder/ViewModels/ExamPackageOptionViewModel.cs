@@ -1,7 +1,7 @@
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
 {
-    using System;
-    using System.Text;
+    using global::System;
+    using global::System.Text;
     using Common.ViewModels;
     using Managers.Interfaces.Data;
 

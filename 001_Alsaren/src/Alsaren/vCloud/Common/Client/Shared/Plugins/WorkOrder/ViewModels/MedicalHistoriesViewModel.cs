@@ -1,6 +1,6 @@
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
 {
-    using System.Collections.ObjectModel;
+    using global::System.Collections.ObjectModel;
     using Common.ViewModels;
     using Managers.Interfaces.Data;
 

@@ -1,6 +1,6 @@
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
 {
-    using System;
+    using global::System;
     using Common.ViewModels;
     using Managers.Interfaces.Data;
 

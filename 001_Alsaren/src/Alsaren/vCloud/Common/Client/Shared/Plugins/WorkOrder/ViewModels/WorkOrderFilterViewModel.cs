@@ -1,7 +1,7 @@
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
 {
-    using System;
-    using System.Collections.Generic;
+    using global::System;
+    using global::System.Collections.Generic;
     using Common.ViewModels;
     using Managers.Interfaces;
     using Protocol.Infrastructures;

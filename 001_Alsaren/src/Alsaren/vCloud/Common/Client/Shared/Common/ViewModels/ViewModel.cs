@@ -1,0 +1,78 @@
+using System;
+using System.ComponentModel;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+
+namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
+{
+    /// <summary>
+    /// Base of the client view models: change notification and the common display state.
+    /// </summary>
+    public abstract class ViewModel : IViewModel, INotifyPropertyChanged
+    {
+        private string _description;
+        private bool _isVisible = true;
+        private bool _isEnabled = true;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Description
+        {
+            get { return _description; }
+            set
+            {
+                if (_description != value)
+                {
+                    _description = value;
+                    OnPropertyChanged(() => Description);
+                }
+            }
+        }
+
+        public bool IsVisible
+        {
+            get { return _isVisible; }
+            set
+            {
+                if (_isVisible != value)
+                {
+                    _isVisible = value;
+                    OnPropertyChanged(() => IsVisible);
+                }
+            }
+        }
+
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            set
+            {
+                if (_isEnabled != value)
+                {
+                    _isEnabled = value;
+                    OnPropertyChanged(() => IsEnabled);
+                    OnIsEnabledChanged();
+                }
+            }
+        }
+
+        protected virtual void OnIsEnabledChanged()
+        {
+        }
+
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected void OnPropertyChanged<T>(Expression<Func<T>> property)
+        {
+            OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
+        }
+
+        public virtual void Dispose()
+        {
+        }
+    }
+}
