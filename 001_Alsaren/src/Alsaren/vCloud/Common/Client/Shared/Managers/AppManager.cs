@@ -30,6 +30,33 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
         private static AppManager _instance;
         public static AppManager Instance => _instance ?? (_instance = new AppManager());
 
+        /// <summary>
+        /// Name of the client's data folder under the drive root; the same folder as
+        /// IPlatformManager.VCloudFolder.
+        /// </summary>
+        public const string FlyinsonoFolderName = "Alsaren.VCloud";
+
+        /// <summary>
+        /// Set at start when the configured server is the Velrilor service; the themes and
+        /// displays read it.
+        /// </summary>
+        public static bool IsVelrilorService { get; set; }
+
+        /// <summary>
+        /// Set on Htyk service installs, which use the on-screen keyboard.
+        /// </summary>
+        public static bool IsHtykService { get; set; }
+
+        /// <summary>
+        /// Begins a run with an empty registry, so the Initialize that follows registers every
+        /// manager.
+        /// </summary>
+        public void Start()
+        {
+            Clear();
+            _initialized = false;
+        }
+
         public void Clear()
         {
             _managers.Clear();

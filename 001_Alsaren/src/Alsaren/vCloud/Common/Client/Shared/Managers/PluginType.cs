@@ -24,5 +24,33 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
         WorkOrderStystem,
 
         DiagnosisTerm,
+
+        Logger,
+
+        CheatSheet,
+
+        AfterSales,
+
+        DeviceManagement,
+
+        UserManagement,
+
+        CoursesReplay,
+
+        PatchManagement,
+
+        DataStatistics,
+
+        RemoteDiagnosis,
+
+        AIDiagnosis,
+
+        FrontPage,
+
+        AgentFunction,
+
+        CasePlugin,
+
+        CRM,
     }
 }

@@ -9,6 +9,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
 
         PC,
 
+        // The Windows client's name for PC.
+        Windows = PC,
+
         IOS
     }
 }

@@ -354,10 +354,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                             Training.Initialize(accountId, Leaf);
                             AssignTerminal.Initialize(accountId, Leaf);
                             Teaching.Initialize(accountId, Leaf);
-                            // The setter already subscribed this handler when the leaf was
-                            // assigned, so each login adds another subscription and notifications
-                            // can be handled more than once.
-                            Leaf.MessageArrived += OnMessageArrived;
                         }
                         catch (Exception ex)
                         {
@@ -493,7 +489,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                             Training.Initialize(accountId, Leaf);
                             AssignTerminal.Initialize(accountId, Leaf);
                             Teaching.Initialize(accountId, Leaf);
-                            Leaf.MessageArrived += OnMessageArrived;
                         }
                         catch (Exception ex)
                         {
