@@ -1,9 +1,6 @@
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {
     using System;
-    using Models.ContactModels;
-    using Models.MessageModels;
-    using Models.PreferrenceModels;
     using Protocol.Infrastructures;
 
     /// <summary>

@@ -3,7 +3,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels
 {
-    public abstract class DetailItemViewModel : NotificationObject
+    public abstract class DetailItemViewModel : ViewModel
     {
         /// <summary>
         /// 名称类型

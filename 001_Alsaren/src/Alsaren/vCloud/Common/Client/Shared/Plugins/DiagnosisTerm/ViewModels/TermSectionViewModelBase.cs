@@ -12,7 +12,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels
     public abstract class TermSectionViewModelBase : ViewModel
     {
         public event EventHandler NoRedirectEvent;
-        public Command TabKeyCommand { get; private set; }
+        public ButtonCommand TabKeyCommand { get; private set; }
         public ButtonCommand ClearCommand { get; private set; }
 
         private const string SearchString = "__";
