@@ -10,5 +10,8 @@ namespace Alsaren.vCloud.Protocol.Infrastructures
         WebBrowser = 3,
         UltrasoundMachine = 4,
         Agent = 5,
+        // The Windows client's names for the PC source.
+        PC = PersonalComputer,
+        Manual = PersonalComputer,
     }
 }

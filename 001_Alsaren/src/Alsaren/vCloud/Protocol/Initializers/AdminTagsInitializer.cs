@@ -1,16 +1,16 @@
 using System.Reflection;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Messages.Account;
+using Alsaren.vCloud.Protocol.Messages.Client.Account;
 using Alsaren.vCloud.Protocol.Messages.Admin;
 using Alsaren.vCloud.Protocol.Messages.API;
-using Alsaren.vCloud.Protocol.Messages.Assign;
+using Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal;
 using Alsaren.vCloud.Protocol.Messages.Common;
 using Alsaren.vCloud.Protocol.Messages.Login;
-using Alsaren.vCloud.Protocol.Messages.Lorvizo;
+using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo;
 using Alsaren.vCloud.Protocol.Messages.Report;
-using Alsaren.vCloud.Protocol.Messages.Storage;
-using Alsaren.vCloud.Protocol.Messages.Training;
-using Alsaren.vCloud.Protocol.Messages.WorkOrder;
+using Alsaren.vCloud.Protocol.Messages.Client.Storage;
+using Alsaren.vCloud.Protocol.Messages.Client.Training;
+using Alsaren.vCloud.Protocol.Messages.Client.WorkOrder;
 
 namespace Alsaren.vCloud.Protocol.Initializers
 {

@@ -1,7 +1,7 @@
 using System.Reflection;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Messages.AfterSales;
-using Alsaren.vCloud.Protocol.Messages.Storage;
+using Alsaren.vCloud.Protocol.Messages.Client.AfterSales;
+using Alsaren.vCloud.Protocol.Messages.Client.Storage;
 using Alsaren.vCloud.Protocol.Messages.Common;
 using Alsaren.vCloud.Protocol.Messages.Login;
 
@@ -30,12 +30,12 @@ namespace Alsaren.vCloud.Protocol.Initializers
             AfterSalesTags.InitializeTags();
             // Account and Storage tags are written with full names; they resolve to the same types
             // other initializers use through using directives.
-            Alsaren.vCloud.Protocol.Messages.Account.AccountTags.InitializeTags();
+            AccountTags.InitializeTags();
             CommonTags.InitializeTags();
             LoginTags.InitializeTags();
             // Setup must finish before RegisterTags, because only non-null tag properties get
             // registered.
-            Alsaren.vCloud.Protocol.Messages.Storage.StorageTags.InitializeTags();
+            StorageTags.InitializeTags();
             // 将这些类型中的消息字典项记录到全局字典中
             RegisterTags();
             // 记录是否已经初始化。
@@ -51,10 +51,10 @@ namespace Alsaren.vCloud.Protocol.Initializers
             var classes = new[]
             {
                 typeof(AfterSalesTags),
-                typeof(Alsaren.vCloud.Protocol.Messages.Account.AccountTags),
+                typeof(AccountTags),
                 typeof (CommonTags),
                 typeof(LoginTags),
-                typeof(Alsaren.vCloud.Protocol.Messages.Storage.StorageTags)
+                typeof(StorageTags)
             };
             // Scans every runtime property; only those typed MessageTag or a subclass of it get
             // registered.

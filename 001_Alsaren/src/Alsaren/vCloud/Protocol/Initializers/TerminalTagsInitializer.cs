@@ -1,14 +1,13 @@
 using System.Reflection;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Messages.AfterSales;
+using Alsaren.vCloud.Protocol.Messages.Client.AfterSales;
 using Alsaren.vCloud.Protocol.Messages.Common;
-using Alsaren.vCloud.Protocol.Messages.TerminalVideo;
 using Alsaren.vCloud.Protocol.Messages.Login;
-using Alsaren.vCloud.Protocol.Messages.Lorvizo;
+using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo;
 using Alsaren.vCloud.Protocol.Messages.Upgrade;
-using Alsaren.vCloud.Protocol.Messages.Storage;
+using Alsaren.vCloud.Protocol.Messages.Client.Storage;
 using Alsaren.vCloud.Protocol.Messages.Terminal;
-using Alsaren.vCloud.Protocol.Messages.WorkOrder;
+using Alsaren.vCloud.Protocol.Messages.Client.WorkOrder;
 using Alsaren.vCloud.Protocol.Messages.Report;
 
 namespace Alsaren.vCloud.Protocol.Initializers

@@ -1,6 +1,6 @@
 using System;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Protocol.Messages.Admin;
+using Alsaren.vCloud.Protocol.Messages.Admin;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin

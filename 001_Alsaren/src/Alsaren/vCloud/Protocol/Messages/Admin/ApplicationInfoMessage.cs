@@ -1,5 +1,5 @@
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Protocol.Messages.Admin;
+using Alsaren.vCloud.Protocol.Messages.Admin;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin
 {

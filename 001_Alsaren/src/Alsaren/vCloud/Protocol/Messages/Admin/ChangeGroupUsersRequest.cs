@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Protocol.Messages.Admin;
+using Alsaren.vCloud.Protocol.Messages.Admin;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Common.Transfer.Extensions;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin
 {

@@ -1,7 +1,5 @@
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Common.Transfer.Extensions;
 using Alsaren.vCloud.Protocol.Messages;
-using Alsaren.vCloud.Protocol.Messages.ExamTask;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin
 {

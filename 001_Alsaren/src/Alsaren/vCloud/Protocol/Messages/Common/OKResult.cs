@@ -1,5 +1,4 @@
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Common.Transfer.Base;
 
 namespace Alsaren.vCloud.Protocol.Messages.Common
 {

@@ -1,4 +1,3 @@
-using Alsaren.IUS.Common.Transfer.Base;
 using Alsaren.IUS.Common.Transfer;
 
 namespace Alsaren.vCloud.Protocol.Messages.Common

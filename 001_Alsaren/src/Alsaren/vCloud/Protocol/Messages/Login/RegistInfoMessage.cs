@@ -1,7 +1,6 @@
 using System;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Common.Transfer.Base;
 
 namespace Alsaren.vCloud.Protocol.Messages.Login
 {

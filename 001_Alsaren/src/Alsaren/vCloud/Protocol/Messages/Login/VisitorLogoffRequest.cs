@@ -1,5 +1,4 @@
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Common.Transfer.Base;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Protocol.Messages.Login

@@ -1,6 +1,5 @@
 using System.Linq;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.Common.Transfer.Base;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Protocol.Messages.Terminal

@@ -2,7 +2,6 @@ using System;
 using Alsaren.IUS.Common.Transfer;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.Common;
-using Alsaren.vCloud.Protocol.Messages.Common.Content;
 
 namespace Alsaren.vCloud.Protocol.Messages.Terminal {
     class TCR {

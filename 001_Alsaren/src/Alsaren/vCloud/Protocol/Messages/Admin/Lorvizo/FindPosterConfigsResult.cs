@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Messages.Admin.Tag;
+using Alsaren.vCloud.Protocol;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin.Lorvizo
 {

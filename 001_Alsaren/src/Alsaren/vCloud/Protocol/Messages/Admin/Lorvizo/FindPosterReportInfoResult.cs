@@ -1,5 +1,5 @@
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Messages.Admin.Tag;
+using Alsaren.vCloud.Protocol;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin.Lorvizo
 {

@@ -1,6 +1,6 @@
 using System;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Messages.Admin.Tag;
+using Alsaren.vCloud.Protocol;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin.Lorvizo
 {

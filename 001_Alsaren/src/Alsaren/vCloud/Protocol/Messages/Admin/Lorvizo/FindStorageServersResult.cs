@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Messages.Admin.Tag;
+using Alsaren.vCloud.Protocol;
 
 namespace Alsaren.vCloud.Protocol.Messages.Admin.Lorvizo
 {

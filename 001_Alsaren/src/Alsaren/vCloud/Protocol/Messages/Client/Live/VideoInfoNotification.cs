@@ -68,7 +68,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Live
             Status = ( OpenVideoStatus )GetElement<IntegerElement>( LiveVideoTags.OpenVideoStatus ).Value;
             // Only an Ok status reads the channel and login source; for any other status both keep
             // their defaults.
-            if( Status == OpenVideoStatus.Ok )
+            if( Status == OpenVideoStatus.Success )
             {
                 Channel = ChannelInfoMessage.Convert( GetMessage( LiveVideoTags.ChannelInfoMessage ) );
                 TerminalSource = ( LoginSource )GetElement<IntegerElement>( LiveVideoTags.LoginSource ).Value;

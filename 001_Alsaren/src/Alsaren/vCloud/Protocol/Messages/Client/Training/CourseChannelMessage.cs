@@ -63,7 +63,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
             {
                 // If several items carry the same description, the last one wins; an item with any
                 // other description is skipped, and a role with no matching item stays null.
-                if (item.Description == ChannelDescription.CommandChannel)
+                if (item.Description == ChannelDescription.DeskChannel)
                 {
                     MainChannel = item;
                 }

@@ -204,12 +204,12 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.WorkOrder
             // null.
             Patient = WorkOrderPatientMessage.Convert(GetMessage(WorkOrderTags.WorkOrderPatient));
             DiagnosisPackages = new List<WorkOrderDiagPkgMessage>(
-                from message in GetElement<ListElement>(WorkOrderTags.DiagnosisPackages).Value
-                select WorkOrderDiagPkgMessage.Convert(message));
+                from item in GetElement<ListElement>(WorkOrderTags.DiagnosisPackages).Value
+                select WorkOrderDiagPkgMessage.Convert(item));
 
             MedicalHistories = new List<WorkOrderPatientMedicalHistoryMessage>(
-                from message in GetElement<ListElement>(WorkOrderTags.MedicalRecords).Value
-                select WorkOrderPatientMedicalHistoryMessage.Convert(message));
+                from item in GetElement<ListElement>(WorkOrderTags.MedicalRecords).Value
+                select WorkOrderPatientMedicalHistoryMessage.Convert(item));
             // Terminal and organization are read under CommonTags, so their messages must use
             // those tags when added in the other constructor.
             Terminal = TerminalBaseInfoMessage.Convert(GetMessage(CommonTags.TerminalInfo));

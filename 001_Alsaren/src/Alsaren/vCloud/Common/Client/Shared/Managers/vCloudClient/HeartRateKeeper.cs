@@ -7,7 +7,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Network.Leaf;
 using Alsaren.IUS.Common.Service;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Messages.Client.CCR;
+using Alsaren.vCloud.Protocol.Messages.Client;
 using Alsaren.vCloud.Protocol.Messages.Client.Login;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient

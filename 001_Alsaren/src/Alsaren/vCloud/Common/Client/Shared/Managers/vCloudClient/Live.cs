@@ -9,7 +9,7 @@ using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.Client.Live;
-using CCR = Alsaren.vCloud.Protocol.Messages.Client.CCR.CCR;
+using CCR = Alsaren.vCloud.Protocol.Messages.Client.CCR;
 
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient

@@ -6,7 +6,7 @@ using Alsaren.IUS.Common.Transfer;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Protocol.Infrastructures;
-using Alsaren.vCloud.Protocol.Messages.Client.CCR;
+using Alsaren.vCloud.Protocol.Messages.Client;
 using Alsaren.vCloud.Protocol.Messages.Client.WorkOrder;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient

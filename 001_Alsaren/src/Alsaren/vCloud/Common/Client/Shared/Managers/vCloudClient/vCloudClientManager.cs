@@ -9,7 +9,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Initializers;
 using Alsaren.vCloud.Protocol.Messages.Client.Account;
-using Alsaren.vCloud.Protocol.Messages.Client.CCR;
+using Alsaren.vCloud.Protocol.Messages.Client;
 using Alsaren.vCloud.Protocol.Messages.Client.Login;
 using Alsaren.vCloud.Protocol.Messages.Login;
 using Alsaren.vCloud.Protocol.Messages.RegisterAccount;

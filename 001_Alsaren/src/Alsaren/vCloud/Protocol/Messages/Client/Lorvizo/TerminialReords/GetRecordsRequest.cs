@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Alsaren.IUS.Common.Transfer;
 using Alsaren.vCloud.Protocol.Infrastructures;
-using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.Practices;
 
 namespace Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.TerminialReords
 {

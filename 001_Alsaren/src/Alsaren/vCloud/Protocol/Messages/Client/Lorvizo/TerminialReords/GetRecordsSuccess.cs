@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Protocol.Attentions;
-using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.Practices;
 
 namespace Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.TerminialReords
 {

@@ -1,5 +1,4 @@
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.vCloud.Utils;
 
 namespace Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.User
 {
