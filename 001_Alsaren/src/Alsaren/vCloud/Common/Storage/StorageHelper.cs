@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Threading;
 using System.IO;
-using Alsaren.vCloud.Common.Parameters;
 using Alsaren.IUS.Common.Network.Leaf;
 using Alsaren.IUS.Common.Network.Tcp;
 using Alsaren.vCloud.Protocol.Messages.Client.Storage;

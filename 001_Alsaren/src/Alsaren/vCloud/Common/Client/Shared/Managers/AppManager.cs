@@ -15,7 +15,6 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Report;
 using Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Training;
 using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient;
-using Alsaren.vCloud.Common.Client.Shared.Managers.WorkOrder;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers
 {

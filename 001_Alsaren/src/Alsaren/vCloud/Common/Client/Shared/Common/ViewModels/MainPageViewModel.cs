@@ -15,7 +15,6 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
-using Alsaren.vCloud.Common.Client.Shared.Model;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
@@ -23,9 +22,6 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrderSystem.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Utilities;
-using Alsaren.vCloud.Common.Client.Shared.Views;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels

@@ -4,14 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Args;
-using Alsaren.vCloud.Common.Client.Shared.Common.BaseClasses;
-using Alsaren.vCloud.Common.Client.Shared.Common.Constant;
 using Alsaren.vCloud.Common.Client.Shared.Common.Controls;
 
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
-using Alsaren.vCloud.Hospital.Business.Services.ClientServices;
-using Alsaren.vCloud.Protocol.Enums.Common;
 using Alsaren.vCloud.Protocol.Messages.Client.AddressBook;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Local.Storage;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Network;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Common.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Local.Storage;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Network;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Local.Storage;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Network;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {

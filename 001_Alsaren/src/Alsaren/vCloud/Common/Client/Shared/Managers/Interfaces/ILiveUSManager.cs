@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Local.Storage;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Network;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {

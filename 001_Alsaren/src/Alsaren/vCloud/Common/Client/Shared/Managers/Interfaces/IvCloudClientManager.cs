@@ -3,9 +3,7 @@ using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Protocol.Infrastructures;
-using Alsaren.vCloud.Protocol.Infrastructures.Communications;
 using Alsaren.vCloud.Protocol.Messages;
-using Alsaren.vCloud.Protocol.Messages.HonoredTeachersList;
 using Alsaren.vCloud.Protocol.Messages.RegisterAccount;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces

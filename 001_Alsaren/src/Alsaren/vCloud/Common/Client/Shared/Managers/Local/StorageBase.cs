@@ -43,9 +43,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
         {
         }
 
-        public abstract TModel Get<TModel>(string key) where TModel : class, IStorage;
+        public virtual TModel Get<TModel>(string key) where TModel : class, IStorage
+        {
+            return null;
+        }
 
-        public abstract IEnumerable<TModel> GetAll<TModel>() where TModel : class, IStorage;
+        public virtual IEnumerable<TModel> GetAll<TModel>() where TModel : class, IStorage
+        {
+            return new List<TModel>();
+        }
+
+        internal virtual void DeleteAll<TModel>() where TModel : class, IStorage
+        {
+        }
 
         /// <summary>
         /// Filtering by expression is not supported by default and returns an empty list.

@@ -1,12 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
-using Alsaren.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Measure.Utilities;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Measure.Utilities;
 using Alsaren.vCloud.Common.Vid2;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo

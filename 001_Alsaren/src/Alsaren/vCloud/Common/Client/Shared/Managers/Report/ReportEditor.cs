@@ -9,7 +9,6 @@ using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.SubExaminations.Measure;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
-using Alsaren.IUS.Common.Extensions;
 using Alsaren.IUS.Common.IO;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Args;

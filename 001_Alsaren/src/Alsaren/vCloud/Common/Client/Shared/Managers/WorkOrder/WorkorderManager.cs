@@ -6,7 +6,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 
-namespace Alsaren.vCloud.Common.Client.Shared.Managers.WorkOrder
+namespace Alsaren.vCloud.Common.Client.Shared.Managers
 {
     /// <summary>
     /// Keeps a local, newest-first cache of work orders that is filled page by page through

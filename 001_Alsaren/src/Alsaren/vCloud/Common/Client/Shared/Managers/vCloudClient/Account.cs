@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Network.Leaf;
 using Alsaren.IUS.Common.Transfer;
-using Alsaren.IUS.HelperUtilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Protocol.Infrastructures;

@@ -11,7 +11,6 @@ using Alsaren.vCloud.Protocol.Messages.Client;
 using Alsaren.vCloud.Protocol.Messages.Client.Account;
 using Alsaren.vCloud.Protocol.Messages.Client.AddressBook;
 using Alsaren.vCloud.Protocol.Messages.Client.Chat;
-using Alsaren.vCloud.Protocol.Messages.Server;
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
 {
     public class Community : ICommunity

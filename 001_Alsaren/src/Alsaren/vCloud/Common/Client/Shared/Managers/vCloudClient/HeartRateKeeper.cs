@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Alsaren.IUS.Common.Client.Exceptions;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Network.Leaf;
-using Alsaren.IUS.Common.Service;
 using Alsaren.IUS.Common.Transfer;
 using Alsaren.vCloud.Protocol.Messages.Client;
 using Alsaren.vCloud.Protocol.Messages.Client.Login;

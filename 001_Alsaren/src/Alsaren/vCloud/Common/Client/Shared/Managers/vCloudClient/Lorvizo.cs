@@ -19,7 +19,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
     using Alsaren.vCloud.Protocol.Messages.Client.Storage;
     using Alsaren.vCloud.Protocol.Messages.Common;
     using Alsaren.vCloud.Protocol.Messages.Terminal.Lorvizo;
-    using Alsaren.vCloud.Protocol.SDK.Common;
 
     public class Lorvizo : ILorvizo, IFeature, IDisposable
     {

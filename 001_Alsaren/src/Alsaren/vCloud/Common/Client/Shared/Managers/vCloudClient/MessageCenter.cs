@@ -10,7 +10,6 @@ using Alsaren.IUS.Common.Utilities.Executors;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Exceptions;
-using Alsaren.vCloud.Protocol.Common;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.Client;
 using Alsaren.vCloud.Protocol.Messages.Client.Account;

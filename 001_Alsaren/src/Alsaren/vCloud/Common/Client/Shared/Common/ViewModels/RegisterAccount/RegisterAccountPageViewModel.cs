@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.LoginRegister;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Account;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;

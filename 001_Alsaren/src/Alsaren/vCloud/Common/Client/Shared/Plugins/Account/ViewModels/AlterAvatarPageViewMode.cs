@@ -105,7 +105,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels
             await UiManager.ShowPageAsync<IGalleryPageViewModel>(galleryPageViewModel, false, false);
         }
 
-        private async void OnImagePicked(object sender, System.Collections.Generic.IEnumerable<string> e)
+        private async void OnImagePicked(object sender, global::System.Collections.Generic.IEnumerable<string> e)
         {
             var files = e?.ToList();
             // A null or empty pick is ignored. Only the first picked file is used.

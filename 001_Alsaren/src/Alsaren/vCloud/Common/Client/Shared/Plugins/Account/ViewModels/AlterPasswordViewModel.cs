@@ -72,7 +72,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels
         /// <summary>
         /// 确认按钮Command
         /// </summary>
-        public System.Windows.Input.ICommand ConfirmCommand { get; }
+        public global::System.Windows.Input.ICommand ConfirmCommand { get; }
 
         /// <summary>
         /// 确认

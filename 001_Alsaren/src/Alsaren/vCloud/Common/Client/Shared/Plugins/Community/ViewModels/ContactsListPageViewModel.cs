@@ -93,7 +93,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             OnPropertyChanged(() => Contacts);
         }
 
-        private void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void OnPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
         {
             // When the search text is cleared, the full list is restored without waiting for a
             // search.

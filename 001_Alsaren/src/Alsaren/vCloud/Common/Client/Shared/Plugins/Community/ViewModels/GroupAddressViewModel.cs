@@ -10,7 +10,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
     /// </summary>
     public class GroupAddressViewModel : AddressViewModelBase<LocalGroupAddress>
     {
-        public GroupAddressViewModel(LocalGroupAddress groupAddress, System.Func<bool> checkFunc = null)
+        public GroupAddressViewModel(LocalGroupAddress groupAddress, global::System.Func<bool> checkFunc = null)
             : base(groupAddress, checkFunc)
         {
             // Groups carry no avatar data here, so every row gets the same default group image.

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Command;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Presentation.Utilities;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 {

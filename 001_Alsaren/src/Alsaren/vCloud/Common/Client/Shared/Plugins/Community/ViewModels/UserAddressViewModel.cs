@@ -14,7 +14,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         private string _hospital;
         private string _region;
         private string _phone;
-        public UserAddressViewModel(LocalUserAddress userAddress, System.Func<bool> checkFunc = null)
+        public UserAddressViewModel(LocalUserAddress userAddress, global::System.Func<bool> checkFunc = null)
             :base(userAddress, checkFunc)
         {
             SetUserAvatar(userAddress.SmallAvatar);

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using Alsaren.IUS.Common.Expand.TypeEx;
 using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;

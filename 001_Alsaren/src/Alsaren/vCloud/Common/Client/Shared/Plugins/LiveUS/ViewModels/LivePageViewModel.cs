@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Alsaren.IUS.Common.Expand.EnumEx;
-using Alsaren.IUS.Common.Expand.TypeEx;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Commands;
 using Alsaren.vCloud.Common.Client.Shared.Managers;

@@ -12,7 +12,6 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Report;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.GroupDevelop;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels

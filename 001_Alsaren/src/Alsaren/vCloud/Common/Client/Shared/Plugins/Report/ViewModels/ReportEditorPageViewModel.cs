@@ -210,7 +210,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
     
         #region Private member methods
 
-        private void RemoteImages_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void RemoteImages_PropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Only the IsBusy change is mirrored, so the editor shows busy while remote images
             // load.
@@ -373,7 +373,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
             return patientInfo;
         }
 
-        private void ReportTemplateSection_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void ReportTemplateSection_PropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "SelectedTemplate")
             {

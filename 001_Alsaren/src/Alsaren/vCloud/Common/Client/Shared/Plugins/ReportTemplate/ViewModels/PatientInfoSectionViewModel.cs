@@ -189,7 +189,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
             IsReportTemplateInfoUpdated = false;
         }
 
-        private void OnPatientInfoItemPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void OnPatientInfoItemPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
         {
             UpdateReportTemplateInfo();
         }

@@ -95,7 +95,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
             }
         }
 
-        private void OnTitleItemPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void OnTitleItemPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
         {
             UpdateReportTemplateInfo();
         }

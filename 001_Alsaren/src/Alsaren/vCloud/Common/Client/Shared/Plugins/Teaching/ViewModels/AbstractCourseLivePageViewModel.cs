@@ -11,7 +11,6 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels.ViewModelFactory;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 {

@@ -39,7 +39,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
             base.Dispose();
         }
 
-        private void OnLiveUrlActived(object sender, System.Collections.Generic.IEnumerable<UrlNotification> e)
+        private void OnLiveUrlActived(object sender, global::System.Collections.Generic.IEnumerable<UrlNotification> e)
         {
             // 课程大屏
             var curUrl = e.FirstOrDefault(c => c.Description == ChannelDescription.TerminalChannel);

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Alsaren.vCloud.Common.Client.Shared.Common.Commands;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Utils;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 {

@@ -10,9 +10,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.IUS.Common.Log;
-using Alsaren.EventHandling;
 using Alsaren.vCloud.Common.Client.Shared.Common;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Enums;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels

@@ -3,12 +3,9 @@ using System.Runtime.Serialization;
 using System.ComponentModel.DataAnnotations;
 using System.Collections.Generic;
 
-using Alsaren.IUS.Common.ConfigModel.Configurators;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Enum;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
 using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
-using Alsaren.Utilities;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter
 {

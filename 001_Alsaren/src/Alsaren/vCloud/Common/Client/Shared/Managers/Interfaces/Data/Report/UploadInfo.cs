@@ -4,8 +4,6 @@ using Newtonsoft.Json;
 
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-using Alsaren.vCloud.Common.Shared.Common.Utilities;
-using Alsaren.vCloud.Common.Shared.Common.Produce;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report
 {

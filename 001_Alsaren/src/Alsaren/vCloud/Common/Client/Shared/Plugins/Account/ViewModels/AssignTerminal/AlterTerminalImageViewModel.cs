@@ -62,7 +62,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignT
             await UiManager.ShowPageAsync<IGalleryPageViewModel>(vm,false,true);
         }
 
-        void OnImagePicked(object sender,System.Collections.Generic.IEnumerable<string> e)
+        void OnImagePicked(object sender,global::System.Collections.Generic.IEnumerable<string> e)
         {
             // Only the first picked path is used; a null or empty pick opens nothing.
             var paths = e?.ToList();

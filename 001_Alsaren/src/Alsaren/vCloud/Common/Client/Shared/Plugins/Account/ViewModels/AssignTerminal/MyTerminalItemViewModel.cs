@@ -8,7 +8,6 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using System.Linq;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Media.ViewModels;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignTerminal
 {
