@@ -1,5 +1,6 @@
 using Alsaren.Enums;
 using Alsaren.Utilities;
+using Alsaren.Models.Base.Utilities;
 
 namespace Alsaren
 {

@@ -3,9 +3,6 @@ using System.Runtime.Serialization;
 using Alsaren.Collections;
 using System.Collections.Generic;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Helpers;
-using Alsaren.Core.Infrastructure;
-using ParameterHandler;
 using Alsaren.ScanHq.Common;
 
 namespace Alsaren

@@ -9,9 +9,9 @@ namespace Alsaren.Acq
     {
         public ProbeSlotEventData(ProbeSlotStateEnum cartEvent)
         {
-            // Cart events must lie in the CartIn..CartOut range of the enum, so that range must
+            // Cart events must lie in the CART_START..CART_END range of the enum, so that range must
             // hold only cart values.
-            if (cartEvent < ProbeSlotStateEnum.CartIn || cartEvent > ProbeSlotStateEnum.CartOut)
+            if (cartEvent < ProbeSlotStateEnum.CART_START || cartEvent > ProbeSlotStateEnum.CART_END)
             {
                 throw new ArgumentException("Only cart specific parameter is accepted");
             }
@@ -26,7 +26,7 @@ namespace Alsaren.Acq
         public ProbeSlotEventData(ProbeSlotStateEnum probeEvent, int connector, PhysicalProbeId ttCode)
         {
             // Probe events are any value outside the cart range.
-            if (probeEvent >= ProbeSlotStateEnum.CartIn && probeEvent <= ProbeSlotStateEnum.CartOut)
+            if (probeEvent >= ProbeSlotStateEnum.CART_START && probeEvent <= ProbeSlotStateEnum.CART_END)
             {
                 throw new ArgumentException("Only probe specific parameter is accepted");
             }
@@ -44,7 +44,7 @@ namespace Alsaren.Acq
 
         public override string ToString()
         {
-            if (EventId >= ProbeSlotStateEnum.CartIn && EventId <= ProbeSlotStateEnum.CartOut)
+            if (EventId >= ProbeSlotStateEnum.CART_START && EventId <= ProbeSlotStateEnum.CART_END)
             {
                 return               string.Format("Event:{0}", EventId);
             }

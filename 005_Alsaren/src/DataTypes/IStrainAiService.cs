@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Alsaren.DataManager.Data;
 using Alsaren.DataManager.Utilities;
 using Alsaren.Infrastructure.Collections;

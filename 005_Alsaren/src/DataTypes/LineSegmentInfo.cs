@@ -1,3 +1,4 @@
+using Alsaren.Infrastructure.DataTypes;
 namespace Alsaren.DataTypes
 {
     /// <summary>

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
 
-namespace Alsaren.Enums
+namespace Alsaren.Infrastructure.Enums
 {
     /// <summary>
     /// 光标点出，显示结果坐标区域序号(A,B,C,D)

@@ -1,3 +1,4 @@
+using Alsaren.Infrastructure.Enums;
 namespace Alsaren.Enums
 {
     public static class DisplayModeEnumConverter

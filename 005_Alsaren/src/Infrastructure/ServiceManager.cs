@@ -1,6 +1,9 @@
 using System;
+using System.Configuration;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.IO;
+using Microsoft.Win32;
 using Alsaren.Infrastructure.Services;
 using System.Windows.Threading;
 using Alsaren.Infrastructure.Interfaces;
@@ -22,13 +25,8 @@ namespace Alsaren.Infrastructure
         private const String OsImageFile = @"C:\Windows\ALSAREN WES version.txt";
         
         private static IServiceManager _serviceManagerImpl;
-        /// <summary>
-        /// Instance returns this before SetServiceManager runs. Lookups then get null, empty or
-        /// false results, and registration throws NotSupportedException.
-        /// </summary>
-        private static IServiceManager _dummp = new DummpServiceManager();
 
-        private static IDispatcher _mainDispatcher;
+        private static Dispatcher _mainDispatcher;
         private static IDispatcherProvider _dispatcherPrivoder;
         private static int _mainThreadId;
 
@@ -42,23 +40,11 @@ namespace Alsaren.Infrastructure
         private static BackendIdentifier _backendIdentifier;
 
         /// <summary>
-        /// Never null. Each access made before initialization logs an error and returns the
-        /// placeholder.
+        /// Null until SetServiceManager installs the registry; callers test for null before setup.
         /// </summary>
         public static IServiceManager Instance
         {
-            get
-            {
-                if (_serviceManagerImpl == null)
-                {
-                    Logger.WriteLineError("Access ServiceManager too early, please initialize it");
-                    return _dummp;
-                }
-                else
-                {
-                    return _serviceManagerImpl;
-                }
-            }
+            get { return _serviceManagerImpl; }
         }
 
         public static String OsImageVersion { get; private set; }
@@ -115,13 +101,37 @@ namespace Alsaren.Infrastructure
             OsImageVersion = ResourceManager.GetValue("Product", "OSImageVersion", version);
         }
 
-        public static IDispatcher MainDispatcher
+        /// <summary>
+        /// 主线程UI线程调度器
+        /// </summary>
+        public static Dispatcher MainDispatcher
         {
             get
             {
                 lock (ServiceManagerLocker)
                 {
-                    return _mainDispatcher;
+                    // The first reader decides which dispatcher is kept. Read first from a worker
+                    // thread, this creates and keeps that thread's dispatcher, not the UI one.
+                    return _mainDispatcher ?? (_mainDispatcher = Dispatcher.CurrentDispatcher);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 开发人员在入口启动调用，指定主UI线程(方便调用系统线程上下文）
+        /// Unless a dispatcher provider was assigned, the WPF one is installed, so CurrentDispatcher
+        /// works from then on.
+        /// </summary>
+        public static void AssignMainDispatcher()
+        {
+            lock (ServiceManagerLocker)
+            {
+                // Overwrites any lazily taken value. Calling this on the UI thread at startup
+                // fixes MainDispatcher regardless of earlier reads.
+                _mainDispatcher = Dispatcher.CurrentDispatcher;
+                if (_dispatcherPrivoder == null)
+                {
+                    _dispatcherPrivoder = new WpfDispatcherProvider();
                 }
             }
         }
@@ -160,8 +170,8 @@ namespace Alsaren.Infrastructure
         }
 
         /// <summary>
-        /// A second assignment is logged but still replaces both the provider and the main
-        /// dispatcher. A null provider throws and leaves the current state unchanged.
+        /// A second assignment is logged but still replaces the provider. A null provider throws
+        /// and leaves the current state unchanged.
         /// </summary>
         public static void AssignDispatcherProvider(IDispatcherProvider dispatcherProvider)
         {
@@ -176,7 +186,6 @@ namespace Alsaren.Infrastructure
                     throw new ArgumentException("Null dispatcherProvider");
                 }
                 _dispatcherPrivoder = dispatcherProvider;
-                _mainDispatcher = _dispatcherPrivoder.Main;
             }
         }
 
@@ -211,8 +220,8 @@ namespace Alsaren.Infrastructure
         }
 
         /// <summary>
-        /// Until this runs, AppSettings returns the defaults passed in, and Os holds the enum's
-        /// default value.
+        /// Until this runs, AppSettings reads the app.config, and Os holds the enum's default
+        /// value.
         /// </summary>
         public static void RegisterAppSettingProvider(IAppSettingProvider provider, AlsarenOsPlatform os)
         {
@@ -224,7 +233,19 @@ namespace Alsaren.Infrastructure
         {
             if (_provider == null)
             {
-                return defaultValue;
+                string value = defaultValue;
+                try
+                {
+                    // A missing key gives null, which falls back to defaultValue below.
+                    value = ConfigurationManager.AppSettings[key];
+                }
+                catch (ConfigurationErrorsException e)
+                {
+                    Logger.WriteLineVerbose("SystemSettingImpl, exception:" + e);
+                }
+                // Null or empty gives defaultValue, or "" when defaultValue is null, so the result
+                // is never null.
+                return string.IsNullOrEmpty(value) ? defaultValue ?? string.Empty : value;
             }
             else
             {
@@ -263,11 +284,7 @@ namespace Alsaren.Infrastructure
                     return System.Environment.CurrentDirectory;
                 }
 
-                String value = String.Empty;
-                if (_provider != null)
-                {
-                    value = _provider.AppSettings("MainModulePath", "");
-                }
+                String value = AppSettings("MainModulePath", "");
 
                 if (String.IsNullOrEmpty(value))
                 {
@@ -593,46 +610,86 @@ namespace Alsaren.Infrastructure
             get; set;
         }
 
+        /// <summary>
+        /// True only when HKLM ...\ewf\Parameters\Protected\Volume0 has an Enabled value that
+        /// parses to 1. A missing key or value gives false. Any exception, such as denied access,
+        /// is logged and also gives false.
+        /// </summary>
+        public static bool IsEWFOpened()
+        {
+            try
+            {
+                RegistryKey EWFKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\ewf\Parameters\Protected\Volume0");
+                bool isEWFOpen = false;
+                if (EWFKey != null)
+                {
+                    var EWFCheckValue = EWFKey.GetValue("Enabled");
+                    if (EWFCheckValue != null)
+                    {
+                        // The value is parsed from its text form; a REG_DWORD 1 gives "1".
+                        // Non-numeric text throws FormatException, which the catch below handles.
+                        int enableValue = int.Parse(EWFCheckValue.ToString());
+                        if (enableValue == 1)
+                        {
+                            isEWFOpen = true;
+                        }
+                        else
+                        {
+                            isEWFOpen = false;
+                        }
+                    }
+                }
+                return isEWFOpen;
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLineError("IsEWFOpened failed. ex:{0}", ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 是否支持异步存储功能（产品定制文件中配置AsyncStorageSupport=1，并可由系统参数关闭）
+        /// </summary>
+        private static bool? _isAsyncStorageSupport = null;
+        public static bool IsAsyncStorageSupport
+        {
+            get
+            {
+                // Nothing is evaluated or cached until a service manager is set. Before that the
+                // result is false and is rechecked on the next read.
+                if (!_isAsyncStorageSupport.HasValue && Instance != null)
+                {
+                    // The product option must equal 1. Any other value caches false for the
+                    // process lifetime.
+                    bool oldVersionDefaultValue = ResourceManager.GetValue("Product-OptionalFeatures", "AsyncStorageSupport", 0) == 1;
+                    if (oldVersionDefaultValue)//需要从参数数据库中抓取结果
+                    {
+                        var systemSettingService = Instance.GetService<ISystemSettingValues>();
+                        // Only a parameter equal to "False" turns the feature off. The comparison
+                        // is ordinal, so "false", a missing service or any other value leaves it
+                        // on.
+                        if (systemSettingService != null && systemSettingService.GetParameterValue("AsyncStorageSupport") == false.ToString(CultureInfo.InvariantCulture))
+                        {
+                            _isAsyncStorageSupport = false;
+                            return false;
+                        }
+                        // Cached, so later changes to the parameter are not seen in this process.
+                        _isAsyncStorageSupport = true;
+                        return true;
+                    }
+                    _isAsyncStorageSupport = false;
+                    return false;
+                }
+                if (_isAsyncStorageSupport.HasValue)
+                {
+                    return _isAsyncStorageSupport.Value;
+                }
+                return false;
+            }
+        }
+
         #endregion
-    }
-
-    /// <summary>
-    /// Placeholder registry used before initialization. Lookups return null, empty or false,
-    /// mutations throw NotSupportedException, and ServiceAdded is never raised.
-    /// </summary>
-    internal class DummpServiceManager : IServiceManager
-    {
-        public event EventHandler<Alsaren.Infrastructure.CustomEventArgs.ServiceAddEventArgs> ServiceAdded;
-
-        public TService GetService<TService>() where TService : class
-        {
-            return null;
-        }
-
-        public void RegisterService(Type serviceId, object service)
-        {
-            throw new NotSupportedException();
-        }
-
-        public object TryGetService(Type serviceId)
-        {
-            return null;
-        }
-
-        public object[] GetServices()
-        {
-            return new object[0];
-        }
-
-        public void UnregisterService<T>(object service)
-        {
-            throw new NotSupportedException();
-        }
-
-        public bool HasRegisted(Type serviceId)
-        {
-            return false;
-        }
     }
 
 }

@@ -4,7 +4,6 @@ using Alsaren.DataManager.Utilities;
 using Alsaren.Gc;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
-using Alsaren.Infrastructure.Memory;
 
 namespace Alsaren.Render
 {

@@ -24,6 +24,9 @@ namespace Alsaren.ScanHq
         HE_SWBF_IQBF_NLP,
         HE_SWBF_RFBF_MLP,
         HE_SWBF_RFBF_NLP,
+        // Upper bounds of the software-beamformer and of the MLP platform ranges (107).
+        SW_Platform = HE_SWBF_RFBF_NLP,
+        MLP_Platform = HE_SWBF_RFBF_NLP,
         HE_End = 120
     }
 }

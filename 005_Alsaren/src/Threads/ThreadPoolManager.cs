@@ -1,6 +1,5 @@
 using System;
 using Alsaren.Infrastructure.Interfaces;
-using Alsaren.Infrastructure.Threading;
 
 namespace Alsaren.Threads
 {

@@ -1,4 +1,5 @@
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using System.Collections.Generic;
 
 namespace UtilityService
@@ -51,6 +52,12 @@ namespace UtilityService
 
         // return Major.Minor.Revision
         System.Version KzFirmwareVersion{ get; }
+
+        /// <summary>
+        /// the version of kz firemware
+        /// if kz is null or upgrading, return -1, otherwise return real value
+        /// </summary>
+        double KzFirmwareVersionSmall { get; }
         
         System.Version McuVersion { get; }
 

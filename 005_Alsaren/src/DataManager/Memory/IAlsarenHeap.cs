@@ -1,4 +1,4 @@
-using Alsaren.Infrastructure.Disposable;
+using System;
 
 namespace Alsaren.DataManager.Memory;
 

@@ -1,3 +1,4 @@
+using System;
 namespace Alsaren.DataManager.Memory;
 
 /// <summary>

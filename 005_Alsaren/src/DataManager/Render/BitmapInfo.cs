@@ -292,7 +292,7 @@ namespace Alsaren.DataManager.Render
             // Debug logging applies only within the configured number of seconds after the scan
             // starts. 0 turns it off.
             var Interval =  ResourceManager.GetValue<double>("DebugLog", "DumpFirstScanFrameIntervalAsSeconds", 0);
-            if (Interval > 0 && (Times.CpuClock.Current - renderManager.ProcessManager.ScanStartTime) < Interval)
+            if (Interval > 0 && (Alsaren.Infrastructure.Times.CpuClock.Current - renderManager.ProcessManager.ScanStartTime) < Interval)
             {
                 Logger.ForceWriteLine("RenderManager.UpdateDisplay({0}), startTimeOnDM:{1}", LastFrameTime, startTimeOnDM);
             }

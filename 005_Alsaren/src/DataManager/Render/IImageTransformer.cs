@@ -1,3 +1,4 @@
+using System;
 using Alsaren.DataManager.Utilities;
 using Alsaren.Infrastructure.DataTypes;
 

@@ -1,7 +1,8 @@
+using System;
+using System.Collections.Generic;
 using Alsaren.DataManager.Infrastructure.Interfaces;
 using Alsaren.DataManager.Processing;
 using Alsaren.DataManager.Utilities;
-using Alsaren.Graphics;
 using Alsaren.Infrastructure.DataTypes;
 
 namespace Alsaren.DataManager.Render;

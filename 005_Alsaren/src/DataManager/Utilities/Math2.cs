@@ -276,6 +276,23 @@ namespace Alsaren.DataManager.Utilities
 
         public IntPtr Start { get { return _ptr; } }
 
+        /// <summary>
+        /// The byte at the given offset from Start.
+        /// </summary>
+        public unsafe byte this[long index]
+        {
+            get { return _rawAddress[index]; }
+            set { _rawAddress[index] = value; }
+        }
+
+        /// <summary>
+        /// The address of the byte at the given offset from Start.
+        /// </summary>
+        public unsafe IntPtr Address(long offset)
+        {
+            return new IntPtr(_rawAddress + offset);
+        }
+
         private bool _disposed = false;
         private static Dictionary<string, int> _stacks = new Dictionary<string, int>();
 

@@ -1,6 +1,5 @@
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.DataTypes;
-using Alsaren.Infrastructure.Collections.Extensions;
 
 namespace Alsaren.Infrastructure.Collections
 {
@@ -16,7 +15,7 @@ namespace Alsaren.Infrastructure.Collections
     /// <summary>
     /// 带名称的接口
     /// </summary>
-    public interface INamedObject<T>
+    public interface INamedObject<out T>
     {
         /// <summary>
         /// Name serves as the key in named lists and dictionaries.

@@ -19,4 +19,11 @@ namespace Alsaren.Infrastructure.Collections
         T GetItem<T>(TKey key) where T : TValue;
         TValue GetItem(TKey key);
     }
+
+    /// <summary>
+    /// A named list keyed by string names.
+    /// </summary>
+    public interface INamedList<TValue> : INamedList<string, TValue> where TValue : INamedObject<string>
+    {
+    }
 }

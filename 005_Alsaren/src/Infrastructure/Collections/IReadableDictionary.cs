@@ -24,4 +24,11 @@ namespace Alsaren.Infrastructure.Collections
         bool ContainsKey(TKey key);
         bool TryGetValue(TKey key, out TValue item);
     }
+
+    /// <summary>
+    /// A readable dictionary keyed by string names.
+    /// </summary>
+    public interface IReadableDictionary<TValue> : IReadableDictionary<string, TValue> where TValue : class, INamedObject<string>
+    {
+    }
 }

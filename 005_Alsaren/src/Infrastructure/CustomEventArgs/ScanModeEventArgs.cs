@@ -1,5 +1,6 @@
 using System;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
 

@@ -1,7 +1,5 @@
 using System;
-using Alsaren.Common;
 using Alsaren.DataManager.Infrastructure;
-using Alsaren.DataManager.Infrastructure.Probes;
 using Alsaren.Enums;
 using Alsaren.Models.Base.DataAcq;
 

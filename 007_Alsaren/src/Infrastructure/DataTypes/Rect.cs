@@ -10,7 +10,7 @@ namespace Alsaren.Infrastructure.DataTypes
     /// members change only the copy they are called on.
     /// </summary>
     [Serializable, StructLayout(LayoutKind.Sequential)]
-    public struct Rect
+    public struct IntRect
     {
         private int _left;
         private int _top;
@@ -20,9 +20,9 @@ namespace Alsaren.Infrastructure.DataTypes
         /// <summary>
         /// All zeros, which IsValid rejects.
         /// </summary>
-        public static readonly Rect Empty = new Rect();
+        public static readonly IntRect Empty = new IntRect();
 
-        public Rect(int left, int top, int right, int bottom)
+        public IntRect(int left, int top, int right, int bottom)
         {
             _left = left;
             _top = top;
@@ -74,12 +74,30 @@ namespace Alsaren.Infrastructure.DataTypes
         /// Example: (0,0,10,10) unioned with (5,5,20,20) gives (0,0,20,20). Unioning with Empty
         /// pulls the top-left corner to 0,0.
         /// </summary>
-        public void Union(Rect deltaRect)
+        public void Union(IntRect deltaRect)
         {
             _left = Math.Min(_left, deltaRect._left);
             _right = Math.Max(_right, deltaRect._right);
             _top = Math.Min(_top, deltaRect._top);
             _bottom = Math.Max(_bottom, deltaRect._bottom);
+        }
+
+        public int X
+        {
+            get { return _left; }
+        }
+
+        public int Y
+        {
+            get { return _top; }
+        }
+
+        /// <summary>
+        /// True for the all-zero Empty rectangle.
+        /// </summary>
+        public bool IsEmpty
+        {
+            get { return _left == 0 && _top == 0 && _right == 0 && _bottom == 0; }
         }
 
         public int Width

@@ -53,12 +53,4 @@ namespace Alsaren.Infrastructure.Interfaces
         bool IsLogon { get; set; }
         string LogonUserName { get; set; }
     }
-
-    /// <summary>
-    /// Carries the window for the WindowCreated and WindowDestroyed events.
-    /// </summary>
-    public class WindowEventArgs : EventArgs
-    {
-        public Window Window { get; set; }
-    }
 }

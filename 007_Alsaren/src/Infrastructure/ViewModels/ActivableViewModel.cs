@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.UI;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Alsaren.Infrastructure.ViewModels

@@ -1,7 +1,6 @@
 using System;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Interfaces;
-using Alsaren.Infrastructure.UI;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Collections;
 

@@ -1,3 +1,4 @@
+using System;
 using Alsaren.Acq;
 
 namespace Alsaren.DataManager.Infrastructure.API;

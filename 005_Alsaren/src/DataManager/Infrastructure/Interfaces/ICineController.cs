@@ -1,3 +1,4 @@
+using System;
 using Alsaren.DataManager.Data;
 using Alsaren.Infrastructure.CustomEventArgs;
 

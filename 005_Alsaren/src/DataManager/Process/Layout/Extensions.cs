@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Alsaren.Utilities;
+using Alsaren.Models.Base.Utilities;
 
 namespace Alsaren.DataManager.Process.Layout
 {

@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Models.Base;
@@ -72,7 +73,7 @@ namespace Alsaren.DataManager.Process.Layout
             var configFullName = GetConfigFullName(LayoutsFile);
             if (AlsarenFile.Exists(configFullName))
             {
-                using (var stream = ParamMetas.ResourceStream.Read(configFullName))
+                using (var stream = Models.Base.ParamMetas.ResourceStream.Read(configFullName))
                 {
                     var document = XElement.Load(stream);
                     foreach (var element in document.Elements())

@@ -7,6 +7,8 @@ namespace Alsaren.Services.SystemServices.Licensing
     /// </summary>
     public enum ProductEnum : uint
     {
+        // No product: what Decode gives for an unknown mask or a zero id.
+        Undefined = 0,
         G80 = 1,
         M80 = 2,
         G60 = 3,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using Alsaren.DataTypes;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.DataTypes;
 
@@ -34,6 +35,11 @@ namespace Alsaren.Models.Base.Utilities
 
 
         public static bool AlmostEquals(this Point p1, Point p2, double precision = 1e-6)
+        {
+            return AlmostEquals(p1.X, p2.X, precision) && AlmostEquals(p1.Y, p2.Y, precision);
+        }
+
+        public static bool AlmostEquals(this DPoint p1, DPoint p2, double precision = 1e-6)
         {
             return AlmostEquals(p1.X, p2.X, precision) && AlmostEquals(p1.Y, p2.Y, precision);
         }
@@ -72,6 +78,11 @@ namespace Alsaren.Models.Base.Utilities
             return size1.Height + size1.Width >= size2.Height + size2.Width;
         }
 
+        public static bool NotLessThan(this IntSize size1, IntSize size2)
+        {
+            return size1.Height + size1.Width >= size2.Height + size2.Width;
+        }
+
         /// <summary>
         /// For example, 180 becomes Math.PI.
         /// </summary>
@@ -95,6 +106,14 @@ namespace Alsaren.Models.Base.Utilities
             && ((source.X + source.Width) > dest.X))
             && (source.Y < (dest.Y + dest.Height)))
             && ((source.Y + source.Height) > dest.Y);
+        }
+
+        public static bool Intersect(IntRect source, IntRect dest)
+        {
+            return source.X < dest.X + dest.Width &&
+                   source.X + source.Width > dest.X &&
+                   source.Y < dest.Y + dest.Height &&
+                   source.Y + source.Height > dest.Y;
         }
 
 
