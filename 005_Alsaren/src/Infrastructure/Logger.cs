@@ -104,6 +104,10 @@ namespace Alsaren.Infrastructure
                 catch (UnauthorizedAccessException)
                 {
                 }
+                catch (ObjectDisposedException)
+                {
+                    // The file was closed under the writer, as at process exit.
+                }
             }
         }
     }

@@ -33,13 +33,6 @@ namespace Alsaren.Infrastructure.Enums
         Close = 0x20
     }
 
-    public enum StoreFileFormat
-    {
-        VRD,
-        DICOM,
-        AviOrImage,
-    }
-
     public enum StatusLevelEnum
     {
         Information,
@@ -47,23 +40,6 @@ namespace Alsaren.Infrastructure.Enums
         Error,
         Diagnostic,
         Custom,
-    }
-
-    public enum StoreImageTypeEnum
-    {
-        PNG,
-        JPEG,
-        BMP
-    }
-
-    public enum StoreDestinationEnum
-    {
-        HDD,
-        USB,
-        FileServer,
-        DICOMImageServer,
-        FtpServer,
-        RdServer,
     }
 
     public enum ReviewModeEnum

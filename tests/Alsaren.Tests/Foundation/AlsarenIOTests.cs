@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Alsaren.Tests.Foundation
+{
+    public class AlsarenIOTests : IDisposable
+    {
+        private readonly string _work = Path.Combine(Path.GetTempPath(), "alsaren-io-" + Guid.NewGuid().ToString("N"));
+
+        public AlsarenIOTests()
+        {
+            FoundationSetup.Run();
+            Directory.CreateDirectory(_work);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_work, true);
+        }
+
+        private string MakeFolder(string name)
+        {
+            var folder = Path.Combine(_work, name);
+            Directory.CreateDirectory(Path.Combine(folder, "sub"));
+            File.WriteAllText(Path.Combine(folder, "a.txt"), "alpha");
+            File.WriteAllBytes(Path.Combine(folder, "sub", "b.bin"), new byte[] { 1, 2, 3 });
+            File.SetLastWriteTimeUtc(Path.Combine(folder, "a.txt"), new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc));
+            return folder;
+        }
+
+        [Fact]
+        public void CopyMoveAndDeleteAFolder()
+        {
+            var source = MakeFolder("source");
+            var copy = Path.Combine(_work, "copy");
+            var moved = Path.Combine(_work, "moved");
+
+            AlsarenIO.CopyFolder(source, copy);
+            Assert.Equal("alpha", File.ReadAllText(Path.Combine(copy, "a.txt")));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(copy, "sub", "b.bin")));
+            Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), File.GetLastWriteTimeUtc(Path.Combine(copy, "a.txt")));
+
+            AlsarenIO.MoveFolder(copy, moved);
+            Assert.False(Directory.Exists(copy));
+            Assert.Equal("alpha", File.ReadAllText(Path.Combine(moved, "a.txt")));
+            Assert.True(File.Exists(Path.Combine(moved, "sub", "b.bin")));
+
+            AlsarenIO.DeleteFolder(moved);
+            Assert.False(Directory.Exists(moved));
+            Assert.True(File.Exists(Path.Combine(source, "a.txt")));
+        }
+
+        [Fact]
+        public void MissingSourceFoldersAreRefused()
+        {
+            var missing = Path.Combine(_work, "missing");
+            Assert.Throws<IOException>(() => AlsarenIO.CopyFolder(missing, Path.Combine(_work, "x")));
+            Assert.Throws<IOException>(() => AlsarenIO.MoveFolder(missing, Path.Combine(_work, "y")));
+            Assert.Throws<IOException>(() => AlsarenIO.DeleteFolder(missing));
+        }
+
+        [Fact]
+        public void MovingOntoAnExistingFileNeedsOverwrite()
+        {
+            var source = Path.Combine(_work, "s.txt");
+            var dest = Path.Combine(_work, "d.txt");
+            File.WriteAllText(source, "new");
+            File.WriteAllText(dest, "old");
+
+            Assert.Throws<IOException>(() => AlsarenIO.MoveFile(source, dest));
+            Assert.Equal("old", File.ReadAllText(dest));
+
+            AlsarenIO.MoveFile(source, dest, true);
+            Assert.Equal("new", File.ReadAllText(dest));
+            Assert.False(File.Exists(source));
+        }
+    }
+}
