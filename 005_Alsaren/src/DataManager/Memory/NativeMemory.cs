@@ -48,6 +48,16 @@ namespace Alsaren.DataManager.Memory
             }
         }
 
+        /// <summary>
+        /// Tracked allocation in the native VCL library (the non-Windows image path); the file and
+        /// line tag the block. Free it with VCL_AlsarenMemoryDeallocate.
+        /// </summary>
+        [DllImport("libAlsaren_VCL_Native.so", CharSet = CharSet.Ansi, EntryPoint = "VCL_AlsarenMemoryAllocate")]
+        public static extern IntPtr VCL_AlsarenMemoryAllocate(string file, int line, int size);
+
+        [DllImport("libAlsaren_VCL_Native.so", EntryPoint = "VCL_AlsarenMemoryDeallocate")]
+        public static extern void VCL_AlsarenMemoryDeallocate(IntPtr address);
+
         [DllImport("kernel32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool GlobalMemoryStatusEx(ref MEMORYSTATUSEX lpBuffer);

@@ -2,6 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using ipp;
 using Ipp8u = System.Byte;
+using Ipp16s = System.Int16;
+using Ipp16u = System.UInt16;
 using Ipp32f = System.Single;
 using Ipp32s = System.Int32;
 

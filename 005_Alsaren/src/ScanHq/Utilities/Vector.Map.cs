@@ -32,7 +32,7 @@ namespace Alsaren.ScanHq.Utilities
 
         public new IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
         {
-            return base.GetEnumerator();
+            return ((IEnumerable<KeyValuePair<TKey, TValue>>)this).GetEnumerator();
         }
 
         IEnumerator<KeyValuePair<TKey, TValueInterface>> IEnumerable<KeyValuePair<TKey, TValueInterface>>.GetEnumerator()
