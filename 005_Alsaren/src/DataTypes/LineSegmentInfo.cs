@@ -1,4 +1,3 @@
-using Alsaren.Infrastructure.DataTypes;
 namespace Alsaren.DataTypes
 {
     /// <summary>

@@ -161,4 +161,15 @@ namespace Alsaren.DataManager.Infrastructure
         eAutoEFTracePoints,
         visual_cf_vpline_switch,
     }
+
+    public static class RecordParamsExtensions
+    {
+        /// <summary>
+        /// The parameter's text, as VName maps it.
+        /// </summary>
+        public static string ToDesc(this RecordParams paramEnum)
+        {
+            return VName.ToDesc(paramEnum);
+        }
+    }
 }

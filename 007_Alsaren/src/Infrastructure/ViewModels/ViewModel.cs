@@ -26,9 +26,12 @@ namespace Alsaren.Infrastructure.ViewModels
             }
         }
 
+        /// <summary>
+        /// Reads through GeIsEnabled, so a subclass can add its own conditions.
+        /// </summary>
         public bool IsEnabled
         {
-            get { return _isEnabled; }
+            get { return GeIsEnabled(); }
             set
             {
                 if (_isEnabled != value)
@@ -67,6 +70,11 @@ namespace Alsaren.Infrastructure.ViewModels
 
         protected virtual void OnDescriptionChanged()
         {
+        }
+
+        protected virtual bool GeIsEnabled()
+        {
+            return _isEnabled;
         }
 
         protected virtual void OnIsEnabledChanged()

@@ -1,6 +1,6 @@
 using System;
 
-namespace Alsaren.Infrastructure.DataTypes
+namespace Alsaren.DataTypes
 {
     /// <summary>
     /// A point in whole pixels.
