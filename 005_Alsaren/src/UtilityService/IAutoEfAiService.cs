@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Alsaren.DataTypes;
 using Alsaren.Infrastructure.DataTypes;
 
-namespace Alsaren.UtilityService
+namespace UtilityService
 {
     /// <summary>
     /// As an IDisposable, its owner must dispose it.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Alsaren.UtilityService
+namespace UtilityService
 {
     /// <summary>
     /// 文件服务器权限

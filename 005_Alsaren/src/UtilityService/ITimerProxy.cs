@@ -1,4 +1,4 @@
-namespace Alsaren.UtilityService
+namespace UtilityService
 {
     public interface ITimerProxy
     {

@@ -5,7 +5,7 @@ using System.Threading;
 using UtilityService;
 using Alsaren.Infrastructure;
 
-namespace Alsaren.UtilityService
+namespace UtilityService
 {
     /// <summary>
     /// Runs queued actions one after another on a single named task, in FIFO order.

@@ -7,7 +7,7 @@ using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Utilities;
 using Alsaren.Gc;
 
-namespace Alsaren.UtilityService
+namespace UtilityService
 {
     /// <summary>
     /// Periodic timer driven by a pluggable ITimerProxy, using winmm by default. Every live

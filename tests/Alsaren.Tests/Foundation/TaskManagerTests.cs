@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Alsaren.Infrastructure.UtilityService;
-using Alsaren.UtilityService;
+using UtilityService;
 using Xunit;
 
 namespace Alsaren.Tests.Foundation
