@@ -19,6 +19,256 @@ namespace Alsaren.Infrastructure.Enums
     }
 
     /// <summary>
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
+    /// Flags enum, but B is 0, so HasFlag(B) is true for every value and B can only be tested by
+    /// equality.
+    /// </summary>
+    [Flags]
+    public enum RealScanModeEnum
+    {
+        B = 0x00,
+        M = 0x01,
+        CF = 0x02,
+        PDI = 0x04,
+        PW = 0x08,
+        CW = 0x10,
+        /// <summary>
+        /// Combined modes are bitwise ORs of single modes, for example PDIOnPW = 0x04 | 0x08 =
+        /// 0x0C.
+        /// </summary>
+        PDIOnPW = PDI | PW,
+        CFOnPW = CF | PW,
+        PDIOnCW = PDI | CW,
+        CFOnCW = CF | CW,
+        CFOnM = CF | M,
+        /// <summary>
+        /// TD, TVI and EI take their own bits above CW, so they can combine with the other modes.
+        /// </summary>
+        TD = 0x20,
+        TVI = 0x40,
+        EI = 0x80,
+    }
+
+    /// <summary>
+    /// One value for each single-bit mode of RealScanModeEnum, with the same numbers, so casting
+    /// between the two enums keeps the meaning.
+    /// </summary>
+    public enum SingleScanModeEnum
+    {
+        /// <summary>
+        /// Other is -1, which is not a valid RealScanModeEnum value; it stands for combined modes
+        /// such as CFOnPW, which have no single member here.
+        /// </summary>
+        Other = -1,
+        B = RealScanModeEnum.B,
+        M = RealScanModeEnum.M,
+        CF = RealScanModeEnum.CF,
+        PDI = RealScanModeEnum.PDI,
+        PW = RealScanModeEnum.PW,
+        CW = RealScanModeEnum.CW,
+        TD = RealScanModeEnum.TD,
+        TVI = RealScanModeEnum.TVI,
+        EI = RealScanModeEnum.EI,
+    }
+
+    /// <summary>
+    /// Values are grouped by tens per quantity (lengths 10-13, times 20-27, masses 40-45 and so
+    /// on); Description holds the symbol that is displayed.
+    /// </summary>
+    public enum Unit
+    {
+        #region Unit Item Definition
+
+        /// <summary>
+        /// None and Tick both have an empty Description, so they look the same as text.
+        /// </summary>
+        [Description("")]
+        None = 0,
+
+        [Description("%")]
+        percent = 1,
+
+        [Description("cm")]
+        cm = 10,
+
+        [Description("mm")]
+        mm = 11,
+
+        [Description("in")]
+        inch = 12,
+
+        [Description("ft")]
+        ft = 13,
+
+        [Description("s")]
+        s = 20,
+
+        [Description("min")]
+        minute = 21,
+
+        [Description("h")]
+        hour = 22,
+
+        [Description("Day")]
+        day = 23,
+
+        [Description("Week")]
+        week = 24,
+
+        [Description("WeekDay")]
+        week_day = 25,
+
+        [Description("")]
+        Tick = 26,
+
+        [Description("ms")]
+        msec = 27,
+
+        [Description("°")]
+        degree = 30,
+
+        [Description("rad")]
+        radian = 31,
+
+        [Description("g")]
+        g = 40,
+
+        [Description("mg")]
+        mg = 41,
+
+        [Description("ng")]
+        ng = 42,
+
+        [Description("kg")]
+        kg = 43,
+
+        [Description("oz")]
+        oz = 44,
+
+        [Description("lb")]
+        lb = 45,
+
+        [Description("cm²")]
+        cm2 = 50,
+
+        [Description("mm²")]
+        mm2 = 51,
+
+        [Description("m²")]
+        m2 = 52,
+
+        [Description("cm³")]
+        cm3 = 60,
+
+        [Description("mm³")]
+        mm3 = 61,
+
+        [Description("ml")]
+        ml = 62,
+
+        [Description("L")]
+        L = 63,
+
+        [Description("cm/s")]
+        cms = 70,
+
+        [Description("mm/s")]
+        mms = 71,
+
+        [Description("m/s")]
+        ms = 72,
+
+        [Description("cm/s²")]
+        cms2 = 80,
+
+        [Description("mm/s²")]
+        mms2 = 81,
+
+        [Description("cm³/s")]
+        cm3s = 90,
+
+        [Description("ml/s")]
+        mls = 91,
+
+        [Description("ml/min")]
+        mlmin = 92,
+
+        [Description("L/min")]
+        Lmin = 93,
+
+        [Description("g/cm³")]
+        gcm3 = 100,
+
+        [Description("g/ml")]
+        gml = 101,
+
+        [Description("ng/ml")]
+        ngml = 102,
+
+        [Description("mmHg")]
+        mmHg = 110,
+
+        [Description("mV")]
+        mV = 120,
+
+        [Description("Hz")]
+        Hz = 130,
+
+        [Description("KHz")]
+        KHz = 131,
+
+        /// <summary>
+        /// HR is shown as "bpm" even though the member sits in the frequency group.
+        /// </summary>
+        [Description("bpm")]
+        HR = 132,
+
+        [Description("cm³/m²")]
+        cm3m2 = 140,
+
+        [Description("ml/m²")]
+        mlm2 = 141,
+
+        [Description("cm³/s/m²")]
+        cm3sm2 = 150,
+
+        [Description("ml/s/m²")]
+        mlsm2 = 151,
+
+        [Description("cm³/min/m²")]
+        cm3minm2 = 153,
+
+        [Description("ml/min/m²")]
+        mlminm2 = 154,
+
+        [Description("L/min.m²")]
+        Lminm2 = 155,
+
+        [Description("circ/s")]
+        circs = 160,
+
+        [Description("ml/beat")]
+        mlbeat = 170
+
+        #endregion Unit Item Definition
+    }
+
+    /// <summary>
+    /// None, OK, Cancel, Yes and No have the same numbers as WPF MessageBoxResult; Retry = 8 has no
+    /// WPF counterpart.
+    /// </summary>
+    public enum MessageBoxResultExtend
+    {
+        None = 0,
+        OK = 1,
+        Cancel = 2,
+        Yes = 6,
+        No = 7,
+        Retry = 8,
+    }
+
+    /// <summary>
+#endif
     /// Flags, so buttons combine, for example Ok | Cancel = 0x03.
     /// </summary>
     [Flags]
@@ -33,6 +283,29 @@ namespace Alsaren.Infrastructure.Enums
         Close = 0x20
     }
 
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
+    /// <summary>
+    /// Not flags: each member names one fixed button set.
+    /// </summary>
+    public enum MessageBoxButtonEnum
+    {
+        Ok,
+        YesNo,
+        OkCancel,
+        YesNoCancel,
+        OkCancelRetry,
+        Cancel,
+        Close
+    }
+
+    public enum StoreFileFormat
+    {
+        VRD,
+        DICOM,
+        AviOrImage,
+    }
+
+#endif
     public enum StatusLevelEnum
     {
         Information,
@@ -40,6 +313,25 @@ namespace Alsaren.Infrastructure.Enums
         Error,
         Diagnostic,
         Custom,
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
+    }
+
+    public enum StoreImageTypeEnum
+    {
+        PNG,
+        JPEG,
+        BMP
+    }
+
+    public enum StoreDestinationEnum
+    {
+        HDD,
+        USB,
+        FileServer,
+        DICOMImageServer,
+        FtpServer,
+        RdServer,
+#endif
     }
 
     public enum ReviewModeEnum
@@ -65,6 +357,30 @@ namespace Alsaren.Infrastructure.Enums
 
         [Description("StatisticLast")]
         Last = 3,
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
+    }
+
+    public enum VisualAreaTypeEnum
+    {
+        Tissue = 0,
+        Flow = 1,
+        TimeMotion = 2,
+        Doppler = 3,
+        TissueTimeMotion = 4,
+        Trace = 5,
+        Colorbar = 6,
+        /// <summary>
+        /// Tissue3D has no explicit value and takes 7, one after Colorbar.
+        /// </summary>
+        Tissue3D,
+    }
+
+    public enum MultiDisplayFormatEnum
+    {
+        Single = 0x00,
+        Dual = 0x01,
+        Quad = 0x02,
+#endif
     }
 
     /// <summary>
@@ -103,6 +419,20 @@ namespace Alsaren.Infrastructure.Enums
         Inprogress,
         Done,
         Ready,
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
+    }
+
+    /// <summary>
+    /// A to D are 0 to 3, so they can index arrays; None = -1 must be checked before indexing.
+    /// </summary>
+    public enum ReferenceAreaEnum
+    {
+        None = -1,
+        A = 0,
+        B,
+        C,
+        D,
+#endif
     }
 
     /// <summary>

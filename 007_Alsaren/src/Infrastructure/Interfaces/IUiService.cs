@@ -53,4 +53,14 @@ namespace Alsaren.Infrastructure.Interfaces
         bool IsLogon { get; set; }
         string LogonUserName { get; set; }
     }
+#if DUPLICATE_OUT_OF_BUILD // built from 007_Alsaren/src/Infrastructure/Interfaces/WindowEventArgs.cs
+
+    /// <summary>
+    /// Carries the window for the WindowCreated and WindowDestroyed events.
+    /// </summary>
+    public class WindowEventArgs : EventArgs
+    {
+        public Window Window { get; set; }
+    }
+#endif
 }
