@@ -6,5 +6,6 @@ namespace Alsaren.Services.SystemServices
         Cancel = 1,
         Failed = 2,
         OkWithoutRestartNeeded = 3,
+        NeedRestartLater = 4,
     }
 }

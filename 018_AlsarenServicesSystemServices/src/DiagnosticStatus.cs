@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Alsaren.Infrastructure;
 
 namespace Alsaren.Services.SystemServices

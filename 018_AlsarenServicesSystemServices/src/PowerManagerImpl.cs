@@ -9,11 +9,9 @@ using System.Windows.Threading;
 using Alsaren.DataManager.Threads;
 using Alsaren.Devices.Sensor;
 using UtilityService;
-using Alsaren.Core;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Events;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base;
@@ -21,7 +19,6 @@ using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
-using Alsaren.Services.ServiceManager;
 
 namespace Alsaren.Services.SystemServices
 {

@@ -723,6 +723,14 @@ namespace Alsaren.Services.SystemServices
             return defaultPrinterName;
         }
 
+        /// <summary>
+        /// Whether any parameter's value differs from its default (compared as text).
+        /// </summary>
+        public bool IsParameterValueChanged()
+        {
+            return Parameters.Any(para => para != null && para.Default != null && para.Default.DefaultValue != null && para.Default.DefaultValue.ToString() != para.GetAsString());
+        }
+
         public void ReloadParameters()
         {
             Logger.ForceWriteLine("horm ReloadParameters().");

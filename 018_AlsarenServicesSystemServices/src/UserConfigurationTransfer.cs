@@ -8,7 +8,6 @@ using System.IO;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Extensions;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
@@ -16,7 +15,7 @@ using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.Enums;
-using Alsaren.Services.UtilityService;
+using UtilityService;
 
 namespace Alsaren.Services.SystemServices
 {

@@ -180,7 +180,7 @@ namespace HardKeyboardAdapter
                 Add(AlsarenKbdBacklightNameEnum.KBN_FREEZE, 3, 16);
                 Add(AlsarenKbdBacklightNameEnum.KBN_AUTO, 1, 32);
                 Add(AlsarenKbdBacklightNameEnum.KBN_ROI, 2, ROI_MASK);
-                AddInv(AlsarenKbdBacklightNameEnum.KBN_ALLKEYS, 2, 3);
+                AddInv(AlsarenKbdBacklightNameEnum.KBN_ALLKEYS, 2, ALLKEYS_MASK);
                 Add(AlsarenKbdBacklightNameEnum.KBN_MEASURE, 2, MEASURE_MASK);
                 Add(AlsarenKbdBacklightNameEnum.KBN_CLEAR, 2, CLEAR_MASK);
                 Add(AlsarenKbdBacklightNameEnum.KBN_ZOOM_BODYPATTERN, 1, 2);

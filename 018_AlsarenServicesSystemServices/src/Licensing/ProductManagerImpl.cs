@@ -12,7 +12,7 @@ using Alsaren.Services.ServiceManagerImpl;
 using Alsaren.Services.StorageVolumeService.Mccs;
 using Alsaren.Services.StorageVolumeService.Utilities;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Services.SystemServices.UtilityService;
+using UtilityService;
 using Alsaren.Models.Base.ParamMetas;
 
 namespace Alsaren.Services.SystemServices.Licensing

@@ -339,8 +339,8 @@ namespace Alsaren.Services.SystemServices.ManagedNetwork
                 var nic = NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(x => new Guid(x.Id) == Guid);
                 if (nic != null)
                 {
-                    OperationalStatus = nic.OperationalStatus == OperationalStatus.Up
-                                            ? OperationStatus.CableConnected
+                    OperationalStatus = nic.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up
+                                            ? OperationStatus.Connected
                                             : OperationStatus.Disconnected;
                     bool enableDhcp = false;
                     string address = string.Empty;
@@ -389,8 +389,8 @@ namespace Alsaren.Services.SystemServices.ManagedNetwork
             Guid = new Guid(networkInterface.Id);
             NetworkInterfaceType = networkInterface.NetworkInterfaceType;
             Description = networkInterface.Description;
-            OperationalStatus = networkInterface.OperationalStatus == OperationalStatus.Up
-                                    ? OperationStatus.CableConnected
+            OperationalStatus = networkInterface.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up
+                                    ? OperationStatus.Connected
                                     : OperationStatus.Disconnected;
             MacAddress = networkInterface.GetPhysicalAddress().ToString();
             bool enableDhcp = false;

@@ -1,6 +1,6 @@
 using System;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Common;
+using System.ComponentModel;
 using Alsaren.Infrastructure.Collections;
 
 namespace Alsaren.Services.SystemServices.ManagedNetwork

@@ -50,7 +50,7 @@ namespace Alsaren.Services.SystemServices.ManagedNetwork
                 "CheckFilePath", () => { exist = action.Invoke(); }, null);
             try
             {
-                Alsaren.Infrastructure.ISystemSettingManager manager = Alsaren.Infrastructure.ServiceManager.Instance.GetService<Alsaren.Infrastructure.ISystemSettingManager>();
+                ISystemSettingManager manager = Alsaren.Infrastructure.ServiceManager.Instance.GetService<ISystemSettingManager>();
                 int timeout = 10000; ;
                 // Falls back to 10000 ms when the ConnectServerTimeout setting is not an integer;
                 // TryParse has already set timeout to 0 at that point.

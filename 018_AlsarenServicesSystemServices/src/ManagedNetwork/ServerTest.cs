@@ -9,7 +9,7 @@ using System.Threading;
 using System.Net.NetworkInformation;
 using System.Security.Principal;
 using Alsaren.Services.MessageService;
-using Alsaren.UtilityService;
+using UtilityService;
 namespace Alsaren.Services.SystemServices.ManagedNetwork
 {
     using Infrastructure.Collections;

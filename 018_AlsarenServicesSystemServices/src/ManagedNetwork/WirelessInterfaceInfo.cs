@@ -252,7 +252,7 @@ namespace Alsaren.Services.SystemServices.ManagedNetwork
 
                     if (status == OperationStatus.Connected && EnableDhcp.Value)
                     {
-                        UpdateAddressInfo(failIfDhcpIsEnabled: false);
+                        UpdateAddressInfo(updateDhcp: false);
                     }
                 }
             }

@@ -5,7 +5,6 @@ using System.Text;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Mode.Interfaces;
 using Alsaren.Models.Base.ParamMetas;
 
 namespace Alsaren.Services.SystemServices.ManagedNetwork

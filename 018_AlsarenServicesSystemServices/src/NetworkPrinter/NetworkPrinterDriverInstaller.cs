@@ -97,7 +97,7 @@ namespace Alsaren.Services.SystemServices.NetworkPrinter
             if (!string.IsNullOrEmpty(deviceName))
             {
                 var printer = InstalledPrinters.FirstOrDefault(p => p.FullName.Contains(deviceName) && p.PortName.Contains(ipAddress.ToString()));
-                isInstalled = printer != null ? NetworkPrinterInstallStatus.Installed : NetworkPrinterInstallStatus.NotInstalled;
+                isInstalled = printer != null ? NetworkPrinterInstallStatus.Yes : NetworkPrinterInstallStatus.No;
             }
             return isInstalled;
         }

@@ -1,8 +1,6 @@
 #region Importing References
 
 using System;
-using Alsaren.Core.Domain.Entity;
-using Alsaren.Infrastructure.CustomAttributes;
 using Alsaren.Infrastructure.ViewModels;
 using System.Linq.Expressions;
 #endregion

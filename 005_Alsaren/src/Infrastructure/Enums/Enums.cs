@@ -113,6 +113,8 @@ namespace Alsaren.Infrastructure.Enums
         /// 显示Close按钮
         /// </summary>
         Close = 6,
+        OK = Ok,
+        OKCancel = OkCancel,
     }
 
     /// <summary>

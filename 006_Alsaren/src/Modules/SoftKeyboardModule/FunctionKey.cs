@@ -1,5 +1,4 @@
 using System;
-using Alsaren.Infrastructure.Logs;
 
 namespace Alsaren.Modules.SoftKeyboardModule
 {

@@ -518,7 +518,7 @@ namespace Alsaren.Modules.SoftKeyboardModule
                                                   KeyboardStates.Normal));
                 _functionKeys.Add(new FunctionKey((byte)0x49, (byte)0x21, "PageUp", this,
                                                   KeyboardStates.Normal));
-                _functionKeys.Add(new FunctionKey((byte)0x41, (byte)0x22, "PageDown", this,
+                _functionKeys.Add(new FunctionKey((byte)0x51, (byte)0x22, "PageDown", this,
                                                   KeyboardStates.Normal));
 
                 _functionKeys.Add(_shiftKey);

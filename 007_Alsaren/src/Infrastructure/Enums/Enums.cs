@@ -402,6 +402,10 @@ namespace Alsaren.Infrastructure.Enums
     {
         Local = 0x02,
         NetWork = 0x04,
+        Network = NetWork,
+        ThermalPrinter = 0x08,
+        LaserPrinter = 0x10,
+        All = Local | NetWork,
     }
 
     public enum PanelViewModeEnum

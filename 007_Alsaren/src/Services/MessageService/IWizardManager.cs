@@ -19,7 +19,7 @@ namespace Alsaren.Services.MessageService
         /// The three Startup overloads differ only in how buttons are given: as a flags set, an
         /// array or a single button.
         /// </summary>
-        void Startup(string title, string message, Action task, double progressValue, WizardButtonEnum wizardButtons);
+        void Startup(string title, string message, Action task, double progressValue = double.NaN, WizardButtonEnum wizardButtons = WizardButtonEnum.None);
 
         void Startup(string title, string message, Action task, double progressValue, WizardButton[] wizardButtons);
 

@@ -5,11 +5,11 @@ namespace Alsaren.Services.StorageVolumeService.CustomEventArgs
 {
     public class MonitorSettingsChangeEventArgs : EventArgs
 	{
-		public MonitorInfoChangeType ChangeType { get; private set; }
+		public MonitorInfo Monitor { get; private set; }
 
-		public MonitorSettingsChangeEventArgs(MonitorInfoChangeType changeType)
+		public MonitorSettingsChangeEventArgs(MonitorInfo monitor)
 		{
-			this.ChangeType = changeType;
+			this.Monitor = monitor;
 		}
 	}
 }

@@ -1,0 +1,54 @@
+using System;
+using System.Net;
+using System.Printing;
+using Alsaren.Infrastructure.Enums;
+
+namespace Alsaren.Services.StorageVolumeService.Devices
+{
+    /// <summary>
+    /// A print queue of this machine as the device manager lists it: local, or network when it
+    /// prints to a network port or queue.
+    /// </summary>
+    public class Printer
+    {
+        /// <summary>
+        /// Zoom factor of the printed image when the printer model says nothing else.
+        /// </summary>
+        public const int PrintableImageZoomFactor = 1;
+
+        public string FullName { get; private set; }
+
+        public string PortName { get; private set; }
+
+        public PrinterType PrinterType { get; private set; }
+
+        public bool IsOnline { get; private set; }
+
+        internal Printer(string fullName, string portName, PrinterType printerType, bool isOnline)
+        {
+            FullName = fullName;
+            PortName = portName;
+            PrinterType = printerType;
+            IsOnline = isOnline;
+        }
+
+        internal static Printer FromQueue(PrintQueue queue)
+        {
+            queue.Refresh();
+            string portName = queue.QueuePort != null ? queue.QueuePort.Name : string.Empty;
+            // A network printer prints to a queue on another server, or to a TCP/IP port (named
+            // by its address, as the network printer installer makes it, or "IP_<address>").
+            IPAddress address;
+            bool isNetwork = queue.FullName.StartsWith(@"\\", StringComparison.Ordinal)
+                             || IPAddress.TryParse(portName, out address)
+                             || portName.StartsWith("IP_", StringComparison.OrdinalIgnoreCase);
+            bool isOnline = !(queue.IsOffline || queue.IsNotAvailable || queue.IsInError || queue.IsPaused);
+            return new Printer(queue.FullName, portName, isNetwork ? PrinterType.NetWork : PrinterType.Local, isOnline);
+        }
+
+        public override string ToString()
+        {
+            return FullName;
+        }
+    }
+}
