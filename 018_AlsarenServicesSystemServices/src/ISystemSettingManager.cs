@@ -52,6 +52,11 @@ namespace Alsaren.Services.SystemServices
     public enum ConfigurationCategory
     {
         /// <summary>
+        /// No category.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
         /// Contains the standard application configurations file of each Mode.
         /// </summary>
         AppParam = (1 << 0),

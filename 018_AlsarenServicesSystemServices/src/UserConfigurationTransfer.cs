@@ -441,6 +441,7 @@ namespace Alsaren.Services.SystemServices
                 (
                     from object item in Enum.GetValues(typeof(ConfigurationCategory))
                     let category = (ConfigurationCategory)item
+                    where category != ConfigurationCategory.None
                     select new ConfigCategoryItem(category, !FeatureBackupFileExist(category, importSource))
                 ));
             var messageBoxService = ServiceManager.Instance.GetService<IMessageBoxService>();
@@ -530,9 +531,6 @@ namespace Alsaren.Services.SystemServices
             WizardManager.Startup("Import", "ImportingUserDefineConfiguration",
                         () => StartImportTask(outerConfigPath, selectedCategory, importManner , filterPresetFiles, selectedApps),
                         double.NaN, wizardButton);
-            // The restart is requested as soon as the wizard has been started. It does not wait
-            // for the import task to finish.
-            RestartApp();
         }
 
         private void StartImportTask(string importSource, ConfigurationCategory selectedCategory, ImportMannerEnum importManner = ImportMannerEnum.Cover, IList<string> filterPresetFiles = null, IDictionary<string, IList<string>> selectedApps = null )
@@ -759,8 +757,8 @@ namespace Alsaren.Services.SystemServices
                     WizardManager.Close(("OperationCompletedMessagePrefix"), true);
                 }
 
-                // After an import, the restart message is always shown, even when the import
-                // failed or was cancelled.
+                // After an import, the restart message is always shown and the application
+                // restarted, even when the import failed or was cancelled.
                 if (taskProxy.Name == "ImportConfiguration")
                 {// Restart software to adapt changes of import operation.
                     string messageBoxPage = "RestartAppToApplyChanges";
@@ -771,6 +769,7 @@ namespace Alsaren.Services.SystemServices
                     }
 
                     WizardManager.Close(messageBoxPage, true);
+                    RestartApp();
                 }
             }
         }

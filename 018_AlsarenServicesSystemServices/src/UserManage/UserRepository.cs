@@ -253,11 +253,12 @@ namespace Alsaren.Services.SystemServices.UserManage
             }
 
             var user = AvailableUsers.FirstOrDefault(x => string.Equals(x.UserName, userName));
-            if (user == null && user != LastLoginUser)
+            if (user == null)
             {
                 return false;
             }
 
+            LastLoginUser = user;
             SaveUsersInformation();
             return true;
         }

@@ -7,6 +7,7 @@ namespace Alsaren.Services.StorageVolumeService.Enums
         /// </summary>
         USB = 2,
         CDRom = 5,
-        Network = 4
+        Network = 4,
+        Removable = USB
     }
 }
