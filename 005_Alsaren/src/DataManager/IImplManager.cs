@@ -122,5 +122,6 @@ namespace Alsaren.DataManager
         TherapyIFinished,
         EcgV2TrigPoint,
         VocalLibReady,
+        BY_ANGLE_UPDATE,
     }
 }

@@ -120,5 +120,19 @@ namespace Alsaren.DataTypes
         {
             return new DVector(vector.X * M11 + vector.Y * M21, vector.X * M12 + vector.Y * M22);
         }
+
+        /// <summary>
+        /// The position moves as a point, the displacement (Dx, Dy) as a vector.
+        /// </summary>
+        public VecPoint Transform(VecPoint point)
+        {
+            return new VecPoint
+            {
+                X = (float)(point.X * M11 + point.Y * M21 + OffsetX),
+                Y = (float)(point.X * M12 + point.Y * M22 + OffsetY),
+                Dx = (float)(point.Dx * M11 + point.Dy * M21),
+                Dy = (float)(point.Dx * M12 + point.Dy * M22)
+            };
+        }
     }
 }

@@ -24,4 +24,5 @@ public enum StrainRateParamType
     RVFWSRL,
     LASL,
     LASRL,
+    Biomechanics,
 }

@@ -89,6 +89,8 @@ namespace Alsaren.Infrastructure.Enums
         Single,
         Dual,
         Quad,
+        FormatOneVertical,
+        Triplex,
     }
     /// <summary>
     /// 测量过程中的多重采样模式
@@ -142,6 +144,15 @@ namespace Alsaren.Infrastructure.Enums
         /// TCD全屏显示一幅超声图像
         /// </summary>
         FullTissue = 6,
+        Single = 7,
+        Dual = 8,
+        AssociateDual = 9,
+        Freeze = 10,
+        RFSingle = 11,
+        RFFreeze = 12,
+        RF2B4ISingle = 13,
+        RF2B4IFreeze = 14,
+        None = 15,
     }
 
     /// <summary>
@@ -656,7 +667,13 @@ namespace Alsaren.Infrastructure.Enums
         Trace,
         Colorbar,
         Tissue3D,
-        SweiReliableColorBar
+        SweiReliableColorBar,
+        Ecg,
+        DopplerTimeMotion,
+        NONE,
+        THREED_VIDEO,
+        Image,
+        Graphy
     }
     /// <summary>
     /// 成患状态枚举

@@ -1,6 +1,5 @@
 using System;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.BaseTypes;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Models.Base.Visuals;
 

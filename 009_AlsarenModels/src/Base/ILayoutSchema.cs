@@ -3,20 +3,12 @@ using System.Collections.Generic;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Models.Base
 {
-    /// <summary>
-    /// Read back through LayoutOrientation below.
-    /// </summary>
-    public enum LayoutOrientation
-    {
-        Vertical,
-        Horizontal
-    }
-
     /// <summary>
     /// 显示布局定制方案
     /// </summary>

@@ -6,6 +6,7 @@ using Alsaren.Enums;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.CustomEventArgs;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Visuals;
@@ -203,7 +204,7 @@ namespace Alsaren.Models.Base
         /// <param name="launchedByEndUser">是否为用户发起的改变</param>
         /// <param name="needCopy">是否需要拷贝</param>
         /// <param name="isCompare">是否对比(与双幅相关)</param>
-        void UpdateMultiDisplayFormat(MultiDisplayFormatEnum displayFormat, ReferenceAreaEnum activeArea = ReferenceAreaEnum.UpperLeft,
+        void UpdateMultiDisplayFormat(MultiDisplayFormatEnum displayFormat, ReferenceAreaEnum activeArea = ReferenceAreaEnum.A,
             bool launchedByEndUser = false, bool needCopy = true, bool isCompare = false);
 
         /// <summary>

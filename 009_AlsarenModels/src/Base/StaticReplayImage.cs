@@ -15,6 +15,10 @@ namespace Alsaren.Models.Base
 
         public ImageSource ImageSource { get; private set; }
 
+        public bool IsMultimediaStream { get { return false; } }
+
+        public bool IsShowMediaControl { get; set; }
+
         public event EventHandler ImageSouceChanged;
     }
 }

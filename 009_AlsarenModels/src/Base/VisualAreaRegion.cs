@@ -1,5 +1,6 @@
 using Alsaren.DataTypes;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 
 namespace Alsaren.Models.Base
 {

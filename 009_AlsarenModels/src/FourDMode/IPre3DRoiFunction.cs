@@ -1,7 +1,5 @@
 using Alsaren.Enums;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.ImplModels._3D.Model;
-using Alsaren.Models.SpecificImpl.Exam;
 
 namespace Alsaren.Models.FourDMode
 {

@@ -1,4 +1,5 @@
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.ViewPorts;
 
@@ -11,7 +12,7 @@ namespace Alsaren.Models.FourDMode
         /// pixel-to-centimetre conversion.
         /// </summary>
         public Tissue3DViewPort(Tissue3DArea visualArea)
-            : base(visualArea, Unit.Centimeter, Unit.Centimeter)
+            : base(visualArea, Unit.cm, Unit.cm)
         {
             //pixel to cm
             this.RegisterPhysicalCoordinate(new Tissue3DPhysicalCoordinate(), true);

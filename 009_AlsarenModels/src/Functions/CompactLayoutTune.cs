@@ -2,6 +2,7 @@ using System;
 using Alsaren.Enums;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Visuals;

@@ -3,6 +3,7 @@ using System.Linq;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Enums;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.Modes;

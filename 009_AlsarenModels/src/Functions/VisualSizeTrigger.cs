@@ -3,8 +3,6 @@ using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.DataTypes;
-using Alsaren.Infrastructure.DataTypes.Units;
-using Alsaren.Infrastructure.Logging;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.Modes;
@@ -137,14 +135,14 @@ namespace Alsaren.Models.Functions
                 {
                     if (_tissue != null)
                     {
-                        _tissue.SubcribeOnUpload(RecordId.FRAME_WIDTH, OnSizeRelatedParameterValueChanged, false);
-                        _tissue.SubcribeOnUpload(RecordId.FRAME_HEIGHT, OnSizeRelatedParameterValueChanged, false);
+                        _tissue.SubcribeOnUpload(RecordParams.FRAME_WIDTH, OnSizeRelatedParameterValueChanged, false);
+                        _tissue.SubcribeOnUpload(RecordParams.FRAME_HEIGHT, OnSizeRelatedParameterValueChanged, false);
                     }
                     _tissue = value;
                     if (_tissue != null)
                     {
-                        _tissue.SubcribeOnUpload(RecordId.FRAME_WIDTH, OnSizeRelatedParameterValueChanged, true);
-                        _tissue.SubcribeOnUpload(RecordId.FRAME_HEIGHT, OnSizeRelatedParameterValueChanged, true);
+                        _tissue.SubcribeOnUpload(RecordParams.FRAME_WIDTH, OnSizeRelatedParameterValueChanged, true);
+                        _tissue.SubcribeOnUpload(RecordParams.FRAME_HEIGHT, OnSizeRelatedParameterValueChanged, true);
                     }
                 }
             }
@@ -168,27 +166,27 @@ namespace Alsaren.Models.Functions
                 {
                     if (_timeMotion != null)
                     {
-                        _timeMotion.SubcribeOnUpload(RecordId.DISPLAY_FORMAT, OnDisplayFormatParameterValueChanged, false);
+                        _timeMotion.SubcribeOnUpload(RecordParams.DISPLAY_FORMAT, OnDisplayFormatParameterValueChanged, false);
                         if (_timeMotion is IMultiAngleM)
                         {
-                            _timeMotion.SubcribeOnUpload(RecordId.MULTI_GATE_DISPLAY_TYPE, OnDisplayFormatParameterValueChanged, false);
+                            _timeMotion.SubcribeOnUpload(RecordParams.MULTI_GATE_DISPLAY_TYPE, OnDisplayFormatParameterValueChanged, false);
                         }
                         else if (_timeMotion is IMultiGateDoppler)
                         {
-                            _timeMotion.SubcribeOnUpload(RecordId.MULTI_SAMPLE_VOLUME_DISPLAY_TYPE, OnDisplayFormatParameterValueChanged, false);
+                            _timeMotion.SubcribeOnUpload(RecordParams.MULTI_SAMPLE_VOLUME_DISPLAY_TYPE, OnDisplayFormatParameterValueChanged, false);
                         }
                     }
                     _timeMotion = value;
                     if (_timeMotion != null)
                     {
-                        _timeMotion.SubcribeOnUpload(RecordId.DISPLAY_FORMAT, OnDisplayFormatParameterValueChanged, true);
+                        _timeMotion.SubcribeOnUpload(RecordParams.DISPLAY_FORMAT, OnDisplayFormatParameterValueChanged, true);
                         if (_timeMotion is IMultiAngleM)
                         {
-                            _timeMotion.SubcribeOnUpload(RecordId.MULTI_GATE_DISPLAY_TYPE, OnDisplayFormatParameterValueChanged, true);
+                            _timeMotion.SubcribeOnUpload(RecordParams.MULTI_GATE_DISPLAY_TYPE, OnDisplayFormatParameterValueChanged, true);
                         }
                         else if (_timeMotion is IMultiGateDoppler)
                         {
-                            _timeMotion.SubcribeOnUpload(RecordId.MULTI_SAMPLE_VOLUME_DISPLAY_TYPE, OnDisplayFormatParameterValueChanged, true);
+                            _timeMotion.SubcribeOnUpload(RecordParams.MULTI_SAMPLE_VOLUME_DISPLAY_TYPE, OnDisplayFormatParameterValueChanged, true);
                         }
                     }
                 }

@@ -1,5 +1,6 @@
 using System;
 using Alsaren.DataTypes;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Utilities;
 

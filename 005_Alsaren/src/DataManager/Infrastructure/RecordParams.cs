@@ -160,5 +160,10 @@ namespace Alsaren.DataManager.Infrastructure
         autoob_placement,
         eAutoEFTracePoints,
         visual_cf_vpline_switch,
+        FRAME_WIDTH,
+        FRAME_HEIGHT,
+        DISPLAY_FORMAT,
+        MULTI_GATE_DISPLAY_TYPE,
+        MULTI_SAMPLE_VOLUME_DISPLAY_TYPE,
     }
 }

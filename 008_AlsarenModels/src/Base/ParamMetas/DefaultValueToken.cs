@@ -88,7 +88,7 @@ namespace Alsaren.Models.Base.ParamMetas
             Value = value;
             Priority = priority;
 
-            PriorityValues = new NotificationList<ParamPriorityValue>(null);                   //记忆每一个优先级的结点值
+            PriorityValues = new NotificationList<ParamPriorityValue>();                   //记忆每一个优先级的结点值
 
             var priorityValue = new ParamPriorityValue(priority, value);
             PriorityValues.Add(priorityValue);

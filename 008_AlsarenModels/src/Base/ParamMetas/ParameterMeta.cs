@@ -6,6 +6,7 @@ using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Utilities;
+using System.Text;
 
 namespace Alsaren.Models.Base.ParamMetas
 {
@@ -136,9 +137,12 @@ namespace Alsaren.Models.Base.ParamMetas
             return Load(file, parsedLine => new ParamMetaSection(parsedLine));
         }
 
-        public List<ParamDefaultValueSection> LoadDefaultValues(Stream file)
+        /// <summary>
+        /// With leaveOpen the stream stays open for the caller that owns it.
+        /// </summary>
+        public List<ParamDefaultValueSection> LoadDefaultValues(Stream file, bool leaveOpen = false)
         {
-            return Load(file, parsedLine => new ParamDefaultValueSection(parsedLine));
+            return Load(file, parsedLine => new ParamDefaultValueSection(parsedLine), leaveOpen);
         }
 
         public List<ParamDefaultValueSection> LoadDefaultValuesText(string text)
@@ -152,10 +156,10 @@ namespace Alsaren.Models.Base.ParamMetas
         /// <summary>
         /// 从input流中返序列化ModeMetaParams或DefaultValueParams
         /// </summary>
-        private List<T> Load<T>(Stream inputStream, Func<string, T> creater) where T : ParamSection
+        private List<T> Load<T>(Stream inputStream, Func<string, T> creater, bool leaveOpen = false) where T : ParamSection
         {
             List<T> sections = new List<T>();
-            using (var sr = new StreamReader(inputStream))
+            using (var sr = new StreamReader(inputStream, Encoding.UTF8, true, 1024, leaveOpen))
             {
                 sections = ReadText(sr, creater);
             }

@@ -6,6 +6,7 @@ using Alsaren.Models.Adorners.DopplerTraces;
 using Alsaren.DataTypes;
 using Alsaren.Infrastructure.Collections;
 using static System.Math;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Utilities;
 
 namespace Alsaren.Models.Base.Functions

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Alsaren.Models.Base.Measurements;
 
 namespace Alsaren.Models.Base.Functions
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Alsaren.Core.Tools;
 using Alsaren.Infrastructure.Collections;
 
 namespace Alsaren.Models.Base.ImageStorage

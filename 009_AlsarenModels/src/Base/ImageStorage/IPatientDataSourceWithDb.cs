@@ -1,5 +1,4 @@
 using System;
-using Alsaren.Core.Tools;
 using Alsaren.Infrastructure.Collections;
 
 namespace Alsaren.Models.Base.ImageStorage

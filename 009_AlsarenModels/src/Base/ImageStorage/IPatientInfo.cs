@@ -1,5 +1,4 @@
 using System;
-using Alsaren.Core.Tools;
 
 namespace Alsaren.Models.Base.ImageStorage
 {

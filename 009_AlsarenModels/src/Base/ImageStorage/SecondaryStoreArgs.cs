@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Models.Base.ImageStorage

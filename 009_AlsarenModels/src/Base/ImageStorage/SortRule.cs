@@ -28,9 +28,9 @@ namespace Alsaren.Models.Base.ImageStorage
         /// A null field throws. A default(SortRule) still has a null field, and GetHashCode on it
         /// would throw.
         /// </summary>
-        public SortRule(ImageStorage.BaseState field, bool ascending)
+        public SortRule(BaseState field, bool ascending)
         {
-            if (field == (ImageStorage.BaseState)null) throw new System.ArgumentNullException("field");
+            if (field == (BaseState)null) throw new System.ArgumentNullException("field");
             _sortField = field;
             _isAscending = ascending;
         }

@@ -1,5 +1,6 @@
 using System;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Models.Base.ImageStorage
@@ -35,11 +36,11 @@ namespace Alsaren.Models.Base.ImageStorage
     public class FileCreatedEventArgs : EventArgs
     {
         public string FilePath { get; private set; }
-        public UtilityService.TaskProxy Proxy { get; private set; }
+        public global::UtilityService.TaskProxy Proxy { get; private set; }
         public int ImageIndex { get; private set; }
         public int TotalImages { get; private set; }
 
-        public FileCreatedEventArgs(string filePath, UtilityService.TaskProxy proxy,
+        public FileCreatedEventArgs(string filePath, global::UtilityService.TaskProxy proxy,
             int imageIndex, int totalImages)
         {
             FilePath = filePath;

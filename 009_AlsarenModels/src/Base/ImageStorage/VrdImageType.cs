@@ -1,4 +1,5 @@
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Models.Base.ImageStorage

@@ -1,3 +1,4 @@
+using Alsaren.DataManager.Infrastructure;
 using Alsaren.Enums;
 
 namespace Alsaren.Models.Base.Modes

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using Diagnostics = System.Diagnostics;
 using Alsaren.DataManager.Infrastructure;
-using Alsaren.DataManager.Infrastructure.RecordParameters;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.CustomEventArgs;
-using Alsaren.Models.Base.Config;
 using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Modes.ParamCategories;
@@ -254,7 +252,7 @@ namespace Alsaren.Models.Base.Modes
         /// <summary>
         /// 用于标识模态
         /// </summary>
-        public Alsaren.Models.Base.ModeTypeEnum ModeType
+        public ModeTypeEnum ModeType
         {
             get
             {
@@ -573,7 +571,7 @@ namespace Alsaren.Models.Base.Modes
                 SetParameterProcessors();
 
 
-                var param = Parameters.TryGetItem(RecordParams.Gain);
+                IModeParameter param = Parameters.TryGetItem(RecordParams.Gain);
                 // 特殊处理Gain的逻辑
                 if (param != null)
                 {                                           

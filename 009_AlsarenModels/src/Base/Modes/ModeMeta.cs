@@ -328,7 +328,7 @@ namespace Alsaren.Models.Base.Modes
             // Replacement keeps the kind of the current meta. An array replaces an array and a
             // linear meta replaces a linear meta; if the kinds differ, the current meta stays as
             // it is.
-            if (metaId != RecordParams.PNotValue && _paramMetaNameMap.TryGetValue(metaId.ToDesc(), out var currentParamMeta)) {
+            if (metaId != RecordParams.PNotValue && _paramMetaNameMap.TryGetValue(VName.ToDesc(metaId), out var currentParamMeta)) {
               if (currentParamMeta is ArrayMeta currentArray && interestingParam is ArrayMeta redefineArray)
               {
                 // The array keeps the current Section, while the linear case below takes the
@@ -355,7 +355,7 @@ namespace Alsaren.Models.Base.Modes
             }
             else if (metaId == RecordParams.DynamicRangeDisp)
             {
-              var newParamMeta = new ArrayMeta(metaId.ToDesc(), interestingParam.Values)
+              var newParamMeta = new ArrayMeta(VName.ToDesc(metaId), interestingParam.Values)
               {
                 RawValue = ((ParameterMeta)interestingParam).RawValue,
                 Section = ((ParameterMeta)interestingParam).Section,
@@ -365,7 +365,7 @@ namespace Alsaren.Models.Base.Modes
             }
             else if (metaId == RecordParams.PrfPw)
             {
-              var newParamMeta = new ArrayMeta(metaId.ToDesc(), interestingParam.Values)
+              var newParamMeta = new ArrayMeta(VName.ToDesc(metaId), interestingParam.Values)
               {
                 RawValue = ((ParameterMeta)interestingParam).RawValue,
                 Section = ((ParameterMeta)interestingParam).Section,

@@ -1,7 +1,6 @@
 using System;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base;
-using Alsaren.Common.XFile;
 
 namespace Alsaren.Models.Base.ParamMetas
 {

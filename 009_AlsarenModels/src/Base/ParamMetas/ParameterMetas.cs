@@ -265,7 +265,7 @@ namespace Alsaren.Models.Base.ParamMetas
             {
                 productPriorityPath = Path.Combine(ServiceManager.RootPath, productPriorityPath, metaModeName, metaFolderPath);
 
-                if (System.IO.VinnoDirectory.Exists(productPriorityPath))
+                if (System.IO.AlsarenDirectory.Exists(productPriorityPath))
                 {
                     fileName = Path.Combine(productPriorityPath, string.Format("{0}", metaModeName));
                     MergeMeta(loader, fileName, key, map, map2, meta);
@@ -295,7 +295,7 @@ namespace Alsaren.Models.Base.ParamMetas
 
                 // Without a usable root folder nothing is cached, and later lookups find no
                 // layers.
-                if ((string.IsNullOrEmpty(rootPath) || !VinnoDirectory.Exists(rootPath)))
+                if ((string.IsNullOrEmpty(rootPath) || !AlsarenDirectory.Exists(rootPath)))
                 {
                     return;
                 }
@@ -309,12 +309,12 @@ namespace Alsaren.Models.Base.ParamMetas
                     var loader = new ParameterMetaLoader();
                     var appPath = Path.Combine(rootPath, "applications");
 
-                    var appFolder = new VinnoDirectoryInfo(appPath);
+                    var appFolder = new AlsarenDirectoryInfo(appPath);
 
                     var map = new AppParamMetaSectionMap();
                     var map2 = new AppParamDefaultValueSectionMap();
 
-                    if (VinnoDirectory.Exists(appPath))
+                    if (AlsarenDirectory.Exists(appPath))
                     {
                         // Each subfolder name under "applications" becomes the GlobalApp key and
                         // must match the application's native identifier.
@@ -336,12 +336,12 @@ namespace Alsaren.Models.Base.ParamMetas
                     priorities.Add(prio);
                     var loader = new ParameterMetaLoader();
                     var probePath = Path.Combine(rootPath, "probes");
-                    var probeFolder = new VinnoDirectoryInfo(probePath);
+                    var probeFolder = new AlsarenDirectoryInfo(probePath);
 
                     var map = new AppParamMetaSectionMap();
                     var map2 = new AppParamDefaultValueSectionMap();
 
-                    if (VinnoDirectory.Exists(probePath))
+                    if (AlsarenDirectory.Exists(probePath))
                     {
                         // Each subfolder name under "probes" becomes the Probe key and must match
                         // the probe type's Id.
@@ -390,7 +390,7 @@ namespace Alsaren.Models.Base.ParamMetas
         {
             // The maps are read with the indexer here, which relies on CacheAsNeeded having stored
             // every priority listed in priorities.
-            if (System.IO.VinnoDirectory.Exists(productRootPath) && priorities != null && priorities.Count > 0)
+            if (System.IO.AlsarenDirectory.Exists(productRootPath) && priorities != null && priorities.Count > 0)
             {
                 string metaModeName = metaMode.ToString().ToLower();
 
@@ -400,10 +400,10 @@ namespace Alsaren.Models.Base.ParamMetas
                     var loader = new ParameterMetaLoader();
                     var appPath = Path.Combine(productRootPath, "applications");
 
-                    var appFolder = new VinnoDirectoryInfo(appPath);
+                    var appFolder = new AlsarenDirectoryInfo(appPath);
                     var map = _map[prio];
                     var map2 = _defaultValueMap[prio];
-                    if (VinnoDirectory.Exists(appPath))
+                    if (AlsarenDirectory.Exists(appPath))
                     {
                         foreach (var appEntry in appFolder.GetDirectories("*", SearchOption.TopDirectoryOnly))
                         {
@@ -419,11 +419,11 @@ namespace Alsaren.Models.Base.ParamMetas
                 {
                     var loader = new ParameterMetaLoader();
                     var probePath = Path.Combine(productRootPath, "probes");
-                    var probeFolder = new VinnoDirectoryInfo(probePath);
+                    var probeFolder = new AlsarenDirectoryInfo(probePath);
 
                     var map = _map[prio];
                     var map2 = _defaultValueMap[prio];
-                    if (VinnoDirectory.Exists(probePath))
+                    if (AlsarenDirectory.Exists(probePath))
                     {
                         foreach (var appEntry in probeFolder.GetDirectories("*", SearchOption.TopDirectoryOnly))
                         {

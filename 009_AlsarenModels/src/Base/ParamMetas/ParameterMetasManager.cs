@@ -47,7 +47,7 @@ namespace Alsaren.Models.Base.ParamMetas
                 {
                     // The folder name is the lower-case enum name, e.g. Tissue becomes "tissue".
                     var path = Path.Combine(_rootPath, key.ToString().ToLower());
-                    if (VinnoDirectory.Exists(path))
+                    if (AlsarenDirectory.Exists(path))
                     {
                         metas = new ParameterMetas(path);
                         _map[key] = metas;

@@ -6,14 +6,6 @@ using Alsaren.Infrastructure.Collections;
 namespace Alsaren.Models.Base.Parameters
 {
     /// <summary>
-    /// The type parameter name shadows the ParameterBase class; it is any item type.
-    /// </summary>
-    public interface IRecordParamList<ParameterBase>
-    {
-        ParameterBase this[RecordParams key] { get; }
-    }
-
-    /// <summary>
     /// List that also keeps a dictionary from record key to item, updated on every collection
     /// change.
     /// </summary>

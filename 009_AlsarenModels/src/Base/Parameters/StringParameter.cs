@@ -1,7 +1,6 @@
 using System;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.AmErrorCodes;
 using Alsaren.Models.Base.ParamMetas;
 
 namespace Alsaren.Models.Base.Parameters

@@ -8,7 +8,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
     using System.Linq;
     using System.Xml.Serialization;
     using System.Xml;
-    using Annotations;
+    using JetBrains.Annotations;
 
     #endregion using
 

@@ -12,7 +12,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
         {
             if (_probeApplicationConfiguration == null)
             {
-                _probeApplicationConfiguration = new ProbeApplicationConfiguration();
+                _probeApplicationConfiguration = new DefaultProbeApplicationConfiguration();
                 _probeApplicationConfiguration.Load();
             }
             return _probeApplicationConfiguration;
@@ -24,7 +24,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
         /// <returns></returns>
         public ProbeApplicationConfiguration GetNew()
         {
-            ProbeApplicationConfiguration newObj = new ProbeApplicationConfiguration();
+            ProbeApplicationConfiguration newObj = new DefaultProbeApplicationConfiguration();
             newObj.Load();
             return newObj;
         }

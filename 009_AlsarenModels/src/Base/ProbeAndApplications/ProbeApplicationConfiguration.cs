@@ -93,23 +93,23 @@ namespace Alsaren.Models.Base.ProbeAndApplications
         }
 
         /// <summary>
-        /// Maps each resource priority to a folder. Verify is read from settings so tests can point
-        /// anywhere; PcFactory, Embedded and Default share one folder name, and User uses the
-        /// user-defined folder name.
+        /// Maps each resource priority to a folder. Root is read from settings so tests can point
+        /// anywhere; FactoryDefault, PackageDefault and OemDefault share one folder name, and
+        /// UserDefined uses the user-defined folder name.
         /// </summary>
         private IResourcePathList ParseProbeAppPathList()
         {
             var folderDefinitions = new Dictionary<ResourceDefPriorityEnum, string>
             {
                 //测试专用，可指定为任意位置；
-                { ResourceDefPriorityEnum.Verify, ResourceManager.GetValue<string>("PathManager","ProbeAppFolder",  @"../etc/probe&apps")},
+                { ResourceDefPriorityEnum.Root, ResourceManager.GetValue<string>("PathManager","ProbeAppFolder",  @"../etc/probe&apps")},
                 
                  //PC出厂和PC的用户下使用此文件夹
-                { ResourceDefPriorityEnum.PcFactory, ProbeAppFolderName },
-                { ResourceDefPriorityEnum.Embedded, ProbeAppFolderName },
-                { ResourceDefPriorityEnum.Default, ProbeAppFolderName},
+                { ResourceDefPriorityEnum.FactoryDefault, ProbeAppFolderName },
+                { ResourceDefPriorityEnum.PackageDefault, ProbeAppFolderName },
+                { ResourceDefPriorityEnum.OemDefault, ProbeAppFolderName},
                 
-                { ResourceDefPriorityEnum.User, ProbeApplicationHelper.UserProbeAppFolderName}
+                { ResourceDefPriorityEnum.UserDefined, ProbeApplicationHelper.UserProbeAppFolderName}
             };
             return new ResourcePathList(folderDefinitions, true);
         }
@@ -119,13 +119,10 @@ namespace Alsaren.Models.Base.ProbeAndApplications
         /// <returns></returns>
         protected List<ApplicationCategoryInfo> GetSystemRootCategories()
         {
-            // The loop below only fills the local list and never adds to _allCategories, so this
-            // method always returns an empty list. The loaded data is reachable only through
-            // PreApplicationCategoryInfos.
             if (_allCategories == null)
             {
                 _allCategories = new List<ApplicationCategoryInfo>();
-                var categories = new List<ApplicationCategoryInfo>();
+                var categories = _allCategories;
                 // Highest priority first, so the first folder whose file yields at least one
                 // category wins and lower priorities are never read.
                 var paths = PathList.OrderByDescending(x => x.Priority);
@@ -380,9 +377,9 @@ namespace Alsaren.Models.Base.ProbeAndApplications
             // 获取可使用探头列表定义
             var productSpecification = ResourceManager.AppSetting("Product-ProbeSpecification");
 
-            // && binds tighter than ||, so AllowSpecifiedSettings alone selects this branch even
-            // in preset mode or under AcqParamsTest.
-            if (ResourceManager.GetValue<bool>("Product-GeneralSpecification", "AllowSpecifiedSettings", false) || (!PathList.PresetMode && productSpecification != null && productSpecification.Count != 0) && !AcqParamsTest())
+            // AllowSpecifiedSettings selects this branch even in preset mode; AcqParamsTest always
+            // falls back to all available probes.
+            if ((ResourceManager.GetValue<bool>("Product-GeneralSpecification", "AllowSpecifiedSettings", false) || (!PathList.PresetMode && productSpecification != null && productSpecification.Count != 0)) && !AcqParamsTest())
             {
                 // 按ProbeSpecification.ini中文件进行读取
                 if (ResourceManager.GetValue<int>("Product-OptionalFeatures", "Enable Optional Probes", 0) == 1)
@@ -775,7 +772,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
 
                 // Only the user folder is removed, and only when it has no top-level files; Delete
                 // with recursive false throws on subfolders, and that error is caught below.
-                if (PathList.SaveToPath.Priority == ResourceDefPriorityEnum.User)
+                if (PathList.SaveToPath.Priority == ResourceDefPriorityEnum.UserDefined)
                 {
                     //删除空目录，确保不存在位置于系统区的空的probe & app目录
                     if (AlsarenDirectory.GetFiles(PathList.SaveToPath.Path, "*", SearchOption.TopDirectoryOnly).Length == 0)

@@ -24,7 +24,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
 
         static ProbeApplicationConfigurationManager()
         {
-
+            _provider = new DefaultProbeApplicationConfigurationProvider();
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
         private static IProbeApplicationConfigurationProvider _provider;
 
         /// <summary>
-        /// Throws NullReferenceException until a provider is registered.
+        /// The built-in provider serves until another is registered.
         /// </summary>
         public static ProbeApplicationConfiguration Instance
         {

@@ -20,20 +20,20 @@ namespace Alsaren.Models.Base.Utilities
 		/// <summary>
 		/// Captures into the given NativeArray instead of saving to a folder.
 		/// </summary>
-		UtilityService.TaskProxy StartCapture(long bufferCapacity, int dumpMode, bool isFocus, int minGpuCopySize, int trigMode, float timeSpanSecond, NativeArray frames);
+		global::UtilityService.TaskProxy StartCapture(long bufferCapacity, int dumpMode, bool isFocus, int minGpuCopySize, int trigMode, float timeSpanSecond, NativeArray frames);
 
 		/// <summary>
 		/// Differs from StartCaptureAndSave only by case; this one has no isFocus, scanMode or
 		/// continuation.
 		/// </summary>
-		UtilityService.TaskProxy StartCaptureandSave(long bufferCapacity, int dumpMode, int minGpuCopySize, int trigMode,
+		global::UtilityService.TaskProxy StartCaptureandSave(long bufferCapacity, int dumpMode, int minGpuCopySize, int trigMode,
 			float timeSpanSecond, int frames, string folderPath);
 
 		/// <summary>
 		/// The continuation is optional and defaults to null.
 		/// </summary>
-		UtilityService.TaskProxy StartCaptureAndSave(long bufferCapacity, int dumpMode, bool isFocus, int minGpuCopySize, int trigMode,
-			float timeSpanSecond, int frames, string folderPath, int scanMode, Action<UtilityService.TaskProxy> continueWithAction = null);
+		global::UtilityService.TaskProxy StartCaptureAndSave(long bufferCapacity, int dumpMode, bool isFocus, int minGpuCopySize, int trigMode,
+			float timeSpanSecond, int frames, string folderPath, int scanMode, Action<global::UtilityService.TaskProxy> continueWithAction = null);
 
 		/// <summary>
 		/// The task is optional and defaults to null.

@@ -1,3 +1,5 @@
+using System;
+using System.Xml;
 using vector2 = Alsaren.DataTypes.DPoint;
 using Alsaren.Models.Base.VisualAreas;
 
@@ -71,6 +73,19 @@ namespace Alsaren.Models.Base.ViewPorts
 
         public void Reset()
         {
+        }
+
+        /// <summary>
+        /// The empty coordinate cannot be saved or loaded; both calls always throw.
+        /// </summary>
+        public void Serialize(XmlWriter writer)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void Deserialize(XmlReader reader, ILogicalCoordinate logicalCoordinate)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Alsaren.DataTypes;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Utilities;
 using vector2 = Alsaren.DataTypes.DPoint;
 using AlgoRect = Alsaren.DataTypes.DRect;

@@ -1,4 +1,5 @@
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 
 namespace Alsaren.Models.Base.ViewPorts
 {

@@ -2,6 +2,7 @@ using System;
 using Alsaren.DataManager;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 
 namespace Alsaren.Models.Base.ViewPorts
 {

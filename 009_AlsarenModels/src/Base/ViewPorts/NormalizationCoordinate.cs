@@ -4,6 +4,7 @@ using Alsaren.DataTypes;
 using Alsaren.Enums;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Adorners;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Utilities;

@@ -1,5 +1,6 @@
 using System;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.VisualAreas;
 
@@ -10,7 +11,7 @@ namespace Alsaren.Models.Base.ViewPorts
 	/// </summary>
 	public class TimeMotionViewPort : ViewPort<TimeMotionArea, ITimeMotionPhysicalCoordiante>
 	{
-		public TimeMotionViewPort(TimeMotionArea visualArea) : base(visualArea, Unit.Second, Unit.None)
+		public TimeMotionViewPort(TimeMotionArea visualArea) : base(visualArea, Unit.s, Unit.None)
 		{
 			visualArea.ModeChanged += OnModeChanged;
 		}

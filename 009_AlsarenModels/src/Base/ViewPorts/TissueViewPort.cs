@@ -1,5 +1,6 @@
 using System;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.VisualAreas;
 
@@ -15,7 +16,7 @@ namespace Alsaren.Models.Base.ViewPorts
 
 		private readonly ProcessingBreaker _updatePhysicalCoordinateOnModeChange;
 
-		public TissueViewPort(TissueArea visualArea) : base(visualArea, Unit.Cm, Unit.Cm)
+		public TissueViewPort(TissueArea visualArea) : base(visualArea, Unit.cm, Unit.cm)
 		{
 			_availablePhysicals.Add(EmptyPhysicalCoordinate.PhysicalCoordinate);
 			_physical = EmptyPhysicalCoordinate.PhysicalCoordinate;

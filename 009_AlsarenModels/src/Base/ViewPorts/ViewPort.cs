@@ -9,6 +9,7 @@ using Alsaren.DataManager;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.VisualAreas;
 
 namespace Alsaren.Models.Base.ViewPorts

@@ -1,4 +1,5 @@
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ViewPorts;
 

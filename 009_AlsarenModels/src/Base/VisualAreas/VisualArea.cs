@@ -5,6 +5,7 @@ using Alsaren.Enums;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.CustomEventArgs;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Adorners;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ViewPorts;

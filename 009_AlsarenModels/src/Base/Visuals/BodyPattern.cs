@@ -121,7 +121,7 @@ namespace Alsaren.Models.Base.Visuals
         private double _markAngle;
         private double _markX;
         private double _markY;
-        private AlignmentEnum _alignment = AlignmentEnum.UpperLeft;
+        private AlignmentEnum _alignment = AlignmentEnum.TopLeft;
         private DPoint _customizedLocation;
 
         public static readonly int BodyMarkVersion = 1;

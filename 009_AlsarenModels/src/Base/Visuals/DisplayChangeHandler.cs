@@ -1,6 +1,7 @@
 using System;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Utilities;

@@ -4,7 +4,6 @@ using Alsaren.Enums;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.VisualAreas;
-using Alsaren.Models.SpecificImpl.Exam;
 using Alsaren.Models.Base.ImageStorage;
 
 namespace Alsaren.Models.Base.Visuals

@@ -2,10 +2,9 @@ using System;
 using Alsaren.Enums;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.DataTypes;
-using Alsaren.Infrastructure.Media.Formats;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.VisualAreas;
-using Alsaren.Presentation.Sonix.ImageGenerator;
 
 namespace Alsaren.Models.Base.Visuals
 {

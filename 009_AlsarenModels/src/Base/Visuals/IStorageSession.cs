@@ -1,7 +1,6 @@
 using System;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.SpecificImpl.MediaAsset;
 
 namespace Alsaren.Models.Base.Visuals
 {

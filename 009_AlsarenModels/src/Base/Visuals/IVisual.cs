@@ -6,12 +6,11 @@ using Alsaren.DataManager.Render;
 using Alsaren.Enums;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.VisualAreas;
-using Alsaren.Models.SpecificImpl.Exam;
-using Alsaren.Presentation.Sonix.ImageGenerator;
 
 namespace Alsaren.Models.Base.Visuals
 {

@@ -9,5 +9,7 @@ namespace Alsaren.Models.Base.Visuals
         /// Makes the next layout pass upload the region even when it has not changed.
         /// </summary>
         void SetFlagOfForceUploadRegion();
+
+        IVisual TimeSlave { get; set; }
     }
 }

@@ -1,12 +1,12 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Threading;
-using Alsaren.Apps.Framework.Platform;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Times;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Utilities;
 namespace Alsaren.Models.Base.Visuals
 {

@@ -3,27 +3,21 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Alsaren.DataManager;
-using Alsaren.DataManager.Core;
-using Alsaren.DataManager.Core.RecordModels;
 using Alsaren.DataManager.Data;
-using Alsaren.DataManager.Dicom;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.DataManager.Render;
 using Alsaren.Enums;
-using Alsaren.Events.EventArguments;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Data;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Times;
 using Alsaren.Models.Base.Adorners;
 using Alsaren.Models.Base.ImageStorage;
-using Alsaren.Models.Base.Infrastructure;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.VisualAreas;
-using Alsaren.Models.Base.Visuals.States;
 
 namespace Alsaren.Models.Base.Visuals
 {
@@ -309,7 +303,7 @@ namespace Alsaren.Models.Base.Visuals
             VisualAreas.Add(tissueArea);
             VisualAreas.Add(tissueArea.FlowArea);
             VisualAreas.Add(tissueArea.TimeMotionArea);
-            Params = new RecordNamedList<ParameterBase>(null);
+            Params = new RecordNamedList<ParameterBase>();
             AvailableModes = new NotificationList<IMode>(OnAvailableModesChanged, 4);
             WorkingModes = new NotificationList<IMode>(OnWorkingModesCollectionChanged, 4);
             Adorners = new NotificationList<IAdorner>(OnAdornersCollectionChanged, 4);

@@ -1,4 +1,3 @@
-using Alsaren.Models.Base.Mvvm;
 
 namespace Alsaren.Models.Base.Visuals
 {

@@ -10,6 +10,7 @@ using Alsaren.Enums;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.Base.Visuals;

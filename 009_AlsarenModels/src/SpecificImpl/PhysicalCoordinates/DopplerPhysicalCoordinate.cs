@@ -7,8 +7,10 @@ using Alsaren.DataManager.Render;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.Base.Visuals;
@@ -243,7 +245,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
                     logicalCoordinate.Region = new RectRegion(new DPoint(-SweepSpeed, VelocityMax), new DPoint(0d, VelocityMin));
                     logicalCoordinate.IsFlipVertical = isFlipVertical;
 
-                    logicalCoordinate.YUnit = Unit.Velocity;
+                    logicalCoordinate.YUnit = Unit.cms;
                 }
             }
 

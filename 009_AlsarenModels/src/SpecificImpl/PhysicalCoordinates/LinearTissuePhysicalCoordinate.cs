@@ -9,12 +9,13 @@ using Alsaren.DataManager.Render;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
 using Alsaren.Infrastructure;
+using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Base.VisualAreas;
-using Alsaren.TypeConvertHelper;
 using Alsaren.Utilities;
 
 namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates

@@ -5,7 +5,10 @@ using Alsaren.DataManager.Data;
 using Alsaren.DataManager.Infrastructure.Interfaces;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base;
 using Alsaren.Models.Base.Parameters;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Base.VisualAreas;
@@ -127,7 +130,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
                     // The region spans one sweep width ending at time 0, from -SweepSpeed to 0.
                     logicalCoordinate.Region = new RectRegion( -SweepSpeed, DepthStart, SweepSpeed, DepthEnd - DepthStart );
                     logicalCoordinate.IsFlipVertical = true;
-                    logicalCoordinate.YUnit = Unit.Hertz;
+                    logicalCoordinate.YUnit = Unit.Hz;
                 }
             }
             // Always returns true; a failing GetContext or cast throws instead.

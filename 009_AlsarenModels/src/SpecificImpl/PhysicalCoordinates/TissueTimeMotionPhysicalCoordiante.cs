@@ -5,7 +5,10 @@ using Alsaren.DataManager.Data;
 using Alsaren.DataManager.Render;
 using Alsaren.DataTypes;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Base.VisualAreas;
@@ -160,7 +163,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
                     // 0.
                     logicalCoordinate.Region = new RectRegion( -SweepSpeed, DepthStart, SweepSpeed, DepthEnd - DepthStart );
                     logicalCoordinate.IsFlipVertical = isUpDownFlip;
-                    logicalCoordinate.YUnit = Unit.Mm;
+                    logicalCoordinate.YUnit = Unit.mm;
                 }
             }
             return true;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Logging;
 using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.SpecificImpl.Tutorials.Entities;
 

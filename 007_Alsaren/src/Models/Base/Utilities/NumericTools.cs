@@ -86,13 +86,13 @@ namespace Alsaren.Models.Base.Utilities
         /// <summary>
         /// For example, 180 becomes Math.PI.
         /// </summary>
-        public static double ToRadians(double angle)
+        public static double ToRadians(this double angle)
         {
             // ReSharper disable once PossibleLossOfFraction
             return (angle * Math.PI)/(180.0D);
         }
 
-        public static double ToDegrees(double angle)
+        public static double ToDegrees(this double angle)
         {
             // ReSharper disable once PossibleLossOfFraction
             return (angle/Math.PI)*(180.0d);

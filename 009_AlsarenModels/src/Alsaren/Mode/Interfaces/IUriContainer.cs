@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Alsaren.Infrastructure.Language;
 
 namespace Alsaren.Mode.Interfaces
 {

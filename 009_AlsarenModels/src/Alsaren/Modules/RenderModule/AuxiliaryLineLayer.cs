@@ -365,7 +365,7 @@ namespace Alsaren.Modules.RenderModule
                     bool tissue = false;
                     if (activeVisual.Tissue is ICBI)
                     {
-                        tissue = activeVisual.Tissue.GetParameterValue<bool>(RecordParams.ICBI_Calibrated);
+                        tissue = activeVisual.Tissue.GetParameterValue(RecordParams.ICBI_Calibrated, false);
                     }
                     bool curAux = false;
                     if (activeVisual.ActiveMode != null)

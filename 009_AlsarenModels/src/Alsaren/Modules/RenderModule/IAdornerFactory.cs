@@ -6,7 +6,6 @@ using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.SpecificImpl.Comments;
 
 namespace Alsaren.Modules.RenderModule
 {

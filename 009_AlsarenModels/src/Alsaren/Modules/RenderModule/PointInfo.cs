@@ -4,6 +4,7 @@ using System.Linq;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
 using Alsaren.Infrastructure.Collections;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.VisualAreas;
 
 namespace Alsaren.Modules.RenderModule

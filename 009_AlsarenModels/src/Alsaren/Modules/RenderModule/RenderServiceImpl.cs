@@ -5,6 +5,7 @@ using System.Threading;
 
 using Alsaren.Enums;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Modules.RenderModule.CustomEventArgs;
 using Alsaren.Models.Base;

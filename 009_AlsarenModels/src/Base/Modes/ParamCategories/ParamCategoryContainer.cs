@@ -112,7 +112,7 @@ namespace Alsaren.Models.Base.Modes.ParamCategories
             {
                 // Parameter updates are batched so the view refreshes once after all defaults are
                 // set.
-                using (Mode.Visual.CreateTransaction(updateOnEnded: true))
+                using (Mode.Visual.CreateTransaction(withAcq: true))
                 {
                     OnPreActiveCategoryChanged();
 

@@ -8,6 +8,7 @@ namespace Alsaren.Models.Base.Modes.ParamCategories
         Unknown,
         System,
         User,
-        UserOnSystem
+        UserOnSystem,
+        Modified
     }
 }

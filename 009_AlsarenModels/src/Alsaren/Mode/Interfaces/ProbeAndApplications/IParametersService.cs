@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Alsaren.Infrastructure.Model;
 
 namespace Alsaren.Mode.Interfaces.ProbeAndApplications
 {

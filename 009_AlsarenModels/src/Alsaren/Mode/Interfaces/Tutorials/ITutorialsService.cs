@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using Alsaren.Infrastructure.Language;
 using Alsaren.Infrastructure.Media;
 using Alsaren.Models.Base;
 

@@ -6,8 +6,6 @@ using System.Text;
 using System.Xml.Serialization;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
-using Alsaren.Infrastructure.Interfaces.Utility;
-using Alsaren.Infrastructure.Utility;
 
 namespace Alsaren.Mode.Interfaces.Tutorials
 {

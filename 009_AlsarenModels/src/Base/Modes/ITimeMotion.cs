@@ -1,0 +1,9 @@
+namespace Alsaren.Models.Base.Modes
+{
+    /// <summary>
+    /// A time-motion (M) mode.
+    /// </summary>
+    public interface ITimeMotion
+    {
+    }
+}

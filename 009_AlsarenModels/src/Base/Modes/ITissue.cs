@@ -1,0 +1,9 @@
+namespace Alsaren.Models.Base.Modes
+{
+    /// <summary>
+    /// A tissue (2D) mode.
+    /// </summary>
+    public interface ITissue
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alsaren.Models.Base.Modes
+{
+    /// <summary>
+    /// A trace mode (ECG and other physiological traces).
+    /// </summary>
+    public interface ITrace
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alsaren.Models.Base.Modes.ParamCategories
+{
+    /// <summary>
+    /// Marks the category a container falls back to.
+    /// </summary>
+    public interface IDefaultParamCategory
+    {
+    }
+}
