@@ -166,4 +166,15 @@ namespace Alsaren.DataManager.Infrastructure
         MULTI_GATE_DISPLAY_TYPE,
         MULTI_SAMPLE_VOLUME_DISPLAY_TYPE,
     }
+
+    public static class RecordParamsExtensions
+    {
+        /// <summary>
+        /// The parameter's text, as VName maps it.
+        /// </summary>
+        public static string ToDesc(this RecordParams paramEnum)
+        {
+            return VName.ToDesc(paramEnum);
+        }
+    }
 }
