@@ -70,6 +70,14 @@ namespace Alsaren.Models.Base.Modes
     {
         IMode PreviousTissue { get; set; }
         bool IsRunningMvi { get; }
+        bool AutoSave { get; set; }
+        int AutoSaveInterval { get; }
+        int AutoSaveStep { get; }
+        double CBIStartAcqTime { get; }
+        double CBIStartTime { get; }
+        double CBITime { get; }
+        bool CBIStarted { get; set; }
+        void ResetCBI(double cbiStartTime);
     }
     /// <summary>
     /// CreateCineVisitor uses the dispatcher wait given to it.

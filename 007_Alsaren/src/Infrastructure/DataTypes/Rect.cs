@@ -143,26 +143,5 @@ namespace Alsaren.Infrastructure.DataTypes
             _top += y;
             _bottom += y;
         }
-
-        public static bool operator ==(IntRect rect1, IntRect rect2)
-        {
-            return rect1._left == rect2._left && rect1._top == rect2._top &&
-                   rect1._right == rect2._right && rect1._bottom == rect2._bottom;
-        }
-
-        public static bool operator !=(IntRect rect1, IntRect rect2)
-        {
-            return !(rect1 == rect2);
-        }
-
-        public override bool Equals(object o)
-        {
-            return o is IntRect && this == (IntRect)o;
-        }
-
-        public override int GetHashCode()
-        {
-            return _left ^ (_top << 8) ^ (_right << 16) ^ (_bottom << 24);
-        }
     }
 }

@@ -30,9 +30,10 @@ namespace Alsaren.Models.Base.ImageStorage
 
             public void Dispose()
             {
+                _setterLevel--;
+                if (_setterLevel > 0) return;
                 CurrentType.ReplayFile = null;
                 CurrentType = DefaultImageType;
-                _setterLevel--;
             }
         }
 

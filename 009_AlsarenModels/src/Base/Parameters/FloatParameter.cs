@@ -108,9 +108,9 @@ namespace Alsaren.Models.Base.Parameters
                 return;
             }
 
-            // float.Parse uses the current culture and throws on bad text; empty text keeps the
-            // current value.
-            Value = float.Parse(textValue);
+            // Read as GetAsString writes it, culture-invariant; bad text throws, empty text keeps
+            // the current value.
+            Value = float.Parse(textValue, CultureInfo.InvariantCulture);
         }
 
         public override void SetFromObject(object value)

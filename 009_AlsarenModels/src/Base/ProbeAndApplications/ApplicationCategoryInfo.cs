@@ -431,6 +431,24 @@ namespace Alsaren.Models.Base.ProbeAndApplications
         /// Order of preference: SystemHQId, then OriginalId, then Id. An empty string counts as
         /// absent at each step.
         /// </summary>
+        /// <summary>
+        /// Case-insensitive substring match of the Id against SpeciesMap names; the first entry
+        /// found wins, and NotSelected is returned when none match.
+        /// </summary>
+        public Mode.Interfaces.SpeciesType GetSpecies()
+        {
+            var speciesType = Mode.Interfaces.SpeciesType.NotSelected;
+            foreach (KeyValuePair<Mode.Interfaces.SpeciesType, string> pair in SpeciesMap)
+            {
+                if (Id.ToUpper().IndexOf(pair.Value.ToUpper(), StringComparison.Ordinal) >= 0)
+                {
+                    speciesType = pair.Key;
+                    break;
+                }
+            }
+            return speciesType;
+        }
+
         public string GetNativeIdentifier()
         {
             if (!string.IsNullOrEmpty(SystemHQId))

@@ -991,13 +991,12 @@ namespace Alsaren.Models.Base.Visuals
             /// <summary>
             /// The breaker detaches from the visual only when the last holder disposes it. For
             /// example, two nested StoreImage calls leave Counter at 1 after the first dispose, so
-            /// the breaker stays attached. A dispose made after detaching decrements the count and
-            /// then sets the already-null field to null again, which has no effect.
+            /// the breaker stays attached. A dispose made after detaching has no effect.
             /// </summary>
             public void Dispose()
             {
                 Counter--;
-                if (Counter > 0) return;
+                if (Counter > 0 || _visual == null) return;
                 _visual._resetParameterBreaker = null;
                 _visual = null;
             }

@@ -271,16 +271,16 @@ namespace Alsaren.Models.SpecificImpl.Functions
         /// For 90 or 270 degrees the rotated delta is swapped as well. For example, (3,1) at 90
         /// rotates to (-1,3) and is returned as (3,-1).
         /// </summary>
-        protected Infrastructure.DataTypes.IntPoint GetTransformResizeMovement(int dx, int dy)
+        protected DataTypes.IntPoint GetTransformResizeMovement(int dx, int dy)
         {
             var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
             var layoutSchema = probeManager.ScanImage.LayoutSchema;
             var xyMovement = TranslateToScreenMovement(dx, dy);
             if (layoutSchema.IsScanImageRotate90Or270())
             {
-                return new Infrastructure.DataTypes.IntPoint(xyMovement.Y, xyMovement.X);
+                return new DataTypes.IntPoint(xyMovement.Y, xyMovement.X);
             }
-            return new Infrastructure.DataTypes.IntPoint(xyMovement.X, xyMovement.Y);
+            return new DataTypes.IntPoint(xyMovement.X, xyMovement.Y);
         }
 
         /// <summary>
@@ -288,9 +288,9 @@ namespace Alsaren.Models.SpecificImpl.Functions
         /// mapped; any other angle returns the delta unchanged. For example, (3,1) at 270 gives
         /// (1,-3).
         /// </summary>
-        private Infrastructure.DataTypes.IntPoint TranslateToScreenMovement(int x, int y)
+        private DataTypes.IntPoint TranslateToScreenMovement(int x, int y)
         {
-            var pos = new Infrastructure.DataTypes.IntPoint(x, y);
+            var pos = new DataTypes.IntPoint(x, y);
             var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
             var layoutSchema = probeManager.ScanImage.LayoutSchema;
             var imageRotation = layoutSchema.Rotation;
