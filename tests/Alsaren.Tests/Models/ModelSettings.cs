@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.CustomEventArgs;
+using Alsaren.Infrastructure.Services;
+using Alsaren.Tests.Foundation;
+
+namespace Alsaren.Tests.Models
+{
+    /// <summary>
+    /// A fresh root folder and ini settings (section/key values) for one test, set the way the
+    /// host sets them at start.
+    /// </summary>
+    internal sealed class ModelSettings : IResourceManager, IDisposable
+    {
+        private readonly Dictionary<string, Dictionary<string, string>> _sections = new Dictionary<string, Dictionary<string, string>>();
+
+        public ModelSettings()
+        {
+            FoundationSetup.Run();
+            Root = Path.Combine(Path.GetTempPath(), "alsaren-models-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Root);
+            ServiceManager.AssignRootPath(Root);
+            ResourceManager.Initialize(this);
+            ServiceManager.SetServiceManager(Services);
+        }
+
+        public Registry Services { get; } = new Registry();
+
+        public string Root { get; }
+
+        public string Write(string relativePath, string text)
+        {
+            var path = Path.Combine(Root, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        public ModelSettings Set(string section, string key, string value)
+        {
+            if (!_sections.ContainsKey(section)) _sections[section] = new Dictionary<string, string>();
+            _sections[section][key] = value;
+            return this;
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Root, true);
+        }
+
+        public string AppSettings(string key, string defaultValue) => defaultValue;
+
+        public string AppSettings(string section, string key, string defaultValue) => GetValue(section, key, defaultValue);
+
+        public T GetValueAfterHardwareDetected<T>(string section, string key, T defaultValue) => GetValue(section, key, defaultValue);
+
+        public T GetValue<T>(string section, string key, T defaultValue)
+        {
+            Dictionary<string, string> values;
+            string value;
+            if (_sections.TryGetValue(section, out values) && values.TryGetValue(key, out value))
+                return (T)Convert.ChangeType(value, typeof(T));
+            return defaultValue;
+        }
+
+        public IList<KeyValuePair<string, string>> AppSetting(string section)
+        {
+            Dictionary<string, string> values;
+            return _sections.TryGetValue(section, out values) ? values.ToList() : null;
+        }
+
+        public void UpdateDefaultValue(string section, string key, string value) => Set(section, key, value);
+
+        /// <summary>
+        /// The service registry the start installs (ServiceManagerImpl is another part's).
+        /// </summary>
+        internal sealed class Registry : IServiceManager
+        {
+            private readonly Dictionary<Type, object> _services = new Dictionary<Type, object>();
+
+            public event EventHandler<ServiceAddEventArgs> ServiceAdded;
+
+            public TService GetService<TService>() where TService : class => TryGetService(typeof(TService)) as TService;
+
+            public void RegisterService(Type serviceId, object service) => _services[serviceId] = service;
+
+            public object TryGetService(Type serviceId)
+            {
+                object service;
+                return _services.TryGetValue(serviceId, out service) ? service : null;
+            }
+
+            public object[] GetServices() => _services.Values.ToArray();
+
+            public void UnregisterService<T>(object service) => _services.Remove(typeof(T));
+
+            public bool HasRegisted(Type serviceId) => _services.ContainsKey(serviceId);
+        }
+    }
+}
