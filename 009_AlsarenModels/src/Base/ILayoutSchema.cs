@@ -9,6 +9,17 @@ using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Models.Base
 {
+#if DUPLICATE_OUT_OF_BUILD // built from 009_AlsarenModels/src/Base/IMode.cs
+    /// <summary>
+    /// Read back through LayoutOrientation below.
+    /// </summary>
+    public enum LayoutOrientation
+    {
+        Vertical,
+        Horizontal
+    }
+
+#endif
     /// <summary>
     /// 显示布局定制方案
     /// </summary>

@@ -5,6 +5,16 @@ using Alsaren.Infrastructure.Collections;
 
 namespace Alsaren.Models.Base.Parameters
 {
+#if DUPLICATE_OUT_OF_BUILD // built from 009_AlsarenModels/src/Base/Parameters/IRecordParamList.cs
+    /// <summary>
+    /// The type parameter name shadows the ParameterBase class; it is any item type.
+    /// </summary>
+    public interface IRecordParamList<ParameterBase>
+    {
+        ParameterBase this[RecordParams key] { get; }
+    }
+
+#endif
     /// <summary>
     /// List that also keeps a dictionary from record key to item, updated on every collection
     /// change.
