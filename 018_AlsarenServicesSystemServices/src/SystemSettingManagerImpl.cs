@@ -608,6 +608,36 @@ namespace Alsaren.Services.SystemServices
         {
             return this.Parameters.TryGetItem(parameterName);
         }
+
+        /// <summary>
+        /// The parameter's text converted to T; the default for an unknown name or a text that
+        /// does not convert.
+        /// </summary>
+        T ISystemSettingValues.GetParameterValue<T>(string parameterName, T defaultValue)
+        {
+            ParameterBase param = this.Parameters.TryGetItem(parameterName);
+            if (param == null)
+            {
+                return defaultValue;
+            }
+
+            try
+            {
+                return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(param.GetAsString());
+            }
+            catch (Exception)
+            {
+                return defaultValue;
+            }
+        }
+
+        /// <summary>
+        /// Nothing calls this power-on entry and nothing says what it does to the probes.
+        /// </summary>
+        void ISystemSettingValues.G1_4PVasG1_4PVL(System.Collections.IEnumerable probes)
+        {
+            throw new NotSupportedException();
+        }
 #endregion
 
         /// <summary>

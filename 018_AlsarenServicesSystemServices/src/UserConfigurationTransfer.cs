@@ -678,7 +678,7 @@ namespace Alsaren.Services.SystemServices
                         string curFile = Path.Combine(target, file.Name);
                         // The merge is handed to the parameters service. It receives the local
                         // file path, which may not exist yet, and the backup file path.
-                        parametersService.MergeImportSimpleProbeApp(curFile, item, selectedProbeApps[simpleProbeApp]);
+                        parametersService.MergeImportSimpleProbeApp(curFile, item, selectedProbeApps[simpleProbeApp], out _);
                     }
 
                     continue;

@@ -115,6 +115,8 @@ namespace Alsaren.Infrastructure.Enums
         Close = 6,
         OK = Ok,
         OKCancel = OkCancel,
+        OkButton = Ok,
+        OKCancelButton = OkCancel,
     }
 
     /// <summary>
