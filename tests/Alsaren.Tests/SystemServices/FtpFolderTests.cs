@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Xml;
 using Alsaren.Services.SystemServices.Workstation;
+using Alsaren.Tests.Models;
 using Xunit;
 
 namespace Alsaren.Tests.SystemServices
@@ -11,7 +12,7 @@ namespace Alsaren.Tests.SystemServices
         [Fact]
         public void SavedFoldersAreReadBackFromTheUserFile()
         {
-            using (new Workstation())
+            using (new ModelSettings().Set("PathManager", "UserdefinedFolder", "Userdefined"))
             {
                 var repository = FtpFolderRepository.Instance;
                 repository.Add(new FtpFolder { DateFolder = "20240105", Files = "IMG001.dcm;IMG002.dcm", HospitalId = 42 });
