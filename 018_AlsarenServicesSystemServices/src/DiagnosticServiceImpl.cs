@@ -124,6 +124,6 @@ namespace Alsaren.Services.SystemServices
         private double _systemMemory;
         private int _cores;
 
-        private const double BytesPerM = 1024 * 1000;
+        private const double BytesPerM = 1024 * 1024;
     }
 }
