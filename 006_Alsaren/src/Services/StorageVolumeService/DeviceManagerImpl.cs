@@ -291,12 +291,14 @@ namespace Alsaren.Services.StorageVolumeService
                 {
                     _isDvdDriverReady = dvdDriverReady;
                     Raise(DvdDriverReadyChanged, EventArgs.Empty);
-                }
-                bool dvdRecorderReady = dvdDriverReady && IsDvdRecorderReady;
-                if (dvdRecorderReady != _isDvdRecorderReady)
-                {
-                    _isDvdRecorderReady = dvdRecorderReady;
-                    Raise(DvdRecorderReadyChanged, EventArgs.Empty);
+
+                    // A disc went in or out: whether a recorder now holds a blank one.
+                    bool dvdRecorderReady = dvdDriverReady && IsDvdRecorderReady;
+                    if (dvdRecorderReady != _isDvdRecorderReady)
+                    {
+                        _isDvdRecorderReady = dvdRecorderReady;
+                        Raise(DvdRecorderReadyChanged, EventArgs.Empty);
+                    }
                 }
                 var printers = RetrievePrinters(PrinterType.All).Select(x => x.FullName).OrderBy(x => x).ToArray();
                 if (!printers.SequenceEqual(_printers))
