@@ -77,6 +77,9 @@ namespace Alsaren.Infrastructure.Enums
         /// 重试
         /// </summary>
         Retry = 8,
+        Ok = OK,
+        Close = Cancel,
+        Save = 9,
     }
 
     /// <summary>
@@ -113,6 +116,13 @@ namespace Alsaren.Infrastructure.Enums
         /// 显示Close按钮
         /// </summary>
         Close = 6,
+        SaveCancel = 7,
+        OK = Ok,
+        CLOSE = Close,
+        OK_CANCEL = OkCancel,
+        OK_CANCEL_RETRY = OkCancelRetry,
+        YESNO = YesNo,
+        YESNOCANCEL = YesNoCancel,
     }
 
     /// <summary>

@@ -30,7 +30,9 @@ namespace Alsaren.Infrastructure.Enums
         Yes = 0x04,
         No = 0x08,
         Retry = 0x10,
-        Close = 0x20
+        Close = 0x20,
+        ForceClose = 0x40,
+        Custom = 0x80
     }
 
     public enum StatusLevelEnum

@@ -23,5 +23,13 @@ namespace Alsaren.Infrastructure.Utilities
                 yield return str.Substring(index, Math.Min(maxLength, str.Length - index));
             }
         }
+
+        /// <summary>
+        /// The text of the key in the current language (see TranslateHelper).
+        /// </summary>
+        public static string Translate(this string key)
+        {
+            return TranslateHelper.Translate(key);
+        }
     }
 }

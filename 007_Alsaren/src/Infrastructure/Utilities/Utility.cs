@@ -77,7 +77,7 @@ namespace Alsaren.Infrastructure.Utilities
         /// <returns>The first parent item that matches the submitted type parameter.
         /// If not matching item can be found, a null reference is being returned.
         /// </returns>
-        public static T GetParentObject<T>(DependencyObject obj)
+        public static T GetParentObject<T>(this DependencyObject obj)
             where T : FrameworkElement
         {
             // The search starts at the parent, so obj itself is never returned even if it is a T.

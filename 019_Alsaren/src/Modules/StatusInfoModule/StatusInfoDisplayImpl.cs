@@ -5,6 +5,7 @@ namespace Alsaren.Modules.StatusInfoModule
 
     using Alsaren.Infrastructure;
     using Alsaren.Infrastructure.Interfaces;
+    using Alsaren.Infrastructure.Utilities;
 
     /// <summary>
     /// Holds the status line text and clears it after a configured number of seconds.
@@ -44,6 +45,19 @@ namespace Alsaren.Modules.StatusInfoModule
             }
         }
 
+        /// <summary>
+        /// Shows the text of the key in the current language.
+        /// </summary>
+        public string StatusKey
+        {
+            set { StatusText = TranslateHelper.Translate(value); }
+        }
+
+        /// <summary>
+        /// While set, the text stays until it is replaced instead of clearing after the display time.
+        /// </summary>
+        public bool FixedStatusText { get; set; }
+
         void IPostInitialize.PostInitialize()
         {
             // The setting is read in whole seconds, with a default of 5; a value that is not a
@@ -57,7 +71,10 @@ namespace Alsaren.Modules.StatusInfoModule
         {
             // Clearing goes through the setter, which restarts the timer, so it is stopped again
             // afterwards to avoid repeated empty ticks.
-            StatusText = string.Empty;
+            if (!FixedStatusText)
+            {
+                StatusText = string.Empty;
+            }
             _statusInfoTimer.Stop();
         }
     }

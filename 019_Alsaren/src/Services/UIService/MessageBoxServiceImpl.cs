@@ -8,18 +8,17 @@ using System.Windows.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Exceptions;
-using Alsaren.Infrastructure.Instruments;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.UIService.Templates;
 using Alsaren.Services.UIService.ViewModels;
-using Utilities = Alsaren.Infrastructure.Utilities;
 
 namespace Alsaren.Services.UIService
 {
+    using Utilities = Alsaren.Infrastructure.Utilities;
+
     /// <summary>
     /// Service that shows modal message boxes, choice lists and action dialogs, and keeps every
     /// open one in MessageWindows so callers can close them by result or title.

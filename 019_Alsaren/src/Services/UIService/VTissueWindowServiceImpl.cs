@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
-using Alsaren.Infrastructure.ServiceInterfaces;
 using Alsaren.Infrastructure.Services;
 
 namespace Alsaren.Services.UIService

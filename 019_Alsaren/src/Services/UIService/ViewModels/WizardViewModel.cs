@@ -211,12 +211,13 @@ namespace Alsaren.Services.UIService.ViewModels
 
         private static readonly Dictionary<WizardButtonEnum, string> ButtonDescriptions = new Dictionary<WizardButtonEnum, string>
                                                                                          {
-                                                                                             {WizardButtonEnum.OK, "OK"},
+                                                                                             {WizardButtonEnum.Ok, "OK"},
                                                                                              {WizardButtonEnum.Cancel, "Cancel"},
                                                                                              {WizardButtonEnum.Yes, "Yes"},
                                                                                              {WizardButtonEnum.No, "No"},
                                                                                              {WizardButtonEnum.Retry, "Retry"},
                                                                                              {WizardButtonEnum.Close, "Close"},
+                                                                                             {WizardButtonEnum.ForceClose, "Close"},
                                                                                          };
     }
 }
