@@ -475,9 +475,8 @@ namespace Alsaren.Services.UIService
 
             _popupWindows.Remove(window as FrameworkElement);
 
-            // This reads the new last entry after removal. The caller must leave at least one
-            // window on the stack; closing the only entry leaves the list empty for this index.
-            var prevWindow = _popupWindows[_popupWindows.Count - 1] as IWindow;
+            // The new last entry after removal; none when the only entry was closed.
+            var prevWindow = _popupWindows.Count > 0 ? _popupWindows[_popupWindows.Count - 1] as IWindow : null;
 
             // During CancelAllWindow the per-window hide work is skipped; CancelAllWindow runs the
             // deactivation for all closed view models in one batch afterwards.

@@ -78,8 +78,11 @@ namespace Alsaren.Presentation.Controls.Commons
 
         protected void SetSlideRoot(UIElement root)
         {
-            // Only the sensitivity is read here; the root and its button handlers are not wired up
-            // in this method. A non-numeric setting makes int.Parse throw.
+            // A rightward swipe on the root cancels the window. A non-numeric sensitivity setting
+            // makes int.Parse throw.
+            _root = root;
+            _root.PreviewMouseLeftButtonDown += OnRootOnPreviewMouseLeftButtonDown;
+            _root.PreviewMouseLeftButtonUp += OnRootOnPreviewMouseLeftButtonUp;
             _sensitivity = int.Parse(ResourceManager.AppSettings("UIAnimation", "slideSensitivity", "50"));
         }
 
