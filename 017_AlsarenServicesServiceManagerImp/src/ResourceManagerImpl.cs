@@ -59,7 +59,6 @@ namespace Alsaren.Services.ServiceManagerImpl
 
                     using(var stream = new FileStream(file.FullName, FileMode.Open))
                     {
-                        Thread.Sleep(100000);
                         var sections = reader.LoadDefaultValues(stream);
                         AddSections(sections);
                     }
@@ -267,6 +266,15 @@ namespace Alsaren.Services.ServiceManagerImpl
             return defaultValue;
         }
 
+        /// <summary>
+        /// Product files loaded after the hardware is detected update the same sections, so this
+        /// reads them as GetValue does.
+        /// </summary>
+        public T GetValueAfterHardwareDetected<T>(string section, string key, T defaultValue)
+        {
+            return GetValue(section, key, defaultValue);
+        }
+
         public string AppSettings(string section, string key, string defaultValue)
         {
             Dictionary<string, string> s = null;
@@ -386,6 +394,29 @@ namespace Alsaren.Services.ServiceManagerImpl
         {
             var ret = _services.Values.ToArray();
             return ret;
+        }
+
+        /// <summary>
+        /// Removes the registration under T if it is this service.
+        /// </summary>
+        public void UnregisterService<T>(object service)
+        {
+            lock(_mutex)
+            {
+                object registered;
+                if(_services.TryGetValue(typeof(T), out registered) && ReferenceEquals(registered, service))
+                {
+                    _services.Remove(typeof(T));
+                }
+            }
+        }
+
+        public bool HasRegisted(Type serviceId)
+        {
+            lock(_mutex)
+            {
+                return _services.ContainsKey(serviceId);
+            }
         }
 
         #endregion

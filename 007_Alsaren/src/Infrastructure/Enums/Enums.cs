@@ -393,7 +393,15 @@ namespace Alsaren.Infrastructure.Enums
         Horizontal,
         Vertical,
         Customize = 3,
-        None = 5
+        None = 5,
+        // Names the scroll viewers and the UI service use: windows side by side, the indicator
+        // column, a mode handled by its user, none.
+        RSK_ISK_OR_WINDOW = Horizontal,
+        Absolute = Horizontal,
+        SPECIAL_INDICATOR_AREA = Vertical,
+        SCROLL_FOR_ROW3_RSK_IMG = Customize,
+        Layout = Customize,
+        NONE = None
     }
 
     /// <summary>
