@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Times;
 using Alsaren.Models.Base;
+using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Utilities;
 using UtilityService;
