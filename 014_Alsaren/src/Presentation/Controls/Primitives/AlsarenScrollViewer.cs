@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using Alsaren.Infrastructure;
 using Alsaren.Services.StorageVolumeService.Utilities;
 
