@@ -8,7 +8,6 @@ using System.IO;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Extensions;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
@@ -16,7 +15,7 @@ using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.Enums;
-using Alsaren.Services.UtilityService;
+using UtilityService;
 
 namespace Alsaren.Services.SystemServices
 {
@@ -442,6 +441,7 @@ namespace Alsaren.Services.SystemServices
                 (
                     from object item in Enum.GetValues(typeof(ConfigurationCategory))
                     let category = (ConfigurationCategory)item
+                    where category != ConfigurationCategory.None
                     select new ConfigCategoryItem(category, !FeatureBackupFileExist(category, importSource))
                 ));
             var messageBoxService = ServiceManager.Instance.GetService<IMessageBoxService>();
@@ -531,9 +531,6 @@ namespace Alsaren.Services.SystemServices
             WizardManager.Startup("Import", "ImportingUserDefineConfiguration",
                         () => StartImportTask(outerConfigPath, selectedCategory, importManner , filterPresetFiles, selectedApps),
                         double.NaN, wizardButton);
-            // The restart is requested as soon as the wizard has been started. It does not wait
-            // for the import task to finish.
-            RestartApp();
         }
 
         private void StartImportTask(string importSource, ConfigurationCategory selectedCategory, ImportMannerEnum importManner = ImportMannerEnum.Cover, IList<string> filterPresetFiles = null, IDictionary<string, IList<string>> selectedApps = null )
@@ -681,7 +678,7 @@ namespace Alsaren.Services.SystemServices
                         string curFile = Path.Combine(target, file.Name);
                         // The merge is handed to the parameters service. It receives the local
                         // file path, which may not exist yet, and the backup file path.
-                        parametersService.MergeImportSimpleProbeApp(curFile, item, selectedProbeApps[simpleProbeApp]);
+                        parametersService.MergeImportSimpleProbeApp(curFile, item, selectedProbeApps[simpleProbeApp], out _);
                     }
 
                     continue;
@@ -760,8 +757,8 @@ namespace Alsaren.Services.SystemServices
                     WizardManager.Close(("OperationCompletedMessagePrefix"), true);
                 }
 
-                // After an import, the restart message is always shown, even when the import
-                // failed or was cancelled.
+                // After an import, the restart message is always shown and the application
+                // restarted, even when the import failed or was cancelled.
                 if (taskProxy.Name == "ImportConfiguration")
                 {// Restart software to adapt changes of import operation.
                     string messageBoxPage = "RestartAppToApplyChanges";
@@ -772,6 +769,7 @@ namespace Alsaren.Services.SystemServices
                     }
 
                     WizardManager.Close(messageBoxPage, true);
+                    RestartApp();
                 }
             }
         }

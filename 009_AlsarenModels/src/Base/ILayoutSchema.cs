@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using Alsaren.DataTypes;
 using Alsaren.Enums;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Models.Base
 {
+#if DUPLICATE_OUT_OF_BUILD // built from 009_AlsarenModels/src/Base/IMode.cs
     /// <summary>
     /// Read back through LayoutOrientation below.
     /// </summary>
@@ -17,6 +19,7 @@ namespace Alsaren.Models.Base
         Horizontal
     }
 
+#endif
     /// <summary>
     /// 显示布局定制方案
     /// </summary>

@@ -19,6 +19,7 @@ namespace Alsaren.Infrastructure.Enums
     }
 
     /// <summary>
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     /// Flags enum, but B is 0, so HasFlag(B) is true for every value and B can only be tested by
     /// equality.
     /// </summary>
@@ -267,6 +268,7 @@ namespace Alsaren.Infrastructure.Enums
     }
 
     /// <summary>
+#endif
     /// Flags, so buttons combine, for example Ok | Cancel = 0x03.
     /// </summary>
     [Flags]
@@ -278,9 +280,12 @@ namespace Alsaren.Infrastructure.Enums
         Yes = 0x04,
         No = 0x08,
         Retry = 0x10,
-        Close = 0x20
+        Close = 0x20,
+        ForceClose = 0x40,
+        Custom = 0x80
     }
 
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     /// <summary>
     /// Not flags: each member names one fixed button set.
     /// </summary>
@@ -302,6 +307,7 @@ namespace Alsaren.Infrastructure.Enums
         AviOrImage,
     }
 
+#endif
     public enum StatusLevelEnum
     {
         Information,
@@ -309,6 +315,7 @@ namespace Alsaren.Infrastructure.Enums
         Error,
         Diagnostic,
         Custom,
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     }
 
     public enum StoreImageTypeEnum
@@ -326,6 +333,7 @@ namespace Alsaren.Infrastructure.Enums
         DICOMImageServer,
         FtpServer,
         RdServer,
+#endif
     }
 
     public enum ReviewModeEnum
@@ -351,6 +359,7 @@ namespace Alsaren.Infrastructure.Enums
 
         [Description("StatisticLast")]
         Last = 3,
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     }
 
     public enum VisualAreaTypeEnum
@@ -373,6 +382,7 @@ namespace Alsaren.Infrastructure.Enums
         Single = 0x00,
         Dual = 0x01,
         Quad = 0x02,
+#endif
     }
 
     /// <summary>
@@ -383,7 +393,15 @@ namespace Alsaren.Infrastructure.Enums
         Horizontal,
         Vertical,
         Customize = 3,
-        None = 5
+        None = 5,
+        // Names the scroll viewers and the UI service use: windows side by side, the indicator
+        // column, a mode handled by its user, none.
+        RSK_ISK_OR_WINDOW = Horizontal,
+        Absolute = Horizontal,
+        SPECIAL_INDICATOR_AREA = Vertical,
+        SCROLL_FOR_ROW3_RSK_IMG = Customize,
+        Layout = Customize,
+        NONE = None
     }
 
     /// <summary>
@@ -394,6 +412,10 @@ namespace Alsaren.Infrastructure.Enums
     {
         Local = 0x02,
         NetWork = 0x04,
+        Network = NetWork,
+        ThermalPrinter = 0x08,
+        LaserPrinter = 0x10,
+        All = Local | NetWork,
     }
 
     public enum PanelViewModeEnum
@@ -411,6 +433,7 @@ namespace Alsaren.Infrastructure.Enums
         Inprogress,
         Done,
         Ready,
+#if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     }
 
     /// <summary>
@@ -423,6 +446,7 @@ namespace Alsaren.Infrastructure.Enums
         B,
         C,
         D,
+#endif
     }
 
     /// <summary>

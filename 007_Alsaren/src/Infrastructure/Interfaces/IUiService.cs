@@ -53,6 +53,7 @@ namespace Alsaren.Infrastructure.Interfaces
         bool IsLogon { get; set; }
         string LogonUserName { get; set; }
     }
+#if DUPLICATE_OUT_OF_BUILD // built from 007_Alsaren/src/Infrastructure/Interfaces/WindowEventArgs.cs
 
     /// <summary>
     /// Carries the window for the WindowCreated and WindowDestroyed events.
@@ -61,4 +62,5 @@ namespace Alsaren.Infrastructure.Interfaces
     {
         public Window Window { get; set; }
     }
+#endif
 }

@@ -5,6 +5,7 @@ using Alsaren.Infrastructure.Collections;
 
 namespace Alsaren.Models.Base.Parameters
 {
+#if DUPLICATE_OUT_OF_BUILD // built from 009_AlsarenModels/src/Base/Parameters/IRecordParamList.cs
     /// <summary>
     /// The type parameter name shadows the ParameterBase class; it is any item type.
     /// </summary>
@@ -13,6 +14,7 @@ namespace Alsaren.Models.Base.Parameters
         ParameterBase this[RecordParams key] { get; }
     }
 
+#endif
     /// <summary>
     /// List that also keeps a dictionary from record key to item, updated on every collection
     /// change.

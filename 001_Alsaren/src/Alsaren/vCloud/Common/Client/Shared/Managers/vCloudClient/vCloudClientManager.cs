@@ -9,7 +9,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Initializers;
 using Alsaren.vCloud.Protocol.Messages.Client.Account;
-using Alsaren.vCloud.Protocol.Messages.Client.CCR;
+using Alsaren.vCloud.Protocol.Messages.Client;
 using Alsaren.vCloud.Protocol.Messages.Client.Login;
 using Alsaren.vCloud.Protocol.Messages.Login;
 using Alsaren.vCloud.Protocol.Messages.RegisterAccount;
@@ -354,10 +354,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                             Training.Initialize(accountId, Leaf);
                             AssignTerminal.Initialize(accountId, Leaf);
                             Teaching.Initialize(accountId, Leaf);
-                            // The setter already subscribed this handler when the leaf was
-                            // assigned, so each login adds another subscription and notifications
-                            // can be handled more than once.
-                            Leaf.MessageArrived += OnMessageArrived;
                         }
                         catch (Exception ex)
                         {
@@ -493,7 +489,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                             Training.Initialize(accountId, Leaf);
                             AssignTerminal.Initialize(accountId, Leaf);
                             Teaching.Initialize(accountId, Leaf);
-                            Leaf.MessageArrived += OnMessageArrived;
                         }
                         catch (Exception ex)
                         {
