@@ -5,8 +5,8 @@ using System.Windows;
 using System.Windows.Input;
 using Alsaren.IUS.Common.Client.Interfaces;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows
 {

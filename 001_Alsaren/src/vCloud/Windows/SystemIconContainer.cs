@@ -3,7 +3,7 @@ namespace vCloud.Windows
     using System;
     using System.Collections.Generic;
     using System.IO;
-    using Alsaren.vCloud.Common.Client.Common.Enums;
+    using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 
     /// <summary>
     /// Maps each supported icon to a file under Resources\Images in the base directory.

@@ -9,7 +9,7 @@ using Alsaren.IUS.Common;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common;
 using Alsaren.vCloud.Common.Client;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 
 namespace vCloud.Windows.CartSystem

@@ -8,12 +8,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Client;
 using Alsaren.IUS.Common.Log;
-using Alsaren.IUS.Common.Setting.ConfigModel.Parameters;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Community;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Lorvizo;
+using Alsaren.IUS.Common.ConfigModel.Parameters;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Community;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
 using Alsaren.vCloud.Push.Configuration;
 
 namespace vCloud.Windows.CartSystem

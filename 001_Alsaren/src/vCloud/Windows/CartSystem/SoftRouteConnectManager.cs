@@ -13,8 +13,8 @@ using System.Threading;
 using Newtonsoft.Json;
 using Alsaren.IUS.Common.Client.Enums;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using vCloud.Windows.Utilities;
 

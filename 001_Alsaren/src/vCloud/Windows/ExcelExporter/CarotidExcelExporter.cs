@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Windows; 
 using vCloud.Windows.Utilities; 
 using Alsaren.IUS.Common.Utilities; 
-using Alsaren.vCloud.Common.Client.Plugins.Statistics.Models;  
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Statistics.Models;  
 
 namespace vCloud.Windows.ExcelExporter 
 {  

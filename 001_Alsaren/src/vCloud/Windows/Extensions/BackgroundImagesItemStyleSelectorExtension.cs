@@ -3,7 +3,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using vCloud.Windows.Views.Training.Controls;
 
 namespace vCloud.Windows.Extensions

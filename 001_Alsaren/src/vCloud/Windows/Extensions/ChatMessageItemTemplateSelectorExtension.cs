@@ -3,9 +3,9 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels.Messages;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels.Messages.My;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels.Messages.Other;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messages;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messages.My;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messages.Other;
 
 namespace vCloud.Windows.Extensions
 {

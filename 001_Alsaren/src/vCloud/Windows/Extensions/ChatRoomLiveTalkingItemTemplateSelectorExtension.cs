@@ -3,8 +3,8 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels.ConsultationViewModel;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ConsultationViewModel;
 
 namespace vCloud.Windows.Extensions
 {

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels.Carotid3D;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.Carotid3D;
 
 namespace vCloud.Windows.Extensions
 {

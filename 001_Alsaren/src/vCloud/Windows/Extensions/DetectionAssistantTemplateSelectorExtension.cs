@@ -3,7 +3,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 
 namespace vCloud.Windows.Extensions
 {

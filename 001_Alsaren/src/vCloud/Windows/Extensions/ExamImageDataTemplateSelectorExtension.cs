@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.FrontPage.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels;
 
 namespace vCloud.Windows.Extensions
 {

@@ -3,7 +3,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using vCloud.Windows.Views.Community;
 
 namespace vCloud.Windows.Extensions

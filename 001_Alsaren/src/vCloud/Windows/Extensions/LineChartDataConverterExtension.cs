@@ -8,8 +8,8 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Media;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Plugins.Statistics.Models;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Statistics.Models;
 
 namespace vCloud.Windows.Extensions
 {

@@ -3,8 +3,8 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 
 namespace vCloud.Windows.Extensions
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 
 namespace vCloud.Windows.Extensions
 {

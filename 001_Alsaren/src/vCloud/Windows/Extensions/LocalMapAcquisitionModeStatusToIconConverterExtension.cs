@@ -3,8 +3,8 @@ using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
 using vCloud.Windows.Helpers;
-using Alsaren.vCloud.Common.Client.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 
 namespace vCloud.Windows.Extensions
 {

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.Statistics.Models;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Statistics.Models;
 
 namespace vCloud.Windows.Extensions
 {

@@ -2,8 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.AfterSales.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.AfterSales.ViewModels.Actions;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels.Actions;
 using vCloud.Windows.Helpers;
 
 namespace vCloud.Windows.Extensions

@@ -4,10 +4,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist;
-using Alsaren.vCloud.Common.Client.Plugins.ReportTemplate.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.System;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 
 namespace vCloud.Windows.Extensions
 {

@@ -3,15 +3,15 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Common.ViewModels.RecoverPassword;
-using Alsaren.vCloud.Common.Client.Common.ViewModels.RegisterAccount;
-using Alsaren.vCloud.Common.Client.Plugins.Account.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.AfterSales.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.ReportTemplate.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Statistics.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RecoverPassword;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RegisterAccount;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Statistics.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 using UserControl = System.Windows.Controls.UserControl;
 
 namespace vCloud.Windows.Extensions

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Plugins.System.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces;
 
 namespace vCloud.Windows.Extensions
 {

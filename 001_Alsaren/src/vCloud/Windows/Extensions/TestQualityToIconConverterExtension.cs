@@ -2,8 +2,8 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.System.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces;
 using vCloud.Windows.Helpers;
 
 namespace vCloud.Windows.Extensions

@@ -1,10 +1,10 @@
 using System.IO;
 using System.Windows.Media.Imaging;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Training;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
 using Alsaren.vCloud.Common.Storage;
 
 namespace vCloud.Windows.Helpers

@@ -6,7 +6,7 @@ using SQLite.Net;
 using SQLite.Net.Interop;
 using SQLite.Net.Platform.Win32;
 using Alsaren.IUS.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 
 namespace vCloud.Windows.Helpers
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Bitmap = System.Drawing.Bitmap;
 using BitmapData = System.Drawing.Imaging.BitmapData;
 using Image = System.Drawing.Image;

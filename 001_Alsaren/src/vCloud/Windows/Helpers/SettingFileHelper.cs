@@ -1,10 +1,10 @@
 using System;
 using System.IO;
-using Alsaren.IUS.Common.Setting.ConfigModel.Serializable.Interface;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Parameter;
+using Alsaren.IUS.Common.ConfigModel.Serializable.Interface;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
 
 namespace vCloud.Windows.Helpers
 {

@@ -3,10 +3,10 @@ using System.IO;
 using System.Text;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Setting.ConfigHelper;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Parameter;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
 
 namespace vCloud.Windows.Helpers
 {

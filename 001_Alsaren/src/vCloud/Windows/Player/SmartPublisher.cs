@@ -9,7 +9,7 @@ namespace vCloud.Windows.Player
     using System.Windows;
     using System.Windows.Documents;
     using Alsaren.IUS.Common.Log;
-    using Alsaren.vCloud.Common.Client.Common.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
     using Alsaren.vCloud.Push.Configuration;
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using vCloud.Windows.Views;
 
 namespace vCloud.Windows.Utilities

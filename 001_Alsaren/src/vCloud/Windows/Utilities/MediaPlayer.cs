@@ -3,7 +3,7 @@ using System.Linq;
 using System.Media;
 using System.Reflection;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 
 namespace vCloud.Windows.Utilities
 {

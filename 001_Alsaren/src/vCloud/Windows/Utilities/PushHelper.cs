@@ -1,6 +1,6 @@
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Training;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Training;
 using Alsaren.vCloud.Push.Configuration;
 using vCloud.Windows.Player;
 

@@ -1,6 +1,6 @@
 using System.Windows;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Utilities;
 
 namespace vCloud.Windows.Utilities

@@ -1,8 +1,8 @@
 using System;
 using ManageLiteAV;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 
 namespace vCloud.Windows.Utilities
 {

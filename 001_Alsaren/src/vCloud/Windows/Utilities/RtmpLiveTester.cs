@@ -1,8 +1,8 @@
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using System;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Threading;

@@ -6,8 +6,8 @@ using NAudio.CoreAudioApi;
 using NAudio.CoreAudioApi.Interfaces;
 using NAudio.Wave;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 
 namespace vCloud.Windows.Utilities
 {

@@ -1,4 +1,4 @@
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using System.Diagnostics;
 using System;
 using Alsaren.IUS.Common.Log;

@@ -1,7 +1,7 @@
 namespace vCloud.Windows.Utilities
 {
     using Alsaren.IUS.Common.Log;
-    using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
     using Alsaren.vCloud.Protocol.Infrastructures;
     using Alsaren.vCloud.Protocol.Messages.Client.LiveTalking;
     using Alsaren.vCloud.Push.Configuration;

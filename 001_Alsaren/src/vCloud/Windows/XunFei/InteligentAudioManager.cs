@@ -7,10 +7,10 @@ using Newtonsoft.Json.Linq;
 
 using Alsaren.IUS.Common.Log;
 using CefSharp;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.IUS.Common.Setting.ConfigModel.Parameters;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.XunFeiAudio;
 using WebSocket4Net;

@@ -2,11 +2,11 @@ using System;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.SystemSettingModule.ViewModels;
 using Alsaren.Presentation.ViewModels.SystemSetting.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using vCloud.Windows.Utilities;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.CartSystem.Network
 {

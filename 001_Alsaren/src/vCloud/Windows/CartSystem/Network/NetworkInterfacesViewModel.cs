@@ -3,9 +3,9 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 
 namespace vCloud.Windows.CartSystem.Network

@@ -5,8 +5,8 @@ using System.Linq;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 
 namespace vCloud.Windows.CartSystem.Network

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.AfterSales;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.AfterSales;
 using Alsaren.Services.SystemServices.NetworkPrinter.SNMP;
 using Alsaren.Services.SystemServices.NetworkPrinter.SNMP.Messaging;
 

@@ -8,7 +8,7 @@ using System.Windows.Shapes;
 using System.Windows.Controls;
 using Alsaren.IUS.Common.Log;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.Models;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Models;
 using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
 
 namespace vCloud.Windows.Resources.AlsarenDisplayer

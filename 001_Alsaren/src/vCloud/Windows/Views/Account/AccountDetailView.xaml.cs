@@ -7,8 +7,8 @@ using Microsoft.Win32;
 using Alsaren.IUS.Common.Client.Enums;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace vCloud.Windows.Views.Account

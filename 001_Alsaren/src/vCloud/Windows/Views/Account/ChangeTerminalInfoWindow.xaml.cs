@@ -1,10 +1,10 @@
 using System;
 using System.Windows;
 using vCloud.Windows.Views.Controls;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Plugins.Account.ViewModels.AssignTerminal;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignTerminal;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using System.Windows.Forms;
 using Alsaren.IUS.Common.Utilities;
 

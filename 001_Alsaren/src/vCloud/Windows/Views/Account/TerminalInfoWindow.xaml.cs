@@ -6,10 +6,10 @@ using System.Windows.Input;
 using vCloud.Windows.Views.Controls;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Account.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Account.ViewModels.AssignTerminal;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignTerminal;
 
 namespace vCloud.Windows.Views.Account
 {

@@ -1,4 +1,4 @@
-using Alsaren.vCloud.Common.Client.Plugins.AfterSales.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
 using vCloud.Windows.Views.Controls;
 using System;
 using System.ComponentModel;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Alsaren.vCloud.Common.Client.Plugins.AfterSales.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
 
 namespace vCloud.Windows.Views.AfterSales
 {

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Win32;
-using Alsaren.vCloud.Common.Client.Plugins.AfterSales.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
 using TextBox = System.Windows.Controls.TextBox;
 
 namespace vCloud.Windows.Views.AfterSales

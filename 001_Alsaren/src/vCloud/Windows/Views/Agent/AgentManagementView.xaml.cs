@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Alsaren.vCloud.Common.Client.Plugins.Agent.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Agent.ViewModels;
 
 namespace vCloud.Windows.Views.Agent
 {

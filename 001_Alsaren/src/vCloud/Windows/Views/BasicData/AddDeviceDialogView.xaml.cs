@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Input;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.BasicDataManagement.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewModels;
 using Alsaren.IUS.Common.Utilities;
 
 namespace vCloud.Windows.Views.BasicData

@@ -3,9 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 
 using vCloud.Windows.Utilities;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Plugins.BasicDataManagement.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewModels;
 
 
 namespace vCloud.Windows.Views.BasicData

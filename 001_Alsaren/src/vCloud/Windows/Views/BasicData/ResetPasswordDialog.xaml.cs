@@ -1,4 +1,4 @@
-using Alsaren.vCloud.Common.Client.Plugins.BasicDataManagement.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewModels;
 
 using System.Windows;
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 
-using Alsaren.vCloud.Common.Client.Plugins.BasicDataManagement.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewModels;
 
 namespace vCloud.Windows.Views.BasicData
 {

@@ -2,8 +2,8 @@ using CefSharp;
 using CefSharp.WinForms;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using vCloud.Windows.Utilities;
 
 namespace vCloud.Windows.Views.CloudDisk

@@ -7,12 +7,12 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Community;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels.ConsultationViewModel;
-using Alsaren.vCloud.Common.Client.Plugins.Community.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Community;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ConsultationViewModel;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Protocol.Messages.Client.LiveTalking;
 using vCloud.Windows.Utilities;
 

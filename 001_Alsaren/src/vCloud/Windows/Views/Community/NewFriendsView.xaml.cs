@@ -1,6 +1,6 @@
 namespace vCloud.Windows.Views.Community
 {
-    using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 
     /// <summary>
     /// NewFriendsView.xaml 的交互逻辑

@@ -11,12 +11,12 @@ using vCloud.Windows.Views.Controls;
 using Alsaren.IUS.Common.Client.ViewModels;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Page;
-using Alsaren.vCloud.Common.Client.Plugins.Community.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Protocol.Messages.Client.LiveTalking;
 
 namespace vCloud.Windows.Views.Community

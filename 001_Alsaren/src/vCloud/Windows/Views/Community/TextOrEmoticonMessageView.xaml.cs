@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.vCloud.Common.Client.Plugins.Community.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 using vCloud.Windows.Helpers;
 
 namespace vCloud.Windows.Views.Community

@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using vCloud.Windows.Helpers;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.Views.Controls
 {

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Plugins.Training.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
 using Alsaren.vCloud.Push.Configuration;
 
 #endregion

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Plugins.Training.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
 using Alsaren.vCloud.Push.Configuration;
 
 namespace vCloud.Windows.Views.Controls

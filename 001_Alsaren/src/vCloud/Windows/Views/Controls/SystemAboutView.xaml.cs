@@ -1,8 +1,8 @@
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 using System.Windows;
 using vCloud.Windows.Helpers;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;

@@ -1,4 +1,4 @@
-using Alsaren.vCloud.Common.Client.Plugins.FrontPage.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels;
 using System;
 using System.Windows;
 

@@ -5,9 +5,9 @@ using System.Windows;
 using System.Windows.Forms;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Statistics.Models;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Statistics.Models;
 
 namespace vCloud.Windows.Views.DataStatistics
 {

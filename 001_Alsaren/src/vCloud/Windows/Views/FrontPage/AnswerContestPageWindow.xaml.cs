@@ -4,14 +4,14 @@ namespace vCloud.Windows.Views.FrontPage
     using System.Windows;
     using System.Windows.Input;
 
-    using Alsaren.vCloud.Common.Client.Managers;
-    using Alsaren.vCloud.Common.Client.Common.Interfaces;
-    using Alsaren.vCloud.Common.Client.Common.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Managers;
+    using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
     using Alsaren.vCloud.Common.Client.Constants.Message.Account;
     using Alsaren.vCloud.Common.Client.Constants.Message.ReportEditorPage;
-    using Alsaren.vCloud.Common.Client.Plugins.FrontPage.ViewModels;
-    using Alsaren.vCloud.Common.Client.Plugins.Report.Events;
-    using Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.Events;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
     using Alsaren.IUS.Common.Client.ViewModels;
 
     /// <summary>

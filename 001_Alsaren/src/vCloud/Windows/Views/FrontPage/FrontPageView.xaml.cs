@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Alsaren.vCloud.Common.Client.Plugins.FrontPage.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels;
 using vCloud.Windows.Views.Controls;
 
 namespace vCloud.Windows.Views.FrontPage

@@ -5,9 +5,9 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Plugins.FrontPage.ViewModels.LectureContest;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels.LectureContest;
 using vCloud.Windows.Utilities;
 
 namespace vCloud.Windows.Views.FrontPage

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using CefSharp.WinForms;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.FrontPage.ViewModels.LectureContest;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels.LectureContest;
 using vCloud.Windows.Utilities;
 
 namespace vCloud.Windows.Views.FrontPage

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using vCloud.Windows.Utilities;
 
 namespace vCloud.Windows.Views.Live

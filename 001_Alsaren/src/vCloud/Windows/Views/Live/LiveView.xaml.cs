@@ -1,7 +1,7 @@
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Plugins.LiveUS.ViewModels;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using vCloud.Windows.Utilities;
 using System;
 using System.Windows;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Plugins.LiveUS.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
 
 namespace vCloud.Windows.Views.Live

@@ -12,15 +12,15 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using vCloud.Windows.Views.Controls;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Plugins.LiveUS.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
 using Application = System.Windows.Application;
 using Color = System.Drawing.Color;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.MessageBox;
 using Rectangle = System.Drawing.Rectangle;
-using TerminalInfo = Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.TerminalInfo;
+using TerminalInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.TerminalInfo;
 using TranslateHelper = Alsaren.IUS.Common.Utilities.TranslateHelper;
 using UserControl = System.Windows.Controls.UserControl;
 

@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Common.BusinessLogic;
-using Alsaren.vCloud.Common.Client.Common.Models;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.BusinessLogic;
+using Alsaren.vCloud.Common.Client.Shared.Common.Models;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Common.Client.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
 using Alsaren.vCloud.Report;

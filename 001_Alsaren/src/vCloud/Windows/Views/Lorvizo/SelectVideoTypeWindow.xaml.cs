@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using vCloud.Windows.Views.Controls;
 
 namespace vCloud.Windows.Views.Lorvizo

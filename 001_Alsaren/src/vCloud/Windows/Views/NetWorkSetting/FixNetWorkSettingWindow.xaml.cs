@@ -2,7 +2,7 @@ namespace vCloud.Windows.Views.NetWorkSetting
 {
     using System.Security.Principal;
 
-    using Alsaren.vCloud.Common.Client.Plugins.Account.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
 
     /// <summary>
     /// Interaction logic for FixNetWorkSettingWindow

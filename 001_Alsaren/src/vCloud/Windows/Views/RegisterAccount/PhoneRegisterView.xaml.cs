@@ -1,7 +1,7 @@
 namespace vCloud.Windows.Views.RegisterAccount
 {
     using System.Windows.Controls;
-    using Alsaren.vCloud.Common.Client.Common.ViewModels.RegisterAccount;
+    using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RegisterAccount;
 
     /// <summary>
     /// Interaction logic for PhoneRegisterView.xaml.

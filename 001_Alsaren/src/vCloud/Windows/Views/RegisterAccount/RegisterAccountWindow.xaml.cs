@@ -2,7 +2,7 @@ namespace vCloud.Windows.Views.RegisterAccount
 {
     using System;
     using System.Windows.Input;
-    using Alsaren.vCloud.Common.Client.Common.ViewModels.RegisterAccount;
+    using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RegisterAccount;
 
     /// <summary>
     /// Interaction logic for RegisterAccountWindow.xaml.

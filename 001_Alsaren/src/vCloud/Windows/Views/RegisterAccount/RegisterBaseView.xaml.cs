@@ -6,8 +6,8 @@ namespace vCloud.Windows.Views.RegisterAccount
     using System.Windows.Input;
     using vCloud.Windows.Views.Controls;
     using Alsaren.IUS.Common.Utilities;
-    using Alsaren.vCloud.Common.Client.Common.Interfaces;
-    using Alsaren.vCloud.Common.Client.Managers;
+    using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Managers;
 
     /// <summary>
     /// Interaction logic for RegisterBaseView.xaml.

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Interfaces;
 using vCloud.Windows.Views.Controls;
 using System.Text.RegularExpressions;
 

@@ -3,8 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using Alsaren.vCloud.Common.Client.Plugins.AudioInput;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Interfaces;
 using vCloud.Windows.Views.Controls;
 
 namespace vCloud.Windows.Views.RemoteDiagnosis

@@ -6,10 +6,10 @@ using System.Windows.Media.Imaging;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.Infrastructure;
 using Alsaren.vCloud.Common.Client;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.RemoteDiagnosis;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.RemoteDiagnosis;
 using Alsaren.vCloud.Push.Configuration;
 
 namespace vCloud.Windows.Views.RemoteDiagnosis

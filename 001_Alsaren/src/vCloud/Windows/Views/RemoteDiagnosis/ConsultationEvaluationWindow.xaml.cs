@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using vCloud.Windows.Views.Controls;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Threading;
 using Alsaren.IUS.Common.Utilities;

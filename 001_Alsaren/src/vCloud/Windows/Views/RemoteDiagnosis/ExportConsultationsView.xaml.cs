@@ -3,10 +3,10 @@ using NPOI.SS.UserModel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.RemoteConsultation;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using vCloud.Windows.Utilities;
 
 namespace vCloud.Windows.Views.RemoteDiagnosis

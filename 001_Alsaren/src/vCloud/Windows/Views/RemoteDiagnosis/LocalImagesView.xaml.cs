@@ -9,10 +9,10 @@ using System.Windows.Shapes;
 using vCloud.Windows.Helpers;
 using VideoPlayer;
 using VideoDecodeHelper;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Alsaren.IUS.Common.Client.Models;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.IUS.Common.Log;
 
 namespace vCloud.Windows.Views.RemoteDiagnosis

@@ -4,9 +4,9 @@ using System.Windows.Controls;
 using vCloud.Windows.Helpers;
 using VideoDecodeHelper;
 using VideoPlayer;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.Views.RemoteDiagnosis
 {

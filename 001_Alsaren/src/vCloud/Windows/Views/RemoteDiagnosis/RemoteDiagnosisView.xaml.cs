@@ -4,11 +4,11 @@ using System.Windows.Controls;
 using vCloud.Windows.CloseReport;
 using Alsaren.IUS.Common.Client.Helpers;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Models;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.Helpers;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Helpers;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Alsaren.vCloud.Common.Protocol.Service.Model;
 using Alsaren.vCloud.ReportTemplate.ViewModel;
 

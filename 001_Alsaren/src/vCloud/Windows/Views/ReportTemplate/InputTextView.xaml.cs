@@ -1,6 +1,6 @@
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Views.Lorvizo.Report;
-using Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
 using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;

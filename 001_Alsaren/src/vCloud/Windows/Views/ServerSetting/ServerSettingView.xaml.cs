@@ -1,7 +1,7 @@
 using System.Security.Principal;
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.vCloud.Common.Client.Plugins.Account.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
 
 namespace vCloud.Windows.Views.ServerSetting
 {

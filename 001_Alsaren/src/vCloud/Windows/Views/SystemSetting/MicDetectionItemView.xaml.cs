@@ -4,10 +4,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Alsaren.IUS.Common.Setting.ConfigModel.Parameters;
+using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 namespace vCloud.Windows.Views.SystemSetting
 {
     /// <summary>

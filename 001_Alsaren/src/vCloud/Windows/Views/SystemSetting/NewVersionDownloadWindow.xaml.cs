@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.IUS.Common;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;

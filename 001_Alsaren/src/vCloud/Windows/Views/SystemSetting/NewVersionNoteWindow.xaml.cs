@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Windows;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Protocol.Messages.Upgrade;
 
 using Alsaren.IUS.Common;

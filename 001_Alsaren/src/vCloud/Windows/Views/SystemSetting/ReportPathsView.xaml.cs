@@ -2,9 +2,9 @@ namespace vCloud.Windows.Views.SystemSetting
 {
     using System.Windows;
     using System.Windows.Controls;
-    using Alsaren.vCloud.Common.Client.Managers;
-    using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-    using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Managers;
+    using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
     using Forms = System.Windows.Forms;
 
     /// <summary>

@@ -1,7 +1,7 @@
 using System.Windows;
 
-using Alsaren.vCloud.Common.Client.Common.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 
 namespace vCloud.Windows.Views.SystemSetting
 {

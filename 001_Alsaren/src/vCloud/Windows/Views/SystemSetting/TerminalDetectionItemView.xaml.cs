@@ -1,5 +1,5 @@
-using Alsaren.vCloud.Common.Client.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using UserControl = System.Windows.Controls.UserControl;

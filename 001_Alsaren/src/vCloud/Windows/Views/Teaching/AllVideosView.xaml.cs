@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 using Alsaren.IUS.Common.Client.ViewModels;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.IUS.Common.Utilities;
 
 namespace vCloud.Windows.Views.Teaching

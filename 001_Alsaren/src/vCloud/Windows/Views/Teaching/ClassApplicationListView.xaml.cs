@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Controls;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.IUS.Common.Client.ViewModels;
 using vCloud.Windows.Views.Controls;
 

@@ -1,5 +1,5 @@
 using Alsaren.Presentation.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 
 namespace vCloud.Windows.Views.Teaching
 {

@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Management.Media;
 using Alsaren.vCloud.Common.Client.Management.Media.Models;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace vCloud.Windows.Views.Teaching

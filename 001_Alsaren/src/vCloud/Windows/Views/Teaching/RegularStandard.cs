@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Microsoft.Win32;
 using Alsaren.IUS.Common.Client.ViewModels;
 

@@ -1,7 +1,7 @@
 namespace vCloud.Windows.Views.Teaching
 {
     using System.Windows.Controls;
-    using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 
     /// <summary>
     /// SelectExamImageView.xaml 的交互逻辑

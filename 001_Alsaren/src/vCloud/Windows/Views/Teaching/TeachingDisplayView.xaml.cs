@@ -3,7 +3,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.vCloud.Common.Vid2;
 using vCloud.Windows.Views.Display.AlsarenDisplayer;
 

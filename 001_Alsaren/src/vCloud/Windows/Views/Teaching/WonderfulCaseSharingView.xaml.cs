@@ -6,9 +6,9 @@ namespace vCloud.Windows.Views.Teaching
     using System.Windows.Forms.Integration;
     using CefSharp;
     using CefSharp.WinForms;
-    using Alsaren.vCloud.Common.Client.Common.Interfaces;
-    using Alsaren.vCloud.Common.Client.Managers;
-    using Alsaren.vCloud.Common.Client.Plugins.Teaching.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Managers;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
     using vCloud.Windows.Utilities;
 
     /// <summary>

@@ -3,10 +3,10 @@ using System.Windows;
 using Alsaren.IUS.Common.Client.Interfaces;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.DiagnosisTerm.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.DiagnosisTerm.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels;
 
 namespace vCloud.Windows.Views.Term
 {

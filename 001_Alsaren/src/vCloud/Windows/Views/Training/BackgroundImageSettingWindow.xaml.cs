@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Alsaren.vCloud.Common.Client.Common.Training;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Common.Training;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Services;
 using Alsaren.vCloud.Common.Service;
 using vCloud.Windows.Controls;

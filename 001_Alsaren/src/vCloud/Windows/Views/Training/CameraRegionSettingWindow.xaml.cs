@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.vCloud.Common.Client.Common.Training;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Common.Training;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Services;
 using Alsaren.vCloud.Common.Service;
 using vCloud.Windows.Controls;

@@ -1,5 +1,5 @@
 using System.Windows;
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using vCloud.Windows.Utilities;
 using vCloud.Windows.Views.Controls;
 

@@ -1,11 +1,11 @@
 using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Training.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using vCloud.Windows.Utilities;
 using vCloud.Windows.Views.Controls;
 

@@ -11,16 +11,16 @@ using Size = System.Windows.Size;
 using Alsaren.IUS.Common.Utilities;
 using vCloud.Windows.Views.Controls;
 using System.Windows.Interop;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using System.Windows.Threading;
-using Alsaren.vCloud.Common.Client.Plugins.Training.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using System.Runtime.InteropServices;
 using Alsaren.vCloud.Push.Configuration;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 
 namespace vCloud.Windows.Views.Training
 {

@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
 
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 
 // ReSharper disable once CheckNamespace
 using System.Runtime.InteropServices;

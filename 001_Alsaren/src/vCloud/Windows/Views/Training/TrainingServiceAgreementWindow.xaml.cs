@@ -1,4 +1,4 @@
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using vCloud.Windows.Views.Controls;
 
 namespace vCloud.Windows.Views.Training

@@ -19,8 +19,8 @@ using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.SequenceModule;
 using Alsaren.Services.SystemServices;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.Services
 {

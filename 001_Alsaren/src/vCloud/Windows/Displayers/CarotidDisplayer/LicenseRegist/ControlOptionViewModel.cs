@@ -6,10 +6,10 @@ using System.Windows.Forms;
 using vCloud.Windows.Utilities;
 using Alsaren.IUS.Common.Client.Enums;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
 {

@@ -5,8 +5,8 @@ using System.Threading;
 using System.Windows.Forms;
 using vCloud.Windows.Utilities;
 using Alsaren.IUS.Common.Client.Enums;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
 {

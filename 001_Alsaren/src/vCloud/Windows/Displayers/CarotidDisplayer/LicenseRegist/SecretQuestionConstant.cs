@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
-using Alsaren.vCloud.Common.Client.Common;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Common;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
 {

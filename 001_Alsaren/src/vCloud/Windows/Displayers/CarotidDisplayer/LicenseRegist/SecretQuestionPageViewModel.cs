@@ -4,7 +4,7 @@ using System.Text;
 using System.IO;
 using Alsaren.IUS.Common.Client.ViewModels;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
 {

@@ -1,10 +1,10 @@
 using Newtonsoft.Json;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Common;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.System.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist

@@ -7,9 +7,9 @@ using Emgu.CV.Structure;
 using vCloud.Windows.Utilities;
 using Alsaren.IUS.Common.Client;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid.ImageProcess;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
 {
     /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
 {

@@ -1,6 +1,6 @@
 using System;
 using Alsaren.IUS.Common.Client;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid.ImageProcess;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
 using Alsaren.vCloud.Common.Client.Services.Interfaces.Carotid;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager

@@ -2,9 +2,9 @@ using System;
 using System.Drawing;
 using vCloud.Windows.Displayers.CarotidDisplayer.Utilities;
 using Alsaren.IUS.Common.Client;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid.ImageProcess;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Messages.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Messages.Carotid;
 using Alsaren.vCloud.Common.Client.Services.Interfaces.Carotid;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager

@@ -2,8 +2,8 @@ using System;
 using System.Drawing;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Client;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
 {

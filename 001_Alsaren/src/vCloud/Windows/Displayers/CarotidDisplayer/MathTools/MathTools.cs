@@ -1,4 +1,4 @@
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools
 {
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using vCloud.Windows.Displayers.CarotidDisplayer.Utilities;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools
 {

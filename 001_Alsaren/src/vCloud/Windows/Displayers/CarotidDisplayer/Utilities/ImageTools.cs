@@ -10,7 +10,7 @@ using System.Drawing;
 using vCloud.Windows.Displayers.CarotidDisplayer.MathTools;
 using Emgu.CV.Util;
 using Point = System.Drawing.Point;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities
 {

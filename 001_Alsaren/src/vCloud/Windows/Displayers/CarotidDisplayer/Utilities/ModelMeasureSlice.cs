@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using vCloud.Windows.Displayers.CarotidDisplayer.MathTools;
 using Point = System.Drawing.Point;
 

@@ -1,6 +1,6 @@
 using SkiaSharp;
 using System.Windows;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities
 {

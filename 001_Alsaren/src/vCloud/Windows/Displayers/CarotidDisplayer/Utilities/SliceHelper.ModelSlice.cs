@@ -10,7 +10,7 @@ using System.IO.Compression;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities

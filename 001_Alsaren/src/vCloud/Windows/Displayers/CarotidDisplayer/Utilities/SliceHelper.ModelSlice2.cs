@@ -8,7 +8,7 @@ using Emgu.CV.CvEnum;
 using System.IO.Compression;
 using System.Runtime.InteropServices;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities

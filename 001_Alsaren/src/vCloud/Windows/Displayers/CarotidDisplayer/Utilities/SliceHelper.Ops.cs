@@ -4,7 +4,7 @@ using Emgu.CV;
 using Emgu.CV.CvEnum;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using vCloud.Windows.Displayers.CarotidDisplayer.MathTools;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System.Linq.Expressions;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels
 {

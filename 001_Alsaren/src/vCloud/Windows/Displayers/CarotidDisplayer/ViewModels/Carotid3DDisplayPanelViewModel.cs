@@ -2,9 +2,9 @@ using System.Linq;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure.Tools;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Comment;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure;

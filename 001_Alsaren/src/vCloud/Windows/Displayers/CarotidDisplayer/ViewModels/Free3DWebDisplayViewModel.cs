@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Alsaren.IUS.Common.Client.ViewModels;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels

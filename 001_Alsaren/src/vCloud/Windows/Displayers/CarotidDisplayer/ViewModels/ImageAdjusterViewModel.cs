@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid.ImageProcess;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels

@@ -1,7 +1,7 @@
 using System;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid.ImageProcess;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels
 {

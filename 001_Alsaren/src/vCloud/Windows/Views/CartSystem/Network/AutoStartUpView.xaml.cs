@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using vCloud.Windows.CartSystem.Network;
 
 namespace vCloud.Windows.Views.CartSystem.Network

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
-using Alsaren.vCloud.Common.Client.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using vCloud.Windows.Helpers;
 
 namespace vCloud.Windows.Views.CartSystem.Network

@@ -9,13 +9,13 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Managers.RemoteDiagnosis;
-using Alsaren.vCloud.Common.Client.Plugins;
-using Alsaren.vCloud.Common.Client.Plugins.Community;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.RemoteDiagnosis;
+using Alsaren.vCloud.Common.Client.Shared.Plugins;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
 
 namespace vCloud.Windows.Views.Community.Rtc

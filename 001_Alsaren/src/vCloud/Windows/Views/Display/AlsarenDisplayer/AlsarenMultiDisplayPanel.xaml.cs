@@ -21,7 +21,7 @@ using Alsaren.Modules.SequenceModule;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.ServiceManagerImpl;
 using Alsaren.Services.SystemServices;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using vCloud.Windows.Displayers.AlsarenDisplayer;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Services;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Services.ImageProcessors;
@@ -30,8 +30,8 @@ using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels;
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Resources.AlsarenDisplayer;
 using Alsaren.Infrastructure.Interfaces;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.Views.Display.AlsarenDisplayer
 {

@@ -22,11 +22,11 @@ namespace vCloud.Windows.Views.Lorvizo.Report
     using Alsaren.IUS.Common.Client.ViewModels;
     using Alsaren.IUS.Common.Log;
     using Alsaren.IUS.Common.Utilities;
-    using Alsaren.vCloud.Common.Client.Common.ViewModels;
-    using Alsaren.vCloud.Common.Client.Managers;
-    using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-    using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Parameter;
-    using Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Managers;
+    using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
     using Alsaren.vCloud.ReportGenerator;
 
     public partial class NewReportEditorWindow : BaseWindow

@@ -1,6 +1,6 @@
 using System.Windows;
 
-using Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
 
 namespace vCloud.Windows.Views.Lorvizo.Report
 {

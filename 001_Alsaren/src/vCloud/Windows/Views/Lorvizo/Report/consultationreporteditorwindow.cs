@@ -11,7 +11,7 @@ using Syncfusion.DocToPDFConverter;
 using Syncfusion.Windows.PdfViewer;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
 using Alsaren.vCloud.Report.Interfaces;
 using Alsaren.vCloud.Report.Models;
 using Alsaren.vCloud.ReportGenerator;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Common.Client.Services.Localize;
 
 namespace vCloud.Windows.Views.Training.Controls

@@ -12,18 +12,18 @@ using System.Windows.Threading;
 using CefSharp;
 using CefSharp.WinForms;
 using vCloud.Windows.Helpers;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using vCloud.Windows.Utilities;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
 using System.IO;
 using Alsaren.IUS.Common.Client.Extensions;
 using System.Windows.Shell;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Training;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 
 namespace vCloud.Windows.Views.Training.CoursePlayback
 {

@@ -10,7 +10,7 @@ namespace vCloud.Windows.Views.Training.CoursePlayback
     using System.Windows.Interop;
     using Alsaren.IUS.Common.Log;
     using Alsaren.IUS.Common.Utilities;
-    using Alsaren.vCloud.Common.Client.Plugins.Training.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
     using Alsaren.vCloud.Common.Client.Services.Localize;
     using Alsaren.vCloud.Common.Vid2;
     using Alsaren.vCloud.Common.Vid2Codec;

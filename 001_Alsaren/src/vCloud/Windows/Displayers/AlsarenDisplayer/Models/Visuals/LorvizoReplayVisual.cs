@@ -20,7 +20,7 @@ using vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Services.ImageProcessors;
 using vCloud.Windows.Helpers;
 using Alsaren.Models.Functions;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Visuals;
 

@@ -14,9 +14,9 @@ using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.SequenceModule;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.OwnerDrawer;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.OwnerDrawer;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Replay
 {

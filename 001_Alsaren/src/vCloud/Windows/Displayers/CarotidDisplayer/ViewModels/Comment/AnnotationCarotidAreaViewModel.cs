@@ -3,9 +3,9 @@ using System.Linq;
 using Alsaren.IUS.Common.Args;
 using Alsaren.Infrastructure.DataTypes;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.Modules.CommentModule;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Comment

@@ -7,14 +7,14 @@ using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.CommentModule.View;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Measure;
-using Alsaren.vCloud.Common.Client.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Vid2;
 using DependencyObject = System.Windows.DependencyObject;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Comment
 {

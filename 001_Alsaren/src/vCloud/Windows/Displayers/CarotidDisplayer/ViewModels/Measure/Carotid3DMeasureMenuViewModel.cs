@@ -3,9 +3,9 @@ using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Measure;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure.Tools;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure
 {

@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes;
 using System.Linq;
 using Alsaren.IUS.Common.Client.ViewModels;

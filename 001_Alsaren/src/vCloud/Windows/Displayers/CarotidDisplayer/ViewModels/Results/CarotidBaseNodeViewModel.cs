@@ -1,6 +1,6 @@
 using System;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results

@@ -3,10 +3,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Alsaren.IUS.Common.Args;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features.ResultNode;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features.ResultNode;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results

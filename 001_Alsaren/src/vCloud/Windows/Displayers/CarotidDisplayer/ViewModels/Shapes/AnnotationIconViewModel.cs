@@ -1,5 +1,5 @@
 using Alsaren.Modules.CommentModule;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes
 {

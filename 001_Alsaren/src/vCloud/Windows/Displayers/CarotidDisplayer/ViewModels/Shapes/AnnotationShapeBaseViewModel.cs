@@ -1,8 +1,8 @@
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Data;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using System.Runtime.CompilerServices;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes

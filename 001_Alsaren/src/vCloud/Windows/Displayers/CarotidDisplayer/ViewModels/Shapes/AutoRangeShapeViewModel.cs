@@ -2,13 +2,13 @@ using System;
 using System.Drawing;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 using vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Data;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features.ResultNode;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid.ImageProcess;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features.ResultNode;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes
 {

@@ -4,9 +4,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Data;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes
 {

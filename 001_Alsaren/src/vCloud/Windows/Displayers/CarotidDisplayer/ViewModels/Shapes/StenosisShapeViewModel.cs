@@ -1,4 +1,4 @@
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes

@@ -1,6 +1,6 @@
 using System.Windows;
 using Alsaren.IUS.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Features;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes
 {

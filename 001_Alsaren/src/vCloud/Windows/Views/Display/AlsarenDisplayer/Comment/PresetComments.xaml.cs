@@ -5,8 +5,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.CommentModule.View;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Comment;
 using vCloud.Windows.Views.Controls;
 

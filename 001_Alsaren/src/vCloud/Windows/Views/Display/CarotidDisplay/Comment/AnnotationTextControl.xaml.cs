@@ -1,4 +1,4 @@
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;
 using System.Windows;
 using System.Windows.Controls;
 

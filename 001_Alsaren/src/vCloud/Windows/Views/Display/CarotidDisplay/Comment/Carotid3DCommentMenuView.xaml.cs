@@ -1,9 +1,9 @@
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Comment;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.CommentModule.View;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;

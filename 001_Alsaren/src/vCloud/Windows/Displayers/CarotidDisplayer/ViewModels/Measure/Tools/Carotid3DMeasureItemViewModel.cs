@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using Alsaren.IUS.Common.Client.ViewModels;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure.Tools
 {

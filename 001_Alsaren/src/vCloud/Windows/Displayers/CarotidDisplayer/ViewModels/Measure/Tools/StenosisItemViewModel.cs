@@ -1,5 +1,5 @@
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers.Carotid.CarotidMeasure;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure.Tools
 {
