@@ -14,7 +14,9 @@ namespace Alsaren.Services.SystemServices.ManagedNetwork
         [Description("NetStatus_Disconnecting")]
         Disconnecting,
         [Description("NetStatus_Disconnected")]
-        Disconnected
+        Disconnected,
+        Busy,
+        Discovered
     }
 
     public interface INetworkManager

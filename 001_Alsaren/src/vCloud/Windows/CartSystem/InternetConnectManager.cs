@@ -166,14 +166,14 @@ namespace vCloud.Windows.CartSystem
 		private void OnOperationStatusChanged(object sender, vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus e)
 		{
 			Alsaren.IUS.Common.Log.Logger.WriteLineInfo(string.Format("Operation Status Changed:{0}", (object)e));
-			if (e == vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus.Connected)
+			if (e == Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus.Connected)
 			{
 				CheckOutSideIpThread();
 				return;
 			}
 			// A Connected event waits in the background until a default route appears. A wired
 			// disconnect re-evaluates sharing at once, while a wireless disconnect is ignored.
-			if (!(sender is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && e == vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus.Disconnected)
+			if (!(sender is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && e == Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus.Disconnected)
 			{
 				UpdateNetworkShare(true);
 			}

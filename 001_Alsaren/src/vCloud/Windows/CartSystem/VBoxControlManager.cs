@@ -23,6 +23,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using System.IO;
 using System.Diagnostics;
+using OperationStatus = Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus;
 
 namespace vCloud.Windows.CartSystem
 {

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
+using OperationStatus = Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus;
 
 namespace vCloud.Windows.Extensions
 {

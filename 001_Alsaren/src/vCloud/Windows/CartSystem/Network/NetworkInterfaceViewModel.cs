@@ -7,6 +7,7 @@ using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using vCloud.Windows.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using OperationStatus = Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus;
 
 namespace vCloud.Windows.CartSystem.Network
 {

@@ -8,6 +8,7 @@ using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
+using WirelessNetwork = Alsaren.Services.SystemServices.ManagedNetwork.WirelessNetwork;
 
 namespace vCloud.Windows.CartSystem.Network
 {

@@ -9,6 +9,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using Alsaren.Infrastructure.Commands;
+using OperationStatus = Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus;
 
 namespace vCloud.Windows.CartSystem.Network
 {

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.IUS.Common.Log;
+using Alsaren.Services.SystemServices.ManagedNetwork;
 
 namespace vCloud.Windows.CartSystem.Network.ManagedNetwork
 {
@@ -359,7 +360,7 @@ namespace vCloud.Windows.CartSystem.Network.ManagedNetwork
                 var ni = NetworkInterface.GetAllNetworkInterfaces().FirstOrDefault(x => new Guid(x.Id) == Guid);
                 if (ni != null)
                 {
-                    OperationalStatus = ni.OperationalStatus == OperationalStatus.Up ? OperationStatus.Connected : OperationStatus.Disconnected;
+                    OperationalStatus = ni.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up ? OperationStatus.Connected : OperationStatus.Disconnected;
 
                     bool enbleDhcp = false;
                     string address = string.Empty, subnetMask = string.Empty,
@@ -441,7 +442,7 @@ namespace vCloud.Windows.CartSystem.Network.ManagedNetwork
             NetworkInterfaceType = networkInterface.NetworkInterfaceType;
             Description = networkInterface.Description;
             Name = networkInterface.Name;
-            OperationalStatus = networkInterface.OperationalStatus == OperationalStatus.Up ? OperationStatus.Connected : OperationStatus.Disconnected;
+            OperationalStatus = networkInterface.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up ? OperationStatus.Connected : OperationStatus.Disconnected;
             MacAddress = networkInterface.GetPhysicalAddress().ToString();
             bool enbleDhcp;
             string address, subnetMask, getway, preferredDnsServer, standbyDnsServer;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.IUS.Common.Log;
+using Alsaren.Services.SystemServices.ManagedNetwork;
 
 namespace vCloud.Windows.CartSystem.Network.ManagedNetwork
 {
