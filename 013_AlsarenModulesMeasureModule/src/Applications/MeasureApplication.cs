@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Events;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ProbeAndApplications;

@@ -6,7 +6,6 @@ using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
-using Alsaren.Modules.MeasureModule.Measurements;
 using Alsaren.Modules.MeasureModule.Results;
 
 namespace Alsaren.Modules.MeasureModule.Calculators

@@ -2,7 +2,6 @@ using System;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.ItemMetas;
-using Alsaren.Modules.MeasureModule.Measurements;
 using Alsaren.Modules.MeasureModule.Results;
 
 namespace Alsaren.Modules.MeasureModule.Calculators

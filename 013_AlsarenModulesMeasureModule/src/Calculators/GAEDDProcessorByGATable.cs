@@ -6,7 +6,6 @@ using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
-using Alsaren.Modules.MeasureModule.Measurements;
 using Alsaren.Modules.MeasureModule.OBGraphs;
 using Alsaren.Modules.MeasureModule.Results;
 

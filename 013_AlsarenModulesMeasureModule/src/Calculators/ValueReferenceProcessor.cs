@@ -8,7 +8,6 @@ using Alsaren.Models.Base.Adorners;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.MeasureModule.Applications;
-using Alsaren.Modules.MeasureModule.Controls;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.OBGraphs;

@@ -1,15 +1,10 @@
 using Alsaren.Modules.MeasureModule.Items;
-using Alsaren.Modules.RenderModule.GeoShapes;
 using System.Windows;
 using System.Collections.Generic;
-using Alsaren.Modules.RenderModule.Styles;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Persistence;
+using Alsaren.Modules.MeasureModule.Primitives;
 using System.Xml;
-using Alsaren.Utilities.GeometryUtil;
-using Alsaren.Infrastructure.Util;
-using Alsaren.Modules.Enum;
-using Alsaren.Utilities.Enums;
 
 namespace Alsaren.Modules.MeasureModule.Features
 {

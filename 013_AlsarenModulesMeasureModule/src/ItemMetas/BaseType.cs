@@ -6,6 +6,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
     using Alsaren.Infrastructure.Collections;
     using Alsaren.Infrastructure.Utilities;
     using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Measure;
 
     /// <summary>
     /// 测量类型对象

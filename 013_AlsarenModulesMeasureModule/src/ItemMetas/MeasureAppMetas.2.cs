@@ -10,6 +10,7 @@ using Alsaren.Services.SystemServices;
 using Alsaren.Modules.MeasureModule.Applications;
 using System.Windows;
 using Alsaren.Models.Base.ProbeAndApplications;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {

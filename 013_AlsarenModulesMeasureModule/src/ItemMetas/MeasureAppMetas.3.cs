@@ -9,6 +9,7 @@ using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.MeasureModule.Applications;
 using Alsaren.Services.SystemServices;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {

@@ -9,6 +9,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
     using Alsaren.Models.AdditionalFeatures.AutoMeasure;
     using Alsaren.Modules.MeasureModule.Formulas;
     using Alsaren.Modules.MeasureModule.Primitives;
+using Alsaren.Models.Base.Measure;
 
     /// <summary>
     /// Measure application related default data, including

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Globalization;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Measure;
 using Alsaren.Models.AdditionalFeatures.AutoMeasure;
 using Alsaren.Modules.MeasureModule.Formulas;
-using Alsaren.Utilities.MeasureItemWithMethod;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {
@@ -12,12 +11,12 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
     /// Holds the built-in definitions of measurement items. The nested configuration class below
     /// assembles them into sections.
     /// </summary>
-    internal class MeasureAppMetas
+    internal partial class MeasureAppMetas
     {
         /// <summary>
         /// 测量项配置对象类
         /// </summary>
-        private class ItemsConfiguration
+        private partial class ItemsConfiguration
         {
             /// <summary>
             /// Builds the "General" folder of default measurement items. Every item is created and

@@ -4,28 +4,13 @@ using System.Text;
 using System.Linq;
 using System.Windows;
 using System.Globalization;
-using Microsoft.Practices.Prism.ViewModel;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Primitives;
-using Alsaren.Infrastructure.Exceptions;
-using Alsaren.Services.SystemServices.ContextService;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Models.AdditionalFeatures.Measure;
 using Alsaren.Models.AdditionalFeatures.AutoMeasure;
-using Alsaren.ClipboardModule;
-using Alsaren.Framework;
-using Alsaren.Framework.Util;
 using Alsaren.Utilities;
-using Alsaren.Models.Constants;
-using Alsaren.Models.AdditionalFeatures.Report;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Modules.MeasureModule.Primitives.SemiManualTrace;
-using Alsaren.Models.AdditionalFeatures.Measure.LV;
-using Alsaren.Modules.MeasureModule.Primitives.FS;
-using Alsaren.Modules.MeasureModule.Primitives.Body;
-using Alsaren.Infrastructure.Formats;
-using Alsaren.Models.AdditionalFeatures.AutoMeasure.Rules;
-using Alsaren.Modules.MeasureModule.Event;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Alsaren.Models.AdditionalFeatures.AutoMeasure;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {
@@ -22,15 +23,16 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                                                 MeasureSectionType.Folder);
                 section.Add(CreateItem("Distance", MeasureTypes.Distance));
 
-                // The working list is built from the section's items with no separator; with only
-                // Distance added it is "Distance".
+                // Each name gets a ';' after it and the trailing one is trimmed, as the reader
+                // splits on ';'; with only Distance added it is "Distance".
                 StringBuilder workingItems = new StringBuilder();
                 foreach (MeasureMetaSection item in section)
                 {
                     workingItems.Append(item.Name);
+                    workingItems.Append(';');
                 }
                 section.Attributes[MeasureParam.WorkingItemsKey]
-                    = workingItems.ToString();
+                    = workingItems.ToString().TrimEnd(new char[] { ';' });
                 section.Attributes[MeasureParam.DefaultItemKey] = "Distance";
 
                 return section;

@@ -5,13 +5,10 @@ using System.Linq;
 using System.IO;
 using Alsaren.Models.Base;
 using Alsaren.Infrastructure;
-using ExamParam = Alsaren.Modules.ExamInfoModule.Models.ExamParam;
 using System.Xml;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.MeasureModule.Applications;
-using Alsaren.Modules.MeasureModule.Utils;
-using Alsaren.Modules.MeasureModule.ItemMetas.Models;
-using Region = Alsaren.Modules.ExamInfoModule.Models.Region;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule.Primitives;
+using Alsaren.Models.Base.Measure;
 using StraightLine = Alsaren.Modules.MeasureModule.Primitives.StraightLine;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas

@@ -5,7 +5,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
     using System.Globalization;
     using System.Linq;
     using Alsaren.Infrastructure.Enums;
-    using Alsaren.Modules.MeasureModule.Primitives.Ob;
+using Alsaren.Models.Base.Measure;
 
     /// <summary>
     /// 测量项列表

@@ -4,6 +4,7 @@ using System.Linq;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule.Formulas;
 using Alsaren.Modules.MeasureModule.Primitives.AutoOB;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {

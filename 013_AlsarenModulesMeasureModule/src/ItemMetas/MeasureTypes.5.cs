@@ -7,6 +7,7 @@ using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {

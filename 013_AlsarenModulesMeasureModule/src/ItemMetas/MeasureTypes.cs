@@ -3,14 +3,10 @@ using System.Linq;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Adorners.DopplerTraces;
-using Alsaren.Models.Measures.Template;
-using Alsaren.Models.Measures.Template.ItemSettings;
-using Alsaren.Modules.MeasureModule.ExamInfo;
 using Alsaren.Modules.MeasureModule.Primitives;
-using Alsaren.Modules.MeasureModule.ViewModels;
 using System;
 using System.Globalization;
-using Alsaren.Modules.MeasureModule.Ratios;
+using Alsaren.Models.Base.Measure;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas {
     public static partial class MeasureTypes {

@@ -7,7 +7,6 @@ using Alsaren.Modules.MeasureModule.Applications;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Utilities.EventBus;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure;
 using Alsaren.Modules.RenderModule;

@@ -272,6 +272,14 @@ namespace Alsaren.Modules.MeasureModule.Items
         /// A feature created by another available method switches the working method to that
         /// creator first, so the feature is initialized by the item that made it.
         /// </summary>
+        /// <summary>
+        /// A feature restored from saved values is the working method's kind of feature.
+        /// </summary>
+        internal override MeasuredFeature CreateMeasureFeature(IReadableDictionary<ValueBase> values)
+        {
+            return WorkingMethod != null ? WorkingMethod.CreateMeasureFeature(values) : null;
+        }
+
         protected override bool OnInitialize(MeasuredFeature measuredFeature)
         {
             // when load from file, obj is the lastest executed item, 

@@ -7,7 +7,6 @@ using System.Xml;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Modules.MeasurementModule.Infrastructure.OBTables;
 
 namespace Alsaren.Modules.MeasureModule.OBGraphs
 {

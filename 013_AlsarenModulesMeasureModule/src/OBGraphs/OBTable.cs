@@ -9,8 +9,6 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
     using Alsaren.Infrastructure.Enums;
     using Alsaren.Modules.MeasureModule.Results;
 
-    using Alsaren.Modules.MeasurementModule.Infrastructure.OBTables;
-
     /// <summary>
     /// The table files would be load and construct into objects of this
     /// class. 

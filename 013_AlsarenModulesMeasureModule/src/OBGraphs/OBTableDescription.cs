@@ -21,7 +21,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
         /// path. The file name itself is not kept, and Description always copies the nomenclature.
         /// </summary>
         public OBTableDescription(string filePath, string author, string nomenclature, OBTableCategory category,
-            SpeciesType species = SpeciesType.NONE ,TablePriorityEnum proirty = TablePriorityEnum.Root)
+            SpeciesType species = SpeciesType.NotSelected ,TablePriorityEnum proirty = TablePriorityEnum.Root)
         {
             this.FilePath = filePath;
             this.Author = author;

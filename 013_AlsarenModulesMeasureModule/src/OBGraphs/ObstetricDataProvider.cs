@@ -16,7 +16,6 @@ using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule.Applications;
 using Alsaren.Modules.MeasureModule.Primitives.EFW;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasurementModule.Infrastructure.OBTables;
 using Alsaren.Services.SystemServices;
 
 namespace Alsaren.Modules.MeasureModule.OBGraphs

@@ -2,7 +2,6 @@ using System.Text;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasurementModule.Infrastructure.OBTables;
 
 namespace Alsaren.Modules.MeasureModule.OBGraphs
 {

@@ -5,20 +5,12 @@ using Alsaren.Modules.MeasureModule.Features;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.RenderModule.GeoShapes;
 using System.Windows;
-using Alsaren.Modules.UIManagerModule.Menu;
-using Alsaren.Infrastructure.Ctkp.Services.Measurement;
-using Alsaren.Modules.RenderModule.Styles;
-using Alsaren.Modules.CameraModule;
-using Alsaren.Modules.CameraModule.CameraParams;
-using Alsaren.Infrastructure.Util.ComponseModel;
 using System;
 using Alsaren.Models.Base.Persistence;
 using Alsaren.Infrastructure;
 using Alsaren.Modules.MeasureModule.Formulas;
 using Alsaren.Modules.RenderModule;
-using Alsaren.Utilities.GeometryUtil;
 
 namespace Alsaren.Modules.MeasureModule.Primitives
 {

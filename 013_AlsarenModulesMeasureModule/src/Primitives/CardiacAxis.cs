@@ -1,15 +1,12 @@
 using System;
-using Alsaren.Modules.MeasureModule.Errors;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Infrastructure.Collections;
 using System.Windows;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.CalculatedItems;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule.Calculators;
-using Alsaren.Modules.AlsarenUltraModule;
 
 namespace Alsaren.Modules.MeasureModule.Primitives
 {

@@ -7,12 +7,10 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Models.Base.Persistence;
-using Alsaren.Models.Base.CalculationDataItemService;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.OBGraphs;
-using Alsaren.Modules.MeasureModule.CalculatedItems;
 using Alsaren.Utilities;
 
 namespace Alsaren.Modules.MeasureModule.Primitives

@@ -11,7 +11,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Modules.MeasureModule.AnalysisApplications;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Results;

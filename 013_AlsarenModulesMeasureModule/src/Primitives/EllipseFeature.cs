@@ -7,7 +7,6 @@ using System.Xml;
 
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Localization;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Models.Base.Persistence;
 using Alsaren.Modules.MeasureModule.Items;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Alsaren.Models.Base.Patients;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.VisualAreas;
@@ -14,7 +13,6 @@ using Alsaren.Modules.MeasureModule.Primitives.MultiMethod;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Formulas;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.Items.Hooks;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Utilities;
 

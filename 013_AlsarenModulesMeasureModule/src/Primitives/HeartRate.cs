@@ -7,7 +7,6 @@ using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Features;
 using Alsaren.Modules.MeasureModule.Formulas;
 using Alsaren.Modules.MeasureModule.Items;
-using Alsaren.Modules.MeasureModule.Items.Hooks;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Models.Base.Parameters;

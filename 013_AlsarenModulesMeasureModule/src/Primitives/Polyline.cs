@@ -6,11 +6,9 @@ using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Infrastructure.Logging;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Modules.UserSettings;
 using Alsaren.Infrastructure.Collections;
 using System.Windows.Media;
 

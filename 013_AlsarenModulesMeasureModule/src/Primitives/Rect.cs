@@ -5,9 +5,7 @@ using System.Windows;
 
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Context;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Helpers;
 using Alsaren.Models.AdditionalFeatures.AutoMeasure;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.ItemMetas;

@@ -3,7 +3,6 @@ using System;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Models.Infrastructure;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Formulas;
 using Alsaren.Modules.MeasureModule.ItemMetas;

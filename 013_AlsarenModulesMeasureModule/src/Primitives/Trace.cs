@@ -8,10 +8,7 @@ using Alsaren.Modules.MeasureModule.Features;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Primitives;
-using Alsaren.Modules.ProtocolModule;
 using Alsaren.Modules.RenderModule;
-using Alsaren.Modules.RenderModule.GeoShapes;
-using Alsaren.Modules.UIManagerModule.Menu;
 using Alsaren.Models.Base.Persistence;
 
 namespace Alsaren.Modules.MeasureModule.Primitives

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Xml;
 
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Annotations;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ParamMetas;

@@ -3,7 +3,6 @@ namespace Alsaren.Modules.MeasureModule.Results
     using System.Collections.Generic;
     using Alsaren.Infrastructure.Enums;
     using Alsaren.Modules.MeasureModule.Items;
-    using Alsaren.Models.Base.Features.GeoFeatures;
 
     /// <summary>
     /// A geometry feature whose Geometry list has only a private setter.

@@ -3,13 +3,9 @@ using System.Linq;
 using System.Xml;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Models.Base.CalculationDataItemService;
 using Alsaren.Models.Base.Persistence;
-using Alsaren.Models.Base.SerializableDataService;
-using Alsaren.Modules.MeasureModule.Displayers;
 using Alsaren.Modules.MeasureModule.OBGraphs;
 using System.ComponentModel;
-using Alsaren.Modules.MeasureModule.Displayers.OBGraphs;
 
 namespace Alsaren.Modules.MeasureModule.Results
 {

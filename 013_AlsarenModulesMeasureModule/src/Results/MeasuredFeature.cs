@@ -5,7 +5,6 @@ using System.Xml;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Extending;
 using Alsaren.Models.Base.Persistence;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.MeasureModule.Calculators;

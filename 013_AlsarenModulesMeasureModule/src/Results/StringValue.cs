@@ -1,7 +1,6 @@
 using System.Xml;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Models.Base.CalculationDataItemService;
 using Alsaren.Models.Base.Persistence;
 
 namespace Alsaren.Modules.MeasureModule.Results

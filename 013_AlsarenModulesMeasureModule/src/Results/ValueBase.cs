@@ -4,9 +4,7 @@ using System.Xml;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Models.Base.CalculationDataItemService;
 using Alsaren.Models.Base.Persistence;
-using Alsaren.Models.Base.SerializableDataService;
 using Alsaren.Models.Base.Utilities;
 
 namespace Alsaren.Modules.MeasureModule.Results

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Linq;
 using Alsaren.Models.AdditionalFeatures.AutoMeasure;
 using Alsaren.Models.Base;
 using Alsaren.Modules.MeasureModule.Calculators;
@@ -13,7 +12,6 @@ using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.DataManager.Infrastructure;
-using Alsaren.Modules.MeasureModule.Properties;
 
 namespace Alsaren.Modules.MeasureModule.Primitives.AutoOB
 {

@@ -1,7 +1,6 @@
 using System;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Linq;
 using Alsaren.Models.AdditionalFeatures.AutoMeasure;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Formulas;

@@ -7,8 +7,6 @@ using System.Xml;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Modules.MeasureModule.CalipersModel;
-using Alsaren.Modules.MeasureModule.Primitives.FlowProfile;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Persistence;

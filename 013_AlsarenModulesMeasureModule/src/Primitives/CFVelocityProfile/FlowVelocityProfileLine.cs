@@ -6,7 +6,6 @@ using Alsaren.DataManager.Infrastructure;
 using Alsaren.DataManager.Infrastructure.Interfaces;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Linq;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.MeasureModule.Calculators;

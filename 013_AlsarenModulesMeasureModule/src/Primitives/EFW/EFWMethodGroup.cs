@@ -8,7 +8,6 @@ using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ParamMetas;
-using Alsaren.Models.ExamObj.Fetus;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 
 namespace Alsaren.Modules.MeasureModule.Primitives.EFW

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using Alsaren.Models.Base.Tags;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Models.Base;

@@ -9,7 +9,6 @@ using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Formulas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.Resource.Lans;
 using Alsaren.Services.SystemServices;
 
 #endregion

@@ -5,13 +5,10 @@ using System.Media;
 using System.Windows;
 using System.Windows.Media.Animation;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Log;
-using Alsaren.Infrastructure.ScreenSurface;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.Resource.Lans;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Services.SystemServices;
 

@@ -7,7 +7,6 @@ using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.Primitives.MultiMethod;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.Resource.Lans;
 
 #endregion
 

@@ -2,23 +2,14 @@ using System;
 using System.ComponentModel.Composition;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Modules.ExamInfoModule.Services;
 using Alsaren.Modules.MeasureModule.Calculators;
-using Alsaren.Modules.MeasureModule.Exceptions;
-using Alsaren.Modules.MeasureModule.Formulas.Unit;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
-using Alsaren.Modules.MeasureModule.Primitives.LvStudy.Cube;
-using Alsaren.Modules.MeasureModule.Primitives.LvStudy.Teichholz;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.RenderModule;
 using System.Windows;
-using Alsaren.Modules.MeasureModule.Core;
 using Alsaren.Modules.MeasureModule.Formulas;
-using Alsaren.Modules.MeasureModule.Properties;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Modules.UtilitiesModule;
-using Alsaren.Modules.Unit;
 
 namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
 {

@@ -1,23 +1,14 @@
 using System;
 using System.ComponentModel.Composition;
-using Alsaren.Modules.MeasureModule.Primitives.NormalCalipers;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.Results;
 using System.Windows;
 using Alsaren.Modules.RenderModule;
-using Alsaren.Modules.RenderModule.Visuals;
 using Alsaren.Modules.MeasureModule.Calculators;
-using Alsaren.Modules.MeasureModule.Exceptions;
 using System.Windows.Resources;
-using Alsaren.Modules.MeasureModule.Properties;
-using Alsaren.Modules.RenderModule.Arguments;
-using Alsaren.Modules.MeasureModule.Core;
 using Alsaren.Modules.MeasureModule.Formulas;
-using Alsaren.Modules.ExamInfoModule.Services;
-using Alsaren.Modules.UtilitiesModule;
 using Alsaren.Infrastructure;
-using Alsaren.Modules.Unit;
 using Alsaren.Infrastructure.Collections;
 
 namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy

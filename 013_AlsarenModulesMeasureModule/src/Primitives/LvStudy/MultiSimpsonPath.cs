@@ -2,22 +2,12 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Windows;
-using Alsaren.Modules.MeasureModule.Exceptions;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
-using Alsaren.Modules.MeasureModule.Primitives.LvStudy.BiPlane;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.RenderModule;
-using Alsaren.Modules.RenderModule.Arguments;
-using Alsaren.Modules.RenderModule.Visuals;
-using Alsaren.Modules.UtilitiesModule;
-
-using Alsaren.Modules.MeasureModule.Properties;
 using System.Windows.Resources;
 using Alsaren.Modules.MeasureModule.Calculators;
-using Alsaren.Modules.MeasureModule.Core;
-using Alsaren.Modules.Unit.Converters;
-using Alsaren.Modules.Unit;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Resources;
 using Alsaren.Modules.RenderModule;
-using Alsaren.Modules.RenderModule.Primitives;
-using Alsaren.Modules.RenderModule.Geometries;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Models.Base;
-using Alsaren.Models.Monitoring;
 using Alsaren.Models.AdditionalFeatures.AutoMeasure;
 
 namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy

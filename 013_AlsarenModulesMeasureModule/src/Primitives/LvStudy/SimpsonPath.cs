@@ -5,19 +5,11 @@ using System.Linq;
 using System.Windows;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Modules.MeasureModule.Core;
-using Alsaren.Modules.MeasureModule.Exceptions;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.RenderModule;
-using Alsaren.Modules.RenderModule.Arguments;
-using Alsaren.Modules.RenderModule.Visuals;
-using Alsaren.Modules.UnitExtension;
-using Alsaren.Modules.UnitExtension.Converters;
-using Alsaren.Modules.UtilitiesModule;
 using Alsaren.Modules.MeasureModule.Calculators;
-using Alsaren.Modules.MeasureModule.Properties;
 
 
 namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy

@@ -8,13 +8,11 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Models.Base.Objects;
 using Alsaren.Models.Base.Persistence;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
-using Alsaren.Modules.MeasureModule.Primitives.Polyline;
-using Alsaren.Utilities.Utilities;
+using Alsaren.Modules.MeasureModule.Features;
 using Point = System.Windows.Point;
 using Vector = System.Windows.Vector;
 

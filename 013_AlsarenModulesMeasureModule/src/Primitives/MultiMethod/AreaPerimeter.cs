@@ -1,14 +1,10 @@
 using System;
 using System.Windows;
-using Alsaren.Models.Base.Tags;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Models.Base;
-using Alsaren.Models.AdditionalFeatures.Examination;
-using Alsaren.Models.AdditionalFeatures.EllipseAux;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ParamMetas;
-using Alsaren.Models.Stress;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.ItemMetas;

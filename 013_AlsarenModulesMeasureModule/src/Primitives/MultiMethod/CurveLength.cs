@@ -1,10 +1,7 @@
 using System;
-using Alsaren.Models.Base.Tags;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Models.Base;
-using Alsaren.Infrastructure.Helpers;
-using Alsaren.Models.Base.AdditionalFeatures;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.ItemMetas;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using Alsaren.Modules.RenderModule.Features;
-using Alsaren.Models.Base.Tags;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.MeasureModule.Results;
@@ -10,7 +8,6 @@ using Alsaren.Models.Base;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.ItemMetas;
-using Alsaren.Infrastructure.Helpers;
 
 ///<summary>
 ///测量项

@@ -1,5 +1,4 @@
 using System;
-using Alsaren.Models.Base.Tags;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Models.Base;

@@ -1,13 +1,9 @@
 using System;
 using System.Windows;
-using Alsaren.Models.Base.Tags;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Models.Base;
-using Alsaren.Models.AdditionalFeatures.Examination;
-using Alsaren.Models.AdditionalFeatures.FindAreas;
 using Alsaren.Models.Base.ParamMetas;
-using Alsaren.Models.Stress;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.ItemMetas;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Alsaren.Models.Base.Tags;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Models.Base;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 
@@ -9,6 +10,88 @@ namespace Alsaren.Models.Base.Persistence
     /// </summary>
     public static class SerializeHelper
     {
+        /// <summary>
+        /// The attribute of a saved document's root that holds its format version.
+        /// </summary>
+        public const string VersionKey = "Version";
+
+        public static readonly Version Version1 = new Version(1, 0, 0, 0);
+
+        public static readonly Version Version2 = new Version(2, 0, 0, 0);
+
+        public static readonly Version CurrentVersion = Version2;
+
+        private static readonly Dictionary<string, Func<ISerializableData, XmlDocument, XmlElement>> _writers
+            = new Dictionary<string, Func<ISerializableData, XmlDocument, XmlElement>>();
+
+        private static readonly Dictionary<string, Func<object, XmlElement, ISerializableData>> _readers
+            = new Dictionary<string, Func<object, XmlElement, ISerializableData>>();
+
+        /// <summary>
+        /// Registers how data of one TypeName is written and read back; a later registration replaces an earlier one.
+        /// </summary>
+        public static void Register(string typeName, Func<ISerializableData, XmlDocument, XmlElement> toXml,
+            Func<object, XmlElement, ISerializableData> toObject)
+        {
+            lock (_writers)
+            {
+                _writers[typeName] = toXml;
+                _readers[typeName] = toObject;
+            }
+        }
+
+        /// <summary>
+        /// The element of data by the writer registered for its TypeName; null for null data or an unregistered type.
+        /// </summary>
+        public static XmlElement Serialize(ISerializableData data, XmlDocument xmlDoc)
+        {
+            if (data == null)
+            {
+                return null;
+            }
+            Func<ISerializableData, XmlDocument, XmlElement> toXml;
+            lock (_writers)
+            {
+                _writers.TryGetValue(data.TypeName, out toXml);
+            }
+            return toXml != null ? toXml(data, xmlDoc) : null;
+        }
+
+        /// <summary>
+        /// Reads an element by the reader registered for its TypeName attribute (else its element name);
+        /// null when none is registered.
+        /// </summary>
+        public static ISerializableData DeSerialize(object context, XmlElement element)
+        {
+            if (element == null)
+            {
+                return null;
+            }
+            string typeName = ParseAttributeValue(element, "TypeName") ?? element.Name;
+            Func<object, XmlElement, ISerializableData> toObject;
+            lock (_writers)
+            {
+                _readers.TryGetValue(typeName, out toObject);
+            }
+            return toObject != null ? toObject(context, element) : null;
+        }
+
+        /// <summary>
+        /// The attribute converted to T; default(T) when it is missing or does not convert.
+        /// </summary>
+        public static T ParseAttributeValue<T>(XmlElement element, string name)
+        {
+            return ParseAttributeValue(element, name, default(T));
+        }
+
+        /// <summary>
+        /// The attribute's text, or defaultValue when there is no attribute.
+        /// </summary>
+        public static string ParseAttributeValue(XmlAttribute attribute, string defaultValue)
+        {
+            return attribute != null ? attribute.Value : defaultValue;
+        }
+
         public static XmlAttribute CreateAttribute<T>(XmlDocument xmlDoc, string name, T value)
         {
             XmlAttribute attribute = xmlDoc.CreateAttribute(name);
@@ -50,6 +133,10 @@ namespace Alsaren.Models.Base.Persistence
                 if (type.IsEnum)
                 {
                     return (T)Enum.Parse(type, text, true);
+                }
+                if (type == typeof(Guid))
+                {
+                    return (T)(object)Guid.Parse(text);
                 }
                 return (T)Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
             }

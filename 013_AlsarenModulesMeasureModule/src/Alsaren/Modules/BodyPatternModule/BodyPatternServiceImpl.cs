@@ -29,7 +29,6 @@ using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.RenderModule.CustomEventArgs;
 using Alsaren.Modules.SequenceModule;
 using Alsaren.Services.MessageService;
-using Alsaren.Utilities.UtilityService;
 
 #endregion
 

@@ -1,0 +1,7 @@
+// Written for the build: declared nowhere in the sources; only the members its callers use.
+namespace Alsaren.Modules.SequenceModule
+{
+    public interface ISequenceManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// Written for the build: declared nowhere in the sources; only the members its callers use.
+using Alsaren.Infrastructure.Collections;
+
+namespace Alsaren.Modules.MeasureModule.Calculators
+{
+    public interface ICalculatorProcessor : INamedObject<string>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Written for the build: declared nowhere in the sources; only the members its callers use.
+namespace Alsaren.Modules.MeasureModule.Calculators
+{
+    public interface ISupportedOutputs
+    {
+        string[] SupportedOutputKeys { get; }
+    }
+}

@@ -1,0 +1,10 @@
+// Written for the build: declared nowhere in the sources; only the members its callers use.
+using Alsaren.Infrastructure.Collections;
+
+namespace Alsaren.Modules.MeasureModule.Items
+{
+    public interface ITopItem : IMeasureItem
+    {
+        IMeasureItem AssociatedItem { get; }
+    }
+}

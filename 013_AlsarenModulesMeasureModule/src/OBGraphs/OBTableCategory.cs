@@ -1,0 +1,13 @@
+// Written for the build: declared nowhere in the sources; the values are the ones the callers name.
+namespace Alsaren.Modules.MeasureModule.OBGraphs
+{
+    /// <summary>
+    /// The kinds of OB table, named as their folders under OBTables.
+    /// </summary>
+    public enum OBTableCategory
+    {
+        GA,
+        FG,
+        EFW,
+    }
+}

@@ -1,0 +1,12 @@
+// Written for the build: declared nowhere in the sources; the values are the ones the callers name.
+namespace Alsaren.Modules.MeasureModule.Primitives
+{
+    public enum CardiacAxisStep
+    {
+        None,
+        Baseline,
+        CardiacAxisBegin,
+        CardiacAxisEnd,
+        Done,
+    }
+}

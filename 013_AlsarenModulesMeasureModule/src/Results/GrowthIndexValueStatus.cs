@@ -1,0 +1,10 @@
+// Written for the build: declared nowhere in the sources; the values are the ones the callers name.
+namespace Alsaren.Modules.MeasureModule.Results
+{
+    public enum GrowthIndexValueStatus
+    {
+        Failed,
+        Success,
+        OutOfTableRange,
+    }
+}

@@ -1,0 +1,10 @@
+// Written for the build: declared nowhere in the sources; only the members its callers use.
+using Alsaren.Infrastructure.Collections;
+
+namespace Alsaren.Modules.MeasureModule.WorkSheets
+{
+    public interface IWorkSheetCell : INamedObject<WorkSheetColumn>
+    {
+        WorkSheetRow Row { get; }
+    }
+}
