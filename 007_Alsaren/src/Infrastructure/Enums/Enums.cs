@@ -280,7 +280,9 @@ namespace Alsaren.Infrastructure.Enums
         Yes = 0x04,
         No = 0x08,
         Retry = 0x10,
-        Close = 0x20
+        Close = 0x20,
+        ForceClose = 0x40,
+        Custom = 0x80
     }
 
 #if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
@@ -391,7 +393,15 @@ namespace Alsaren.Infrastructure.Enums
         Horizontal,
         Vertical,
         Customize = 3,
-        None = 5
+        None = 5,
+        // Names the scroll viewers and the UI service use: windows side by side, the indicator
+        // column, a mode handled by its user, none.
+        RSK_ISK_OR_WINDOW = Horizontal,
+        Absolute = Horizontal,
+        SPECIAL_INDICATOR_AREA = Vertical,
+        SCROLL_FOR_ROW3_RSK_IMG = Customize,
+        Layout = Customize,
+        NONE = None
     }
 
     /// <summary>
