@@ -116,8 +116,11 @@ namespace Alsaren.Infrastructure.Enums
         /// 显示Close按钮
         /// </summary>
         Close = 6,
-        SaveCancel = 7,
         OK = Ok,
+        OKCancel = OkCancel,
+        OkButton = Ok,
+        OKCancelButton = OkCancel,
+        SaveCancel = 7,
         CLOSE = Close,
         OK_CANCEL = OkCancel,
         OK_CANCEL_RETRY = OkCancelRetry,
