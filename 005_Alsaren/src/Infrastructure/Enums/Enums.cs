@@ -116,16 +116,16 @@ namespace Alsaren.Infrastructure.Enums
         /// 显示Close按钮
         /// </summary>
         Close = 6,
-        OK = Ok,
-        OKCancel = OkCancel,
-        OkButton = Ok,
-        OKCancelButton = OkCancel,
         SaveCancel = 7,
+        OK = Ok,
         CLOSE = Close,
         OK_CANCEL = OkCancel,
         OK_CANCEL_RETRY = OkCancelRetry,
         YESNO = YesNo,
         YESNOCANCEL = YesNoCancel,
+        OKCancel = OkCancel,
+        OkButton = Ok,
+        OKCancelButton = OkCancel,
     }
 
     /// <summary>
