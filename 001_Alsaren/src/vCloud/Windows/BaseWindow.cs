@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Alsaren.IUS.Common.Client.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;

@@ -10,7 +10,7 @@ using System.Windows;
 using System.Windows.Interop;
 using Microsoft.Win32;
 using Alsaren.IUS.Common.Log;
-using Alsaren.IUS.Common.Client.Enums;
+using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Storage.Download;
 using Alsaren.vCloud.Common.Storage.ObjectStorageInfo;

@@ -320,7 +320,7 @@ namespace vCloud.Windows
         public ILiveTester CreateLiveTester(ILiveTestInfo testInfo)
         {
             // Any other test info, including null, is handled by the RTMP tester.
-            if (testInfo is Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.RtcTestInfo)
+            if (testInfo is Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RtcTestInfo)
             {
                 return new RtcLiveTester(testInfo);
             }

@@ -1,5 +1,5 @@
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
-using Alsaren.IUS.Common.Client;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.CartSystem
 {

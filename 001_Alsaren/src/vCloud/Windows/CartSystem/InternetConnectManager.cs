@@ -14,7 +14,7 @@ using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 
 namespace vCloud.Windows.CartSystem
 {
-	public class InternetConnectManager : IInternetConnectManager, Alsaren.IUS.Common.Client.IClientManager, System.IDisposable
+	public class InternetConnectManager : IInternetConnectManager, Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IClientManager, System.IDisposable
 	{
 		private readonly vCloud.Windows.CartSystem.Network.ManagedNetwork.INetworkManager _networkManager;
 
@@ -36,7 +36,7 @@ namespace vCloud.Windows.CartSystem
 
 		public InternetConnectManager()
 		{
-			_networkManager = Alsaren.vCloud.Common.Client.Managers.AppManager.Instance.GetManager<vCloud.Windows.CartSystem.Network.ManagedNetwork.INetworkManager>();
+			_networkManager = Alsaren.vCloud.Common.Client.Shared.Managers.AppManager.Instance.GetManager<vCloud.Windows.CartSystem.Network.ManagedNetwork.INetworkManager>();
 			// Initialize runs before the event subscriptions, so its own UpdateNetworkShare call
 			// cannot overlap with handlers from this object.
 			Initialize();

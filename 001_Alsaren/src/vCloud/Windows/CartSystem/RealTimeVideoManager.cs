@@ -322,9 +322,9 @@ namespace vCloud.Windows.CartSystem
             }
 
             var localDataManager = AppManager.Instance.GetManager<ILocalDataManager>();
-            localDataManager.Get<Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.VBoxNetWork.VBoxNetWorkData>();
+            localDataManager.Get<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.VBoxNetWork.VBoxNetWorkData>();
             var vBoxNetWorkData = localDataManager
-                .Get<Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.VBoxNetWork.VBoxNetWorkData>();
+                .Get<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.VBoxNetWork.VBoxNetWorkData>();
 
             var cancellationTokenSource = new CancellationTokenSource();
             bool isTimoutHappend = false;

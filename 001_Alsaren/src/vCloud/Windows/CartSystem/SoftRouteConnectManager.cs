@@ -11,7 +11,7 @@ using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json;
-using Alsaren.IUS.Common.Client.Enums;
+using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;

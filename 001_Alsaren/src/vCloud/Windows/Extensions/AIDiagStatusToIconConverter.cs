@@ -30,7 +30,7 @@ namespace vCloud.Windows.Extensions
         {
             if (value != null)
             {
-                var diagnosisResult = value as Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.AIDiagnosisRecordInfo;
+                var diagnosisResult = value as Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.AIDiagnosisRecordInfo;
                 // Thyroid results use the AI icon set, while liver and fatty liver use the abdomen
                 // set. Other organs get no icon.
                 if (diagnosisResult.Organ == Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis.EnumOrgans.THYROID)

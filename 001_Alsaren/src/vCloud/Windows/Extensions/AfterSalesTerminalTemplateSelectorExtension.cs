@@ -28,11 +28,11 @@ namespace vCloud.Windows.Extensions
                 var ele = container as FrameworkElement;
                 if (ele is object)
                 {
-                    if (item is Alsaren.vCloud.Common.Client.Plugins.AfterSales.ViewModels.UltrasonicMachineViewModel)
+                    if (item is Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels.UltrasonicMachineViewModel)
                     {
                         return ele.FindResource("AfterSalesUltrasonicMachineTemplate") as DataTemplate;
                     }
-                    else if (item is Alsaren.vCloud.Common.Client.Plugins.AfterSales.ViewModels.SonoPostViewModel)
+                    else if (item is Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels.SonoPostViewModel)
                     {
                         return ele.FindResource("AfterSalesSonoPostTemplate") as DataTemplate;
                     }

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using Alsaren.IUS.Common.Log;
-using Alsaren.IUS.Common.Setting.ConfigHelper;
+using Alsaren.IUS.Common.Utilities.ConfigHelper;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;

@@ -12,7 +12,7 @@ using vCloud.Windows.FFmpeg;
 using vCloud.Windows.FFmpeg.Settings;
 using vCloud.Windows.FFmpeg.Video;
 using vCloud.Windows.FFmpeg.Video.Codecs;
-using Alsaren.IUS.Common.Client.Enums;
+using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;

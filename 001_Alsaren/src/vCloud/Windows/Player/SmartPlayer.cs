@@ -80,7 +80,7 @@ namespace vCloud.Windows.Player
 
         public event EventHandler<LiveStatusData> StatusChanged;
 
-        public Alsaren.vCloud.Common.Client.Managers.Interfaces.ScreenStatus Orientation { get; set; } = Alsaren.vCloud.Common.Client.Managers.Interfaces.ScreenStatus.Portrait;
+        public Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.ScreenStatus Orientation { get; set; } = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.ScreenStatus.Portrait;
 
         /// <summary>
         /// Native setup runs in a fixed order: init the SDK, open a handle, then set options on

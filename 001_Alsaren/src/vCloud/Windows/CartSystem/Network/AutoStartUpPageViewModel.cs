@@ -1,5 +1,5 @@
-using Alsaren.IUS.Common.Client.Interfaces;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 
 namespace vCloud.Windows.CartSystem.Network
 {

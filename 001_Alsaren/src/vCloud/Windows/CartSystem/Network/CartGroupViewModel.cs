@@ -1,7 +1,7 @@
 using System.Linq.Expressions;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 
 namespace vCloud.Windows.CartSystem.Network
 {

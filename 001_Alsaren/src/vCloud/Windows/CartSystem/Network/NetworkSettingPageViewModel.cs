@@ -1,4 +1,4 @@
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 
 namespace vCloud.Windows.CartSystem.Network
 {

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using vCloud.Windows.Utilities;
 using vCloud.Windows.Views.Controls;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers;

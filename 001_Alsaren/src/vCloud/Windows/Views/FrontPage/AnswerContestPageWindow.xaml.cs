@@ -12,7 +12,7 @@ namespace vCloud.Windows.Views.FrontPage
     using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels;
     using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.Events;
     using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
-    using Alsaren.IUS.Common.Client.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 
     /// <summary>
     /// Interaction logic for AnswerContestPageWindow

@@ -1,6 +1,6 @@
 using vCloud.ViewModels.Lorvizo;
 using vCloud.Windows.Utilities;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.IUS.Common.Client.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 
 namespace vCloud.Windows.Views.Lorvizo
 {

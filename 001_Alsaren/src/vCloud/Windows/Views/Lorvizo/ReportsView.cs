@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.BusinessLogic;
 using Alsaren.vCloud.Common.Client.Shared.Common.Models;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;

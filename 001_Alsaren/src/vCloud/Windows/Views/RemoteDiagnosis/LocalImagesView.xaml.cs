@@ -10,7 +10,7 @@ using vCloud.Windows.Helpers;
 using VideoPlayer;
 using VideoDecodeHelper;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
-using Alsaren.IUS.Common.Client.Models;
+using Alsaren.vCloud.Common.Client.Shared.Common.Models;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.IUS.Common.Log;

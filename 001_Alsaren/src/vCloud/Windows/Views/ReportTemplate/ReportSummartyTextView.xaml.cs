@@ -15,7 +15,7 @@ using Alsaren.vCloud.Report.Interfaces;
 using Alsaren.IUS.Common.Log;
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Views.Lorvizo.Report;
-using Alsaren.IUS.Common.Client.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 
 namespace vCloud.Windows.Views.ReportTemplate
 {

@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.IUS.Common.Utilities;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using vCloud.Windows.Views.Controls;
 
 namespace vCloud.Windows.Views.Teaching

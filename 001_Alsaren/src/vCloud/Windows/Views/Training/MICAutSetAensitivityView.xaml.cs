@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using NAudio.CoreAudioApi;
-using Alsaren.IUS.Common.Client.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.IUS.Common.Utilities;

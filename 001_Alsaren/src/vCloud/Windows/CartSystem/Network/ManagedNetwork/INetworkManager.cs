@@ -1,6 +1,6 @@
 using System;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.IUS.Common.Client;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.CartSystem.Network.ManagedNetwork
 {

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
-using Alsaren.IUS.Common.Client.Interfaces;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers;

@@ -1,5 +1,5 @@
 using System;
-using Alsaren.IUS.Common.Client;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
 using Alsaren.vCloud.Common.Client.Services.Interfaces.Carotid;
 

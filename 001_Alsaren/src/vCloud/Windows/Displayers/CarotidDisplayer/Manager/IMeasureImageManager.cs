@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Threading.Tasks;
-using Alsaren.IUS.Common.Client;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager

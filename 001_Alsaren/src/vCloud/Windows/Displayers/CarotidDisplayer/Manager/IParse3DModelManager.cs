@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using vCloud.Windows.Displayers.CarotidDisplayer.Utilities;
-using Alsaren.IUS.Common.Client;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Messages.Carotid;

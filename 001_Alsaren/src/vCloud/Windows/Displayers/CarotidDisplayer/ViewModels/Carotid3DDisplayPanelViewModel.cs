@@ -1,7 +1,7 @@
 using System.Linq;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure.Tools;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;

@@ -2,7 +2,7 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;

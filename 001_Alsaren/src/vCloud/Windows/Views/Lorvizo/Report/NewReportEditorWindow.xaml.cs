@@ -19,7 +19,7 @@ namespace vCloud.Windows.Views.Lorvizo.Report
     using Alsaren.vCloud.Report.Models;
     using vCloud.Windows.Helpers;
 
-    using Alsaren.IUS.Common.Client.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
     using Alsaren.IUS.Common.Log;
     using Alsaren.IUS.Common.Utilities;
     using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;

@@ -1,5 +1,5 @@
 using System;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Replay
 {

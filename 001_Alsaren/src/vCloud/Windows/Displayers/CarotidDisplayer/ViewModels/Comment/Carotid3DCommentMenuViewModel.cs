@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using Alsaren.Infrastructure.DataTypes;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.CommentModule.View;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes;

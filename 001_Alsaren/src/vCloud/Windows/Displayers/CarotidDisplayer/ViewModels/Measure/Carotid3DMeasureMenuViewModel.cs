@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Measure;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure.Tools;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;

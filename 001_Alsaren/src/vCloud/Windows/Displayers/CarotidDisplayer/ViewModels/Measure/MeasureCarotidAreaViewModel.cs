@@ -4,7 +4,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes;
 using System.Linq;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.IUS.Common.Args;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure

@@ -1,5 +1,5 @@
 using System;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 using Rectangle = System.Windows.Shapes.Rectangle;
 

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Rectangle = System.Windows.Shapes.Rectangle;
 

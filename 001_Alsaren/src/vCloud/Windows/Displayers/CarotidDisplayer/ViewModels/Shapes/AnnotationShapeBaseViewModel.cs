@@ -1,4 +1,4 @@
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;

@@ -1,5 +1,5 @@
 using System.Windows;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;

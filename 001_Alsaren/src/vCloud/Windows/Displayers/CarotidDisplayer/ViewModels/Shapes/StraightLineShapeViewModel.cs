@@ -1,5 +1,5 @@
 using System.Windows;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes

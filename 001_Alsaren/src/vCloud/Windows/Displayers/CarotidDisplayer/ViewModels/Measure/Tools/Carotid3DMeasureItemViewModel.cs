@@ -1,5 +1,5 @@
 using System.Collections.ObjectModel;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
 
