@@ -110,6 +110,8 @@ namespace vCloud.Windows
         protected override void OnStartup(StartupEventArgs e)
         {
             Logger.WriteLineInfo("Start Up");
+            // A restart (AppRestartHelper) starts this process before the old one has ended: give it
+            // a second to exit and let go of its mutex.
             Thread.Sleep(1000);
             Logger.WriteLineInfo("AppDomainBaseDir:" + AppDomain.CurrentDomain.BaseDirectory);
             Logger.WriteLineInfo("EnvironmentCurrentDir:" + Environment.CurrentDirectory);
@@ -137,18 +139,18 @@ namespace vCloud.Windows
             var cpuName = ComputerHelper.Instance().GetCPUName();
             Logger.WriteLineInfo("CPUName:" + cpuName);
 
-            var isExistTreamanStatic = Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersonalFlyinsonoDependencies"));
+            var isExistTreamanStatic = Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersonalFenritorDependencies"));
             if(OemHelper.IsCarotid || isExistTreamanStatic)
             {
                 // This lock is kept in the field and is never released, so it stays held for the
                 // life of the process. A second instance of a carotid build, or of an install that
-                // has the PersonalFlyinsonoDependencies folder, fails WaitOne(0) and exits at
+                // has the PersonalFenritorDependencies folder, fails WaitOne(0) and exits at
                 // once. Other builds never take this lock, so several of them can run side by
                 // side.
                 mutex = new Mutex(true, "vCloud.Windows.exe");
                 if (mutex.WaitOne(0, false))
                 {
-                    base.OnStartup(e);
+                    // base.OnStartup runs once, at the end of this method.
                 }
                 else
                 {

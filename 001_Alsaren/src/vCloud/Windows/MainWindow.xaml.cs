@@ -596,9 +596,9 @@ namespace vCloud.Windows
             }
             if (AppManager.IsVelrilorService)
             {
-                startInfo.Arguments += "-True";
+                startInfo.Arguments += " -True";
             }
-            startInfo.Arguments += $"-v{packageInfo.Version}";
+            startInfo.Arguments += $" -v{packageInfo.Version}";
             startInfo.UseShellExecute = false;
             startInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             startInfo.CreateNoWindow = false;
@@ -780,7 +780,7 @@ namespace vCloud.Windows
             }
             if (SystemParameters.PrimaryScreenHeight < 600)
             {
-                scaleY = (SystemParameters.PrimaryScreenHeight / (576));
+                scaleY = (SystemParameters.PrimaryScreenHeight / (600));
             }
 
             ApplicationScaleTransform.ScaleX = scaleX;
