@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using vCloud.Windows.CartSystem;
+using vCloud.Windows.Common;
 using vCloud.Windows.CartSystem.Network;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using vCloud.Windows.CartSystem.Printer;
@@ -812,6 +813,8 @@ namespace vCloud.Windows
         {
             AppDomain.CurrentDomain.UnhandledException += OnDomainUnhandledException;
             Current.DispatcherUnhandledException += OnCurrentDispatcherUnhandledException;
+            // Read first of all managers: the splash window asks it which build this is.
+            AppManager.Instance.RegisterManager<IClientConfigurationManager>(new ClientConfigurationManager());
         }
 
         /// <summary>

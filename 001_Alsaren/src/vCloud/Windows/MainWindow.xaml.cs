@@ -132,7 +132,7 @@ namespace vCloud.Windows
             _liveUSManager.EndRecordingAtTheEndOfLiveEventHandler += OnEndRecordingAtTheEndOfLiveEventHandler;
             Instance = this;
             InitializeComponent();
-            ViewModel = new MainPageViewModel(LoginSource.Manual, commands, _isSingleStart) { IsVisible = false };
+            ViewModel = new MainPageViewModel(LoginSource.Manual, commands) { IsVisible = false };
             DataContext = ViewModel;
             var config = AppManager.Instance.GetManager<IClientConfigurationManager>();
             _isCartSystem = config.IsCartSystemVersion;

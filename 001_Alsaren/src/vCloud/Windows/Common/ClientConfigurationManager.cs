@@ -1,0 +1,54 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+
+namespace vCloud.Windows.Common
+{
+    /// <summary>
+    /// Reads the installation the client runs in: a cart system sets the CartSystem environment
+    /// variable (HasVBox when a VBox is fitted), an all-in-one install carries the local server
+    /// beside the client.
+    /// </summary>
+    internal class ClientConfigurationManager : IClientConfigurationManager
+    {
+        internal const string LocalServerFolder = "PersonalFenritorDependencies";
+        internal const string LocalServerName = "vCloud.Server.Core";
+
+        private readonly string _baseDirectory;
+
+        public ClientConfigurationManager() : this(AppDomain.CurrentDomain.BaseDirectory)
+        {
+        }
+
+        internal ClientConfigurationManager(string baseDirectory)
+        {
+            _baseDirectory = baseDirectory;
+            IsCartSystemVersion = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("CartSystem"));
+            IsAllInOneVersion = File.Exists(Path.Combine(_baseDirectory, LocalServerFolder, LocalServerName + ".exe"));
+        }
+
+        public bool IsCartSystemVersion { get; }
+
+        public bool IsAllInOneVersion { get; }
+
+        public bool IsCloudVersion => !IsAllInOneVersion;
+
+        public bool IsLocalServerStarted => IsAllInOneVersion && Process.GetProcessesByName(LocalServerName).Any();
+
+        public bool IsSingleLogin { get; set; }
+
+        public int SingleMode { get; set; }
+
+        public event Action ServerStarted;
+
+        public event EventHandler<string> ServerExpired;
+
+        public void Dispose()
+        {
+            ServerStarted = null;
+            ServerExpired = null;
+        }
+    }
+}
