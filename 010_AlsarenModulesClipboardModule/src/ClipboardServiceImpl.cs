@@ -42,7 +42,6 @@ using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure.Times;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.FourDMode;
-using DataTypes = Alsaren.Models.Base.Parameters.DataTypes;
 
 #endregion
 
@@ -351,14 +350,14 @@ namespace Alsaren.Modules.ClipboardModule
         {
             if (extraCommand == null)
             {
-                destination = StoreDestinationEnum.SmallClipboard;
+                destination = StoreDestinationEnum.HDD;
                 return false;
             }
             if (extraCommand.TryGetValue(StoreParameterEnum.StoreDestination, out destination))
             {
                 return true;
             }
-            destination = StoreDestinationEnum.SmallClipboard;
+            destination = StoreDestinationEnum.HDD;
             return false;
         }
         private void BeginCopyFiles(ExtraCommand extraCommand, string filePath, string imageTypeId)
@@ -374,9 +373,9 @@ namespace Alsaren.Modules.ClipboardModule
                     {
                         return;
                     }
-                    var keepInLocalMachine = extraCommand.GetValue(StoreParameterEnum.SaveOnLocal, true);
-                    var sameCommand = extraCommand.GetValue(StoreParameterEnum.SameTime, false);
-                    var clipImage = extraCommand.GetValue<ClipImageSource>(StoreParameterEnum.ClipImageSource, null);
+                    var keepInLocalMachine = extraCommand.GetValue(StoreParameterEnum.KeepFileOnLocalMachine, true);
+                    var sameCommand = extraCommand.GetValue(StoreParameterEnum.UploadAfterEndExam, false);
+                    var clipImage = extraCommand.GetValue<ClipImageSource>(StoreParameterEnum.ClipImage, null);
                     
                     #region second type auxiliary storage;
                     // ImageFilesCreated subscribers handle the second kind of auxiliary storage.
@@ -385,8 +384,8 @@ namespace Alsaren.Modules.ClipboardModule
                     #endregion
 
                     #region Third type auxiliary storage
-                    var externalStorage = extraCommand.GetValue<ExternalStoreDesc>(StoreParameterEnum.ExternalStorage, null);
-                    var nameInQueue = extraCommand.GetValue(StoreParameterEnum.NameInQueue, string.Empty);
+                    var externalStorage = extraCommand.GetValue<ExternalStoreDesc>(StoreParameterEnum.ExternalStoreDesc, null);
+                    var nameInQueue = extraCommand.GetValue(StoreParameterEnum.FileNameInQueue, string.Empty);
                     
                     // A copy is queued only when both an external target and the queue name are
                     // present. AddToUsbQueue or AddToServerQueue set the name, and
@@ -554,7 +553,7 @@ namespace Alsaren.Modules.ClipboardModule
                 var multiDisplayFormat = (MultiDisplayFormatEnum)imageSource.MultiDisplayFormat;
                 // A Single layout has only Image1, and a Duplex layout has no Image3 or Image4.
                 // Those areas are skipped so a path for an area the image never had cannot match.
-                if ((multiDisplayFormat == MultiDisplayFormatEnum.Single && area != ReferenceAreaEnum.Image1) || (multiDisplayFormat == MultiDisplayFormatEnum.Duplex && (area == ReferenceAreaEnum.Image3 || area == ReferenceAreaEnum.Image4)))
+                if ((multiDisplayFormat == MultiDisplayFormatEnum.Single && area != ReferenceAreaEnum.A) || (multiDisplayFormat == MultiDisplayFormatEnum.Dual && (area == ReferenceAreaEnum.C || area == ReferenceAreaEnum.D)))
                 {
                     continue; 
                 }
@@ -656,7 +655,7 @@ namespace Alsaren.Modules.ClipboardModule
                         BeginCopyFiles(e.ExtraCommand, e.FilePath, e.ImageTypeId);
 
                         //set stored flag
-                        var clip = e.ExtraCommand.GetValue<ClipImageSource>(StoreParameterEnum.ClipImageSource, null);
+                        var clip = e.ExtraCommand.GetValue<ClipImageSource>(StoreParameterEnum.ClipImage, null);
                         if (clip != null)
                         {
                             clip.Stored = true;
@@ -887,7 +886,7 @@ namespace Alsaren.Modules.ClipboardModule
             IDisposable imageTypeSetter;
             if (needDisplayImage.ImageType == DICOM)
             {
-                var filePath = needDisplayImage.GetVisualDataFilePath(ReferenceAreaEnum.Image1, ".dcm");
+                var filePath = needDisplayImage.GetVisualDataFilePath(ReferenceAreaEnum.A, ".dcm");
                 imageTypeSetter = ImageTypes.CreateCurrentImageTypeSetter(needDisplayImage.ImageType, filePath);
             }
             else
@@ -1045,7 +1044,7 @@ namespace Alsaren.Modules.ClipboardModule
             var scanImage = ServiceManager.Instance.GetService<IProbeManager>().ScanImage;
             var panoramaViewFunction = ((INamedList<string, IFunction>) scanImage.ActiveVisual.SupportedFunctions).TryGetItem("PanoramaViewFunction") as IPanoramaViewFunction;
             var isRunning = panoramaViewFunction != null &&
-                            (panoramaViewFunction.RunningPhase == RunningStatus.Running || panoramaViewFunction.RunningPhase == RunningStatus.Paused);
+                            (panoramaViewFunction.RunningPhase == RunningStatus.Acquisition || panoramaViewFunction.RunningPhase == RunningStatus.Review);
             return isRunning;
         }
         #region StoreVrd
@@ -1081,7 +1080,7 @@ namespace Alsaren.Modules.ClipboardModule
                         {//For Flow AMM or SE, we need to store some extra adorners
                             // Flow AMM stores use the FlowMAM type, so the extra adorners are
                             // saved, and all other VRD stores use the VRD type.
-                            using (ImageTypes.CreateCurrentImageTypeSetter(activeVisual.TissueTimeMotion is IFlowAMM ? "FlowMAM" : VRD))
+                            using (ImageTypes.CreateCurrentImageTypeSetter(activeVisual.TissueTimeMotion is IFlowM ? "FlowMAM" : VRD))
                             {
                                 StoreToHdd(states, keepFileOnLocalMachine, extraCommand);
                             }
@@ -1148,9 +1147,9 @@ namespace Alsaren.Modules.ClipboardModule
         private string AutoImageType(ExtraCommand extraCommand)
         {
             string preImageType = IMAGE;
-            switch (extraCommand.GetValue(StoreParameterEnum.ImageType, StoreImageTypeEnum.JPG))
+            switch (extraCommand.GetValue(StoreParameterEnum.StoreImageType, StoreImageTypeEnum.PNG))
             {
-                case StoreImageTypeEnum.JPG:
+                case StoreImageTypeEnum.PNG:
                     preImageType = IMAGE;
                     break;
                 case StoreImageTypeEnum.JPEG:
@@ -1321,14 +1320,14 @@ namespace Alsaren.Modules.ClipboardModule
             ExtraCommandForStoreDestination(destination, extraCommand);
             switch(destination)
             {
-            case StoreDestinationEnum.DicomDevice:
+            case StoreDestinationEnum.DICOMImageServer:
                 {
                     if (!IsDicomServiceEnabled()) { return false; }
                     // DICOM devices and the big clipboard accept only the DCM format, so image and
                     // VRD stores to them are refused.
-                    return format == StoreFileFormat.Dcm;
+                    return format == StoreFileFormat.DICOM;
                 }
-            case StoreDestinationEnum.Server:
+            case StoreDestinationEnum.FileServer:
                 {
                     // Both the reachability test and the queue entry run under the impersonated
                     // user. The entry is queued here, before the store itself happens.
@@ -1339,7 +1338,7 @@ namespace Alsaren.Modules.ClipboardModule
                     }
                     return true;
                 }
-            case StoreDestinationEnum.FTP:
+            case StoreDestinationEnum.FtpServer:
                 {
                     if(!IsFtpServiceEnabled()) { return false; }
                     return true;
@@ -1349,13 +1348,13 @@ namespace Alsaren.Modules.ClipboardModule
                     if(!HasUsbDriver()) { return false; }
                     return AddToUsbQueue(imageType, extraCommand);
                 }
-            case StoreDestinationEnum.SmallClipboard:
+            case StoreDestinationEnum.HDD:
                 {
                     return true;
                 }
-            case StoreDestinationEnum.BigClipboard:
+            case StoreDestinationEnum.VCloudServer:
                 {
-                    return format == StoreFileFormat.Dcm;
+                    return format == StoreFileFormat.DICOM;
                 }
             }
             return false;
@@ -1383,7 +1382,7 @@ namespace Alsaren.Modules.ClipboardModule
                     {
                         extraCommand = new ExtraCommand(); 
                     }
-                    var storeCommand = new StoreCommand<string>(StoreParameterEnum.NameInQueue,destinationFile);
+                    var storeCommand = new StoreCommand<string>(StoreParameterEnum.FileNameInQueue,destinationFile);
                     extraCommand.Commands.Add(storeCommand);
                     return true;
                 }
@@ -1405,7 +1404,7 @@ namespace Alsaren.Modules.ClipboardModule
                     extraCommand = new ExtraCommand(); 
                 }
                 
-                var storeCommand = new StoreCommand<string>(StoreParameterEnum.NameInQueue,destinationFile);
+                var storeCommand = new StoreCommand<string>(StoreParameterEnum.FileNameInQueue,destinationFile);
                 extraCommand.Commands.Add(storeCommand);
             }
         }
@@ -1415,7 +1414,7 @@ namespace Alsaren.Modules.ClipboardModule
             #region 2.0 alpha 10.2.8 (REQ-38583):Add Store Previous Parameter Into KeyParameter.xml
             // SaveOnLocal defaults to true. When it is set, storing is refused while the replayed
             // images come from more than one patient.
-            var confirmPermitSwitch = extraCommand.GetValue(StoreParameterEnum.SaveOnLocal, true);
+            var confirmPermitSwitch = extraCommand.GetValue(StoreParameterEnum.KeepFileOnLocalMachine, true);
             if (confirmPermitSwitch)
             {
                 var service = ServiceManager.Instance.GetService<IProbeManager>();
@@ -1438,7 +1437,7 @@ namespace Alsaren.Modules.ClipboardModule
             }
 
             
-            if (!ConditionCheck(StoreFileFormat.Image, destination, imageType, extraCommand))
+            if (!ConditionCheck(StoreFileFormat.AviOrImage, destination, imageType, extraCommand))
             {
                 return;
             }
@@ -1456,7 +1455,7 @@ namespace Alsaren.Modules.ClipboardModule
         public void StoreVrd(StoreDestinationEnum destination, ExtraCommand extraCommand)
         {
             #region 2.0 alpha 10.2.8 (REQ-38583):Add Store Previous Parameter Into KeyParameter.xml
-            var confirmPermitSwitch = extraCommand.GetValue(StoreParameterEnum.SaveOnLocal, true);
+            var confirmPermitSwitch = extraCommand.GetValue(StoreParameterEnum.KeepFileOnLocalMachine, true);
             if (confirmPermitSwitch)
             {
                 var service = ServiceManager.Instance.GetService<IProbeManager>();
@@ -1469,7 +1468,7 @@ namespace Alsaren.Modules.ClipboardModule
             }
             #endregion
 
-            if (!ConditionCheck(StoreFileFormat.Vrd, destination, VRD, extraCommand))
+            if (!ConditionCheck(StoreFileFormat.VRD, destination, VRD, extraCommand))
             {
                 return;
             }
@@ -1544,7 +1543,7 @@ namespace Alsaren.Modules.ClipboardModule
         public void StoreDicom(StoreDestinationEnum destination, ExtraCommand extraCommand)
         {
             #region 2.0 alpha 10.2.8 (REQ-38583):Add Store Previous Parameter Into KeyParameter.xml
-            var confirmPermitSwitch = extraCommand.GetValue(StoreParameterEnum.SaveOnLocal, true);
+            var confirmPermitSwitch = extraCommand.GetValue(StoreParameterEnum.KeepFileOnLocalMachine, true);
             if (confirmPermitSwitch)
             {
                 var service = ServiceManager.Instance.GetService<IProbeManager>();
@@ -1568,7 +1567,7 @@ namespace Alsaren.Modules.ClipboardModule
                 return;
             }
 
-            if (!ConditionCheck(StoreFileFormat.Dcm, destination, DICOM, extraCommand))
+            if (!ConditionCheck(StoreFileFormat.DICOM, destination, DICOM, extraCommand))
             {
                 return;
             }
@@ -1607,10 +1606,7 @@ namespace Alsaren.Modules.ClipboardModule
             {
                 Directory.CreateDirectory(dir);
             }
-            // hh is the 12-hour clock, so a morning store and an evening store at the same clock
-            // time get the same name. The unique-path step in CopyFileToServerOrUsb separates
-            // them.
-            string fileName = DateTime.Now.ToString("hh-mm-ss", CultureInfo.InvariantCulture.DateTimeFormat) + fileExtension;
+            string fileName = DateTime.Now.ToString("HH-mm-ss", CultureInfo.InvariantCulture.DateTimeFormat) + fileExtension;
             return Path.Combine(dir, fileName);
         }
         private string DefaultServerFilePathGenerator(string serverPath, string fileExtension)
@@ -1620,7 +1616,7 @@ namespace Alsaren.Modules.ClipboardModule
             {
                 Directory.CreateDirectory(dir);
             }
-            string fileName = DateTime.Now.ToString("hh-mm-ss", CultureInfo.InvariantCulture.DateTimeFormat) + fileExtension;
+            string fileName = DateTime.Now.ToString("HH-mm-ss", CultureInfo.InvariantCulture.DateTimeFormat) + fileExtension;
             return Path.Combine(dir, fileName);
         }
         public void RegisterUsbFilePathGenerator(Func<string, string, string> usbFilePathGenerator)
@@ -1658,7 +1654,7 @@ namespace Alsaren.Modules.ClipboardModule
                     else
                     {
                         var vocalMode = visual.Tissue as IVocal;
-                        if (vocalMode != null && vocalMode.FourDState == ThreeDModeStates.Vocal && vocalMode.VocalStatus != VocalStatus.Acquiring)
+                        if (vocalMode != null && vocalMode.FourDState == ThreeDModeStates.Vocal && vocalMode.VocalStatus != VocalStatus.Done)
                         {
                             ret = false;
                         }
@@ -1723,13 +1719,13 @@ namespace Alsaren.Modules.ClipboardModule
                     if (!(ImageTypes.CurrentType == VrdImageType.Instance))
                     {
                         visualStates.Clear();
-                        visualStates[ReferenceAreaEnum.Image1] = VisualStates.FreezedSingle;
+                        visualStates[ReferenceAreaEnum.A] = VisualStates.FreezedSingle;
                     }
                     else
                     {
-                        if (visualStates[ReferenceAreaEnum.Image1] == VisualStates.FreezedSingle)
+                        if (visualStates[ReferenceAreaEnum.A] == VisualStates.FreezedSingle)
                         {
-                            visualStates[ReferenceAreaEnum.Image1] = VisualStates.FreezedCine;
+                            visualStates[ReferenceAreaEnum.A] = VisualStates.FreezedCine;
                         }
                     }
                 }
@@ -1740,7 +1736,7 @@ namespace Alsaren.Modules.ClipboardModule
                 {
                     var newState = visualStates[scanImage.ActiveImageArea];
                     var oldCount = scanImage.DisplayFormat;
-                    scanImage.UpdateMultiDisplayFormat(ImageTypes.CurrentType.AllowedMaxDisplayFormat,ReferenceAreaEnum.Image1,false,true);
+                    scanImage.UpdateMultiDisplayFormat(ImageTypes.CurrentType.AllowedMaxDisplayFormat,ReferenceAreaEnum.A,false,true);
                     // set thread sleep 500ms
                     IdleHelper.Wait(0.5);
                     var newCount = scanImage.DisplayFormat;
@@ -1756,7 +1752,7 @@ namespace Alsaren.Modules.ClipboardModule
                 #endregion
 
                 #region Get Only_Mode Area
-                var keepFileOnlyTheAreaWhenOnlyMode = extraCommand.GetValue(StoreParameterEnum.KeepFileOnlyTheAreaWhenOnlyMode, false);
+                var keepFileOnlyTheAreaWhenOnlyMode = extraCommand.GetValue(StoreParameterEnum.IncludingPatientInfoOnSnapshot, false);
                 var selfTakeSnapshot = TakeSnapShot(SnapshotType.RelayoutScreen, keepFileOnlyTheAreaWhenOnlyMode, false);
                 #endregion
                 #region GetSnapShotAndRenAreaOrders
@@ -1775,7 +1771,7 @@ namespace Alsaren.Modules.ClipboardModule
                 #region AuxiliaryStorage
                 StoreDestinationEnum destinydestination;
                 GetStoreDestination(extraCommand, out destinydestination);
-                var fileNameInQueue = extraCommand.GetValue(StoreParameterEnum.NameInQueue, string.Empty);
+                var fileNameInQueue = extraCommand.GetValue(StoreParameterEnum.FileNameInQueue, string.Empty);
                 // A queued USB or server copy gets its final destination path from the registered
                 // generator. For still images, a separate full-size snapshot is also taken, so the
                 // external copy is re-encoded from it rather than copied from the local file.
@@ -1789,7 +1785,7 @@ namespace Alsaren.Modules.ClipboardModule
                         // extension comes from the queued name.
                         destinationDir = _usbFilePathGenerator(Path.GetPathRoot(fileNameInQueue), Path.GetExtension(fileNameInQueue));
                     }
-                    else if (destinydestination == StoreDestinationEnum.Server)
+                    else if (destinydestination == StoreDestinationEnum.FileServer)
                     {
                         destinationDir = _serverFilePathGenerator(Path.GetDirectoryName(fileNameInQueue), Path.GetExtension(fileNameInQueue));
                     }
@@ -1800,7 +1796,7 @@ namespace Alsaren.Modules.ClipboardModule
                     {
                         snapshotFull = TakeSnapShot(SnapshotType.FullSizeRelayoutScreen, keepFileOnlyTheAreaWhenOnlyMode, false);
                     }
-                    extraCommand.Commands.Add(new StoreCommand<ExternalStoreDesc>(StoreParameterEnum.ExternalStorage, new ExternalStoreDesc(snapshotFull, destinationDir)));
+                    extraCommand.Commands.Add(new StoreCommand<ExternalStoreDesc>(StoreParameterEnum.ExternalStoreDesc, new ExternalStoreDesc(snapshotFull, destinationDir)));
                 }
 
                 // The clip image's path pattern determines the local store folder. An empty
@@ -1841,7 +1837,7 @@ namespace Alsaren.Modules.ClipboardModule
                 // extraCommand. OnImageStored and BeginCopyFiles later read ClipImageSource back
                 // from the same command set.
                 var storeActive = new StoreCommand<int>(StoreParameterEnum.TransferActive, clipImage.ActiveArea);
-                var storeClipImageSource = new StoreCommand<ClipImageSource>(StoreParameterEnum.ClipImageSource, clipImage);
+                var storeClipImageSource = new StoreCommand<ClipImageSource>(StoreParameterEnum.ClipImage, clipImage);
                 var storePrimarySnapshots = new StoreCommand<Func<BitmapSource>[]>(StoreParameterEnum.PrimarySnapshotBitmaps,
                                                                            new Func<BitmapSource>[] { selfTakeSnapshot.GetBitmap });
                 var storePrimaryShouldFreeze = new StoreCommand<bool>(StoreParameterEnum.PrimarySnapshotShouldFreeze, true);
@@ -1929,7 +1925,7 @@ namespace Alsaren.Modules.ClipboardModule
             var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
             if (probeManager.ActiveVisualProbe == null)
             {
-                ServiceManager.Instance.GetService<IMessageBoxService>().ShowMessageBox("Warning", "ProbDoesNotExist", MessageBoxButtonEnum.OK);
+                ServiceManager.Instance.GetService<IMessageBoxService>().ShowMessageBox("Warning", "ProbDoesNotExist", MessageBoxButtonEnum.Ok);
                 return;
             }
             var ca = new CancelEventArgs();
@@ -2066,19 +2062,19 @@ namespace Alsaren.Modules.ClipboardModule
             {
                 if (activeVisual.Flow != null)
                 {
-                    bool_ColorM = activeVisual.Flow.GetParameterValue(RecordParams.COLOR_M_B_3038);
+                    bool_ColorM = activeVisual.Flow.GetParameterValue(RecordParams.COLOR_M_B_3038, false);
                 }
             }
             var bool_Pdi = false;
             if (activeVisual != null)
             {
-                bool_Pdi = activeVisual.Tissue.GetParameterValue(RecordParams.PDI_B_40148);
+                bool_Pdi = activeVisual.Tissue.GetParameterValue(RecordParams.PDI_B_40148, false);
             }
 
             var bool_VecPdi = false;
             if (activeVisual != null && activeVisual.Tissue is ICBI)
             {
-                bool_VecPdi = activeVisual.Tissue.GetParameterValue(RecordParams.VecPDI_B_52004);
+                bool_VecPdi = activeVisual.Tissue.GetParameterValue(RecordParams.VecPDI_B_52004, false);
             }
 
 
@@ -2144,7 +2140,7 @@ namespace Alsaren.Modules.ClipboardModule
                         #region top name
                         if (_imgTemplate.SizeFreeTemplate)
                         {
-                            Int32Size size = ServiceManager.Instance.GetService<IProbeManager>().ScanImage.Size;
+                            IntSize size = ServiceManager.Instance.GetService<IProbeManager>().ScanImage.Size;
                             _imgTemplate.UpdateTemplateSize(size);
                         }
                         #endregion

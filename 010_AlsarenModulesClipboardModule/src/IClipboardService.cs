@@ -9,7 +9,6 @@ using Alsaren.Modules.ClipboardModule.CustomEventArgs;
 using Alsaren.Modules.ClipboardModule.Models;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.Base.DisplayItems;
 
 namespace Alsaren.Modules.ClipboardModule
 {

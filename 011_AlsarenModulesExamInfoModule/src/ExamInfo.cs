@@ -444,6 +444,36 @@ namespace Alsaren.Modules.ExamInfoModule
             }
         }
 
+        // Members of the models' IExamInfo that this exam keeps in other forms: the accession number
+        // is an Info node of ExtraInfo, worksheets load at once in WorkSheetsXml's setter, no DICOM
+        // study UID is kept, and no change tracking marks the exam dirty.
+        string IExamInfo.AccessionNumber
+        {
+            get
+            {
+                var info = string.IsNullOrEmpty(ExtraInfo) ? null : System.Xml.Linq.XElement.Parse(ExtraInfo).Elements("Info")
+                    .FirstOrDefault(e => (string)e.Attribute("name") == "AccessionNumber");
+                return info == null ? string.Empty : (string)info.Attribute("value");
+            }
+        }
+
+        bool IExamInfo.IsLoadingWorksheet { get { return false; } }
+
+        string IExamInfo.DicomStudyInstanceUid { get { return null; } }
+
+        // This exam tells its changes through PropertyChanged; the models' per-property events are not raised.
+        event EventHandler IExamInfo.AccessionNumberChanged { add { } remove { } }
+
+        event EventHandler IExamInfo.CommentChanged { add { } remove { } }
+
+        event EventHandler IExamInfo.PerformingPhysicianChanged { add { } remove { } }
+
+        event EventHandler IExamInfo.LoadWorksheetFinished { add { } remove { } }
+
+        void IExamInfo.SetIsDirtyTrue()
+        {
+        }
+
         /// <summary>
         ///     Gets or sets the referring physician.
         /// </summary>

@@ -7,7 +7,6 @@ using System.Windows.Xps.Packaging;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Exceptions;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.ClipboardModule;
 
@@ -83,7 +82,7 @@ namespace Alsaren.Modules.ExamInfoModule
 
             _isTemporary = false;
             Name = clipImage.ImageId;
-            FilePath = clipImage.GetVisualDataFilePath(ReferenceAreaEnum.Body, ReportDocumentImageType.Instance.FileExtension, null);
+            FilePath = clipImage.GetVisualDataFilePath(ReferenceAreaEnum.A, ReportDocumentImageType.Instance.FileExtension, null);
         }        
 
         public void Close()

@@ -198,13 +198,13 @@ namespace Alsaren.Modules.ExamInfoModule
                 {
                     switch (_speciesType)
                     {
-                        case SpeciesType.Cattle:
+                        case SpeciesType.Bovine:
                             speciesDb = 0;
                             break;
                         case SpeciesType.Poultry:
                             speciesDb = 1;
                             break;
-                        case SpeciesType.Porcine:
+                        case SpeciesType.Swine:
                             speciesDb = 2;
                             break;
                         case SpeciesType.Ovine:
@@ -233,13 +233,13 @@ namespace Alsaren.Modules.ExamInfoModule
                 switch (value)
                 {
                     case 0:
-                        Species = SpeciesType.Cattle;
+                        Species = SpeciesType.Bovine;
                         break;
                     case 1:
                         Species = SpeciesType.Poultry;
                         break;
                     case 2:
-                        Species = SpeciesType.Porcine;
+                        Species = SpeciesType.Swine;
                         break;
                     case 3:
                         Species = SpeciesType.Ovine;
@@ -254,7 +254,7 @@ namespace Alsaren.Modules.ExamInfoModule
                         Species = SpeciesType.Canine;
                         break;
                     default:
-                        Species = SpeciesType.Cattle;
+                        Species = SpeciesType.Bovine;
                         break;
                 }
             }
@@ -427,5 +427,27 @@ namespace Alsaren.Modules.ExamInfoModule
         /// Gets the image/thumbnail size of the patient
         /// </summary>
         public long ImageSize { get; set; }
+
+        // The models' IPatientInfo also names a profile and a unit-bearing age: this patient is its
+        // own record (no profile behind it), and its age is kept in whole years.
+        IPatientProfile IPatientInfo.Profile { get { return null; } }
+
+        IAge IPatientInfo.Age { get { return new YearAge(DbAge ?? 0, BirthDay); } }
+
+        private class YearAge : IAge
+        {
+            public YearAge(int year, DateTime? birthDay)
+            {
+                Year = year;
+                BirthDay = birthDay;
+            }
+
+            public int Year { get; private set; }
+            public int Month { get { return 0; } }
+            public int Week { get { return 0; } }
+            public int Day { get { return 0; } }
+            public AgeUnits Unit { get { return AgeUnits.Year; } }
+            public DateTime? BirthDay { get; private set; }
+        }
     }
 }

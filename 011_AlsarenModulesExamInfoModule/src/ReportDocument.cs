@@ -26,7 +26,7 @@ namespace Alsaren.Modules.ExamInfoModule
         public ReportDocument()
         {
             // Images are only added, never removed here.
-            _images = new NotificationList<BitmapSource>(null);
+            _images = new NotificationList<BitmapSource>((CollectionChangedEventHandler<BitmapSource>)null);
         }
 
         public void AddImage(BitmapSource image)

@@ -55,7 +55,7 @@ namespace Alsaren.Modules.ExamInfoModule
         private ReportDocumentImageType()
         {
             AllowStoreCine = false;
-            AllowedMaxDisplayFormat = MultiDisplayFormatEnum.Two_By_Two;
+            AllowedMaxDisplayFormat = MultiDisplayFormatEnum.Quad;
             FileExtension = ".xps";
             Id = "REPORT";
         }

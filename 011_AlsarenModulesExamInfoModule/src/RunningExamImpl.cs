@@ -16,7 +16,6 @@ using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Base.ProbeAndApplications;
-using Alsaren.Services.SystemServices.MeasureService;
 
 namespace Alsaren.Modules.ExamInfoModule
 {
@@ -333,7 +332,7 @@ namespace Alsaren.Modules.ExamInfoModule
                 // Showing a clipboard image makes its scan's exam current without rebuilding the
                 // clipboard if that exam is already listed.
                 _allowsMultiExamsInClipboard = true;
-                var scanInfo = e.ClipImage.ScanInfo;
+                var scanInfo = ((IClipImageSource)e.ClipImage).ScanInfo;
                 CurrentPatient = (PatientInfo)scanInfo.Exam.Patient;
                 CurrentExam = (ExamInfo)scanInfo.Exam;
             }

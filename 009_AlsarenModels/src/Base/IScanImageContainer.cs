@@ -31,7 +31,16 @@ namespace Alsaren.Models.Base
         /// <summary>
         /// Captured render of the container.
         /// </summary>
-        IRenderTargetBitmap RenderTargetImage { get; }
+        System.Windows.Media.Imaging.RenderTargetBitmap RenderTargetImage { get; }
+
+        /// <summary>
+        /// True when the template does not depend on the size of the scan image.
+        /// </summary>
+        bool SizeFreeTemplate { get; }
+
+        void UpdateTemplateSize(Alsaren.Infrastructure.DataTypes.IntSize scanImageSize);
+
+        IRelayoutImageViewPort GetViewPort();
 
         bool ShowMeasureInfo { get; set; }
 

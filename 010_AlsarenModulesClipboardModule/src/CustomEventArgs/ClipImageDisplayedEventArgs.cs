@@ -4,7 +4,6 @@ using Alsaren.Modules.ClipboardModule.Models;
 using Alsaren.Models.Base;
 using System.Collections.Generic;
 using Alsaren.Models.Base.VisualAreas;
-using Alsaren.Models.Base.ColorMaps;
 using System.Windows.Controls;
 
 namespace Alsaren.Modules.ClipboardModule.CustomEventArgs

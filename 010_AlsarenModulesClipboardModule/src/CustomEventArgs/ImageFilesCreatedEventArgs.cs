@@ -1,5 +1,6 @@
 using System;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Modules.ClipboardModule.Models;
 
 

@@ -460,8 +460,8 @@ namespace Alsaren.Modules.ClipboardModule.Models
             // Area must exist in the layout: FullScreen allows only FullScreen, and
             // HorizontalSplit rejects Right and BottomRight.
             var format = (MultiDisplayFormatEnum)this.MultiDisplayFormat;
-            if ((format == MultiDisplayFormatEnum.FullScreen && area != ReferenceAreaEnum.FullScreen) ||
-                (format == MultiDisplayFormatEnum.HorizontalSplit && (area == ReferenceAreaEnum.Right || area == ReferenceAreaEnum.BottomRight)))
+            if ((format == MultiDisplayFormatEnum.Single && area != ReferenceAreaEnum.A) ||
+                (format == MultiDisplayFormatEnum.Dual && (area == ReferenceAreaEnum.C || area == ReferenceAreaEnum.D)))
             {
                 throw new ArgumentException(string.Format("Invalid ReferenceAreaEnum value, MultiDisplayFormat:{0}, area:{1}", format, area));
             }
@@ -469,7 +469,7 @@ namespace Alsaren.Modules.ClipboardModule.Models
             int areaValue = (int)area;
             // Non-VRD data of a split layout is one file for the whole screen, marked by area -1;
             // VRD data keeps one file per area.
-            if (imageType != VrdImageType.Instance.Id && format != MultiDisplayFormatEnum.FullScreen)
+            if (imageType != VrdImageType.Instance.Id && format != MultiDisplayFormatEnum.Single)
             {
                 areaValue = -1;
             }
@@ -495,22 +495,22 @@ namespace Alsaren.Modules.ClipboardModule.Models
         /// </summary>
         internal static List<ReferenceAreaEnum> GetVisualAreas(string imageType, MultiDisplayFormatEnum format)
         {
-            var areas = new List<ReferenceAreaEnum> { ReferenceAreaEnum.FullScreen };
-            if (imageType != VrdImageType.Instance.Id && format != MultiDisplayFormatEnum.FullScreen)
+            var areas = new List<ReferenceAreaEnum> { ReferenceAreaEnum.A };
+            if (imageType != VrdImageType.Instance.Id && format != MultiDisplayFormatEnum.Single)
             {
                 // A single -1 entry stands for the one whole-screen file.
                 areas[0] = (ReferenceAreaEnum)(-1);
                 return areas;
             }
 
-            if (format != MultiDisplayFormatEnum.FullScreen)
+            if (format != MultiDisplayFormatEnum.Single)
             {
-                areas.Add(ReferenceAreaEnum.Left);
+                areas.Add(ReferenceAreaEnum.B);
             }
             if (format == MultiDisplayFormatEnum.Quad)
             {
-                areas.Add(ReferenceAreaEnum.Right);
-                areas.Add(ReferenceAreaEnum.BottomRight);
+                areas.Add(ReferenceAreaEnum.C);
+                areas.Add(ReferenceAreaEnum.D);
             }
 
             return areas;
@@ -521,7 +521,7 @@ namespace Alsaren.Modules.ClipboardModule.Models
         /// </summary>
         public IReadOnlyNotificationDictionary<ReferenceAreaEnum, string> GetAllVisualDataFilePaths(string fileExtension, string imageRepository = null)
         {
-            var result = new NotificationDictionary<ReferenceAreaEnum, string>();
+            var result = new NotificationDictionary<ReferenceAreaEnum, string>(null);
 
             foreach (var area in GetVisualAreas(this.ImageType, (MultiDisplayFormatEnum)this.MultiDisplayFormat))
             {
@@ -576,7 +576,7 @@ namespace Alsaren.Modules.ClipboardModule.Models
         /// <summary>
         /// 基盤ファイルを保存する。
         /// </summary>
-        public void StorePrimaryImageData(IScanImage scanImage, IDictionary<ReferenceAreaEnum, BaseState> visualStates, ExtraCommand extraCommand, string coerciveImageType)
+        public void StorePrimaryImageData(IScanImage scanImage, IDictionary<ReferenceAreaEnum, BaseState> visualStates, ExtraCommand extraCommand, string coerciveImageType = null)
         {
             // A VRD request or VRD image stores every current visual that has a state, in
             // ascending area order; visuals without a state are skipped.

@@ -255,6 +255,8 @@ namespace Alsaren.Infrastructure.Enums
         TPI,
         VFlash,
         Vocal,
-        VocalDone
+        VocalDone,
+        // placeholder of a clip image whose thumbnail is not cached yet
+        NoCache
     }
 }

@@ -94,6 +94,20 @@ namespace Alsaren.Models.Base.ImageStorage
         UrmInfoParams, // URM的视频制作的时候画URM的信息参数(目前只是病人信息)
         UrmMeasureImageSize, //测量URM区域图的大小
         UrmPhysicalCoordinateImageSize, // 测量URM区域+标尺区域图的大小
+        // Keys the clipboard's store path and the store key actions pass on.
+        StoreDestination, // StoreDestinationEnum
+        KeepFileOnLocalMachine, // bool
+        UploadAfterEndExam, // bool
+        StoreImageType, // StoreImageTypeEnum
+        IncludingPatientInfoOnSnapshot, // bool
+        ConvertToThumbnail, // bool
+        ReserveOptimization, // bool
+        DeviceModelNameReplaceableComment, // bool
+        PrevSourceClipImage, // ClipImageSource
+        TransferActive, // int, the active area
+        PrimarySnapshotBitmaps, // Func<BitmapSource>[]
+        PrimarySnapshotShouldFreeze, // bool
+        RelayoutImgVPGetFun, // Func<IRelayoutImageViewPort>
     }
 
     /// <summary>

@@ -26,6 +26,11 @@ namespace Alsaren.Models.Base.Visuals
         ExamToken Exam { get; }
 
         /// <summary>
+        /// Exam this image belongs to, as the modules read it.
+        /// </summary>
+        IExamInfo ExamInfo { get; }
+
+        /// <summary>
         /// Raised when the exam this image belongs to changes.
         /// </summary>
         event EventHandler ExamInfoChanged;
@@ -312,6 +317,11 @@ namespace Alsaren.Models.Base.Visuals
         /// <param name="extraCommand">额外的命令,如果它不是"null", 在生成图像和储存.</param>
         /// <param name="coerciveStoreType"> 强制存储类型,如果不是null</param>
         void StoreImage(string targetFilePath, BaseState state, IStoreConfiguration configuration, IExtraCommand extraCommand, string coerciveStoreType = null);
+
+        /// <summary>
+        /// Stores without a store configuration, as the clipboard does.
+        /// </summary>
+        void StoreImage(string targetFilePath, BaseState state, IExtraCommand extraCommand, string coerciveStoreType = null);
 
         /// <summary>
         /// 卸载所有模式,直到只剩下了“B”/“C”.

@@ -40,6 +40,22 @@ namespace Alsaren.Models.Base.Visuals
             }
         }
 
+        /// <summary>
+        /// The exam object this image belongs to; a derived visual sets it when its exam is set.
+        /// </summary>
+        public IExamInfo ExamInfo
+        {
+            get { return _examInfo; }
+            protected set
+            {
+                if (_examInfo != value)
+                {
+                    _examInfo = value;
+                    OnExamInfoChanged();
+                }
+            }
+        }
+
         public TissueArea PrimaryTissueArea { get; private set; }
 
         protected abstract void ForceChangeState(BaseState newState, bool flushMemory = true);
@@ -273,6 +289,7 @@ namespace Alsaren.Models.Base.Visuals
         private IVisual _timeSlave;
         private ResetParameterBreaker _resetParameterBreaker;
         private ExamToken _exam;
+        private IExamInfo _examInfo;
         protected static bool _debugPMParam;
         private bool _forceUploadRegion;
 
@@ -820,7 +837,7 @@ namespace Alsaren.Models.Base.Visuals
                     {
                         storage.StoreTimeLine = ci.End - ci.Start;
                     }
-                    else if (configuration.TimeSpan >= 0)
+                    else if (configuration != null && configuration.TimeSpan >= 0)
                     {
                         storage.StoreTimeLine = configuration.TimeSpan;
                     }
@@ -828,6 +845,14 @@ namespace Alsaren.Models.Base.Visuals
                     storage.StoreImage(this, targetFilePath, state, configuration, ec);
                 }
             }
+        }
+
+        /// <summary>
+        /// Without a configuration the storage keeps its time line unless ExtraCommand gives an interval.
+        /// </summary>
+        public virtual void StoreImage(string targetFilePath, BaseState state, IExtraCommand extraCommand, string coerciveStoreType = null)
+        {
+            StoreImage(targetFilePath, state, null, extraCommand, coerciveStoreType);
         }
 
         public IDisposable LockOnWorkingModesChanged()

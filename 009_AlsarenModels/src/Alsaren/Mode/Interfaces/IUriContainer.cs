@@ -31,5 +31,9 @@ namespace Alsaren.Mode.Interfaces
         Ovine = 5,
         [Description("Swine")]
         Swine = 6,
+        [Description("Poultry")]
+        Poultry = 7,
+        [Description("Fish")]
+        Fish = 8,
     }
 }

@@ -48,6 +48,11 @@ namespace Alsaren.Modules.RenderModule
         void ClearReplayedAdorners(bool clearClipImageId = true);
 
         /// <summary>
+        /// Clears the replayed adorners of one visual only.
+        /// </summary>
+        void ClearReplayedAdornersOnVisual(Alsaren.Models.Base.Visuals.IVisual visual, bool clearClipImageId = true);
+
+        /// <summary>
         /// 创建在跨域区域更改时的操作事务。
         /// </summary>
         /// <returns>可释放的事务实现</returns>

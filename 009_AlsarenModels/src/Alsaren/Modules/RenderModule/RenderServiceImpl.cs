@@ -211,6 +211,19 @@ namespace Alsaren.Modules.RenderModule
             }
         }
 
+        /// <summary>
+        /// As ClearReplayedAdorners, for one visual.
+        /// </summary>
+        public void ClearReplayedAdornersOnVisual(IVisual visual, bool clearClipImageId = true)
+        {
+            var flag = HasReplayedAdroner(visual);
+            visual.ClearReplayedAdorners(clearClipImageId);
+            if (flag)
+            {
+                OnReplayedAdornersCleared(EventArgs.Empty);
+            }
+        }
+
         #region Cross Annotation
 
         private int _crossRegionTransactionLevel;
