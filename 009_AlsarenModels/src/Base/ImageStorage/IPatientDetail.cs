@@ -1,7 +1,9 @@
 using System;
+using Alsaren.Modules.ExamInfoModule;
 
 namespace Alsaren.Models.Base.ImageStorage
 {
+#if DUPLICATE_OUT_OF_BUILD // built from 011_AlsarenModulesExamInfoModule/src/GenderType.cs
     /// <summary>
     /// NotSelected is zero, so a default value means no gender was chosen.
     /// </summary>
@@ -12,6 +14,7 @@ namespace Alsaren.Models.Base.ImageStorage
         Male = 1,
         Female = 2
     }
+#endif
 
     public interface IPatientDetail
     {
