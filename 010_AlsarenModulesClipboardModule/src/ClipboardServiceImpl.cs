@@ -1626,7 +1626,7 @@ namespace Alsaren.Modules.ClipboardModule
         }
         public void RegisterServerFilePathGenerator(Func<string, string, string> serverFilePathGenerator)
         {
-            Validator.CheckArgumentNotNull(serverFilePathGenerator, "usbFilePathGenerator");
+            Validator.CheckArgumentNotNull(serverFilePathGenerator, "serverFilePathGenerator");
             _serverFilePathGenerator = serverFilePathGenerator;
         }
         #endregion

@@ -19,8 +19,7 @@ namespace Alsaren.Modules.ClipboardModule.Utilities
         #region Properties
 
         /// <summary>
-        /// Parsed once and cached for the process; double.Parse uses the current culture, so "1.5"
-        /// can fail where the decimal separator is a comma.
+        /// Parsed once and cached for the process.
         /// </summary>
         public static double AspectRatio
         {
@@ -29,7 +28,7 @@ namespace Alsaren.Modules.ClipboardModule.Utilities
                 if (!_clipImageAspectRatio.HasValue)
                 {
                     _clipImageAspectRatio = double.Parse
-                        (ResourceManager.AppSettings("ClipImage", "Rate", "1.5"));
+                        (ResourceManager.AppSettings("ClipImage", "Rate", "1.5"), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 return _clipImageAspectRatio.Value;
