@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
 using System.Xml;
 
 namespace Alsaren.Models.Base.Persistence
@@ -90,6 +93,31 @@ namespace Alsaren.Models.Base.Persistence
         public static string ParseAttributeValue(XmlAttribute attribute, string defaultValue)
         {
             return attribute != null ? attribute.Value : defaultValue;
+        }
+
+        /// <summary>
+        /// The text as gzip-packed UTF-8, the form an exam keeps its worksheet XML in.
+        /// </summary>
+        public static byte[] Compress(string text)
+        {
+            using (var output = new MemoryStream())
+            {
+                using (var gzip = new GZipStream(output, CompressionMode.Compress))
+                {
+                    var bytes = Encoding.UTF8.GetBytes(text);
+                    gzip.Write(bytes, 0, bytes.Length);
+                }
+                return output.ToArray();
+            }
+        }
+
+        public static string Decompress(byte[] data)
+        {
+            using (var gzip = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
+            using (var reader = new StreamReader(gzip, Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         public static XmlAttribute CreateAttribute<T>(XmlDocument xmlDoc, string name, T value)
