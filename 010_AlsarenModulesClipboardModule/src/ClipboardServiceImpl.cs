@@ -587,7 +587,7 @@ namespace Alsaren.Modules.ClipboardModule
                     }
                     else
                     {
-                        RemoveImageFromQueues(e.FilePath);
+                        RemoveImageFromQueues(e.ExtraCommand.GetValue(StoreParameterEnum.FileNameInQueue, string.Empty));
                         Logger.WriteLineError("Failed to store image to device, details:{0}.", e.Exception);
                         ShowStatus("FailedToStoreImageToDeviceStatusText");
                     }
