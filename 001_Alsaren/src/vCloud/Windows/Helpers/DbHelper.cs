@@ -5,7 +5,7 @@ using System.Linq;
 using SQLite.Net;
 using SQLite.Net.Interop;
 using SQLite.Net.Platform.Win32;
-using Alsaren.IUS.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 
 namespace vCloud.Windows.Helpers
