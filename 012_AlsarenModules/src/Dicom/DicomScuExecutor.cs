@@ -1,4 +1,3 @@
-using Alsaren.Infrastructure.Threading;
 using Alsaren.Models.Dicom.Network.SCU;
 using System;
 

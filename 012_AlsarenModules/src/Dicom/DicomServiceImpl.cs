@@ -22,7 +22,6 @@ using Alsaren.Models.Dicom.Network.Scu.Worklist;
 using Alsaren.Models.Dicom.Network.SCU;
 using Alsaren.Models.Dicom.Utilities;
 using Alsaren.Services.SystemServices;
-using UtilityService = Alsaren.Utilities.Services.Utility;
 
 namespace Alsaren.Modules.Dicom
 {
@@ -180,9 +179,8 @@ namespace Alsaren.Modules.Dicom
             // 30 * 1000 * 60 = 1,800,000 ms.
             _scpStoreTimeout = ResourceManager.GetValue("DICOM", "SCPStoreTimeout", 30 * 1000 * 60); // 30 minutes
             _scpFindTimeout = ResourceManager.GetValue("DICOM", "SCPFindTimeout", 30 * 1000); // 30 seconds
-            // The print timeout is read from the "SCPFindTimeout" key with a default of 15 minutes
-            // (900000 ms).
-            _scpPrintTimeout = ResourceManager.GetValue("DICOM", "SCPFindTimeout", 15 * 1000 * 60); // 15 minutes
+            // 15 * 1000 * 60 = 900,000 ms.
+            _scpPrintTimeout = ResourceManager.GetValue("DICOM", "SCPPrintTimeout", 15 * 1000 * 60); // 15 minutes
             _scpMppsTimeout = ResourceManager.GetValue("DICOM", "SCPMppsTimeout", 20 * 1000); // 20 seconds
 
             PrintTaskManager = new DicomTaskManager("DICOMPrint", ThreadPriority.Normal);
@@ -561,7 +559,7 @@ namespace Alsaren.Modules.Dicom
 
             // Export to DICOM media is allowed only if the configured storage server answers a
             // test using the live settings.
-            archiveService.RegisterCanExportAndConvertChecker(ExportMedia.Dicom, () => TestStorageScp(true));
+            archiveService.RegisterCanExportAndConvertChecker(ExportMedia.DcmServer, () => TestStorageScp(true));
         }
 
         private void OnEnableStorageParameterValueChanged(object sender, EventArgs eventArgs)
@@ -1293,15 +1291,15 @@ namespace Alsaren.Modules.Dicom
                 var arr = fullName.Split('^');
                 if (arr.Length == 1)
                 {
-                    // A single part goes to FirstName when the format is FamilyName-first, and to
-                    // FamilyName otherwise.
+                    // A single part is the first component: FamilyName when the format is
+                    // FamilyName-first, and FirstName otherwise.
                     if (format == "FamilyName^FirstName")
                     {
-                        patient.FirstName = fullName;
+                        patient.FamilyName = fullName;
                     }
                     else
                     {
-                        patient.FamilyName = fullName;
+                        patient.FirstName = fullName;
                     }
                 }
                 else if (arr.Length == 2)

@@ -1,8 +1,6 @@
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Threading;
-using Alsaren.Models.Base.IO;
-using Alsaren.Models.Base.IO.Events;
+using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Services.SystemServices;
 using System;
@@ -67,8 +65,9 @@ namespace Alsaren.Modules.FTP
         public bool Test(bool isManualCheck = false)
         {
             bool result = false;
-            // The timeout is read from resources, defaulting to 5 * 60 * 1000 = 300000 ms.
-            int FTPConnectTimeout = ResourceManager.GetValue<int>("FTP", "FTPConnectTimeout", 5 * 60 * 1000);
+            // The timeout is read from resources, defaulting to 10 seconds like the DICOM SCP tests:
+            // this check also runs before each save to FTP.
+            int FTPConnectTimeout = ResourceManager.GetValue<int>("FTP", "FTPConnectTimeout", 10 * 1000);
 
             string host = string.Empty;
             string folder = string.Empty;
@@ -188,6 +187,19 @@ namespace Alsaren.Modules.FTP
             return result;
         }
         /// <summary>
+        /// Tests the given destination: it becomes the FTPxxxTest settings and is tested as Test() does.
+        /// </summary>
+        public bool Test(string host, int port, string folder, string account, string password)
+        {
+            _hostTestParameter.Value = host;
+            _portTestParameter.Value = port.ToString();
+            _folderTestParameter.Value = folder;
+            _accountTestParameter.Value = account;
+            _passwordTestParameter.Value = password;
+            return Test();
+        }
+
+        /// <summary>
         /// Reuses the current uploader, only resetting it, when all five settings match; otherwise
         /// aborts it and builds a new one under UploaderLocker.
         /// </summary>
@@ -266,7 +278,7 @@ namespace Alsaren.Modules.FTP
             IArchiveService archiveService = ServiceManager.Instance.GetService<IArchiveService>();
             // The archive service asks this check before saving images and video to FTP, and it
             // runs a full timed test against the saved settings.
-            archiveService.RegisterCanSaveImageAndVideoChecker(ExportMedia.FTP, () => this.Test(true));
+            archiveService.RegisterCanSaveImageAndVideoChecker(ExportMedia.FtpServer, () => this.Test(true));
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Threading;
 using System;
 using System.Threading;
 

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.FlowManager;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Utilities;

@@ -27,7 +27,12 @@ namespace Alsaren.Models.Base.ImageStorage
         VCloudServer,
         RtServer,
         DVD,
-        Vstation
+        Vstation,
+        DicomMwl,
+        // Names the print module's store keys use for the destinations above.
+        LocalMachine = HDD, Pc = HDD, Usb = USB, Server = FileServer, AlsarenServer = FileServer,
+        DicomServer = DICOMImageServer, ServerStorage = DICOMImageServer, Ftp = FtpServer,
+        RdServer = VCloudServer, RemoteDiagnosis = VCloudServer,
     }
 
     /// <summary>
@@ -50,7 +55,9 @@ namespace Alsaren.Models.Base.ImageStorage
         PNG = 0,
         JPEG,
         BMP,
-        TIFF
+        TIFF,
+        // Names the print module's store configuration uses.
+        Png = PNG, Jpeg = JPEG, Bmp = BMP,
     }
 
     /// <summary>
@@ -65,6 +72,8 @@ namespace Alsaren.Models.Base.ImageStorage
         SelfReplay,
         VID,
         V3DMesh,
+        // Names the print module's storers use.
+        Vrd = VRD, Dicom = DICOM, Dcm = DICOM, Image = AviOrImage, Picture = AviOrImage, Mpg = AviOrImage,
     }
 
     /// <summary>

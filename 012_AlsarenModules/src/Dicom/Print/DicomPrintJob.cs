@@ -12,7 +12,6 @@ using Alsaren.Services.MessageService;
 using Alsaren.Utilities;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Dicom.Network.SCU;
-using Alsaren.Models.Dicom.Network.Scu.Print.Printers;
 
 namespace Alsaren.Modules.Dicom.Print
 {

@@ -3,7 +3,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.Dicom.Network.Scu.Print.Printers;
 using Alsaren.Models.Dicom.Network.SCU;
 using Alsaren.Services.SystemServices;
 

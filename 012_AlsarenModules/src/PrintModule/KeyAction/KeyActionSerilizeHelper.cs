@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Configuration;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Parameters;

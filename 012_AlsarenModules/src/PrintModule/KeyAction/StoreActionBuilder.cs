@@ -1,4 +1,3 @@
-using Alsaren.Infrastructure.UserSetting;
 using Alsaren.Infrastructure;
 using Alsaren.Models.IO;
 using Alsaren.Infrastructure.Enums;

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ImageStorage;
 
 namespace Alsaren.Modules.PrintModule.KeyAction
 {
