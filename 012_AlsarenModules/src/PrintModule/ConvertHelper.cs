@@ -4,9 +4,9 @@ namespace Alsaren.Modules.PrintModule
     /// Parses stored setting text and falls back to the given default on null, empty or unparsable
     /// input, so callers never see an exception from a bad value.
     /// </summary>
-    internal class ConvertHelper
+    internal static class ConvertHelper
     {
-        public static bool ToBoolean(string value, bool defaultValue)
+        public static bool ToBoolean(this string value, bool defaultValue)
         {
             bool result;
             if (!string.IsNullOrEmpty(value) && bool.TryParse(value, out result))
@@ -24,7 +24,7 @@ namespace Alsaren.Modules.PrintModule
             }
             return defaultValue;
         }
-        public static double ToDouble(string value, double defaultValue)
+        public static double ToDouble(this string value, double defaultValue)
         {
             double result;
             if (!string.IsNullOrEmpty(value) && double.TryParse(value, out result))
@@ -37,7 +37,7 @@ namespace Alsaren.Modules.PrintModule
         /// Matching ignores case, and a parsed value that is not a declared member (for example a
         /// bare number outside the enum) still falls back to the default.
         /// </summary>
-        public static TEnum ToEnum<TEnum>(string value, TEnum defaultValue) where TEnum : struct
+        public static TEnum ToEnum<TEnum>(this string value, TEnum defaultValue) where TEnum : struct
         {
             TEnum result;
             if (!string.IsNullOrEmpty(value) && System.Enum.TryParse(value, true, out result))

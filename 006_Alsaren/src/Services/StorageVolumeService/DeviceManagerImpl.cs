@@ -147,6 +147,7 @@ namespace Alsaren.Services.StorageVolumeService
                     foreach (var queue in server.GetPrintQueues(new[] { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections }))
                     {
                         var printer = Printer.FromQueue(queue);
+                        printer.PrinterAdditionalInformation = _printerAdditionalInformations.FirstOrDefault(x => x.DriverName == queue.QueueDriver.Name);
                         if ((printer.PrinterType & connections) != 0)
                         {
                             printers.Add(printer);

@@ -24,6 +24,9 @@ namespace Alsaren.Services.StorageVolumeService.Devices
 
         public bool IsOnline { get; private set; }
 
+        /// <summary>The product's settings for this printer's driver; null for a driver it has none for.</summary>
+        public PrinterAdditionalInformation PrinterAdditionalInformation { get; internal set; }
+
         internal Printer(string fullName, string portName, PrinterType printerType, bool isOnline)
         {
             FullName = fullName;
