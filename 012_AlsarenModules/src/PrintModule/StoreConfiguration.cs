@@ -497,9 +497,9 @@ namespace Alsaren.Modules.PrintModule
 
                     if (keyValue[0] == "FileFormat")
                     {
-                        if (!string.IsNullOrEmpty(value) && string.CompareOrdinal(value, "3") == 0)
+                        if (!string.IsNullOrEmpty(keyValue[1]) && string.CompareOrdinal(keyValue[1], "3") == 0)
                         {
-                            value = "2";
+                            keyValue[1] = "2";
                         }
 
                         FileFormat = keyValue[1].ToEnum(StoreFileFormat.Vrd);

@@ -1,0 +1,72 @@
+using System.Linq;
+using Alsaren.Infrastructure.Collections;
+using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Models.Base.Parameters;
+using Alsaren.Modules.PrintModule;
+using Alsaren.Services.SystemServices;
+using Alsaren.Tests.Models;
+using Xunit;
+
+namespace Alsaren.Tests.Print
+{
+    /// <summary>
+    /// The store key's configuration as the system settings keep it: written as text and read back.
+    /// </summary>
+    [Collection("Foundation statics")]
+    public class StoreKeyConfigurationTests
+    {
+        private static void RegisterSettings(ModelSettings settings)
+        {
+            var parameters = new NamedList<ParameterBase>
+            {
+                RuntimeParameters.CreateBoolParameter("IncludingPatientInfoOnSnapshot", false),
+                RuntimeParameters.CreateBoolParameter("AlwaysStoreSingleFrameImage", false),
+            };
+            settings.Services.RegisterService(typeof(ISystemSettingManager),
+                new InterfaceDouble<ISystemSettingManager>().Answer("Parameters", parameters).Object);
+        }
+
+        [Fact]
+        public void AStoreKeySettingIsReadBackAsItWasWritten()
+        {
+            using (var settings = new ModelSettings())
+            {
+                RegisterSettings(settings);
+                var written = new StoreConfiguration
+                {
+                    StoreDestination = StoreDestinationEnum.Usb,
+                    FileFormat = StoreFileFormat.Mpg,
+                    ImageType = StoreImageTypeEnum.Jpeg,
+                    KeepFileOnLocalMachine = false,
+                    UploadAfterEndExam = true,
+                    StorageTimeSpan = 12,
+                };
+
+                var read = new StoreConfigurationBuilder().Create(written.ToString());
+
+                Assert.Equal(StoreDestinationEnum.USB, read.StoreDestination);
+                Assert.Equal(StoreFileFormat.AviOrImage, read.FileFormat);
+                Assert.Equal(StoreImageTypeEnum.JPEG, read.ImageType);
+                Assert.False(read.KeepFileOnLocalMachine);
+                Assert.True(read.UploadAfterEndExam);
+                Assert.Equal(12, read.StorageTimeSpan);
+                Assert.Equal(written, read);
+            }
+        }
+
+        [Fact]
+        public void TheDicomServerTakesDicomOnlyAndAnOldFourthFormatReadsAsVideo()
+        {
+            using (var settings = new ModelSettings())
+            {
+                RegisterSettings(settings);
+                var toServer = new StoreConfiguration { FileFormat = StoreFileFormat.Mpg, StoreDestination = StoreDestinationEnum.DicomServer };
+                Assert.Equal(StoreFileFormat.DICOM, toServer.FileFormat);
+                Assert.Equal(new[] { StoreFileFormat.DICOM }, toServer.SupportStoreFileFormats.ToArray());
+
+                var old = new StoreConfigurationBuilder().Create("StoreDestination:0;FileFormat:3");
+                Assert.Equal(StoreFileFormat.AviOrImage, old.FileFormat);
+            }
+        }
+    }
+}
