@@ -17,9 +17,9 @@ namespace Alsaren.Models.Dicom.Network.SCU
 
         public int ScpPort { get; set; }
 
-        public static T CreateScu<T>() where T : DicomScu, new()
+        public static T CreateScu<T>() where T : DicomScu
         {
-            return new T();
+            return Activator.CreateInstance<T>();
         }
 
         /// <summary>Verification (C-ECHO) against the SCP.</summary>

@@ -48,7 +48,7 @@ namespace Alsaren.Models.IO.Utilities
         public void CreateFolder(string currentFolder, string serverVariableFolder)
         {
             var path = Combine(currentFolder, serverVariableFolder);
-            Run(client => client.CreateDirectory(path, true));
+            Run(client => client.CreateDirectory(path, false));
         }
 
         /// <summary>Deletes the folder <paramref name="name"/> of the base folder, with its content.</summary>

@@ -6,6 +6,7 @@ using System.Threading;
 using Alsaren.DataManager.Threads;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.ClipboardModule.CustomEventArgs;

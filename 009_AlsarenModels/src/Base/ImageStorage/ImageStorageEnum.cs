@@ -108,6 +108,10 @@ namespace Alsaren.Models.Base.ImageStorage
         PrimarySnapshotBitmaps, // Func<BitmapSource>[]
         PrimarySnapshotShouldFreeze, // bool
         RelayoutImgVPGetFun, // Func<IRelayoutImageViewPort>
+        // Keys the print module's store key actions pass on.
+        AlwaysStoreSingleFrameImage, // bool
+        AlwaysStoreMultiFrameImage, // bool
+        DurationSeconds, // double
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Services.SystemServices;

@@ -204,7 +204,7 @@ namespace Alsaren.Modules.PrintModule.KeyAction
                 extraCommand.Commands.Add(cmd2);
                 var cmd3 = new StoreCommand<bool>(StoreParameterEnum.IncludingPatientInfoOnSnapshot, PrintConfiguration.IncludingPatientInfoOnSnapshot);
                 extraCommand.Commands.Add(cmd3);
-                var cmd4 = new StoreCommand<bool>(StoreParameterEnum.KeepFileOnLocalMachineLocalMachine, true);
+                var cmd4 = new StoreCommand<bool>(StoreParameterEnum.KeepFileOnLocalMachine, true);
                 extraCommand.Commands.Add(cmd4);
                 var storer = StorerFactory.GetStorer(StoreDestinationEnum.Pc);
                 if (storer != null)
@@ -315,7 +315,7 @@ namespace Alsaren.Modules.PrintModule.KeyAction
         private void PrintSnapShotImage()
         {
             // The snapshot is taken with the patient-info option from the print configuration.
-            var image = ClipboardService.TakeSnapShot(SnapshotType.PrintPicture, PrintConfiguration.IncludingPatientInfoOnSnapshot, true);
+            var image = ClipboardService.TakeSnapShot(SnapshotType.RelayoutScreen, PrintConfiguration.IncludingPatientInfoOnSnapshot, true);
             System.Windows.Media.Imaging.BitmapSource bs = image.GetBitmap();
             _printJob.AddImage(bs);
             DoPrint();
@@ -437,7 +437,7 @@ namespace Alsaren.Modules.PrintModule.KeyAction
             // Network-provider printers and setups without a device manager skip the online check.
             if (DeviceManager == null || !(provider is LocalPrinterProvider)) return true;
             var isOnline = false;
-            var printers = DeviceManager.RetrievePrinters(PrinterType.Unknown);
+            var printers = DeviceManager.RetrievePrinters(PrinterType.All);
             if (printers != null)
             {
                 var printer = printers.FirstOrDefault(x => x.FullName == _printer.PrinterName);
@@ -598,7 +598,7 @@ namespace Alsaren.Modules.PrintModule.KeyAction
                 var cmd4 = new StoreCommand<bool>(StoreParameterEnum.UploadAfterEndExam, StoreConfiguration.UploadAfterEndExam);
                 extraCommand.Commands.Add(cmd4);
 
-                var cmd5 = new StoreCommand<bool>(StoreParameterEnum.KeepFileOnLocalMachineLocalMachine, StoreConfiguration.KeepFileOnLocalMachine);
+                var cmd5 = new StoreCommand<bool>(StoreParameterEnum.KeepFileOnLocalMachine, StoreConfiguration.KeepFileOnLocalMachine);
                 extraCommand.Commands.Add(cmd5);
 
                 // StorageTimeSpan is passed as a double under DurationSeconds.

@@ -1,0 +1,45 @@
+using Alsaren.Modules.FTP;
+using Alsaren.Tests.Models;
+using Xunit;
+
+namespace Alsaren.Tests.Ftp
+{
+    /// <summary>
+    /// The FTP check the settings page runs and the archive asks before each save to FTP: a "Test"
+    /// folder made and removed in the configured folder, against an FTP server on 127.0.0.1.
+    /// (The upload queue itself, FtpServiceImpl, starts from the clipboard service, whose interface
+    /// carries WPF types that do not load under Mono.)
+    /// </summary>
+    [Collection("Foundation statics")]
+    public class FtpCheckTests
+    {
+        [Fact]
+        public void TheCheckMakesAndRemovesATestFolderInTheConfiguredFolder()
+        {
+            using (new ModelSettings())
+            using (var server = new LoopbackFtpServer("scanner", "secret"))
+            {
+                server.Folders.Add("/exports");
+
+                Assert.True(new FtpServiceImplBase().Test("127.0.0.1", server.Port, "exports", "scanner", "secret"));
+
+                Assert.Contains(server.Commands, x => x.StartsWith("MKD") && x.EndsWith("/exports/Test"));
+                Assert.Contains(server.Commands, x => x.StartsWith("RMD") && x.EndsWith("/exports/Test"));
+                Assert.DoesNotContain("/exports/Test", server.Folders);
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordOrAFolderTheAccountCannotWriteFailsTheCheck()
+        {
+            using (new ModelSettings())
+            using (var server = new LoopbackFtpServer("scanner", "secret"))
+            {
+                var ftp = new FtpServiceImplBase();
+                Assert.False(ftp.Test("127.0.0.1", server.Port, "", "scanner", "wrong"));
+                Assert.False(ftp.Test("127.0.0.1", server.Port, "missing", "scanner", "secret"));
+                Assert.Equal(new[] { "/" }, server.Folders);
+            }
+        }
+    }
+}
