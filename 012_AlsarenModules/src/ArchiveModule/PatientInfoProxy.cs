@@ -20,5 +20,12 @@ namespace Alsaren.Modules.ArchiveModule
         public long ImageSize { get; private set; }
 
         public PatientInfo Patient { get; set; }
+
+        /// <summary>For a work-order patient: the appointment, the names of its diagnosis packages and the work order.</summary>
+        public DateTime? AppointDateTime { get; set; }
+
+        public string DiagnosisPackages { get; set; }
+
+        public string WorkOrderId { get; set; }
     }
 }

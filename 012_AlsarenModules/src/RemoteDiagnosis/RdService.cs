@@ -9,6 +9,7 @@ using Alsaren.DataManager.Threads;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.ArchiveModule;
@@ -30,6 +31,7 @@ using Dicom.Imaging;
 using System.Windows.Media.Imaging;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.vCloud.Initializer.Windows;
+using PatientInfo = Alsaren.Modules.ExamInfoModule.PatientInfo;
 
 
 namespace Alsaren.Modules.RemoteDiagnosis
@@ -283,7 +285,7 @@ namespace Alsaren.Modules.RemoteDiagnosis
                                         {
                                             ServiceManager.MainDispatcher.Invoke(new Action(() =>
                                             {
-                                                clipImage.State = ClipImageState.UploadOk;
+                                                clipImage.State = ClipImageState.Uploaded;
                                                 clipImage.StateDescription = TranslateHelper.Translate("UploadOk");
                                             }));
                                         }
@@ -560,7 +562,7 @@ namespace Alsaren.Modules.RemoteDiagnosis
             // A GUID without dashes, in upper case, keeps names unique when one patient has
             // several images. An example result is "[Name]-3F2A…" inside the date folder.
             var uuid = Guid.NewGuid().ToString("N").ToUpper();
-            return Path.Combine(folderPath, string.Format("[{0}]-{1}", patientName.GetValidPatientName(), uuid));
+            return Path.Combine(folderPath, string.Format("[{0}]-{1}", PatientUtilities.GetValidPatientName(patientName), uuid));
         }
         #endregion
 
