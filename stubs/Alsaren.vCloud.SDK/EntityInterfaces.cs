@@ -16,8 +16,6 @@ namespace Alsaren.vCloud.Common.EntityInterfaces
     {
         Scheduled,
         Executing,
-        Finished,
-        Canceled,
     }
 
     public enum WorkOrderSource

@@ -15,12 +15,6 @@ namespace Alsaren.vCloud.SDK
     {
         /// <summary>Raised when the server refuses this terminal's connection.</summary>
         public static event EventHandler ConnectionDenied;
-
-        internal static void OnConnectionDenied()
-        {
-            var handler = ConnectionDenied;
-            if (handler != null) handler(null, EventArgs.Empty);
-        }
     }
 
     public class SDKUnavailableException : Exception
@@ -38,7 +32,6 @@ namespace Alsaren.vCloud.SDK.Lorvizo.SDKResults
         LoginSuccess,
         LogOffSuccess,
         Fail_MultiLogin,
-        Fail_WrongAccountOrPassword,
         Fail_NotConnected,
     }
 
