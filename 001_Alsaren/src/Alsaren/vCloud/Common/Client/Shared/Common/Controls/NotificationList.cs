@@ -25,6 +25,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Controls
 
         private readonly CollectionChangedEventHandler<T> _collectionChangedCallback;
         private CollectionChangedLocker _locker;
+        private readonly CallBackFeature _callBackFeature = CallBackFeature.AddedItems | CallBackFeature.RemovedItems;
         protected const int DefaultCapacity = 4;
 
         public int Count => Items.Count;
@@ -76,6 +77,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Controls
 
             _collectionChangedCallback = collectionChangedCallback;
             Items = new List<T>(capacity);
+        }
+
+        /// <summary>
+        /// The callback hears only the kinds of change callBackFeature names.
+        /// </summary>
+        public NotificationList(CollectionChangedEventHandler<T> collectionChangedCallback, CallBackFeature callBackFeature)
+            : this(collectionChangedCallback)
+        {
+            _callBackFeature = callBackFeature;
         }
 
         /// <summary>
@@ -247,6 +257,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Controls
         /// <param name="added">发生增加的项集合，如果为null，表示Remove</param>
         protected virtual void OnCollectionChanged(IList<T> removed, IList<T> added)
         {
+            removed = _callBackFeature.HasFlag(CallBackFeature.RemovedItems) ? removed : null;
+            added = _callBackFeature.HasFlag(CallBackFeature.AddedItems) ? added : null;
             var collectionChangeArgs = new CollectionChangedArgs<T>(removed, added);
             if (_collectionChangedCallback != null)
             {

@@ -9,8 +9,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
     /// </summary>
     public abstract class BasePageViewModel : ViewModel, IPageViewModel
     {
-        private bool _isBusy;
-
         protected BasePageViewModel()
         {
             CloseCommand = new ButtonCommand(OnExecuteClose, "Close");
@@ -19,19 +17,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
         public event EventHandler ClosedRequest;
 
         public ButtonCommand CloseCommand { get; }
-
-        public bool IsBusy
-        {
-            get { return _isBusy; }
-            set
-            {
-                if (_isBusy != value)
-                {
-                    _isBusy = value;
-                    OnPropertyChanged(() => IsBusy);
-                }
-            }
-        }
 
         public bool IsClosed { get; set; }
 

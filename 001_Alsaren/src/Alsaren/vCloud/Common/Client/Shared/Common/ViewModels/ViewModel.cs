@@ -14,6 +14,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
         private string _description;
         private bool _isVisible = true;
         private bool _isEnabled = true;
+        private bool _isBusy;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -53,6 +54,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
                     _isEnabled = value;
                     OnPropertyChanged(() => IsEnabled);
                     OnIsEnabledChanged();
+                }
+            }
+        }
+
+        public bool IsBusy
+        {
+            get { return _isBusy; }
+            set
+            {
+                if (_isBusy != value)
+                {
+                    _isBusy = value;
+                    OnPropertyChanged(() => IsBusy);
                 }
             }
         }

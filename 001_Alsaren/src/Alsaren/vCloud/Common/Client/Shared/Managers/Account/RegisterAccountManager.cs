@@ -39,9 +39,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
         public RegisterAccountManager()
         {
             _vCloudClientManager = AppManager.Instance.GetManager<IvCloudClientManager>();
-            // Any language other than "Chinese" selects the Foreign category, including an empty
+            // Any language other than "Chinese" selects the Email (foreign) category, including an empty
             // or unrecognised one.
-            CurrentRegistCategory = TranslateHelper.CurrentLanguage != "Chinese" ? CurrentRegistCategory.Foreign : CurrentRegistCategory.Chinese;
+            CurrentRegistCategory = TranslateHelper.CurrentLanguage != "Chinese" ? CurrentRegistCategory.Email : CurrentRegistCategory.Mobile;
         }
 
         /// <summary>

@@ -376,7 +376,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
                 var contactsShouldBeDelete = _contactsAddress.Where(m => !contactIds.Contains(m.Id)).ToList();
                 if (contactsShouldBeDelete.Any())
                 {
-                    LocalDataManager.DeleteMany(contactsShouldBeDelete.Select(m => m.Id).ToList());
+                    LocalDataManager.DeleteMany<LocalUserAddress>(contactsShouldBeDelete.Select(m => m.Id).ToList());
                     contactsShouldBeDelete.ForEach(m => _contactsAddress.Remove(m));
                     var localChatTables = LocalDataManager.GetAll<LocalChatTable>();
                     foreach (var localChatTable in localChatTables)
@@ -385,11 +385,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
                             LocalDataManager.GetMany<LocalTableMember>(m => m.TableId == localChatTable.Id);
                     }
                     // Only one-to-one tables are deleted here; a group table keeps its other
-                    // members. A table counts if any member's Id equals the removed contact's Id.
+                    // members. A table counts if any member is the removed contact.
                     contactsShouldBeDelete.ForEach(c =>
                     {
                         var shouldBeDeleteTables = localChatTables.Where(t =>
-                            !t.IsGroup && t.TableMembers.Any(m => m.Id == c.Id));
+                            !t.IsGroup && t.TableMembers.Any(m => m.MemberId == c.Id));
                         LocalDataManager.DeleteMany(shouldBeDeleteTables);
                     });
                     // The stored rows and in-memory entries are already gone at this point, so

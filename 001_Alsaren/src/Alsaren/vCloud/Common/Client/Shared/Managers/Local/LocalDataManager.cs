@@ -15,6 +15,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Term;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
 using Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate.Sections;
+using ReportTitleInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report.ReportTitleInfo;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
 {

@@ -91,8 +91,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
 				{
 					ChangeRect(rectRegion);
 					CanDraw = true;
-					// A pixel-unit region still updates DrawingRect, but drawing is turned off.
-					if (rectRegion.XUnit == Managers.Lorvizo.Measure.RegionRect.Unit.Pixel)
+					// A region without a physical unit (pixels only) still updates DrawingRect, but
+					// drawing is turned off.
+					if (rectRegion.XUnit == Vid2.Visuals.AlsarenUnit.None)
 					{
 						CanDraw = false;
 					}

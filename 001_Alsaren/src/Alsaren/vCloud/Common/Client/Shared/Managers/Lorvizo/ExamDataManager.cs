@@ -371,12 +371,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
             // masked.
             if (string.IsNullOrWhiteSpace(patientValue))
             {
-                return TranslateHelper.Translate(nameof(StringResources.NoValue));
+                return TranslateHelper.Translate("NoValue");
             }
 
             var accountDetail = AppManager.Instance.GetManager<IAccountManager>().CurrentAccountDetail;
             // 管理员不做特殊处理
-            if (accountDetail != null && accountDetail.UserPermission == EN_AccountUserPermission.PEV_ADMIN)
+            if (accountDetail != null && accountDetail.UserPermission == UserPermissions.High)
             {
                 return patientValue;
             }

@@ -9,7 +9,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
     internal class RegionRectCreator
     {
         /// <summary>
-        /// Returns null when the first visual is not a 2D visual or has no Main area.
+        /// Returns null when the first visual is not a 2D visual or has no Tissue (main) area.
         /// </summary>
         public static RegionRect CreateRegionRect(AlsarenImage alsarenImage, Rectangle rectangle)
         {
@@ -24,7 +24,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
             // 请求显示区域
             foreach (var keyValuePair in alsaren2DVisual.LogicalCoordinates)
             {
-                if (keyValuePair.Key == AlsarenVisualAreaType.Main)
+                if (keyValuePair.Key == AlsarenVisualAreaType.Tissue)
                 {
                     var xUnit = keyValuePair.Value.XUnit;
                     var yUnit = keyValuePair.Value.YUnit;

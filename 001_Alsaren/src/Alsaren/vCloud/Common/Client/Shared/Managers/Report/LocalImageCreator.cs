@@ -136,7 +136,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
                     "ImageProcessingPriorType");
             if (urlType != null)
             {
-                imageQuality = urlType.Value == "Quality" ? ImageQuality.Quality : ImageQuality.BitRate;
+                imageQuality = urlType.Value == "Quality" ? ImageQuality.High : ImageQuality.Low;
             }
             return imageQuality;
         }

@@ -8,11 +8,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Training
 
     using Alsaren.IUS.Common;
     using Alsaren.IUS.Common.Log;
-    using Alsaren.IUS.Common.Network.Security;
     using Alsaren.IUS.Common.Network.Tcp;
     using Alsaren.vCloud.Common.Client.Shared.Common.Args;
     using Alsaren.vCloud.Common.Client.Shared.Common.Controls;
-    using Alsaren.vCloud.Common.Client.Shared.Common.Security.MD5;
     using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
     using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
     using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;

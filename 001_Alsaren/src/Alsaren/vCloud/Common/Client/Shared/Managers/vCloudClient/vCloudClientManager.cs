@@ -222,7 +222,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             {
                 // The server expects an acknowledgement before the client drops the connection, so
                 // Reply comes before the teardown.
-                e.Reply(OK.Instance);
+                e.Reply(CCR.OK);
                 OnHandleConnectionReplacedNotification();
             }
 
@@ -231,7 +231,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             var accountPwdNotification = ChangeUserPasswordNotification.Convert(e.Message);
             if (accountPwdNotification != null)
             {
-                e.Reply(OK.Instance);
+                e.Reply(CCR.OK);
                 OnHandleUserPasswordChangedNotification(accountPwdNotification.AccountId);
             }
         }

@@ -39,7 +39,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo.Measure
 
         public TextRectangle(RegionRect regionRect, bool isInputText)
         {
-            State = isInputText ? TextShapeState.Start : TextShapeState.NotInit;
+            State = isInputText ? TextShapeState.Start : TextShapeState.Create;
             Width = 60;
 
             Height = 48;
@@ -85,7 +85,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo.Measure
         {
             // A note not yet placed is put at the first touch before the drag reference points are
             // taken.
-            if (State == TextShapeState.NotInit)
+            if (State == TextShapeState.Create)
             {
                 State = TextShapeState.Start;
                 _crossGuider.Move(x, y);

@@ -85,7 +85,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels
             {
                 switch (item.AccountItemType)
                 {
-                    case AccountItemType.Avatar:
+                    case AccountItemType.SmallAvatar:
                         var platformManager = AppManager.Instance.GetManager<IPlatformManager>();
                         // Reloads from the file last picked on this page, not from the server.
                         Avatar =

@@ -42,7 +42,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
                 // contact.
                 if (member == null)
                 {
-                    throw new System.NullReferenceException($"LocalTableMember {currentUserId} is null");
+                    throw new global::System.NullReferenceException($"LocalTableMember {currentUserId} is null");
                 }
                 
                 ContactProfile = new ContactProfilePageViewModel(member.MemberId, member.MemberName, member.DisplaySmallAvatar, false);

@@ -44,7 +44,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             var userId = AppManager.Instance.GetManager<ILocalDataManager>().AccountId;
             // A missing or null member entry for the group falls back to an empty list, which
             // gives an empty page rather than an exception.
-            var members = new System.Collections.Generic.List<LocalTableMember>();
+            var members = new global::System.Collections.Generic.List<LocalTableMember>();
             if(GroupManager.GroupMembers.ContainsKey(groupId))
             {
                 var theMembers = GroupManager.GroupMembers[groupId];
@@ -77,7 +77,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
                 {
                     var status =
                         await GroupManager.ChangeGroupMembersAsync(_groupId,
-                             new System.Collections.Generic.List<LocalUserAddress>(), addContactList);
+                             new global::System.Collections.Generic.List<LocalUserAddress>(), addContactList);
                     // The page stays open on any status other than Success, so the user can retry.
                     if (status == ChangeMemberStatus.Success)
                         OnClosedRequest();

@@ -142,7 +142,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
                     HasBeenAdded = hasAccepted;
                 }
             }
-            catch (System.Exception ex)
+            catch (global::System.Exception ex)
             {
                 Logger.WriteLineError($"Accept friend error:{ex}");
             }

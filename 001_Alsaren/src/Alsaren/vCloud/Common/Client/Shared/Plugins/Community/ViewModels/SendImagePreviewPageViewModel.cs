@@ -28,7 +28,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             {
                 // Only a single image is loaded for preview; with several files nothing is read
                 // until sending. Read errors propagate out of the constructor.
-                ImageBytes = System.IO.File.ReadAllBytes(files[0]);
+                ImageBytes = global::System.IO.File.ReadAllBytes(files[0]);
             }
         }
         private void OnExecuteSendAction(object o)

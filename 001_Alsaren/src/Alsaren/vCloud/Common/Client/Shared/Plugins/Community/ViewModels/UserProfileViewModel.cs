@@ -106,7 +106,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             // Values without a "|" are returned as given, which also covers null and empty input.
             if (!string.IsNullOrEmpty(region) && region.Contains("|"))
             {
-                string[] reSplit = region.Split(new string[] { "|" }, System.StringSplitOptions.None);
+                string[] reSplit = region.Split(new string[] { "|" }, global::System.StringSplitOptions.None);
                 // Only three-part values are translated, e.g. "country|530000|530500"; any other
                 // part count is returned unchanged.
                 if (reSplit.Length == 3)

@@ -142,7 +142,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
 
                 // A false result and the failure callback both end in Fail; only the false result
                 // also makes the main view visible so the failure state shows.
-                if (await this._liveUsManager.PlayTerminalVideoAsync(terminalId, onFailureAction: () => { this.MainVideoViewModel.VideoStatus = ActivatorStatus.Fail; }))
+                if (await this._liveUsManager.PlayTerminalVideoAsync(terminalId, timeoutAction: () => { this.MainVideoViewModel.VideoStatus = ActivatorStatus.Fail; }))
                 {
                     this.MainVideoViewModel.Description = description;
                 }

@@ -86,7 +86,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             try
             {
                 // Only these four data types open the viewer; any other type is silently ignored.
-                if (examData.DataType == VidType.AlsarenVidMovie || examData.DataType == VidType.AlsarenVidStill ||
+                if (examData.DataType == VidType.AlsarenVidMovie || examData.DataType == VidType.AlsarenVidSingle ||
                     examData.DataType == VidType.ThirdVidMovie || examData.DataType == VidType.ThirdVidSingle)
                 {
                     var viewModel = new ExamDatasViewModel();

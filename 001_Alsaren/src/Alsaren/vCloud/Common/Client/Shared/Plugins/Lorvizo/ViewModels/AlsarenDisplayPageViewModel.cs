@@ -72,7 +72,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             // Only a stored "Speed" value (any case) selects speed; a missing or other value
             // selects quality. The field is set directly so the constructor does not trigger a
             // quality change on the channel.
-            _selectedImageQuality = string.Compare(type, "Speed", StringComparison.OrdinalIgnoreCase) == 0 ? ImageQuality.Speed : ImageQuality.Quality;
+            _selectedImageQuality = string.Compare(type, "Speed", StringComparison.OrdinalIgnoreCase) == 0 ? ImageQuality.Low : ImageQuality.High;
         }
 
         #endregion

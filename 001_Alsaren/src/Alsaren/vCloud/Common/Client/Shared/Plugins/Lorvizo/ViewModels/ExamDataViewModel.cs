@@ -307,7 +307,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             }
 
             var accountDetail = AppManager.Instance.GetManager<IAccountManager>().CurrentAccountDetail;
-            if (accountDetail != null && accountDetail.UserPermission == UserPermissionType.AdminPermission)
+            if (accountDetail != null && accountDetail.UserPermission == UserPermissions.High)
             {
                 return patientValue;
             }

@@ -29,8 +29,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using PatientInfoSectionViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section.PatientInfoSectionViewModel;
-using PrintItemSectionViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section.PrintItemSectionViewModel;
-using WorksheetItemSectionViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section.WorksheetItemSectionViewModel;
+using PatientInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.PatientInfo;
 using GenderType = Alsaren.vCloud.Protocol.Infrastructures.GenderType;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
@@ -350,7 +349,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
             {
                 // Unknown gender maps to null, so IsMale has three states: male, female or not
                 // given.
-                patientInfo.IsMale = gender.Value == GenderType.Unknown
+                patientInfo.IsMale = gender.Value == GenderType.Unassigned
                     ? (bool?)null
                     : gender.Value == GenderType.Male;
             }

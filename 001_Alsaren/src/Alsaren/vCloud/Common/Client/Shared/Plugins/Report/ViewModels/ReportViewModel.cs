@@ -11,6 +11,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Report;
 using Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate.Sections;
+using ReportTitleInfo = Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate.Sections.ReportTitleInfo;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section;

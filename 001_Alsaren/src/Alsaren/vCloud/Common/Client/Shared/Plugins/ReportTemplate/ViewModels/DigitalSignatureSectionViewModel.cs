@@ -93,7 +93,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
             var item = new DigitalSignatureItemViewModel(new DigitalSignatureImage
             {
                 Id = name,
-                ImageBytes = System.IO.File.ReadAllBytes(fullPath),
+                ImageBytes = global::System.IO.File.ReadAllBytes(fullPath),
                 FileExtension = fileExtension
             }, true);
 

@@ -5,7 +5,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces
     /// <summary>
     /// Page key the UI manager shows this page under.
     /// </summary>
-    public interface ILiveUsCoursePageViewModel : IPageViewModel
+    public interface ILiveUsCoursePageViewModel : IAbstractCoursePageViewModel
     {
     }
 }

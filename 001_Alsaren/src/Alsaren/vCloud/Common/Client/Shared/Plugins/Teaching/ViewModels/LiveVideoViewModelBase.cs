@@ -183,7 +183,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
         {
             // Asks the manager for the mode matching the current flag. The flag itself changes
             // only when the manager raises ScreenStatusChanged.
-            _screenStatusManager?.ChangeScreenStatus(IsFullScreen ? ScreenStatus.Fullscreen : ScreenStatus.Normal);
+            _screenStatusManager?.ChangeScreenStatus(IsFullScreen ? ScreenStatus.Landscape : ScreenStatus.Portrait);
         }
 
         private void HideOrShow()

@@ -249,7 +249,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
                 page = new StudentLiveCoursePageViewModel(Course);
             }
 
-            await UiManager.ShowPageAsync(page, true, true);
+            await UiManager.ShowPageAsync<IStudentLiveCoursePageViewModel>(page, true, true);
         }
 
         public override void Dispose()

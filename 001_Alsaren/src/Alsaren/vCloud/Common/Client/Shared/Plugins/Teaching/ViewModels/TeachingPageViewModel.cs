@@ -20,7 +20,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
     /// teaching manager for courses, and rebuilds date groups from the manager's applied-course
     /// change events.
     /// </summary>
-    internal class TeachingPageViewModel : MainMenuItemViewModel, ITeacherPageViewModel
+    internal class TeachingPageViewModel : MainMenuItemViewModel, ITeachingPageViewModel
     {
         private readonly ITeachingManager _teachingManager;
         private readonly IUIManager _uiManager;

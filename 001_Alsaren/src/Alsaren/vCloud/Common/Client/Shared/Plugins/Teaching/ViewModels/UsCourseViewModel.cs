@@ -132,7 +132,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
                 return false;
             }
 
-            if (Course != null && Course.ApplyState == ApplyState.Pending)
+            if (Course != null && Course.ApplyState == ApplyState.NoApproval)
             {
                 UiManager.ShowHintMessage("CourseNoApproved");
                 return false;
@@ -190,7 +190,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
         private async void FinishCourse(object obj)
         {
             var result = await TeachingManager.FinishCourseAsync(Course.Id);
-            UiManager.ShowHintMessage(result == CourseResult.Succeeded ? "HasEnded" : "FinishCourseFailed");
+            UiManager.ShowHintMessage(result == CourseResult.Success ? "HasEnded" : "FinishCourseFailed");
         }
 
         private async void OnDelete(object o)
@@ -243,7 +243,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
                 liveClassPage = new LiveUsCoursePageViewModel(Course);
             }
 
-            await UiManager.ShowPageAsync(liveClassPage);
+            await UiManager.ShowPageAsync<ILiveUsCoursePageViewModel>(liveClassPage);
         }
     }
 }

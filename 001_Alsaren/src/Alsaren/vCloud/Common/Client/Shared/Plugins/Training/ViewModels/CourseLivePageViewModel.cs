@@ -409,7 +409,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
         {
             return await _trainingManager.SetStudentStateAsync(_courseId,
                             studentIds,
-                            isNoSpeaking ? StudentState.NoSpeaking : StudentState.YesSpeaking, isAllNoSpeaking);
+                            isNoSpeaking ? StudentState.NoSpeaking : StudentState.Normal, isAllNoSpeaking);
         }
 
         #endregion
@@ -423,7 +423,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
         public async void Init()
         {
             var result = await _trainingManager.EnterClassAsync(_courseId);
-            if (result.CourseResult == CourseResultEnum.Success && result.ChatTable != null)
+            if (result.CourseResult == CourseResult.Success && result.ChatTable != null)
             {
                 _teacherState = result.TeacherState;
                 ChatViewModel = new ChatTablePageViewModel(result.ChatTable, true);
@@ -488,7 +488,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
                 // every other state a retry button is offered.
                 if (_courseState == CourseState.Started)
                 {
-                    if (_teacherState == TeacherState.NotInClassroom)
+                    if (_teacherState == TeacherState.NotEnter)
                     {
                         SetErrorText(@"CourseNotStarted");
                     }

@@ -94,16 +94,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
             {
                 MedicalHistories.Add(new MedicalHistoryViewModel(history));
             }
-            this.NewCommand = new ButtonCommand(new System.Action<object>(this.OnExecuteNew), "New");
-            this.EditCommand = new ButtonCommand(new System.Action<object>(this.OnExecuteEdit), "Edit");
+            this.NewCommand = new ButtonCommand(new global::System.Action<object>(this.OnExecuteNew), "New");
+            this.EditCommand = new ButtonCommand(new global::System.Action<object>(this.OnExecuteEdit), "Edit");
             // Delete starts disabled because nothing is selected yet. The selection setter enables
             // it.
-            this.DeleteCommand = new ButtonCommand(new System.Action<object>(this.OnExecuteDelete), "Delete")
+            this.DeleteCommand = new ButtonCommand(new global::System.Action<object>(this.OnExecuteDelete), "Delete")
             {
                 IsEnabled = false
             };
-            this.SubmitCommand = new ButtonCommand(new System.Action<object>(this.OnExecuteSubmit), "Submit");
-            this.CancelCommand = new ButtonCommand(new System.Action<object>(this.OnExecuteCancel), "Cancel");
+            this.SubmitCommand = new ButtonCommand(new global::System.Action<object>(this.OnExecuteSubmit), "Submit");
+            this.CancelCommand = new ButtonCommand(new global::System.Action<object>(this.OnExecuteCancel), "Cancel");
         }
 
         /// <summary>

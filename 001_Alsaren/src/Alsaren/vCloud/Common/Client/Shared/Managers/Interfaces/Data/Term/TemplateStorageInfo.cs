@@ -18,7 +18,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Term
         /// Keeps the caller's category list itself, not a copy, so later edits to that list show
         /// here.
         /// </summary>
-        public TemplateStorageInfo(List<TermCategory> termCategories, string templateName, string language)
+        public TemplateStorageInfo(List<TermCategory> termCategories, string templateName, string language = null)
         {
             TermCategories = termCategories;
             TemplateName = templateName;

@@ -6,7 +6,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Term
     public enum TermElementLevel
     {
         System,
-        User
+        User,
+        Server
     }
     public enum TermItemType
     {

@@ -46,7 +46,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignT
                 return;
             foreach (var item in args.Items)
             {
-                if (item.IamgeType == TerminalCoverImageType.Customize)
+                if (item.IamgeType == CoverIamgeType.Original)
                 {
                     ImageData = item.ImageData;
                     break;

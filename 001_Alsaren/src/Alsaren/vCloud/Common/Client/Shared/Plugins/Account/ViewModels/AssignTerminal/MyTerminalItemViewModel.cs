@@ -143,7 +143,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignT
                 var result = await _accountManager.RemoveAssigedTerminalAsync(this.TerminalId);
                 // Any result other than Success shows the failure hint; an exception is only
                 // logged, with no hint shown.
-                if (result == CompleteReason.Success)
+                if (result == AssignResult.Success)
                 {
                     _uiManager.ShowHintMessage("RemoveTerminalSuccess");
                 }

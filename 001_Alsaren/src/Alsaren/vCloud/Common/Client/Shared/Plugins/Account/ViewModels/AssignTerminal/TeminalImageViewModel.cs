@@ -115,7 +115,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignT
                             ImageData = item.ImageData;
                         });
                         break;
-                    case CoverIamgeType.Orginal:
+                    case CoverIamgeType.Original:
                         // This value is not bound to the view, so it is set on the raising thread.
                         _originalData = item.ImageData;
                         break;

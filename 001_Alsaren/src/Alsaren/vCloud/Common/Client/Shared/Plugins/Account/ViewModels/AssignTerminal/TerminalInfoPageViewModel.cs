@@ -156,7 +156,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignT
                             this.SmallCoverData = item.ImageData;
                             break;
                         }
-                    case CoverIamgeType.Orginal:
+                    case CoverIamgeType.Original:
                         {
                             _originalCoverData = item.ImageData;
                             break;

@@ -249,7 +249,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.Measure
 
             // A preset shape still being placed is undone; a placed one is only released from
             // current so it stays drawn.
-            if (textShape.State == ShapeState.Drawing)
+            if (textShape.State == TextShapeState.Start)
             {
                 DrawManager.Undo<ITextShape>();
             }
@@ -348,7 +348,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.Measure
             {
                 // When a preset shape is still being placed, a new click only changes its text
                 // instead of starting another shape.
-                if (textShape.State == ShapeState.Drawing)
+                if (textShape.State == TextShapeState.Start)
                 {
                     if (isCreateNewShape)
                     {

@@ -10,7 +10,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate.Sections;
-using Alsaren.vCloud.Protocol.Exam;
+using PatientInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.PatientInfo;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section
 {

@@ -60,8 +60,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
                 var uiManager = AppManager.Instance.GetManager<IUIManager>();
                 var parameter =
                     new ShareExamRecordMessageParameter(null, ExamRecordId, PatientName, OrganizationName, TerminalName);
-                // Mobile logins get the share page. Other login sources get the info view, which
-                // is opened with needLogin false.
+                // Mobile logins get the share page. Other login sources get the info view.
                 if (PlatformManager.LoginSource == Protocol.Infrastructures.LoginSource.MobileDevice)
                 {
                     uiManager.ShowPageAsync<IShareExamRecordPageViewModel>(
@@ -70,7 +69,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
                 else
                 {
                     uiManager.ShowPageAsync<IShareExamRecordPageViewModel>(
-                        new ExamRecordInfoViewModel(parameter), needLogin: false);
+                        new ExamRecordInfoViewModel(parameter));
                 }
             }
         }

@@ -7,6 +7,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using Alsaren.vCloud.Protocol.Messages.Client.Live;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messages.My
 {
@@ -92,7 +93,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
                         AppManager.Instance.GetManager<IvCloudClientManager>()
                             .Live.CheckTerminalOnlineStatusAsync(TerminalId);
                 // Only OnLine raises PlayLive. Every other status shows the offline hint.
-                if (status == TreatmentTerminalOnlineStatus.OnLine)
+                if (status == TerminalOnlineStatus.Online)
                 {
                     PlayLive?.Invoke(this, EventArgs.Empty);
                 }

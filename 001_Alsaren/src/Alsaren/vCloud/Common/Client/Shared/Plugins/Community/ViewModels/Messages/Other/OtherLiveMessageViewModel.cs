@@ -5,6 +5,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
+using Alsaren.vCloud.Protocol.Messages.Client.Live;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messages.Other
 {
@@ -71,7 +72,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
 
                 // The stream starts only when the terminal reports Online; any other status shows
                 // the offline hint.
-                if (terminalStatus == TerminalStatus.Online)
+                if (terminalStatus == TerminalOnlineStatus.Online)
                 {
                     PlayLive?.Invoke(this, EventArgs.Empty);
                 }
