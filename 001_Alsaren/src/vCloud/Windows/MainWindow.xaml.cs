@@ -10,20 +10,20 @@ using System.Windows;
 using System.Windows.Interop;
 using Microsoft.Win32;
 using Alsaren.IUS.Common.Log;
-using Alsaren.IUS.Common.Client.Enums;
+using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Storage.Download;
 using Alsaren.vCloud.Common.Storage.ObjectStorageInfo;
 using Alsaren.vCloud.Common.Storage.ObjectStorageInfo.Interface;
 using Alsaren.vCloud.Common.Storage.ObjectStorageInfo.SignatureClient.Connect;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Common.ViewModels;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Community;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Community;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.Upgrade;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Account.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Utilities;
 using vCloud.Windows.Views.CartSystem;
@@ -132,7 +132,7 @@ namespace vCloud.Windows
             _liveUSManager.EndRecordingAtTheEndOfLiveEventHandler += OnEndRecordingAtTheEndOfLiveEventHandler;
             Instance = this;
             InitializeComponent();
-            ViewModel = new MainPageViewModel(LoginSource.Manual, commands, _isSingleStart) { IsVisible = false };
+            ViewModel = new MainPageViewModel(LoginSource.Manual, commands) { IsVisible = false };
             DataContext = ViewModel;
             var config = AppManager.Instance.GetManager<IClientConfigurationManager>();
             _isCartSystem = config.IsCartSystemVersion;
@@ -596,9 +596,9 @@ namespace vCloud.Windows
             }
             if (AppManager.IsVelrilorService)
             {
-                startInfo.Arguments += "-True";
+                startInfo.Arguments += " -True";
             }
-            startInfo.Arguments += $"-v{packageInfo.Version}";
+            startInfo.Arguments += $" -v{packageInfo.Version}";
             startInfo.UseShellExecute = false;
             startInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             startInfo.CreateNoWindow = false;
@@ -780,7 +780,7 @@ namespace vCloud.Windows
             }
             if (SystemParameters.PrimaryScreenHeight < 600)
             {
-                scaleY = (SystemParameters.PrimaryScreenHeight / (576));
+                scaleY = (SystemParameters.PrimaryScreenHeight / (600));
             }
 
             ApplicationScaleTransform.ScaleX = scaleX;

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
 using System.Xml;
 
 namespace Alsaren.Models.Base.Persistence
@@ -9,6 +13,113 @@ namespace Alsaren.Models.Base.Persistence
     /// </summary>
     public static class SerializeHelper
     {
+        /// <summary>
+        /// The attribute of a saved document's root that holds its format version.
+        /// </summary>
+        public const string VersionKey = "Version";
+
+        public static readonly Version Version1 = new Version(1, 0, 0, 0);
+
+        public static readonly Version Version2 = new Version(2, 0, 0, 0);
+
+        public static readonly Version CurrentVersion = Version2;
+
+        private static readonly Dictionary<string, Func<ISerializableData, XmlDocument, XmlElement>> _writers
+            = new Dictionary<string, Func<ISerializableData, XmlDocument, XmlElement>>();
+
+        private static readonly Dictionary<string, Func<object, XmlElement, ISerializableData>> _readers
+            = new Dictionary<string, Func<object, XmlElement, ISerializableData>>();
+
+        /// <summary>
+        /// Registers how data of one TypeName is written and read back; a later registration replaces an earlier one.
+        /// </summary>
+        public static void Register(string typeName, Func<ISerializableData, XmlDocument, XmlElement> toXml,
+            Func<object, XmlElement, ISerializableData> toObject)
+        {
+            lock (_writers)
+            {
+                _writers[typeName] = toXml;
+                _readers[typeName] = toObject;
+            }
+        }
+
+        /// <summary>
+        /// The element of data by the writer registered for its TypeName; null for null data or an unregistered type.
+        /// </summary>
+        public static XmlElement Serialize(ISerializableData data, XmlDocument xmlDoc)
+        {
+            if (data == null)
+            {
+                return null;
+            }
+            Func<ISerializableData, XmlDocument, XmlElement> toXml;
+            lock (_writers)
+            {
+                _writers.TryGetValue(data.TypeName, out toXml);
+            }
+            return toXml != null ? toXml(data, xmlDoc) : null;
+        }
+
+        /// <summary>
+        /// Reads an element by the reader registered for its TypeName attribute (else its element name);
+        /// null when none is registered.
+        /// </summary>
+        public static ISerializableData DeSerialize(object context, XmlElement element)
+        {
+            if (element == null)
+            {
+                return null;
+            }
+            string typeName = ParseAttributeValue(element, "TypeName") ?? element.Name;
+            Func<object, XmlElement, ISerializableData> toObject;
+            lock (_writers)
+            {
+                _readers.TryGetValue(typeName, out toObject);
+            }
+            return toObject != null ? toObject(context, element) : null;
+        }
+
+        /// <summary>
+        /// The attribute converted to T; default(T) when it is missing or does not convert.
+        /// </summary>
+        public static T ParseAttributeValue<T>(XmlElement element, string name)
+        {
+            return ParseAttributeValue(element, name, default(T));
+        }
+
+        /// <summary>
+        /// The attribute's text, or defaultValue when there is no attribute.
+        /// </summary>
+        public static string ParseAttributeValue(XmlAttribute attribute, string defaultValue)
+        {
+            return attribute != null ? attribute.Value : defaultValue;
+        }
+
+        /// <summary>
+        /// The text as gzip-packed UTF-8, the form an exam keeps its worksheet XML in.
+        /// </summary>
+        public static byte[] Compress(string text)
+        {
+            using (var output = new MemoryStream())
+            {
+                using (var gzip = new GZipStream(output, CompressionMode.Compress))
+                {
+                    var bytes = Encoding.UTF8.GetBytes(text);
+                    gzip.Write(bytes, 0, bytes.Length);
+                }
+                return output.ToArray();
+            }
+        }
+
+        public static string Decompress(byte[] data)
+        {
+            using (var gzip = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
+            using (var reader = new StreamReader(gzip, Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         public static XmlAttribute CreateAttribute<T>(XmlDocument xmlDoc, string name, T value)
         {
             XmlAttribute attribute = xmlDoc.CreateAttribute(name);
@@ -50,6 +161,10 @@ namespace Alsaren.Models.Base.Persistence
                 if (type.IsEnum)
                 {
                     return (T)Enum.Parse(type, text, true);
+                }
+                if (type == typeof(Guid))
+                {
+                    return (T)(object)Guid.Parse(text);
                 }
                 return (T)Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
             }

@@ -8,15 +8,15 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using vCloud.Windows.Utilities;
 using vCloud.Windows.Views.Controls;
-using Alsaren.IUS.Common.Client.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Page;
-using Alsaren.vCloud.Common.Client.Plugins.Community.Utilities;
-using Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Protocol.Messages.Client.LiveTalking;
 
 namespace vCloud.Windows.Views.Community

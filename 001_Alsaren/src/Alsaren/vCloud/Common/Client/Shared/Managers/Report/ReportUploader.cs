@@ -10,6 +10,8 @@ using Alsaren.IUS.Common.Log;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
 {
+    using ImageInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report.ImageInfo;
+
     public class ReportUploader : IDisposable
     {
         /// <summary>

@@ -34,6 +34,8 @@ using GenderType = Alsaren.vCloud.Protocol.Infrastructures.GenderType;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
 {
+    using ImageInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report.ImageInfo;
+
     public class ReportEditorPageViewModel : ReportPageViewModelBase,IReportEditorPageViewModel
     {
         #region Private member variables

@@ -20,6 +20,8 @@ using Alsaren.IUS.Common.Utilities;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
 {
+    using ImageInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report.ImageInfo;
+
     /// <summary>
     /// Report view model.
     /// </summary>
