@@ -19,6 +19,8 @@ using Alsaren.vCloud.Protocol.Messages.Report;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
 {
+    using ImageInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report.ImageInfo;
+
     public class Report : IReport
     {
         private static string _storageServerUrl;
