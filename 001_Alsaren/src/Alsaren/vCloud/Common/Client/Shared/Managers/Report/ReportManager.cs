@@ -16,6 +16,8 @@ using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
 {
+    using ImageInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report.ImageInfo;
+
     /// <summary>
     /// 报告管理类，提供报告编辑的简易功能
     /// </summary>
