@@ -13,5 +13,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         Task ShowPageAsync();
 
         void ShowPage();
+
+        void SetOnwer(IPage onwer);
     }
 }

@@ -1,0 +1,45 @@
+using System.Linq;
+using System.Windows;
+
+namespace vCloud.Windows
+{
+    /// <summary>
+    /// Base of the client's dialogs and pages shown over another window. The owner is the window
+    /// given, else the client's active window when the page is shown; displayCloseButton tells the
+    /// window's style whether to draw the close button.
+    /// </summary>
+    public class ModalWindow : BaseWindow
+    {
+        public static readonly DependencyProperty DisplayCloseButtonProperty =
+            DependencyProperty.Register("DisplayCloseButton", typeof(bool), typeof(ModalWindow), new PropertyMetadata(true));
+
+        public ModalWindow(bool displayCloseButton = true, Window ownerWindow = null)
+        {
+            DisplayCloseButton = displayCloseButton;
+            if (ownerWindow != null)
+            {
+                Owner = ownerWindow;
+                WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            }
+        }
+
+        public bool DisplayCloseButton
+        {
+            get { return (bool)GetValue(DisplayCloseButtonProperty); }
+            set { SetValue(DisplayCloseButtonProperty, value); }
+        }
+
+        protected override void DoShow()
+        {
+            if (Owner == null && Application.Current != null && Application.Current.MainWindow != this)
+            {
+                var activeWindow = Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive && w != this);
+                if (activeWindow != null && activeWindow.IsVisible)
+                {
+                    Owner = activeWindow;
+                }
+            }
+            base.DoShow();
+        }
+    }
+}
