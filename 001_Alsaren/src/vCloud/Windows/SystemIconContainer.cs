@@ -20,7 +20,7 @@ namespace vCloud.Windows
         {
             string resourcesFullFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Images");
 
-            _systemIconDirectory.Add(SystemIcon.UserDefaultSystemIcon, Path.Combine(resourcesFullFolder, "DefaultUserIcon.PNG"));
+            _systemIconDirectory.Add(SystemIcon.DefaultUser, Path.Combine(resourcesFullFolder, "DefaultUserIcon.PNG"));
         }
 
         public static byte[] CreateIcon(SystemIcon systemIcon)
