@@ -185,6 +185,14 @@ namespace vCloud.Windows
 
             var clientConfigurationManager = AppManager.Instance.GetManager<IClientConfigurationManager>();
             var systemManager = AppManager.Instance.GetManager<ISystemManager>();
+            // The main window asks for these as it is made.
+            AppManager.Instance.RegisterManager<IClientServerConfigManager>(new ClientServerConfigManager(systemManager));
+            AppManager.Instance.RegisterManager<IChatLiveManager>(new ChatLiveManager());
+            AppManager.Instance.RegisterManager<IRemoteDiagnosisManager>(new RemoteDiagnosisManager());
+            if (clientConfigurationManager.IsAllInOneVersion)
+            {
+                AppManager.Instance.RegisterManager<ILocalServerManager>(new LocalServerManager((ClientConfigurationManager)clientConfigurationManager, AppManager.Instance.GetManager<IvCloudClientManager>(), AppDomain.CurrentDomain.BaseDirectory));
+            }
             // The cart-system managers must be registered before anything resolves them. The
             // softroute variant is chosen only when both the folder and the VersionNo environment
             // variable are present.
@@ -703,14 +711,14 @@ namespace vCloud.Windows
         {
             var systemManager = AppManager.Instance.GetManager<ISystemManager>();
 
-            var parameter = systemManager.GetParameter<EnumStringParameter>("Server");
+            var parameter = systemManager.GetParameter<StringParameter>("Host");
             var velrilorService = systemManager.GetParameter<StringParameter>("VelrilorService");
             var commonResource = "Common";
             var commonPictureResource = "GeneralPicture";
-            // This is a substring test, so any Server value that contains the VelrilorService text
-            // switches to the Velrilor themes. It also sets the global flag that the display
+            // This is a substring test, so any server host (the Server setting is loaded as Host and
+            // Port) that contains the VelrilorService text switches to the Velrilor themes. It also sets the global flag that the display
             // plugins read later.
-            if (parameter.Value.Contains(velrilorService.Value.ToString()))
+            if (velrilorService != null && parameter.Value.Contains(velrilorService.Value.ToString()))
             {
                 AppManager.IsVelrilorService = true;
                 commonResource = "CommonVelrilor";

@@ -45,6 +45,11 @@ namespace vCloud.Windows.Common
 
         public event EventHandler<string> ServerExpired;
 
+        internal void RaiseServerStarted()
+        {
+            ServerStarted?.Invoke();
+        }
+
         public void Dispose()
         {
             ServerStarted = null;

@@ -1,0 +1,10 @@
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
+{
+    /// <summary>
+    /// The local server an all-in-one client carries: started with the client, its start told
+    /// through the client configuration's ServerStarted.
+    /// </summary>
+    public interface ILocalServerManager : IClientManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
+{
+    /// <summary>
+    /// The cart system's live picture from its ultrasound, prepared before the main page shows.
+    /// </summary>
+    public interface IRealTimeVideoManager : IClientManager, ILoadDataBeforeShowMainPageManager
+    {
+    }
+}

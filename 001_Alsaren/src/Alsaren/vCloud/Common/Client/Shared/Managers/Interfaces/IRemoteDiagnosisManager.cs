@@ -1,0 +1,38 @@
+using System;
+
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
+{
+    /// <summary>
+    /// A remote consultation's local side: its recording (pause, end, where it is exported to),
+    /// the conference window and the terminal's screen layout.
+    /// </summary>
+    public interface IRemoteDiagnosisManager : IClientManager
+    {
+        string ExportFilePath { get; set; }
+
+        IntPtr CurrentConferenceWindowHandle { get; set; }
+
+        TerminalScreenState TerminalScreenState { get; }
+
+        event EventHandler<TerminalScreenState> TerminalLiveScreenStateChanged;
+
+        event Action<bool> IsRecording;
+
+        event Action<bool> IsPauseRecord;
+
+        /// <summary>
+        /// Raised with the recording's cache folder, the patient's name and the start time when a
+        /// consultation ends while it was recorded, so the user can save the recording.
+        /// </summary>
+        event Action<string, string, string> EndRecordingAtTheEndOfConsultationEventHandler;
+
+        void SetIsPause(bool isPause);
+
+        void EndRecordingAtTheEndOfConsultation(string recordFolderCachePath, string patientName, string startRecordTime);
+
+        /// <summary>
+        /// Gives the manager the way to count the screens attached to this computer.
+        /// </summary>
+        void SetCheckScreenNumberFunction(Func<int> checkScreenNumber);
+    }
+}
