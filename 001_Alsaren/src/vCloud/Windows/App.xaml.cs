@@ -774,7 +774,7 @@ namespace vCloud.Windows
         {
             try
             {
-                AppManager.Instance.GetManager<IUIManager>().ShowMessageBox("Error", $"DispatcherUnhandledException happened, detail is :{e.Exception}", MessageBoxButtonEnum.OK);
+                AppManager.Instance.GetManager<IUIManager>().ShowMessageBox("Error", $"DispatcherUnhandledException happened, detail is :{e.Exception}", MessageBoxButtonEnum.Ok);
                 Logger.WriteLineError($"DispatcherUnhandledException happened, detail is :{e.Exception}");
                 var clientConfigurationManager = AppManager.Instance.GetManager<IClientConfigurationManager>();
                 if (clientConfigurationManager != null && clientConfigurationManager.IsCartSystemVersion)
@@ -797,7 +797,7 @@ namespace vCloud.Windows
                 // main dispatcher, and Invoke blocks until the user closes it.
                 _platformManager.MainDispatcher.Invoke(() =>
                 {
-                    uiManager.ShowMessageBox("Error", $"DomainUnhandledException happened, detail is :{e.ExceptionObject}", MessageBoxButtonEnum.OK);
+                    uiManager.ShowMessageBox("Error", $"DomainUnhandledException happened, detail is :{e.ExceptionObject}", MessageBoxButtonEnum.Ok);
                 });
                 Logger.WriteLineError($"DomainUnhandledException happened, detail is :{e.ExceptionObject}");
                 var clientConfigurationManager = AppManager.Instance.GetManager<IClientConfigurationManager>();
@@ -812,7 +812,7 @@ namespace vCloud.Windows
             }
         }
 
-        private Alsaren.IUS.Common.Client.Interfaces.IMessageBox CreateMessageBoxWindow(string title, string message, MessageBoxButtonEnum messageBoxButtonEnum, IPage owner, string negativeText, string positiveText)
+        private Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.IMessageBox CreateMessageBoxWindow(string title, string message, MessageBoxButtonEnum messageBoxButtonEnum, IPage owner, string negativeText, string positiveText)
         {
             return new MessageBoxWindow(title, message, messageBoxButtonEnum, owner, negativeText, positiveText);
         }

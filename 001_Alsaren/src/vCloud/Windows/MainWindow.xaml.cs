@@ -28,7 +28,7 @@ using vCloud.Windows.Helpers;
 using vCloud.Windows.Utilities;
 using vCloud.Windows.Views.CartSystem;
 using vCloud.Windows.Views.Community;
-using MessageBoxResult = Alsaren.IUS.Common.Client.Enums.MessageBoxResult;
+using MessageBoxResult = Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxResult;
 using NewVersionDownloadWindow = vCloud.Windows.Views.SystemSetting.NewVersionDownloadWindow;
 using NewVersionNoteWindow = vCloud.Windows.Views.SystemSetting.NewVersionNoteWindow;
 
@@ -180,7 +180,7 @@ namespace vCloud.Windows
                     {
                         if (_uiManager.ShowMessageBox("Prompt",
                                 "InsufficientHardDiskSpace",
-                                MessageBoxButtonEnum.OK) == MessageBoxResult.OK)
+                                MessageBoxButtonEnum.Ok) == MessageBoxResult.Ok)
                         {
                             this.OnEndRecordingAtTheEndOfLiveEventHandler(recordFolderCachePath, startRecordTime);
                             return;
@@ -232,7 +232,7 @@ namespace vCloud.Windows
                     {
                         if (_uiManager.ShowMessageBox("Prompt",
                                 "InsufficientHardDiskSpace",
-                                MessageBoxButtonEnum.OK, this) == MessageBoxResult.OK)
+                                MessageBoxButtonEnum.Ok, this) == MessageBoxResult.Ok)
                         {
                             this.OnEndRecordingAtTheEndOfConsultationEventHandler(recordFolderCachePath, patientName, startRecordTime);
                             return;
@@ -312,7 +312,7 @@ namespace vCloud.Windows
             var uiManager = AppManager.Instance.GetManager<IUIManager>();
             _platformManager.MainDispatcher.Invoke(() =>
             {
-                uiManager.ShowMessageBox(TranslateHelper.Translate("LicenseExpired"), licenseText, MessageBoxButtonEnum.OK);
+                uiManager.ShowMessageBox(TranslateHelper.Translate("LicenseExpired"), licenseText, MessageBoxButtonEnum.Ok);
             });
             AppManager.Instance.GetManager<ILocalServerManager>().Dispose();
             _platformManager.MainDispatcher.BeginInvoke(new Action(ShutdownApp));
@@ -404,7 +404,7 @@ namespace vCloud.Windows
             var uiManager = AppManager.Instance.GetManager<IUIManager>();
             _platformManager.MainDispatcher.Invoke(() =>
             {
-                uiManager.ShowMessageBox("Warning", loginStatus.ToString(), MessageBoxButtonEnum.OK);
+                uiManager.ShowMessageBox("Warning", loginStatus.ToString(), MessageBoxButtonEnum.Ok);
             });
             _platformManager.MainDispatcher.BeginInvoke(new Action(ShutdownApp));
         }
@@ -415,7 +415,7 @@ namespace vCloud.Windows
             var uiManager = AppManager.Instance.GetManager<IUIManager>();
             platformManager.MainDispatcher.Invoke(() =>
             {
-                uiManager.ShowMessageBox("Warning", "AccountPassowrdChanged", MessageBoxButtonEnum.OK);
+                uiManager.ShowMessageBox("Warning", "AccountPassowrdChanged", MessageBoxButtonEnum.Ok);
             });
             var clientConfigurationManager = AppManager.Instance.GetManager<IClientConfigurationManager>();
             if (clientConfigurationManager.IsCartSystemVersion)
@@ -432,7 +432,7 @@ namespace vCloud.Windows
             {
                 _platformManager.MainDispatcher.Invoke(() =>
                 {
-                    uiManager.ShowMessageBox("Warning", "AccountConnectionReplaced", MessageBoxButtonEnum.OK);
+                    uiManager.ShowMessageBox("Warning", "AccountConnectionReplaced", MessageBoxButtonEnum.Ok);
                 });
             });
             _vCloudClientManager.SetLeafNull();

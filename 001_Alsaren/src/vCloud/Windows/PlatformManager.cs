@@ -6,7 +6,7 @@ namespace vCloud.Windows
     using System.Linq;
     using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
     using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-    using Alsaren.vCloud.Common.Client.Helpers;
+    using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
     using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
     using Alsaren.vCloud.Common.Client.Shared.Managers.Training;
     using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;

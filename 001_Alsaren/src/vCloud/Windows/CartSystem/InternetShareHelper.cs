@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
 using Microsoft.Win32;
-using Alsaren.IUS.Common.Setting;
+using Alsaren.IUS.Common.Utilities.ConfigHelper;
 using Alsaren.vCloud.Common;
 using Alsaren.vCloud.Common.Client;
 

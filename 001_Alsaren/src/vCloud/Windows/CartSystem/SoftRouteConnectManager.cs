@@ -173,7 +173,7 @@ namespace vCloud.Windows.CartSystem
                 // A return of true means enabling was requested, not that the feature was already
                 // on.
                 AppManager.Instance.GetManager<IUIManager>().ShowMessageBox("警告",
-                    "需要进行虚拟机初始化操作，点击确认按钮进行操作，操作完毕后机器自动重启，期间请勿作其他操作！", MessageBoxButtonEnum.OK);
+                    "需要进行虚拟机初始化操作，点击确认按钮进行操作，操作完毕后机器自动重启，期间请勿作其他操作！", MessageBoxButtonEnum.Ok);
                 result = PowerShellHelper.DoPowerShell("dism", new Dictionary<string, object>
                 {
                     { "/online", "/enable-feature" },

@@ -12,7 +12,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
-using Alsaren.IUS.Common.Setting;
+using Alsaren.IUS.Common.Utilities.ConfigHelper;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Impl;

@@ -128,7 +128,7 @@ namespace vCloud.Windows.Helpers
 
                 // Shown on the UI thread after the loop, even if some conversions failed, because
                 // ConvertProcess logs instead of throwing.
-                platformManager.MainDispatcher.Invoke(() => { uiManager.ShowMessageBox("Prompt", "SuccessExportFile", MessageBoxButtonEnum.OK); });
+                platformManager.MainDispatcher.Invoke(() => { uiManager.ShowMessageBox("Prompt", "SuccessExportFile", MessageBoxButtonEnum.Ok); });
             });
         }
 
@@ -166,7 +166,7 @@ namespace vCloud.Windows.Helpers
             {
                 ConvertProcess(destPath);
 
-                platformManager.MainDispatcher.Invoke(() => { uiManager.ShowMessageBox("Prompt", "SuccessExportFile", MessageBoxButtonEnum.OK); });
+                platformManager.MainDispatcher.Invoke(() => { uiManager.ShowMessageBox("Prompt", "SuccessExportFile", MessageBoxButtonEnum.Ok); });
             });
         }
 

@@ -37,6 +37,8 @@ namespace vCloud.Windows.Utilities
             });
         }
 
+        void IMainDispatcher.DoModalAction(Action action, string description) => DoModalAction(action, description);
+
         public void CheckUpgrade(Action action, string description = null) { throw new NotSupportedException(); }
     }
 }

@@ -1,7 +1,7 @@
 using System.Windows;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 
 namespace vCloud.Windows.Utilities
 {
