@@ -67,9 +67,10 @@ public class WlanClient
             return new WlanWin32Apis.WlanAvailableNetwork[0];
         }
 
-        public WlanWin32Apis.WlanConnectionAttributes? GetCurrentConnection()
+        public WlanWin32Apis.WlanConnectionAttributes GetCurrentConnection()
         {
-            return null;
+            // No WLAN service: no connection, so no profile name.
+            return default(WlanWin32Apis.WlanConnectionAttributes);
         }
 
         public WlanWin32Apis.WlanProfileInfo[] GetProfiles()
@@ -86,12 +87,12 @@ public class WlanClient
         {
         }
 
-        public WlanWin32Apis.WlanReasonCode Connect(WlanWin32Apis.WlanConnectionMode connectionMode, WlanWin32Apis.Dot11BssType bssType, string profile)
+        public WlanWin32Apis.WlanResult Connect(WlanWin32Apis.WlanConnectionMode connectionMode, WlanWin32Apis.Dot11BssType bssType, string profile)
         {
             return WlanWin32Apis.WlanReasonCode.Unknown;
         }
 
-        public WlanWin32Apis.WlanReasonCode DisConnect()
+        public WlanWin32Apis.WlanResult DisConnect()
         {
             return WlanWin32Apis.WlanReasonCode.Unknown;
         }

@@ -21,6 +21,12 @@ public static class WlanWin32Apis
         Disconnected = 21,
         InterfaceArrival = 13,
         InterfaceRemoval = 14,
+        // The cloud client's names: the connection start and completion, the scan list refresh
+        // (26), and the IHV's connected notice after the API's own codes.
+        Connecting = ConnectionStart,
+        Connected = ConnectionComplete,
+        ScanList = 26,
+        IhvConnected = 27,
     }
 
     public enum WlanNotificationCodeMsm
@@ -28,6 +34,7 @@ public static class WlanWin32Apis
         Associating = 1,
         Connected = 6,
         Disconnected = 10,
+        SignalQuality = 12,
     }
 
     public enum WlanReasonCode
@@ -35,6 +42,26 @@ public static class WlanWin32Apis
         Success = 0,
         /// <summary>The wireless service cannot be reached (the stand-in's answer).</summary>
         Unknown = 0x00010001,
+    }
+
+    /// <summary>
+    /// The result of a connect or disconnect: its reason code, which callers read as the code or
+    /// as its number (0 for success).
+    /// </summary>
+    public struct WlanResult
+    {
+        private readonly WlanReasonCode _code;
+
+        private WlanResult(WlanReasonCode code)
+        {
+            _code = code;
+        }
+
+        public static implicit operator WlanResult(WlanReasonCode code) => new WlanResult(code);
+
+        public static implicit operator WlanReasonCode(WlanResult result) => result._code;
+
+        public static implicit operator int(WlanResult result) => (int)result._code;
     }
 
     public enum WlanInterfaceState

@@ -120,7 +120,7 @@ namespace vCloud.Windows.CartSystem
 					return !((object)m == (object)InnerNetwork);
 				})))
 				{
-					networkInterface.OperationStatusChanged += new System.EventHandler<vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus>(OnOperationStatusChanged);
+					networkInterface.OperationStatusChanged += new System.EventHandler<Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus>(OnOperationStatusChanged);
 				}
 			}
 			catch (System.Exception ex)
@@ -142,7 +142,7 @@ namespace vCloud.Windows.CartSystem
 				}
 				else
 				{
-					removedItem.OperationStatusChanged -= new System.EventHandler<vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus>(OnOperationStatusChanged);
+					removedItem.OperationStatusChanged -= new System.EventHandler<Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus>(OnOperationStatusChanged);
 					removedItem.Dispose();
 				}
 			}
@@ -157,13 +157,13 @@ namespace vCloud.Windows.CartSystem
 				}
 				else
 				{
-					addedItem.OperationStatusChanged += new System.EventHandler<vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus>(OnOperationStatusChanged);
+					addedItem.OperationStatusChanged += new System.EventHandler<Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus>(OnOperationStatusChanged);
 				}
 			}
 			UpdateNetworkShare(true);
 		}
 
-		private void OnOperationStatusChanged(object sender, vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus e)
+		private void OnOperationStatusChanged(object sender, Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus e)
 		{
 			Alsaren.IUS.Common.Log.Logger.WriteLineInfo(string.Format("Operation Status Changed:{0}", (object)e));
 			if (e == Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus.Connected)
@@ -356,7 +356,7 @@ namespace vCloud.Windows.CartSystem
 			_networkManager.NetworkInterfaceInfoListChanged -= new System.EventHandler<Alsaren.Infrastructure.Collections.CollectionChangedArgs<vCloud.Windows.CartSystem.Network.ManagedNetwork.NetworkInterfaceInfo>>(NetworkInterfaceConfigListChanged);
 			foreach (vCloud.Windows.CartSystem.Network.ManagedNetwork.NetworkInterfaceInfo networkInterface in _networkManager.NetworkInterfaceInfos)
 			{
-				networkInterface.OperationStatusChanged -= new System.EventHandler<vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus>(OnOperationStatusChanged);
+				networkInterface.OperationStatusChanged -= new System.EventHandler<Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus>(OnOperationStatusChanged);
 			}
 		}
 	}
