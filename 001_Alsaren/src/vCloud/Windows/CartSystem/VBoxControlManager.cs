@@ -15,7 +15,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities.ConfigHelper;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Impl;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
