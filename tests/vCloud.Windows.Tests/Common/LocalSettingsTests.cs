@@ -110,6 +110,9 @@ namespace vCloud.Windows.Tests.Common
             public IEnumerable<string> GetStorageDisk() => new string[0];
             public void ApplicationShutdown() { }
             public void ApplicationMoveToBackground() { }
+            public void ApplicationRestart() { }
+            public global::vCloud.Windows.Utilities.IDeviceManager DeviceManager => null;
+            public bool IsCarotidOem => false;
             public void Dispose() { }
         }
     }

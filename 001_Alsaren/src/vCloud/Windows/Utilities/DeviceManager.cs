@@ -3,6 +3,9 @@ using System.Linq;
 using Accord.Video.DirectShow;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using NAudio.CoreAudioApi;
+using NAudio.Wave;
 
 namespace vCloud.Windows.Utilities
 {
@@ -14,10 +17,69 @@ namespace vCloud.Windows.Utilities
         public List<VideoDeviceInfo> VideoDevices { get; }
         public List<AudioDeviceInfo> AudioDevices { get; }
 
+        public List<VideoDeviceInfo> CameraDevices { get; } = new List<VideoDeviceInfo>();
+        public List<AudioDeviceInfo> MicDevices { get; } = new List<AudioDeviceInfo>();
+        public List<AudioDeviceInfo> SpeakerDevices { get; } = new List<AudioDeviceInfo>();
+
+        private readonly Dictionary<MicPlaySource, (WaveInEvent WaveIn, WaveOutEvent WaveOut)> _micPlays = new Dictionary<MicPlaySource, (WaveInEvent, WaveOutEvent)>();
+
         public DeviceManager()
         {
             this.VideoDevices = new List<VideoDeviceInfo>();
             this.AudioDevices = new List<AudioDeviceInfo>();
+        }
+
+        /// <summary>
+        /// Cameras are the DirectShow video devices; microphones and speakers are the active audio
+        /// endpoints, by name and endpoint id.
+        /// </summary>
+        public void UpdateLiveTalkingDevices()
+        {
+            try
+            {
+                Refresh();
+                CameraDevices.Clear();
+                CameraDevices.AddRange(VideoDevices);
+                using (var enumerator = new MMDeviceEnumerator())
+                {
+                    MicDevices.Clear();
+                    MicDevices.AddRange(enumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active).Select(d => new AudioDeviceInfo(d.FriendlyName, d.ID)));
+                    SpeakerDevices.Clear();
+                    SpeakerDevices.AddRange(enumerator.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active).Select(d => new AudioDeviceInfo(d.FriendlyName, d.ID)));
+                }
+            }
+            catch (System.Exception e)
+            {
+                Logger.WriteLineError($"Error when update live talking devices {e}");
+            }
+        }
+
+        public void StartPlayMic(MicPlaySource source)
+        {
+            StopPlayMic(source);
+            var waveIn = new WaveInEvent();
+            var buffer = new BufferedWaveProvider(waveIn.WaveFormat) { DiscardOnBufferOverflow = true };
+            waveIn.DataAvailable += (s, e) => buffer.AddSamples(e.Buffer, 0, e.BytesRecorded);
+            var waveOut = new WaveOutEvent();
+            waveOut.Init(buffer);
+            _micPlays[source] = (waveIn, waveOut);
+            waveIn.StartRecording();
+            waveOut.Play();
+        }
+
+        public void StopPlayMic(MicPlaySource source, bool stopAll = false)
+        {
+            foreach (var playSource in stopAll ? _micPlays.Keys.ToList() : new List<MicPlaySource> { source })
+            {
+                if (_micPlays.TryGetValue(playSource, out var play))
+                {
+                    play.WaveIn.StopRecording();
+                    play.WaveIn.Dispose();
+                    play.WaveOut.Stop();
+                    play.WaveOut.Dispose();
+                    _micPlays.Remove(playSource);
+                }
+            }
         }
 
         /// <summary>

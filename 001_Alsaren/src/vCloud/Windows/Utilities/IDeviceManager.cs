@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 
 namespace vCloud.Windows.Utilities
 {
@@ -13,5 +14,27 @@ namespace vCloud.Windows.Utilities
         List<AudioDeviceInfo> AudioDevices { get; }
 
         void Refresh();
+
+        /// <summary>
+        /// The cameras, microphones and speakers live talking offers, read again by
+        /// UpdateLiveTalkingDevices.
+        /// </summary>
+        List<VideoDeviceInfo> CameraDevices { get; }
+
+        List<AudioDeviceInfo> MicDevices { get; }
+
+        List<AudioDeviceInfo> SpeakerDevices { get; }
+
+        void UpdateLiveTalkingDevices();
+
+        /// <summary>
+        /// Plays the default microphone on the default speaker for the source, until stopped.
+        /// </summary>
+        void StartPlayMic(MicPlaySource source);
+
+        /// <summary>
+        /// Stops the source's microphone playback; stopAll stops every source's.
+        /// </summary>
+        void StopPlayMic(MicPlaySource source, bool stopAll = false);
     }
 }

@@ -117,5 +117,20 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
         /// Application move to background.
         /// </summary>
         void ApplicationMoveToBackground();
+
+        /// <summary>
+        /// Ends this client and starts it again.
+        /// </summary>
+        void ApplicationRestart();
+
+        /// <summary>
+        /// The cameras, microphones and speakers of this computer.
+        /// </summary>
+        global::vCloud.Windows.Utilities.IDeviceManager DeviceManager { get; }
+
+        /// <summary>
+        /// Whether this is the carotid build.
+        /// </summary>
+        bool IsCarotidOem { get; }
     }
 }
