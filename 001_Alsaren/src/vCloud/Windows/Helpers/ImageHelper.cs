@@ -13,7 +13,7 @@ using Image = System.Drawing.Image;
 using Matrix = System.Drawing.Imaging.ColorMatrix;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
-using VideoFrameData = Alsaren.vCloud.Push.Configuration.VideoFrameData;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 
 namespace vCloud.Windows.Helpers
 {
