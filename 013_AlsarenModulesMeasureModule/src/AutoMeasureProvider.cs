@@ -1,4 +1,5 @@
 using System;
+using Alsaren.DataTypes;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -338,7 +339,7 @@ namespace Alsaren.Modules.MeasureModule
             return autoItems;
         }
 
-        private static Dictionary<int, List<Point>> SplitTraceLineByHeartCycle(List<CardiacCycle> heartCycles, IReadableList<Point> traceLine)
+        private static Dictionary<int, List<Point>> SplitTraceLineByHeartCycle(List<CardiacCycle> heartCycles, IReadableList<DPoint> traceLine)
         {
             var result = new Dictionary<int, List<Point>>();
             if (heartCycles != null)
@@ -425,7 +426,7 @@ namespace Alsaren.Modules.MeasureModule
                 };
         }
 
-        private static bool TryCalculateByTrace(IReadableList<Point> traceLine, double envStart, double envEnd, out float vti, out float tiEnv, out float ta, out float pv, out float meanPG)
+        private static bool TryCalculateByTrace(IReadableList<DPoint> traceLine, double envStart, double envEnd, out float vti, out float tiEnv, out float ta, out float pv, out float meanPG)
         {
             tiEnv = float.NaN;
             ta = float.NaN;

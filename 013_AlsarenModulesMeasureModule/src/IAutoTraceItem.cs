@@ -1,7 +1,16 @@
-// Written for the build: declared nowhere in the sources; only the members its callers use.
+// Written for the build: declared nowhere in the sources; only the members its callers use, as
+// AutoMeasureProvider.AutoTraceItem implements them.
+using System;
+using Alsaren.Infrastructure.Collections;
+
 namespace Alsaren.Modules.MeasureModule
 {
-    public interface IAutoTraceItem
+    public interface IAutoTraceItem : INamedObject<string>
     {
+        event EventHandler IsEnabledChanged;
+
+        string Description { get; }
+
+        bool IsEnabled { get; set; }
     }
 }

@@ -2029,7 +2029,7 @@ namespace Alsaren.Modules.MeasureModule
                             var fetusNode = TryGetFetusNode(fetusIndex);
                             if (fetusNode == null)
                             {
-                                fetusNode = new FetusNode(fetusIndex);
+                                fetusNode = new FetusNode(fetusIndex, null);
                                 Add(fetusNode);
                             }
                             using (fetusNode.LockOnCollectionChanged())

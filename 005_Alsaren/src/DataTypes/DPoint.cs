@@ -92,5 +92,11 @@ namespace Alsaren.DataTypes
         {
             return new DVector(point._x, point._y);
         }
+
+        // Written for the build: the measure module (013) keeps its points as WPF points and the
+        // render models hand it DPoints (PointInfo, Doppler traces, cardiac cycles).
+        public static implicit operator System.Windows.Point(DPoint point) => new System.Windows.Point(point._x, point._y);
+
+        public static implicit operator DPoint(System.Windows.Point point) => new DPoint(point.X, point.Y);
     }
 }

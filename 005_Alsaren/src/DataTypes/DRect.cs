@@ -72,5 +72,11 @@ namespace Alsaren.DataTypes
         {
             return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", _x, _y, _width, _height);
         }
+
+        // Written for the build: the measure module (013) bounds its shapes with WPF rectangles and the
+        // render models hand it DRects (PointInfo.ContainerBound).
+        public static implicit operator System.Windows.Rect(DRect rect) => new System.Windows.Rect(rect._x, rect._y, rect._width, rect._height);
+
+        public static implicit operator DRect(System.Windows.Rect rect) => new DRect(rect.X, rect.Y, rect.Width, rect.Height);
     }
 }

@@ -108,7 +108,7 @@ namespace Alsaren.Modules.MeasureModule.Applications
                             if (measureService == null || !measureService.NeedRetain(_currentFolder.CurrentItem))
                             {
                                 _currentFolder.CurrentItem.OnActivate();
-                                _currentFolder.CurrentItem.Initialize();
+                                _currentFolder.CurrentItem.Initialize(null);
                             }
                         }
                     }

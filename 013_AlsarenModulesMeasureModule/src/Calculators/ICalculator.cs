@@ -1,6 +1,8 @@
 // Written for the build: declared nowhere in the sources; only the members its callers use.
+using System.Collections.Generic;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.Items;
+using Alsaren.Modules.MeasureModule.Results;
 
 namespace Alsaren.Modules.MeasureModule.Calculators
 {
@@ -10,6 +12,18 @@ namespace Alsaren.Modules.MeasureModule.Calculators
 
         INamedList<OutputItem> Outputs { get; }
 
+        INamedList<OutputItem> AvailableOutputs { get; }
+
+        OutputItem PrimaryOutput { get; }
+
         INamedList<ICalculatorProcessor> Processors { get; }
+
+        void Calculate();
+
+        void ExecuteProcessors();
+
+        IReadableDictionary<ValueBase> FindPreMeasureValue();
+
+        void EnableOutputs(IEnumerable<OutputItem> outputItems, bool isEnable);
     }
 }

@@ -60,7 +60,7 @@ namespace Alsaren.Modules.MeasureModule.Features
             if (xmlElement != null)
             {
                 var traceLine = new TraceLineFeature();
-                traceLine.Initailize(xmlElement);
+                traceLine.Initailize(xmlElement, null);
                 return traceLine;
             }
             return null;

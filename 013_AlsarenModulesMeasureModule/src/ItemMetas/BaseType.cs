@@ -47,6 +47,16 @@ using Alsaren.Models.Base.Measure;
         }
 
         /// <summary>
+        /// Written for the build: MeasureTypes names a type by its id and, for a type measured by
+        /// several methods, the method types; its outputs, formulas, modes and meta creator come
+        /// from MeasureTypes' static constructor.
+        /// </summary>
+        internal BaseType(string id, params BaseType[] methods)
+            : this(id, null, null, null, methods.Length > 0)
+        {
+        }
+
+        /// <summary>
         /// 测量类型Id(不可改变)
         /// </summary>
         public string Id { get; private set; }

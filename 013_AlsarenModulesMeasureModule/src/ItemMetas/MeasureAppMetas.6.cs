@@ -25,16 +25,16 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                 MeasureMetaSection folder = CreateTissueFlowDefaultFolderBase();
                 folder.Add(CreateItem("LV Study（Simple）",
                     MeasureTypes.LvSimpleTissue,
-                    briefAnnotation: "LV Study(d&s)"
+                    breifAnnotation: "LV Study(d&s)"
                 ));
                 folder.Add(CreateItem("A2C A-L", MeasureTypes.LvSinglePlane));
                 folder.Add(CreateItem("A4C A-L", MeasureTypes.LvSinglePlane));
                 folder.Add(CreateItem("Bi-plane A2C&A4C A-L",
                     MeasureTypes.LvMultiAreaDistacne,
-                    briefAnnotation: "A2C&A4C A-L"));
-                folder.Add(CreateItem("Modified Simpson Disc", MeasureTypes.LvSimpson, briefAnnotation: "Mod.Simpson"));
-                folder.Add(CreateItem("A2C-Enter Simpson Disc", MeasureTypes.LvSingleSimpson, briefAnnotation: "Simpson(A2C)"));
-                folder.Add(CreateItem("A4C-Enter Simpson Disc", MeasureTypes.LvSingleSimpson, briefAnnotation: "Simpson(A4C)"));
+                    breifAnnotation: "A2C&A4C A-L"));
+                folder.Add(CreateItem("Modified Simpson Disc", MeasureTypes.LvSimpson, breifAnnotation: "Mod.Simpson"));
+                folder.Add(CreateItem("A2C-Enter Simpson Disc", MeasureTypes.LvSingleSimpson, breifAnnotation: "Simpson(A2C)"));
+                folder.Add(CreateItem("A4C-Enter Simpson Disc", MeasureTypes.LvSingleSimpson, breifAnnotation: "Simpson(A4C)"));
 
                 // The working items list is every direct child name joined by ';'. For children
                 // "Distance", "Depth", "Time" it gives "Distance;Depth;Time;" and TrimEnd drops
@@ -129,12 +129,12 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                 // in this mode.
                 MeasureMetaSection folder = new MeasureMetaSection("General", MeasureSectionType.Folder);
 
-                folder.Add(CreateItem("Distance", MeasureTypes.VerticalDistance, briefAnnotation: "D"));
+                folder.Add(CreateItem("Distance", MeasureTypes.VerticalDistance, breifAnnotation: "D"));
                 folder.Add(CreateItem("Depth", MeasureTypes.MDepth));
                 folder.Add(CreateItem("Time", MeasureTypes.TimeSpan));
 
                 // Slope also reports the time span of the two points it was measured between.
-                folder.Add(CreateItem("Slope(Velocity)", MeasureTypes.Slope, outputs: "Slope;Timespan", briefAnnotation: "Slope"));
+                folder.Add(CreateItem("Slope(Velocity)", MeasureTypes.Slope, outputs: "Slope;Timespan", breifAnnotation: "Slope"));
                 folder.Add(CreateItem("HR", MeasureTypes.Hr));
                 folder.Add(CreateItem("%Stenosis", MeasureTypes.StenosisTwoVerticalDistance));
                 folder.Add(CreateMAbRatio());
@@ -171,13 +171,13 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                 folder.Add(CreateTwoStraightLine("%IVS", MeasureTypes.AbRatioTwoVerticalDistance, MeasureTypes.VerticalDistance, "IVSd", "IVSs"));
                 folder.Add(CreateTwoStraightLine("RVd/LVd", MeasureTypes.AbRatioTwoVerticalDistance, MeasureTypes.VerticalDistance, "RVIDd", "LVIDd"));
                 folder.Add(CreateTwoStraightLine("RVs/LVs", MeasureTypes.AbRatioTwoVerticalDistance, MeasureTypes.VerticalDistance, "RVIDs", "LVIDs"));
-                folder.Add(CreateTwoStraightLine("MV E/A Ratio", MeasureTypes.AbRatioTwoSlope, MeasureTypes.Slope, "MV Vel E", "MV Vel A", briefAnno: "MV E/A"));
+                folder.Add(CreateTwoStraightLine("MV E/A Ratio", MeasureTypes.AbRatioTwoSlope, MeasureTypes.Slope, "MV Vel E", "MV Vel A", briefAnnotation: "MV E/A"));
 
                 // LV mass results are given in centigrams instead of the default unit, and the
                 // long Index names are shortened to the aliases for display.
                 folder.Add(CreateItem("LV Study", MeasureTypes.LvStudyByLineGroup,
                     outputs: "LV Study;LVEDV;LVESV;SV;CO;CI;LVd Mass;EF;%FS;%IVS;%LVPW",
-                    outputUnits: new Dictionary<string, Unit>()
+                    outPutsUnit: new Dictionary<string, Unit>()
                     {
                         { "LVd Mass", Unit.Centigram},
                         { "LVd Mass(ASE)", Unit.Centigram},
@@ -185,7 +185,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                         { "LVs Mass", Unit.Centigram},
                         { "LVs Mass(ASE)", Unit.Centigram},
                     },
-                    outputsAlias: new Dictionary<string, string>
+                    outputsBriefDesc: new Dictionary<string, string>
                     {
                         {"LVIDd Index", "LVIDd In"},
                         {"LVIDs Index", "LVIDs In"},
@@ -197,7 +197,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
 
                 folder.Add(CreateItem("LV Study（Simple）",
                     MeasureTypes.LvSimpleTissueTm,
-                    briefAnnotation: "LV Study(d&s)"
+                    breifAnnotation: "LV Study(d&s)"
                 ));
 
                 // %FS is built from two vertical distances, matching the other time-motion lines.
@@ -236,7 +236,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
             {
                 // briefAnno and calcArgs are passed by name because they fall after optional
                 // parameters that are left at their defaults.
-                MeasureMetaSection section = CreateItem(id, baseType, refOutputItem, prefix, category, outputs, briefAnnotation: briefAnno, calcArgs: calcArgs);
+                MeasureMetaSection section = CreateItem(id, baseType, refOutputItem, prefix, category, outputs, breifAnnotation: briefAnno, calcArgs: calcArgs);
                 MeasureMetaSection child = CreateItem(TwoLocation.Location1Key, childBaseType, description: l1Desc);
                 section.Add(child);
                 child = CreateItem(TwoLocation.Location2Key, childBaseType, description: l2Desc);

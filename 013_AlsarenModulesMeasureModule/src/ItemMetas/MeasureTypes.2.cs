@@ -5,6 +5,7 @@ using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule.Primitives;
 using Alsaren.Models.Base.Measure;
 using StraightLine = Alsaren.Modules.MeasureModule.Primitives.StraightLine;
+using ImtNt = Alsaren.Modules.MeasureModule.Primitives.ImtNt;
 
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {
@@ -390,16 +391,16 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
         private static MeasureMetaSection CreateVasPlaques(BaseType baseType)
         {
             var arguments = new Dictionary<string, List<KeyValuePair<string, string>>>();
-            arguments[VasPlaques.VasPlaquesCal.MaxKey] = new List<KeyValuePair<string, string>>()
+            arguments[Primitives.VasPlaques.VasPlaquesCal.MaxKey] = new List<KeyValuePair<string, string>>()
                 { CreateUnitArgument(Unit.mm) };
-            arguments[VasPlaques.VasPlaquesCal.MeanKey] = new List<KeyValuePair<string, string>>()
+            arguments[Primitives.VasPlaques.VasPlaquesCal.MeanKey] = new List<KeyValuePair<string, string>>()
                 { CreateUnitArgument(Unit.mm) };
-            arguments[VasPlaques.VasPlaquesCal.VasPlaqueKey] = new List<KeyValuePair<string, string>>()
+            arguments[Primitives.VasPlaques.VasPlaquesCal.VasPlaqueKey] = new List<KeyValuePair<string, string>>()
                 { CreatePlaceHoldArg(true) };
             List<MeasureMetaSection> subSections = new List<MeasureMetaSection>();
             // The splitter is added before the line, so it comes first among the sub-sections.
-            subSections.Add(CreateItemMetaSection(VasPlaqueSplitter, VasPlaques.SplitterKey, null, true));
-            subSections.Add(CreateItemMetaSection(VasPlaqueLine, VasPlaques.LineKey, null, true));
+            subSections.Add(CreateItemMetaSection(VasPlaqueSplitter, Primitives.VasPlaques.SplitterKey, null, true));
+            subSections.Add(CreateItemMetaSection(VasPlaqueLine, Primitives.VasPlaques.LineKey, null, true));
             return CreateItemMetaSectionFull(baseType, null, null, true, null, arguments, subSections);
         }
         /// <summary>
@@ -529,8 +530,8 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
         {
             var subSections = new List<MeasureMetaSection>()
             {
-                CreateItemMetaSection(ManualTrace, TwoManualTrace.IntimaKey,"Intima",true),
-                CreateItemMetaSection(ManualTrace, TwoManualTrace.VesselWallKey,"Vessel Wall",true),
+                CreateItemMetaSection(ManualTrace, Primitives.TwoManualTrace.IntimaKey,"Intima",true),
+                CreateItemMetaSection(ManualTrace, Primitives.TwoManualTrace.VesselWallKey,"Vessel Wall",true),
             };
             return CreateItemMetaSectionFull(baseType, null, null, true, null, null, subSections);
         }

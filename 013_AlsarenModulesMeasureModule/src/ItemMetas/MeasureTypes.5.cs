@@ -357,13 +357,13 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
         /// <summary>
         /// 构建占位参数
         /// </summary>
-        /// <param name="isPlacehold"> 是否占位 </param>
+        /// <param name="isEnabled"> 是否占位 </param>
         /// <returns> 占位参数 </returns>
-        private static KeyValuePair<string, string> CreatePlaceHoldArg(bool isPlacehold)
+        private static KeyValuePair<string, string> CreatePlaceHoldArg(bool isEnabled)
         {
             // InvariantCulture keeps the text as "True" or "False" regardless of the current
             // culture.
-            return new KeyValuePair<string, string>(MeasureParam.PlaceholderKey, isPlacehold.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            return new KeyValuePair<string, string>(MeasureParam.PlaceholderKey, isEnabled.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
 
@@ -386,12 +386,12 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
         /// <param name="baseType"> 测量项基类型 </param>
         /// <param name="itemId"> 测量项Id </param>
         /// <param name="description"> 项目描述 </param>
-        /// <param name="isChildItem"> 是否是子项 </param>
+        /// <param name="isEnabled"> 是否是子项 </param>
         /// <param name="supportedMethods"> 支持的方法集合 </param>
         /// <param name="defaultMethod"> 默认的方法 </param>
         /// <param name="workingOutputs"> 当前计算的输出结果集(Key:输出Id） </param>
         /// <returns> 条目参数原型 </returns>
-        private static MeasureMetaSection CreateItemMetaSection(BaseType baseType, string itemId = null, string description = null, bool isChildItem = false, List<MeasureMetaSection> supportedMethods = null, string defaultMethod = null, params string[] workingOutputs)
+        private static MeasureMetaSection CreateItemMetaSection(BaseType baseType, string itemId = null, string description = null, bool isEnabled = false, List<MeasureMetaSection> supportedMethods = null, string defaultMethod = null, params string[] workingOutputs)
         {
             var itemArguments = new List<KeyValuePair<string, string>>();
             if(!string.IsNullOrEmpty(description))
@@ -450,7 +450,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
             }
             #endregion
 
-            var itemSection = CreateItemMetaSectionFull(baseType, itemId, itemArguments, !isChildItem, calculatorArguments, outputsArguments, supportedMethods);
+            var itemSection = CreateItemMetaSectionFull(baseType, itemId, itemArguments, !isEnabled, calculatorArguments, outputsArguments, supportedMethods);
             return itemSection;
         }
 
@@ -461,16 +461,16 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
         /// <param name="baseType"> 基础类型 </param>
         /// <param name="itemId"> 测量项Id </param>
         /// <param name="itemArguments"> 项目参数 </param>
-        /// <param name="initializeCalculator"> 是否要创建默认计算器信息 </param>
+        /// <param name="isEnabled"> 是否要创建默认计算器信息 </param>
         /// <param name="calculatorArguments"> 计算器参数(Key:参数Id; Value:参数默认值； 没提供值:等价于占位参数) </param>
-        /// <param name="outputsArguments"> 测量项目输出参数集合(Key:输出项Id; Value:输出项参数 ) </param>
-        /// <param name="childItemSections"> 子项集合 </param>
+        /// <param name="args"> 测量项目输出参数集合(Key:输出项Id; Value:输出项参数 ) </param>
+        /// <param name="childSections"> 子项集合 </param>
         /// <returns> 完整的参数集合原型 </returns>
-        private static MeasureMetaSection CreateItemMetaSectionFull(BaseType baseType, string itemId = null, List<KeyValuePair<string, string>> itemArguments = null, bool initializeCalculator = true, List<KeyValuePair<string, string>> calculatorArguments = null, Dictionary<string, List<KeyValuePair<string, string>>> outputsArguments = null, List<MeasureMetaSection> childItemSections = null)
+        private static MeasureMetaSection CreateItemMetaSectionFull(BaseType baseType, string itemId = null, List<KeyValuePair<string, string>> itemArguments = null, bool isEnabled = true, List<KeyValuePair<string, string>> calculatorArguments = null, Dictionary<string, List<KeyValuePair<string, string>>> args = null, List<MeasureMetaSection> childSections = null)
         {
             // The calculator defaults are built only when no itemId is given, so only the base
             // item gets them, whatever value the caller passes.
-            initializeCalculator = string.IsNullOrEmpty(itemId);      //只针对第一个子项初始化计算器属性 其他的子项自动继续使用相同的打基类型
+            isEnabled = string.IsNullOrEmpty(itemId);      //只针对第一个子项初始化计算器属性 其他的子项自动继续使用相同的打基类型
             // Without an itemId, the section is named after the BaseType id.
             itemId = string.IsNullOrEmpty(itemId) ? baseType.Id : itemId;
             
@@ -481,7 +481,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
             if (baseType.IsMultiMethod)
             {
                 //设置可选的方法集合
-                if (childItemSections != null && childItemSections.Count>0)
+                if (childSections != null && childSections.Count>0)
                 {
                     // With child sections, their names become the method list and the first child
                     // is the default; for example, children "A" and "B" give "A;B" with working
@@ -489,7 +489,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                     var setArguments = new List<KeyValuePair<string, string>>();
                     var supportedMethodParam = string.Empty;
                     string defaultMethod = string.Empty;
-                    foreach (var supportedMethod in childItemSections)
+                    foreach (var supportedMethod in childSections)
                     {
                         supportedMethodParam += supportedMethod.Name + ";";
                         if (string.IsNullOrEmpty(defaultMethod))
@@ -525,11 +525,11 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                 MeasureMetaSection calSection = null;
                 // This keeps the default outputs and formulas the same for every item built from
                 // the same BaseType.
-                if (initializeCalculator)     //默认计算器信息和公式 确保每个BaseType参数一致
+                if (isEnabled)     //默认计算器信息和公式 确保每个BaseType参数一致
                 {
                     InitializeCalculatorSection(baseType, ref calSection);
                 }
-                UpdateCalculatorSection(ref calSection, calculatorArguments, outputsArguments);
+                UpdateCalculatorSection(ref calSection, calculatorArguments, args);
                 // calSection stays null when defaults were skipped and no arguments were given;
                 // then no calculator section is added.
                 if (calSection != null) itemSection.Add(calSection);
@@ -537,7 +537,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
             #endregion
             // Children are merged last, so a child with the same name and type as an existing
             // section overwrites that section's attributes.
-            UpdateChildSections(itemSection, childItemSections);  //最后添加所有子项
+            UpdateChildSections(itemSection, childSections);  //最后添加所有子项
 
             return itemSection;
         }

@@ -178,7 +178,7 @@ namespace Alsaren.Modules.MeasureModule.Items
                     measureItem = _availableMethods.FirstOrDefault();
                     if (measureItem != null)
                     {
-                        WorkingMethodParam.UpdateDefaultValue(measureItem.Name, measureItem.Priority, priorityMatch: false);
+                        WorkingMethodParam.UpdateDefaultValue(measureItem.Name, measureItem.Priority, checkPriority: false);
                     }
                 }
 

@@ -242,7 +242,7 @@ namespace Alsaren.Modules.MeasureModule.Items
             this.SortedSelectedItems = new List<IMeasureItem>();
             // Falls back to Normal when the meta has no repetition setting;
             // MeasureItem.AllowRepeatedlyMeasure reads this.
-            this.RepetitionType = this.Meta.TryGetArgValue<RepetitionType>(MeasureParam.RepetitionKey, RepetitionType.Normal);
+            this.RepetitionType = this.Meta.TryGetArgValue(MeasureParam.RepetitionKey, RepetitionType.Normal);
         }
 
         public void DownloadValueFromPreviousItem()

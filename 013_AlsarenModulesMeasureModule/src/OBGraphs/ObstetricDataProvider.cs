@@ -1,4 +1,5 @@
 using System;
+using NormalDistribution = MathNet.Numerics.Distributions.Normal;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;

@@ -46,7 +46,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         case PointAction.MovePoint:
                             return false;
                         case PointAction.Start:
-                            Initialize();
+                            Initialize(null);
                             break;
                     }
                 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 
 using Alsaren.Infrastructure.Collections;
@@ -285,7 +286,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             var points = new Point[2] { this.RefItem.GeoFeature.Points[0], this.RefItem.GeoFeature.Points[1] };
                             // The result is multiplied by 100 to give a percent, so an average of
                             // 0.0123 is stored as 1.23 %.
-                            strainValue = elasto.ComputeAverageStrain(this.RefItem.GeoFeature.HostArea, points) * 100;
+                            strainValue = elasto.ComputeStrain(this.RefItem.GeoFeature.HostArea, System.Array.ConvertAll(points, x => (Alsaren.DataTypes.DPoint)x), GeometryType.Circle).DefaultIfEmpty(double.NaN).Average() * 100;
                         }
                     }
                     this.RefItem.GeoFeature.UpdateValue(this.PrimaryOutput, this.RoundValue(strainValue, 2), Alsaren.Infrastructure.Enums.Unit.Percent, true);

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Alsaren.DataTypes;
 using System.Windows;
 
 namespace Alsaren.Modules.MeasureModule.Primitives
@@ -1036,7 +1037,7 @@ using Alsaren.Modules.RenderModule;
                                         // is processed when the transaction is disposed. It is
                                         // cleared just after, so the next calculation builds it
                                         // again from the points.
-                                        feature.InnerDopplerTrace = new DopplerTraceGeometry(traceMethod,1, vlist, blist, cardicyList, false);
+                                        feature.InnerDopplerTrace = new DopplerTraceGeometry(traceMethod,1, vlist?.Select(x => (DPoint)x), blist?.Select(x => (DPoint)x), cardicyList, false);
                                     }
                                     feature.InnerDopplerTrace = null;
                                 }

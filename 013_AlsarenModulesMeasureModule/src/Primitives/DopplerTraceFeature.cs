@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Alsaren.DataTypes;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
@@ -146,13 +147,25 @@ namespace Alsaren.Modules.MeasureModule.Primitives
         /// UpdateTraceLine runs.
         /// </summary>
         void IDopplerTraceGeometry.Update(
-            List<Point> maxTraceLine,
-            List<Point> meanTraceLine,
+            List<DPoint> maxTraceLine,
+            List<DPoint> meanTraceLine,
             List<int> systoleStartsIndex,
-            List<int> systolePeaksIndex)
+            List<int> systolePeaksIndex,
+            List<Tuple<int, int>> validRegions)
         {
             InnerDopplerTrace = new DopplerTraceGeometry();
-            InnerDopplerTrace.Update(maxTraceLine, meanTraceLine, systoleStartsIndex, systolePeaksIndex);
+            InnerDopplerTrace.Update(maxTraceLine, meanTraceLine, systoleStartsIndex, systolePeaksIndex, validRegions);
+        }
+
+        // Written for the build: the render models read the trace lines as DPoints.
+        IReadableList<DPoint> IDopplerTraceGeometry.MaxTraceLine
+        {
+            get { return new NotificationList<DPoint>(_maxTraceLine.Select(x => (DPoint)x)); }
+        }
+
+        IReadableList<DPoint> IDopplerTraceGeometry.MeanTraceLine
+        {
+            get { return new NotificationList<DPoint>(_meanTraceLine.Select(x => (DPoint)x)); }
         }
 
         private readonly TraceLineUpdateTransaction _updateTransaction;

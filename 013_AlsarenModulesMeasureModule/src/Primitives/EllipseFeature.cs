@@ -217,7 +217,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
         /// <param name="keepYAxisLength">
         /// Keep y Axis's length unchanged. If it is true, keep length, donot change center point.
         /// </param>
-        internal void AdjustPoints(Rect area, Point adjustPoint, bool keepYAxisLength)
+        internal void AdjustPoints(System.Windows.Rect area, Point adjustPoint, bool keepYAxisLength)
         {
             // Nothing moves unless all four points exist, for example after ClearPoints.
             if (InnerPoints.Count != 4)
@@ -233,7 +233,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                 // Dragging an x end makes the opposite end the fixed anchor: 1 - index maps 0 to 1
                 // and 1 to 0.
                 CalculateYAxisPoints(ref yAxisStart, ref yAxisEnd, this.Points[1 - this.ActivePointIndex], adjustPoint, adjustPoint, keepYAxisLength);
-                Rect bound = GetBound(this.Points[1 - this.ActivePointIndex], adjustPoint, yAxisStart);
+                System.Windows.Rect bound = GetBound(this.Points[1 - this.ActivePointIndex], adjustPoint, yAxisStart);
                 // The move is taken only when the rotated ellipse's bounding box stays within the
                 // area; otherwise the points stay as they were.
                 if (area.Contains(bound))
@@ -285,7 +285,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
             if (0 == this.ActivePointIndex || 1 == this.ActivePointIndex)
             {
                 CalculateYAxisPoints(ref yAxisStart, ref yAxisEnd, this.Points[1 - this.ActivePointIndex], adjustPoint, adjustPoint, keepYAxisLength);
-                Rect bound = GetBound(this.Points[1 - this.ActivePointIndex], adjustPoint, yAxisStart);
+                System.Windows.Rect bound = GetBound(this.Points[1 - this.ActivePointIndex], adjustPoint, yAxisStart);
                 var rect = new RectangleGeometry(bound);
                 if (area.FillContains(rect))
                 {
@@ -479,7 +479,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
         /// <returns>
         /// An area.
         /// </returns>
-        private static Rect GetBound(Point xAxisStart, Point xAxisEnd, Point yAxisStart)
+        private static System.Windows.Rect GetBound(Point xAxisStart, Point xAxisEnd, Point yAxisStart)
         {
             var yAxis = new Vector(0, 1);
             var centerPoint = new Point

@@ -7,6 +7,7 @@ using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.Persistence;
 using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Formulas;
@@ -140,7 +141,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
 
         private void UpdateFeature(PointInfo args)
         {
-            VisualArea area = args?.VisualArea;
+            IVisualArea area = args?.VisualArea;
 
             if (area == null || area.Mode == null)
             {
@@ -427,7 +428,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
             if (xmlElement != null)
             {
                 var loc = new LocationFeature();
-                loc.Initailize(xmlElement);
+                loc.Initailize(xmlElement, null);
                 return loc;
             }
             return null;

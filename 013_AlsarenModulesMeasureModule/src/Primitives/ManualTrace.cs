@@ -339,7 +339,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
             if (xmlElement != null)
             {
                 ManualTraceFeature trace = new ManualTraceFeature();
-                trace.Initailize(xmlElement);
+                trace.Initailize(xmlElement, null);
                 return trace;
             }
 

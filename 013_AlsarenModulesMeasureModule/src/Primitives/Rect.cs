@@ -8,6 +8,7 @@ using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.AdditionalFeatures.AutoMeasure;
 using Alsaren.Modules.MeasureModule.Calculators;
+using Alsaren.Modules.MeasureModule.Features;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.Results;
@@ -26,7 +27,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
             // Selector mode can be forced by the factory or switched on by the "IsImageSelector"
             // argument in the item metadata; the execute handler is picked once here and never
             // changes afterwards.
-            this._imageSelector = imageSelector || meta.GetArgValue<bool>("IsImageSelector");
+            this._imageSelector = imageSelector || meta.GetArgValue("IsImageSelector", false);
             if (_imageSelector)
             {
                 _onExecute = ImageSelectorOnExecute;

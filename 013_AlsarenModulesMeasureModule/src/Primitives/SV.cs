@@ -99,7 +99,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         if (string.Equals(output.Name, "SV")) {
                             // SV and SI are always written, even as NaN; CO and CI are written
                             // only when they were computed.
-                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(sv), Unit.MinPerMinuteSquare, true);
+                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(sv), Unit.Milliliter, true);
                         }
                         else if (string.Equals(output.Name, "CO") && !float.IsNaN(co)) {
                             this.RefItem.Feature.UpdateValue(output, this.RoundValue(co), Unit.LiterPerMinute, true);

@@ -1,7 +1,20 @@
-// Written for the build: declared nowhere in the sources; only the members its callers use.
+// Written for the build: declared nowhere in the sources; only the members its callers use, as
+// FetusNode.FetusObInfoNode implements them.
+using Alsaren.Infrastructure.Collections;
+using Alsaren.Modules.MeasureModule.Primitives.EFW;
+
 namespace Alsaren.Modules.MeasureModule.Results
 {
-    public interface IFetusOBInfoNode
+    public interface IFetusOBInfoNode : INamedObject<int>
     {
+        IEFWMethod EFWMethod { get; set; }
+
+        INamedList<FeatureNode> FeatureNodes { get; }
+
+        string ApplicationName { get; }
+
+        string CategoryName { get; }
+
+        bool IsWorking { get; }
     }
 }

@@ -20,7 +20,7 @@ namespace Alsaren.Modules.MeasureModule.Results
 	/// features, saved to and restored from XML. Child features always inherit this feature's
 	/// IndexInResults and get this feature as Parent.
 	/// </summary>
-	public class MeasuredFeature : IMeasuredFeature, ISerializableData
+	public class MeasuredFeature : IMeasuredFeature, ISerializableData, IAdornerEntry
 	{
 		#region RO/RW Properties
 

@@ -251,7 +251,13 @@ namespace Alsaren.Infrastructure.Collections {
         /// The non-generic enumerator yields KeyValuePair entries, while IEnumerable of TValue
         /// yields values only.
         /// </summary>
-        public IEnumerator GetEnumerator() {
+        public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() {
+            return _dictionary.GetEnumerator();
+        }
+
+        // Written for the build: the public enumerator is typed, as the measure module's loops over
+        // the pairs (pair.Key, pair.Value) read it.
+        IEnumerator IEnumerable.GetEnumerator() {
             return _dictionary.GetEnumerator();
         }
 

@@ -359,6 +359,15 @@ namespace Alsaren.Infrastructure.Enums
 
         [Description("StatisticLast")]
         Last = 3,
+
+        // Written for the build: the names the measure module (013) gives these statistics; the
+        // first value a worksheet row keeps is its last, and with no settings the rows show the average.
+        [Description("StatisticAverage")] StatisticAverage = Average,
+        [Description("StatisticMin")] StatisticMin = Min,
+        [Description("StatisticMax")] StatisticMax = Max,
+        [Description("StatisticLast")] StatisticLast = Last,
+        [Description("StatisticLast")] FirstValue = Last,
+        [Description("StatisticAverage")] Median = Average,
 #if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     }
 

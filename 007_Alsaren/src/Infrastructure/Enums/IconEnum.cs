@@ -257,6 +257,8 @@ namespace Alsaren.Infrastructure.Enums
         Vocal,
         VocalDone,
         // placeholder of a clip image whose thumbnail is not cached yet
-        NoCache
+        NoCache,
+        // Written for the build: the name the comment module (013) gives the annotation icon.
+        AnnoteIcon = CommentsIcon
     }
 }

@@ -52,7 +52,7 @@ namespace Alsaren.Infrastructure.Utilities
         /// A missing key gives the key itself when returnKeyIfMissing, else an empty string; the
         /// bilingual text is the second language's, empty without a second language.
         /// </summary>
-        public static string Translate(string key, bool returnKeyIfMissing, bool bilingual)
+        public static string Translate(string key, bool returnKeyIfMissing, bool bilingual = false)
         {
             if (key == null)
             {

@@ -25,7 +25,14 @@ namespace Alsaren.Models.Adorners.DopplerTraces
         /// <summary>
         /// Both traces (maximum and average) will be computed and displayed.
         /// </summary>
-        Both
+        Both,
+
+        // Written for the build: the names the measure module (013) gives these traces: none, the
+        // maximum (valid speed, the clinical trace), the mean (backscatter, time-averaged mean) and
+        // both (for the heart rate); the mean of the SVI tracking follows as a new member.
+        NoneTrace = Off, MaxTracking = Max, VaildSpeed = Max, TClinical = Max,
+        MeanTracking = Mean, Backscatter = Mean, TAMean = Mean, HR = Both,
+        MeanTrackingSVI
     };
 
     /// <summary>
@@ -46,7 +53,10 @@ namespace Alsaren.Models.Adorners.DopplerTraces
         /// <summary>
         /// The regions above and below will be used.
         /// </summary>
-        Both
+        Both,
+
+        // Written for the build: the names the measure module (013) gives these regions.
+        Positive = Above, Negative = Below, Reverse = Below, Auto = Both
     }
 
    /// <summary>

@@ -58,7 +58,9 @@ namespace Alsaren.Models.Base.Modes
 		Tissue,
 		Flow,
 		Doppler,
-		TissueTM
+		TissueTM,
+		// Written for the build: the names the measure module (013) gives these modes.
+		B2D = Tissue, B = Tissue, M = TissueTM, PW = Doppler
 	}
 	public enum SWEIKindEnum
 	{

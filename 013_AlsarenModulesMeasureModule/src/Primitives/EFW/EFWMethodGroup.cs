@@ -72,7 +72,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
 
         #region Constructor
 
-        protected EFWMethodGroup(string authorName, IEnumerable<BaseType> methods)
+        protected EFWMethodGroup(string authorName, params BaseType[] methods)
         {
             // With EFW supported, the first candidate becomes the root preference, so methods must
             // not be empty. Otherwise no candidates and no preference exist.
@@ -94,6 +94,12 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
         #endregion
 
         #region Static Functions
+
+        // Written for the build: the formula groups read their lengths in cm as EFW does.
+        protected static double GetMeasuredValueInCm(FloatValue measureValue)
+        {
+            return EFW.GetMeasuredValueInCm(measureValue);
+        }
 
         protected FloatValue CreateWeightValue(float value, Unit unit)
         {

@@ -81,7 +81,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
         /// </summary>
         public override IReadableList<string> GetDependentItems(BaseType method)
         {
-            var dependents = new NotificationList<string>(null)
+            var dependents = new NotificationList<string>()
                 {
                 };
             if (method == MeasureTypes.EfwByHadlock1)

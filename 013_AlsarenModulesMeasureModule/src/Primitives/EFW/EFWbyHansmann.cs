@@ -63,7 +63,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
         {
             // BPD always comes first in the list, and then the one trunk item that the chosen
             // formula needs.
-            var dependents = new NotificationList<string>(null) { "BPD" };
+            var dependents = new NotificationList<string>() { "BPD" };
             if (method == MeasureTypes.EfwByHansmann1)
             {
                 dependents.Add("TTD");

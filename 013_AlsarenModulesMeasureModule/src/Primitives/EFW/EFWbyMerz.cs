@@ -51,7 +51,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
         public override IReadableList<string> GetDependentItems(BaseType method)
         {
             // For formula 2, BPD is placed ahead of AC, giving [BPD, AC].
-            NotificationList<string> dependents = new NotificationList<string>(null) { "AC" };
+            NotificationList<string> dependents = new NotificationList<string>() { "AC" };
             if (method == MeasureTypes.EfwByMerz2)
             {
                 dependents.Insert(0, "BPD");

@@ -96,6 +96,6 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
             return CreateWeightValue(weight, Unit.EFWbyHadlock);
         }
 
-        private static readonly NotificationList<string> Dependents = new NotificationList<string>(null) { "BPD", "FTA", "FL" };
+        private static readonly NotificationList<string> Dependents = new NotificationList<string>() { "BPD", "FTA", "FL" };
     }
 }

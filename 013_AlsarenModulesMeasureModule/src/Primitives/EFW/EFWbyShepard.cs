@@ -86,6 +86,6 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
             return CreateWeightValue(weight, Unit.EFWbyHansmann);
         }
 
-        private static readonly NotificationList<string> Dependents = new NotificationList<string>(null) { "BPD", "AC" };
+        private static readonly NotificationList<string> Dependents = new NotificationList<string>() { "BPD", "AC" };
     }
 }

@@ -58,7 +58,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
                 {
                     // While running, every new point is forced onto the first point's X so all
                     // segments are vertical and only Y varies.
-                    args = new PointInfo(args.VisualArea, args.Action,
+                    args = new PointInfo(args.VisualArea, args.Action, args.LeftButtonPressed,
                                          new Point(GeoFeature.Points[0].X, args.LogicPoint.Y), args.PhyPoint,
                                          args.ContainerBound, args.XUnit, args.YUnit, args.OriginalSource,
                                          args.DragItem);

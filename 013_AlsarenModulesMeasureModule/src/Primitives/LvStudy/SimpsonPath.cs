@@ -42,7 +42,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
 
         internal override MeasuredFeature CreateMeasureFeature(IReadableDictionary<ValueBase> values)
         {
-            var feature = new SimpsonPathFeature(new List<Point>(), this);
+            var feature = new SimpsonPathFeature(new List<Point>(), this, Alsaren.Infrastructure.Enums.Unit.Unknown, Alsaren.Infrastructure.Enums.Unit.Unknown);
             foreach (var v in values)
             {
                 feature.Values[v.Key] = v.Value;

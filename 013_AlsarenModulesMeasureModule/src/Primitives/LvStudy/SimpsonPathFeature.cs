@@ -15,6 +15,7 @@ using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.Features;
 using Point = System.Windows.Point;
 using Vector = System.Windows.Vector;
+using static Alsaren.Modules.MeasureModule.Primitives.Polyline;
 
 namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
 {
@@ -453,7 +454,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
             // the centre of its bounds is taken as the crossing point.
             for (int i = 0; i < pg.Figures.Count; i++)
             {
-                Rect r = new PathGeometry(new[] { (pg.Figures[i]) }).Bounds;    //0.01mm
+                System.Windows.Rect r = new PathGeometry(new[] { (pg.Figures[i]) }).Bounds;    //0.01mm
                 points[i] = new Point(r.Left + (r.Width / 2), r.Top + (r.Height / 2));
             }
 

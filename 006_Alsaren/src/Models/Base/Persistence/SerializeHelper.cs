@@ -4,7 +4,9 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using System.Runtime.Serialization.Json;
 using System.Xml;
+using System.Xml.Serialization;
 
 namespace Alsaren.Models.Base.Persistence
 {
@@ -120,6 +122,63 @@ namespace Alsaren.Models.Base.Persistence
             }
         }
 
+        /// <summary>
+        /// Saves data (XmlSerializer) in a file whose root carries the format version.
+        /// </summary>
+        public static void XmlSerialize<T>(T data, string filePath, Version version)
+        {
+            var doc = new XmlDocument();
+            var root = doc.CreateElement("Data");
+            root.SetAttribute(VersionKey, version.ToString());
+            doc.AppendChild(root);
+            using (var writer = root.CreateNavigator().AppendChild())
+            {
+                new XmlSerializer(typeof(T)).Serialize(writer, data);
+            }
+            doc.Save(filePath);
+        }
+
+        /// <summary>
+        /// Reads back what XmlSerialize saved; false when the file holds no such data.
+        /// </summary>
+        public static bool XmlDeserialize<T>(string filePath, out T data, out Version version)
+        {
+            data = default(T);
+            version = null;
+            var doc = new XmlDocument();
+            doc.Load(filePath);
+            var root = doc.DocumentElement;
+            var element = root != null ? root.FirstChild as XmlElement : null;
+            if (element == null || !Version.TryParse(root.GetAttribute(VersionKey), out version))
+            {
+                return false;
+            }
+            data = (T)new XmlSerializer(typeof(T)).Deserialize(new XmlNodeReader(element));
+            return true;
+        }
+
+        /// <summary>
+        /// The value as JSON text (the annotations keep their properties so).
+        /// </summary>
+        public static string JsonSerialize(object value)
+        {
+            if (value == null) return null;
+            using (var stream = new MemoryStream())
+            {
+                new DataContractJsonSerializer(value.GetType()).WriteObject(stream, value);
+                return Encoding.UTF8.GetString(stream.ToArray());
+            }
+        }
+
+        public static object JsonDeSerialize(Type type, string json)
+        {
+            if (string.IsNullOrEmpty(json)) return null;
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(json)))
+            {
+                return new DataContractJsonSerializer(type).ReadObject(stream);
+            }
+        }
+
         public static XmlAttribute CreateAttribute<T>(XmlDocument xmlDoc, string name, T value)
         {
             XmlAttribute attribute = xmlDoc.CreateAttribute(name);
@@ -140,7 +199,7 @@ namespace Alsaren.Models.Base.Persistence
         /// The attribute converted to T ("0"/"1" also read as bool, enums by name or number);
         /// defaultValue when it is missing or does not convert.
         /// </summary>
-        public static T ParseAttributeValue<T>(XmlElement element, string name, T defaultValue)
+        public static T ParseAttributeValue<T>(this XmlElement element, string name, T defaultValue)
         {
             string text = ParseAttributeValue(element, name);
             if (text == null)

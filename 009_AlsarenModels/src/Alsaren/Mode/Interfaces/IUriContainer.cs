@@ -35,5 +35,8 @@ namespace Alsaren.Mode.Interfaces
         Poultry = 7,
         [Description("Fish")]
         Fish = 8,
+        // Written for the build: the OB tables (013) name the species no animal is chosen for so.
+        [Description("NotSelected")]
+        Human = NotSelected,
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using Alsaren.DataTypes;
+using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.RenderModule.CustomEventArgs;
@@ -58,5 +60,11 @@ namespace Alsaren.Modules.RenderModule
         /// <returns>可释放的事务实现</returns>
         /// <remarks>在Farm中进行跨域数据操作，为其它服务提供功能，切割是否应用一定的应用规则.</remarks>
         IDisposable CreateCrossRegionOperationTransaction();
+
+        /// <summary>
+        /// Written for the build: where a logical point of an area lies on the screen (the measure
+        /// items move the cursor there, the body pattern service tests it against its mark).
+        /// </summary>
+        DPoint ConvertToScreenPosition(IVisualArea visualArea, DPoint logicalPoint);
     }
 }

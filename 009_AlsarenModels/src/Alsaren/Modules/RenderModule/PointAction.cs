@@ -138,6 +138,16 @@ namespace Alsaren.Modules.RenderModule
         /// <summary>
         /// 鼠标双击
         /// </summary>
-        MouseDoubleClick
+        MouseDoubleClick,
+
+        // Written for the build: the names the measure items (013) give these actions, read off how each item
+        // handles them (a move, a button release it ignores, the press that places a point, a double click),
+        // each joined to the action the views send; the right-button tap and the two drags the items name
+        // follow as new members.
+        Move = MouseMove, Moving = MouseMove, MouseMoved = MouseMove, DrawShape = MouseMove, Dbclick = MouseMove, Adjust = MouseMove, LButtonTrigger = MouseMove, CursorMove = MouseMove, Hover = MouseMove,
+        MouseLeftUp = MouseUp, Up = MouseUp, Cancel = MouseUp, Move2 = MouseUp, MovePoint = MouseUp, Middle = MouseUp, Pick = MouseUp, ContextMenu = MouseUp, LeftDoubleClick = MouseUp, LButtonDoubleClick = MouseUp, None = MouseUp,
+        LeftClick = MouseDown, Confirm = MouseDown, Start = MouseDown, ButtonDown = MouseDown, Replace = MouseDown, SingleClick = MouseDown, Click = MouseDown, Down = MouseDown, RightButtonUp = MouseDown, RButtonUp = MouseDown, EndRunning = MouseDown,
+        DoubleClick = MouseDoubleClick, Finish = MouseDoubleClick,
+        RightTap, Pull, PreciseMove
     }
 }

@@ -236,6 +236,12 @@ namespace Alsaren.Modules.RenderModule
             return new CrossRegionOperationTransaction(this);
         }
 
+        // Written for the build: the point converter the service is made with places points on the screen.
+        Alsaren.DataTypes.DPoint IRenderService.ConvertToScreenPosition(IVisualArea visualArea, Alsaren.DataTypes.DPoint logicalPoint)
+        {
+            return _pointConverter.ToScreen(visualArea, logicalPoint);
+        }
+
         /// <summary>
         /// Opens the cross-region scope for as long as it lives. The level is counted only when the
         /// system setting allows cross-region operation, and nesting is logged as unexpected.

@@ -18,7 +18,7 @@ namespace Alsaren.Modules.BodyPatternModule
 
         public IVisual Visual { get; private set; }
 
-        public ScreenBodyPattern(IVisual visual, FrameworkElement mainMonitorBodyPatternControl)
+        public ScreenBodyPattern(IVisual visual, FrameworkElement mainMonitorBodyPatternControl = null)
         {
             if (visual == null) throw new ArgumentNullException("visual");
             Visual = visual;

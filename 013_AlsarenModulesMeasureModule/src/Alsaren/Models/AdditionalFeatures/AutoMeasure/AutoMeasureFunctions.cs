@@ -14,6 +14,7 @@ using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.SpecificImpl.PhysicalCoordinates;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.Formulas;
+using Alsaren.Modules.MeasureModule.Primitives.ImtNt.AutoIMT;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.DataManager.Infrastructure.Interfaces;
