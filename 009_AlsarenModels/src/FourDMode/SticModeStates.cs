@@ -15,5 +15,7 @@ namespace Alsaren.Models.FourDMode
         public static BaseState PreStic = ThreeDModeStates.Pre3D;
         public static BaseState InProgressStic = ThreeDModeStates.InProgress3D;
         public static BaseState RenderStic = ThreeDModeStates.Render3D;
+        // The STIC MPR state, as the callers of 008's copy of this class name it.
+        public static BaseState MprStic = new BaseState("MprStic", 11);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.Presentation.Shell.Infrastructure;
 using Alsaren.Services.StorageVolumeService.Utilities;
 
 namespace Alsaren.Presentation.Shell.SystemSettingModule

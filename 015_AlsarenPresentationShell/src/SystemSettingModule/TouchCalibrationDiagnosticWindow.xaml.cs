@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using Alsaren.Presentation.Controls.Primitives;
-using Alsaren.Presentation.Shell.Infrastructure;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService.Utilities;
 using Alsaren.Infrastructure;

@@ -14,6 +14,17 @@ namespace Alsaren.Infrastructure.Enums
 
         ExtendVideoOutput,
 
+        // The further targets the scan image controls, results and adorners name.
+        AutoMeasurement,
+        B,
+        Bottom,
+        Composite,
+        ImageContainer,
+        Main,
+        ScreenShot,
+        Top,
+        VolumeArea,
+
     }
     // ReSharper restore InconsistentNaming
 }

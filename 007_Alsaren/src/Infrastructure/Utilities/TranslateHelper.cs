@@ -81,6 +81,14 @@ namespace Alsaren.Infrastructure.Utilities
             return culture == null ? null : CultureInfo.CreateSpecificCulture(culture.Name);
         }
 
+        /// <summary>
+        /// The culture's name in its own language ("English", "中文(中国)"); empty for no culture.
+        /// </summary>
+        public static string GetCultureNativeName(CultureInfo culture)
+        {
+            return culture == null ? string.Empty : culture.NativeName;
+        }
+
         private static Dictionary<string, string> Load(string language)
         {
             var texts = new Dictionary<string, string>();

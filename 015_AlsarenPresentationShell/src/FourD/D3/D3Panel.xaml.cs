@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Alsaren.Services.Ultrasound;
 
 namespace Alsaren.Presentation.Shell.FourD.D3
 {

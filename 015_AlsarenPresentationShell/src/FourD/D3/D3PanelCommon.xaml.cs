@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Interface.Ultrasound;
 using Alsaren.Models.Base;
 using Alsaren.Models.FourDMode;
 using Alsaren.Presentation.Controls.Commons;
-using Alsaren.Presentation.Shared.Events;
 using Alsaren.Presentation.Shell.FourD.CommonPanel;
-using Alsaren.Services.Ultrasound;
 
 namespace Alsaren.Presentation.Shell.FourD.D3
 {

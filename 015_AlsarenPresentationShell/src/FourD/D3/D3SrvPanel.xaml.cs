@@ -1,6 +1,4 @@
 using System.Windows.Controls;
-using Alsaren.Presentation.FourDMode;
-using Alsaren.Services.Ultrasound;
 
 namespace Alsaren.Presentation.Shell.FourD.D3
 {

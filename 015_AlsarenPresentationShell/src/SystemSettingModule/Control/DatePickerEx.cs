@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Presentation.Controls.Commons;
-using Alsaren.Presentation.Controls.InteractionLogic;
 using Alsaren.Presentation.Controls.Primitives;
 using Alsaren.Services.SystemServices;
 using Alsaren.Services.SystemServices.SpecificSettings;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.Infrastructure.Aop;
 using Alsaren.Infrastructure.Enums;
 
 namespace Alsaren.Presentation.Shell.TouchPanelModule.CBIMode

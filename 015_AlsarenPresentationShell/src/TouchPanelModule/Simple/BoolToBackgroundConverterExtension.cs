@@ -3,8 +3,6 @@ using System.Windows.Data;
 
 using System.Windows.Controls;
 using System.Windows;
-using Alsaren.Infrastructure.Model;
-using Alsaren.Infrastructure.Controls;
 using System.Windows.Markup;
 namespace Alsaren.Presentation.Shell.TouchPanelModule.Simple
 {

@@ -3,7 +3,6 @@ using System.Windows.Data;
 
 using System.Windows.Controls;
 using System.Windows;
-using Alsaren.Infrastructure.Model;
 using System.Windows.Markup;
 namespace Alsaren.Presentation.Shell.TouchPanelModule.Simple
 {

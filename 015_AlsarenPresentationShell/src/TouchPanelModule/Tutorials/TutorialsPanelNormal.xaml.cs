@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Alsaren.Models.Base;
 using Alsaren.Presentation.Controls.Commons;
-using Alsaren.Presentation.Modules.ExamInfoModule.ViewModel;
-using Alsaren.Models.SpecificImpl.MeasureManager;
 
 namespace Alsaren.Presentation.Shell.TouchPanelModule.Tutorials
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
-using Alsaren.Infrastructure.Localization;
 using Alsaren.Modules.RenderModule.View.Containers;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
 using Alsaren.Presentation.Controls.Commons;

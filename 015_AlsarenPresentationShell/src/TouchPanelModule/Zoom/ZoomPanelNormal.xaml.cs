@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Localization;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Modules.RenderModule.View.Containers.TouchPanel;
 

@@ -1,8 +1,6 @@
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Algorithm;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.SpecificImpl.DataGenerators;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Presentation.Controls.Primitives;
 using Alsaren.Presentation.Shell.TouchPanelModule.CommonPanel;
