@@ -4,13 +4,13 @@ namespace vCloud.Windows
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using Alsaren.vCloud.Common.Client.Common.Enums;
-    using Alsaren.vCloud.Common.Client.Common.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
+    using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
     using Alsaren.vCloud.Common.Client.Helpers;
-    using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-    using Alsaren.vCloud.Common.Client.Managers.Training;
-    using Alsaren.vCloud.Common.Client.Plugins.Community.Interfaces;
-    using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Managers.Training;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
     using Alsaren.vCloud.Protocol.Infrastructures;
     using Alsaren.vCloud.Report.Interfaces;
     using vCloud.Windows.Helpers;
@@ -320,7 +320,7 @@ namespace vCloud.Windows
         public ILiveTester CreateLiveTester(ILiveTestInfo testInfo)
         {
             // Any other test info, including null, is handled by the RTMP tester.
-            if (testInfo is Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.RtcTestInfo)
+            if (testInfo is Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RtcTestInfo)
             {
                 return new RtcLiveTester(testInfo);
             }

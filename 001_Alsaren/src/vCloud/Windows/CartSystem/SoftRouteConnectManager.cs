@@ -11,10 +11,10 @@ using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json;
-using Alsaren.IUS.Common.Client.Enums;
+using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using vCloud.Windows.Utilities;
 

@@ -16,6 +16,8 @@ using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
 {
+    using ImageInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report.ImageInfo;
+
     /// <summary>
     /// Builds report images for remote exam data. Each image is served from the local store, or
     /// downloaded and then stored.
@@ -136,7 +138,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
                     "ImageProcessingPriorType");
             if (urlType != null)
             {
-                imageQuality = urlType.Value == "Quality" ? ImageQuality.Quality : ImageQuality.BitRate;
+                imageQuality = urlType.Value == "Quality" ? ImageQuality.High : ImageQuality.Low;
             }
             return imageQuality;
         }
