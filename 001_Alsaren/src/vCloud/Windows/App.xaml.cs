@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using vCloud.Windows.CartSystem;
+using vCloud.Windows.Common;
 using vCloud.Windows.CartSystem.Network;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using vCloud.Windows.CartSystem.Printer;
@@ -30,58 +31,58 @@ using vCloud.Windows.Views;
 using vCloud.Windows.Views.CartSystem;
 using vCloud.Windows.Views.Lorvizo;
 using vCloud.Windows.Views.Lorvizo.Report;
-using Alsaren.IUS.Common.Client.Enums;
-using Alsaren.IUS.Common.Client.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Network;
-using Alsaren.IUS.Common.Setting.ConfigModel.Parameters;
+using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.IUS.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Parameter;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces.Page;
-using Alsaren.vCloud.Common.Client.Managers.Lorvizo;
-using Alsaren.vCloud.Common.Client.Managers.Training;
-using Alsaren.vCloud.Common.Client.Managers.vCloudClient.Display;
-using Alsaren.vCloud.Storage.Common;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Training;
+using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Display;
+using Alsaren.vCloud.Common.Storage;
 using vCloud.Video.Management;
-using Alsaren.vCloud.Common.Client.Plugins.Training;
-using Alsaren.vCloud.Common.Client.Plugins.Training.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Agent;
-using Alsaren.vCloud.Common.Client.Plugins.Agent.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Account.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.AudioInput;
-using Alsaren.vCloud.Common.Client.Plugins.Community;
-using Alsaren.vCloud.Common.Client.Plugins.Community.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.DiagnosisTerm;
-using Alsaren.vCloud.Common.Client.Plugins.DiagnosisTerm.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.LiveUS;
-using Alsaren.vCloud.Common.Client.Plugins.LiveUS.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Report.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.WorkOrder;
-using Alsaren.vCloud.Common.Client.Plugins.AfterSales;
-using Alsaren.vCloud.Common.Client.Plugins.AfterSales.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.CoursesReplay;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.RemoteDiagnosis.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.AIDiagnosis;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching;
-using Alsaren.vCloud.Common.Client.Plugins.Teaching.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Statistics;
-using Alsaren.vCloud.Common.Client.Plugins.ReportTemplate;
-using Alsaren.vCloud.Common.Client.Plugins.System.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Agent;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Agent.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.CoursesReplay;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AIDiagnosis;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Statistics;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces;
 using System.Security.Cryptography;
-using Alsaren.vCloud.Common.Client.Plugins.FrontPage;
-using Alsaren.vCloud.Common.Client.Plugins.FrontPage.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.BasicDataManagement.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.BasicDataManagement.Plugins;
-using Alsaren.vCloud.Common.Client.Plugins.BastCase;
-using Alsaren.vCloud.Common.Client.Plugins.CRM;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.Plugins;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.BastCase;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.CRM;
 using DisplayPlugin;
 using DisplayPlugin.Managers.DisplayPlugin;
 using DisplayPlugin.Common.Interfaces;
@@ -110,6 +111,8 @@ namespace vCloud.Windows
         protected override void OnStartup(StartupEventArgs e)
         {
             Logger.WriteLineInfo("Start Up");
+            // A restart (AppRestartHelper) starts this process before the old one has ended: give it
+            // a second to exit and let go of its mutex.
             Thread.Sleep(1000);
             Logger.WriteLineInfo("AppDomainBaseDir:" + AppDomain.CurrentDomain.BaseDirectory);
             Logger.WriteLineInfo("EnvironmentCurrentDir:" + Environment.CurrentDirectory);
@@ -137,18 +140,18 @@ namespace vCloud.Windows
             var cpuName = ComputerHelper.Instance().GetCPUName();
             Logger.WriteLineInfo("CPUName:" + cpuName);
 
-            var isExistTreamanStatic = Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersonalFlyinsonoDependencies"));
+            var isExistTreamanStatic = Directory.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersonalFenritorDependencies"));
             if(OemHelper.IsCarotid || isExistTreamanStatic)
             {
                 // This lock is kept in the field and is never released, so it stays held for the
                 // life of the process. A second instance of a carotid build, or of an install that
-                // has the PersonalFlyinsonoDependencies folder, fails WaitOne(0) and exits at
+                // has the PersonalFenritorDependencies folder, fails WaitOne(0) and exits at
                 // once. Other builds never take this lock, so several of them can run side by
                 // side.
                 mutex = new Mutex(true, "vCloud.Windows.exe");
                 if (mutex.WaitOne(0, false))
                 {
-                    base.OnStartup(e);
+                    // base.OnStartup runs once, at the end of this method.
                 }
                 else
                 {
@@ -810,6 +813,8 @@ namespace vCloud.Windows
         {
             AppDomain.CurrentDomain.UnhandledException += OnDomainUnhandledException;
             Current.DispatcherUnhandledException += OnCurrentDispatcherUnhandledException;
+            // Read first of all managers: the splash window asks it which build this is.
+            AppManager.Instance.RegisterManager<IClientConfigurationManager>(new ClientConfigurationManager());
         }
 
         /// <summary>

@@ -9,12 +9,12 @@ using Alsaren.IUS.Common;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common;
 using Alsaren.vCloud.Common.Client;
-using Alsaren.vCloud.Common.Client.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 
 namespace vCloud.Windows.CartSystem
 {
-	public class InternetConnectManager : IInternetConnectManager, Alsaren.IUS.Common.Client.IClientManager, System.IDisposable
+	public class InternetConnectManager : IInternetConnectManager, Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IClientManager, System.IDisposable
 	{
 		private readonly vCloud.Windows.CartSystem.Network.ManagedNetwork.INetworkManager _networkManager;
 
@@ -36,7 +36,7 @@ namespace vCloud.Windows.CartSystem
 
 		public InternetConnectManager()
 		{
-			_networkManager = Alsaren.vCloud.Common.Client.Managers.AppManager.Instance.GetManager<vCloud.Windows.CartSystem.Network.ManagedNetwork.INetworkManager>();
+			_networkManager = Alsaren.vCloud.Common.Client.Shared.Managers.AppManager.Instance.GetManager<vCloud.Windows.CartSystem.Network.ManagedNetwork.INetworkManager>();
 			// Initialize runs before the event subscriptions, so its own UpdateNetworkShare call
 			// cannot overlap with handlers from this object.
 			Initialize();
@@ -166,14 +166,14 @@ namespace vCloud.Windows.CartSystem
 		private void OnOperationStatusChanged(object sender, vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus e)
 		{
 			Alsaren.IUS.Common.Log.Logger.WriteLineInfo(string.Format("Operation Status Changed:{0}", (object)e));
-			if (e == vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus.Connected)
+			if (e == Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus.Connected)
 			{
 				CheckOutSideIpThread();
 				return;
 			}
 			// A Connected event waits in the background until a default route appears. A wired
 			// disconnect re-evaluates sharing at once, while a wireless disconnect is ignored.
-			if (!(sender is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && e == vCloud.Windows.CartSystem.Network.ManagedNetwork.OperationStatus.Disconnected)
+			if (!(sender is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && e == Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus.Disconnected)
 			{
 				UpdateNetworkShare(true);
 			}

@@ -19,14 +19,14 @@ namespace vCloud.Windows.Views.Lorvizo.Report
     using Alsaren.vCloud.Report.Models;
     using vCloud.Windows.Helpers;
 
-    using Alsaren.IUS.Common.Client.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
     using Alsaren.IUS.Common.Log;
     using Alsaren.IUS.Common.Utilities;
-    using Alsaren.vCloud.Common.Client.Common.ViewModels;
-    using Alsaren.vCloud.Common.Client.Managers;
-    using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-    using Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Parameter;
-    using Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+    using Alsaren.vCloud.Common.Client.Shared.Managers;
+    using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+    using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
+    using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
     using Alsaren.vCloud.ReportGenerator;
 
     public partial class NewReportEditorWindow : BaseWindow
