@@ -117,7 +117,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
             AutoPerimeter = CreateBaseType(BaseTypeIds.AutoPerimeter, new RectItem.AutoPerimeterCal(), false, null, b);
             OBDistance = CreateBaseType(BaseTypeIds.OBDistance, new[] { "Distance" }, null, true, CreateOBDistance, b);
             GS = CreateBaseType(BaseTypeIds.GS, new Gs.GsCal(), true, CreateGs, b);
-            HcBpdOfd = CreateBaseType(BaseTypeIds.HcBpdOfd, new[] { "HC" }, null, false, CreateTwoStraightLine, b);
+            HcBpdOfd = CreateBaseType(BaseTypeIds.HcBpdOfd, new[] { "Perimeter" }, null, false, CreateTwoStraightLine, b);
             HC = CreateBaseType(BaseTypeIds.HC, area, null, true, CreateHC, b);
             AC = CreateBaseType(BaseTypeIds.AC, area, null, true, CreateAC, b);
             OBRatioFLAC = CreateBaseType(BaseTypeIds.OBRatioFLAC, new AbRatioCal(), false, CreateOBRatio, b);

@@ -70,7 +70,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
         }
 
         /// <summary>
-        /// What the base type works out of the two lengths: an area, a volume, HC from BPD and OFD,
+        /// What the base type works out of the two lengths: an area and perimeter (HC from BPD and OFD), a volume,
         /// the residual urine, the ejection fraction by cube or Teichholz, the thickening, the Tei index,
         /// the mean or the MVcf (with the LVET measured before); two plain lines only name the item.
         /// </summary>
@@ -78,7 +78,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
         {
             protected internal override string[] SupportedOutputKeys
             {
-                get { return new[] { MeasureParam.PlaceholderKey, "Area", "Perimeter", "Volume", "HC", "RUV", "EF", "%IVS", "Tei Index", "Avg", "MVcf" }; }
+                get { return new[] { MeasureParam.PlaceholderKey, "Area", "Perimeter", "Volume", "RUV", "EF", "%IVS", "Tei Index", "Avg", "MVcf" }; }
             }
 
             public TwoLinesCal(TwoStraightLine item) : base(item)
@@ -107,16 +107,14 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             valueUnit = unit == Unit.mm ? Unit.mm2 : Unit.cm2;
                             break;
                         case "Perimeter":
-                            value = measured ? GeneralFormulas.Perimeter(d1, d2) : float.NaN;
+                            // BPD and OFD give the head circumference, two other lines an ellipse's.
+                            value = !measured ? float.NaN
+                                : baseType == MeasureTypes.HcBpdOfd ? ObstetricsFormulas.HC(d1, d2) : GeneralFormulas.Perimeter(d1, d2);
                             valueUnit = unit;
                             break;
                         case "Volume":
                             value = measured ? GeneralFormulas.Volume(d1, d2) : float.NaN;
                             valueUnit = unit == Unit.mm ? Unit.mm3 : Unit.ml;
-                            break;
-                        case "HC":
-                            value = measured ? ObstetricsFormulas.HC(d1, d2) : float.NaN;
-                            valueUnit = unit;
                             break;
                         case "RUV":
                             value = measured ? UrologyFormulas.RUV(d1, d2) : float.NaN;

@@ -69,7 +69,7 @@ namespace Alsaren.Tests.Models
         public IList<KeyValuePair<string, string>> AppSetting(string section)
         {
             Dictionary<string, string> values;
-            return _sections.TryGetValue(section, out values) ? values.ToList() : null;
+            return _sections.TryGetValue(section, out values) ? values.ToList() : new List<KeyValuePair<string, string>>();
         }
 
         public void UpdateDefaultValue(string section, string key, string value) => Set(section, key, value);
