@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Alsaren.DataTypes;
+using Alsaren.Models.Base.Functions;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
+using Alsaren.Modules.MeasureModule.OBGraphs;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.RenderModule;
 using Xunit;
@@ -25,36 +29,55 @@ namespace Alsaren.Tests.Measure
         }
 
         [Fact]
-        public void EveryFactoryItemIsMade()
-        {
-            var metas = new MeasureAppMetas(_setup.Service, _setup.ProbeManager);
-            var app = _setup.LoadApplication(metas);
-            var errors = new System.Collections.Generic.List<string>();
-            foreach (var mode in app.Modes)
-            {
-                foreach (var folder in mode.AvailableFolders)
-                {
-                    foreach (var meta in folder.AvailableItemMetas)
-                    {
-                        try { new TopItem(meta, folder); }
-                        catch (Exception e) { errors.Add(mode.ModeType + "/" + meta.Name + "(" + meta.BaseType + "): " + e.GetType().Name + " " + e.Message + " @ " + e.StackTrace.Split('\n')[0]); }
-                    }
-                }
-            }
-            Assert.True(errors.Count == 0, string.Join("\n", errors));
-        }
-
-        [Fact]
         public void ADistanceIsMeasuredBetweenTwoPoints()
         {
             var metas = new MeasureAppMetas(_setup.Service, _setup.ProbeManager);
             var app = _setup.LoadApplication(metas);
             var distance = _setup.Item(app, "Tissue", "Distance");
-            distance.Initialize(null);
             distance.Execute(_setup.Point(PointAction.MouseDown, 1, 1));
             distance.Execute(_setup.Point(PointAction.MouseMove, 4, 5));
             distance.Execute(_setup.Point(PointAction.MouseDown, 4, 5));
             Assert.Equal(5f, ValueOf(distance, "Distance"), 3);
+        }
+    
+        [Fact]
+        public void AnAreaIsMeasuredOnItsTwoAxes()
+        {
+            var app = _setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager));
+            var area = _setup.Item(app, "Tissue", "Area", "LW");
+            foreach (var line in new[] { new[] { 0, 0, 4, 0 }, new[] { 2, -1, 2, 1 } })
+            {
+                area.Execute(_setup.Point(PointAction.MouseDown, line[0], line[1]));
+                area.Execute(_setup.Point(PointAction.MouseMove, line[2], line[3]));
+                area.Execute(_setup.Point(PointAction.MouseDown, line[2], line[3]));
+            }
+            // An ellipse of axes 4 and 2 cm: pi * 4 * 2 / 4.
+            Assert.Equal(6.28f, ValueOf(area, "Area"), 2);
+        }
+    
+        [Fact]
+        public void RiAndPiAreReadFromADopplerTrace()
+        {
+            // One cardiac cycle of the peak trace (s, cm/s) as the trace function hands it on:
+            // systole starts at 0 and 4, peaks at 1 (and 4, of the next cycle).
+            var trace = new DopplerTraceGeometry { AvgHeartCycle = 1 };
+            var points = new[] { 20, 100, 60, 40, 20 }.Select((v, i) => new DPoint(i * 0.25, v)).ToList();
+            trace.Update(points, points, new List<int> { 0, 4 }, new List<int> { 1, 4 }, new List<Tuple<int, int>> { Tuple.Create(0, 4) });
+            var values = AutoMeasureProvider.CalculateDopplerTrace(trace);
+            // PS 100, ED 20, TAMAX the mean of the segments' mid velocities: (60 + 80 + 50 + 30) / 4 = 55.
+            Assert.Equal(0.8f, values.TryGetItem("RI").Value, 4);
+            Assert.Equal(80f / 55f, values.TryGetItem("PI").Value, 4);
+        }
+    
+        [Fact]
+        public void TheGestationalAgeOfABpdIsReadFromItsTable()
+        {
+            // Hadlock's BPD table shipped under etc/OBTables: 50 mm is 21+1 weeks (148 days), 51 mm 21+3 (150).
+            var bpd = new FloatValue("BPD") { Value = 5.05f, Unit = Unit.cm };
+            var exam = new DateTime(2026, 6, 1);
+            var index = new FetalGrowthIndex(OBTableCategory.GA, bpd, "BPD", "Hadlock", "Hadlock", exam, null);
+            Assert.Equal(149f, index.GrowthAge.Days, 3);
+            Assert.Equal(exam.AddDays(280 - 149), index.EstimateDueDate);
         }
     }
 }

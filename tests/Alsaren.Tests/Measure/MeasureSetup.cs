@@ -77,14 +77,17 @@ namespace Alsaren.Tests.Measure
             return app;
         }
 
-        public ITopItem Item(MeasureApplication app, string mode, string name)
+        public ITopItem Item(MeasureApplication app, string mode, string name, string method = null)
         {
-            var m = app.Modes[mode];
-            var dump = string.Join(" | ", m.AvailableFolders.Select(f => f.Name + ": " + string.Join(",", f.AvailableItems.Select(i => i.Name))));
-            var folder = m.AvailableFolders.FirstOrDefault();
+            var folder = app.Modes[mode].AvailableFolders.First();
             folder.Initialize();
-            var item = folder == null ? null : folder.AvailableItems.FirstOrDefault(x => x.Name == name);
-            if (item == null) throw new Exception(string.Join(",", Directory.GetFiles(Path.Combine(Settings.Root, "measure")).Select(f => Path.GetFileName(f) + ":" + new FileInfo(f).Length)) + " modes " + string.Join(",", app.Modes.Select(x => x.ModeType)) + " folders " + dump);
+            var item = folder.AvailableItems.First(x => x.Name == name);
+            item.Initialize(null);
+            if (method != null)
+            {
+                var multi = (IMultiMethodItem)((TopItem)item).AssociatedItem;
+                multi.WorkingMethod = multi.AvailableMethods.TryGetItem(method);
+            }
             return item;
         }
 
