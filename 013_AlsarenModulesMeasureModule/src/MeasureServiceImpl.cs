@@ -98,6 +98,7 @@ namespace Alsaren.Modules.MeasureModule
 
         public MeasureServiceImpl()
         {
+            Persistence.MeasureSerializeTypes.Register();
             _updateCusorstateBreaker = new ProcessingBreaker();
             _applications = new NotificationList<MeasureApplication>(OnApplicationsChanged);
             _measuredResults = new MeasuredResults(this, FetusNodesChangedHandler);

@@ -4,7 +4,13 @@ using System.Linq;
 using Alsaren.DataTypes;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ProbeAndApplications;
+using Alsaren.Modules.ExamInfoModule;
+using Alsaren.Tests.Models;
+using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
+using PatientInfo = Alsaren.Modules.ExamInfoModule.PatientInfo;
 using Alsaren.Modules.MeasureModule;
+using Alsaren.Modules.MeasureModule.Config;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.OBGraphs;
@@ -40,6 +46,25 @@ namespace Alsaren.Tests.Measure
             Assert.Equal(5f, ValueOf(distance, "Distance"), 3);
         }
     
+        [Fact]
+        public void AMeasureIsKeptInTheExamsWorksheet()
+        {
+            var app = _setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager));
+            var distance = _setup.Item(app, "Tissue", "Distance");
+            distance.Execute(_setup.Point(PointAction.MouseDown, 0, 0));
+            distance.Execute(_setup.Point(PointAction.MouseMove, 3, 4));
+            distance.Execute(_setup.Point(PointAction.MouseDown, 3, 4));
+            // Filed as the service files it (MeasuredResults.AddItemFeature), saved with the exam and read back.
+            _setup.Settings.Services.RegisterService(typeof(IRunningExam), new InterfaceDouble<IRunningExam>().Answer("GenerateUid", "1.2").Object);
+            var exam = new Exam(new PatientInfo(Guid.NewGuid()));
+            var scan = new ScanNode(exam, new ApplicationInfo { Id = "ABD", Name = "ABD", CategoryName = "ABD" });
+            scan.AddMeasuredFeature(0, "ABD", "ABD", "B", "General", (MeasuredFeature)distance.Feature);
+            exam.AddScanNode(scan);
+            var reopened = new Exam(new PatientInfo(Guid.NewGuid())) { WorkSheetsXml = exam.WorkSheetsXml };
+            var feature = ((ScanNode)reopened.ScanNodes.Single()).Single().Single().Single();
+            Assert.Equal(5f, ((FloatValue)feature.Values["Distance"]).Value, 3);
+        }
+
         [Fact]
         public void AnAreaIsMeasuredOnItsTwoAxes()
         {
@@ -78,6 +103,18 @@ namespace Alsaren.Tests.Measure
             var index = new FetalGrowthIndex(OBTableCategory.GA, bpd, "BPD", "Hadlock", "Hadlock", exam, null);
             Assert.Equal(149f, index.GrowthAge.Days, 3);
             Assert.Equal(exam.AddDays(280 - 149), index.EstimateDueDate);
+        }
+    
+        [Fact]
+        public void AMeasureConfigurationIsSavedAndLoaded()
+        {
+            var metas = new MeasureAppMetas(_setup.Service, _setup.ProbeManager);
+            var app = _setup.LoadApplication(metas);
+            var config = new ConfigFolder(app.Modes["Tissue"].AvailableFolders.First());
+            config.DefaultItem = config.Items.TryGetItem("Depth");
+            metas.SaveMeasureAppMetas(app);
+            var loaded = _setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager));
+            Assert.Equal("Depth", loaded.Modes["Tissue"].AvailableFolders.First().DefaultItemParam.Value);
         }
     }
 }

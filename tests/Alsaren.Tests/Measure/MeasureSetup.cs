@@ -33,6 +33,7 @@ namespace Alsaren.Tests.Measure
         {
             Settings = new ModelSettings();
             Settings.Set("PathManager", "MeasureFolder", "measure");
+            Settings.Set("PathManager", "UserdefinedFolder", "userdefined");
             Settings.Set("PathManager", "OBTableFolder", Path.Combine(ShippedEtc, "OBTables"));
             Directory.CreateDirectory(Path.Combine(Settings.Root, "measure"));
             // The system settings the measure module reads: the fetal weight table (Hadlock), GA and EDD
