@@ -9,6 +9,7 @@ namespace Alsaren.Services.SystemServices.Licensing
     public enum ValidPeriodEnum
     {
         Unlimited = 0x0,
+        Forever = Unlimited,
         OneMonth = 0x1,
         TwoMonth = 0x2,
         ThreeMonth = 0x3,

@@ -15,7 +15,9 @@ namespace Alsaren.Infrastructure.Enums
         NotStartTrial,  // NotStartTrial:  trial field models within a company
         ExpiredTrial,   // ExpiredTrial: Trial version models within a company
         UnlimitedTrial,   // UnlimitedTrial: UnlimitedTrial version models within a company
-        Available      // Available: Feature is available
+        Available,      // Available: Feature is available
+        // The names the feature pages use for the trial states above.
+        TrialNotExpired = InTrial, TrialNotStart = NotStartTrial, TrialExpired = ExpiredTrial, TrialUnlimited = UnlimitedTrial
     }
 
     /// <summary>

@@ -31,5 +31,10 @@ namespace Alsaren.Infrastructure.Utilities
         {
             return TranslateHelper.Translate(key);
         }
+
+        public static string Translate(this string key, bool returnKeyIfMissing, bool bilingual)
+        {
+            return TranslateHelper.Translate(key, returnKeyIfMissing, bilingual);
+        }
     }
 }

@@ -49,6 +49,15 @@ namespace Alsaren.Infrastructure.Utilities
         }
 
         /// <summary>
+        /// The text of the key, with the arguments put into its placeholders.
+        /// </summary>
+        public static string GetTranslation(string key, params object[] args)
+        {
+            var text = Translate(key);
+            return args.Length == 0 ? text : string.Format(text, args);
+        }
+
+        /// <summary>
         /// A missing key gives the key itself when returnKeyIfMissing, else an empty string; the
         /// bilingual text is the second language's, empty without a second language.
         /// </summary>

@@ -16,7 +16,6 @@ using Alsaren.Modules.SystemSettingModule.ViewModels.UserManage;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.SpecificImpl.Visuals;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.SystemServices;

@@ -6,6 +6,7 @@ namespace Alsaren.Services.StorageVolumeService.Enums
         /// The numbers match Windows drive types, and enum order does not matter.
         /// </summary>
         USB = 2,
+        Usb = USB,
         CDRom = 5,
         Network = 4,
         Removable = USB

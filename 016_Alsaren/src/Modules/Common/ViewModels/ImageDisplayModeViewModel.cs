@@ -10,7 +10,6 @@ using Alsaren.Models.SpecificImpl.Functions;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.SpecificImpl.VisualImpl;
 
 namespace Alsaren.Modules.Common.ViewModels
 {

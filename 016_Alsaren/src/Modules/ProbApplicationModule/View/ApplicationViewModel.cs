@@ -13,7 +13,6 @@ namespace Alsaren.Modules.ProbApplicationModule.View
     using Alsaren.Infrastructure.Commands;
     using Alsaren.Infrastructure.ViewModels;
 
-    using Alsaren.Infrastructure.ApplicationSetting;
     using Alsaren.Infrastructure.Enums;
     using Alsaren.Infrastructure.Utilities;
     using Alsaren.Models.Base.ProbeAndApplications;

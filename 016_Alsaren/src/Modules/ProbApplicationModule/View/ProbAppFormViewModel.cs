@@ -8,21 +8,18 @@ using System.Data.Common;
 using System.Windows.Threading;
 using System.Collections.Generic;
 
-using Alsaren.Mode.Services;
 using Alsaren.Models.Base;
 using Alsaren.Mode.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Modules.MeasureModule.Model;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.Base.Measurement;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Infrastructure.Components;
 using  Alsaren.Modules.ProbApplicationModule.View;
 using Alsaren.Models.Base.ProbeAndApplications;
 
@@ -31,7 +28,6 @@ using Alsaren.Services.StorageVolumeService;
 
 using Logger = Alsaren.Infrastructure.Logger;
 using IApplication = Alsaren.Services.ApplicationManagement.IApplication;
-using Alsaren.Services.TimerService;
 #pragma warning disable 1591
 
 #endregion

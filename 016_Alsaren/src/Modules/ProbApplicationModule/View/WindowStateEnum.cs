@@ -1,6 +1,5 @@
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Infrastructure.Operations;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using System.Windows.Threading;

@@ -1,23 +1,18 @@
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Ioc;
 using Alsaren.Infrastructure.Services;
 using Alsaren.Modules.TouchPanelModule;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Events;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.ProbeAndApplications;
-using Alsaren.Mode.Interfaces.Events;
 using Alsaren.Modules.IO.BusinessService.System;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
-using Alsaren.Modules.SimpleUIModule.V2;
 using Alsaren.Modules.SimpleUIModule.View.V2;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 
 using Alsaren.Services.SystemServices;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.TouchPanelModule.MeasureAndCalcProviders;
-using Alsaren.Models.Settings;
 using Alsaren.Infrastructure.DataTypes;
 
 namespace Alsaren.Modules.SimpleUIModule.View

@@ -5,7 +5,6 @@ using System.Linq;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Services.SoftKeyboardService;
 
 namespace Alsaren.Modules.SoftKeyboardModule.View
 {

@@ -5,7 +5,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Resources;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Models.Base;

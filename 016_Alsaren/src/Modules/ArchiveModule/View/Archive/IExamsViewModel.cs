@@ -5,14 +5,12 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Scripting;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 
 using Alsaren.Modules.ArchiveModule.View.ViewExames;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Services.MessageService;
-using Alsaren.Services.PermissionService.Enums;
 
 using Utils = Alsaren.Infrastructure.Utilities.Utils;
 using Alsaren.Models.Base;

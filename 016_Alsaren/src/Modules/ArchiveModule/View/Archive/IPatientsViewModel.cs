@@ -7,14 +7,11 @@ using System.Windows.Controls;
 
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Properties;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.ExamInfoModule;
-using Alsaren.Services.PermissionService;
-using Alsaren.Services.PermissionService.Enums;
 
 using Utils = Alsaren.Infrastructure.Utilities.Utils;
 

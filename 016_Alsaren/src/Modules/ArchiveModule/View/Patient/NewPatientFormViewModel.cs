@@ -16,8 +16,6 @@ using Alsaren.Modules.RemoteDiagnosis;
 using Alsaren.Modules.ExamInfoModule.ExtraRunExam;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.SystemServices;
-using Alsaren.Services.DicomDevice;
-using Alsaren.Services.SpeechRecognition;
 using Alsaren.Models.Base;
 
 namespace Alsaren.Modules.ArchiveModule.View.Patient

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using Alsaren.Devices;
-using Alsaren.Devices.DeviceData;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Interfaces;
@@ -10,12 +9,9 @@ using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Services.SystemServices;
-using Alsaren.Models.Base.Measurement;
 using Alsaren.Infrastructure.DataTypes;
-using Alsaren.Services.SpeechRecognition;
 using Alsaren.Models.Base.Probe;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.Base.Applications;
 
 namespace Alsaren.Modules.ArchiveModule.View.Patient
 {

@@ -10,7 +10,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.EventArguments;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
@@ -18,9 +17,7 @@ using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.ArchiveModule.View.Archive;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.ExamInfoModule.Dicom;
-using Alsaren.Resources;
 using Alsaren.Services.MessageService;
-using Alsaren.Infrastructure.Events;
 using System.Linq;
 using Application = System.Windows.Application;
 

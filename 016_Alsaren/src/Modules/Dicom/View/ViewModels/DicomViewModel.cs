@@ -1,9 +1,7 @@
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using System.Collections.Generic;
-using Alsaren.Modules.VideoReplayModule.ViewModels;
 using Alsaren.Models.Base.Modes;
-using Alsaren.Modules.VideoReplayModule.Modes;
 
 namespace Alsaren.Modules.Dicom.View.ViewModels
 {

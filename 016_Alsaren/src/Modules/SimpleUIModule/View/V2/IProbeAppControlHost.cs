@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Alsaren.Controls.Images.Primitives;
 using Alsaren.Modules.ProbApplicationModule.View;
 
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Infrastructure.Conditions.Visuals;
 
 namespace Alsaren.Modules.SimpleUIModule.View.V2
 {

@@ -15,7 +15,6 @@ using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Dicom.Replay.Modes;
 using Alsaren.Models.Dicom.ReplayV1.Modes;
 using Alsaren.Models.Img.Replay.Modes;
-using Alsaren.Models.SpecificImpl.Modes;
 using Alsaren.Modules.ProbApplicationModule.View;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;

@@ -9,7 +9,6 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
     using Alsaren.Infrastructure.Enums;
     using Alsaren.Models.Base;
     using Alsaren.Models.Base.ProbeAndApplications;
-    using Alsaren.Models.SpecificImpl.ProbeApplication;
 
     /// <summary>
     /// Form view model for the simplified interface, which skips the separate edit step and keeps

@@ -10,7 +10,6 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
 
     using Alsaren.Models.Base.ProbeAndApplications;
     using Alsaren.Models.Base.Visuals;
-    using Alsaren.Models.SpecificImpl.ProbeApplication;
     using Alsaren.Services.MessageService;
     using Alsaren.Infrastructure.Enums;
 

@@ -12,16 +12,13 @@ namespace Alsaren.Modules.StatusInfoModule.View.ViewModels
     using Alsaren.Infrastructure.Collections;
     using Alsaren.Infrastructure.Interfaces;
     using Alsaren.Infrastructure.Utilities;
-    using Alsaren.Infrastructure.AlsarenEventArgs;
     using Alsaren.Models.Base;
     using Alsaren.Models.Base.Visuals;
     using Alsaren.Modules.ArchiveModule;
     using Alsaren.Modules.ClipboardModule;
     using Alsaren.Modules.ClipboardModule.CustomEventArgs;
     using Alsaren.Modules.ExamInfoModule;
-    using Alsaren.Modules.HostMessaging;
     using Alsaren.Modules.MeasureModule.Input;
-    using Alsaren.Modules.StatusInfoModule.Models;
     using Alsaren.Modules.StatusInfoModule.View.ViewModels.Upload;
     using Alsaren.Presentation.ViewModels.StatusInfoModule;
     using Alsaren.Services.StorageVolumeService;

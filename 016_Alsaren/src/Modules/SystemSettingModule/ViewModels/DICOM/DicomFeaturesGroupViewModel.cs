@@ -5,7 +5,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Modules.SystemSettingModule.ViewModels.Command;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Network;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Pages;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;

@@ -3,17 +3,12 @@ using System.Windows.Input;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Dispatcher;
-using Alsaren.Infrastructure.Presentation;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Presentation.ViewModels.SystemSetting.ViewModels.DateTime;
 using Alsaren.Services.InputServices;
-using Alsaren.Services.InputServices.Keypad;
-using Alsaren.Services.Ris;
 using Alsaren.Services.SystemServices;
-using Alsaren.Utilities.Path.Utilities;
+using SpecificSettings = Alsaren.Services.SystemServices.SpecificSettings;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.DateTime
 {

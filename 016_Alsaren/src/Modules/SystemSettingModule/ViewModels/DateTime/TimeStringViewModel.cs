@@ -2,23 +2,13 @@ using System;
 using System.Windows.Input;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Commands;
-using Alsaren.Infrastructure.Dispatcher;
-using Alsaren.Infrastructure.ErrorHandling;
-using Alsaren.Infrastructure.Events;
-using Alsaren.Infrastructure.Extensions;
-using Alsaren.Infrastructure.Presentation;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Infrastructure.ValidationRules.Redefinition;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.IO;
-using Alsaren.Models.Specifics;
-using Alsaren.Presentation.ViewModels.SystemSetting.ViewModels.DateTime;
-using Alsaren.Services.GlobalEvents;
 using Alsaren.Services.InputServices;
-using Alsaren.Services.InputServices.Keypad;
 using Alsaren.Services.SystemServices;
+using SpecificSettings = Alsaren.Services.SystemServices.SpecificSettings;
 using KeypadIndication = System.Windows.Input.Key;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.DateTime

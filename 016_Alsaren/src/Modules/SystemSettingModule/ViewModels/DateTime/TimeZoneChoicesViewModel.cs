@@ -6,17 +6,11 @@ using System.Windows.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Dispatcher;
-using Alsaren.Infrastructure.ErrorHandling;
-using Alsaren.Infrastructure.Events;
-using Alsaren.Infrastructure.Presentation;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Infrastructure.ValidationRules.Redefinition;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.Specifics;
-using Alsaren.Services.GlobalEvents;
 using Alsaren.Services.SystemServices;
+using SpecificSettings = Alsaren.Services.SystemServices.SpecificSettings;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.DateTime
 {

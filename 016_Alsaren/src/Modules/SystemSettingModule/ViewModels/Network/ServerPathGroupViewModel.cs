@@ -4,7 +4,6 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Network
     using System.Net.NetworkInformation;
 
     using Alsaren.Infrastructure.Commands;
-    using Alsaren.Infrastructure.Extensions;
     using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
     using Alsaren.Models.Base.Parameters;
     using Alsaren.Services.SystemServices.ManagedNetwork;

@@ -2,7 +2,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Models.Base.Parameters.BarcodeReader;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages

@@ -4,7 +4,6 @@ using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.SpecificImpl.Processors.Tissue;
 using Alsaren.Modules.SystemSettingModule.ViewModels.DateTime;
 using Alsaren.Services.SystemServices;
 using Alsaren.Services.SystemServices.Licensing;

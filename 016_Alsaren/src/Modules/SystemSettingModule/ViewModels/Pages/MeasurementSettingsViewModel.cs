@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Resources;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
 using Alsaren.Services.SystemServices;

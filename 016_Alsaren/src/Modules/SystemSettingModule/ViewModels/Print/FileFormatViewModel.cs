@@ -1,6 +1,7 @@
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
+using Alsaren.Models.Base.ImageStorage;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
 {

@@ -1,5 +1,6 @@
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ImageStorage;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
 {

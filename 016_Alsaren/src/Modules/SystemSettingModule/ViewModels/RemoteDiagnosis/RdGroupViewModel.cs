@@ -3,8 +3,6 @@ using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Commands;
-using Alsaren.Infrastructure.DebugHelper;
-using Alsaren.Infrastructure.Presentation;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Presentation.ViewModels.SystemSetting.ViewModels.Network;

@@ -2,16 +2,12 @@ using System.Windows;
 using System.Windows.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
-using PresentationHelper = Alsaren.Infrastructure.PresentationHelper;
-using Alsaren.Modules.SystemSettingModule.ViewModels.SpecificImpl;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.CustomEventArgs;
 using Alsaren.Services.StorageVolumeService.Enums;
 using Alsaren.Services.SystemServices;
 using Alsaren.Utilities;
-using Alsaren.Utilities.Win32.Interop.Disk;
-using Alsaren.Utilities.Win32.Interop.Media;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Infrastructure.Views;
-using Alsaren.Modules.SystemSettingModule.BacklightConfigServices;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.BacklightConfig;
 using Alsaren.Services.StorageVolumeService.Utilities;

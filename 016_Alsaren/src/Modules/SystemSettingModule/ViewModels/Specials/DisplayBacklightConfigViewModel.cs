@@ -3,7 +3,6 @@ using System.Windows.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Modules.SystemSettingModule.BacklightConfigServices;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.Utilities;
 

@@ -1,5 +1,4 @@
 using Alsaren.Infrastructure;
-using Alsaren.Modules.SystemSettingModule.ViewModels.SpecificImpl;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.Utilities;
 

@@ -3,7 +3,6 @@ using Alsaren.Modules.SystemSettingModule.ViewModels.Pages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alsaren.Infrastructure.Resource;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
 {

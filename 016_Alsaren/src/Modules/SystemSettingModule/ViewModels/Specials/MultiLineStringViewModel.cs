@@ -1,5 +1,4 @@
 using Alsaren.Modules.ArchiveModule.Exporters;
-using Alsaren.Modules.SystemSettingModule.ViewModels.Specials.Keyboards;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
 {

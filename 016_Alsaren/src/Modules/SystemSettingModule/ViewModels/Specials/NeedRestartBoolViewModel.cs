@@ -10,7 +10,6 @@ using UtilityService;
 using Application = System.Windows.Application;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.AdditionalFeatures.Parameters;
 using Alsaren.Services.SystemServices.Upgrade;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials

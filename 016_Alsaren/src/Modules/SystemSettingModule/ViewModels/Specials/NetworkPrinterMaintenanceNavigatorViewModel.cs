@@ -2,7 +2,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Modules.SystemSettingModule.Interfaces;
 
 using System.Windows.Input;
 

@@ -1,7 +1,6 @@
 using System.Globalization;
-using Alsaren.Modules.SystemSettingModule.ViewModels.Specials.Keyboards;
 
-namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
+namespace Alsaren.Modules.SystemSettingModule.ViewModels
 {
     // Port
     public class PortViewModel : SingleStringViewModel

@@ -2,7 +2,6 @@ using System;
 
 using System.Windows.Threading;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.NativeWindows;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base.Parameters;

@@ -3,12 +3,10 @@ using System.Windows.Threading;
 using UtilityService;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
-using Alsaren.Infrastructure.Constants;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Services.MessageService;
-using Alsaren.Services.Devicemanager;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
 {

@@ -4,7 +4,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Services.Devicemanager;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.Enums;
 using Alsaren.Services.StorageVolumeService.CustomEventArgs;

@@ -4,6 +4,7 @@ using System.Windows.Threading;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.Devices;
+using Alsaren.Services.StorageVolumeService.Enums;
 using UtilityService;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;

@@ -2,7 +2,7 @@ using System;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 
-namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
+namespace Alsaren.Modules.SystemSettingModule.ViewModels
 {
     /// <summary>
     /// A settings row holding a single button, with a title that can be hidden.

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using Alsaren.Models.Base.LicenseManager;
 using Alsaren.Infrastructure;
 using Alsaren.Utilities;
 

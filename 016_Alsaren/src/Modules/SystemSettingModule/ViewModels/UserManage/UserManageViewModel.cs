@@ -6,8 +6,6 @@ using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Infrastructure.ViewModels.RedefineViewModels.Enums;
-using Alsaren.Modules.SystemSettingModule.ViewModels.ModeDicts;
 using Alsaren.Services.SystemServices.UserManage;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.UserManage

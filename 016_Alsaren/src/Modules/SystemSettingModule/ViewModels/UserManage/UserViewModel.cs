@@ -5,8 +5,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Infrastructure.ViewModels.RedefineViewModels.Enums;
-using Alsaren.Modules.SystemSettingModule.ViewModels.ModeDicts;
 using Alsaren.Services.SystemServices.UserManage;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.UserManage

@@ -4,9 +4,6 @@ using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Infrastructure.ViewModels.RedefineViewModels.Enums;
-using Alsaren.Modules.SystemSettingModule.ViewModels.ModeDicts;
-using Alsaren.Presentation.Common;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
 using Alsaren.Services.SystemServices.UserManage;
 

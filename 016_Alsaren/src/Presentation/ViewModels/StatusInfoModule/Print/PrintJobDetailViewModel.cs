@@ -1,7 +1,6 @@
 using System.Windows;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
-using Alsaren.Infrastructure.Logging;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.IO.Print;

@@ -1,6 +1,5 @@
 using Alsaren.Infrastructure.Collections;
 using System.Windows;
-using Alsaren.Modules.Reports.Properties;
 
 namespace Alsaren.Modules.ArchiveModule.View.Reports.Templates
 {

@@ -172,7 +172,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Templates
 
             // The cell styles are built only after every property above is set, because
             // InitialzieCellStyles copies those values into each style.
-            _workSheetCellStyles = new NamedList<WorkSheetCellTypes, WorkSheetCellStyle>(null);
+            _workSheetCellStyles = new NamedList<WorkSheetCellTypes, WorkSheetCellStyle>(collectionChangedCallback: null);
             InitialzieCellStyles();
         }
 

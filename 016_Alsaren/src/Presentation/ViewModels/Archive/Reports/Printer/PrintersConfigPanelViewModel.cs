@@ -5,7 +5,6 @@ using System.Printing;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Events;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Print;

@@ -2,7 +2,6 @@ using System;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Messaging;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.SystemSettingModule.ViewModels;
