@@ -7,6 +7,8 @@ namespace Alsaren.Infrastructure.Enums
         /// </summary>
         None,
         SelectAll,
-        UnSelectAll
+        UnSelectAll,
+        // The names the archive lists use: Clear resets before each select or unselect.
+        Clear = None, Select = SelectAll, Unselect = UnSelectAll
     }
 }

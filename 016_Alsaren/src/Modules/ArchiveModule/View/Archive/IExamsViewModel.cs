@@ -12,7 +12,6 @@ using Alsaren.Modules.ArchiveModule.View.ViewExames;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Services.MessageService;
 
-using Utils = Alsaren.Infrastructure.Utilities.Utils;
 using Alsaren.Models.Base;
 
 namespace Alsaren.Modules.ArchiveModule.View.Archive

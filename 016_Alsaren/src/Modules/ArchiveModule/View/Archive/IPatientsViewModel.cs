@@ -13,7 +13,6 @@ using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.ExamInfoModule;
 
-using Utils = Alsaren.Infrastructure.Utilities.Utils;
 
 namespace Alsaren.Modules.ArchiveModule.View.Archive
 {
