@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.FlowManager;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Utilities;
@@ -497,9 +497,9 @@ namespace Alsaren.Modules.PrintModule
 
                     if (keyValue[0] == "FileFormat")
                     {
-                        if (!string.IsNullOrEmpty(value) && string.CompareOrdinal(value, "3") == 0)
+                        if (!string.IsNullOrEmpty(keyValue[1]) && string.CompareOrdinal(keyValue[1], "3") == 0)
                         {
-                            value = "2";
+                            keyValue[1] = "2";
                         }
 
                         FileFormat = keyValue[1].ToEnum(StoreFileFormat.Vrd);
