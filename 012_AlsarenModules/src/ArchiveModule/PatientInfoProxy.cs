@@ -9,13 +9,13 @@ namespace Alsaren.Modules.ArchiveModule
     /// </summary>
     public class PatientInfoProxy
     {
-        public PatientInfoProxy(Guid pkey, long imageSize)
+        public PatientInfoProxy(Guid patientPrimaryKey, long imageSize)
         {
-            Pkey = pkey;
+            PatientPrimaryKey = patientPrimaryKey;
             ImageSize = imageSize;
         }
 
-        public Guid Pkey { get; private set; }
+        public Guid PatientPrimaryKey { get; private set; }
 
         public long ImageSize { get; private set; }
 
