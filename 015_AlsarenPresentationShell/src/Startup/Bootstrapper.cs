@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Mode.Interfaces.ProbeAndApplications;
+using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Modules.ExamInfoModule;
+using Alsaren.Modules.ExamInfoModule.ExtraRunExam;
+using Alsaren.Modules.ExamInfoModule.ExtraRunExam.ReadId;
+using Alsaren.Modules.RenderModule;
+using Alsaren.Modules.StatusInfoModule;
+using Alsaren.Services.ServiceManagerImpl;
+using Alsaren.Services.StorageVolumeService;
+using Alsaren.Services.StorageVolumeService.BacklightConfig;
+using Alsaren.Services.SystemServices;
+using Alsaren.Services.SystemServices.Licensing;
+using Alsaren.Services.SystemServices.ManagedNetwork;
+using Alsaren.Services.SystemServices.NetworkPrinter;
+using UtilityService;
+
+namespace Alsaren.Presentation.Shell.Startup
+{
+    /// <summary>
+    /// The workstation's start up to its windows: the settings of ..\etc\Setup, the service
+    /// registry, the licence check, each part's services registered under their interfaces, then
+    /// their PostInitialize. The App hands in the services whose classes hold WPF (or printing)
+    /// types; the rest are listed by Services.
+    /// </summary>
+    public class Bootstrapper
+    {
+        private readonly string _rootPath;
+        private ResourceManagerImpl _resourceManager;
+        private ProductManagerImpl _licenseManager;
+
+        public Bootstrapper(string rootPath)
+        {
+            _rootPath = rootPath;
+        }
+
+        /// <summary>
+        /// False when the product's licence was refused (no dongle, or a dongle that fails).
+        /// </summary>
+        public bool LicenceValid { get; private set; }
+
+        /// <summary>
+        /// The storage of the raw-data images (the acquisition engine's stand-in); the main window
+        /// gives it the source it captures from.
+        /// </summary>
+        public SnapshotImageStorage ImageStorage { get; private set; }
+
+        /// <summary>
+        /// Reads the settings, checks the licence, then registers the WPF services and the others.
+        /// The licence is checked before any service is made, so that the services read the
+        /// product's own settings.
+        /// </summary>
+        public void Start(IEnumerable<ServiceRegistration> wpfServices)
+        {
+            InitializeResources();
+            _licenseManager = new ProductManagerImpl(_resourceManager, _rootPath);
+            LicenceValid = _licenseManager.ValidateProduct() && !_licenseManager.MachineTrialExpired;
+
+            ImageStorage = new SnapshotImageStorage();
+            ImageStorageFactory.RegisterImageStorage(VrdImageType.Instance, ImageStorage);
+            ImageTypes.AddType(ReportDocumentImageType.Instance);
+
+            Register(wpfServices);
+            Register(Services());
+        }
+
+        /// <summary>
+        /// The second step of every registered service, once all are registered.
+        /// </summary>
+        public void PostInitialize()
+        {
+            ((ServiceManagerImpl)ServiceManager.Instance).PostInitialize();
+        }
+
+        private void InitializeResources()
+        {
+            ServiceManager.AssignRootPath(_rootPath);
+            _resourceManager = new ResourceManagerImpl(_rootPath);
+            ResourceManager.Initialize(_resourceManager);
+            ServiceManager.SetServiceManager(new ServiceManagerImpl());
+            ServiceManager.InitializeOsImageVersion();
+        }
+
+        /// <summary>
+        /// The services of the parts that hold no window, in the order they are made.
+        /// </summary>
+        public IList<ServiceRegistration> Services()
+        {
+            return new List<ServiceRegistration>
+            {
+                new ServiceRegistration(() => TaskManagerFactory.Instance, typeof(ITaskManagerFactory)),
+                new ServiceRegistration(() => TaskManagerFactory.Instance.GetTaskManager("ServiceTaskManager"), typeof(ITaskManager)),
+                new ServiceRegistration(() => new StatusInfoDisplayImpl(), typeof(IStatusInfoDisplay)),
+                new ServiceRegistration(() => _licenseManager, typeof(ILicenseManager), typeof(IPathManager)),
+                new ServiceRegistration(() => new SystemSettingManagerImpl(), typeof(ISystemSettingManager), typeof(ISystemSettingValues), typeof(ITendManager)),
+                new ServiceRegistration(() => new PowerSavingImpl(), typeof(IPowerSaving)),
+                new ServiceRegistration(() => new DiagnosticServiceImpl(), typeof(IDiagnosticService)),
+                new ServiceRegistration(() => new NetworkManagerImpl(), typeof(INetworkManager)),
+                new ServiceRegistration(() => new NetworkPrinterManagerImpl(), typeof(INetworkPrinterManager)),
+                new ServiceRegistration(() => new MsMonitorSettingsServiceImpl(), typeof(IMonitorSettingsService)),
+                new ServiceRegistration(() => new RenderServiceImpl(new CrossRegionPointConverter()), typeof(IRenderService)),
+                new ServiceRegistration(() => new RunningExamImpl(), typeof(IRunningExam)),
+                new ServiceRegistration(() => new ExtraRunningExamImpl(), typeof(IExtraRunningExam)),
+                new ServiceRegistration(() => new ReadIdExtraRunningExamImp(), typeof(IReadIdExtraRunningExam)),
+            };
+        }
+
+        private static void Register(IEnumerable<ServiceRegistration> registrations)
+        {
+            foreach (var registration in registrations)
+            {
+                registration.Service = registration.Create();
+                foreach (var serviceId in registration.ServiceIds)
+                {
+                    ServiceManager.Instance.RegisterService(serviceId, registration.Service);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// One service: how it is made and the interfaces it is found by.
+    /// </summary>
+    public class ServiceRegistration
+    {
+        public ServiceRegistration(Func<object> create, params Type[] serviceIds)
+        {
+            Create = create;
+            ServiceIds = serviceIds;
+        }
+
+        public Func<object> Create { get; private set; }
+
+        public Type[] ServiceIds { get; private set; }
+
+        /// <summary>
+        /// The instance made at start.
+        /// </summary>
+        public object Service { get; internal set; }
+    }
+}

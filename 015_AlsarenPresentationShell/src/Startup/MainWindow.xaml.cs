@@ -1,0 +1,87 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Alsaren.Controls.Interfaces;
+using Alsaren.Infrastructure.Interfaces;
+
+namespace Alsaren.Presentation.Shell.Startup
+{
+    /// <summary>
+    /// The workstation's window: the main monitor (shown after logon) and the touch screen, where
+    /// the UI service's windows are shown one at a time, the top of its stack. Windows are
+    /// switched at once (no animation).
+    /// </summary>
+    public partial class MainWindow : IAnimationSupport
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// After logon: the main monitor.
+        /// </summary>
+        public void ShowWorkstation()
+        {
+            MainMonitor.Visibility = Visibility.Visible;
+        }
+
+        #region IAnimationSupport
+
+        public bool EnableAnimation { get; set; }
+
+        public void ShowUiAnimation(FrameworkElement oldUi, FrameworkElement newUi, Action onAnimationDone = null)
+        {
+            ShowOnTouchScreen(newUi, onAnimationDone);
+        }
+
+        /// <summary>
+        /// oldUi is the window under the closed one (newUi), now on top.
+        /// </summary>
+        public void HideUiAnimation(IWindow oldUi, IWindow newUi, Action onAnimationDone)
+        {
+            ShowOnTouchScreen(oldUi as FrameworkElement, onAnimationDone);
+        }
+
+        public void BackToTargetWindow(FrameworkElement target, Action onAnimationDone = null)
+        {
+            ShowOnTouchScreen(target, onAnimationDone);
+        }
+
+        /// <summary>
+        /// Scrolls the panel's scroll viewer to the left edge of the target panel.
+        /// </summary>
+        public void ShowPanelAnimation(IScrollViewer scrollViewer, IWindow targetWindow, Action onAnimationDone)
+        {
+            var content = ((ScrollViewer)scrollViewer).Content as UIElement;
+            var target = targetWindow as UIElement;
+            if (content != null && target != null)
+            {
+                scrollViewer.ScrollToHorizontalOffset(target.TranslatePoint(new Point(), content).X);
+            }
+            if (onAnimationDone != null)
+            {
+                onAnimationDone();
+            }
+        }
+
+        public void AddNewWindow(IWindow newUi)
+        {
+        }
+
+        public void DeleteWindow(IWindow window)
+        {
+        }
+
+        private void ShowOnTouchScreen(FrameworkElement window, Action onAnimationDone)
+        {
+            TouchScreen.Content = window;
+            if (onAnimationDone != null)
+            {
+                onAnimationDone();
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Presentation.Shell.Startup;
+using Alsaren.Services.SystemServices;
+using Alsaren.Tests.Foundation;
+using Xunit;
+
+namespace Alsaren.Tests.Startup
+{
+    /// <summary>
+    /// The workstation's start without its WPF services: the program in bin\, the data it ships
+    /// (etc\Setup, etc\systemsetting, etc\themes) copied beside it.
+    /// </summary>
+    [Collection("Foundation statics")]
+    public class StartTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "alsaren-start-" + Guid.NewGuid().ToString("N"));
+        private readonly string _bin;
+        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+        private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
+
+        public StartTests()
+        {
+            FoundationSetup.Run();
+            // The workstation runs in a named culture (the system settings set its date format).
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            _bin = Path.Combine(_root, "bin");
+            Directory.CreateDirectory(_bin);
+            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "etc"), Path.Combine(_root, "etc"));
+        }
+
+        public void Dispose()
+        {
+            Thread.CurrentThread.CurrentCulture = _culture;
+            Thread.CurrentThread.CurrentUICulture = _uiCulture;
+            Directory.Delete(_root, true);
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from))
+            {
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            }
+            foreach (var directory in Directory.GetDirectories(from))
+            {
+                Copy(directory, Path.Combine(to, Path.GetFileName(directory)));
+            }
+        }
+
+        [Fact]
+        public void TheStartRegistersEachServiceUnderItsInterfacesFromTheShippedSettings()
+        {
+            var start = new Bootstrapper(_bin);
+
+            start.Start(Enumerable.Empty<ServiceRegistration>());
+
+            Assert.Equal(_bin, ServiceManager.RootPath);
+            var ids = start.Services().SelectMany(x => x.ServiceIds).ToList();
+            Assert.All(ids, id => Assert.IsAssignableFrom(id, ServiceManager.Instance.TryGetService(id)));
+            Assert.Equal(ids.Count, ids.Distinct().Count());
+            // The system settings and their users came from etc\systemsetting.
+            var settings = ServiceManager.Instance.GetService<ISystemSettingManager>();
+            Assert.Equal("English", ServiceManager.Instance.GetService<ISystemSettingValues>().GetParameterValue("Language"));
+            Assert.True(settings.UserRepository.IsUserNameValid("admin"));
+        }
+
+        [Fact]
+        public void WithoutADongleTheLicenceIsRefusedWhateverTheProductSettingsSay()
+        {
+            File.WriteAllText(Path.Combine(_root, "etc", "Setup", "Product.ini"), "[Product]\nAlsarenProduct = G60\nMarket = China\n");
+            var start = new Bootstrapper(_bin);
+
+            start.Start(Enumerable.Empty<ServiceRegistration>());
+
+            Assert.False(start.LicenceValid);
+            var licence = ServiceManager.Instance.GetService<ILicenseManager>();
+            Assert.False(licence.DemoMode);
+            Assert.Equal("G60", ResourceManager.AppSettings("Product", "AlsarenProduct", null));
+        }
+    }
+}
