@@ -61,5 +61,7 @@ namespace Alsaren.Models.Base
         void                 OnHwPowerOnOff(bool powerOff);
 
         void                 Stop3DMotorDriverIfNeeded();
+
+        event EventHandler<AcqErrorHandlerEventArgs> HardwareError;
     }
 }
