@@ -3,10 +3,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Alsaren.IUS.Common.Client.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.IUS.Common.Log;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows
 {

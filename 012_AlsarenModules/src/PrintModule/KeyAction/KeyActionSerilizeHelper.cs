@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Configuration;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Services.SystemServices;

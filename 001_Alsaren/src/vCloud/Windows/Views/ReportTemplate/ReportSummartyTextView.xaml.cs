@@ -3,19 +3,19 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Alsaren.vCloud.Common.Client.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Managers;
-using Alsaren.vCloud.Common.Client.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.AudioInput;
-using Alsaren.vCloud.Common.Client.Plugins.Report.Interfaces;
-using Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels;
-using Alsaren.vCloud.Common.Client.Plugins.Lorvizo.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels;
 using Alsaren.vCloud.Report.Interfaces;
 using Alsaren.IUS.Common.Log;
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Views.Lorvizo.Report;
-using Alsaren.IUS.Common.Client.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 
 namespace vCloud.Windows.Views.ReportTemplate
 {

@@ -19,6 +19,8 @@ using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section
 {
+    using ImageInfo = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report.ImageInfo;
+
     /// <summary>
     /// 带有image的tabcontrol使用的abstract类，实现image通用的初始化，添加等动作
     /// </summary>
