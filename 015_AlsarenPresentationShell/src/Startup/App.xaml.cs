@@ -12,6 +12,7 @@ using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Services;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.ClipboardModule;
+using Alsaren.Modules.Dicom;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.SystemServices;
@@ -80,6 +81,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new PowerManagerImpl(), typeof(IPowerManager)),
                 new ServiceRegistration(() => new DeviceManagerImpl(), typeof(IDeviceManager)),
                 new ServiceRegistration(() => new ClipboardServiceImpl(), typeof(IClipboardService)),
+                new ServiceRegistration(() => new DicomServiceImpl(), typeof(IDicomService)),
             };
         }
 

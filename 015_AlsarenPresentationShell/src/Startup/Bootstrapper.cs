@@ -4,9 +4,14 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Infrastructure.Services;
+using Alsaren.Modules.Dicom;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.ExamInfoModule.ExtraRunExam;
 using Alsaren.Modules.ExamInfoModule.ExtraRunExam.ReadId;
+using Alsaren.Modules.FTP;
+using Alsaren.Modules.PrintModule;
+using Alsaren.Modules.RemoteDiagnosis;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.StatusInfoModule;
 using Alsaren.Services.ServiceManagerImpl;
@@ -105,6 +110,10 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new RunningExamImpl(), typeof(IRunningExam)),
                 new ServiceRegistration(() => new ExtraRunningExamImpl(), typeof(IExtraRunningExam)),
                 new ServiceRegistration(() => new ReadIdExtraRunningExamImp(), typeof(IReadIdExtraRunningExam)),
+                new ServiceRegistration(() => new IdGeneratorService(), typeof(IIdGeneratorService)),
+                new ServiceRegistration(() => new RdService(), typeof(IRemoteDiagnosisService)),
+                new ServiceRegistration(() => new FtpServiceImpl(), typeof(IFtpService)),
+                new ServiceRegistration(() => new PrintServiceImpl(), typeof(IPrintService)),
             };
         }
 
