@@ -39,6 +39,7 @@ namespace Alsaren.Presentation.Shell.Startup
 
             _bootstrapper = new Bootstrapper(AppDomain.CurrentDomain.BaseDirectory);
             _bootstrapper.Start(WpfServices());
+            _bootstrapper.ImageStorage.CaptureSource = new MainMonitorSnapshot(_mainWindow.MainMonitor);
             _bootstrapper.PostInitialize();
             var uiService = ServiceManager.Instance.GetService<IUiService>();
             uiService.CacheWindows();
