@@ -91,6 +91,8 @@ namespace Alsaren.Infrastructure.Enums
         Quad,
         FormatOneVertical,
         Triplex,
+        // The name the adorner views give the one-image layout.
+        FullScreen = Single,
     }
     /// <summary>
     /// 测量过程中的多重采样模式
