@@ -5,6 +5,7 @@ using Alsaren.Models.Base.Visuals;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
 {
+#if DUPLICATE_OUT_OF_BUILD // built from Displayers/AlsarenDisplayer/Models/Visuals/LorvizoCinePlayerState.cs
     public enum LorvizoCinePlayerState
     {
         AutoPlay = 1,
@@ -12,6 +13,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
         AutoPause = 3,
         ManualPause = 0
     }
+#endif
 
     /// <summary>
     /// Provide a play function that read cine loop from dicom data,
