@@ -5,9 +5,7 @@ using Alsaren.Models.Base.ParamMetas;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alsaren.Models.Base.IO;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.ParamMetas.ProcessorModels;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Visuals;
 
@@ -150,10 +148,15 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         /// </summary>
         /// <param name="source">The source.</param>
         /// <returns>INamedList&lt;RecordParams, ParameterBase&gt;.</returns>
-        public INamedList<RecordParams, ParameterBase> CreateInfoWindowParameters(INamedList<RecordParams, ParameterBase> source)
+        public IRecordParamList<ParameterBase> CreateInfoWindowParameters(IProbe probe, IRecordParamList<ParameterBase> source)
         {
             // A fresh empty list on each call; the source is ignored.
-            return new NamedList<RecordParams, ParameterBase>();
+            return new RecordNamedList<ParameterBase>();
+        }
+
+        public IRecordParamList<ParameterBase> CreateSimpleInfoWindowParameters(IRecordParamList<ParameterBase> source)
+        {
+            return new RecordNamedList<ParameterBase>();
         }
 
         /// <summary> Creates the mode parameters manager.</summary>
@@ -161,10 +164,10 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         /// <remarks>
         /// Concrete Mode should returns its own mode parameter manager.
         /// </remarks>
-        public INamedList<RecordParams,ParameterBase> CreateParameters()
+        public IRecordParamList<ParameterBase> CreateParameters()
         {
             // A fresh empty list on each call, so parameter sets never share state.
-            return new NamedList<RecordParams,ParameterBase>();
+            return new RecordNamedList<ParameterBase>();
         }
 
         /// <summary>
@@ -174,7 +177,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         /// <param name="parameters">The parameters.</param>
         /// <param name="parameterMetasManager">Hardware parameter metas</param>
         ///  <param name="probe">当前探头.</param>
-        public void SetDefaultValues(IVisual visual, INamedList<RecordParams, ParameterBase> parameters, IParameterMetasManager parameterMetasManager, IProbe probe)
+        public void SetDefaultValues(IVisual visual, IRecordParamList<ParameterBase> parameters, IParameterMetasManager parameterMetasManager, IProbe probe)
         {
 
         }
