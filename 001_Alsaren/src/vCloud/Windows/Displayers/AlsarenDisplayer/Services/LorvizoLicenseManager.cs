@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Alsaren.Services.SystemServices;
 using Alsaren.Services.SystemServices.Licensing;
-using Alsaren.Services.SystemServices.Licensing.ProductMeta;
+using static Alsaren.Services.SystemServices.Licensing.ProductMeta;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.Services
 {

@@ -100,6 +100,9 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Services
             return ServiceManager.AppSettings(key, defaultValue);
         }
 
+        // No hardware is detected here, so the value is read as it stands.
+        public T GetValueAfterHardwareDetected<T>(string section, string key, T defaultValue) => GetValue(section, key, defaultValue);
+
         public T GetValue<T>(string section, string key, T defaultValue)
         {
             Dictionary<string, string> defaultSection = null;

@@ -6,7 +6,6 @@ using System.Reflection;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Events;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.Parameters;
@@ -306,6 +305,30 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Services
         {
             var parameter = Parameters.TryGetItem(parameterName);
             return parameter;
+        }
+
+        T ISystemSettingValues.GetParameterValue<T>(string parameterName, T defaultValue)
+        {
+            var parameter = Parameters.TryGetItem(parameterName);
+            if (parameter == null)
+            {
+                return defaultValue;
+            }
+
+            try
+            {
+                return (T)System.ComponentModel.TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(parameter.GetAsString());
+            }
+            catch (Exception)
+            {
+                return defaultValue;
+            }
+        }
+
+        // The power-on entry is for probes on a scanner; this viewer has none.
+        void ISystemSettingValues.G1_4PVasG1_4PVL(System.Collections.IEnumerable probes)
+        {
+            throw new NotSupportedException();
         }
         #endregion
 

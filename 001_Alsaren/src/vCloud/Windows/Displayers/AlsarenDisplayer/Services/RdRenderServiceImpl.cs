@@ -11,9 +11,14 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Services
     /// </summary>
     public class RdRenderServiceImpl : RenderServiceImpl, IDisposable
     {
+        public RdRenderServiceImpl() : base(new CrossRegionPointConverter())
+        {
+        }
+
         public void Dispose()
         {
-            ((CursorLayer)AuxiliaryLineLayer).StopMove();
+            // A replay visual is no live visual: no owner's moving flag to clear.
+            ((CursorLayer)AuxiliaryLineLayer).StopMove(null);
         }
     }
 }

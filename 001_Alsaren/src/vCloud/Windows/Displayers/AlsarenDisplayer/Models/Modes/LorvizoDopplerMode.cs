@@ -20,7 +20,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         {
             // Doppler trace: time along X, velocity in cm/s along Y. The visual must implement
             // ILorvizoReplayVisual.
-            _visualArea = new LorvizoTimeMotionArea((ILorvizoReplayVisual)this.Visual, Unit.TimeM, Unit.cms);
+            _visualArea = new LorvizoTimeMotionArea((ILorvizoReplayVisual)this.Visual, Unit.s, Unit.cms);
             this.Visual.VisualAreas.Add(_visualArea);
         }
 

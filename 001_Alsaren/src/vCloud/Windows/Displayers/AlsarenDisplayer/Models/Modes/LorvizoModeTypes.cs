@@ -19,7 +19,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
                 case "Doppler":
                     return ModeTypeEnum.Doppler;
                 case "TissueTimeMotion":
-                    return ModeTypeEnum.TissueTimeMotion;
+                    return ModeTypeEnum.TissueTM;
                 default:
                     return ModeTypeEnum.Unknown;
             }

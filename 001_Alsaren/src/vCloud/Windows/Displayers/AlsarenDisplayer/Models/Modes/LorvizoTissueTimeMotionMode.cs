@@ -17,14 +17,14 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         public LorvizoTissueTimeMotionMode(string name, IVisual visual, IModeMeta meta) : base(name, visual, meta)
         {
             // Tissue motion trace: time along X, depth in mm along Y.
-            _visualArea = new LorvizoTimeMotionArea((ILorvizoReplayVisual)this.Visual, Unit.TimeM, Unit.mm);
+            _visualArea = new LorvizoTimeMotionArea((ILorvizoReplayVisual)this.Visual, Unit.s, Unit.mm);
             this.Visual.VisualAreas.Add(_visualArea);
         }
 
         /// <inheritdoc /> 
         protected override ModeTypeEnum OnGetModeType()
         {
-            return ModeTypeEnum.TissueTimeMotion;
+            return ModeTypeEnum.TissueTM;
         }
 
         /// <exclude />

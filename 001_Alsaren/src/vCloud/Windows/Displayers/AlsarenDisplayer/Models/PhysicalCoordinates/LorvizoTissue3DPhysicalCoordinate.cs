@@ -5,7 +5,6 @@ using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.ViewPorts;
 using System.Windows.Forms;
-using Alsaren.Infrastructure.Events;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas;

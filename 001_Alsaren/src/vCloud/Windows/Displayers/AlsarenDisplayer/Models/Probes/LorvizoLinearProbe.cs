@@ -10,7 +10,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Probes
     public class LorvizoLinearProbe : Probe
     {
         public LorvizoLinearProbe(IProbeManager manager, ProbeTypeInfo probeTypeInfo)
-            : base(manager, probeTypeInfo)
+            : base(probeTypeInfo)
         {
         }
 

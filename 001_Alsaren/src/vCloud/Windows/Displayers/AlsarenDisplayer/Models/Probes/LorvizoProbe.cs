@@ -8,7 +8,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Probes
     public class LorvizoProbe : Probe
     {
         public LorvizoProbe(IProbeManager manager, ProbeTypeInfo probeTypeInfo)
-            : base(manager, probeTypeInfo)
+            : base(probeTypeInfo)
         { }
 
         /// <summary>

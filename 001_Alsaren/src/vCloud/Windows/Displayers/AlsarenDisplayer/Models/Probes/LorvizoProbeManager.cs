@@ -1,20 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alsaren.Acq;
 
-using Alsaren.Infrastructure.Autofac;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Logging;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Modes.ParamCategories;
 using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.ProbeAndApplications;
-using Alsaren.Models.Base.Settings;
-using Alsaren.Models.SpecificImpl.ProbeAndApplications;
-using Alsaren.Services.SystemServices.WorkflowService;
-using Alsaren.Services.SystemServices.WorkflowService.Commands;
 using Alsaren.Services.UIService;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages;
@@ -28,7 +23,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Probes
         public System.Windows.Threading.Dispatcher Dispatcher { get; private set; }
         public IProbeSlot ActiveSlot { get; private set; }
         public IProbe ActiveVisualProbe { get; private set; }
-        public Func<ProbeTypeInfo, IProbe> CreateProbeHandler { get; set; }
+        public Func<ProbeTypeInfo, PhysicalProbeId, IProbe> CreateProbeHandler { get; set; }
         public IParameterMetasManager ParamMetasManager { get; private set; }
         public IReadableList<ApplicationCategoryInfo> PreDefinedApplications { get; private set; }
         public IReadableList<IProbeSlot> ProbeSlots { get; private set; }
@@ -61,6 +56,26 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Probes
         }
         public void Initialize()
         {            
+        }
+
+        // A viewer of stored images: no probe hardware, slots or wireless probe.
+        public bool Terminating { get; private set; }
+        public bool HwExists => false;
+        public bool IsWlanProbeOccupied => false;
+        public List<ApplicationCategoryInfo> PreApplicationCategoryInfos { get; } = new List<ApplicationCategoryInfo>();
+        public event EventHandler ActiveProbeSlotRemoved;
+        public IProbe CreateProbe(ProbeTypeInfo probeTypeInfo, PhysicalProbeId ttCode) => CreateProbeHandler?.Invoke(probeTypeInfo, ttCode);
+        public void InitializeProbeSlots()
+        {
+        }
+        public void Terminate() => Terminating = true;
+        public bool TryGetPhysicalName(int ttCodePhysicalId, out string name)
+        {
+            name = null;
+            return false;
+        }
+        public void ResetWlanProbeState()
+        {
         }
         /// <summary>
         /// Exposes the internal list itself, so adding or removing through it changes what

@@ -1,6 +1,5 @@
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ProbeAndApplications;
-using Alsaren.vCloud.RTC;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Probes
 {

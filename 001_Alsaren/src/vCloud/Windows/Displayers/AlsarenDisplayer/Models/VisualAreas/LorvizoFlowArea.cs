@@ -25,7 +25,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
         public LorvizoFlowArea(LorvizoTissueArea tissueArea)
             : base(tissueArea.LorvizoVisual)
         {
-            this.VisualAreaType = VisualAreaTypeEnum.FlowArea;
+            this.VisualAreaType = VisualAreaTypeEnum.Flow;
             // This is the same viewport instance the tissue area owns, not a copy, so coordinates
             // registered by the tissue area also apply here.
             this.ViewPort = tissueArea.ViewPort;

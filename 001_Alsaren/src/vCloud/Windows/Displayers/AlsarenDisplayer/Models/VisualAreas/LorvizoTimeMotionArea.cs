@@ -25,7 +25,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
         public LorvizoTimeMotionArea(ILorvizoReplayVisual visual, Unit xUnit, Unit yUnit)
             : base(visual)
         {
-            this.VisualAreaType = VisualAreaTypeEnum.TimeMotionArea;
+            this.VisualAreaType = VisualAreaTypeEnum.TimeMotion;
             this.ViewPort = new LorvizoTimeMotionViewPort(this, xUnit, yUnit);
             visual.WorkingModesChanged += this.OnWorkingModesChanged;
         }

@@ -26,7 +26,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
             this.Indicator = indicator;
             // Only the ImageSection indicator yields the 3D area type. Every other indicator is
             // reported as a tissue area.
-            this.VisualAreaType = (indicator == VisualAreaIndicator.ImageSection) ? VisualAreaTypeEnum.Tissue3DArea : VisualAreaTypeEnum.TissueArea;
+            this.VisualAreaType = (indicator == VisualAreaIndicator.ImageSection) ? VisualAreaTypeEnum.Tissue3D : VisualAreaTypeEnum.Tissue;
             this.ViewPort = new LorvizoTissue3DViewPort(this);
             visual.WorkingModesChanged += this.OnWorkingModesChanged;
         }

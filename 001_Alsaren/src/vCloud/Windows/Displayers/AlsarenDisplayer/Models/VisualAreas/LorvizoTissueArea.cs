@@ -24,7 +24,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
         public LorvizoTissueArea(ILorvizoReplayVisual visual)
             : base(visual)
         {
-            this.VisualAreaType = VisualAreaTypeEnum.TissueArea;
+            this.VisualAreaType = VisualAreaTypeEnum.Tissue;
             this.ViewPort = new LorvizoTissueViewPort(this, Unit.Millimeter, Unit.Millimeter);
             visual.WorkingModesChanged += this.OnWorkingModesChanged;
         }

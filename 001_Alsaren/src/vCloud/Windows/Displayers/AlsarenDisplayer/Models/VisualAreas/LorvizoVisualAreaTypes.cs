@@ -29,14 +29,14 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
         public static VisualAreaTypeEnum GetVisualAreaType(string visualAreaType)
         {
             if (visualAreaType == "TissueArea")
-                return VisualAreaTypeEnum.TissueArea;
+                return VisualAreaTypeEnum.Tissue;
             if (visualAreaType == "FlowArea")
-                return VisualAreaTypeEnum.FlowArea;
+                return VisualAreaTypeEnum.Flow;
             if (visualAreaType == "TimeMotionArea")
-                return VisualAreaTypeEnum.TimeMotionArea;
+                return VisualAreaTypeEnum.TimeMotion;
             if (visualAreaType == "Tissue3DArea")
-                return VisualAreaTypeEnum.Tissue3DArea;
-            return VisualAreaTypeEnum.TissueArea;
+                return VisualAreaTypeEnum.Tissue3D;
+            return VisualAreaTypeEnum.Tissue;
         }
     }
 }

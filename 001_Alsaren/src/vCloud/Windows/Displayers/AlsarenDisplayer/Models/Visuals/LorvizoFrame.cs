@@ -38,7 +38,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
             // Start, end and trimmed frames are fixed by the visual and only follow it through
             // Update.
             if (FrameType == FrameType.StartFrame || FrameType == FrameType.EndFrame ||
-                FrameType == FrameType.TrimedFrame)
+                FrameType == FrameType.MaxFrame)
             {
                 throw new InvalidOperationException($"{FrameType} doesn't support set index.");
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.DataManager.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.DataTypes;
@@ -17,6 +18,8 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
 
         public string ProcessUnitSection { get; set; }
         public bool ReadCineLoop { get; set; }
+        public bool IsActive { get; private set; }
+        public double ScanStartTime { get; set; }
         public int RecordHandle { get; set; }
 
         public LorvizoProcessManager()
@@ -41,15 +44,17 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
 
         public object ComputeParameter(RecordParams name, object placememt = null) => null;
 
-        public void SetWindow(Rect region) => throw new NotSupportedException();
+        public void SetWindow(IntRect region) => throw new NotSupportedException();
 
-        public string GetConfigValue(int section, int paramName, string def, int index = -1) => String.Empty;
+        public string GetConfigValue(string section, string sectionSuffix, string paramName, string def) => String.Empty;
 
-        public double GetConfigValue(int section, int paramName, double def, int index = -1) => 0.0;
+        public double GetConfigValue(string section, string sectionSuffix, string paramName, double def) => 0.0;
+
+        public IList<double> GetConfigValue(string section, string paramName, IList<double> def) => def;
 
         public void SetProbeApp(string probeApp) => throw new NotSupportedException();
 
-        public Rect GetViewPort(string processUnitName) => throw new NotSupportedException();
+        public IntRect GetViewPort(string processUnitName) => throw new NotSupportedException();
 
         /// <summary>
         /// Never assigned here, so it stays null.

@@ -9,7 +9,6 @@ using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ProbeAndApplications;
-using Alsaren.Models.Base.ROIs;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.Visuals;
@@ -264,17 +263,17 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
             {
                 switch (frameType)
                 {
-                    case FrameType.First:
+                    case FrameType.StartFrame:
                         return GetImage(0);
-                    case FrameType.Last:
+                    case FrameType.EndFrame:
                         // With an empty channel this asks for index -1, which the fetch path
                         // handles by returning null or logging the error.
                         return GetImage(_displayChannel.ImageCount - 1);
-                    case FrameType.Current:
+                    case FrameType.CurrentFrame:
                         return GetImage(_currentFrameIndex);
-                    case FrameType.CustomizedStart:
+                    case FrameType.CustomizedStartFrame:
                         return GetImage(_customizedStartFrameIndex);
-                    case FrameType.CustomizedEnd:
+                    case FrameType.CustomizedEndFrame:
                         return GetImage(_customizedEndFrameIndex);
                 }
             }
@@ -417,17 +416,17 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
         {
             switch (frameType)
             {
-                case FrameType.Current:
+                case FrameType.CurrentFrame:
                     CurrentFrameIndex = frameIndex;
                     break;
-                case FrameType.CustomizedStart:
+                case FrameType.CustomizedStartFrame:
                     _customizedStartFrameIndex = frameIndex;
                     break;
-                case FrameType.CustomizedEnd:
+                case FrameType.CustomizedEndFrame:
                     _customizedEndFrameIndex = frameIndex;
                     break;
-                case FrameType.First:
-                case FrameType.Last:
+                case FrameType.StartFrame:
+                case FrameType.EndFrame:
                     break;
             }
         }
@@ -446,7 +445,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
             ForceChangeState(visualState, true);
         }
 
-        public void CopyRecord(IVisual source, bool lastSeconds, bool copyAdorners = false)
+        public void CopyRecord(IVisual source, bool lastSeconds, bool copyAdorners = false, double srcCineTime = -1)
         {
         }
 
@@ -770,9 +769,9 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
 
         #endregion
 
-        void IReplayVisual.UpdateAssociateExam(IExamInfo exam, bool forceReset)
+        void IReplayVisual.UpdateAssociateExam(ExamToken exam)
         {
-            UpdateAssociateExam(exam, forceReset);
+            UpdateAssociateExam(exam);
         }
     }
 }
