@@ -27,7 +27,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         /// <inheritdoc /> 
         protected override ModeTypeEnum OnGetModeType()
         {
-            return ModeTypeEnum.DopplerTimeMotion;
+            return ModeTypeEnum.Doppler;
         }
 
         /// <exclude />

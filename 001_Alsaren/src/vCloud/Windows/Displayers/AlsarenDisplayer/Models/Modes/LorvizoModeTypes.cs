@@ -21,7 +21,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
                 case "TissueTimeMotion":
                     return ModeTypeEnum.TissueTM;
                 default:
-                    return ModeTypeEnum.Unknown;
+                    return ModeTypeEnum.Undefined;
             }
         }
     }

@@ -12,7 +12,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ViewPorts
     public class LorvizoTissue3DViewPort : ViewPort<LorvizoTissue3DArea, LorvizoTissue3DPhysicalCoordinate>
     {
         public LorvizoTissue3DViewPort(LorvizoTissue3DArea visualArea)
-            : base(visualArea, Unit.Millimeter, Unit.Millimeter)
+            : base(visualArea, Unit.mm, Unit.mm)
         {
             this.RegisterPhysicalCoordinate(new LorvizoTissue3DPhysicalCoordinate(), true);
         }

@@ -25,7 +25,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
             : base(visual)
         {
             this.VisualAreaType = VisualAreaTypeEnum.Tissue;
-            this.ViewPort = new LorvizoTissueViewPort(this, Unit.Millimeter, Unit.Millimeter);
+            this.ViewPort = new LorvizoTissueViewPort(this, Unit.mm, Unit.mm);
             visual.WorkingModesChanged += this.OnWorkingModesChanged;
         }
 
