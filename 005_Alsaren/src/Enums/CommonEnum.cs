@@ -93,6 +93,8 @@ namespace Alsaren.Infrastructure.Enums
         Quad,
         FormatOneVertical,
         Triplex,
+        // The name the adorner views give the one-image layout.
+        FullScreen = Single,
     }
     /// <summary>
     /// 测量过程中的多重采样模式
