@@ -272,7 +272,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
             var baseType = _baseTypes.TryGetItem(id);
             if(baseType == null && forResultDeserialize)
             {
-                _disabledBaseTypes.TryGetItem(id);
+                baseType = _disabledBaseTypes.TryGetItem(id);
             }
 
             return baseType;
