@@ -11,8 +11,10 @@ using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Services;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
+using Alsaren.Modules.BodyPatternModule;
 using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.Dicom;
+using Alsaren.Modules.PrintModule;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.SystemServices;
@@ -58,6 +60,16 @@ namespace Alsaren.Presentation.Shell.Startup
             uiService.ShowUi(uiService.CreateWindow("LoginWindow"));
         }
 
+        protected override void OnExit(ExitEventArgs e)
+        {
+            var printService = ServiceManager.Instance == null ? null : ServiceManager.Instance.GetService<IPrintService>();
+            if (printService != null)
+            {
+                printService.Terminate();
+            }
+            base.OnExit(e);
+        }
+
         private void OnUserLogon(object sender, EventArgs e)
         {
             ((IUiService)sender).UserLogon -= OnUserLogon;
@@ -83,6 +95,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new DeviceManagerImpl(), typeof(IDeviceManager)),
                 new ServiceRegistration(() => new ClipboardServiceImpl(), typeof(IClipboardService)),
                 new ServiceRegistration(() => new DicomServiceImpl(), typeof(IDicomService)),
+                new ServiceRegistration(() => new BodyPatternServiceImpl(), typeof(IBodyPatternService)),
             };
         }
 

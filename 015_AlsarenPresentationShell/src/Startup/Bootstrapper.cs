@@ -5,14 +5,19 @@ using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Services;
+using Alsaren.Modules.BodyPatternModule;
+using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.Dicom;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.ExamInfoModule.ExtraRunExam;
 using Alsaren.Modules.ExamInfoModule.ExtraRunExam.ReadId;
 using Alsaren.Modules.FTP;
+using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.PrintModule;
+using Alsaren.Modules.PrintModule.KeyAction;
 using Alsaren.Modules.RemoteDiagnosis;
 using Alsaren.Modules.RenderModule;
+using Alsaren.Modules.SequenceModule;
 using Alsaren.Modules.StatusInfoModule;
 using Alsaren.Services.ServiceManagerImpl;
 using Alsaren.Services.StorageVolumeService;
@@ -67,6 +72,7 @@ namespace Alsaren.Presentation.Shell.Startup
             ImageStorage = new SnapshotImageStorage();
             ImageStorageFactory.RegisterImageStorage(VrdImageType.Instance, ImageStorage);
             ImageTypes.AddType(ReportDocumentImageType.Instance);
+            RegisterStorers();
 
             Register(wpfServices);
             Register(Services());
@@ -114,7 +120,23 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new RdService(), typeof(IRemoteDiagnosisService)),
                 new ServiceRegistration(() => new FtpServiceImpl(), typeof(IFtpService)),
                 new ServiceRegistration(() => new PrintServiceImpl(), typeof(IPrintService)),
+                new ServiceRegistration(() => new SequenceManagerImpl(), typeof(ISequenceManager)),
+                new ServiceRegistration(() => new MeasureServiceImpl(), typeof(IMeasureService)),
+                new ServiceRegistration(() => new CommentManagerImpl(), typeof(ICommentManager)),
             };
+        }
+
+        /// <summary>
+        /// Where the store keys store to (the print module's storers).
+        /// </summary>
+        private static void RegisterStorers()
+        {
+            StorerFactory.RegisterStorerProvider(StoreDestinationEnum.HDD, new ToHddStorer());
+            StorerFactory.RegisterStorerProvider(StoreDestinationEnum.USB, new ToUsbStorer());
+            StorerFactory.RegisterStorerProvider(StoreDestinationEnum.FileServer, new ToServerStorer());
+            StorerFactory.RegisterStorerProvider(StoreDestinationEnum.FtpServer, new ToFtpStorer());
+            StorerFactory.RegisterStorerProvider(StoreDestinationEnum.DICOMImageServer, new ToDicomServerStorer());
+            StorerFactory.RegisterStorerProvider(StoreDestinationEnum.VCloudServer, new ToRdServerStorer());
         }
 
         private static void Register(IEnumerable<ServiceRegistration> registrations)

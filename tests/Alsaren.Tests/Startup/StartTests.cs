@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Modules.PrintModule.KeyAction;
 using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Foundation;
@@ -69,6 +71,9 @@ namespace Alsaren.Tests.Startup
             var settings = ServiceManager.Instance.GetService<ISystemSettingManager>();
             Assert.Equal("English", ServiceManager.Instance.GetService<ISystemSettingValues>().GetParameterValue("Language"));
             Assert.True(settings.UserRepository.IsUserNameValid("admin"));
+            // The store keys have somewhere to store to.
+            Assert.NotNull(StorerFactory.GetStorer(StoreDestinationEnum.HDD));
+            Assert.NotNull(StorerFactory.GetStorer(StoreDestinationEnum.DICOMImageServer));
         }
 
         [Fact]
