@@ -14,10 +14,8 @@ using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Services.RenderService;
 using Alsaren.Utilities;
 using Alsaren.Controls.Layouts;
-using Alsaren.Models.Base.Measurements;
 using Alsaren.Models.SpecificImpl;
 using Alsaren.Models.Base.Visuals;
 

@@ -17,7 +17,6 @@ using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
 using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
-using Alsaren.Presentation.ViewModels.TouchPanelModule.SubPanelViewModels;
 using Alsaren.Services.SystemServices;
 
 namespace Alsaren.Modules.TouchPanelModule.ModeViewModels
