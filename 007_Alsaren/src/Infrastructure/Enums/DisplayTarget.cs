@@ -14,17 +14,17 @@ namespace Alsaren.Infrastructure.Enums
 
         ExtendVideoOutput,
 
-        // Where a scan image is shown (ScanImageControlBase.DisplayTarget): the B image, a composite, a 4D volume area,
-        // the image container, the auto-measure result, the main area, the top and bottom of a dual view, a screenshot.
-        B,
-        Composite,
-        VolumeArea,
-        ImageContainer,
+        // The further targets the scan image controls, results and adorners name.
         AutoMeasurement,
-        Main,
-        Top,
+        B,
         Bottom,
+        Composite,
+        ImageContainer,
+        Main,
         ScreenShot,
+        Top,
+        VolumeArea,
+
     }
     // ReSharper restore InconsistentNaming
 }
