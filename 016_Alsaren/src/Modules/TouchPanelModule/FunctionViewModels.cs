@@ -9,21 +9,10 @@ using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Base.Modes;
-using Alsaren.Models.SpecificImpl.Probes;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
-using Alsaren.Infrastructure.ViewModels.RedefineViewModels.ProbeViewModels;
-using Alsaren.Infrastructure.ViewModels.RedefineViewModels.SpecificViewModels;
-using Alsaren.Infrastructure.ViewModels.RedefineViewModels.GroupViewModels;
-using Alsaren.Models.AdditionalFeatures.NeedleEnhance;
 using Alsaren.Models.Base;
 using Alsaren.Models.SpecificImpl.Functions;
-using Alsaren.Models.SpecificImpl.Modes;
-using Alsaren.Models.PubSub;
-using Alsaren.Models.Zoom;
-using Alsaren.Models.SmartImaging;
-using Alsaren.Models.Base.Probes;
-using Alsaren.Models.Base.Voices;
 
 namespace Alsaren.Modules.TouchPanelModule
 {   

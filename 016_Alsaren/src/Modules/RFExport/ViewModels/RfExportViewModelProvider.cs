@@ -3,7 +3,6 @@ using Alsaren.Infrastructure.Commands;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Modules.TouchPanelModule;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
-using Alsaren.Modules.TouchPanelModule.ModeViewModels.PanelProviders;
 using Alsaren.Services.StorageVolumeService;
 
 namespace Alsaren.Modules.RFExport.ViewModels

@@ -11,14 +11,12 @@ using Alsaren.Modules.TouchPanelModule.ColorMapPresetViewModels;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
 using Alsaren.Models.Base.Modes;
-using Alsaren.Models.SpecificImpl.Modes;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Presentation.ViewModels.TouchPanel.ViewModelAdapters;
-using Alsaren.DataManager.Record;
 using Alsaren.Services.MessageService;
 
 namespace Alsaren.Modules.TouchPanelModule.EI

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using Alsaren.Devices.API.Beam;
 using Alsaren.DataManager.Infrastructure;
-using Alsaren.DataManager.Infrastructure.Enums;
-using Alsaren.DataManager.Infrastructure.Transactions;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.DataBusEvent;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
@@ -14,7 +10,6 @@ using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.TouchPanelModule;
 using Alsaren.Modules.TouchPanelModule.ColorMapPresetViewModels;
 using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
-using Alsaren.Modules.TouchPanelModule.ViewModelManager;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Services.SystemServices;
 

@@ -6,7 +6,6 @@ using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModelAdapters;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Modules.MAM;
 using Alsaren.Modules.TouchPanelModule.ColorMapPresetViewModels;
 using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
 using Alsaren.Models.Base;

@@ -3,7 +3,6 @@ using Alsaren.Models.Base;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Modes;
 
-using Alsaren.Modules.TouchPanelModule.Resources;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Functions;

@@ -5,7 +5,6 @@ using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-using Alsaren.Modules.ECG.Modes;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;

@@ -2,10 +2,8 @@ using System;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModelAdapters;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.TemporalCalibrators;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.SpecificImpl;
-using Alsaren.Models.SpecificImpl.Xmls;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 

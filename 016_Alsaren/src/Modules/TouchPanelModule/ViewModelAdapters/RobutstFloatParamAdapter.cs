@@ -2,7 +2,6 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
 {
     using Alsaren.DataManager.Infrastructure;
     using Alsaren.Infrastructure;
-    using Alsaren.Infrastructure.SyncBlockers;
     using Alsaren.Models.Base.ParamMetas;
     using Alsaren.Models.Base.Parameters;
 

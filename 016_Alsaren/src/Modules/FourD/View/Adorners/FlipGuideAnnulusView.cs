@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Models.SpecificImpl.ImageProcessing;
 using Alsaren.Modules.RenderModule.View.Adorners;
 using Alsaren.Modules.RenderModule.View.Containers.Common;
 

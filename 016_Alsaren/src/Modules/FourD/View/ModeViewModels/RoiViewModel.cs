@@ -4,7 +4,6 @@ using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.FourDMode;
-using Alsaren.Utilities.Extensions;
 
 namespace Alsaren.Modules.FourD.View.ModeViewModels
 {

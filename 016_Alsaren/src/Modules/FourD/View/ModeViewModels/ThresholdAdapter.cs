@@ -6,8 +6,6 @@ using Alsaren.Models.Base;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules;
 using Alsaren.Modules.RenderModule.View.Containers.MainMonitor;
-using Alsaren.Utilities.DrawableData.AxisText;
-using Alsaren.Modules.FourD.Models;
 using System.Windows.Threading;
 using Alsaren.Models.FourDMode;
 using Alsaren.Models.Base.Visuals;

@@ -3,12 +3,9 @@ using Alsaren.DataManager.Infrastructure;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.ParamMetas;
-using Alsaren.Modules.FourD.View.Areas;
 using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
 using Alsaren.Infrastructure;
-using Alsaren.Modules.FourD.View.ViewModels;
 using Alsaren.Models.FourDMode;
-using Alsaren.Utilities.ObjectSuspension;
 
 namespace Alsaren.Modules.FourD.View.ModeViewModels
 {

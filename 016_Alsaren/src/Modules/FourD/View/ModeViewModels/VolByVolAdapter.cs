@@ -6,7 +6,6 @@ using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Modules.FourD.Models;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Modules.FourD.View.ModeViewModels

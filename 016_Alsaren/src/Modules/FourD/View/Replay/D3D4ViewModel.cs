@@ -5,7 +5,6 @@ namespace Alsaren.Modules.FourD.View.Replay
     using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
     using Alsaren.Models.Base.Modes;
     using Alsaren.Models.Base.Visuals;
-    using Alsaren.Models.FourDMode.Replay.Modes;
     using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 
     public class D3D4ViewModel : ModeViewModelBase

@@ -4,7 +4,6 @@ using System.Windows.Media;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.View.Visuals;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Services.SystemServices;
 

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.ResourceNames;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.MeasureModule.Config;
 

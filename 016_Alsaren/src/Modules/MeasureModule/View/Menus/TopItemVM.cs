@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.ResourceNames;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Models.Base.Utilities;

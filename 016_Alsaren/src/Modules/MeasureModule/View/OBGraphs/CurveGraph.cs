@@ -8,7 +8,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Models.Results;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule.OBGraphs;

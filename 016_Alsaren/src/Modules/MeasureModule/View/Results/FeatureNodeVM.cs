@@ -6,7 +6,6 @@ using System.Linq;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.ViewModels;
 
 namespace Alsaren.Modules.MeasureModule.View.Results
 {

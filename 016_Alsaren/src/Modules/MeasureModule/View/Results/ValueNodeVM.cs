@@ -5,7 +5,6 @@ using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure;
-using Alsaren.Modules.MeasureModule.ViewModels;
 using System.Globalization;
 
 namespace Alsaren.Modules.MeasureModule.View.Results

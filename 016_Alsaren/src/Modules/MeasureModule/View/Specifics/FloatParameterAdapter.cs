@@ -2,7 +2,6 @@ using System;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.MeasureModule.View.Specifics;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.Base.Items.Utilities;
 using Alsaren.Models.Base.ParamMetas;
 
 namespace Alsaren.Modules.MeasureModule.View.Specifics

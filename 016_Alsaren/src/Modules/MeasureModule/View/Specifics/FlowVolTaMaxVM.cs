@@ -3,7 +3,6 @@ using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.MeasureModule.Primitives;
 using Alsaren.Modules.MeasureModule.View.Menus;
 using Alsaren.Modules.MeasureModule.View.WorkSheets;
-using Alsaren.Models.Base.Items.Utilities;
 
 namespace Alsaren.Modules.MeasureModule.View.Specifics
 {

@@ -10,7 +10,6 @@ using Alsaren.Modules.MeasureModule.Primitives.MultiMethod;
 using Alsaren.Modules.MeasureModule.View.Menus;
 using Alsaren.Modules.MeasureModule.View.WorkSheets;
 using Alsaren.Services.MessageService;
-using Alsaren.Models.Base.Items.Utilities;
 
 namespace Alsaren.Modules.MeasureModule.View.Specifics
 {

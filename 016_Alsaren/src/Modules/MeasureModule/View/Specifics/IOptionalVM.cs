@@ -1,7 +1,6 @@
 using Alsaren.Modules.MeasureModule.View.Specifics;
 using Alsaren.Modules.Common.ViewModels;
 using Alsaren.Infrastructure.Commands;
-using Alsaren.Models.Base.Measurements;
 using Alsaren.Infrastructure.ViewModels;
 
 namespace Alsaren.Modules.MeasureModule.View.Specifics

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Models.Base.Items.Utilities;
 
 namespace Alsaren.Modules.MeasureModule.View.Specifics
 {

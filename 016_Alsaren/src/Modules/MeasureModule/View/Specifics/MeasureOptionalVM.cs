@@ -4,7 +4,6 @@ using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.View.Menus;
 using System.Collections.Generic;
 using Alsaren.Modules.MeasureModule.View.WorkSheets;
-using Alsaren.Models.Base.Items.Utilities;
 
 namespace Alsaren.Modules.MeasureModule.View.Specifics
 {

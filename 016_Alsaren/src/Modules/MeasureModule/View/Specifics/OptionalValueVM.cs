@@ -3,7 +3,6 @@ using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.MeasureModule.View.Specifics;
-using Alsaren.Models.Base.Items.Utilities;
 
 namespace Alsaren.Modules.MeasureModule.View.Specifics
 {

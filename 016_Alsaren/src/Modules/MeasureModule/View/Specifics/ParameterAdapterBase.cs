@@ -8,9 +8,6 @@ using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.MeasureModule.View.Menus;
 using Alsaren.Modules.MeasureModule.View.Specifics;
-using Alsaren.Models.Base.Parameters.ParamMetas;
-using Alsaren.Models.Base.Items.Utilities;
-using Alsaren.Models.Base.ParamMetas.Interfaces;
 
 namespace Alsaren.Modules.MeasureModule.View.Specifics
 {

@@ -6,7 +6,6 @@ using System.Windows;
 
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Presentation.Infras.Utilities;
 using Alsaren.Modules.MeasureModule.OBGraphs;
 using Alsaren.Modules.MeasureModule.Primitives.EFW;
 using Alsaren.Modules.MeasureModule.Results;

@@ -7,18 +7,12 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Converters;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.Services;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Infrastructure.Windows.Controls;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.Utils;
-using Alsaren.Modules.MeasureModule.ViewModels;
-using Alsaren.Modules.MeasureModule.ViewModels.UserApps.Ellipse;
-using Alsaren.Modules.MeasureModule.ViewModels.UserApps.Labels;
 using Alsaren.Utilities;
 
 

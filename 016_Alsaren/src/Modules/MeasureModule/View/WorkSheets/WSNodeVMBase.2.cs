@@ -12,7 +12,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
     /// </summary>
     public abstract class WSNodeVMBase<T, M, C> : WSNodeVMBase
         where T : WSNodeVMBase
-        where M : Results.ResultsNode<C>
+        where M : MeasureModule.Results.ResultsNode<C>
         where C : INamedObject<string>
     {
         #region Constructors

@@ -10,7 +10,6 @@ using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.ExamInfoModule;
-using Alsaren.Modules.MeasureModule.Protocols;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.MeasureModule.WorkSheets;
 

@@ -1,5 +1,4 @@
 using Alsaren.Models.Base.Modes;
-using Alsaren.Models.SpecificImpl.Modes;
 namespace Alsaren.Modules.TouchPanelModule.ModeViewModels.Providers {
     /// <summary>
     /// Supplies one Doppler page per provider instance, built and initialized on first request.

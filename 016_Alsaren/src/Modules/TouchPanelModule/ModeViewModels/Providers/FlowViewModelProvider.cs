@@ -1,4 +1,3 @@
-using Alsaren.Models.SpecificImpl.Modes;
 
 namespace Alsaren.Modules.TouchPanelModule.ModeViewModels.Providers
 {

@@ -1,5 +1,4 @@
 using Alsaren.Models.Base.Modes;
-using Alsaren.Models.SpecificImpl.Modes;
 
 namespace Alsaren.Modules.TouchPanelModule.ModeViewModels.Providers
 {

@@ -14,7 +14,6 @@ using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.MeasureModule.View.OBGraphs;
-using Alsaren.Modules.MeasureModule.View.ViewModel;
 using Alsaren.Modules.MeasureModule.WorkSheets;
 using Alsaren.Services.SystemServices;
 

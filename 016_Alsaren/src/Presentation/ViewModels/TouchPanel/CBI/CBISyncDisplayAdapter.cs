@@ -4,7 +4,6 @@ using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
 using Alsaren.Infrastructure.ViewModelAdapters;
 using Alsaren.Models.SpecificImpl.Functions.CBISync;
-using Alsaren.Models.SpecificImpl.Modes;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Presentation.ViewModels.TouchPanel.CBI

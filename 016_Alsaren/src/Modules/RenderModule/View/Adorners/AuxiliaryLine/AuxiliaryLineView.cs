@@ -5,8 +5,6 @@ using System.Windows.Shapes;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
-using Alsaren.Models.Adorners.Common;
-using Alsaren.Models.Base.Needles;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Modules.RenderModule.Enums;
 using Alsaren.Modules.RenderModule.View.Containers.Common;

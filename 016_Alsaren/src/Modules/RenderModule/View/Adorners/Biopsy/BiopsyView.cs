@@ -1,5 +1,4 @@
 using System.Windows; using System.Windows.Media; 
-using Alsaren.Models.Adorners.ScaleBars;
 using Alsaren.Modules.RenderModule.View.Adorners.Geometries;
 using PointCollection = Alsaren.Modules.RenderModule.View.Adorners.Geometries.PointCollection;
 namespace Alsaren.Modules.RenderModule.View.Adorners.Biopsy

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis; using System.Windows; using System.Windows.Media;
 using System.Windows.Media.Effects;
 using Alsaren.Models.Adorners.DopplerTraces;
-using Alsaren.Models.Adorners.ScaleBars;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Infrastructure.Utilities;
 

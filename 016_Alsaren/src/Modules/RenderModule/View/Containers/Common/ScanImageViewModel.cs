@@ -18,7 +18,6 @@ using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.RenderModule.View.Adorners;
-using Alsaren.Models.Zoom;
 using Alsaren.Services.SystemServices;
 
 namespace Alsaren.Modules.RenderModule.View.Containers.Common

@@ -1,6 +1,5 @@
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Models.Base.Modes;
-using Alsaren.Models.SpecificImpl.Modes.CBI;
 
 namespace Alsaren.Presentation.ViewModels.TouchPanel.CBI.CBISync
 {
