@@ -10,7 +10,9 @@ namespace Alsaren.Modules.ExamInfoModule
         SharedFileServer,
         FtpServer,
         DcmServer,
-        vCloud
+        vCloud,
+        // names the 016 export view models use
+        DVD = Dvd, FileServer = SharedFileServer, FileSystem = SharedFileServer, DicomServer = DcmServer, RdServer = vCloud
     }
     /// <summary>
     /// Purpose of an export, independent of the chosen medium.

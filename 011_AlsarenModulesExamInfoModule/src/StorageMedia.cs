@@ -8,6 +8,8 @@ namespace Alsaren.Modules.ExamInfoModule
         DVD,
         Server,
         BlueTooth,
-        Email
+        Email,
+        // names the 016 senders use
+        Bluetooth = BlueTooth, Dvd = DVD
     }
 }

@@ -7,5 +7,8 @@ namespace Alsaren.Services.SystemServices
         Failed = 2,
         OkWithoutRestartNeeded = 3,
         NeedRestartLater = 4,
+        // the settings page names Ok Success; the licence carried only features already held (not returned by ProductManagerImpl)
+        Success = Ok,
+        DuplicateFeature = 5,
     }
 }

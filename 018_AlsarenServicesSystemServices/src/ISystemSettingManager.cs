@@ -42,7 +42,12 @@ namespace Alsaren.Services.SystemServices
         /// <summary>
         /// None method set. Used for filter .
         /// </summary>
-        None
+        None,
+
+        /// <summary>
+        /// The name the preset filter gives Merge.
+        /// </summary>
+        Replace = Merge
     }
 
     /// <summary>

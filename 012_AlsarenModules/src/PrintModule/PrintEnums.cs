@@ -51,5 +51,7 @@ namespace Alsaren.Modules.PrintModule
         MaxStorageTimeSpan,
         MinStorageTimeSpan,
         AlwaysStoreMultiFrameImage,
+        // name the 016 store settings give it
+        SupportDestinations = SuppportDestination,
     }
 }

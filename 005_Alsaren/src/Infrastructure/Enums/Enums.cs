@@ -126,6 +126,7 @@ namespace Alsaren.Infrastructure.Enums
         OKCancel = OkCancel,
         OkButton = Ok,
         OKCancelButton = OkCancel,
+        YES = Ok,
     }
 
     /// <summary>

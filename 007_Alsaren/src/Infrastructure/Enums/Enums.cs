@@ -418,6 +418,8 @@ namespace Alsaren.Infrastructure.Enums
         ThermalPrinter = 0x08,
         LaserPrinter = 0x10,
         All = Local | NetWork,
+        // names the 016 printer view models use; a colour video printer is a local kind like the thermal one
+        Printer = Local, NetPrinter = NetWork, NetworkPrinter = NetWork, ColorVedioPrinter = 0x20,
     }
 
     public enum PanelViewModeEnum

@@ -257,6 +257,27 @@ namespace Alsaren.Infrastructure.Enums
         Vocal,
         VocalDone,
         // placeholder of a clip image whose thumbnail is not cached yet
-        NoCache
+        NoCache,
+        // icons of the 016 view models that none of the above shows
+        Refresh,
+        Confirm,
+        Uninstall,
+        UsbEnable,
+        FirmwareUpgrade,
+        // names the 016 view models give the icons above
+        Bluetooth = BlueToothIcon, BlueTooth = BlueToothIcon, DeleteExam = DeletExamIcon, Email = EmailIcon,
+        EndExam = EndExamIcon, NewExam = NewExamIcon, Report = ReportIcon, ViewReport = ReportIcon, View = ViewIcon,
+        Save = SaveIcon, SAVE = SaveIcon, CBOARD_SAVE = SaveIcon, SaveExit = SaveExitIcon, SAVE_AND_EXIT = SaveExitIcon,
+        cursor_double_right = SaveExitIcon, Search = SearchIcon, Openfile = SearchIcon, backup = ResetIcon,
+        Select = SelectCurrentPatientIcon, SelectAll = SelectAllIcon, SELECTALL = SelectAllIcon,
+        DeSelectAll = UnSelectPatient, ADMIN_LOGIN_HOLDING = UnSelectPatient, UnSelectIcon = UnSelectPatient,
+        Send = SendIcon, COMMUNICATION_UPLOAD = SendIcon, ADMIN_SELECTED = ContinueIcon, StartImportingIcon = ImportIcon,
+        Usb = ToUsbIcon, USBControl = ToUsbIcon, UsbDiscIcon = ToUsbIcon, Dvd = ToDVDIcon, ROM = ToDVDIcon,
+        DvdDiscIcon = ToDVDIcon, Server = ToServerIcon, StorageServerIcon = ToServerIcon, More = ToMoreIcon,
+        EDIT = EditIcon, RENAME_PROBE = RenameIcon, RESET = ResetIcon, DELETE_CATEGORY_DIALOG = Delete,
+        FILE_ITEM = DeleteAll, FullScreen = FullScreenZoomIcon, ImageDisplay_ExitZoom = ExitLcdTestIcon,
+        manual = UserManul, ImageAreaFormat_fw = SingleImageIcon, ImageAreaFormat_bw = DualImageIcon,
+        ImageAreaFormat_fbw = QuadImageIcon, EXPORT_VRD_FORMAT = ExportAsVRD, EXPORT_DICOM_FORMAT = ExportAsDICOM,
+        EXPORT_IMAGEFORMAT = ExportAsImage,
     }
 }

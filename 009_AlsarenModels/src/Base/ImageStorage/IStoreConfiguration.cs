@@ -33,6 +33,8 @@ namespace Alsaren.Models.Base.ImageStorage
         LocalMachine = HDD, Pc = HDD, Usb = USB, Server = FileServer, AlsarenServer = FileServer,
         DicomServer = DICOMImageServer, ServerStorage = DICOMImageServer, Ftp = FtpServer,
         RdServer = VCloudServer, RemoteDiagnosis = VCloudServer,
+        // Names the 016 printer settings use.
+        Hdd = HDD, FTP = FtpServer, RDsServer = VCloudServer,
     }
 
     /// <summary>
@@ -73,7 +75,7 @@ namespace Alsaren.Models.Base.ImageStorage
         VID,
         V3DMesh,
         // Names the print module's storers use.
-        Vrd = VRD, Dicom = DICOM, Dcm = DICOM, Image = AviOrImage, Picture = AviOrImage, Mpg = AviOrImage,
+        Vrd = VRD, Dicom = DICOM, Dcm = DICOM, Image = AviOrImage, Picture = AviOrImage, Mpg = AviOrImage, AVI = AviOrImage,
     }
 
     /// <summary>

@@ -12,6 +12,7 @@ using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.SystemSettingModule.ViewModels;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Pages;
+using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
 using Alsaren.Modules.SystemSettingModule.ViewModels.UserManage;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Parameters;

@@ -6,5 +6,7 @@ namespace Alsaren.Services.StorageVolumeService.Enums
 		Clock,
 		Temperature,
 		Fan,
+		// names the About page gives the sensors
+		VSENS01typVoltage = Voltage, VSENS02typClock = Clock, VSENS03typTemperature = Temperature, VSENS04typFan = Fan,
 	}
 }

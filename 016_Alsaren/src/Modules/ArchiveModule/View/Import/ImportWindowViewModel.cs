@@ -27,7 +27,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 	using Alsaren.Services.StorageVolumeService.CustomEventArgs;
 	using Alsaren.Services.StorageVolumeService.Enums;
 	using Alsaren.Services.SystemServices.ManagedNetwork;
-	using Alsaren.Services.SystemServices.ManagedNetwork.ServerTest;
+	using static Alsaren.Services.SystemServices.ManagedNetwork.ServerTest;
 
 	public class ImportWindowViewModel : ModalUiViewModel
 	{

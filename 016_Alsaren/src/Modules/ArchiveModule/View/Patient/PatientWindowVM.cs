@@ -10,7 +10,7 @@ using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Services.SystemServices;
 using Alsaren.Infrastructure.DataTypes;
-using Alsaren.Models.Base.Probe;
+using static Alsaren.Models.Base.Probe;
 using Alsaren.Models.Base.Parameters;
 
 namespace Alsaren.Modules.ArchiveModule.View.Patient

@@ -10,6 +10,7 @@ using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.Dicom.Print;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.PrintModule.KeyAction;
+using Alsaren.Models.Base.ImageStorage;
 using PrintFormat = Alsaren.Modules.PrintModule.PrintFormat;
 
 namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print

@@ -4,6 +4,7 @@ using System.Linq;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
 

@@ -258,23 +258,23 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
             EmailSendResultEnum result = TestConnection();
             if (result == EmailSendResultEnum.Success)
             {
-                wizardManager.ShowMessage(_messageTitle, _messageComplete, WizardButtonEnum.All);
+                wizardManager.ShowMessage(_messageTitle, _messageComplete, WizardButtonEnum.Ok);
             }
             else
             {
                 if (result == EmailSendResultEnum.Fail)
                 {
-                    wizardManager.ShowMessage("Warning", _messageFailed, WizardButtonEnum.All);
+                    wizardManager.ShowMessage("Warning", _messageFailed, WizardButtonEnum.Ok);
                 }
                 else if (result == EmailSendResultEnum.DataMessingOrWrong || result == EmailSendResultEnum.PortInvalid)
                 {
-                    wizardManager.ShowMessage(@"Warning", TranslateHelper.Translate("TestSMTP.fail"), WizardButtonEnum.All);
+                    wizardManager.ShowMessage(@"Warning", TranslateHelper.Translate("TestSMTP.fail"), WizardButtonEnum.Ok);
                 }
                 else
                 {
                     // Other results are shown using their enum name as the translation key.
                     var messageText = TranslateHelper.Translate(result.ToString());
-                    wizardManager.ShowMessage(@"Warning", messageText, WizardButtonEnum.All);
+                    wizardManager.ShowMessage(@"Warning", messageText, WizardButtonEnum.Ok);
                 }
             }
 

@@ -349,12 +349,12 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
                     string message = TranslateHelper.Translate(context.Result ? "NetworkPrinterInstalledSuccessfully" : "NetworkPrinterInstalledFailed");
                     // The message names the current selection, not the installed context, and
                     // assumes a printer is still selected.
-                    var buttonType = _wizardManager.ShowMessage("Message", string.Format(message, _selectedNetworkPrinter.DisplayName), context.Result ? WizardButtonEnum.YesDoIt : WizardButtonEnum.ContinueToDo);
+                    var buttonType = _wizardManager.ShowMessage("Message", string.Format(message, _selectedNetworkPrinter.DisplayName), context.Result ? WizardButtonEnum.Yes | WizardButtonEnum.No : WizardButtonEnum.Yes);
                     _wizardManager.Close();
                     if (context.Result)
                     {
-                        // On success, a ContinueToDo answer prints the test page.
-                        if (buttonType == WizardButtonEnum.ContinueToDo)
+                        // On success, a Yes answer prints the test page.
+                        if (buttonType == WizardButtonEnum.Yes)
                         {
                             PrintTestPage(context.Model);
                         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.ArchiveModule;
@@ -86,7 +87,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
             CleanupBackupFolder();
             // The name follows the current culture's short date format. The unique-path helper
             // handles several backups made on the same day.
-            var fileName = DateTime.Now.ToShortDateString() + ".bak";
+            var fileName = System.DateTime.Now.ToShortDateString() + ".bak";
             var filePath = Utility.GenerateUniqueFilePath(BackupFolder, fileName);
             var archiveService = ServiceManager.Instance.GetService<IArchiveService>();
             if (IsFileDiskAvailable(filePath))

@@ -13,6 +13,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
         /// Result of an upgrade check: whether an upgrade package is available.
         /// </summary>
         HasUpgrade,
-        NoUpgrade
+        NoUpgrade,
+        Nodatafound = NoUpgrade
     }
 }

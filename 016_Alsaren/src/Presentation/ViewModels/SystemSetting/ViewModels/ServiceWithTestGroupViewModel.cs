@@ -75,11 +75,11 @@ namespace Alsaren.Presentation.ViewModels.SystemSetting.ViewModels
             IWizardManager wizardManager = ServiceManager.Instance.GetService<IWizardManager>();
             if (TestConnection())
             {
-                wizardManager.ShowMessage(MessageTitle, MessageComplete, WizardButtonEnum.Done);
+                wizardManager.ShowMessage(MessageTitle, MessageComplete, WizardButtonEnum.Ok);
             }
             else
             {
-                wizardManager.ShowMessage("Warning", MessageFailed, WizardButtonEnum.Done);
+                wizardManager.ShowMessage("Warning", MessageFailed, WizardButtonEnum.Ok);
             }
             wizardManager.Close();
         }

@@ -206,20 +206,20 @@ namespace Alsaren.Presentation.ViewModels.SystemSetting.ViewModels.Specials
             var categories = Enum.GetValues(typeof(ConfigurationCategory));
 
 
-            // Any selected category other than PresetProbeApp allows the transfer even when no
+            // Any selected category other than AppParam (the preset probe applications) allows the transfer even when no
             // preset is selected.
             foreach (ConfigurationCategory category in categories)
             {
                 if ((_selectedCategory & category) != ConfigurationCategory.None)
                 {
-                    if (category != ConfigurationCategory.PresetProbeApp)
+                    if (category != ConfigurationCategory.AppParam)
                     {
                         isContainsSystemSettingOnly = true;
                         break;
                     }
                 }
             }
-            // With nothing selected and only PresetProbeApp chosen, no transfer happens, but the
+            // With nothing selected and only AppParam chosen, no transfer happens, but the
             // dialog still closes.
             if (probeAppMapping.Count > 0 || isContainsSystemSettingOnly)
             {
