@@ -264,6 +264,8 @@ namespace Alsaren.Infrastructure.Enums
         Uninstall,
         UsbEnable,
         FirmwareUpgrade,
+        // Written for the build: the name the comment module (013) gives the annotation icon.
+        AnnoteIcon = CommentsIcon,
         // names the 016 view models give the icons above
         Bluetooth = BlueToothIcon, BlueTooth = BlueToothIcon, DeleteExam = DeletExamIcon, Email = EmailIcon,
         EndExam = EndExamIcon, NewExam = NewExamIcon, Report = ReportIcon, ViewReport = ReportIcon, View = ViewIcon,
