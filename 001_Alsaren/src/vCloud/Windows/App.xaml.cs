@@ -844,9 +844,9 @@ namespace vCloud.Windows
         {
             ClientPluginContainer.RegisterClientPluginCreator(PluginType.Lorvizo, () => { return new LorvizoPlugin(); });
             ClientPluginContainer.RegisterClientPluginCreator(PluginType.Community, () => { return new CommunityPlugin(); });             
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Terminals, () => { return new LiveTerminalPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.WorkOrder, () => { return new WorkOrderPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Term, () => { return new DiagnosisTermPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Live, () => { return new LiveTerminalPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.WorkOrderStystem, () => { return new WorkOrderPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.DiagnosisTerm, () => { return new DiagnosisTermPlugin(); });
             ClientPluginContainer.RegisterClientPluginCreator(PluginType.Training, () => { return new TrainingPlugin(_platformManager.LoginSource); });
             ClientPluginContainer.RegisterClientPluginCreator(PluginType.ReportTemplate, () => { return new ReportTemplatePlugin(); });
             ClientPluginContainer.RegisterClientPluginCreator(PluginType.AfterSales, () => { return new AfterSalesPlugin(); });

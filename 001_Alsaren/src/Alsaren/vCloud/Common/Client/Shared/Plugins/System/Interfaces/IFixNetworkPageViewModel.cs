@@ -1,0 +1,11 @@
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+
+namespace Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces
+{
+    /// <summary>
+    /// Page key the UI manager shows this page under.
+    /// </summary>
+    public interface IFixNetworkPageViewModel : IPageViewModel
+    {
+    }
+}

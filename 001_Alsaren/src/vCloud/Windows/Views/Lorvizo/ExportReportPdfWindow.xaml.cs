@@ -1,0 +1,13 @@
+namespace vCloud.Windows.Views.Lorvizo
+{
+    /// <summary>
+    /// Page shown for IExportReportPdfViewModel: reports exported as PDF.
+    /// </summary>
+    public partial class ExportReportPdfWindow : ModalWindow
+    {
+        public ExportReportPdfWindow() : base(true)
+        {
+            InitializeComponent();
+        }
+    }
+}
