@@ -16,7 +16,6 @@ using vCloud.Windows.CartSystem.Network;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
-using vCloud.Windows.DisplayPlugin.LicenseRegist;
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Views.Dialogs;
 using System.IO;
