@@ -98,6 +98,7 @@ namespace Alsaren.Modules.MeasureModule
 
         public MeasureServiceImpl()
         {
+            Persistence.MeasureSerializeTypes.Register();
             _updateCusorstateBreaker = new ProcessingBreaker();
             _applications = new NotificationList<MeasureApplication>(OnApplicationsChanged);
             _measuredResults = new MeasuredResults(this, FetusNodesChangedHandler);
@@ -2029,7 +2030,7 @@ namespace Alsaren.Modules.MeasureModule
                             var fetusNode = TryGetFetusNode(fetusIndex);
                             if (fetusNode == null)
                             {
-                                fetusNode = new FetusNode(fetusIndex);
+                                fetusNode = new FetusNode(fetusIndex, null);
                                 Add(fetusNode);
                             }
                             using (fetusNode.LockOnCollectionChanged())

@@ -15,7 +15,9 @@ namespace Alsaren.Infrastructure.Enums
         NotStartTrial,  // NotStartTrial:  trial field models within a company
         ExpiredTrial,   // ExpiredTrial: Trial version models within a company
         UnlimitedTrial,   // UnlimitedTrial: UnlimitedTrial version models within a company
-        Available      // Available: Feature is available
+        Available,      // Available: Feature is available
+        // The names the feature pages use for the trial states above.
+        TrialNotExpired = InTrial, TrialNotStart = NotStartTrial, TrialExpired = ExpiredTrial, TrialUnlimited = UnlimitedTrial
     }
 
     /// <summary>
@@ -359,6 +361,15 @@ namespace Alsaren.Infrastructure.Enums
 
         [Description("StatisticLast")]
         Last = 3,
+
+        // Written for the build: the names the measure module (013) gives these statistics; the
+        // first value a worksheet row keeps is its last, and with no settings the rows show the average.
+        [Description("StatisticAverage")] StatisticAverage = Average,
+        [Description("StatisticMin")] StatisticMin = Min,
+        [Description("StatisticMax")] StatisticMax = Max,
+        [Description("StatisticLast")] StatisticLast = Last,
+        [Description("StatisticLast")] FirstValue = Last,
+        [Description("StatisticAverage")] Median = Average,
 #if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     }
 
@@ -416,6 +427,8 @@ namespace Alsaren.Infrastructure.Enums
         ThermalPrinter = 0x08,
         LaserPrinter = 0x10,
         All = Local | NetWork,
+        // names the 016 printer view models use; a colour video printer is a local kind like the thermal one
+        Printer = Local, NetPrinter = NetWork, NetworkPrinter = NetWork, ColorVedioPrinter = 0x20,
     }
 
     public enum PanelViewModeEnum
@@ -425,6 +438,67 @@ namespace Alsaren.Infrastructure.Enums
         Freezed,
         Advanced,
         Simple
+        // The further views and pages the touch panels, sub panels and their view models name.
+        , Adjust,
+        Advanced2,
+        B2DIsFreezed,
+        B2DIsShowing,
+        B2DIsShowingFreezed,
+        BasicParameter,
+        D3AdvancePanel,
+        Default,
+        Double,
+        DoubleMagnified,
+        ECGIsShowing,
+        Exit,
+        Freeze,
+        FreezeD,
+        FreezeDP,
+        FreezeDW,
+        FreezeFuns,
+        FreezeLargeFun,
+        Full,
+        FullScreen,
+        ImageList,
+        ImageSearch,
+        ImageSingleCyc,
+        Image_Image,
+        Image_Text,
+        Image_Wave,
+        InitialWindow,
+        LargeFull,
+        LargeSize,
+        Live,
+        LiveD,
+        LiveDW,
+        M2DIsFreezed,
+        M2DIsShowing,
+        Magnified,
+        MenuOnDisplayOff,
+        MenuOnDisplayPartiallyOn,
+        MenuOnHybrid,
+        MenuOnSidebarOn,
+        Mode3D,
+        MoreParameter,
+        NormalFull,
+        PWAdvanced,
+        PWisFreezed,
+        Setup,
+        Shrink,
+        Single,
+        Small,
+        SmallFun,
+        SmallWindow,
+        SubPanelFreeze,
+        Text_Image,
+        Text_Text,
+        ThreeDPanel,
+        Two,
+        Up,
+        VerLower1B,
+        VerLower2B,
+        VerUpper1B,
+        VerUpper2B,
     }
 
     public enum WideViewStateEnum

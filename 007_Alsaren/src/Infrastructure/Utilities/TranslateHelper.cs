@@ -49,10 +49,19 @@ namespace Alsaren.Infrastructure.Utilities
         }
 
         /// <summary>
+        /// The text of the key, with the arguments put into its placeholders.
+        /// </summary>
+        public static string GetTranslation(string key, params object[] args)
+        {
+            var text = Translate(key);
+            return args.Length == 0 ? text : string.Format(text, args);
+        }
+
+        /// <summary>
         /// A missing key gives the key itself when returnKeyIfMissing, else an empty string; the
         /// bilingual text is the second language's, empty without a second language.
         /// </summary>
-        public static string Translate(string key, bool returnKeyIfMissing, bool bilingual)
+        public static string Translate(string key, bool returnKeyIfMissing, bool bilingual = false)
         {
             if (key == null)
             {
@@ -79,6 +88,14 @@ namespace Alsaren.Infrastructure.Utilities
             var culture = CultureInfo.GetCultures(CultureTypes.NeutralCultures)
                 .FirstOrDefault(c => string.Equals(c.EnglishName, language, StringComparison.OrdinalIgnoreCase));
             return culture == null ? null : CultureInfo.CreateSpecificCulture(culture.Name);
+        }
+
+        /// <summary>
+        /// The culture's name in its own language ("English", "中文(中国)"); empty for no culture.
+        /// </summary>
+        public static string GetCultureNativeName(CultureInfo culture)
+        {
+            return culture == null ? string.Empty : culture.NativeName;
         }
 
         private static Dictionary<string, string> Load(string language)

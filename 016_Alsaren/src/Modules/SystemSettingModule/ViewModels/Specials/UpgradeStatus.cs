@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using Alsaren.Models.Base.LicenseManager;
 using Alsaren.Infrastructure;
 using Alsaren.Utilities;
 
@@ -14,6 +13,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
         /// Result of an upgrade check: whether an upgrade package is available.
         /// </summary>
         HasUpgrade,
-        NoUpgrade
+        NoUpgrade,
+        Nodatafound = NoUpgrade
     }
 }
