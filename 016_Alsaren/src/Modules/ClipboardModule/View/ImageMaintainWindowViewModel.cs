@@ -24,11 +24,11 @@ namespace Alsaren.Modules.ClipboardModule.View
     {
         #region Fields
         private readonly IReadableList<PatientInfo> _demoPatients;
-        private ClipImage _image;
+        private ExamInfoModule.ClipImage _image;
         private readonly DeleteClipImageCommand _deleteClipImageCommand;
         #endregion
         #region Public properties
-        public ClipImage Image
+        public ExamInfoModule.ClipImage Image
         {
             get
             {
