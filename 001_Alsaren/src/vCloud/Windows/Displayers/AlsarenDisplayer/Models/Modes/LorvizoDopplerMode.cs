@@ -20,14 +20,14 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         {
             // Doppler trace: time along X, velocity in cm/s along Y. The visual must implement
             // ILorvizoReplayVisual.
-            _visualArea = new LorvizoTimeMotionArea((ILorvizoReplayVisual)this.Visual, Unit.TimeM, Unit.cms);
+            _visualArea = new LorvizoTimeMotionArea((ILorvizoReplayVisual)this.Visual, Unit.s, Unit.cms);
             this.Visual.VisualAreas.Add(_visualArea);
         }
 
         /// <inheritdoc /> 
         protected override ModeTypeEnum OnGetModeType()
         {
-            return ModeTypeEnum.DopplerTimeMotion;
+            return ModeTypeEnum.Doppler;
         }
 
         /// <exclude />

@@ -24,8 +24,8 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
         public LorvizoTissueArea(ILorvizoReplayVisual visual)
             : base(visual)
         {
-            this.VisualAreaType = VisualAreaTypeEnum.TissueArea;
-            this.ViewPort = new LorvizoTissueViewPort(this, Unit.Millimeter, Unit.Millimeter);
+            this.VisualAreaType = VisualAreaTypeEnum.Tissue;
+            this.ViewPort = new LorvizoTissueViewPort(this, Unit.mm, Unit.mm);
             visual.WorkingModesChanged += this.OnWorkingModesChanged;
         }
 
