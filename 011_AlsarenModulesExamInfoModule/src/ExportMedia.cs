@@ -21,6 +21,11 @@ namespace Alsaren.Modules.ExamInfoModule
     {
         Backup,
         UploadDcm,
-        SaveImage
+        SaveImage,
+        // names the 016 export windows use: backing up data (with its export formats), saving images only, uploading
+        FullFunction = Backup, ExportDataOnly = Backup, Export = Backup, SaveImageOnly = SaveImage, ExportImageOnly = SaveImage,
+        ExportDataAndImage = UploadDcm,
+        // usages no window here opens
+        RepairTransfer, ExportOfficeReport
     }
 }

@@ -85,6 +85,14 @@ namespace Alsaren.Infrastructure
             }
         }
 
+        /// <summary>
+        /// The value, or the type's default when the setting is missing (the form the 016 view models call).
+        /// </summary>
+        public static T GetValue<T>(string section, string name)
+        {
+            return GetValue(section, name, default(T));
+        }
+
         public static T GetValueAfterHardwareDetected<T>(string section, string name, T defaultValue)
         {
             lock (Locker)

@@ -127,6 +127,7 @@ namespace Alsaren.Infrastructure.Enums
         OkButton = Ok,
         OKCancelButton = OkCancel,
         YES = Ok,
+        OkOrYesCancelOrNo = YesNo,
     }
 
     /// <summary>

@@ -7,6 +7,8 @@ namespace Alsaren.Infrastructure.Enums
     {
         VRD,
         DICOM,
-        IMAGE
+        IMAGE,
+        // the name the 016 export window gives it (images or AVI clips)
+        IMAGEORAVI = IMAGE
     }
 }

@@ -36,7 +36,9 @@ namespace Alsaren.Infrastructure.ViewModels
         {
             Submit,
             Cancel,
-            ExitToScan
+            ExitToScan,
+            // the name the printer configuration panel gives Submit
+            OK = Submit
         }
 
         public ButtonCommand Cancel { get; private set; }

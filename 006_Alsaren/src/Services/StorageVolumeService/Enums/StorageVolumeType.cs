@@ -9,6 +9,8 @@ namespace Alsaren.Services.StorageVolumeService.Enums
         Usb = USB,
         CDRom = 5,
         Network = 4,
+        // names the archive storage panel uses
+        UsbDrive = USB, NFS = Network, DvdRecorder = CDRom,
         Removable = USB
     }
 }

@@ -114,11 +114,11 @@ namespace Alsaren.Presentation.ViewModels.StatusInfoModule
         {
             if (result == MessageBoxResultExtend.Yes)
             {
-                _item.Continue(WizardButtonEnum.OkOrYes);
+                _item.Continue(WizardButtonEnum.Yes);
             }
             else if (result == MessageBoxResultExtend.No)
             {
-                _item.Continue(WizardButtonEnum.CancelOrNo);
+                _item.Continue(WizardButtonEnum.No);
             }
             else
             {
@@ -171,11 +171,11 @@ namespace Alsaren.Presentation.ViewModels.StatusInfoModule
         /// </summary>
         private void OnItemQueryInput(object sender, InputEventArgs e)
         {
-            if (e.Buttons == WizardButtonEnum.YesNoCancel)
+            if (e.Buttons == (WizardButtonEnum.Yes | WizardButtonEnum.No | WizardButtonEnum.Cancel))
             {
                 PromptMessage = new PromptMessage(e.Title, e.Message, MessageBoxButtonEnum.YesNoCancel);
             }
-            else if (e.Buttons == (WizardButtonEnum.OkOrYes | WizardButtonEnum.CancelOrNo))
+            else if (e.Buttons == (WizardButtonEnum.Yes | WizardButtonEnum.No))
             {
                 PromptMessage = new PromptMessage(e.Title, e.Message, MessageBoxButtonEnum.OkOrYesCancelOrNo);
             }

@@ -26,6 +26,7 @@ using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Presentation.ViewModels.Archive.Archive;
 using Alsaren.Services.MessageService;
 using Alsaren.Utilities;
+using Alsaren.Models.SpecificImpl.Functions.CBISync;
 
 namespace Alsaren.Modules.ArchiveModule.View.Archive
 {

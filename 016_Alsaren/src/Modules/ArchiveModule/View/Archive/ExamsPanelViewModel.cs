@@ -138,8 +138,8 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
                     image.IsSelected = topVisual.ClipImageId == image.ImageId;
                 }
                 indicatorList.Clear();
-                //no need to check visuals if displayformat is empty
-                if (scanImage.DisplayFormat != DisplayFormatEnum.None)
+                //no need to check visuals if no replayed visual is shown
+                if (scanVisuals.Count > 0)
                 {
                     var matchedVisuals = scanVisuals.FindAll(visual => visual.ClipImageId == image.ImageId);
                     foreach (var visual in matchedVisuals)

@@ -75,7 +75,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
             //正常流程被处理过后, 从数据库读的VRD会变成是虚拟路径, 无法直接使用, 所以需要另外创建真实路径
             if (clipImage != null && clipImage.ImageType == VrdImageType.Instance.Id && clipImage.MultiDisplayFormat == MultiDisplayFormatEnum.Single)
             {
-                var noWYSIWYGPath = clipImage.GetVisualDataFilePath(ReferenceAreaEnum.Overall, VrdImageType.Instance.FileExtension);
+                var noWYSIWYGPath = clipImage.GetVisualDataFilePath(ReferenceAreaEnum.A, VrdImageType.Instance.FileExtension);
                 //若NoWYSIWYG的路径不存在 代表可能在刚截取就打印 
                 if (!File.Exists(noWYSIWYGPath))
                 {

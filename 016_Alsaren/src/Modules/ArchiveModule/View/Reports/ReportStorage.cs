@@ -181,7 +181,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports
                     Directory.CreateDirectory(directory);
                 }
 
-                string visualDataFileName = clipImage.GetVisualDataFilePath(ReferenceAreaEnum.RefID, ReportDocumentImageType.Instance.FileExtension);
+                string visualDataFileName = clipImage.GetVisualDataFilePath(ReferenceAreaEnum.A, ReportDocumentImageType.Instance.FileExtension);
 
                 //Copy报告            
                 AlsarenIO.CopyFile(fixedReport.FilePath, visualDataFileName);

@@ -1,0 +1,330 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data.Entity;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Collections;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Modules.ArchiveModule.CustomEventArgs;
+using Alsaren.Modules.ArchiveModule.Exporters;
+using Alsaren.Modules.ArchiveModule.Exporters.V2;
+using Alsaren.Modules.ExamInfoModule;
+using Alsaren.Services.StorageVolumeService;
+using Alsaren.Services.StorageVolumeService.Enums;
+
+namespace Alsaren.Modules.ArchiveModule
+{
+    /// <summary>
+    /// Written from its callers: the archive service. It opens the archive windows, saves images
+    /// and exports patients to the media (USB drive, disc, file server, DICOM server, mail,
+    /// Bluetooth), and backs up and restores the archive database. The archive's jobs need the
+    /// database server: IsSqlServerReady tells whether the database answered at start.
+    /// </summary>
+    public class ArchiveServiceImpl : IArchiveService, IPostInitialize
+    {
+        /// <summary>The file a data export writes the archive database to, beside the images.</summary>
+        public const string ExportDatabaseFileName = "PatientDbExport.bak";
+
+        private readonly Dictionary<ExportMedia, Func<bool>> _canSaveImageAndVideoCheckers = new Dictionary<ExportMedia, Func<bool>>();
+        private readonly Dictionary<ExportMedia, Func<bool>> _canExportAndConvertCheckers = new Dictionary<ExportMedia, Func<bool>>();
+        private readonly Dictionary<StorageMedia, ExporterBase> _exporters;
+        private DateTime _primaryDatabaseWriteTime;
+        private bool _suppressWarningMsgOnChangePatient;
+
+        public ArchiveServiceImpl()
+        {
+            AsyncUsbExportQueue = new AsyncExportQueue();
+            _exporters = new Dictionary<StorageMedia, ExporterBase>
+            {
+                { StorageMedia.USB, new FolderExporter(() => VolumeRoot(StorageVolumeType.USB)) },
+                { StorageMedia.DVD, new FolderExporter(() => VolumeRoot(StorageVolumeType.CDRom)) },
+                { StorageMedia.Server, new FolderExporter(() => ServiceManager.Instance.GetService<IDeviceManager>().ServerPath) },
+                { StorageMedia.Email, new EmailExporter(ReadEmailSettings) },
+                { StorageMedia.BlueTooth, new BluetoothExporter() },
+            };
+        }
+
+        /// <summary>
+        /// True only when the archive database answered when the service started.
+        /// </summary>
+        public static bool IsSqlServerReady { get; private set; }
+
+        public event EventHandler<StoreFilesToDicomServerEventArgs> StoreFilesToDicomServer;
+
+        public event EventHandler<ProgressChangedEventArgs> ImportProgressChanged;
+
+        public AsyncExportQueue AsyncUsbExportQueue { get; private set; }
+
+        public void PostInitialize()
+        {
+            try
+            {
+                using (var db = new PatientDbContext(false))
+                {
+                    db.Database.Initialize(false);
+                    db.Database.Connection.Open();
+                }
+                IsSqlServerReady = true;
+                _primaryDatabaseWriteTime = PrimaryDatabaseWriteTime();
+            }
+            catch (Exception ex)
+            {
+                IsSqlServerReady = false;
+                Logger.WriteLineError("Archive: SQL server not ready: {0}", ex.Message);
+            }
+        }
+
+        public void RegisterCanSaveImageAndVideoChecker(ExportMedia media, Func<bool> checker)
+        {
+            _canSaveImageAndVideoCheckers[media] = checker;
+        }
+
+        public void RegisterCanExportAndConvertChecker(ExportMedia media, Func<bool> checker)
+        {
+            _canExportAndConvertCheckers[media] = checker;
+        }
+
+        public void ShowView(string key, object context)
+        {
+            var uiService = ServiceManager.Instance.GetService<IUiService>();
+            var window = uiService.CreateWindow(key, context);
+            uiService.ShowUi(window);
+        }
+
+        public ExporterBase GetExporter(StorageMedia media)
+        {
+            ExporterBase exporter;
+            _exporters.TryGetValue(media, out exporter);
+            return exporter;
+        }
+
+        public void Save(SaveItemGroup group, StorageMedia media)
+        {
+            var exporter = GetExporter(media);
+            if (exporter == null)
+            {
+                throw new NotSupportedException("No exporter for " + media);
+            }
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    exporter.Export(group);
+                }
+                catch (Exception ex)
+                {
+                    Logger.WriteLineError("Archive: save to {0} failed: {1}", media, ex);
+                }
+            });
+        }
+
+        public void ExportPatientsData(SaveItemGroup group, ExportMedia media, IReadableList<ExportImageFormat> formats, bool autoShutdown, object mediaMetadata)
+        {
+            Enqueue("ExportPatientsData", group, media, formats, mediaMetadata, true, autoShutdown);
+        }
+
+        public void SaveSnapshots(SaveItemGroup group, ExportMedia media, IReadableList<ExportImageFormat> formats, object mediaMetadata = null)
+        {
+            Enqueue("SaveSnapshots", group, media, formats, mediaMetadata, false, false);
+        }
+
+        /// <summary>
+        /// The images of the group in the chosen formats (VRD, DICOM, images or AVI).
+        /// </summary>
+        public static IEnumerable<ClipImage> ImagesOfFormats(SaveItemGroup group, IEnumerable<ExportImageFormat> formats)
+        {
+            var chosen = formats.Select(x => x.Format).ToList();
+            return group.Images.Where(x => chosen.Contains(FormatOf(x)));
+        }
+
+        private static ExportImageFormatEnum FormatOf(ClipImage image)
+        {
+            if (image.ImageType.Contains("DICOM")) return ExportImageFormatEnum.DICOM;
+            if (image.ImageType == "VRD") return ExportImageFormatEnum.VRD;
+            return ExportImageFormatEnum.IMAGE;
+        }
+
+        private void Enqueue(string title, SaveItemGroup group, ExportMedia media, IReadableList<ExportImageFormat> formats,
+                             object mediaMetadata, bool withDatabase, bool autoShutdown)
+        {
+            var status = new ExportStatus(title, x => Export(x, group, media, formats, mediaMetadata, withDatabase));
+            if (autoShutdown)
+            {
+                status.StateChanged += (sender, e) =>
+                {
+                    var hostManager = ServiceManager.Instance.GetService<UtilityService.IHostManager>();
+                    if (status.State == ExportStatus.TransferState.Completed && hostManager != null)
+                    {
+                        hostManager.ShutdownApp();
+                    }
+                };
+            }
+            AsyncUsbExportQueue.Enqueue(status);
+        }
+
+        private void Export(ExportStatus status, SaveItemGroup group, ExportMedia media, IReadableList<ExportImageFormat> formats,
+                            object mediaMetadata, bool withDatabase)
+        {
+            Func<bool> checker;
+            if ((_canExportAndConvertCheckers.TryGetValue(media, out checker) || _canSaveImageAndVideoCheckers.TryGetValue(media, out checker))
+                && !checker())
+            {
+                throw new IOException("ExportMediaNotReady");
+            }
+            var images = ImagesOfFormats(group, formats).ToList();
+            if (media == ExportMedia.DcmServer)
+            {
+                ExportToDicomServer(status, images);
+                return;
+            }
+            var root = ExportRoot(media, mediaMetadata);
+            if (string.IsNullOrEmpty(root))
+            {
+                throw new IOException("ExportMediaNotReady");
+            }
+            var target = Path.Combine(root, FolderExporter.ExportFolderName);
+            Directory.CreateDirectory(target);
+            var done = 0;
+            foreach (var image in images)
+            {
+                status.ThrowIfCancelled();
+                foreach (var file in ImageFilesOf(image))
+                {
+                    File.Copy(file, Path.Combine(target, Path.GetFileName(file)), true);
+                }
+                status.ReportProgress(100.0 * ++done / (images.Count + 1));
+            }
+            if (withDatabase)
+            {
+                BackupPrimaryDatabase(Path.Combine(target, ExportDatabaseFileName));
+            }
+            status.ReportProgress(100);
+        }
+
+        private void ExportToDicomServer(ExportStatus status, IList<ClipImage> images)
+        {
+            var handler = StoreFilesToDicomServer;
+            var done = 0;
+            foreach (var file in images.SelectMany(ImageFilesOf).Where(x => x.EndsWith(".dcm", StringComparison.OrdinalIgnoreCase)))
+            {
+                status.ThrowIfCancelled();
+                var args = new StoreFilesToDicomServerEventArgs(file);
+                if (handler != null) handler(this, args);
+                if (!args.Result)
+                {
+                    throw new IOException("StoreToDicomServerFailed");
+                }
+                status.ReportProgress(100.0 * ++done / images.Count);
+            }
+        }
+
+        private static IEnumerable<string> ImageFilesOf(ClipImage image)
+        {
+            var pattern = image.GetImageFilePathPattern();
+            var folder = Path.GetDirectoryName(pattern);
+            return folder != null && Directory.Exists(folder)
+                ? Directory.GetFiles(folder, Path.GetFileName(pattern) + ".*")
+                : new string[0];
+        }
+
+        private static string ExportRoot(ExportMedia media, object mediaMetadata)
+        {
+            var drive = mediaMetadata as DriveInfo;
+            if (drive != null)
+            {
+                return drive.RootDirectory.FullName;
+            }
+            switch (media)
+            {
+                case ExportMedia.Usb:
+                    return VolumeRoot(StorageVolumeType.USB);
+                case ExportMedia.Dvd:
+                    return VolumeRoot(StorageVolumeType.CDRom);
+                case ExportMedia.SharedFileServer:
+                    return ServiceManager.Instance.GetService<IDeviceManager>().ServerPath;
+                default:
+                    return null;
+            }
+        }
+
+        private static string VolumeRoot(StorageVolumeType type)
+        {
+            var deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
+            var drive = deviceManager != null ? deviceManager.RetrieveStorageVolume(type) : null;
+            return drive != null && drive.IsReady ? drive.RootDirectory.FullName : null;
+        }
+
+        private static EmailSettings ReadEmailSettings()
+        {
+            var settings = ServiceManager.Instance.GetService<ISystemSettingValues>();
+            int port;
+            int.TryParse(settings.GetParameterValue(EmailHelper.ParameterKeySMTPServerPort), out port);
+            EmailSecureModeEnum mode;
+            Enum.TryParse(settings.GetParameterValue(EmailHelper.ParameterKeySecureTransportMode), true, out mode);
+            return new EmailSettings(settings.GetParameterValue(EmailHelper.ParameterKeySMTPServer),
+                                     settings.GetParameterValue(EmailHelper.ParameterKeyEmailAccount),
+                                     settings.GetParameterValue(EmailHelper.ParameterKeyEmailAccountPassword), mode, port);
+        }
+
+        public bool CheckPrimaryDatabaseChange()
+        {
+            var writeTime = PrimaryDatabaseWriteTime();
+            var changed = writeTime != _primaryDatabaseWriteTime;
+            _primaryDatabaseWriteTime = writeTime;
+            return changed;
+        }
+
+        private static DateTime PrimaryDatabaseWriteTime()
+        {
+            var path = Alsaren.Infrastructure.Utilities.Utility.GetPatientDbFilePath();
+            return !string.IsNullOrEmpty(path) && File.Exists(path) ? File.GetLastWriteTimeUtc(path) : DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// The archive windows call this before they change the running patient; the built code
+        /// shows no change-patient warning, so the flag is only kept.
+        /// </summary>
+        public void SuppressWarningMsgOnChangePatient()
+        {
+            _suppressWarningMsgOnChangePatient = true;
+        }
+
+        public void BackupPrimaryDatabase(string filePath)
+        {
+            using (var db = new PatientDbContext(false))
+            {
+                var database = new SqlConnectionStringBuilder(db.Database.Connection.ConnectionString);
+                db.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction,
+                    "BACKUP DATABASE [" + DatabaseName(db, database) + "] TO DISK = @path WITH INIT",
+                    new SqlParameter("@path", filePath));
+            }
+        }
+
+        public void RestorePrimaryDatabase(string filePath)
+        {
+            using (var db = new PatientDbContext(false))
+            {
+                var database = new SqlConnectionStringBuilder(db.Database.Connection.ConnectionString);
+                var name = DatabaseName(db, database);
+                db.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction,
+                    "USE [master]; ALTER DATABASE [" + name + "] SET SINGLE_USER WITH ROLLBACK IMMEDIATE; " +
+                    "RESTORE DATABASE [" + name + "] FROM DISK = @path WITH REPLACE; ALTER DATABASE [" + name + "] SET MULTI_USER",
+                    new SqlParameter("@path", filePath));
+            }
+            _primaryDatabaseWriteTime = DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// The database's name: the catalog of the connection, or the attached file's path.
+        /// </summary>
+        private static string DatabaseName(PatientDbContext db, SqlConnectionStringBuilder connection)
+        {
+            return !string.IsNullOrEmpty(connection.InitialCatalog) ? connection.InitialCatalog : db.Database.SqlQuery<string>("SELECT DB_NAME()").First();
+        }
+    }
+}
