@@ -130,7 +130,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
             {
                 CommonParameters.DataFolder = platformManager.VCloudFolder;
                 platformManager.InitializeCommon();
-                platformManager.LoadThemesResources();
                 RegisterCommonManagers(platformManager);
                 CheckClientVersion();
             }
@@ -164,6 +163,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
             RegisterManager<ILoginManager>(new LoginManager());
             RegisterManager<ILocalDataManager>(new LocalDataManager());
             RegisterManager<ISystemManager>(new SystemManager());
+            // The themes read the server setting, so they load once the system manager is there.
+            platformManager.LoadThemesResources();
             
             platformManager.ShowSplashWindow();
             
