@@ -9,5 +9,7 @@ namespace Alsaren.Models.Base
         Linear = 1,
         Convex = 2,
         Sector = 3,
+        // names the general settings page uses
+        LINEAR = Linear, CONVEX = Convex, SECTOR = Sector,
     }
 }

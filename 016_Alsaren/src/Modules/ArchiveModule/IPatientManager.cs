@@ -54,6 +54,13 @@ namespace Alsaren.Modules.ArchiveModule
 
         void DeleteExam(ExamInfo exam, Action<string, PatientInfo> onDeleted);
 
+        /// <summary>
+        /// True when the running exam holds images taken before any patient was entered and they
+        /// are kept for the patient now entered; asked of the user when askUser, and an exam not
+        /// kept is ended when endExam.
+        /// </summary>
+        bool HandleUnsavedExam(bool askUser, bool endExam);
+
         /// <summary>Removes the clip image from the archive and raises ImageDeleted.</summary>
         void DeleteImage(ClipImage image);
     }

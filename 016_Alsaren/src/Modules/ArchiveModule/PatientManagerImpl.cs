@@ -6,6 +6,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Services.MessageService;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.ArchiveModule.CustomEventArgs;
 using Alsaren.Modules.ExamInfoModule;
@@ -242,6 +244,24 @@ namespace Alsaren.Modules.ArchiveModule
             {
                 onDeleted(exam.ExamId, patient);
             }
+        }
+
+        public bool HandleUnsavedExam(bool askUser, bool endExam)
+        {
+            var runningExam = ServiceManager.Instance.GetService<IRunningExam>();
+            var exam = runningExam != null ? runningExam.CurrentExam : null;
+            var unsaved = exam != null && !exam.IsClosed && exam.Patient != null && exam.Patient.IsDefault && exam.ScanInfos.Count > 0;
+            if (!unsaved)
+            {
+                return false;
+            }
+            var keep = !askUser || ServiceManager.Instance.GetService<IMessageBoxService>()
+                .ShowMessageBox("NewPatient", "KeepUnsavedImages", MessageBoxButtonEnum.YesNo, true) == MessageBoxResultExtend.Yes;
+            if (!keep && endExam)
+            {
+                EndExam(exam, false);
+            }
+            return keep;
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace Alsaren.Services.StorageVolumeService.Enums
         CDRom = 5,
         Network = 4,
         // names the archive storage panel uses
-        UsbDrive = USB, NFS = Network, DvdRecorder = CDRom,
+        UsbDrive = USB, NFS = Network, DvdRecorder = CDRom, NetworkFileServer = Network, Dvd = CDRom,
         Removable = USB
     }
 }

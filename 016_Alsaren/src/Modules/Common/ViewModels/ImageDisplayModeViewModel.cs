@@ -40,11 +40,11 @@ namespace Alsaren.Modules.Common.ViewModels
                     case MultiDisplayFormatEnum.Single:
                         imageMenuItems.Add(new IconSelectionItem(MultiDisplayFormatEnum.Single.ToString()) { Icon = Infrastructure.Enums.IconEnum.ImageAreaFormat_fw });
                         break;
-                    case MultiDisplayFormatEnum.Double:
-                        imageMenuItems.Add(new IconSelectionItem(MultiDisplayFormatEnum.Double.ToString()) { Icon = Infrastructure.Enums.IconEnum.ImageAreaFormat_bw });
+                    case MultiDisplayFormatEnum.Dual:
+                        imageMenuItems.Add(new IconSelectionItem(MultiDisplayFormatEnum.Dual.ToString()) { Icon = Infrastructure.Enums.IconEnum.ImageAreaFormat_bw });
                         break;
-                    case MultiDisplayFormatEnum.Four:
-                        imageMenuItems.Add(new IconSelectionItem(MultiDisplayFormatEnum.Four.ToString()) { Icon = Infrastructure.Enums.IconEnum.ImageAreaFormat_fbw });
+                    case MultiDisplayFormatEnum.Quad:
+                        imageMenuItems.Add(new IconSelectionItem(MultiDisplayFormatEnum.Quad.ToString()) { Icon = Infrastructure.Enums.IconEnum.ImageAreaFormat_fbw });
                         break;
                 }
             }
@@ -60,10 +60,10 @@ namespace Alsaren.Modules.Common.ViewModels
             {
                 switch (item)
                 {
-                    case ReferenceAreaEnum.Main:
-                    case ReferenceAreaEnum.BLeft:
-                    case ReferenceAreaEnum.BRight:
-                    case ReferenceAreaEnum.BBottom:
+                    case ReferenceAreaEnum.A:
+                    case ReferenceAreaEnum.B:
+                    case ReferenceAreaEnum.C:
+                    case ReferenceAreaEnum.D:
                         referenceMenuItems.Add(new SelectionItemViewModel(item.ToString()));
                         break;
                 }
@@ -251,13 +251,13 @@ namespace Alsaren.Modules.Common.ViewModels
             MultiDisplayFormatEnum format = (MultiDisplayFormatEnum)this.DisplayFormats.SelectedIndex;
             if (format == MultiDisplayFormatEnum.Single)
             {
-                area = ReferenceAreaEnum.Main;
+                area = ReferenceAreaEnum.A;
             }
-            else if (format == MultiDisplayFormatEnum.Double)
+            else if (format == MultiDisplayFormatEnum.Dual)
             {
-                if (!(area == ReferenceAreaEnum.Main || area == ReferenceAreaEnum.BLeft))
+                if (!(area == ReferenceAreaEnum.A || area == ReferenceAreaEnum.B))
                 {
-                    area = ReferenceAreaEnum.Main;
+                    area = ReferenceAreaEnum.A;
                 }
             }
             // Restores the earlier mode if the layout change switched it.
@@ -280,14 +280,14 @@ namespace Alsaren.Modules.Common.ViewModels
             int index = (int)this._scanImage.DisplayFormat;
             this.DisplayFormats.SelectedIndex = index;
             Alsaren.Infrastructure.Collections.IReadableList<SelectionItemViewModel> referenceItems = this.ImageReferences.Items;
-            for (int i = (int)ReferenceAreaEnum.BLeft; i <= (int)ReferenceAreaEnum.BBottom; i++)
+            for (int i = (int)ReferenceAreaEnum.B; i <= (int)ReferenceAreaEnum.D; i++)
             {
                 // Four layout shows all side areas; double then adds BLeft back.
-                referenceItems[i].IsVisible = (this._scanImage.DisplayFormat == MultiDisplayFormatEnum.Four);
+                referenceItems[i].IsVisible = (this._scanImage.DisplayFormat == MultiDisplayFormatEnum.Quad);
             }
-            if (this._scanImage.DisplayFormat == MultiDisplayFormatEnum.Double)
+            if (this._scanImage.DisplayFormat == MultiDisplayFormatEnum.Dual)
             {
-                referenceItems[(int)ReferenceAreaEnum.BLeft].IsVisible = true;
+                referenceItems[(int)ReferenceAreaEnum.B].IsVisible = true;
             }
 
             ILiveVisual liveVisual = this._scanImage.LiveVisual;

@@ -348,7 +348,7 @@ namespace Alsaren.Modules.ProbApplicationModule.View
                     if (changed)
                     {
                         // Change Probe && Force change application. 
-                        ProbeManager.ScanImage.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.Single, ReferenceAreaEnum.Scan, false, true); //Must called before the UpdateLiveVisualRect call.
+                        ProbeManager.ScanImage.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.Single, ReferenceAreaEnum.A, false, true); //Must called before the UpdateLiveVisualRect call.
                         var probeService = ServiceManager.Instance.GetService<IProbeService>();
                         // ForceActive is bracketed by two toggles so only that activation is
                         // flagged as user operated; the calls must stay paired.

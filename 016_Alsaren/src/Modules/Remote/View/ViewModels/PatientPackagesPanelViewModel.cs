@@ -6,7 +6,6 @@ using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Mode;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.RemoteDiagnosis;
-using Alsaren.Modules.RemoteDiagnosis.Events;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Services.SystemServices;
 using Alsaren.Infrastructure;
@@ -64,7 +63,7 @@ namespace Alsaren.Modules.Remote.View.ViewModels
             _rdService = ServiceManager.Instance.GetService<IRemoteDiagnosisService>();
             if (_rdService != null)
             {
-                _rdService.DiagnosisPackages.CollectionChanged += OnCollectionChanged;
+                ((INotifyCollectionChanged)_rdService.DiagnosisPackages).CollectionChanged += OnCollectionChanged;
             }
         }
         
@@ -110,7 +109,7 @@ namespace Alsaren.Modules.Remote.View.ViewModels
             var rd = ServiceManager.Instance.GetService<IRemoteDiagnosisService>();
             if (rd != null)
             {
-                rd.WorkOrderDiagnosisPackages.CollectionChanged += OnCollectionChanged;
+                ((INotifyCollectionChanged)rd.WorkOrderDiagnosisPackages).CollectionChanged += OnCollectionChanged;
             }
         }
 

@@ -173,7 +173,7 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
                             probeService.ToggleUserOperated();
                             this.ProbeManager.ScanImage.LiveVisual.Freezed = false;
                             this.ProbeManager.ScanImage.UpdateMultiDisplayFormat(
-                                MultiDisplayFormatEnum.Single, ReferenceAreaEnum.UI, false, false);
+                                MultiDisplayFormatEnum.Single, ReferenceAreaEnum.A, false, false);
                         }
                         finally
                         {
