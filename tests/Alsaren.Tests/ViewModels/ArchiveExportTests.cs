@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using Alsaren.Infrastructure.Collections;
+using Alsaren.Models.Base.Parameters;
+using Alsaren.Modules.ArchiveModule;
+using Alsaren.Services.StorageVolumeService;
+using Alsaren.Services.SystemServices;
+using Alsaren.Presentation.ViewModels.Archive.Archive;
+using Alsaren.Tests.Models;
+using Xunit;
+
+namespace Alsaren.Tests.ViewModels
+{
+    /// <summary>
+    /// The archive's export panel: a medium's button opens the data transfer window of that medium
+    /// for the patients selected in the archive, once the medium is ready (here a disc in the
+    /// recorder and a file server folder; no USB drive, no DICOM server enabled).
+    /// </summary>
+    [Collection("Foundation statics")]
+    public class ArchiveExportTests : IDisposable
+    {
+        private readonly ModelSettings _settings = new ModelSettings();
+        private readonly List<Tuple<string, object>> _shown = new List<Tuple<string, object>>();
+        private readonly ExportDataPanelViewModel _panel;
+
+        public ArchiveExportTests()
+        {
+            var archive = new InterfaceDouble<IArchiveService>()
+                .Answer("ShowView", args => { _shown.Add(Tuple.Create((string)args[0], args[1])); return null; });
+            _settings.Services.RegisterService(typeof(IArchiveService), archive.Object);
+            _settings.Services.RegisterService(typeof(IPatientManager), new InterfaceDouble<IPatientManager>().Object);
+            _settings.Services.RegisterService(typeof(IDeviceManager), new InterfaceDouble<IDeviceManager>()
+                .Answer("IsDvdRecorderReady", true).Answer("ServerPath", Path.GetTempPath())
+                .Answer("RetrieveStorageVolumes", new NotificationList<DriveInfo>()).Object);
+            _settings.Services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
+                .Answer("Parameters", new NamedList<ParameterBase>()).Object);
+            var selected = new ObservableCollection<PatientInfoProxy> { new PatientInfoProxy(Guid.NewGuid(), 2048) };
+            _panel = new ExportDataPanelViewModel(new ReadOnlyObservableCollection<PatientInfoProxy>(selected));
+            _panel.OnActive();
+        }
+
+        public void Dispose() => _settings.Dispose();
+
+        [Fact]
+        public void OnlyAReadyMediumOpensItsOwnTransferWindow()
+        {
+            Assert.True(((System.Windows.Input.ICommand)_panel.StoreToDvd).CanExecute(null));
+            Assert.False(((System.Windows.Input.ICommand)_panel.StoreToUsb).CanExecute(null));
+            Assert.False(((System.Windows.Input.ICommand)_panel.StoreToDicomServer).CanExecute(null));
+
+            _panel.StoreToDvd.Execute(null);
+            _panel.StoreToFileServer.Execute(null);
+
+            Assert.All(_shown, x => Assert.Equal("DataTransferWindow", x.Item1));
+            Assert.IsType<DvdDataTransferViewModel>(_shown[0].Item2);
+            Assert.IsType<FileServerDataTransferViewModel>(_shown[1].Item2);
+        }
+
+        [Fact]
+        public void ABackupShowsItsExportFormatsAndAnImageSaveDoesNot()
+        {
+            _panel.StoreToDvd.Execute(null);
+            _panel.SaveImagesToDvd.Execute(null);
+
+            var backup = (DataTransferViewModel)_shown[0].Item2;
+            var imagesOnly = (DataTransferViewModel)_shown[1].Item2;
+            Assert.True(backup.ShowExportFormat);
+            Assert.Equal(new[] { "VRD", "DICOM" }, new[] { backup.VrdFormat.Name, backup.DicomFormat.Name });
+            Assert.False(imagesOnly.ShowExportFormat);
+        }
+    }
+}
