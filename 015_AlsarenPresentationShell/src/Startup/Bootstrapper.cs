@@ -5,6 +5,7 @@ using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Services;
+using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.BodyPatternModule;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.Dicom;
@@ -120,6 +121,8 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new RdService(), typeof(IRemoteDiagnosisService)),
                 new ServiceRegistration(() => new FtpServiceImpl(), typeof(IFtpService)),
                 new ServiceRegistration(() => new PrintServiceImpl(), typeof(IPrintService)),
+                new ServiceRegistration(() => new PatientManagerImpl(), typeof(IPatientManager)),
+                new ServiceRegistration(() => new ArchiveServiceImpl(), typeof(IArchiveService)),
                 new ServiceRegistration(() => new SequenceManagerImpl(), typeof(ISequenceManager)),
                 new ServiceRegistration(() => new MeasureServiceImpl(), typeof(IMeasureService)),
                 new ServiceRegistration(() => new CommentManagerImpl(), typeof(ICommentManager)),
