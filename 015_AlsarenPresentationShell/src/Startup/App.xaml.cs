@@ -15,6 +15,7 @@ using Alsaren.Modules.BodyPatternModule;
 using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.Dicom;
 using Alsaren.Modules.PrintModule;
+using Alsaren.Presentation.Shell.Logon;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.SystemServices;
@@ -49,11 +50,17 @@ namespace Alsaren.Presentation.Shell.Startup
             MainWindow = _mainWindow;
             _mainWindow.Show();
 
+            // A refused licence goes to the licence window; the program ends unless the licence
+            // then holds (a machine trial started or continued there).
             if (!_bootstrapper.LicenceValid)
             {
                 Logger.WriteLineError("The product's licence is refused.");
-                Shutdown();
-                return;
+                new LicenseWindow { Owner = _mainWindow }.ShowDialog();
+                if (!_bootstrapper.LicenceValid)
+                {
+                    Shutdown();
+                    return;
+                }
             }
 
             uiService.UserLogon += OnUserLogon;

@@ -48,10 +48,16 @@ namespace Alsaren.Presentation.Shell.Startup
             _rootPath = rootPath;
         }
 
+        private bool _productValid;
+
         /// <summary>
-        /// False when the product's licence was refused (no dongle, or a dongle that fails).
+        /// False when the product's licence was refused at start (no dongle, or a dongle that
+        /// fails), or while the machine's trial has run out.
         /// </summary>
-        public bool LicenceValid { get; private set; }
+        public bool LicenceValid
+        {
+            get { return _productValid && !_licenseManager.MachineTrialExpired; }
+        }
 
         /// <summary>
         /// The storage of the raw-data images (the acquisition engine's stand-in); the main window
@@ -68,7 +74,7 @@ namespace Alsaren.Presentation.Shell.Startup
         {
             InitializeResources();
             _licenseManager = new ProductManagerImpl(_resourceManager, _rootPath);
-            LicenceValid = _licenseManager.ValidateProduct() && !_licenseManager.MachineTrialExpired;
+            _productValid = _licenseManager.ValidateProduct();
 
             ImageStorage = new SnapshotImageStorage();
             ImageStorageFactory.RegisterImageStorage(VrdImageType.Instance, ImageStorage);
