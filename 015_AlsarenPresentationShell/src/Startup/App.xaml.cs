@@ -43,25 +43,26 @@ namespace Alsaren.Presentation.Shell.Startup
             _bootstrapper = new Bootstrapper(AppDomain.CurrentDomain.BaseDirectory);
             _bootstrapper.Start(WpfServices());
             _bootstrapper.ImageStorage.CaptureSource = new MainMonitorSnapshot(_mainWindow.MainMonitor);
-            _bootstrapper.PostInitialize();
-            var uiService = ServiceManager.Instance.GetService<IUiService>();
-            uiService.CacheWindows();
 
-            MainWindow = _mainWindow;
-            _mainWindow.Show();
-
-            // A refused licence goes to the licence window; the program ends unless the licence
-            // then holds (a machine trial started or continued there).
+            // A refused licence goes to the licence window before anything is started; the program
+            // ends unless the licence then holds (a machine trial started or continued there).
             if (!_bootstrapper.LicenceValid)
             {
                 Logger.WriteLineError("The product's licence is refused.");
-                new LicenseWindow { Owner = _mainWindow }.ShowDialog();
+                new LicenseWindow().ShowDialog();
                 if (!_bootstrapper.LicenceValid)
                 {
                     Shutdown();
                     return;
                 }
             }
+
+            _bootstrapper.PostInitialize();
+            var uiService = ServiceManager.Instance.GetService<IUiService>();
+            uiService.CacheWindows();
+
+            MainWindow = _mainWindow;
+            _mainWindow.Show();
 
             uiService.UserLogon += OnUserLogon;
             uiService.ShowUi(uiService.CreateWindow("LoginWindow"));
