@@ -617,7 +617,7 @@ namespace vCloud.Windows
                 var uiManager = AppManager.Instance.GetManager<IUIManager>();
                 if (uiManager.ShowMessageBox("Prompt", "ConfirmExit", MessageBoxButtonEnum.YesNo) == MessageBoxResult.Yes)
                 {
-                    loginManager.LogOffAsync(false, false, false);
+                    loginManager.LogOffAsync(false);
                 }
                 return;
             }
@@ -1153,6 +1153,38 @@ namespace vCloud.Windows
         }
 
 
+
+        /// <summary>
+        /// File-server upgrade: each file to add is fetched from the upgrade file server at
+        /// packageInfo.Url by its MD5 code into UpdateTemp, at its place under the install folder.
+        /// Returns the count of files fetched; a file that fails is logged and left out of it.
+        /// </summary>
+        private int AddFilesInStep(PackageInfo packageInfo, Dictionary<string, UpgradeFileInfo> dic, Action<double> progressCallback, int finishFileCount, float totalFileProgress)
+        {
+            string baseTempFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateTemp");
+            Directory.CreateDirectory(baseTempFolder);
+
+            var dicNewFiles = dic.Where(f => f.Value.Type == UpgradeOperateType.Add && f.Key.IndexOf("vCloud.Windows.ForceUpgrade.exe") == -1
+                && IsPathInsideFolder(f.Key.Replace("RootPath", baseTempFolder), baseTempFolder)).ToArray();
+            var tcpCreator = new Alsaren.IUS.Common.Network.Tcp.TcpCreator(packageInfo.Url);
+            foreach (var item in dicNewFiles)
+            {
+                try
+                {
+                    var filePath = item.Key.Replace("RootPath", baseTempFolder);
+                    Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+                    Alsaren.vCloud.Common.Storage.StorageHelper.GetFile(tcpCreator, item.Value.Md5Code, filePath);
+                    finishFileCount++;
+                    progressCallback?.Invoke(finishFileCount * totalFileProgress);
+                    Logger.WriteLineInfo("AddFilesInStep file:" + item.Key);
+                }
+                catch (Exception ex)
+                {
+                    Logger.WriteLineError($"AddFilesInStep {item.Key} error:{ex}");
+                }
+            }
+            return finishFileCount;
+        }
 
         private static bool IsPathInsideFolder(string path, string folder)
         {

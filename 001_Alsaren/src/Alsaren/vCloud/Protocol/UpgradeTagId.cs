@@ -20,5 +20,9 @@ namespace Alsaren.vCloud.Protocol
         GetVersionDescriptionResult = 190012,
         VersionDescription = 190013,
         ServerTime = 190014,
+        CompareFileVersions = 190015,
+        CompareFileVersionsResult = 190016,
+        CompareRequestData = 190017,
+        CompareResultData = 190018,
     }
 }

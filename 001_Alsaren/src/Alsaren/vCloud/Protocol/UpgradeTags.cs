@@ -24,6 +24,10 @@ namespace Alsaren.vCloud.Protocol
         public static MessageTag GetVersionDescriptionResult { get; private set; }
         public static MessageTag VersionDescription { get; private set; }
         public static MessageTag ServerTime { get; private set; }
+        public static MessageTag CompareFileVersions { get; private set; }
+        public static MessageTag CompareFileVersionsResult { get; private set; }
+        public static MessageTag CompareRequestData { get; private set; }
+        public static MessageTag CompareResultData { get; private set; }
 
         internal static void InitializeTags()
         {
@@ -43,6 +47,10 @@ namespace Alsaren.vCloud.Protocol
                 GetVersionDescriptionResult = new UpgradeTag(UpgradeTagId.GetVersionDescriptionResult, TransferType.Dictionary);
                 VersionDescription = new UpgradeTag(UpgradeTagId.VersionDescription, TransferType.String);
                 ServerTime = new UpgradeTag(UpgradeTagId.ServerTime, TransferType.DateTime);
+                CompareFileVersions = new UpgradeTag(UpgradeTagId.CompareFileVersions, TransferType.Dictionary);
+                CompareFileVersionsResult = new UpgradeTag(UpgradeTagId.CompareFileVersionsResult, TransferType.Dictionary);
+                CompareRequestData = new UpgradeTag(UpgradeTagId.CompareRequestData, TransferType.String);
+                CompareResultData = new UpgradeTag(UpgradeTagId.CompareResultData, TransferType.String);
 
                 _initialized = true;
             }

@@ -24,6 +24,27 @@ namespace vCloud.Windows.Helpers
     internal class ImageHelper : IImageHelper
     {
         /// <summary>
+        /// Writes a PNG QR code of text to savePath.
+        /// </summary>
+        public static void CreateQrCodeImage(string text, string savePath)
+        {
+            File.WriteAllBytes(savePath, CreateQrCodePng(text, 300));
+        }
+
+        /// <summary>
+        /// A PNG QR code of text about size pixels wide (whole pixels per module, at least one).
+        /// </summary>
+        public static byte[] CreateQrCodePng(string text, int size)
+        {
+            using (var generator = new QRCoder.QRCodeGenerator())
+            using (var data = generator.CreateQrCode(text, QRCoder.QRCodeGenerator.ECCLevel.Q))
+            {
+                var pixelsPerModule = Math.Max(1, size / data.ModuleMatrix.Count);
+                return new QRCoder.PngByteQRCode(data).GetGraphic(pixelsPerModule);
+            }
+        }
+
+        /// <summary>
         /// Returns true only when the file was written. An empty path, a null or empty image, or a
         /// write error gives false, and errors are logged, not thrown.
         /// </summary>

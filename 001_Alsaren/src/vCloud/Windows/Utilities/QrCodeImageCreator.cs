@@ -1,7 +1,9 @@
+using System.IO;
 using System.Windows;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
+using vCloud.Windows.Helpers;
 
 namespace vCloud.Windows.Utilities
 {
@@ -13,6 +15,11 @@ namespace vCloud.Windows.Utilities
         void IQrCodeImageCreator.CreateQrCodeImage(string text, string savePath)
         {
                 ImageHelper.CreateQrCodeImage(text, savePath);    
+        }
+
+        public Stream CreateImage(int width, int height, string content)
+        {
+            return new MemoryStream(ImageHelper.CreateQrCodePng(content, width));
         }
     }
 }

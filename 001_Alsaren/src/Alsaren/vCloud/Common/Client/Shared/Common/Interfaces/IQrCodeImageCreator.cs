@@ -15,5 +15,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
         /// <param name="content">QR code content</param>
         /// <returns>Stream of image</returns>
         Stream CreateImage(int width, int height, string content);
+
+        /// <summary>
+        /// Writes a QR code image of text to the file savePath.
+        /// </summary>
+        void CreateQrCodeImage(string text, string savePath);
     }
 }

@@ -49,6 +49,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
         public ICommand ShowPersonalCenterCommand { get; }
 
         /// <summary>
+        /// Raised with a window's handle when that window is to be shown on the second screen.
+        /// </summary>
+        public event EventHandler<IntPtr> ShowSecondScreen;
+
+        /// <summary>
         /// 用户头像
         /// </summary>
         public byte[] AccountHeadIconSource
@@ -188,6 +193,18 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
                     MessageBoxButtonEnum.YesNo) == MessageBoxResult.Yes)
             {
                 ClearCacheHelper.ClearCache();
+            }
+        }
+
+        /// <summary>
+        /// Shows the page of the first menu entry as the default page.
+        /// </summary>
+        public void ShowHomePage(bool isDefaultPage)
+        {
+            var homeMenuItem = MainMenuItems.FirstOrDefault();
+            if (isDefaultPage && homeMenuItem != null)
+            {
+                homeMenuItem.ClickCommand.Execute(null);
             }
         }
 

@@ -72,7 +72,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
         /// Always ends signed out and raises Logoff, even when the server call throws; the result
         /// then stays Unknown.
         /// </summary>
-        public async Task LogOffAsync(bool removeProfile = false)
+        public async Task<LogoffStatus> LogOffAsync(bool removeProfile = false)
         {
             var result = LogoffStatus.Unknown;
 
@@ -108,6 +108,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
                 Logined = false;
                 OnAccountLogoff(new LogOffArgs(result));
             }
+            return result;
         }
 
         /// <summary>

@@ -16,6 +16,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 
         event EventHandler<ExamRecordFinishedArgs> ExamRecordFinished;
 
+        /// <summary>
+        /// Raised when a page asks to go to the report list; the main window shows itself.
+        /// </summary>
+        event EventHandler OnGotoReportListHandler;
+
         ExamRecord SelectedExamRecord { get; set; }
 
         IExamRecordFilter ExamRecordFilter { get; }

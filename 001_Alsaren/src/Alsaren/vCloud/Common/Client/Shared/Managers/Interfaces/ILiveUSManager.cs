@@ -18,6 +18,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         IReadOnlyList<TerminalInfo> Terminals { get; }
 
         /// <summary>
+        /// The folder a live recording was last saved to.
+        /// </summary>
+        string ExportFilePath { get; set; }
+
+        /// <summary>
+        /// Raised with the recording's cache folder and start time when a live ends while it was
+        /// recorded, so the user can save the recording.
+        /// </summary>
+        event Action<string, string> EndRecordingAtTheEndOfLiveEventHandler;
+
+        void EndRecordingAtTheEndOfLive(string recordFolderCachePath, string startRecordTime);
+
+        /// <summary>
         /// Id of the terminal now playing; only one terminal plays at a time.
         /// </summary>
         string PlayingTerminalId { get; }

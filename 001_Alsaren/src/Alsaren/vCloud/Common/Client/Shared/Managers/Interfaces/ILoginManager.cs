@@ -23,8 +23,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 
         /// <summary>
         /// Pass true to also delete the stored profile, so the next start needs credentials.
+        /// Answers the server's log-off status.
         /// </summary>
-        Task LogOffAsync(bool removeProfile = false);
+        Task<LogoffStatus> LogOffAsync(bool removeProfile = false);
 
         void RemoveAccountProfile(string accountId);
 

@@ -100,6 +100,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         ITeaching Teaching { get; }
 
         /// <summary>
+        /// Drops the connection to the server (after it was replaced by a login elsewhere).
+        /// </summary>
+        void SetLeafNull();
+
+        /// <summary>
+        /// Connects anew to the server the settings now name (after the default server changed).
+        /// </summary>
+        void ResetClientLeafWithLock();
+
+        /// <summary>
         /// 登陆
         /// </summary>
         /// <returns></returns>

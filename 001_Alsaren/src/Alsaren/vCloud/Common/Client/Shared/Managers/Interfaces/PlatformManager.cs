@@ -2,6 +2,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {
     using System;
     using Protocol.Infrastructures;
+    using Alsaren.vCloud.Common.Storage.ObjectStorageInfo.Interface;
 
     /// <summary>
     /// Set by a handler to report whether drawing is allowed.
@@ -77,6 +78,25 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// </summary>
         public byte[] FileMD5 { get; }
 
+        /// <summary>
+        /// Where the package's files are kept: the upgrade file server at Url, or object storage.
+        /// </summary>
+        public StorageType StorageType { get; set; }
+
+        /// <summary>
+        /// Signs the object storage requests of an object storage package.
+        /// </summary>
+        public IObjectStorageSign UpGradeUFileSign { get; set; }
+
+        /// <summary>
+        /// Address of the package's file list on object storage.
+        /// </summary>
+        public string FileListUrl { get; set; }
+
+        public UpgradeTypeEnum UpgadeType { get; set; }
+
+        public string Description { get; set; }
+
         public PackageInfo(Version version, string url, byte[] fileMd5)
         {
             Version = version;
@@ -91,10 +111,27 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 
         public bool NeedUpgrade { get; set; }
 
+        /// <summary>
+        /// True when the user asked for the check.
+        /// </summary>
+        public bool IsManualCheck { get; }
+
+        public VersionCheckStatus VersionCheckStatus { get; }
+
+        /// <summary>
+        /// A new version found by the periodic check, not downloaded yet.
+        /// </summary>
         public NewVersionFoundEventArgs(PackageInfo packageInfo)
+            : this(false, VersionCheckStatus.NewVersionCanBeDownloaded, packageInfo)
+        {
+        }
+
+        public NewVersionFoundEventArgs(bool isManualCheck, VersionCheckStatus versionCheckStatus, PackageInfo packageInfo)
         {
             // Defaults to upgrading; a handler sets NeedUpgrade to false to skip this version.
             NeedUpgrade = true;
+            IsManualCheck = isManualCheck;
+            VersionCheckStatus = versionCheckStatus;
             PackageInfo = packageInfo;
         }
     }

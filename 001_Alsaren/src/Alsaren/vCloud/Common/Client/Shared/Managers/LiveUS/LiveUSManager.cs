@@ -34,6 +34,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.LiveUS
         public string PlayingTerminalId => _playingTerminalId;
         public event EventHandler<IEnumerable<UrlNotification>> LiveUrlActived;
         public event EventHandler TerminalsChanged;        
+        public event Action<string, string> EndRecordingAtTheEndOfLiveEventHandler;
+        public string ExportFilePath { get; set; }
         
         /// <summary>
         /// Signalled when a URL arrives or when playback is closed. This wakes the timeout wait
@@ -172,6 +174,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.LiveUS
         public async Task<bool> Retry(Action timecoutAction)
         {
             return await PlayTerminalVideoAsync(_playingTerminalId, timecoutAction);            
+        }
+
+        public void EndRecordingAtTheEndOfLive(string recordFolderCachePath, string startRecordTime)
+        {
+            EndRecordingAtTheEndOfLiveEventHandler?.Invoke(recordFolderCachePath, startRecordTime);
         }
 
         /// <summary>

@@ -30,6 +30,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
         public event EventHandler SearchExamRecordsDone;
         public event EventHandler SelectedExamRecordChanged;
         public event EventHandler<ExamRecordFinishedArgs> ExamRecordFinished;
+        public event EventHandler OnGotoReportListHandler;
 
         public ExamRecord SelectedExamRecord
         {

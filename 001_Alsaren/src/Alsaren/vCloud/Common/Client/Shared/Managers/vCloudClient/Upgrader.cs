@@ -161,7 +161,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                     //檢查培訓更新進度
                     NotifyCourse(result.ServerTime);
 
-                    return new PackageInfo(version, url, md5);
+                    var description = GetVersionDescriptionResult.Convert(_clientLeaf.Send(new GetVersionDescriptionRequest(_clientPlatform, UpgradeType.Client, version), 10000))?.Description;
+                    return new PackageInfo(version, url, md5) { Description = description };
                 }
             }
             catch (Exception ex)

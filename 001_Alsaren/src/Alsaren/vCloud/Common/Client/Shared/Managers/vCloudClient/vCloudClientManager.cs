@@ -291,6 +291,24 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             ConnectionReplaced?.Invoke(this, EventArgs.Empty);
         }
 
+        public void SetLeafNull()
+        {
+            lock (_clientLoker)
+            {
+                Leaf = null;
+            }
+        }
+
+        public void ResetClientLeafWithLock()
+        {
+            lock (_clientLoker)
+            {
+                var systemManager = AppManager.Instance.GetManager<ISystemManager>();
+                _tcpCreator = new TcpCreator(systemManager.ServerAddress, systemManager.Port);
+                Leaf = new ClientLeaf(new LeafIdContext(), LeafMode.Dual, _tcpCreator);
+            }
+        }
+
         private void TryResetClientLeaf()
         {
             // The probe leaf is closed when it cannot connect, so a failed attempt leaves no open
