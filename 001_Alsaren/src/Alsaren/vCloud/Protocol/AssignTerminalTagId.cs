@@ -63,9 +63,11 @@ namespace Alsaren.vCloud.Protocol
         TerminalChangeNotification = 280043,
         IsAdd = 280044,
         DuplicatedOrganizationNameResult = 280045,
+        CountryName = 280046,
+        AssignUserTerminalByUniqueIdRequest = 280047,
         /// <summary>
-        /// Last assignment value. The next free number is 280047.
+        /// Last assignment value. The next free number is 280049.
         /// </summary>
-        CountryName = 280046
+        UniqueId = 280048
     }
 }

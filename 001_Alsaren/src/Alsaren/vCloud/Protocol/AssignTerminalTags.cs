@@ -50,6 +50,8 @@ namespace Alsaren.vCloud.Protocol
         public static MessageTag IsAdd { get; private set; }
         public static MessageTag DuplicatedOrganizationNameResult { get; private set; }
         public static MessageTag CountryName { get; private set; }
+        public static MessageTag AssignUserTerminalByUniqueIdRequest { get; private set; }
+        public static MessageTag UniqueId { get; private set; }
 
         internal static void InitializeTags()
         {
@@ -95,6 +97,8 @@ namespace Alsaren.vCloud.Protocol
                 IsAdd = new AssignTerminalTag(AssignTerminalTagId.IsAdd, TransferType.Bool);
                 DuplicatedOrganizationNameResult = new AssignTerminalTag(AssignTerminalTagId.DuplicatedOrganizationNameResult, TransferType.Dictionary);
                 CountryName = new AssignTerminalTag(AssignTerminalTagId.CountryName, TransferType.String);
+                AssignUserTerminalByUniqueIdRequest = new AssignTerminalTag(AssignTerminalTagId.AssignUserTerminalByUniqueIdRequest, TransferType.Dictionary);
+                UniqueId = new AssignTerminalTag(AssignTerminalTagId.UniqueId, TransferType.String);
 
                 _initialized = true;
             }

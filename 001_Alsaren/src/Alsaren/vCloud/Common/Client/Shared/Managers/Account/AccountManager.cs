@@ -366,6 +366,21 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
             }
         }
 
+        public async Task<AssignTerminalResult> AssignTerminalByUniqueIdAsync(string uniqueId)
+        {
+            try
+            {
+                var assignResult = await _vCloudClientManager.AssignTerminal.AssignTerminalByUniqueIdAsync(uniqueId);
+                RequestFinished?.Invoke(this, true);
+                return new AssignTerminalResult(assignResult);
+            }
+            catch (Exception e)
+            {
+                Logger.WriteLineError($"Assign Terminal By UniqueId Failed: {e}");
+                return new AssignTerminalResult(AssignResult.RequestTimeOut);
+            }
+        }
+
         public async Task<AssignResult> AddNewTermianlAsync(NewTerminalInfo info, byte[] originalCoverData,
             byte[] smallCoverData)
         {

@@ -78,6 +78,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         Task<AssignResult> AssignTerminalAsync(string dongleId, string password);
 
         /// <summary>
+        /// Links the terminal with this unique id (a cart system's ultrasound box) to the account.
+        /// </summary>
+        Task<AssignTerminalResult> AssignTerminalByUniqueIdAsync(string uniqueId);
+
+        /// <summary>
         /// Add new terminal.
         /// </summary>
         Task<AssignResult> AddNewTermianlAsync(NewTerminalInfo info, byte[] coverData, byte[] smallCoverData);

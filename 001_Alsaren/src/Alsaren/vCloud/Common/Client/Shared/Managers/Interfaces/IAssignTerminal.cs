@@ -36,6 +36,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         Task<AssignResult> AssignTerminalAsync(string terminalName, string terminalPassword);
 
         /// <summary>
+        /// Links the terminal with this unique id (a cart system's ultrasound box) to the account.
+        /// </summary>
+        Task<AssignResult> AssignTerminalByUniqueIdAsync(string uniqueId);
+
+        /// <summary>
         /// Upload terminal cover image async
         /// </summary>
         Task<string> UploadCoverImageAsync(byte[] imageData);

@@ -279,6 +279,32 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             }
         }
 
+        public async Task<AssignResult> AssignTerminalByUniqueIdAsync(string uniqueId)
+        {
+            try
+            {
+                var msg = await _clientLeaf.SendAsync(new AssignUserTerminalByUniqueIdRequest(_accountId, uniqueId));
+                if (msg != null)
+                {
+                    var resultMsg = ResultMessage.Convert(msg);
+                    if (resultMsg == CCR.OK)
+                    {
+                        return AssignResult.Success;
+                    }
+                    else if (resultMsg == CCR.TerminalExist)
+                    {
+                        return AssignResult.FailedTerminalAlreadyAssignedTo;
+                    }
+                }
+
+                return AssignResult.Fail;
+            }
+            catch
+            {
+                return AssignResult.RequestTimeOut;
+            }
+        }
+
         /// <summary>
         /// Unlike the methods above, this does not catch send failures; exceptions reach the
         /// caller.
