@@ -7,6 +7,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.AfterSales;
 using Alsaren.Services.SystemServices.NetworkPrinter.SNMP;
 using Alsaren.Services.SystemServices.NetworkPrinter.SNMP.Messaging;
+using PrinterDisconver = Alsaren.Services.SystemServices.NetworkPrinter.SNMP.Messaging.Discoverer;
 
 namespace vCloud.Windows.CartSystem.Printer
 {
