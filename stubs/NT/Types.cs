@@ -1,6 +1,6 @@
 // Stand-in for the NT Smart publisher SDK's types: the layer, image, capture capability and
-// recorder records the client fills in and hands to the native calls, the pusher kinds and the
-// publisher's callback shapes.
+// recorder records the client fills in and hands to the native calls, the pusher kinds, the
+// publisher's callback shapes, its success code and its audio input kinds.
 using System;
 using System.Runtime.InteropServices;
 
@@ -108,5 +108,20 @@ namespace NT
         public string file_name_prefix_;
         public int append_date_;
         public int append_time_;
+    }
+}
+
+namespace NT
+{
+    /// <summary>
+    /// The SDK's result code for success and the publisher's audio input kinds (flags).
+    /// </summary>
+    public static class NTSmartSDK
+    {
+        public const uint NT_ERR_SUCCESS = 0;
+
+        public const uint NT_InputTypeAudio = 0x1;
+
+        public const uint NT_InputTypeWasapiLoopback = 0x2;
     }
 }

@@ -48,7 +48,7 @@ namespace vCloud.Windows.Player
             // Every SDK call picks the x64 or x86 binding from the process bitness, so both native
             // libraries must expose the same entry points and signatures.
             var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_Init(0, IntPtr.Zero) : NT.NTSmartPublisherSDK_x86.NT_PB_Init(0, IntPtr.Zero);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Initialize SDK failed.");
             }
@@ -154,7 +154,7 @@ namespace vCloud.Windows.Player
                     // change both the flag and the cached layer config keep their old values.
                     var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_EnableLayer(this.PusherHandle, RGBLayerIndex, ScreenLayerIndex, value ? 1 : 0)
                             : NT.NTSmartPublisherSDK_x86.NT_PB_EnableLayer(this.PusherHandle, RGBLayerIndex, ScreenLayerIndex, value ? 1 : 0);
-                    if (result != NT.NT_ERR_SUCCESS)
+                    if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                     {
                         throw new InvalidOperationException(string.Format("EnableScreen failed.value:{0}", value));
                     }
@@ -180,7 +180,7 @@ namespace vCloud.Windows.Player
                     // and cached config are updated.
                     var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_EnableLayer(this.PusherHandle, RGBLayerIndex, WindowLayerIndex, value ? 1 : 0)
                             : NT.NTSmartPublisherSDK_x86.NT_PB_EnableLayer(this.PusherHandle, RGBLayerIndex, WindowLayerIndex, value ? 1 : 0);
-                    if (result != NT.NT_ERR_SUCCESS)
+                    if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                     {
                         throw new InvalidOperationException(string.Format("EnableTerminal failed.value:{0}", value));
                     }
@@ -203,7 +203,7 @@ namespace vCloud.Windows.Player
                 this._previewCallback = this.PriviewCallback;
                 var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetVideoPreviewImageCallBack(this.PusherHandle, 1, IntPtr.Zero, _previewCallback)
                         : NT.NTSmartPublisherSDK_x86.NT_PB_SetVideoPreviewImageCallBack(this.PusherHandle, 1, IntPtr.Zero, _previewCallback);
-                if (result != NT.NT_ERR_SUCCESS)
+                if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     throw new InvalidOperationException("Register preview callback failed.");
                 }
@@ -213,7 +213,7 @@ namespace vCloud.Windows.Player
                 if (this.PusherHandle != IntPtr.Zero)
                 {
                     var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_StartPreview(this.PusherHandle, 0, IntPtr.Zero) : NT.NTSmartPublisherSDK_x86.NT_PB_StartPreview(this.PusherHandle, 0, IntPtr.Zero);
-                    if (result != NT.NT_ERR_SUCCESS)
+                    if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                     {
                         // A failed preview start is only logged, while a failed stop below throws.
                         Logger.WriteLineInfo("Start preview failed.");
@@ -225,7 +225,7 @@ namespace vCloud.Windows.Player
                 if (this.PusherHandle != IntPtr.Zero)
                 {
                     var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_StopPreview(PusherHandle) : NT.NTSmartPublisherSDK_x86.NT_PB_StopPreview(PusherHandle);
-                    if (result != NT.NT_ERR_SUCCESS)
+                    if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                     {
                         throw new InvalidOperationException("Stop preview failed.");
                     }
@@ -280,7 +280,7 @@ namespace vCloud.Windows.Player
         protected void SetMute(int value)
         {
             var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetMute(this.PusherHandle, value) : NT.NTSmartPublisherSDK_x86.NT_PB_SetMute(this.PusherHandle, value);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Start mic mute failed.");
             }
@@ -420,7 +420,7 @@ namespace vCloud.Windows.Player
         public void Start()
         {
             var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetEventCallBack(PusherHandle, IntPtr.Zero, _eventCallBack) : NT.NTSmartPublisherSDK_x86.NT_PB_SetEventCallBack(PusherHandle, IntPtr.Zero, _eventCallBack);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Register event callback failed.");
             }
@@ -435,13 +435,13 @@ namespace vCloud.Windows.Player
             var bitRate = CalcBitRate(OutputFrameRate, OutputWidth, OutputHeight);
             var maxBitRate = CalcMaxKBitRate(OutputFrameRate, OutputWidth, OutputHeight);
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetVideoBitRate(PusherHandle, bitRate) : NT.NTSmartPublisherSDK_x86.NT_PB_SetVideoBitRate(PusherHandle, bitRate);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Set bitrate failed.");
             }
 
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetVideoMaxBitRate(PusherHandle, maxBitRate) : NT.NTSmartPublisherSDK_x86.NT_PB_SetVideoMaxBitRate(PusherHandle, maxBitRate);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Set max bitrate failed.");
             }
@@ -451,32 +451,32 @@ namespace vCloud.Windows.Player
             if (EchoCancellation)
             {
                 result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetEchoCancellation(PusherHandle, 1, 0) : NT.NTSmartPublisherSDK_x86.NT_PB_SetEchoCancellation(PusherHandle, 1, 0);
-                if (result != NT.NT_ERR_SUCCESS)
+                if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     throw new InvalidOperationException("Set echo cancellation failed.");
                 }
 
                 result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetVAD(PusherHandle, 1) : NT.NTSmartPublisherSDK_x86.NT_PB_SetVAD(PusherHandle, 1);
-                if (result != NT.NT_ERR_SUCCESS)
+                if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     throw new InvalidOperationException("Set VAD failed.");
                 }
             }
 
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetEchoCancellation(PusherHandle, 1, 0) : NT.NTSmartPublisherSDK_x86.NT_PB_SetEchoCancellation(PusherHandle, 1, 0);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Set echo cancellation failed.");
             }
 
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetVideoKeyFrameInterval(PusherHandle, 10) : NT.NTSmartPublisherSDK_x86.NT_PB_SetVideoKeyFrameInterval(PusherHandle, 10);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Set key frame interval failed.");
             }
 
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetVideoEncoderSpeed(PusherHandle, 3) : NT.NTSmartPublisherSDK_x86.NT_PB_SetVideoEncoderSpeed(PusherHandle, 3);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Set video encoder speed rate failed.");
             }
@@ -484,13 +484,13 @@ namespace vCloud.Windows.Player
             // The URL is set only after all encoder settings, immediately before the publisher
             // starts.
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetURL(PusherHandle, PushUrl, IntPtr.Zero) : NT.NTSmartPublisherSDK_x86.NT_PB_SetURL(PusherHandle, PushUrl, IntPtr.Zero);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Set push url failed.");
             }
 
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_StartPublisher(PusherHandle, IntPtr.Zero) : NT.NTSmartPublisherSDK_x86.NT_PB_StartPublisher(PusherHandle, IntPtr.Zero);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Start push failed.");
             }
@@ -518,7 +518,7 @@ namespace vCloud.Windows.Player
                 if (IsPushing)
                 {
                     result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_StopPublisher(this.PusherHandle) : NT.NTSmartPublisherSDK_x86.NT_PB_StopPublisher(this.PusherHandle);
-                    if (result != NT.NT_ERR_SUCCESS)
+                    if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                     {
                         throw new InvalidOperationException("Stop pusher failed.");
                     }
@@ -528,7 +528,7 @@ namespace vCloud.Windows.Player
                 this.IsPushing = false;
                 EnablePreview = false;
                 result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_Close(this.PusherHandle) : NT.NTSmartPublisherSDK_x86.NT_PB_Close(this.PusherHandle);
-                if (result != NT.NT_ERR_SUCCESS)
+                if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     throw new InvalidOperationException("Close pusher failed.");
                 }
@@ -618,7 +618,7 @@ namespace vCloud.Windows.Player
             var result = new List<VideoDeviceInfo>();
             var deviceNumber = 0;
             var ret = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_GetVideoCaptureDeviceNumber(ref deviceNumber) : NT.NTSmartPublisherSDK_x86.NT_PB_GetVideoCaptureDeviceNumber(ref deviceNumber);
-            if (ret != NT.NT_ERR_SUCCESS)
+            if (ret != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Can not get video device count.");
             }
@@ -630,7 +630,7 @@ namespace vCloud.Windows.Player
                 var deviceId = new StringBuilder(1024);
                 ret = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_GetVideoCaptureDeviceInfo(deviceIndex, deviceName, (uint)deviceName.Capacity, deviceId, (uint)deviceId.Capacity)
                             : NT.NTSmartPublisherSDK_x86.NT_PB_GetVideoCaptureDeviceInfo(deviceIndex, deviceName, (uint)deviceName.Capacity, deviceId, (uint)deviceId.Capacity);
-                if (ret != NT.NT_ERR_SUCCESS)
+                if (ret != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     // A device whose info or capability count cannot be read is skipped, not
                     // reported as an error.
@@ -642,7 +642,7 @@ namespace vCloud.Windows.Player
 
                 var capabilityCount = 0;
                 ret = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_GetVideoCaptureDeviceCapabilityNumber(devId, ref capabilityCount) : NT.NTSmartPublisherSDK_x86.NT_PB_GetVideoCaptureDeviceCapabilityNumber(devId, ref capabilityCount);
-                if (ret != NT.NT_ERR_SUCCESS)
+                if (ret != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     continue;
                 }
@@ -652,7 +652,7 @@ namespace vCloud.Windows.Player
                     var capability = new NT.NT_PB_VideoCaptureCapability();
                     ret = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_GetVideoCaptureDeviceCapability(devId, capIndex, ref capability)
                             : NT.NTSmartPublisherSDK_x86.NT_PB_GetVideoCaptureDeviceCapability(devId, capIndex, ref capability);
-                    if (ret != NT.NT_ERR_SUCCESS)
+                    if (ret != NT.NTSmartSDK.NT_ERR_SUCCESS)
                     {
                         // Stops at the first failed capability read and keeps those read so far.
                         break;

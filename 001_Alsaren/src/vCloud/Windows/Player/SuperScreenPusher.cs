@@ -23,20 +23,20 @@ namespace vCloud.Windows.Player
             switch (audioMode)
             {
                 case AudioMode.SpeakOnly:
-                    inputType = NT.NT_InputTypeWasapiLoopback;
+                    inputType = NT.NTSmartSDK.NT_InputTypeWasapiLoopback;
                     break;
                 case AudioMode.MicrophoneOnly:
-                    inputType = NT.NT_InputTypeAudio;
+                    inputType = NT.NTSmartSDK.NT_InputTypeAudio;
                     break;
                 case AudioMode.Both:
-                    inputType = NT.NT_InputTypeWasapiLoopback | NT.NT_InputTypeAudio;
+                    inputType = NT.NTSmartSDK.NT_InputTypeWasapiLoopback | NT.NTSmartSDK.NT_InputTypeAudio;
                     break;
             }
 
             var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_Open(ref PusherHandle, (uint)pusherType, inputType, 0u, IntPtr.Zero)
                     : NT.NTSmartPublisherSDK_x86.NT_PB_Open(ref PusherHandle, (uint)pusherType, inputType, 0u, IntPtr.Zero);
 
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Open pusher failed.");
             }
@@ -46,7 +46,7 @@ namespace vCloud.Windows.Player
             {
                 result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetAuidoInputDeviceId(this.PusherHandle, (uint)audioDeviceId)
                         : NT.NTSmartPublisherSDK_x86.NT_PB_SetAuidoInputDeviceId(this.PusherHandle, (uint)audioDeviceId);
-                if (result != NT.NT_ERR_SUCCESS)
+                if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     throw new InvalidOperationException("Set audio device failed.");
                 }
@@ -54,7 +54,7 @@ namespace vCloud.Windows.Player
 
                 result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetNoiseSuppression(this.PusherHandle, 1)
                         : NT.NTSmartPublisherSDK_x86.NT_PB_SetNoiseSuppression(this.PusherHandle, 1);
-                if (result != NT.NT_ERR_SUCCESS)
+                if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     throw new InvalidOperationException("Set noise suppression failed.");
                 }
@@ -63,7 +63,7 @@ namespace vCloud.Windows.Player
                 var agc = this.IsAGC ? 1 : 0;
                 result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetAGC(this.PusherHandle, agc)
                         : NT.NTSmartPublisherSDK_x86.NT_PB_SetAGC(this.PusherHandle, agc);
-                if (result != NT.NT_ERR_SUCCESS)
+                if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
                 {
                     throw new InvalidOperationException("Set AGC failed.");
                 }
@@ -103,7 +103,7 @@ namespace vCloud.Windows.Player
 
             var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_SetFrameRate(PusherHandle, (uint)OutputFrameRate)
                     : NT.NTSmartPublisherSDK_x86.NT_PB_SetFrameRate(PusherHandle, (uint)OutputFrameRate);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Set frame rate failed.");
             }
@@ -153,7 +153,7 @@ namespace vCloud.Windows.Player
             // layers.
             var result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_ClearLayersConfig(this.PusherHandle, RGBLayerIndex, 0, IntPtr.Zero)
                     : NT.NTSmartPublisherSDK_x86.NT_PB_ClearLayersConfig(this.PusherHandle, RGBLayerIndex, 0, IntPtr.Zero);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 throw new InvalidOperationException("Clear all layers failed.");
             }
@@ -182,7 +182,7 @@ namespace vCloud.Windows.Player
             Marshal.StructureToPtr(screenLayerConfig, configPtr, true);
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(this.PusherHandle, RGBLayerIndex, configPtr, ScreenLayerIndex, 0, IntPtr.Zero)
                     : NT.NTSmartPublisherSDK_x86.NT_PB_AddLayerConfig(this.PusherHandle, RGBLayerIndex, configPtr, ScreenLayerIndex, 0, IntPtr.Zero);
-            if (result != NT.NT_ERR_SUCCESS)
+            if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
             {
                 Marshal.FreeHGlobal(configPtr);
                 throw new InvalidOperationException("Set resolution failed.");
