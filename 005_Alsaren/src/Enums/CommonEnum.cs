@@ -673,6 +673,12 @@ namespace Alsaren.Infrastructure.Enums
         [Description("Day")] DAY_OF_WEEK = day,
         [Description("Week")] GESTATIONAL_WEEK = week,
         [Description("WeekDay")] GAWeek = week_day,
+        // the names the measure views (015) give them
+        [Description("Day")] Days = day,
+        [Description("Week")] Week = week,
+        [Description("Week")] WEEK = week,
+        [Description("WeekDay")] WeekAndDay = week_day,
+        [Description("")] NoUnit = None,
         [Description("")] DateTime = Tick,
         [Description("")] DateTicks = Tick,
         [Description("°")] Degree = degree,

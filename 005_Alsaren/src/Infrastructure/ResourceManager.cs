@@ -85,6 +85,12 @@ namespace Alsaren.Infrastructure
             }
         }
 
+        // The form the views and view models call: the type's default when the setting is missing.
+        public static T GetValue<T>(string section, string name)
+        {
+            return GetValue(section, name, default(T));
+        }
+
         public static T GetValueAfterHardwareDetected<T>(string section, string name, T defaultValue)
         {
             lock (Locker)

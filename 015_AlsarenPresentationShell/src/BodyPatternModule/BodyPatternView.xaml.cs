@@ -14,7 +14,6 @@ using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Events;
 using Alsaren.Modules.RenderModule.View.Containers.Common;
 using Alsaren.Modules.BodyPatternModule.View;
 using Alsaren.Modules.BodyPatternModule;

@@ -26,6 +26,8 @@ using Alsaren.Modules.StatusInfoModule.View.ViewModels;
 using Binding = System.Windows.Data.Binding;
 using System.Globalization;
 using Alsaren.Utilities;
+using Alsaren.Render;
+using Alsaren.Presentation.Shell.Startup;
 
 namespace Alsaren.Presentation.Shell.ExtendVideoOutput
 {
@@ -124,7 +126,13 @@ namespace Alsaren.Presentation.Shell.ExtendVideoOutput
                 // comma separators. For example, a scale of 0.0254321 at (0,32) with size 800x600
                 // gives "0.025,0,32,800,600".
                 this._viewPort = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F3},{1},{2},{3},{4}", pixelPerCM, x, y, width, height);
+                RegionAttribute = new VisualAreaRegion(pixelPerCM, pixelPerCM, Unit.cm, Unit.cm, null);
+                Region = new IntRect(x, y, x + width, y + height);
             }
+
+            public VisualAreaRegion RegionAttribute { get; private set; }
+
+            public IntRect Region { get; private set; }
 
             public string ToFormatedString()
             {
@@ -416,7 +424,7 @@ namespace Alsaren.Presentation.Shell.ExtendVideoOutput
         /// set template width and height
         /// </summary>
         /// <param name="scanImageSize"></param>
-        public void UpdateTemplateSize(Int32Size scanImageSize)
+        public void UpdateTemplateSize(IntSize scanImageSize)
         {
             if (SizeFreeTemplate)
             {
@@ -599,6 +607,92 @@ namespace Alsaren.Presentation.Shell.ExtendVideoOutput
                 {
                     InfoParameters = _infoDisplay.Groups;
                 }
+            }
+        }
+
+        // The rest of what IScanImageContainer names: the template captures itself as WPF draws it (the
+        // region asked for, or forced, selects nothing more), and shows or hides its measure results.
+        private D3D9CaptureRegion? _coercedCaptureRegion;
+
+        public bool AllowShowHospitalInfo { get; set; }
+
+        public bool IsEconomizePrintingInk { get; set; }
+
+        public bool ShowMeasureInfo
+        {
+            get { return this.resultsControl.Visibility == Visibility.Visible; }
+            set { this.resultsControl.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
+        public void HideMeasureAdorner()
+        {
+            ShowMeasureInfo = false;
+        }
+
+        /// <summary>
+        /// How much the image grid scales the scan image; 0 while either has no size.
+        /// </summary>
+        public RelayoutViewPortScale GetRelayoutViewPortScale()
+        {
+            var size = this._probeManager.ScanImage.Size;
+            return new RelayoutViewPortScale
+            {
+                ScaleX = size.Width > 0 ? ImageGrid.ActualWidth / size.Width : 0,
+                ScaleY = size.Height > 0 ? ImageGrid.ActualHeight / size.Height : 0
+            };
+        }
+
+        public IDisposable CoerciveCaptureRegion(D3D9CaptureRegion region)
+        {
+            return new CaptureRegionOverride(this, region);
+        }
+
+        public NativeBitmap Capture(D3D9CaptureRegion captureRegion)
+        {
+            return new MainMonitorSnapshot(this).Capture(_coercedCaptureRegion ?? captureRegion);
+        }
+
+        public IDisposable StartCaptureSession()
+        {
+            return new MainMonitorSnapshot(this).StartCaptureSession();
+        }
+
+        public NativeBitmap TakeSnapshotSlow()
+        {
+            return new MainMonitorSnapshot(this).TakeSnapshotSlow();
+        }
+
+        public IBitmapSource TakeSnapshot()
+        {
+            return new MainMonitorSnapshot(this).TakeSnapshot();
+        }
+
+        public System.Collections.Generic.List<IRelayoutImageViewPort> GetVisualsViewPort()
+        {
+            var viewPorts = new System.Collections.Generic.List<IRelayoutImageViewPort>();
+            var viewPort = ((IScanImageContainer)this).GetViewPort();
+            if (viewPort != null)
+            {
+                viewPorts.Add(viewPort);
+            }
+            return viewPorts;
+        }
+
+        private sealed class CaptureRegionOverride : IDisposable
+        {
+            private readonly RelayoutControl _owner;
+            private readonly D3D9CaptureRegion? _previous;
+
+            public CaptureRegionOverride(RelayoutControl owner, D3D9CaptureRegion region)
+            {
+                _owner = owner;
+                _previous = owner._coercedCaptureRegion;
+                owner._coercedCaptureRegion = region;
+            }
+
+            public void Dispose()
+            {
+                _owner._coercedCaptureRegion = _previous;
             }
         }
 

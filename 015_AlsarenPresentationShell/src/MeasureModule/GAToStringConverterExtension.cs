@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.MeasureModule;

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Data;
 using System.Windows.Markup;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.MeasureModule;
 
 namespace Alsaren.Presentation.Shell.MeasureModule

@@ -6,7 +6,6 @@ using System.Windows.Markup;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.ProbeAndApplications;
-using Alsaren.Modules.ProbApplicationModule.View.V2;
 
 namespace Alsaren.Presentation.Shell.ProbApplicationModule
 {

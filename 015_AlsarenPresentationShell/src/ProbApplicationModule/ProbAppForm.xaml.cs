@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using Alsaren.Models.Base;
 using Alsaren.Modules.ProbApplicationModule.View;
-using Alsaren.Modules.ProbApplicationModule.View.V2;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModels;

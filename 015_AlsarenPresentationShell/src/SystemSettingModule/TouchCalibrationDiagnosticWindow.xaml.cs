@@ -10,6 +10,7 @@ using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService.Utilities;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Presentation.Shell.Startup;
 
 namespace Alsaren.Presentation.Shell.SystemSettingModule
 {

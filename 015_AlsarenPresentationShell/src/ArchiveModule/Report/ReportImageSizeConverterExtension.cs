@@ -21,8 +21,8 @@ namespace Alsaren.Presentation.Shell.ArchiveModule.Report
         }
 
         /// <summary>
-        /// Maps a ReportImageSizeEnum to its translated label. Medium looks up the key "Middle",
-        /// not "Medium". Null, any other type, or a value outside the three cases gives an empty
+        /// Maps a ReportImageSizeEnum to its translated label (the key is the member name).
+        /// Null, any other type, or a value outside the three cases gives an empty
         /// string.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -34,7 +34,7 @@ namespace Alsaren.Presentation.Shell.ArchiveModule.Report
                 {
                     case ReportImageSizeEnum.Large:
                         return TranslateHelper.Translate("Large");
-                    case ReportImageSizeEnum.Medium:
+                    case ReportImageSizeEnum.Middle:
                         return TranslateHelper.Translate("Middle");
                     case ReportImageSizeEnum.Small:
                         return TranslateHelper.Translate("Small");

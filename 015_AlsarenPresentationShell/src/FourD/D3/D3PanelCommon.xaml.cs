@@ -14,7 +14,7 @@ namespace Alsaren.Presentation.Shell.FourD.D3
         public D3PanelCommon()
         {
             this.InitializeComponent();
-            IDictionary<BaseState, IList<AlsarenWindow>> statedPanels = new Dictionary<BaseState, IList<AlsarenWindow>>();
+            var statedPanels = new Dictionary<BaseState, IList<AlsarenWindow>>();
 
             // These two instances are shared by the Pre3D, Render3D and Render34DLoaded lists, so
             // each of those states shows the same controls, not copies.

@@ -1,6 +1,5 @@
 using System;
 using Alsaren.Modules.StatusInfoModule.View.ViewModels;
-using Alsaren.Modules.ExamInfoModule.Entities;
 using System.Globalization;
 using Alsaren.Presentation.ViewModels;
 

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using Alsaren.Modules.MeasureModule.View.Config;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Presentation.Controls.Primitives;
-using Alsaren.Presentation.Shell.Commons;
-using Alsaren.Services.SystemServices.Controller;
 
 namespace Alsaren.Presentation.Shell.MeasureModule.Config
 {

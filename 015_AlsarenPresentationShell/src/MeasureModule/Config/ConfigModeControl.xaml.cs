@@ -1,13 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using Alsaren.Modules.MeasureModule.Enumerates;
 using Alsaren.Modules.MeasureModule.View.Config;
-using Alsaren.Modules.MeasureModule.View.Flow;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Presentation.Controls.Primitives;
-using Alsaren.Presentation.Shell.Commons;
-using Alsaren.Services.SystemServices.Controller;
 
 namespace Alsaren.Presentation.Shell.MeasureModule.Config
 {

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using Alsaren.Infrastructure.DataTypes;
-using Alsaren.Infrastructure.Extensions;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.MeasureModule.View;
 using Point = System.Windows.Point;

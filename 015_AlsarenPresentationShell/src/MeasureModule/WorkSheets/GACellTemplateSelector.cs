@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.Infrastructure.Mvvm;
 using Alsaren.Modules.MeasureModule.View.WorkSheets;
 
 namespace Alsaren.Presentation.Shell.MeasureModule.WorkSheets

@@ -4,7 +4,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using Alsaren.Infrastructure.Mvvm;
 using Alsaren.Modules.MeasureModule.View.WorkSheets;
 
 #endregion

@@ -14,7 +14,6 @@ using System.Windows.Input;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Presentation.Controls.Primitives;
 using Alsaren.Presentation.ViewModels.Measurement;
-using Alsaren.Infrastructure.Mvvm;
 
 #endregion
 

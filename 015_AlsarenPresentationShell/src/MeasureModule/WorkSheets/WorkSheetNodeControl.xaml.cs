@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.Infrastructure;
-using Alsaren.Models.SpecificImpl.MeasurableComponent;
 using Alsaren.Modules.MeasureModule.View.WorkSheets;
 
 namespace Alsaren.Presentation.Shell.MeasureModule.WorkSheets

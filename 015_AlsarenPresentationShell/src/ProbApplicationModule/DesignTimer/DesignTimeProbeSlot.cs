@@ -81,5 +81,17 @@ namespace Alsaren.Presentation.Shell.ProbApplicationModule.DesignTimer
 
         public ProbeStates ProbeState { get; private set; }
 
+        // The members of this version's IProbeSlot, fixed for the designer like the rest.
+        public string PhysicalDisplayName
+        {
+            get { return this.ProbeName; }
+        }
+
+        public Alsaren.Acq.PhysicalProbeId ProbeTTCode { get; set; }
+
+        public bool IsUnknown { get; set; }
+
+        public void PreSetNextProbeVoltage() { }
+
     }
 }

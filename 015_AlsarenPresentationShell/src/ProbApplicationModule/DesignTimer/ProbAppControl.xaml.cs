@@ -1,5 +1,4 @@
 using Alsaren.Modules.ProbApplicationModule.View;
-using Alsaren.Modules.ProbApplicationModule.View.V2;
 
 namespace Alsaren.Presentation.Shell.ProbApplicationModule.DesignTimer
 {

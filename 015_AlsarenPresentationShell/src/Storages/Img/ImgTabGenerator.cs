@@ -1,4 +1,3 @@
-using Alsaren.Modules.Img.Panels;
 using Alsaren.Modules.Img.View.ViewModels;
 using Alsaren.Modules.SimpleUIModule.View.V2;
 using Alsaren.Modules.TouchPanelModule;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Media.Animation;
 using Alsaren.Modules.CBI.View;
-using Alsaren.Modules.Line;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
 using Alsaren.Presentation.Controls.Commons;
 

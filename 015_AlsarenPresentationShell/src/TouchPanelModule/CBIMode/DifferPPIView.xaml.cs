@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Models.SpecificImpl.Modes.CBI;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Presentation.Controls.Primitives;
 using Alsaren.Presentation.ViewModels.TouchPanel.CBI;

@@ -5,7 +5,6 @@ using System.Windows.Media.Animation;
 
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Models.SpecificImpl.Modes.CBI;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Presentation.Controls.Primitives;
 using Alsaren.Presentation.ViewModels.TouchPanel.CBI;

@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 
 using Alsaren.Controls.Interfaces;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Global;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;

@@ -1,5 +1,4 @@
 using Alsaren.Modules.TouchPanelModule;
-using Alsaren.Modules.TouchPanelModule.BMode;
 using Alsaren.Modules.TouchPanelModule.EI;
 using Alsaren.Presentation.Controls.Primitives;
 

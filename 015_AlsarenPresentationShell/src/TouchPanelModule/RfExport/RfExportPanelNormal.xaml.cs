@@ -4,17 +4,11 @@ using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
-using Alsaren.Models.SpecificImpl.DeviceManager;
 using Alsaren.Infrastructure;
 using Alsaren.Services.UIService;
-using Alsaren.Infrastructure.Commons;
-using Alsaren.Models.Exam;
-using Alsaren.Models.Exam.Specific;
-using Alsaren.Models.SpecificImpl.ArchiveManager;
 using Alsaren.Models.SpecificImpl;
 using Alsaren.Services.SystemServices;
 using Alsaren.Presentation.Controls.Primitives;
-using Alsaren.Modules.Devices;
 using Alsaren.Presentation.ViewModels;
 
 namespace Alsaren.Presentation.Shell.TouchPanelModule.RfExport

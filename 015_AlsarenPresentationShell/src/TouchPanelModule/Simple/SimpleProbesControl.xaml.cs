@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.Modules.TouchPanelModule;
-using Alsaren.Modules.SimpleUIModule.View.V1;
-using Alsaren.Presentation.Shell.TouchPanelModule.Common;
 using Alsaren.Infrastructure;
-using Alsaren.Services.UIServices;
 
 namespace Alsaren.Presentation.Shell.TouchPanelModule.Simple
 {

@@ -13,7 +13,6 @@ using Alsaren.Presentation.ViewModels.TouchPanel.PreDoppler;
 using Alsaren.Modules.TouchPanelModule.PView;
 using Alsaren.Presentation.Shell.TouchPanelModule.Simple.PView;
 using Alsaren.Presentation.ViewModels.TouchPanel.CBI.CBISync;
-using Alsaren.Modules.CBI.ViewModels;
 using Alsaren.Presentation.Shell.TouchPanelModule.Simple.CBIMode;
 using Alsaren.Presentation.Shell.TouchPanelModule.CBIMode.CBISyncMode;
 using Alsaren.Modules.CBI.View;

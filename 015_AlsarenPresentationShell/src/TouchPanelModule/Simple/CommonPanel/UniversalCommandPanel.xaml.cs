@@ -7,12 +7,9 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.Base.TouchPanel;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Modules.TouchPanelModule.KeyCommon;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Presentation.Controls.Primitives;
-using Alsaren.Presentation.Shell.Extensions;
 using Alsaren.Services.SystemServices;
 
 namespace Alsaren.Presentation.Shell.TouchPanelModule.Simple.CommonPanel

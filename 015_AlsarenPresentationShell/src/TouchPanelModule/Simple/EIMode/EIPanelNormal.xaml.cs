@@ -3,20 +3,14 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using CommonMessages = Alsaren.Infrastructure.Events.MessageTokens.CommonMessages;
-using Autocalc = Alsaren.Infrastructure.Events.MessageTokens.AutocalcMessageTokens;
-using GraphicConstants = Alsaren.Infrastructure.Enums.GraphicConstantsEnum;
 
-using Alsaren.Modules.TouchPanelModule.Common;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
-using ProbeServices = Alsaren.Services.SystemServices.ProbeServices;
 using ResourceManager = Alsaren.Infrastructure.ResourceManager;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure;
 
 using Alsaren.Presentation.Controls.Commons;
-using Alsaren.Presentation.Controls.Windows;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.TouchPanelModule.EI;
 

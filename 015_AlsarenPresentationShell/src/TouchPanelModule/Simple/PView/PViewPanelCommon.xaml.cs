@@ -4,17 +4,7 @@ using System.Collections.Generic;
 
 using System.Windows.Controls;
 
-using CommonMessages = Alsaren.Infrastructure.Events.MessageTokens.CommonMessages;
-using PWCWMessages = Alsaren.Infrastructure.Events.MessageTokens.PWCWMessageTokens;
-using PWCWMessages2 = Alsaren.Modules.TouchPanelModule.PWCW.PWCWMessages;
-using GraphicConstants = Alsaren.Infrastructure.Enums.GraphicConstantsEnum;
-using PWCWMessageTokens = Alsaren.Infrastructure.Events.MessageTokens.PWCWMessageTokens;
-using Alsaren.Modules.TouchPanelModule.BC;
-using Alsaren.Modules.TouchPanelModule.Common;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
-using Alsaren.Modules.TouchPanelModule.PWCW;
-using BCModeViewModel = Alsaren.Modules.TouchPanelModule.BC.BCModeViewModel;
-using BCMessages = Alsaren.Modules.TouchPanelModule.BC.BCMessages;
 
 using Alsaren.Modules.MeasureModule;
 using ResourceManager = Alsaren.Infrastructure.ResourceManager;

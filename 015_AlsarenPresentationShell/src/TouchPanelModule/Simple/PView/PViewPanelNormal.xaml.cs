@@ -5,13 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
-using Alsaren.Modules.TouchPanelModule.Common;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
-using PWCWMessageTokens = Alsaren.Infrastructure.Events.MessageTokens.PWCWMessageTokens;
 
-using PWCWMessages = Alsaren.Modules.TouchPanelModule.PWCW.PWCWMessages;
 using Alsaren.Presentation.Controls.Commons;
-using Alsaren.Presentation.Controls.Windows;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using System.Globalization;

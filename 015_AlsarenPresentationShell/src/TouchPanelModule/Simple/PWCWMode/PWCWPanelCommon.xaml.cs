@@ -3,9 +3,7 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 
-using CommonMessages = Alsaren.Infrastructure.Events.MessageTokens.CommonMessages;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Shortcut;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
 using ResourceManager = Alsaren.Infrastructure.ResourceManager;
 

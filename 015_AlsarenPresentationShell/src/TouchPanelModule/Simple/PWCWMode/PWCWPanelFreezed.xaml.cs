@@ -3,13 +3,10 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Alsaren.Modules.TouchPanelModule.Common;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
-using Alsaren.Modules.TouchPanelModule.PWCW;
 using ResourceManager = Alsaren.Infrastructure.ResourceManager;
 
 using Alsaren.Presentation.Controls.Commons;
-using Alsaren.Presentation.Controls.Windows;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure;
 

@@ -4,17 +4,12 @@ using System.Collections.Generic;
 
 using System.Windows.Controls;
 
-using CommonMessages = Alsaren.Infrastructure.Events.MessageTokens.CommonMessages;
-using PreDopplerMessages = Alsaren.Infrastructure.Events.MessageTokens.PreDopplerMessageTokens;
 
-using Alsaren.Modules.TouchPanelModule.Common;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
-using Alsaren.Modules.TouchPanelModule.PreDoppler;
 
 using ResourceManager = Alsaren.Infrastructure.ResourceManager;
 
 using Alsaren.Presentation.Controls.Commons;
-using Alsaren.Presentation.Controls.Windows;
 using Alsaren.Infrastructure.Enums;
 
 #endregion

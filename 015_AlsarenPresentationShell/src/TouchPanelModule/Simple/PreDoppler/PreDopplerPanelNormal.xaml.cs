@@ -3,15 +3,10 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using CommonMessages = Alsaren.Infrastructure.Events.MessageTokens.CommonMessages;
-using PreDopplerMessages = Alsaren.Infrastructure.Events.MessageTokens.PreDopplerMessageTokens;
 
-using Alsaren.Modules.TouchPanelModule.Common;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
-using Alsaren.Modules.TouchPanelModule.PreDoppler;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Presentation.Controls.Commons;
-using Alsaren.Presentation.Controls.Windows;
 
 #endregion
 

@@ -11,5 +11,13 @@ namespace Alsaren.Modules.CommentModule.View
         Activating = 3,
         Moving = 4,
         Editing = 5,
+        // The names the comment views (015) use for the same states; Rotating is set by nothing here.
+        None = Idle,
+        Null = Idle,
+        Updatting = Selettinng,
+        Selected = Selettinng,
+        ReadyToTransform = Activating,
+        EditingAnnotation = Editing,
+        Rotating = 6,
     }
 }

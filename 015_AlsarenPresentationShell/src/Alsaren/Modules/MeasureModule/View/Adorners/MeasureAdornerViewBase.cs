@@ -9,7 +9,6 @@ using Alsaren.Controls.Extensions;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.Utilities;
-using Alsaren.Modules.MeasureModule.ViewModel.Adorners;
 using Alsaren.Modules.RenderModule.View.Containers.Common;
 
 namespace Alsaren.Modules.MeasureModule.View.Adorners

@@ -4,6 +4,7 @@ using System.Windows.Media;
 using System.Windows;
 using System.Collections;
 using Alsaren.Modules.RenderModule.View.Adorners.Geometries;
+using PointCollection = System.Windows.Media.PointCollection;
 using System.Collections.Generic;
 using Alsaren.Infrastructure.Enums;
 

@@ -4,7 +4,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Models.Adorners.GeoResults;
 using Alsaren.Modules.RenderModule.View.Adorners.Geometries;
 using System.Collections.Generic;
 using System.Windows.Documents;

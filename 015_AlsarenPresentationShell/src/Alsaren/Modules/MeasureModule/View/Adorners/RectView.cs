@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using Alsaren.Modules.RenderModule.View.Adorners.Geometries;
+using PointCollection = System.Windows.Media.PointCollection;
 using System.Collections.Generic;
 
 namespace Alsaren.Modules.MeasureModule.View.Adorners

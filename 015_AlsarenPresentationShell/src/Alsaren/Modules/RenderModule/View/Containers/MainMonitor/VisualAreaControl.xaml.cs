@@ -11,7 +11,6 @@ using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Modules.RenderModule.View.Containers.Common;
-using Alsaren.Modules.RenderModule.View.Containers.SplitView;
 
 namespace Alsaren.Modules.RenderModule.View.Containers.MainMonitor
 {

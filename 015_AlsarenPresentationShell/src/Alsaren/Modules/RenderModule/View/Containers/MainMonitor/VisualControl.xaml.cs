@@ -10,7 +10,6 @@ using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.RenderModule.View.Containers.Common;
-using Alsaren.Modules.RenderModule.View.Containers.SplitView;
 
 namespace Alsaren.Modules.RenderModule.View.Containers.MainMonitor
 {

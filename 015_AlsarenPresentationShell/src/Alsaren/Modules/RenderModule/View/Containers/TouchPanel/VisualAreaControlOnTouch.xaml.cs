@@ -8,7 +8,6 @@ using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Modules.RenderModule.View.Containers.Common;
-using Alsaren.Modules.RenderModule.View.Containers.SplitView;
 
 namespace Alsaren.Modules.RenderModule.View.Containers.TouchPanel
 {
