@@ -85,7 +85,9 @@ namespace Alsaren.Infrastructure
             }
         }
 
-        // The form the views and view models call: the type's default when the setting is missing.
+        /// <summary>
+        /// The value, or the type's default when the setting is missing (the form the 016 view models call).
+        /// </summary>
         public static T GetValue<T>(string section, string name)
         {
             return GetValue(section, name, default(T));
