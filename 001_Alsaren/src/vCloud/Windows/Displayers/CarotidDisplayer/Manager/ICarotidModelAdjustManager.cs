@@ -1,7 +1,7 @@
 using System;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
-using Alsaren.vCloud.Common.Client.Services.Interfaces.Carotid;
+// using Alsaren.vCloud.Common.Client.Services.Interfaces.Carotid; (a namespace of another version: nothing here comes from it)
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
 {

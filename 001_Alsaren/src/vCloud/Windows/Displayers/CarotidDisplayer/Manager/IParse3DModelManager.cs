@@ -4,8 +4,8 @@ using vCloud.Windows.Displayers.CarotidDisplayer.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.ImageProcess;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Messages.Carotid;
-using Alsaren.vCloud.Common.Client.Services.Interfaces.Carotid;
+// using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Messages.Carotid; (a namespace of another version: nothing here comes from it)
+// using Alsaren.vCloud.Common.Client.Services.Interfaces.Carotid; (a namespace of another version: nothing here comes from it)
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
 {

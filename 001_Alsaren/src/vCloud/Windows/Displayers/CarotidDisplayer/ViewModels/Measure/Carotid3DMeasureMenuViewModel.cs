@@ -106,7 +106,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure
 
         private void OnImageParameterChanged(object sender, Carotid3DImagesArgBase e)
         {
-            if (e.DisplayMode == Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.Carotid.DisplayMode.Immerse)
+            if (e.DisplayMode == Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.DisplayMode.Immerse)
             {
                 _imageParameterChanged = true;
             }

@@ -1,0 +1,14 @@
+using System.IO;
+
+namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid
+{
+    /// <summary>
+    /// Reads the carotid surface and model files, which are written as the VID stream is.
+    /// </summary>
+    internal class Carotid3DStreamReader : Alsaren.vCloud.Common.Vid2.AlsarenStreamReader
+    {
+        public Carotid3DStreamReader(Stream stream) : base(stream)
+        {
+        }
+    }
+}
