@@ -64,6 +64,15 @@ namespace Emgu.CV
 
         public Bitmap Bitmap => BitmapHelper.FromGray(Read(), Rows, Cols);
 
+        private Rectangle? _roi;
+
+        /// <summary>The region of interest; the whole image until one is set.</summary>
+        public Rectangle ROI
+        {
+            get => _roi ?? new Rectangle(0, 0, Cols, Rows);
+            set => _roi = value;
+        }
+
         public Mat Mat
         {
             get

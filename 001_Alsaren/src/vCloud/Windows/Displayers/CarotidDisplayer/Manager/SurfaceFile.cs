@@ -109,7 +109,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
                 var visual = (Alsaren2DVisual)this.PhysicalData.AlsarenVisuals.FirstOrDefault();
 
                 var physicalCoordinate =
-                    (AlsarenLinearTissuePhysicalCoordinate)visual?.PhysicalCoordinates?[AlsarenVisualAreaType.MainArea];
+                    (AlsarenLinearTissuePhysicalCoordinate)visual?.PhysicalCoordinates?[AlsarenVisualAreaType.Tissue];
 
                 // Without a linear main-area coordinate the unit and depth stay at null and 0.
                 if (physicalCoordinate == null)
@@ -117,7 +117,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
                     return;
                 }
 
-                var logicalCoordinate = visual.LogicalCoordinates?[AlsarenVisualAreaType.MainArea];
+                var logicalCoordinate = visual.LogicalCoordinates?[AlsarenVisualAreaType.Tissue];
 
                 PhysicalUnit = logicalCoordinate?.YUnit.ToString();
 

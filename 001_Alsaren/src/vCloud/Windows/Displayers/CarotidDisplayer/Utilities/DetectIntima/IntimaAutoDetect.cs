@@ -160,7 +160,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                 {
                     for (int i = 0; i < rectList.Count; i++)
                     {
-                        var once = measure.ImagePreprocessingUpper(img, rectList[i]);
+                        var once = measure.ImagePreprocessingUpper(img, rectList[i], 0);
                         if (once.IsSuccess)
                         {
                             imageRoiListForBinary[i] = once.ImageRoiBinary;
@@ -210,7 +210,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                 {
                     for (int i = 0; i < rectList.Count; i++)
                     {
-                        var once = measure.ImagePreprocessingLower(img, rectList[i]);
+                        var once = measure.ImagePreprocessingLower(img, rectList[i], 0, 0);
                         if (once.IsSuccess)
                         {
                             imageRoiListForBinary[i] = once.ImageRoiBinary;
