@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using Alsaren.DataTypes;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Enums;
@@ -17,7 +18,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
         private LayoutUpdateLock _locker;
         private IScanImage _scanImage;
         private readonly ProcessingBreaker _breaker;
-        private readonly Dictionary<IVisual, Func<IVisualArea, Rect[], Rect[]>> _customizeVisualAreaRegions;
+        private readonly Dictionary<IVisual, Func<IVisualArea, DRect[], DRect[]>> _customizeVisualAreaRegions;
     
         public MultiDisplayFormatEnum Layout { get; set; }
         public int MainMonitorWidth { get; private set; }
@@ -45,6 +46,13 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
         public int PlayerHeight { get; private set; }
         public bool ScanImageRotationEnabled { get;  private set; }
         public double Rotation { get; set; }
+
+        public int StatusIconsWidth { get; private set; }
+        public bool CompactImageLayout { get; private set; }
+        public int RightColumnMaxWidthHorizontalLayout { get; private set; }
+        public LayoutOrientation LayoutOrientation { get; private set; }
+        public event EventHandler IsCompactImageLayoutChanged;
+        public event EventHandler Updated;
 
         public event EventHandler LayoutChanged;
         public event EventHandler LayoutCompleted;
@@ -89,7 +97,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
             this.BottomStatusHeight = Convert.ToInt32(ResourceManager.AppSettings("MainWindowLayout", "BottomStatusHeight", "50"));
             this.MainMonitorHeight = (int)SystemParameters.PrimaryScreenHeight;
             this.MainMonitorWidth = (int)SystemParameters.PrimaryScreenWidth;
-            _customizeVisualAreaRegions = new Dictionary<IVisual, Func<IVisualArea, Rect[], Rect[]>>();
+            _customizeVisualAreaRegions = new Dictionary<IVisual, Func<IVisualArea, DRect[], DRect[]>>();
 
             _scanImage = scanImage;
             _breaker = new ProcessingBreaker();
@@ -187,7 +195,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
             
             using (_breaker.PauseProcessing())
             {
-                Int32Size newSize;
+                IntSize newSize;
                 if (calculateSize)
                 {
                     // Sizes are refreshed before stacking because HorizontalStackVisuals reads
@@ -201,19 +209,19 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
                 switch (_scanImage.DisplayFormat)
                 {
                     case MultiDisplayFormatEnum.Single:
-                        newSize = HorizontalStackVisuals(0, new[] { ReferenceAreaEnum.Area0 });
+                        newSize = HorizontalStackVisuals(0, new[] { ReferenceAreaEnum.A });
                         break;
-                    case MultiDisplayFormatEnum.Double:
-                        newSize = HorizontalStackVisuals(0, new[] { ReferenceAreaEnum.Area0, ReferenceAreaEnum.Area1 });
+                    case MultiDisplayFormatEnum.Dual:
+                        newSize = HorizontalStackVisuals(0, new[] { ReferenceAreaEnum.A, ReferenceAreaEnum.B });
                         break;
-                    case MultiDisplayFormatEnum.Quartet:
-                       var topArea = HorizontalStackVisuals(0, new[] { ReferenceAreaEnum.Area0, ReferenceAreaEnum.Area1 });
+                    case MultiDisplayFormatEnum.Quad:
+                       var topArea = HorizontalStackVisuals(0, new[] { ReferenceAreaEnum.A, ReferenceAreaEnum.B });
                        // The bottom row is offset by the top row's height, so the four visuals
                        // form a two-by-two grid.
-                       var bottomArea = HorizontalStackVisuals(topArea.Height, new[] { ReferenceAreaEnum.Area2, ReferenceAreaEnum.Area3 });
+                       var bottomArea = HorizontalStackVisuals(topArea.Height, new[] { ReferenceAreaEnum.C, ReferenceAreaEnum.D });
 
                         // The grid is as wide as its wider row and as tall as both rows together.
-                        newSize = new Int32Size(
+                        newSize = new IntSize(
                             Math.Max(topArea.Width, bottomArea.Width),
                             topArea.Height + bottomArea.Height);
                         break;
@@ -246,8 +254,28 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
             throw new NotSupportedException();
         }
 
+        public IntSize GetDepthRelatedVisualSize(double depth, IntSize size, IProbe probe, bool changeWidth = true, bool changeHeight = true)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IntSize GetScanMaxWidthRelatedVisualSize(double scanMaxWidth, IntSize size, IProbe probe)
+        {
+            throw new NotSupportedException();
+        }
+
+        public IDisposable LockLayoutSizeChange()
+        {
+            return LockLayoutChange();
+        }
+
+        public bool IsScanImageRotate90Or270()
+        {
+            return Math.Abs(Rotation % 180) == 90;
+        }
+
         public void RegisterCustomizeVisualAreaRegionsHandler(IEnumerable<IVisual> targetVisuals
-            , Func<IVisualArea, Rect[], Rect[]> customizeVisualAreaRegions, bool register)
+            , Func<IVisualArea, DRect[], DRect[]> customizeVisualAreaRegions, bool register)
         {
             if (targetVisuals == null)
             {
@@ -314,9 +342,9 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
         /// <summary>
         /// Returns null when no handler is registered for the visual.
         /// </summary>
-        public Func<IVisualArea, Rect[], Rect[]> GetCustomizeVisualAreaRegions(IVisual visual)
+        public Func<IVisualArea, DRect[], DRect[]> GetCustomizeVisualAreaRegions(IVisual visual)
         {
-            Func<IVisualArea, Rect[], Rect[]> result;
+            Func<IVisualArea, DRect[], DRect[]> result;
             _customizeVisualAreaRegions.TryGetValue(visual, out result);
 
             return result;
@@ -352,7 +380,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
             }
         }
 
-        private Int32Size HorizontalStackVisuals(int topOffset, IEnumerable<ReferenceAreaEnum> areas)
+        private IntSize HorizontalStackVisuals(int topOffset, IEnumerable<ReferenceAreaEnum> areas)
         {
             int totalWidth = 0, maxHeight = 0;
             foreach (var area in areas)
@@ -366,7 +394,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
                 int w = trigger.Size.Width - trigger.Padding.Left - trigger.Padding.Right;
                 int h = trigger.Size.Height - trigger.Padding.Top - trigger.Padding.Bottom;
 
-                trigger.Region = new Int32Rect(totalWidth, t, w, h);
+                trigger.Region = new IntRect(totalWidth, t, totalWidth + w, t + h);
 
                 // Advances by the whole slot width, since the left padding was added before the
                 // region was placed. With Size.Width 800 and Padding.Left 10, Right 20, the region
@@ -378,7 +406,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
                 maxHeight = Math.Max(maxHeight, trigger.Size.Height);
             }
 
-            return new Int32Size(totalWidth, maxHeight);
+            return new IntSize(totalWidth, maxHeight);
         }
 
         private void UpdateVisualRegion()

@@ -12,6 +12,10 @@ using Alsaren.Models.Base.Visuals;
 using System.Linq;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Models.Base.VisualAreas;
+using Alsaren.Enums;
+using Alsaren.Infrastructure.CustomEventArgs;
+using Alsaren.Models.Base.ImageStorage;
+using System.Windows.Threading;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
 {
@@ -20,7 +24,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
         private readonly IProbeManager _probeManager;
         private ReferenceAreaEnum _activeImageArea;
         private IVisual _activeVisual;
-        private Int32Size _size;
+        private IntSize _size;
 
         /// <summary>
         /// Pool of replay visuals for this image; null until Initialize runs, so anything that
@@ -106,11 +110,11 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
         }
         #endregion
         #region PreDisplayFormatChange
-        public event EventHandler PreDisplayFormatChange;
-        protected virtual void OnPreDisplayFormatChangeChanged()
+        public event EventHandler<NotifyEventArgs<DisplayFormateChangeArgs>> PreDisplayFormatChange;
+        protected virtual void OnPreDisplayFormatChangeChanged(NotifyEventArgs<DisplayFormateChangeArgs> e)
         {
             var handler = PreDisplayFormatChange;
-            handler?.Invoke(this, EventArgs.Empty);
+            handler?.Invoke(this, e);
         }
         #endregion
         #region DisplayFormatChanged
@@ -207,7 +211,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
         /// <summary>
         /// Gets and sets an Int32Size instance that represents the size.
         /// </summary>
-        public Int32Size Size
+        public IntSize Size
         {
             get => _size;
             set
@@ -260,7 +264,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
                     // rest of the selection follows through that visual's ActiveChanged handler.
                     if (_active && (ActiveVisual == null))
                     {
-                        CurrentVisuals[ReferenceAreaEnum.Single].Active = true;
+                        CurrentVisuals[ReferenceAreaEnum.A].Active = true;
                     }
                     OnActiveChanged();
                 }
@@ -276,7 +280,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
             _probeManager = probeManager;
             // Default size is 1920 by 1080 until a caller sets Size, which raises SizeChanged only
             // when the value actually differs.
-            Size = new Int32Size(1920, 1080);
+            Size = new IntSize(1920, 1080);
             SpecialReplayVisualGetter = new SpecialReplayVisualGetter();
             LayoutSchema = new LorvizoLayoutSchema(this);
             ContentGuard = new RdScanImageContentGuard(this);
@@ -299,10 +303,10 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
             ReplayVisuals = CreateReplayVisualPool(this);
             // Only four areas are filled here. Each Pop prefers a pooled visual whose
             // AreaIndicator matches the requested area.
-            CurrentVisuals[ReferenceAreaEnum.Single] = (IVisual)ReplayVisuals.Pop(ReferenceAreaEnum.Single);
-            CurrentVisuals[ReferenceAreaEnum.TopLeft] = (IVisual)ReplayVisuals.Pop(ReferenceAreaEnum.TopLeft);
-            CurrentVisuals[ReferenceAreaEnum.TopRight] = (IVisual)ReplayVisuals.Pop(ReferenceAreaEnum.TopRight);
-            CurrentVisuals[ReferenceAreaEnum.BottomLeft] = (IVisual)ReplayVisuals.Pop(ReferenceAreaEnum.BottomLeft);
+            CurrentVisuals[ReferenceAreaEnum.A] = (IVisual)ReplayVisuals.Pop(ReferenceAreaEnum.A);
+            CurrentVisuals[ReferenceAreaEnum.B] = (IVisual)ReplayVisuals.Pop(ReferenceAreaEnum.B);
+            CurrentVisuals[ReferenceAreaEnum.C] = (IVisual)ReplayVisuals.Pop(ReferenceAreaEnum.C);
+            CurrentVisuals[ReferenceAreaEnum.D] = (IVisual)ReplayVisuals.Pop(ReferenceAreaEnum.D);
         }
 
         public void ResetToLive()
@@ -363,6 +367,67 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
         #endregion Methods
 
         public bool MovingAdorners { get; }
+
+        #region Members of the workstation's scan image that a viewer of stored images has no use for
+        public event EventHandler<NotifyEventArgs<IReadableList<IVisual>>> PostProcessingFailed;
+
+        public IDispatcher Dispatcher { get; } = new WpfDispatcher(System.Windows.Threading.Dispatcher.CurrentDispatcher);
+
+        public void FreezeAllVisual()
+        {
+        }
+
+        public void ReplaySingleImageFromData(IExamInfo exam, IStoreRecordData recordData)
+        {
+            throw new NotSupportedException();
+        }
+
+        public ReferenceAreaEnum ReplayClipImages(IExamInfo exam, string imageId, IEnumerable<ReplayFileInfo> replayFiles,
+            MultiDisplayFormatEnum replayDisplayFormat, ReferenceAreaEnum replayActiveImageAera,
+            bool forceChangeDisplayFormat = false, bool forceUseReplayActiveArea = false)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void CopyClipImagesToMultiDisplay(IExamInfo exam, string imageId, IEnumerable<ReplayFileInfo> replayFiles, ReferenceAreaEnum replayActiveImageArea)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void UpdateMultiDisplayFormat(MultiDisplayFormatEnum displayFormat, ReferenceAreaEnum activeArea = ReferenceAreaEnum.A,
+            bool launchedByEndUser = false, bool needCopy = true, bool isCompare = false)
+        {
+            throw new NotSupportedException();
+        }
+
+        public bool ReplayImagesFirstImageRendered()
+        {
+            throw new NotSupportedException();
+        }
+
+        public IReadableList<IVisual> GetPossibleExtendVisuals(IVisual visual)
+        {
+            throw new NotSupportedException();
+        }
+
+        public double GetReplayFrameRateStrategy(IProcessManager pm)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ClearVisualCache()
+        {
+        }
+
+        public IDisposable CacheVisualCineTime()
+        {
+            throw new NotSupportedException();
+        }
+
+        public void VisualRendered(IVisual visual)
+        {
+        }
+        #endregion
 
         #region IAdornerOwner
         public event EventHandler<CollectionChangedArgs<IAdorner>> AdornerCollectionChanged;
