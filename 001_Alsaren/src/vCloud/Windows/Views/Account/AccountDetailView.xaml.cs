@@ -57,7 +57,7 @@ namespace vCloud.Windows.Views.Account
             try
             {
                 // Any result other than OK leaves auto-login and the session untouched.
-                if (uIManager.ShowMessageBox("Warning", "LogOffConfirm", MessageBoxButtonEnum.OKCancel) != Alsaren.IUS.Common.Client.Enums.MessageBoxResult.OK)
+                if (uIManager.ShowMessageBox("Warning", "LogOffConfirm", MessageBoxButtonEnum.OkCancel) != Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxResult.Ok)
                 {
                     return;
                 }
@@ -127,7 +127,7 @@ namespace vCloud.Windows.Views.Account
 
         private async void DeleteSignatureButton_Click(object sender, RoutedEventArgs e)
         {
-            MessageBoxWindow messageBoxWindow = new MessageBoxWindow(TranslateHelper.Translate("Prompt"), TranslateHelper.Translate("IfDeleteSignature"), MessageBoxButtonEnum.OKCancel);
+            MessageBoxWindow messageBoxWindow = new MessageBoxWindow(TranslateHelper.Translate("Prompt"), TranslateHelper.Translate("IfDeleteSignature"), MessageBoxButtonEnum.OkCancel);
             var result = messageBoxWindow.Show();
             if (result == Alsaren.IUS.Common.Client.Enums.MessageBoxResult.OK)
             {

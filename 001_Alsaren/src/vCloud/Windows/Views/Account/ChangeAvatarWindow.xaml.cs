@@ -13,6 +13,7 @@ using System.IO;
 using System.Linq;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
+using FileHelper = Alsaren.vCloud.Common.Client.Shared.Common.Utilities.FileHelper;
 
 namespace vCloud.Windows.Views.Account
 {

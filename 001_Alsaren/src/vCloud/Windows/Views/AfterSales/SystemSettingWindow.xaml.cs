@@ -57,7 +57,7 @@ namespace vCloud.Windows.Views.AfterSales
         {
             // The view model may raise this event off the UI thread, so the visual tree is only
             // touched through the main dispatcher.
-            AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
+            AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
             {
                 // Uses the first ScrollViewer found inside the TabControl; if there is none,
                 // nothing scrolls.

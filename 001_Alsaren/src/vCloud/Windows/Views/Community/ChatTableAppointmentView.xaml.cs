@@ -24,12 +24,12 @@ namespace vCloud.Windows.Views.Community
 	public partial class ChatTableAppointmentView
 	{
 		private double _offset;
-		private readonly Alsaren.vCloud.Common.Client.Managers.Interfaces.IUIManager _uiManager;
+		private readonly Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IUIManager _uiManager;
 		private readonly AudioRecorder _audioRecorder = new AudioRecorder();
 		public ChatTableAppointmentView()
 		{
 			InitializeComponent();
-			_uiManager = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Managers.Interfaces.IUIManager>();
+			_uiManager = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IUIManager>();
 			// The live view model is read from a static property, so the handler is attached once
 			// at construction, before DataContext is set, and is never detached.
 			if (ChatTablePageViewModel.ChatRoomViewModel.ChatTeminalLiveViewModel is MeetingTerminalViewModel
@@ -83,7 +83,7 @@ namespace vCloud.Windows.Views.Community
 				var viewModel = DataContext as ChatTablePageViewModel;
 				if (viewModel != null)
 					await
-						_uiManager.ShowPageAsync<Alsaren.vCloud.Common.Client.Managers.Interfaces.Page.IExamRecordsPageViewModel>(
+						_uiManager.ShowPageAsync<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page.IExamRecordsPageViewModel>(
 							new ExamRecordsPageViewModel(viewModel.Id));
 			}
 			catch (Exception exception)
@@ -159,7 +159,7 @@ namespace vCloud.Windows.Views.Community
 				var viewModel = DataContext as ChatTablePageViewModel;
 				if (viewModel != null)
 					await
-						_uiManager.ShowPageAsync<Alsaren.vCloud.Common.Client.Managers.Interfaces.Page.ISendImagePreviewPageViewModel>(
+						_uiManager.ShowPageAsync<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page.ISendImagePreviewPageViewModel>(
 							new SendImagePreviewPageViewModel(files, viewModel.Id));
 			}
 			catch (Exception exception)

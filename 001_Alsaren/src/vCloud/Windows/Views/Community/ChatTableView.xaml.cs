@@ -151,7 +151,7 @@ namespace vCloud.Windows.Views.Community
             var mainWidow = this.FindVisualParent<MainWindow>();
             if (mainWidow != null)
             {
-                var mainVM = mainWidow.DataContext as Alsaren.vCloud.Common.Client.Common.ViewModels.MainPageViewModel;
+                var mainVM = mainWidow.DataContext as Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.MainPageViewModel;
                 if (mainVM != null)
                 {
                     var chatVM = mainVM.ChatPage;

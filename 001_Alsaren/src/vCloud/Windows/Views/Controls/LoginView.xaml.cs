@@ -17,7 +17,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
 using vCloud.Windows.Helpers;
-using vCloud.Windows.Views.Dialogs;
+// (no vCloud.Windows.Views.Dialogs namespace: nothing here uses a dialog of its)
 using System.IO;
 using vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist;
 using System.Windows.Media;
@@ -89,7 +89,7 @@ namespace vCloud.Windows.Views.Controls
                 this.RecoverPwdColumnDefinition.Width = width;
             }
 
-            _isAllInOneVersion = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Managers.Interfaces.IClientConfigurationManager>().IsAllInOneVersion;
+            _isAllInOneVersion = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IClientConfigurationManager>().IsAllInOneVersion;
             // Carotid units hide the server settings and offer recovery by security question.
             // All-in-one units offer it too.
             if (OemHelper.IsCarotid)
@@ -170,7 +170,7 @@ namespace vCloud.Windows.Views.Controls
             }
 
 
-            if (loginArgs.IsOffLine || loginArgs.LoginStatus == LoginStatus.Sucess)
+            if (loginArgs.IsOffLine || loginArgs.LoginStatus == LoginStatus.Success)
             {
                 if (AppManager.Instance.GetManager<IClientConfigurationManager>().IsFirstLogin)
                 {

@@ -15,6 +15,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 using Application = System.Windows.Application;
 using Color = System.Drawing.Color;
 using Image = System.Windows.Controls.Image;

@@ -9,6 +9,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Helpers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 
 namespace vCloud.Windows.Views.RemoteDiagnosis
 {

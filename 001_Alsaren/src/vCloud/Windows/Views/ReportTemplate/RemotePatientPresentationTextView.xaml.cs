@@ -83,7 +83,7 @@ namespace vCloud.Windows.Views.ReportTemplate
                 // The dialog starts from the current text, with null shown as empty, and its
                 // callback writes the result straight back to Value.
                 AudioInputDialogViewModel modalView = new AudioInputDialogViewModel(dataContext.Element.Tag.Name,
-                    (dataContext.Value == null ? string.Empty : dataContext.Value), Alsaren.vCloud.Common.Client.Common.Interfaces.AudioToTextMode.IAT, (s) =>
+                    (dataContext.Value == null ? string.Empty : dataContext.Value), Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.AudioToTextMode.IAT, (s) =>
                     {
                         dataContext.Value = s;
                     }, true);
@@ -92,7 +92,7 @@ namespace vCloud.Windows.Views.ReportTemplate
                 // this view, so the dialog opens over that editor.
                 if (IsConsultationReportEditor())
                 {
-                    await uiManager.ShowPageAsync<IAudioInputDialogViewModel>(modalView, false, false, typeof(Alsaren.vCloud.Common.Client.Plugins.Report.Interfaces.IConsultationReportEditorPageViewModel), false);
+                    await uiManager.ShowPageAsync<IAudioInputDialogViewModel>(modalView, false, false, typeof(Alsaren.vCloud.Common.Client.Shared.Plugins.Report.Interfaces.IConsultationReportEditorPageViewModel), false);
                 }
                 else
                 {

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using vCloud.Windows.Helpers;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.SystemSetting.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
 
 namespace vCloud.Windows.Views.SystemSetting
 {

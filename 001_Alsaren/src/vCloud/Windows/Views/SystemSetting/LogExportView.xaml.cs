@@ -49,7 +49,7 @@ namespace vCloud.Windows.Views.SystemSetting
                     {
                         vm.CloseCommand.Execute(null);
                         var ui = AppManager.Instance.GetManager<IUIManager>();
-                        AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Common.Interfaces.IPlatformManager>()
+                        AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.IPlatformManager>()
                             .MainDispatcher.Invoke(() =>
                             {
                                 var comboxItem = SpanSelection.SelectedItem as ComboBoxItem;

@@ -37,7 +37,7 @@ namespace vCloud.Windows.Views.SystemSetting
             this._voiceList.Clear();
             if (this.MicComboBox.SelectedItem is Alsaren.vCloud.Common.Client.Plugins.Training.Models.AudioDeviceInfo info)
             {
-                var speaker = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Managers.Interfaces.ISystemManager>().GetParameter<EnumStringParameter>("SystemSpeaker")?.Value ?? string.Empty;
+                var speaker = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.ISystemManager>().GetParameter<EnumStringParameter>("SystemSpeaker")?.Value ?? string.Empty;
                 Windows.Utilities.TrtcTester.Instance.StartMicTest(info.Id, speaker, this.MicTestResultCallBack);
                 this.GetMicResult();
                 return;
@@ -114,7 +114,7 @@ namespace vCloud.Windows.Views.SystemSetting
                 }
                 // StopTest touches controls, so it is marshalled to the main dispatcher instead of
                 // running on the pool thread.
-                AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
+                AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
                 {
                     this.StopTest(reachVocie);
                 });

@@ -42,7 +42,7 @@ namespace vCloud.Windows.Views.Teaching
         /// </summary>
         private void OnDataCleared(object sender, EventArgs e)
         {
-            AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
+            AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
             {
 
                 MainScrollViewer.ScrollToTop();

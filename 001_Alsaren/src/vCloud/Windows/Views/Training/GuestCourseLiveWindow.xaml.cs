@@ -142,7 +142,7 @@ namespace vCloud.Windows.Views.Training
             this.Dispatcher.Invoke(new Action(() =>
             {
                 Hide();
-                deviceManager.StopPlayMic(Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.MicPlaySource.Local, true);
+                deviceManager.StopPlayMic(Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.MicPlaySource.Local, true);
                 SpeakerPlayHelper.Instance.StopWaveOut();
             }));
         }

@@ -6,6 +6,7 @@ using System.IO;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 using vCloud.Video.Management.Helpers;
 using Control = System.Windows.Controls.Control;
 using Size = System.Windows.Size;

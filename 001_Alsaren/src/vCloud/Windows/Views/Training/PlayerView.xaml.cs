@@ -11,6 +11,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 // ReSharper disable once CheckNamespace
 using System.Runtime.InteropServices;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 
 namespace vCloud.Windows.Views.Training
 {

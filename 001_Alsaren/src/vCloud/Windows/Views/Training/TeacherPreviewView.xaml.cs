@@ -12,6 +12,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 
 namespace vCloud.Windows.Views.Training
 {

@@ -17,6 +17,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 
 namespace vCloud.Windows.Views.Community.Rtc
 {

@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 
 namespace vCloud.Windows.Views.Community.Rtc
 {

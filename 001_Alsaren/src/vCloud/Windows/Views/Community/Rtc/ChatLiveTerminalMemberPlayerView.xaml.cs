@@ -12,6 +12,7 @@ using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 using vCloud.Windows.Views.Controls;
 
 namespace vCloud.Windows.Views.Community.Rtc

@@ -17,8 +17,8 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
 
         private void OnSelectedExamRecordChanged(object sender, EventArgs e)
         {
-            var PlatformManager = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Common.Interfaces.IPlatformManager>();
-            var ExamRecordManager = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Managers.Interfaces.IExamRecordManager>();
+            var PlatformManager = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.IPlatformManager>();
+            var ExamRecordManager = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IExamRecordManager>();
             // With no selected record both comparisons see null, so interaction stays enabled.
             // Only "local" and "forward" sources, in any letter case, block it.
             bool canShowMeasure = ExamRecordManager?.SelectedExamRecord?.ExamDatasource.ToString()?.ToLower() != "local" &&
