@@ -4,6 +4,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Commands;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
 
 namespace vCloud.Windows.Views.AfterSales

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Commands;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
 using vCloud.Windows.Helpers;

@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Input;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Commands;
 using vCloud.Windows.Helpers;
 
 namespace vCloud.Windows.Views.Lorvizo
