@@ -9,6 +9,8 @@ namespace Alsaren.Infrastructure.Enums
         SelectAll,
         UnSelectAll,
         // The names the archive lists use: Clear resets before each select or unselect.
-        Clear = None, Select = SelectAll, Unselect = UnSelectAll
+        Clear = None, Select = SelectAll, Unselect = UnSelectAll,
+        // and the name the import panel (015) uses for unselecting all
+        SelectNone = UnSelectAll
     }
 }

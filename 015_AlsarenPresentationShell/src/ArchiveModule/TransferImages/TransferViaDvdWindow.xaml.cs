@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Alsaren.Modules.ArchiveModule.View.TransferImages;
 using Alsaren.Modules.ArchiveModule.View.ViewExames;
 using Alsaren.Presentation.Controls.Commons;
+using Primitives = Alsaren.Presentation.Controls.Primitives;
 
 namespace Alsaren.Presentation.Shell.ArchiveModule.TransferImages
 {

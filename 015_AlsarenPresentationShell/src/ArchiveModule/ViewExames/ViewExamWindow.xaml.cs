@@ -7,6 +7,8 @@ using Alsaren.Modules.ArchiveModule.View.ViewExames;
 using Alsaren.Modules.ClipboardModule;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Modules.ClipboardModule.Models;
+using Primitives = Alsaren.Presentation.Controls.Primitives;
+
 namespace Alsaren.Presentation.Shell.ArchiveModule.ViewExames
 {
     /// <summary>
