@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Commands;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
 using vCloud.Windows.Helpers;
@@ -57,7 +58,7 @@ namespace vCloud.Windows.Views.AfterSales
         {
             // The view model may raise this event off the UI thread, so the visual tree is only
             // touched through the main dispatcher.
-            AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
+            AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
             {
                 // Uses the first ScrollViewer found inside the TabControl; if there is none,
                 // nothing scrolls.
