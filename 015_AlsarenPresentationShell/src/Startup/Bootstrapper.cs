@@ -42,13 +42,12 @@ namespace Alsaren.Presentation.Shell.Startup
         private readonly string _rootPath;
         private ResourceManagerImpl _resourceManager;
         private ProductManagerImpl _licenseManager;
+        private bool _productValid;
 
         public Bootstrapper(string rootPath)
         {
             _rootPath = rootPath;
         }
-
-        private bool _productValid;
 
         /// <summary>
         /// False when the product's licence was refused at start (no dongle, or a dongle that
@@ -103,7 +102,7 @@ namespace Alsaren.Presentation.Shell.Startup
         }
 
         /// <summary>
-        /// The services of the parts that hold no window, in the order they are made.
+        /// The services whose classes hold no WPF type, in the order they are made.
         /// </summary>
         public IList<ServiceRegistration> Services()
         {
@@ -152,10 +151,10 @@ namespace Alsaren.Presentation.Shell.Startup
         {
             foreach (var registration in registrations)
             {
-                registration.Service = registration.Create();
+                var service = registration.Create();
                 foreach (var serviceId in registration.ServiceIds)
                 {
-                    ServiceManager.Instance.RegisterService(serviceId, registration.Service);
+                    ServiceManager.Instance.RegisterService(serviceId, service);
                 }
             }
         }
@@ -175,10 +174,5 @@ namespace Alsaren.Presentation.Shell.Startup
         public Func<object> Create { get; private set; }
 
         public Type[] ServiceIds { get; private set; }
-
-        /// <summary>
-        /// The instance made at start.
-        /// </summary>
-        public object Service { get; internal set; }
     }
 }
