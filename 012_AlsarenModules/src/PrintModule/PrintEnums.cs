@@ -25,6 +25,14 @@ namespace Alsaren.Modules.PrintModule
         /// </summary>
         Images3X4 = 12,
         Images3X5 = 13,
+        // the further formats the printer settings offer: a local printer's print to a JPEG, PDF or
+        // XPS file, the DICOM printer's last page and QRS pages, and the test page's plain image
+        JpegFile = 14,
+        PdfFile = 15,
+        XpsFile = 16,
+        PrintLastPage = 17,
+        PrintQRS = 18,
+        ImageFile = 19,
     }
 
     public enum PrinterStatusEnum

@@ -580,6 +580,27 @@ namespace Alsaren.Infrastructure.Enums
         /// Undefined is a sentinel far above every other id.
         /// </summary>
         Undefined = 0x7EFEFEFE,
+        // names the keyboard diagnostic gives the keys (the key's label in its comment)
+        Zoom = KeyboardZoom,
+        Rotation = KeyboardRotation,
+        Depth = KeyboardDepth,
+        Mmode = KeyboardM,
+        ColorMmode = KeyboardCW, // CW
+        PulsedMmode = KeyboardPW, // PW
+        DMMode = KeyboardPDI, // PDI
+        VFlow = KeyboardCF, // CF
+        DualLive = KeyboardB, // B
+        Harmonics = KeyboardHarmonic,
+        ROISector = KeyboardROISize,
+        MDline = KeyboardMDline,
+        ThinVesselV2 = KeyboardTDI, // TD
+        TVI = KeyboardTVI,
+        Store2Hdd = StoretoHDD,
+        Store2Portable = StoretoUSB,
+        SpatialCompoundImaging = KeyboardD4, // 4D
+        Left = KeyboardLeft,
+        Right = KeyboardRight,
+        GeneralGainControl = KeyboardGain,
     }
 
     public enum SticDisplayFormatEnum

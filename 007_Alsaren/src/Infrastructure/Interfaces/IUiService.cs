@@ -32,7 +32,7 @@ namespace Alsaren.Infrastructure.Interfaces
         /// afterClosed runs once the windows are closed. forceClose, the delay flag and
         /// targetWindowName change which windows close and when afterClosed runs.
         /// </summary>
-        void CancelAllWindow(Action afterClosed, bool forceClose, bool isNeedDelayDoAfterClosed = false, string targetWindowName = null);
+        void CancelAllWindow(Action afterClosed = null, bool forceClose = true, bool isNeedDelayDoAfterClosed = false, string targetWindowName = null);
         /// <summary>
         /// Windows are created from a type name; the optional dataContext is passed to the new
         /// window.

@@ -38,7 +38,9 @@ namespace Alsaren.Infrastructure.ViewModels
             Cancel,
             ExitToScan,
             // the name the printer configuration panel gives Submit
-            OK = Submit
+            OK = Submit,
+            // and the print configuration's
+            Ok = Submit
         }
 
         public ButtonCommand Cancel { get; private set; }

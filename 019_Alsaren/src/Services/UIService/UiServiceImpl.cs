@@ -569,7 +569,7 @@ namespace Alsaren.Services.UIService
         /// With only the root on the stack there is nothing to cancel, so afterClosed runs at once
         /// and no animation runs.
         /// </summary>
-        public void CancelAllWindow(Action afterClosed,bool forceClose,bool isNeedDelayDoAfterClosed= false, string targetWindowName = null)
+        public void CancelAllWindow(Action afterClosed = null, bool forceClose = true, bool isNeedDelayDoAfterClosed= false, string targetWindowName = null)
         {
             if (_popupWindows.Count == 1)
             {

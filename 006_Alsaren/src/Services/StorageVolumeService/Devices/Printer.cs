@@ -24,6 +24,9 @@ namespace Alsaren.Services.StorageVolumeService.Devices
 
         public bool IsOnline { get; private set; }
 
+        /// <summary>Whether the queue talks both ways with the printer (its status comes back).</summary>
+        public bool IsSupportBidi { get; private set; }
+
         /// <summary>The product's settings for this printer's driver; null for a driver it has none for.</summary>
         public PrinterAdditionalInformation PrinterAdditionalInformation { get; internal set; }
 
@@ -46,7 +49,10 @@ namespace Alsaren.Services.StorageVolumeService.Devices
                              || IPAddress.TryParse(portName, out address)
                              || portName.StartsWith("IP_", StringComparison.OrdinalIgnoreCase);
             bool isOnline = !(queue.IsOffline || queue.IsNotAvailable || queue.IsInError || queue.IsPaused);
-            return new Printer(queue.FullName, portName, isNetwork ? PrinterType.NetWork : PrinterType.Local, isOnline);
+            return new Printer(queue.FullName, portName, isNetwork ? PrinterType.NetWork : PrinterType.Local, isOnline)
+            {
+                IsSupportBidi = (queue.QueueAttributes & PrintQueueAttributes.EnableBidi) != 0
+            };
         }
 
         public override string ToString()

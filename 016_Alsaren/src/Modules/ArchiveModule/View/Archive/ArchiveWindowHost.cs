@@ -345,7 +345,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
                     if (examExecutor != null)
                         examExecutor.SetCurrentExam(examInfo);
                     else
-                        ((IReplayVisual)visual).UpdateAssociateExam(examInfo);
+                        ((IReplayVisual)visual).UpdateAssociateExam(ExamToken.FromExam(examInfo));
                 }
                 else
                 {
@@ -624,13 +624,13 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
                     // When the active area is not the top left one, the display is first reduced
                     // to a single image in the top left area, so the one-plus-one layout starts
                     // from a known layout.
-                    if (currentAreaEnum != ReferenceAreaEnum.TopLeft)
+                    if (currentAreaEnum != ReferenceAreaEnum.A)
                     {
-                        imager.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.One, ReferenceAreaEnum.TopLeft, true, true);
+                        imager.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.Single, ReferenceAreaEnum.A, true, true);
                     }
                     //Display double visuals.
-                    imager.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.OnePlusOne, ReferenceAreaEnum.TopLeft, true);
-                    imager.ActiveImageArea = ReferenceAreaEnum.TopRight;
+                    imager.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.Dual, ReferenceAreaEnum.A, true);
+                    imager.ActiveImageArea = ReferenceAreaEnum.B;
 
                     // The cached image is looked up by the area that was active before the layout
                     // changed. With no cached image, the live visual is restored in the top right
@@ -640,7 +640,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
                     {
                         if (imager.LiveVisual.ActiveMode is IThreeD)
                         {
-                            Tissue4DFunction tissue4DFunction = imager.LiveVisual.SupportedFunctions.TryGetItem("Tissue4DFunction") as Tissue4DFunction;
+                            Models.Base.Functions.ITissue4DFunction tissue4DFunction = imager.LiveVisual.SupportedFunctions.TryGetItem("Tissue4DFunction") as Models.Base.Functions.ITissue4DFunction;
                             if (tissue4DFunction != null)
                             {
                                 //hide 3d panel
@@ -652,7 +652,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
                             //Recover live visual content.
                             if (ActiveArchivePanel.ScanImageCache.IsLiveVisualFreezed)
                             {
-                                imager.CurrentVisuals[ReferenceAreaEnum.TopRight] = imager.LiveVisual;
+                                imager.CurrentVisuals[ReferenceAreaEnum.B] = imager.LiveVisual;
                                 imager.LiveVisual.Active = true;
                             }
                             else

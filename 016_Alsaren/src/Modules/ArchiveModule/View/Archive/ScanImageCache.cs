@@ -50,7 +50,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
 
                 if (replayVisual != null && replayVisual.Tissue != null && !(replayVisual.Tissue is IThreeD))
                 {
-                    var b3DOut = replayVisual.Tissue.GetParameterValue<bool>(RecordParams.S3DOut);
+                    var b3DOut = replayVisual.Tissue.GetParameterValue(RecordParams.S3DOut, false);
 #if !DEBUG
 
                     if (b3DOut)
@@ -73,7 +73,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
             _clipImages.TryGetValue(area, out clipImage);
 
             //正常流程被处理过后, 从数据库读的VRD会变成是虚拟路径, 无法直接使用, 所以需要另外创建真实路径
-            if (clipImage != null && clipImage.ImageType == VrdImageType.Instance.Id && clipImage.MultiDisplayFormat == MultiDisplayFormatEnum.Single)
+            if (clipImage != null && clipImage.ImageType == VrdImageType.Instance.Id && (MultiDisplayFormatEnum)clipImage.MultiDisplayFormat == MultiDisplayFormatEnum.Single)
             {
                 var noWYSIWYGPath = clipImage.GetVisualDataFilePath(ReferenceAreaEnum.A, VrdImageType.Instance.FileExtension);
                 //若NoWYSIWYG的路径不存在 代表可能在刚截取就打印 

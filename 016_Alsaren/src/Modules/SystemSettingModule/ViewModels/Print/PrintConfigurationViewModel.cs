@@ -173,7 +173,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
 
             Description = title;
 
-            ConfigDetailCommand = new ButtonCommand(name: "ShowDetail", execute: OnShowDetail)
+            ConfigDetailCommand = new ButtonCommand("ShowDetail", OnShowDetail)
             {
                 Description = "Details"
             };
@@ -246,12 +246,12 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
             var uiService = ServiceManager.Instance.GetService<IUiService>();
 
             //创建窗口
-            var uiElement = uiService.CreateWindow(windowName: windowName, dataContext: dataContext);
+            var uiElement = uiService.CreateWindow(windowName, dataContext);
 
             //显示窗口
             if (uiElement != null)
             {
-                uiService.ShowUi(uiElement: uiElement);
+                uiService.ShowUi(uiElement);
             }
         }
         ///更新配置选项

@@ -246,33 +246,33 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
         {
             switch (format)
             {
-                case PrintFormat.Format1X1:
+                case PrintFormat.Images1X1:
                     return "Images 1X1";
-                case PrintFormat.Format1X2:
+                case PrintFormat.Images1X2:
                     return "Images 1X2";
-                case PrintFormat.Format2X1:
+                case PrintFormat.Images2X1:
                     return "Images 2X1";
-                case PrintFormat.Format2X2:
+                case PrintFormat.Images2X2:
                     return "Images 2X2";
-                case PrintFormat.Format1X3:
+                case PrintFormat.Images1X3:
                     return "Images 1X3";
-                case PrintFormat.Format3X1:
+                case PrintFormat.Images3X1:
                     return "Images 3X1";
-                case PrintFormat.Format2X3:
+                case PrintFormat.Images2X3:
                     return "Images 2X3";
-                case PrintFormat.Format3X2:
+                case PrintFormat.Images3X2:
                     return "Images 3X2";
-                case PrintFormat.Format3X3:
+                case PrintFormat.Images3X3:
                     return "Images 3X3";
-                case PrintFormat.True_Size_of_A4_2X3:
+                case PrintFormat.ImageOnlyA42X3:
                     return "ImageOnly A4 2X3 (Template)";
-                case PrintFormat.True_Size_of_6R_2X3:
+                case PrintFormat.ImageOnly6R2X3:
                     return "ImageOnly 6R 2X3 (Template)";
-                case PrintFormat.True_Size_of_S8R_2X4:
+                case PrintFormat.ImageOnlyS8R2X4:
                     return "ImageOnly S8R 2X4 (Template)";
-                case PrintFormat.Format3X4:
+                case PrintFormat.Images3X4:
                     return "Images 3X4";
-                case PrintFormat.Format3X5:
+                case PrintFormat.Images3X5:
                     return "Images 3X5";
                 default:
                     return "Images 1X1";
@@ -388,29 +388,29 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
         {
             switch (size)
             {
-                case PrintSize.EightINx10IN:
+                case PrintSize.Size8Inx10In:
                     return "8INX10IN";
-                case PrintSize.EightHalfINx11IN:
+                case PrintSize.Size85Inx11In:
                     return "8.5INX11IN";
-                case PrintSize.TenINx12IN:
+                case PrintSize.Size10Inx12In:
                     return "10INX12IN";
-                case PrintSize.TenINx14IN:
+                case PrintSize.Size10Inx14In:
                     return "10INX14IN";
-                case PrintSize.ElevenINx14IN:
+                case PrintSize.Size11Inx14In:
                     return "11INX14IN";
-                case PrintSize.ElevenINx17IN:
+                case PrintSize.Size11Inx17In:
                     return "11INX17IN";
-                case PrintSize.FourteenINx14IN:
+                case PrintSize.Size14Inx14In:
                     return "14INX14IN";
-                case PrintSize.FourteenINx17IN:
+                case PrintSize.Size14Inx17In:
                     return "14INX17IN";
-                case PrintSize.TwentyFourINx24IN:
+                case PrintSize.Size24Cmx24Cm:
                     return "24CMX24CM";
-                case PrintSize.TwentyFourINx30IN:
+                case PrintSize.Size24Cmx30Cm:
                     return "24CMX30CM";
-                case PrintSize.A4:
+                case PrintSize.SizeA4:
                     return "A4";
-                case PrintSize.A3:
+                case PrintSize.SizeA3:
                     return "A3";
                 default:
                     return "8INX10IN";

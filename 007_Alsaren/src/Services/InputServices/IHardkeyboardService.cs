@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Services.InputServices.KeyboardViewModels;
+
+namespace Alsaren.Services.InputServices
+{
+    /// <summary>
+    /// Written from its callers: the hard keyboard of the workstation, its keys and their commands.
+    /// </summary>
+    public interface IHardkeyboardService
+    {
+        /// <summary>
+        /// The keys of the connected keyboard and their commands.
+        /// </summary>
+        KeyboardViewModel Keys { get; }
+
+        /// <summary>
+        /// Raised before a key's command runs; a handler that sets Handled keeps the command from running.
+        /// </summary>
+        event EventHandler<KeyCommandEventArgs> PreKeyCommandExecuted;
+
+        /// <summary>
+        /// The keys the keyboard reports as held, each with its last delta (rotaries: the turn).
+        /// </summary>
+        IList<Tuple<ManagedParamIds, int>> GetKeyStates();
+
+        /// <summary>
+        /// Runs the command of a key as if the key was pressed (or turned by value).
+        /// </summary>
+        void ExecuteAction(ManagedParamIds id, int value = 0);
+    }
+
+    /// <summary>
+    /// A key about to run its command.
+    /// </summary>
+    public class KeyCommandEventArgs : EventArgs
+    {
+        public KeyCommandEventArgs(ManagedParamIds managedParamIds, int value)
+        {
+            ManagedParamIds = managedParamIds;
+            Value = value;
+        }
+
+        public ManagedParamIds ManagedParamIds { get; private set; }
+
+        public int Value { get; private set; }
+
+        public bool Handled { get; set; }
+    }
+}
