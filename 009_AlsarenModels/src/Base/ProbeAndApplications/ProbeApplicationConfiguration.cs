@@ -760,7 +760,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
 
         protected abstract void SaveApplicationsImpl(string filePath, List<ApplicationCategoryInfo> categories);
 
-        public void DeleteApplications(string probeName)
+        public void DeleteApplications(string probeName, ApplicationInfo app = null)
         {
             try
             {
@@ -790,7 +790,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
             var service = ServiceManager.Instance.GetService<IParametersService>();
             if (service != null)
             {
-                service.DeletePresets(probeName, null);
+                service.DeletePresets(probeName, app);
             }
         }
 

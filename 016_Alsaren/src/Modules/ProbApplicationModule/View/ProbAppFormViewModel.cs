@@ -12,7 +12,6 @@ using Alsaren.Models.Base;
 using Alsaren.Mode.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.DataManager.Infrastructure;
-using Alsaren.Modules.MeasureModule.Model;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Infrastructure;
@@ -27,7 +26,6 @@ using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 
 using Logger = Alsaren.Infrastructure.Logger;
-using IApplication = Alsaren.Services.ApplicationManagement.IApplication;
 #pragma warning disable 1591
 
 #endregion

@@ -23,6 +23,12 @@ namespace Alsaren.Mode.Interfaces.ProbeAndApplications
         string GetPresetFileName(Models.Base.IProbe probe, string categoryName, string applicationId);
 
         /// <summary>
+        /// The preset file name as 008's copy gives it; considerDR names the contrast-DR preset of
+        /// the probe where it has one.
+        /// </summary>
+        string GetPresetFileName(Models.Base.IProbe probe, string categoryName, string applicationId, bool considerDR);
+
+        /// <summary>
         /// Merges only the applications listed in selectedAppIds from the source file into the
         /// current file.
         /// </summary>
