@@ -9,5 +9,7 @@ namespace Alsaren.Modules.ClipboardModule
         Complete,
         Fail,
         Abort,
+        // the storage status list's not-yet-stored state
+        Idle = None,
     }
 }

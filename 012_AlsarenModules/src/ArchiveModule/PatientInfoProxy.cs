@@ -15,7 +15,7 @@ namespace Alsaren.Modules.ArchiveModule
             ImageSize = imageSize;
         }
 
-        public Guid PatientPrimaryKey { get; private set; }
+        public Guid PatientPrimaryKey { get; set; }
 
         public long ImageSize { get; private set; }
 

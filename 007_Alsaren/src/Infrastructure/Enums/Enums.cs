@@ -342,7 +342,9 @@ namespace Alsaren.Infrastructure.Enums
     {
         ViewOnly,
         LiveCompare,
-        LiveOnly
+        LiveOnly,
+        // the exam review's view-only command is named so
+        Live
     }
 
     /// <summary>

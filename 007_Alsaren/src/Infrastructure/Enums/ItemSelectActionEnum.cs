@@ -9,6 +9,10 @@ namespace Alsaren.Infrastructure.Enums
         SelectAll,
         UnSelectAll,
         // The names the archive lists use: Clear resets before each select or unselect.
-        Clear = None, Select = SelectAll, Unselect = UnSelectAll
+        Clear = None, Select = SelectAll, Unselect = UnSelectAll,
+        // and the work-order list's select-all
+        All = SelectAll,
+        // and the DICOM worklist's reset
+        IsInit = None
     }
 }

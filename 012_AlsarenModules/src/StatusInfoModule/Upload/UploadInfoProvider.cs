@@ -39,6 +39,23 @@ namespace Alsaren.Modules.StatusInfoModule.Upload
         public string FailedPath { get; set; }
 
         public bool Retry { get; set; }
+
+        private UploadFileStatus _status;
+
+        /// <summary>The state the provider last set for the file; StatusChanged tells a change.</summary>
+        public UploadFileStatus Status
+        {
+            get { return _status; }
+            set
+            {
+                if (_status == value) return;
+                _status = value;
+                var handler = StatusChanged;
+                if (handler != null) handler(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler StatusChanged;
     }
 
     /// <summary>
@@ -56,6 +73,51 @@ namespace Alsaren.Modules.StatusInfoModule.Upload
         public UploadInfoProvider(string name, Func<bool> canRetry)
         {
             _canRetry = canRetry;
+            Title = name;
+        }
+
+        /// <summary>The uploader's name the status window shows.</summary>
+        public string Title { get; private set; }
+
+        public IList<UploadFileInfo> FailedFiles
+        {
+            get { lock (_locker) return _failedFiles.ToList(); }
+        }
+
+        /// <summary>Whether the uploader takes failed files back now.</summary>
+        public bool CanRetry()
+        {
+            return _canRetry == null || _canRetry();
+        }
+
+        /// <summary>
+        /// A failed file goes back to the queue: it leaves the failed list marked Retry (the
+        /// uploader moves it back to its folder) and joins the uploading list.
+        /// </summary>
+        public void RetryFailedFile(UploadFileInfo fileInfo)
+        {
+            lock (_locker)
+            {
+                if (!_failedFiles.Remove(fileInfo)) return;
+                fileInfo.Retry = true;
+                fileInfo.Status = UploadFileStatus.Queued;
+                _uploadingFiles.Add(fileInfo);
+            }
+            Raise(FailedFilesChanged, fileInfo, null);
+            Raise(UploadingFilesChanged, null, fileInfo);
+        }
+
+        /// <summary>
+        /// A failed file is given up: it leaves the failed list (the uploader deletes it).
+        /// </summary>
+        public void RemoveFailedFile(UploadFileInfo fileInfo)
+        {
+            lock (_locker)
+            {
+                if (!_failedFiles.Remove(fileInfo)) return;
+                fileInfo.Retry = false;
+            }
+            Raise(FailedFilesChanged, fileInfo, null);
         }
 
         public event EventHandler<CollectionChangedArgs<UploadFileInfo>> UploadingFilesChanged;
@@ -73,13 +135,14 @@ namespace Alsaren.Modules.StatusInfoModule.Upload
             lock (_locker)
             {
                 var fileInfo = _uploadingFiles.FirstOrDefault(x => x.FilePath == filePath);
+                if (fileInfo != null) fileInfo.Status = status;
                 switch (status)
                 {
                     case UploadFileStatus.Queued:
                     case UploadFileStatus.Uploading:
                         if (fileInfo == null)
                         {
-                            added = new UploadFileInfo(filePath);
+                            added = new UploadFileInfo(filePath) { Status = status };
                             _uploadingFiles.Add(added);
                         }
                         break;
@@ -92,7 +155,7 @@ namespace Alsaren.Modules.StatusInfoModule.Upload
                         }
                         else
                         {
-                            fileInfo = new UploadFileInfo(filePath);
+                            fileInfo = new UploadFileInfo(filePath) { Status = status };
                         }
                         if (status == UploadFileStatus.Failed)
                         {
@@ -130,7 +193,8 @@ namespace Alsaren.Modules.StatusInfoModule.Upload
                         if (_failedFiles.Any(x => x.FailedPath == file.FullName)) continue;
                         _failedFiles.Add(new UploadFileInfo(Path.Combine(uploadingFolder, datedFolder.Name, file.Name))
                         {
-                            FailedPath = file.FullName
+                            FailedPath = file.FullName,
+                            Status = UploadFileStatus.Failed
                         });
                     }
                 }

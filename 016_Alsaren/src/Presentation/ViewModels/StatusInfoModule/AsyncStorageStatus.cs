@@ -35,7 +35,7 @@ namespace Alsaren.Presentation.ViewModels.StatusInfoModule
                 _image = image;
                 // Example: instance 3 at 14:05 of type Clip gives "3  14:05  Clip". The time is
                 // shown in local time.
-                Message = string.Format("{0}  {1}  {2}", _image.InstanceNumber, _image.TimeStamp.ToLocalTime().ToShortTimeString(), _image.ImageType);
+                Message = string.Format("{0}  {1}  {2}", ((IClipImageSource)_image).InstanceNumber, _image.TimeStamp.ToLocalTime().ToShortTimeString(), _image.ImageType);
                 Details = details;
                 // Statuses not listed, such as Idle, leave Status null.
                 switch (status)
@@ -151,7 +151,7 @@ namespace Alsaren.Presentation.ViewModels.StatusInfoModule
         /// </summary>
         private void OnClipboardServiceImageCaptured(object sender, ClipImgEventArgs e)
         {
-            var scan = e.ClipImage.ScanInfo;
+            var scan = ((IClipImageSource)e.ClipImage).ScanInfo;
             if (scan == null || !(scan.Exam is ExamInfo))
             {
                 throw new InvalidOperationException("Can't find patient from the image.");
@@ -203,7 +203,7 @@ namespace Alsaren.Presentation.ViewModels.StatusInfoModule
 
         private void OnControllerAsyncStoreStart(object sender, Infrastructure.CustomEventArgs.NotifyEventArgs<ClipImageSource> e)
         {
-            var scan = e.Instance.ScanInfo;
+            var scan = ((IClipImageSource)e.Instance).ScanInfo;
             if (scan == null || !(scan.Exam is ExamInfo))
             {
                 throw new InvalidOperationException("Can't find patient from the image.");

@@ -269,7 +269,7 @@ namespace Alsaren.Modules.ArchiveModule.View.ViewExames
                 positionIndicates.Clear();
                 // Position marks appear only with a multi-display format or in multiple selection;
                 // otherwise each image gets an empty list.
-                if (_scanImage.DisplayFormat != MultiDisplayFormatEnum.Disable || SelectionMode == SelectionMode.Multiple)
+                if (_scanImage.DisplayFormat != MultiDisplayFormatEnum.Single || SelectionMode == SelectionMode.Multiple)
                 {
                     var loopVisualsSelect = visuals.FindAll(visual => visual.ClipImageId == image.ImageId);
                     

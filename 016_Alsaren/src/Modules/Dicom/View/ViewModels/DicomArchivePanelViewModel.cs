@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Data.SqlClient;
 using System.IO;
-using Microsoft.Practices.ObjectBuilder2;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.DataTypes;
@@ -16,7 +16,6 @@ using Alsaren.Models.Base;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.ArchiveModule.View.Archive;
 using Alsaren.Modules.ExamInfoModule;
-using Alsaren.Modules.ExamInfoModule.Dicom;
 using Alsaren.Services.MessageService;
 using System.Linq;
 using Application = System.Windows.Application;
@@ -79,7 +78,7 @@ namespace Alsaren.Modules.Dicom.View.ViewModels
             ExamsPanel.SourceFolder = sourceFolder;
             RegisterPatientsWrapperEvents();
 
-            PatientsPanel.SelectedPatients.CollectionChanged += SelectedPatientsCollectionChanged;
+            ((INotifyCollectionChanged)PatientsPanel.SelectedPatients).CollectionChanged += SelectedPatientsCollectionChanged;
             SearchPanelViewModel.PatientFilterChanged += OnSearchPanelViewModelPatientFilterChanged;
             ExamsPanel.ExamsWrapper.SelectedExamChanged += ExamInfosWrapSelectedExamChanged;
             // Runs once to set the command states for the initial, empty selection.

@@ -168,7 +168,7 @@ namespace Alsaren.Modules.Dicom.View.ViewModels
                 areaFalgs.Clear();
                 // In the single-area format no position markers are shown, so every clip gets an
                 // empty area list.
-                if (scanImage.DisplayFormat != DisplayFormatEnum.OneBySingle)
+                if (scanImage.DisplayFormat != MultiDisplayFormatEnum.Single)
                 {
                     var visuals = replyVisuals.FindAll(visual => visual.ClipImageId == image.ImageId);
                     foreach (var visual in visuals)

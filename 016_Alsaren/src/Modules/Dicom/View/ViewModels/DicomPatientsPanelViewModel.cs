@@ -13,7 +13,6 @@ using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.ArchiveModule.View.Archive;
 using Alsaren.Modules.ExamInfoModule;
-using Alsaren.Modules.Dicom.Models.Data;
 using Alsaren.Models.Dicom.Network.Scu;
 using Alsaren.Infrastructure.DataTypes;
 

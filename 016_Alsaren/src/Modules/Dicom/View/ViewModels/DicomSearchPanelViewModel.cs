@@ -7,7 +7,6 @@ using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.ArchiveModule.View.Archive;
 using Alsaren.Services.SystemServices;
-using Alsaren.Modules.Dicom.Models.Data;
 
 namespace Alsaren.Modules.Dicom.View.ViewModels
 {

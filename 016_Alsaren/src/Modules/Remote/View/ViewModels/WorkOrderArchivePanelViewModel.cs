@@ -21,12 +21,10 @@ namespace Alsaren.Modules.Remote.View.ViewModels
     using Alsaren.Modules.ArchiveModule.View.Archive;
     using Alsaren.Modules.ClipboardModule;
     using Alsaren.Modules.ExamInfoModule;
-    using Alsaren.Modules.ExamInfoModule.Doppler;
-    using Alsaren.Modules.ExamInfoModule.PostProcessing;
     using Alsaren.Modules.RemoteDiagnosis;
-    using Alsaren.Modules.TouchPanelModule.StructCalcModule;
     using Alsaren.Presentation.ViewModels.Archive.Archive;
     using Alsaren.Services.MessageService;
+    using DataTypes = Alsaren.Infrastructure.DataTypes;
 
     /// <summary>
     /// Archive panel for remote-diagnosis work orders: searches orders, lists their patients and
@@ -85,7 +83,7 @@ namespace Alsaren.Modules.Remote.View.ViewModels
             // Handlers are hooked only after every sub-panel exists, because each handler reads
             // PatientsPanel, ExamsPanel and Container.
             RegisterPatientsWrapperEvents();
-            PatientsPanel.SelectedPatients.CollectionChanged += SelectedPatientsCollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)PatientsPanel.SelectedPatients).CollectionChanged += SelectedPatientsCollectionChanged;
             SearchPanelViewModel.PatientFilterChanged += OnSearchPanelViewModelPatientFilterChanged;
             ExamsPanel.ExamsWrapper.SelectedExamChanged += ExamInfosWrapSelectedExamChanged;
             // Called once with no sender so the command states match the initial, empty exam

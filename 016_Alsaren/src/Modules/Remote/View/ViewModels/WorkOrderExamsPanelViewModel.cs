@@ -209,7 +209,7 @@ namespace Alsaren.Modules.Remote.View.ViewModels
                 areas.Clear();
 
                 // clear visual indicator while current image format is single view, else persist display visual indicator.
-                if (scanImage.DisplayFormat != DisplayFormatEnum.SingleView)
+                if (scanImage.DisplayFormat != MultiDisplayFormatEnum.Single)
                 {
                     var indicateVisuals = visuals.FindAll(visual => visual.ClipImageId == image.ImageId);
                     foreach (var visual in indicateVisuals)

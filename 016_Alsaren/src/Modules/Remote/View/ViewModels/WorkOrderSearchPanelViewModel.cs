@@ -15,6 +15,7 @@ namespace Alsaren.Modules.Remote.View.ViewModels
     using Alsaren.Services.SystemServices;
     using Alsaren.Models.Base.Parameters;
     using PatientDbContext = Alsaren.Modules.ArchiveModule.PatientDbContext;
+    using DataTypes = Alsaren.Infrastructure.DataTypes;
 
     /// <summary>
     /// Search panel for work orders: a date range plus optional patient id and name filters, each
