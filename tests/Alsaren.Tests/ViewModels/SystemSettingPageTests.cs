@@ -1,0 +1,41 @@
+using Alsaren.Infrastructure.Collections;
+using Alsaren.Models.Base.Parameters;
+using Alsaren.Modules.SystemSettingModule.ViewModels.Pages;
+using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
+using Alsaren.Services.SystemServices;
+using Alsaren.Tests.Models;
+using Xunit;
+
+namespace Alsaren.Tests.ViewModels
+{
+    /// <summary>
+    /// A system-setting page shows the stored setting, tells a changed value apart and saves it.
+    /// </summary>
+    [Collection("Foundation statics")]
+    public class SystemSettingPageTests
+    {
+        [Fact]
+        public void APageSavesTheValueChangedOnItAndThenReadsAsUnchanged()
+        {
+            using (var settings = new ModelSettings())
+            {
+                var useBarCodeReader = RuntimeParameters.CreateBoolParameter(BarCodeReaderGroupViewModel.BarCodeEnable, false);
+                settings.Services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
+                    .Answer("Parameters", new NamedList<ParameterBase> { useBarCodeReader }).Object);
+
+                var page = new BarCodeReaderSettingsViewModel("BarCodeReader", null);
+                var enable = ((BarCodeReaderGroupViewModel)page.GroupViewModels[BarCodeReaderGroupViewModel.GroupTitle]).Enable;
+                Assert.False(enable.IsChecked);
+                Assert.False(page.CheckValueIfChanged());
+
+                enable.IsChecked = true;
+                Assert.True(page.CheckValueIfChanged());
+                Assert.False(useBarCodeReader.Value);
+
+                Assert.True(page.Save());
+                Assert.True(useBarCodeReader.Value);
+                Assert.False(page.CheckValueIfChanged());
+            }
+        }
+    }
+}
