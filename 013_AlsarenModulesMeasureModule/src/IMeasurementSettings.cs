@@ -43,7 +43,7 @@ namespace Alsaren.Modules.MeasureModule
 
         Unit HighFrequencyProbeLengthUnit { get; }
 
-        StatisticEnum DefaultStatistic { get; }
+        StatisticEnum DefaultStatistic { get; set; }
 
         List<string> WorksheetOBSequence { get; }
 

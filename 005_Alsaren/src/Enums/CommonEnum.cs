@@ -678,6 +678,11 @@ namespace Alsaren.Infrastructure.Enums
         [Description("Week")] Week = week,
         [Description("Week")] WEEK = week,
         [Description("WeekDay")] WeekAndDay = week_day,
+        // the names the 016 view models give them
+        [Description("Week")] Weeks = week,
+        [Description("g")] GrammageInGram = g,
+        [Description("m/s")] mPers = ms,
+        [Description("cm³")] CM3 = cm3,
         [Description("")] NoUnit = None,
         [Description("")] DateTime = Tick,
         [Description("")] DateTicks = Tick,

@@ -2,7 +2,7 @@
 using Alsaren.Infrastructure.Collections;
 namespace Alsaren.Modules.MeasureModule.Items
 {
-    public interface IProtocolItem
+    public interface IProtocolItem : IMeasureItem
     {
         INamedList<IMeasureItem> ChildItems { get; }
 

@@ -9,5 +9,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
         GA,
         FG,
         EFW,
+        // the name the worksheet views (016) give the fetal weight tables
+        Fetal = EFW,
     }
 }

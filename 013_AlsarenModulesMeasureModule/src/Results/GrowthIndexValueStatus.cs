@@ -6,5 +6,7 @@ namespace Alsaren.Modules.MeasureModule.Results
         Failed,
         Success,
         OutOfTableRange,
+        // the name the worksheet views (016) give a value found in the table
+        Normal = Success,
     }
 }

@@ -1,5 +1,6 @@
 // Written for the build: declared nowhere in the sources; only the members its callers use, as
 // FetusNode.FetusObInfoNode implements them.
+using System;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.MeasureModule.Primitives.EFW;
 
@@ -16,5 +17,19 @@ namespace Alsaren.Modules.MeasureModule.Results
         string CategoryName { get; }
 
         bool IsWorking { get; }
+
+        event EventHandler Updated;
+
+        event EventHandler IsWorkingChanged;
+
+        event EventHandler<CollectionChangedArgs<FeatureNode>> FeatureNodesChanged;
+
+        FloatValue EFW { get; }
+
+        float GAInDays { get; }
+
+        bool HasValideAvgValues { get; }
+
+        bool IsEmpty { get; }
     }
 }

@@ -35,6 +35,14 @@ namespace Alsaren.Infrastructure.Collections
         Removed,
 
         // 替换 
-        Replaced
+        Replaced,
+
+        // Written for the build: the names the measure views (016) give these changes; a Set brings
+        // a key that was not there yet, as Added does.
+        Set = Added,
+        Add = Added,
+        Remove = Removed,
+        Replace = Replaced,
+        Modify = Replaced,
     }
 }

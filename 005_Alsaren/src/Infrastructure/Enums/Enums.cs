@@ -80,6 +80,8 @@ namespace Alsaren.Infrastructure.Enums
         Ok = OK,
         Close = Cancel,
         Save = 9,
+        // the first button of a box (OK of OK_Cancel), as the hip-angle item (016) names it
+        Button1Clicked = OK,
     }
 
     /// <summary>
@@ -128,6 +130,7 @@ namespace Alsaren.Infrastructure.Enums
         OKCancelButton = OkCancel,
         YES = Ok,
         OkOrYesCancelOrNo = YesNo,
+        OK_Cancel = OkCancel,
     }
 
     /// <summary>

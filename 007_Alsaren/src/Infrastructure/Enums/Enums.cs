@@ -370,6 +370,8 @@ namespace Alsaren.Infrastructure.Enums
         [Description("StatisticLast")] StatisticLast = Last,
         [Description("StatisticLast")] FirstValue = Last,
         [Description("StatisticAverage")] Median = Average,
+        [Description("StatisticAverage")] Mean = Average,
+        [Description("StatisticAverage")] Default = Average,
 #if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     }
 

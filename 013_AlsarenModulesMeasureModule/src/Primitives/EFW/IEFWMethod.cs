@@ -9,6 +9,8 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
     {
         IReadableList<string> DependentItems { get; }
 
+        string AuthorName { get; }
+
         FloatValue EstimateFetalWeight(IEnumerable<FloatValue> parameters);
     }
 }

@@ -20,7 +20,7 @@ namespace Alsaren.Modules.BodyPatternModule
 
         IReadableList<string> Categories { get; }
 
-        bool IsRunning { get; }
+        bool IsRunning { get; set; }
 
         ImageSource GetBodyPatternImage(string bodyPatternName);
 

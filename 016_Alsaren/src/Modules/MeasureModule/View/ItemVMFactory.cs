@@ -35,7 +35,7 @@ namespace Alsaren.Modules.MeasureModule.View
         #endregion
 
         #region Methods
-        public static MeasureItemVM CreateItemViewModel(IMeasureItem source, MeasureItemVM parent)
+        public static MeasureItemVM CreateItemViewModel(IMeasureItem source, MeasureItemVM parent = null)
         {
             if (source == null)
             {

@@ -46,7 +46,7 @@ namespace Alsaren.Modules.MeasureModule.View
 
         private void HostFeatureOnIndexInResultsChanged(object sender, EventArgs e)
         {
-            var feature = (Results.IMeasuredFeature)sender;
+            var feature = (MeasureModule.Results.IMeasuredFeature)sender;
             Title = feature.IndexInResults.ToString(CultureInfo.InvariantCulture);
         }
 

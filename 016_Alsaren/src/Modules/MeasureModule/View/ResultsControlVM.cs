@@ -7,6 +7,8 @@ using System.Windows;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.CustomEventArgs;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Parameters;

@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Media;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.RenderModule.View.Adorners;
-using Alsaren.Models.Base.Annotations;
 using Alsaren.Models.Base.Visuals;
-using Annotation = Alsaren.Models.Base.Annotations.Annotation;
 
 namespace Alsaren.Modules.MeasureModule.View.Adorners
 {

@@ -1,3 +1,5 @@
+using System.Linq;
+using Alsaren.DataTypes;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Modules.MeasureModule.Primitives;
 
@@ -19,8 +21,8 @@ namespace Alsaren.Modules.MeasureModule.View.Adorners
         {
             Geometry = new DopplerTraceGeometry(Adorner.TraceType,
                 Adorner.AvgHeartCycle,
-                Adorner.MaxTraceLine,
-                Adorner.MeanTraceLine,
+                Adorner.MaxTraceLine.Select(x => (DPoint)x),
+                Adorner.MeanTraceLine.Select(x => (DPoint)x),
                 Adorner.CardiacCycles,
                 false);
             RaisePropertyChanged(() => Geometry);

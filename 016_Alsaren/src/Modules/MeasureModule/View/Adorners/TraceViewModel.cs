@@ -1,3 +1,4 @@
+using Alsaren.Modules.MeasureModule.Features;
 using Alsaren.Modules.MeasureModule.Primitives;
 
 namespace Alsaren.Modules.MeasureModule.View.Adorners

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Alsaren.Modules.MeasureModule.Primitives.VasPlaques;
+using static Alsaren.Modules.MeasureModule.Primitives.VasPlaques;
 
 namespace Alsaren.Modules.MeasureModule.View.Adorners
 {

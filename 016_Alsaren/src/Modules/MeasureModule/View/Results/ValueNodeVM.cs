@@ -1,6 +1,7 @@
 using System;
 
 using System.Linq;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Infrastructure.Collections;

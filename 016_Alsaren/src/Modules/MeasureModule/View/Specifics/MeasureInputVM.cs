@@ -2,6 +2,7 @@ using System;
 
 using System.Linq.Expressions;
 using Alsaren.Infrastructure.Utilities;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.MeasureModule.Results;
 

@@ -11,6 +11,7 @@ using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule.Results;
+using ImageResource = Alsaren.Infrastructure.Enums.IconEnum;
 using Alsaren.Modules.MeasureModule.WorkSheets;
 
 namespace Alsaren.Modules.MeasureModule.View.WorkSheets
