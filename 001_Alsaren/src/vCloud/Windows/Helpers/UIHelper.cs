@@ -4,13 +4,13 @@ using System.Windows.Media;
 
 namespace vCloud.Windows.Helpers
 {
-    public class UIHelper
+    public static class UIHelper
     {
         /// <summary>
         /// Returns the nearest ancestor of type T, never the child itself, or null once the root is
         /// passed. Recursion depth equals the tree depth.
         /// </summary>
-        public static T FindVisualParent<T>(DependencyObject child)
+        public static T FindVisualParent<T>(this DependencyObject child)
     where T : DependencyObject
         {
             //get parent item

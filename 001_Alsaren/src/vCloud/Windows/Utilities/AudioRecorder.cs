@@ -111,7 +111,7 @@ namespace vCloud.Windows.Utilities
                 // not sent twice.
                 if (!_closed)
                 {
-                    string outputPath = AudioPathHelper.GetAudioOutputPath(AudioType.Wav);
+                    string outputPath = AudioPathHelper.GetAudioOutputPath(AudioType.wav);
                     MyMciSendString($"save recsound {outputPath}", "", 0, 0);
                     MyMciSendString("close recsound ", "", 0, 0);
 
@@ -121,7 +121,7 @@ namespace vCloud.Windows.Utilities
                     // and no finished event is raised.
                     if (_cancel)
                     {
-                        Alsaren.IUS.Common.Utilities.FileHelper.DeleteFile(outputPath);
+                        Alsaren.vCloud.Common.Client.Shared.Common.Utilities.FileHelper.DeleteFile(outputPath);
                     }
                     else
                     {

@@ -8,7 +8,7 @@ using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.RemoteDiagnosis;
+// (no Managers.RemoteDiagnosis namespace: the remote diagnosis manager used here is in Managers.Interfaces)
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Screen = System.Windows.Forms.Screen;
 

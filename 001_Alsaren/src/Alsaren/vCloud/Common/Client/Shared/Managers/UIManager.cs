@@ -24,6 +24,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
                 return _topPage;
             }
         }
+        public IPage CurrentMainContentPage { get; private set; }
         public event EventHandler<TopPageChangedEvent> TopPageChanged;
         private IHintMessageIndicator _hintMessageIndicator;
         private readonly object _showHintMessageLocker = new object();
@@ -93,6 +94,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
             }
 
             _topPage = instance;
+            if (instance is IMainClientContentView)
+            {
+                CurrentMainContentPage = instance;
+            }
             if (dataContext != null)
             {
                 var lastPageViewModel = instance.ViewModel;

@@ -19,6 +19,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.System.ViewModels;
@@ -70,6 +71,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
         /// 交流页面
         /// </summary>
         public ChatPageViewModel ChatPage { get; private set; }
+
+        /// <summary>
+        /// The front page's menu entry, while the front page plugin is available.
+        /// </summary>
+        internal FrontPageViewModel FrontPage => MainMenuItems.OfType<FrontPageViewModel>().FirstOrDefault();
 
         /// <summary>
         /// 用户名

@@ -85,5 +85,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// </summary>
         /// <param name="courseId"></param>
         Task<CourseChannelData> GetCourseChannelDataAsync(string courseId);
+
+        /// <summary>
+        /// Leaves the course this client entered as its teacher, if any.
+        /// </summary>
+        Task TeacherLeaveCourseAsync();
     }
 }

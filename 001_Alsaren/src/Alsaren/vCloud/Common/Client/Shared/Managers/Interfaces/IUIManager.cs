@@ -16,6 +16,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         IPage CurrentPage { get; }
 
         /// <summary>
+        /// The page last shown in the main window's content area (a page marked <see cref="IMainClientContentView"/>).
+        /// </summary>
+        IPage CurrentMainContentPage { get; }
+
+        /// <summary>
         /// 使用 IOC 的方式注册页面
         /// </summary>
         /// <typeparam name="T"></typeparam>

@@ -22,6 +22,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Training
         private bool _isRefreshSignedUpCourses;
         private int _signedUpCoursesPageIndex;
         private int _notStartCoursesPageIndex;
+        private string _teachingCourseId;
         public bool CourseUpdateNotNotify { get; set; }
 
         public TrainingManager()
@@ -349,9 +350,23 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Training
                     course.ChatTableId = result.ChatTable.Id;
                     LocalDataManager.Store(result.ChatTable);
                     StoreCourse(course);
+                    if (course.TeacherId == LocalDataManager.AccountId)
+                    {
+                        _teachingCourseId = courseId;
+                    }
                 }
             }
             return result;
+        }
+
+        public async Task TeacherLeaveCourseAsync()
+        {
+            var courseId = _teachingCourseId;
+            if (courseId != null)
+            {
+                _teachingCourseId = null;
+                await VCloudClientManager.Teaching.LeaveClass(courseId);
+            }
         }
 
         public void CheckCourse(DateTime serverTime)

@@ -36,6 +36,24 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 
 			public ButtonCommand ExamRecordCommand { get; }
 
+			private bool _isAudioMessageInProgress;
+
+			/// <summary>
+			/// True while a voice message is being recorded in this chat; the chat page sets it.
+			/// </summary>
+			public bool IsAudioMessageInProgress
+			{
+				get { return this._isAudioMessageInProgress; }
+				set
+				{
+					if (this._isAudioMessageInProgress != value)
+					{
+						this._isAudioMessageInProgress = value;
+						this.OnPropertyChanged(nameof(IsAudioMessageInProgress));
+					}
+				}
+			}
+
 			public ChatMoreFeatureViewModel(string chatTableId)
 			{
 				this._chatTableId = chatTableId;

@@ -41,6 +41,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         #region Properties
 
         public event EventHandler<bool> MessagesScrollToEnd;
+
+        /// <summary>
+        /// Raised when a terminal's live, asked for from a live message, has opened.
+        /// </summary>
+        public event EventHandler OpenRealTimeVideoSuccess;
+
+        /// <summary>
+        /// The live talk room, one for every chat table.
+        /// </summary>
+        public static ChatRoomViewModel ChatRoomViewModel { get; } = new ChatRoomViewModel();
+
         public ButtonCommand SendTextMessageCommand { get; }
         public ButtonCommand MoreFeatureCommand { get; }
         public ButtonCommand RefreshMessagesCommand { get; }
@@ -463,10 +474,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             {
                 IsLiveOpen = true;
                 MainVideoViewModel.IsVisible = true;
-                await _liveUsManager.PlayTerminalVideoAsync(viewModel.TerminalId, () =>
+                var opened = await _liveUsManager.PlayTerminalVideoAsync(viewModel.TerminalId, () =>
                 {
                     MainVideoViewModel.VideoStatus = ActivatorStatus.Fail;
                 });
+                if (opened)
+                {
+                    OpenRealTimeVideoSuccess?.Invoke(this, EventArgs.Empty);
+                }
                 MainVideoViewModel.Description = viewModel.TerminalDisplayName;
             }
         }

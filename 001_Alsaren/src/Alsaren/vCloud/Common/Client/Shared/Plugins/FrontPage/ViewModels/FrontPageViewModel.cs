@@ -20,7 +20,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels
             _uiManager = AppManager.Instance.GetManager<IUIManager>();
         }
 
-        protected override async void OnClickMenuItem(object o)
+        protected override void OnClickMenuItem(object o)
+        {
+            DoShow();
+        }
+
+        /// <summary>
+        /// Shows the front page, with this entry as its view model.
+        /// </summary>
+        public async void DoShow()
         {
             try
             {
