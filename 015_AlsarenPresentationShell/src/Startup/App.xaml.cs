@@ -16,6 +16,7 @@ using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.Dicom;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Presentation.Shell.Logon;
+using Alsaren.Services.InputServices;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.SystemServices;
@@ -87,7 +88,7 @@ namespace Alsaren.Presentation.Shell.Startup
         /// <summary>
         /// The services whose classes hold WPF or printing types: the windows' services (019),
         /// the main window as the touch screen's host, and the devices' and modules' services that
-        /// keep a window, a WPF timer or a print queue.
+        /// keep a window, a WPF timer, a print queue or the hard keyboard's HID link.
         /// </summary>
         private IEnumerable<ServiceRegistration> WpfServices()
         {
@@ -100,6 +101,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new VTissueWindowServiceImpl(CreateVTissueWindow), typeof(IVTissueWindowService)),
                 new ServiceRegistration(() => _mainWindow = new MainWindow(), typeof(IAnimationSupport)),
                 new ServiceRegistration(() => new PowerManagerImpl(), typeof(IPowerManager)),
+                new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService)),
                 new ServiceRegistration(() => new DeviceManagerImpl(), typeof(IDeviceManager)),
                 new ServiceRegistration(() => new ClipboardServiceImpl(), typeof(IClipboardService)),
                 new ServiceRegistration(() => new DicomServiceImpl(), typeof(IDicomService)),

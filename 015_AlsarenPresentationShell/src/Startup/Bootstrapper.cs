@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
+using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Infrastructure.Services;
 using Alsaren.Modules.ArchiveModule;
@@ -16,6 +17,7 @@ using Alsaren.Modules.FTP;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.PrintModule.KeyAction;
+using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Modules.RemoteDiagnosis;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.SequenceModule;
@@ -118,6 +120,8 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new NetworkManagerImpl(), typeof(INetworkManager)),
                 new ServiceRegistration(() => new NetworkPrinterManagerImpl(), typeof(INetworkPrinterManager)),
                 new ServiceRegistration(() => new MsMonitorSettingsServiceImpl(), typeof(IMonitorSettingsService)),
+                new ServiceRegistration(CreateProbeManager, typeof(IProbeManager)),
+                new ServiceRegistration(() => new ProbeServiceImpl(ServiceManager.Instance.GetService<IProbeManager>()), typeof(IProbeService)),
                 new ServiceRegistration(() => new RenderServiceImpl(new CrossRegionPointConverter()), typeof(IRenderService)),
                 new ServiceRegistration(() => new RunningExamImpl(), typeof(IRunningExam)),
                 new ServiceRegistration(() => new ExtraRunningExamImpl(), typeof(IExtraRunningExam)),
@@ -132,6 +136,17 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new MeasureServiceImpl(), typeof(IMeasureService)),
                 new ServiceRegistration(() => new CommentManagerImpl(), typeof(ICommentManager)),
             };
+        }
+
+        /// <summary>
+        /// The probe manager over the product's factory folder (the modes' parameter definitions),
+        /// with the product's probes and applications, its probe ports and the live visual.
+        /// </summary>
+        private static object CreateProbeManager()
+        {
+            var probeManager = new ProbeManager(ServiceManager.FactoryDefaultPath);
+            probeManager.Initialize();
+            return probeManager;
         }
 
         /// <summary>

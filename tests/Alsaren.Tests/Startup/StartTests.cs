@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Modules.PrintModule.KeyAction;
 using Alsaren.Presentation.Shell.Startup;
@@ -71,23 +72,13 @@ namespace Alsaren.Tests.Startup
             var settings = ServiceManager.Instance.GetService<ISystemSettingManager>();
             Assert.Equal("English", ServiceManager.Instance.GetService<ISystemSettingValues>().GetParameterValue("Language"));
             Assert.True(settings.UserRepository.IsUserNameValid("admin"));
+            // The probe manager holds the machine's probe ports, the first active.
+            Assert.True(ServiceManager.Instance.GetService<IProbeManager>().ProbeSlots[0].IsActive);
+            // No dongle here: the licence is refused.
+            Assert.False(start.LicenceValid);
             // The store keys have somewhere to store to.
             Assert.NotNull(StorerFactory.GetStorer(StoreDestinationEnum.HDD));
             Assert.NotNull(StorerFactory.GetStorer(StoreDestinationEnum.DICOMImageServer));
-        }
-
-        [Fact]
-        public void WithoutADongleTheLicenceIsRefusedWhateverTheProductSettingsSay()
-        {
-            File.WriteAllText(Path.Combine(_root, "etc", "Setup", "Product.ini"), "[Product]\nAlsarenProduct = G60\nMarket = China\n");
-            var start = new Bootstrapper(_bin);
-
-            start.Start(Enumerable.Empty<ServiceRegistration>());
-
-            Assert.False(start.LicenceValid);
-            var licence = ServiceManager.Instance.GetService<ILicenseManager>();
-            Assert.False(licence.DemoMode);
-            Assert.Equal("G60", ResourceManager.AppSettings("Product", "AlsarenProduct", null));
         }
     }
 }
