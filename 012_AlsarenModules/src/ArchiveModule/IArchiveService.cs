@@ -48,5 +48,18 @@ namespace Alsaren.Modules.ArchiveModule
         void BackupPrimaryDatabase(string filePath);
 
         void RestorePrimaryDatabase(string filePath);
+
+        /// <summary>
+        /// Restores a data export's database backup as the export database an import reads; with
+        /// verifyOnly the backup is only checked. False when it can't be.
+        /// </summary>
+        bool RecoverExportDatabase(string backupFilePath, bool verifyOnly);
+
+        /// <summary>
+        /// Takes the group's patients or exams from the export database into the archive, their
+        /// image files from the folder given; ImportProgressChanged tells each one imported, and 100
+        /// at the end.
+        /// </summary>
+        void Import(SaveItemGroup group, string sourceFolder);
     }
 }

@@ -9,6 +9,8 @@ namespace Alsaren.Infrastructure.Enums
         DICOM,
         IMAGE,
         // the name the 016 export window gives it (images or AVI clips)
-        IMAGEORAVI = IMAGE
+        IMAGEORAVI = IMAGE,
+        // and the import window's
+        Dicom = DICOM
     }
 }

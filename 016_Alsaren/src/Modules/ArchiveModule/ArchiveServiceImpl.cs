@@ -319,6 +319,144 @@ namespace Alsaren.Modules.ArchiveModule
             _primaryDatabaseWriteTime = DateTime.MinValue;
         }
 
+        public bool RecoverExportDatabase(string backupFilePath, bool verifyOnly)
+        {
+            try
+            {
+                var builder = new SqlConnectionStringBuilder(PatientDbContext.ExportConnectionString) { InitialCatalog = "master" };
+                using (var connection = new SqlConnection(builder.ConnectionString))
+                {
+                    connection.Open();
+                    if (verifyOnly)
+                    {
+                        Run(connection, "RESTORE VERIFYONLY FROM DISK = @path", new SqlParameter("@path", backupFilePath));
+                        return true;
+                    }
+                    // The backup's files are moved beside the archive's database file, named after the export database.
+                    var folder = Path.GetDirectoryName(Alsaren.Infrastructure.Utilities.Utility.GetPatientDbFilePath()) ?? Path.GetTempPath();
+                    var parameters = new List<SqlParameter> { new SqlParameter("@path", backupFilePath) };
+                    var moves = new List<string>();
+                    using (var command = new SqlCommand("RESTORE FILELISTONLY FROM DISK = @path", connection))
+                    {
+                        command.Parameters.AddWithValue("@path", backupFilePath);
+                        using (var reader = command.ExecuteReader())
+                        {
+                            while (reader.Read())
+                            {
+                                var i = moves.Count;
+                                var extension = (string)reader["Type"] == "L" ? "_log.ldf" : (i == 0 ? ".mdf" : "_" + i + ".ndf");
+                                parameters.Add(new SqlParameter("@l" + i, (string)reader["LogicalName"]));
+                                parameters.Add(new SqlParameter("@f" + i, Path.Combine(folder, PatientDbContext.ExportDatabaseName + extension)));
+                                moves.Add("MOVE @l" + i + " TO @f" + i);
+                            }
+                        }
+                    }
+                    DbVersionHelper.DropDatabase(PatientDbContext.ExportConnectionString);
+                    Run(connection, "RESTORE DATABASE [" + PatientDbContext.ExportDatabaseName + "] FROM DISK = @path WITH REPLACE, " +
+                        string.Join(", ", moves), parameters.ToArray());
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLineError("Archive: recover export database {0} failed: {1}", backupFilePath, ex.Message);
+                return false;
+            }
+        }
+
+        private static void Run(SqlConnection connection, string sql, params SqlParameter[] parameters)
+        {
+            using (var command = new SqlCommand(sql, connection))
+            {
+                command.Parameters.AddRange(parameters);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public void Import(SaveItemGroup group, string sourceFolder)
+        {
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    var patients = group as PatientItemGroup;
+                    if (patients != null)
+                    {
+                        foreach (var proxy in patients.Patients)
+                        {
+                            PatientInfo patient;
+                            using (var export = PatientDbContext.ForExportDatabase(true))
+                            {
+                                patient = export.Patients.Include(x => x.ExamEntities.Select(e => e.ScanEntities.Select(s => s.ImageEntities)))
+                                    .FirstOrDefault(x => x.Pkey == proxy.PatientPrimaryKey);
+                            }
+                            if (patient != null)
+                            {
+                                ImportPatient(patient, patient.ExamInfos.ToList(), sourceFolder);
+                            }
+                            RaiseImportProgress(0, new[] { proxy });
+                        }
+                    }
+                    var exams = group as ExamItemGroup;
+                    if (exams != null)
+                    {
+                        foreach (var examInfo in exams.Exams)
+                        {
+                            ExamInfo exam;
+                            var examId = examInfo.ExamId;
+                            using (var export = PatientDbContext.ForExportDatabase(true))
+                            {
+                                exam = export.Exams.Include(x => x.Patient).Include(x => x.ScanEntities.Select(s => s.ImageEntities))
+                                    .FirstOrDefault(x => x.ExamId == examId);
+                            }
+                            if (exam != null)
+                            {
+                                ImportPatient(exam.Patient, new[] { exam }, sourceFolder);
+                            }
+                            RaiseImportProgress(0, new[] { examInfo });
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger.WriteLineError("Archive: import from {0} failed: {1}", sourceFolder, ex);
+                }
+                RaiseImportProgress(100, group is ExamItemGroup ? (object)new ExamInfo[0] : new PatientInfoProxy[0]);
+            });
+        }
+
+        /// <summary>
+        /// Stores the patient (added, or updated when the archive has it) with the exams given, and
+        /// copies their image files from the source folder to the archive's repository.
+        /// </summary>
+        private static void ImportPatient(PatientInfo patient, IList<ExamInfo> exams, string sourceFolder)
+        {
+            using (var db = new PatientDbContext(false))
+            {
+                db.Entry(patient).State = db.Patients.Any(x => x.Pkey == patient.Pkey) ? EntityState.Modified : EntityState.Added;
+                foreach (var exam in exams)
+                {
+                    PatientManagerImpl.Store(db, exam);
+                }
+                db.SaveChanges();
+            }
+            foreach (var image in exams.SelectMany(x => x.ScanInfos).SelectMany(x => x.ClipboardImages))
+            {
+                var pattern = image.GetImageFilePathPattern();
+                Directory.CreateDirectory(Path.GetDirectoryName(pattern));
+                foreach (var file in Directory.GetFiles(sourceFolder, Path.GetFileName(pattern) + ".*"))
+                {
+                    File.Copy(file, Path.Combine(Path.GetDirectoryName(pattern), Path.GetFileName(file)), true);
+                }
+            }
+        }
+
+        private void RaiseImportProgress(int percentage, object items)
+        {
+            var handler = ImportProgressChanged;
+            if (handler != null) handler(this, new ProgressChangedEventArgs(percentage, items));
+        }
+
         /// <summary>
         /// The database's name: the catalog of the connection, or the attached file's path.
         /// </summary>

@@ -28,8 +28,14 @@ namespace Alsaren.Modules.ArchiveModule
         /// <summary>Loads the patients the filter takes (all when null) into Patients, then calls onLoaded.</summary>
         void LoadPatientProxies(Expression<Func<PatientInfo, bool>> filter, bool includeExamTables, Action onLoaded);
 
-        /// <summary>Loads the patient with its exams (no scans).</summary>
-        PatientInfo BeginLoadPatientWithExamProfile(Guid patientKey, bool includeScans);
+        /// <summary>
+        /// Loads the patients the filter takes from the archive, or from the export database an
+        /// import reads, into the collection given.
+        /// </summary>
+        void LoadPatientProxies(ICollection<PatientInfoProxy> patients, bool fromExportDatabase, Expression<Func<PatientInfo, bool>> filter, bool includeExamTables = false);
+
+        /// <summary>Loads the patient with its exams (no scans), from the archive or the export database.</summary>
+        PatientInfo BeginLoadPatientWithExamProfile(Guid patientKey, bool fromExportDatabase);
 
         /// <summary>Loads the patients of the keys; with exams, their exams, scans and images.</summary>
         List<PatientInfo> LoadPatientInfoes(IEnumerable<Guid> patientKeys, bool exams = true, bool includeDocuments = true, string documentTrait = null);

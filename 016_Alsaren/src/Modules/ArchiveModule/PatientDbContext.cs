@@ -1,4 +1,6 @@
+using System.Configuration;
 using System.Data.Entity;
+using System.Data.SqlClient;
 using Alsaren.Modules.ExamInfoModule;
 
 namespace Alsaren.Modules.ArchiveModule
@@ -23,11 +25,43 @@ namespace Alsaren.Modules.ArchiveModule
         }
 
         public PatientDbContext(bool readOnly)
-            : base("name=PatientDbContext")
+            : this("name=PatientDbContext", readOnly)
+        {
+        }
+
+        private PatientDbContext(string nameOrConnectionString, bool readOnly)
+            : base(nameOrConnectionString)
         {
             Configuration.AutoDetectChangesEnabled = !readOnly;
             Configuration.ProxyCreationEnabled = false;
             Configuration.LazyLoadingEnabled = false;
+        }
+
+        /// <summary>
+        /// The database an import reads: a data export's backup restored as PatientDbExport on
+        /// the archive's server.
+        /// </summary>
+        public const string ExportDatabaseName = "PatientDbExport";
+
+        /// <summary>
+        /// The connection to the export database: the archive's server, catalog PatientDbExport.
+        /// </summary>
+        public static string ExportConnectionString
+        {
+            get
+            {
+                var builder = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["PatientDbContext"].ConnectionString)
+                {
+                    AttachDBFilename = string.Empty,
+                    InitialCatalog = ExportDatabaseName
+                };
+                return builder.ConnectionString;
+            }
+        }
+
+        public static PatientDbContext ForExportDatabase(bool readOnly)
+        {
+            return new PatientDbContext(ExportConnectionString, readOnly);
         }
 
         public DbSet<PatientInfo> Patients { get; set; }

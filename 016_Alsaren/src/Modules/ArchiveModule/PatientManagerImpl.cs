@@ -50,9 +50,18 @@ namespace Alsaren.Modules.ArchiveModule
 
         public void LoadPatientProxies(Expression<Func<PatientInfo, bool>> filter, bool includeExamTables, Action onLoaded)
         {
+            LoadPatientProxies(_patients, false, filter, includeExamTables);
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        }
+
+        public void LoadPatientProxies(ICollection<PatientInfoProxy> target, bool fromExportDatabase, Expression<Func<PatientInfo, bool>> filter, bool includeExamTables = false)
+        {
             List<PatientInfoProxy> proxies;
             using (new AuditTrial("PatientManager.LoadPatientProxies"))
-            using (var db = new PatientDbContext(true))
+            using (var db = Open(fromExportDatabase))
             {
                 IQueryable<PatientInfo> patients = db.Patients;
                 if (filter != null)
@@ -62,26 +71,18 @@ namespace Alsaren.Modules.ArchiveModule
                 proxies = Order(patients).Select(x => new { x.Pkey, x.ImageSize }).ToList()
                     .Select(x => new PatientInfoProxy(x.Pkey, x.ImageSize)).ToList();
             }
-            _patients.Clear();
+            target.Clear();
             foreach (var proxy in proxies)
             {
-                _patients.Add(proxy);
-            }
-            if (onLoaded != null)
-            {
-                onLoaded();
+                target.Add(proxy);
             }
         }
 
-        public PatientInfo BeginLoadPatientWithExamProfile(Guid patientKey, bool includeScans)
+        public PatientInfo BeginLoadPatientWithExamProfile(Guid patientKey, bool fromExportDatabase)
         {
-            using (var db = new PatientDbContext(true))
+            using (var db = Open(fromExportDatabase))
             {
                 IQueryable<PatientInfo> patients = db.Patients.Include(x => x.ExamEntities);
-                if (includeScans)
-                {
-                    patients = patients.Include(x => x.ExamEntities.Select(e => e.ScanEntities.Select(s => s.ImageEntities)));
-                }
                 var patient = patients.FirstOrDefault(x => x.Pkey == patientKey);
                 var proxy = _patients.FirstOrDefault(x => x.PatientPrimaryKey == patientKey);
                 if (proxy != null && patient != null)
@@ -282,10 +283,15 @@ namespace Alsaren.Modules.ArchiveModule
             if (handler != null) handler(this, new ClipImageDeletedEventArgs(image));
         }
 
+        private static PatientDbContext Open(bool exportDatabase)
+        {
+            return exportDatabase ? PatientDbContext.ForExportDatabase(true) : new PatientDbContext(true);
+        }
+
         /// <summary>
         /// Marks the exam, its scans and images added or modified as the database holds them.
         /// </summary>
-        private static void Store(PatientDbContext db, ExamInfo exam)
+        internal static void Store(PatientDbContext db, ExamInfo exam)
         {
             db.Entry(exam).State = db.Exams.Any(x => x.ExamId == exam.ExamId) ? EntityState.Modified : EntityState.Added;
             foreach (var scan in exam.ScanInfos)

@@ -29,4 +29,44 @@ namespace Alsaren.Modules.ArchiveModule
             get { return _images; }
         }
     }
+
+    /// <summary>
+    /// The patients an import takes, with all their exams.
+    /// </summary>
+    public class PatientItemGroup : SaveItemGroup
+    {
+        public PatientItemGroup(IEnumerable<PatientInfoProxy> patients)
+        {
+            Patients = patients.ToList();
+        }
+
+        public IList<PatientInfoProxy> Patients { get; private set; }
+
+        public override IEnumerable<ClipImage> Images
+        {
+            get
+            {
+                return Patients.Where(x => x.Patient != null).SelectMany(x => x.Patient.ExamInfos)
+                    .SelectMany(x => x.ScanInfos).SelectMany(x => x.ClipboardImages);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The exams an import takes.
+    /// </summary>
+    public class ExamItemGroup : SaveItemGroup
+    {
+        public ExamItemGroup(IEnumerable<ExamInfo> exams)
+        {
+            Exams = exams.ToList();
+        }
+
+        public IList<ExamInfo> Exams { get; private set; }
+
+        public override IEnumerable<ClipImage> Images
+        {
+            get { return Exams.SelectMany(x => x.ScanInfos).SelectMany(x => x.ClipboardImages); }
+        }
+    }
 }

@@ -11,6 +11,8 @@ namespace Alsaren.Services.StorageVolumeService.Enums
         Network = 4,
         // names the archive storage panel uses
         UsbDrive = USB, NFS = Network, DvdRecorder = CDRom, NetworkFileServer = Network, Dvd = CDRom,
-        Removable = USB
+        Removable = USB,
+        // and those the import window uses
+        USBDisk = USB, OpticalDisk = CDRom, RemoteStorage = Network
     }
 }

@@ -159,10 +159,10 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 			_importFormat = ExportImageFormatEnum.Dicom;
 
 			SourcePatients.PatientsWrapper.SelectedPatientChanged += OnSourcePatientsSelectedPatientChanged;
-			SourcePatients.SelectedPatients.CollectionChanged += OnCollectionChanged;
-			SourcePatients.Patients.CollectionChanged += OnCollectionChanged;
+			((INotifyCollectionChanged)SourcePatients.SelectedPatients).CollectionChanged += OnCollectionChanged;
+			((INotifyCollectionChanged)SourcePatients.Patients).CollectionChanged += OnCollectionChanged;
 			SourceExams.SelectedExamInfos.CollectionChanged += OnCollectionChanged;
-			SourceExams.Exams.CollectionChanged += OnCollectionChanged;
+			((INotifyCollectionChanged)SourceExams.Exams).CollectionChanged += OnCollectionChanged;
 			SearchPanelViewModel.PatientFilterChanged += OnSearchPanelViewModelPatientFilterChanged;
 			SearchPanelViewModel.ExamFilterChanged += OnSearchPanelViewModelExamFilterChanged;
 		}
