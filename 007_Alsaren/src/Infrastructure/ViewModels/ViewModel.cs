@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace Alsaren.Infrastructure.ViewModels
 {
     /// <summary>
@@ -55,6 +58,52 @@ namespace Alsaren.Infrastructure.ViewModels
                     RaisePropertyChanged(() => IsVisible);
                     OnIsVisibleChanged();
                 }
+            }
+        }
+
+        private List<string> _transactionChanges;
+        private int _transactionDepth;
+
+        /// <summary>
+        /// Holds back the property changes raised until the returned object is disposed, then
+        /// raises each changed property once (nested transactions raise at the outermost).
+        /// </summary>
+        protected IDisposable CreateTransaction()
+        {
+            if (_transactionDepth++ == 0)
+            {
+                _transactionChanges = new List<string>();
+            }
+            return new Transaction(this);
+        }
+
+        protected override void RaisePropertyChanged(string propertyName)
+        {
+            if (_transactionDepth > 0)
+            {
+                if (!_transactionChanges.Contains(propertyName)) _transactionChanges.Add(propertyName);
+                return;
+            }
+            base.RaisePropertyChanged(propertyName);
+        }
+
+        private sealed class Transaction : IDisposable
+        {
+            private ViewModel _owner;
+
+            public Transaction(ViewModel owner)
+            {
+                _owner = owner;
+            }
+
+            public void Dispose()
+            {
+                var owner = _owner;
+                _owner = null;
+                if (owner == null || --owner._transactionDepth > 0) return;
+                var changes = owner._transactionChanges;
+                owner._transactionChanges = null;
+                foreach (var name in changes) owner.RaisePropertyChanged(name);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using System.Threading;
+using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.ArchiveModule.CustomEventArgs;
 using Alsaren.Modules.ExamInfoModule;
 
@@ -69,5 +70,17 @@ namespace Alsaren.Modules.ArchiveModule
 
         /// <summary>Removes the clip image from the archive and raises ImageDeleted.</summary>
         void DeleteImage(ClipImage image);
+
+        /// <summary>The demo patients of the archive (their ids start "Demo-" or "Demo_").</summary>
+        IReadableList<PatientInfo> GetDemoPatients();
+
+        /// <summary>
+        /// Copies the clip image (its record and files) into a new scan of the demo patient's
+        /// latest exam, or of a new exam when the patient has none, and stores it.
+        /// </summary>
+        void CopyActiveReplayVisualImage(ClipImage image, PatientInfo demoPatient);
+
+        /// <summary>Opens the new-patient form (the touch panel's New patient).</summary>
+        void ShowNewPatientUi();
     }
 }

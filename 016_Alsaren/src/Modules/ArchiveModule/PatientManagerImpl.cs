@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.Entity;
+using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Services.MessageService;
 using Alsaren.Infrastructure.Utilities;
@@ -281,6 +283,49 @@ namespace Alsaren.Modules.ArchiveModule
             }
             var handler = ImageDeleted;
             if (handler != null) handler(this, new ClipImageDeletedEventArgs(image));
+        }
+
+        public IReadableList<PatientInfo> GetDemoPatients()
+        {
+            using (var db = new PatientDbContext(true))
+            {
+                return new NotificationList<PatientInfo>(db.Patients.Where(x => x.PatientId.StartsWith("Demo")).ToList()
+                    .Where(x => x.IsDemoPatient));
+            }
+        }
+
+        public void CopyActiveReplayVisualImage(ClipImage image, PatientInfo demoPatient)
+        {
+            ExamInfo exam;
+            using (var db = new PatientDbContext(true))
+            {
+                exam = db.Exams.Include(x => x.Patient).Where(x => x.Patient.Pkey == demoPatient.Pkey)
+                    .OrderByDescending(x => x.ExamDate).FirstOrDefault();
+            }
+            if (exam == null)
+            {
+                exam = new ExamInfo(demoPatient);
+            }
+            var runningExam = ServiceManager.Instance.GetService<IRunningExam>();
+            var scan = image.Scan.Clone(exam);
+            scan.ScanId = runningExam.GenerateUid();
+            scan.ScanDate = DateTime.UtcNow;
+            var copy = image.Clone(scan);
+            copy.ImageId = runningExam.GenerateUid();
+            var source = image.GetImageFilePathPattern();
+            var target = copy.GetImageFilePathPattern();
+            var sourceFolder = Path.GetDirectoryName(source);
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            foreach (var file in Directory.GetFiles(sourceFolder, Path.GetFileName(source) + ".*"))
+            {
+                File.Copy(file, target + file.Substring(source.Length), true);
+            }
+            SubmitChange(exam);
+        }
+
+        public void ShowNewPatientUi()
+        {
+            ServiceManager.Instance.GetService<IArchiveService>().ShowView("NewPatientForm", null);
         }
 
         private static PatientDbContext Open(bool exportDatabase)

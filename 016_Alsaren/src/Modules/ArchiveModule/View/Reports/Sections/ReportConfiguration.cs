@@ -28,7 +28,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Sections
             ColumnCount = 2;
             ReportImageSize = ReportImageSizeEnum.Middle;
             IsUseBlackBackground = true;
-            PrintFormat = PrintFormat.Format_NONE;
+            PrintFormat = (PrintFormat)(-1); // Format_NONE: no format chosen, so a format list falls back to its first
         }
         /// <summary>
         /// Enums are written as their integer values. FromString reads them back through

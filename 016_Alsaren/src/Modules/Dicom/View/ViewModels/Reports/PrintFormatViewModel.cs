@@ -19,17 +19,17 @@ namespace Alsaren.Modules.Dicom.View.ViewModels.Reports
         {
             switch (format)
             {
-                case PrintFormat.Image_1X1: return "Images 1X1";
-                case PrintFormat.Image_1X2: return "Images 1X2";
-                case PrintFormat.Image_2X1: return "Images 2X1";
-                case PrintFormat.Image_2X2: return "Images 2X2";
-                case PrintFormat.Image_1X3: return "Images 1X3";
-                case PrintFormat.Image_3X1: return "Images 3X1";
-                case PrintFormat.Image_3X2: return "Images 3X2";
-                case PrintFormat.Image_2X3: return "Images 2X3";
-                case PrintFormat.Image_3X3: return "Images 3X3";
-                case PrintFormat.Image_3X4: return "Images 3X4";
-                case PrintFormat.Image_3X5: return "Images 3X5";
+                case PrintFormat.Images1X1: return "Images 1X1";
+                case PrintFormat.Images1X2: return "Images 1X2";
+                case PrintFormat.Images2X1: return "Images 2X1";
+                case PrintFormat.Images2X2: return "Images 2X2";
+                case PrintFormat.Images1X3: return "Images 1X3";
+                case PrintFormat.Images3X1: return "Images 3X1";
+                case PrintFormat.Images3X2: return "Images 3X2";
+                case PrintFormat.Images2X3: return "Images 2X3";
+                case PrintFormat.Images3X3: return "Images 3X3";
+                case PrintFormat.Images3X4: return "Images 3X4";
+                case PrintFormat.Images3X5: return "Images 3X5";
                 default:
                     return "Images 1X1";
             }

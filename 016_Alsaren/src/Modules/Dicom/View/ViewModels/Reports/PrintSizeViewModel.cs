@@ -19,18 +19,18 @@ namespace Alsaren.Modules.Dicom.View.ViewModels.Reports
         {
             switch (size)
             {
-                case PrintSize.P8INX10IN: return "8INX10IN";
-                case PrintSize.P8_5INX11IN: return "8.5INX11IN";
-                case PrintSize.P10INX12IN: return "10INX12IN";
-                case PrintSize.P10INX14IN: return "10INX14IN";
-                case PrintSize.P11INX14IN: return "11INX14IN";
-                case PrintSize.P11INX17IN: return "11INX17IN";
-                case PrintSize.P14INX14IN: return "14INX14IN";
-                case PrintSize.P14INX17IN: return "14INX17IN";
-                case PrintSize.P24CMX24CM: return "24CMX24CM";
-                case PrintSize.P24CMX30CM: return "24CMX30CM";
-                case PrintSize.P_A4: return "A4";
-                case PrintSize.P_A3: return "A3";
+                case PrintSize.Size8Inx10In: return "8INX10IN";
+                case PrintSize.Size85Inx11In: return "8.5INX11IN";
+                case PrintSize.Size10Inx12In: return "10INX12IN";
+                case PrintSize.Size10Inx14In: return "10INX14IN";
+                case PrintSize.Size11Inx14In: return "11INX14IN";
+                case PrintSize.Size11Inx17In: return "11INX17IN";
+                case PrintSize.Size14Inx14In: return "14INX14IN";
+                case PrintSize.Size14Inx17In: return "14INX17IN";
+                case PrintSize.Size24Cmx24Cm: return "24CMX24CM";
+                case PrintSize.Size24Cmx30Cm: return "24CMX30CM";
+                case PrintSize.SizeA4: return "A4";
+                case PrintSize.SizeA3: return "A3";
                 default:
                     return "8INX10IN";
             }
