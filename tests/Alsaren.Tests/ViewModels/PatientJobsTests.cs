@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Alsaren.Models.Base;
+using Alsaren.Models.Base.Visuals;
+using Alsaren.Modules.ArchiveModule;
+using Alsaren.Modules.ClipboardModule.View.CineReplay;
+using Alsaren.Tests.Models;
+using Xunit;
+
+namespace Alsaren.Tests.ViewModels
+{
+    /// <summary>
+    /// The new-patient command, the import's report to its window and the replay progress bar.
+    /// Storing a patient, an import's copy and the demo-patient copy need SQL Server, which these
+    /// machines don't run: only what they do without the database is tested.
+    /// </summary>
+    [Collection("Foundation statics")]
+    public class PatientJobsTests
+    {
+        [Fact]
+        public void NewPatientOpensTheWindowTheTableMapsToTheNewPatientForm()
+        {
+            using (var settings = new ModelSettings())
+            {
+                var shown = new List<string>();
+                settings.Services.RegisterService(typeof(IArchiveService), new InterfaceDouble<IArchiveService>()
+                    .Answer("ShowView", args => { shown.Add((string)args[0]); return null; }).Object);
+
+                new PatientManagerImpl().ShowNewPatientUi();
+
+                var table = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..\\etc\\themes\\WindowTypeConfiguration.xml"));
+                var item = table.Root.Elements("WindowTypeMapItem").Single(x => (string)x.Attribute("TypeKey") == shown.Single());
+                Assert.Equal("Alsaren.Presentation.Shell.ArchiveModule.Patient.NewPatientForm", (string)item.Attribute("TypeName"));
+            }
+        }
+
+        [Fact]
+        public void AnImportEndsWithTheItemsOfItsModeSoTheImportWindowCanReadThem()
+        {
+            using (new ModelSettings())
+            {
+                var reports = new List<ProgressChangedEventArgs>();
+                var done = new ManualResetEventSlim();
+                var service = new ArchiveServiceImpl();
+                service.ImportProgressChanged += (s, e) => { reports.Add(e); if (e.ProgressPercentage == 100) done.Set(); };
+
+                service.Import(new PatientItemGroup(new PatientInfoProxy[0]), Path.GetTempPath());
+
+                Assert.True(done.Wait(5000));
+                Assert.IsAssignableFrom<IEnumerable<PatientInfoProxy>>(reports.Single().UserState);
+            }
+        }
+
+        [Fact]
+        public void TheReplayBarShowsWhereTheFrozenCineIsBetweenItsEnds()
+        {
+            using (var settings = new ModelSettings())
+            {
+                Func<int, double, IFrame> frame = (index, time) => new InterfaceDouble<IFrame>().Answer("Index", index).Answer("Timestamp", time).Object;
+                var player = new InterfaceDouble<ICinePlayer>()
+                    .Answer("StartFrame", frame(10, 1.0)).Answer("EndFrame", frame(110, 11.0))
+                    .Answer("CurrentFrame", frame(60, 6.0)).Object;
+                var visual = new InterfaceDouble<IVisual>().Answer("IsFreezed", true).Answer("CinePlayer", player).Object;
+                var scanImage = new InterfaceDouble<IScanImage>().Answer("ActiveVisual", visual).Object;
+                settings.Services.RegisterService(typeof(IProbeManager), new InterfaceDouble<IProbeManager>().Answer("ScanImage", scanImage).Object);
+
+                var bar = new CineProgressbarViewModel();
+
+                Assert.True(bar.InReplayMode);
+                Assert.Equal(60, bar.CurrentFrame.Index);
+                Assert.Equal(0.5, bar.CurrentFrame.FramePercentage, 6);
+                Assert.Equal(0.5, bar.CurrentFrame.TimestampPercentage, 6);
+            }
+        }
+    }
+}
