@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -8,7 +9,9 @@ using System.Xml.Linq;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.ArchiveModule;
+using Alsaren.Modules.ArchiveModule.View.Archive;
 using Alsaren.Modules.ClipboardModule.View.CineReplay;
+using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Tests.Models;
 using Xunit;
 
@@ -36,6 +39,33 @@ namespace Alsaren.Tests.ViewModels
                 var table = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..\\etc\\themes\\WindowTypeConfiguration.xml"));
                 var item = table.Root.Elements("WindowTypeMapItem").Single(x => (string)x.Attribute("TypeKey") == shown.Single());
                 Assert.Equal("Alsaren.Presentation.Shell.ArchiveModule.Patient.NewPatientForm", (string)item.Attribute("TypeName"));
+            }
+        }
+
+        [Fact]
+        public void TheArchiveListLoadsTheRecordsOfThePatientsScrolledIntoView()
+        {
+            using (var settings = new ModelSettings())
+            {
+                var asked = new List<Guid>();
+                settings.Services.RegisterService(typeof(IPatientManager), new InterfaceDouble<IPatientManager>()
+                    .Answer("LoadPatientInfoes", args =>
+                    {
+                        var keys = ((IEnumerable<Guid>)args[0]).ToList();
+                        asked.AddRange(keys);
+                        return keys.Select(x => new PatientInfo(x)).ToList();
+                    }).Object);
+                var proxies = Enumerable.Range(0, 100).Select(x => new PatientInfoProxy(Guid.NewGuid(), 0)).ToList();
+                var wrapper = new PatientsWrapper(new ReadOnlyObservableCollection<PatientInfoProxy>(new ObservableCollection<PatientInfoProxy>(proxies)), null);
+
+                wrapper.Reset(false);
+                wrapper.UpdatePatientProxyTriggerByScroll(40, 0, false);
+
+                Assert.Equal(proxies.Take(30).Concat(proxies.Skip(40).Take(30)).Select(x => x.PatientPrimaryKey), asked);
+                Assert.Equal(proxies[45].PatientPrimaryKey, proxies[45].Patient.Pkey);
+                Assert.Null(proxies[35].Patient);
+                Assert.True(wrapper.RemoveInvisibleSelectedPatient(proxies[5].PatientPrimaryKey));
+                Assert.False(wrapper.RemoveInvisibleSelectedPatient(proxies[45].PatientPrimaryKey));
             }
         }
 

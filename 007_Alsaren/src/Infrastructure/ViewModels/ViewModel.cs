@@ -32,6 +32,9 @@ namespace Alsaren.Infrastructure.ViewModels
         /// <summary>
         /// Reads through GeIsEnabled, so a subclass can add its own conditions.
         /// </summary>
+        /// <summary>Raised after IsEnabled changed (the views that follow it without a binding).</summary>
+        public event EventHandler IsEnabledChanged;
+
         public bool IsEnabled
         {
             get { return GeIsEnabled(); }
@@ -42,6 +45,7 @@ namespace Alsaren.Infrastructure.ViewModels
                     _isEnabled = value;
                     RaisePropertyChanged(() => IsEnabled);
                     OnIsEnabledChanged();
+                    IsEnabledChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
         }

@@ -100,7 +100,7 @@ namespace Alsaren.Modules.ArchiveModule
             var keys = patientKeys.ToList();
             using (var db = new PatientDbContext(true))
             {
-                IQueryable<PatientInfo> patients = db.Patients.Include(x => x.ExamEntities.Select(e => e.ScanEntities.Select(s => s.ImageEntities)));
+                IQueryable<PatientInfo> patients = exams ? db.Patients.Include(x => x.ExamEntities.Select(e => e.ScanEntities.Select(s => s.ImageEntities))) : db.Patients;
                 var result = patients.Where(x => keys.Contains(x.Pkey)).ToList();
                 foreach (var image in from patient in result
                                       from exam in patient.ExamInfos
