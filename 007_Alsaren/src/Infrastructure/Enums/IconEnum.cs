@@ -264,8 +264,8 @@ namespace Alsaren.Infrastructure.Enums
         Uninstall,
         UsbEnable,
         FirmwareUpgrade,
-        // the icon the image-maintain window's delete button names
-        FrenchRuler,
+        // the icon the image-maintain window's delete button names, and the report window's
+        FrenchRuler, Images_low, PrintImageAll, patientRecordPicture,
         // Written for the build: the name the comment module (013) gives the annotation icon.
         AnnoteIcon = CommentsIcon,
         // names the 016 view models give the icons above

@@ -32,6 +32,7 @@ namespace Alsaren.Services.InputServices
 
         private readonly Hardkeyboard _hardkeyboard = new Hardkeyboard();
         private readonly Dictionary<ManagedParamIds, int> _keyStates = new Dictionary<ManagedParamIds, int>();
+        private readonly List<System.Windows.Window> _keyboardHandleWindows = new List<System.Windows.Window>();
 
         public HardkeyboardServiceImpl()
         {
@@ -72,6 +73,18 @@ namespace Alsaren.Services.InputServices
             {
                 command.Execute(value);
             }
+        }
+
+        /// <summary>
+        /// Keeps the window among those whose handles take the keyboard's input besides the
+        /// active one, while it is open; the keyboard's device layer (a stand-in here) is what
+        /// would deliver to them.
+        /// </summary>
+        public void AddKeyboardHandleWindow(System.Windows.Window window)
+        {
+            if (window == null || _keyboardHandleWindows.Contains(window)) return;
+            _keyboardHandleWindows.Add(window);
+            window.Closed += (sender, e) => _keyboardHandleWindows.Remove(window);
         }
 
         public void Rotate(SpecialKeyId id, int val)

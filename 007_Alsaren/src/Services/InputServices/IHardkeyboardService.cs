@@ -29,6 +29,12 @@ namespace Alsaren.Services.InputServices
         /// Runs the command of a key as if the key was pressed (or turned by value).
         /// </summary>
         void ExecuteAction(ManagedParamIds id, int value = 0);
+
+        /// <summary>
+        /// A window shown over the main window that never activates (the report preview) takes
+        /// the keyboard's input too; it is dropped when it closes.
+        /// </summary>
+        void AddKeyboardHandleWindow(System.Windows.Window window);
     }
 
     /// <summary>

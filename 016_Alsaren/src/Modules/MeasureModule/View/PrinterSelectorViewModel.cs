@@ -115,7 +115,7 @@ namespace Alsaren.Modules.MeasureModule.View
             var printerInfo = sender as PrinterInfoViewModel;
             if (printerInfo != null)
             {
-                if (printerInfo.Result!= ResultEnum.OK)
+                if (printerInfo.Result!= ModalUiViewModel.ModalUiResult.OK)
                 {
                     _printerInfo.CloseViewRequested -= PrinterInfoOnCloseViewRequested;
                     _printerInfo = new PrinterInfoViewModel(_printConfiguration);

@@ -19,13 +19,13 @@ using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.ClipboardModule.Models;
 using Alsaren.Modules.Dicom.View.ViewModels.Reports;
 using Alsaren.Modules.ExamInfoModule;
-using Alsaren.Modules.MeasureModule.API.DataContracts;
 using Alsaren.Modules.MeasureModule.View;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Print;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.SystemServices;
 using Alsaren.Services.StorageVolumeService;
+using Alsaren.Services.StorageVolumeService.CustomEventArgs;
 using Alsaren.Services.StorageVolumeService.Enums;
 using Alsaren.Utilities;
 
@@ -432,7 +432,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports
 							continue;
 						}
 
-						ReportClipImages.Add(new ReportClipImageViewModel(reportImage, no++));
+						ReportClipImages.Add(new ReportClipImageViewModel(reportImage, no++, null));
 					}
 				}
 			}

@@ -36,22 +36,22 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Sections
 
         public HospitalInfoSection() : base("Report.HospitalInfo")
         {
-            _informations = new NamedList<ParagraphVM>(null);
+            _informations = new NamedList<ParagraphVM>();
             HospitalName = new ParagraphStringVM(
                 parameterKeyHospitalName,
                 null,
                 null,
-                ReadOnlyStatue.ReadOnly);
+                1024) { IsEnabled = false }; // read only: ReadOnlyStatue.ReadOnly of another version
             Department = new ParagraphStringVM(
                 parameterKeyDepartment,
                 null,
                 null,
-                ReadOnlyStatue.ReadOnly);
+                1024) { IsEnabled = false }; // read only: ReadOnlyStatue.ReadOnly of another version
             Address = new ParagraphStringVM(
                 parameterKeyAddress,
                 null,
                 null,
-                ReadOnlyStatue.ReadOnly);
+                1024) { IsEnabled = false }; // read only: ReadOnlyStatue.ReadOnly of another version
 
             _informations.Add(HospitalName);
             _informations.Add(Department);

@@ -97,7 +97,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Sections
             if (examInfo == null)
             {
                 PatientId.Value = string.Empty;
-                Gender.Value = GenderType.None;
+                Gender.Value = GenderType.NotSelected;
                 FullName.Value = string.Empty;
                 PerformingPhysician.Value = string.Empty;
                 ReferringPhysician.Value = string.Empty;
@@ -110,7 +110,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Sections
                 GestationalAge.IsVisible = false;
                 EstimateDueDate.Value=DateTime.MinValue;
                 EstimateDueDate.IsVisible=false;
-                Species.Value = SpeciesType.None;
+                Species.Value = SpeciesType.NotSelected;
                 Breed.Value = string.Empty;
                 Owner.Value = string.Empty;
                 // Without an exam, the animal fields follow the product's configured scene mode;

@@ -9,7 +9,6 @@ using System.Linq.Expressions;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.MeasureModule.View.WorkSheets;
 using Alsaren.Models.IO;
-using Alsaren.Modules.MeasureModule.View.OBGraph;
 using Alsaren.Services.InputServices;
 namespace Alsaren.Modules.ArchiveModule.View.Reports.Sections
 {

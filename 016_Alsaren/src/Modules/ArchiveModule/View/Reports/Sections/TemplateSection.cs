@@ -98,7 +98,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Sections
             get
             {
                 // With no template selected, this offers a single column as the only choice.
-                return (SelectedTemplate == null) ? new NotificationList<int>(null) { 1 } : SelectedTemplate.ColumnCounts;
+                return (SelectedTemplate == null) ? new NotificationList<int>() { 1 } : SelectedTemplate.ColumnCounts;
             }
         }
         public IReadableList<ReportImageSizeEnum> ImageSizeList
@@ -210,7 +210,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Sections
                     SelectedTemplate = _defaltReportTemplate;
                 }
             }
-            _imageSizeList = new NotificationList<ReportImageSizeEnum>(null);
+            _imageSizeList = new NotificationList<ReportImageSizeEnum>();
             _imageSizeList.AddRange(Enum.GetValues(typeof(ReportImageSizeEnum)).OfType<ReportImageSizeEnum>());
         }
         private IEnumerable<ReportTemplate> LoadTemplates()

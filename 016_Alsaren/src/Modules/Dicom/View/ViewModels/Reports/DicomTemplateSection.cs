@@ -73,10 +73,11 @@ namespace Alsaren.Modules.Dicom.View.ViewModels.Reports
             this.SectionName = "DICOM";
             this.PreviewItems = new ObservableCollection<object>();
 
-            // The formats 4X5, 4X4 and 5X5 are left out of the list, so they cannot be chosen
-            // here.
+            // Only the image grids (1X1 to 3X5) are offered: the template, file and DICOM-page
+            // formats of the print module (another version's 4X5, 4X4 and 5X5 here) are left out.
             var formats = new NotificationList<PrintFormatViewModel>(null, 4);
-            var hash = new System.Collections.Generic.List<PrintFormat> { PrintFormat.Image_4X5, PrintFormat.Image_4X4, PrintFormat.Image_5X5 };
+            var hash = new System.Collections.Generic.List<PrintFormat> { PrintFormat.ImageOnlyA42X3, PrintFormat.ImageOnly6R2X3, PrintFormat.ImageOnlyS8R2X4,
+                PrintFormat.JpegFile, PrintFormat.PdfFile, PrintFormat.XpsFile, PrintFormat.PrintLastPage, PrintFormat.PrintQRS, PrintFormat.ImageFile };
             foreach (PrintFormat format in System.Enum.GetValues(typeof(PrintFormat)))
             {
                 if (hash.Contains(format)) continue;
@@ -129,67 +130,67 @@ namespace Alsaren.Modules.Dicom.View.ViewModels.Reports
         {
             switch (this._format.Format)
             {
-                case PrintFormat.Image_1X1:
+                case PrintFormat.Images1X1:
                     {
                         this.Columns = 1;
                         this.Rows = 1;
                         break;
                     }
-                case PrintFormat.Image_1X2:
+                case PrintFormat.Images1X2:
                     {
                         this.Columns = 2;
                         this.Rows = 1;
                         break;
                     }
-                case PrintFormat.Image_2X1:
+                case PrintFormat.Images2X1:
                     {
                         this.Columns = 1;
                         this.Rows = 2;
                         break;
                     }
-                case PrintFormat.Image_2X2:
+                case PrintFormat.Images2X2:
                     {
                         this.Columns = 2;
                         this.Rows = 2;
                         break;
                     }
-                case PrintFormat.Image_1X3:
+                case PrintFormat.Images1X3:
                     {
                         this.Columns = 3;
                         this.Rows = 1;
                         break;
                     }
-                case PrintFormat.Image_3X1:
+                case PrintFormat.Images3X1:
                     {
                         this.Columns = 1;
                         this.Rows = 3;
                         break;
                     }
-                case PrintFormat.Image_3X2:
+                case PrintFormat.Images3X2:
                     {
                         this.Columns = 2;
                         this.Rows = 3;
                         break;
                     }
-                case PrintFormat.Image_2X3:
+                case PrintFormat.Images2X3:
                     {
                         this.Columns = 3;
                         this.Rows = 2;
                         break;
                     }
-                case PrintFormat.Image_3X3:
+                case PrintFormat.Images3X3:
                     {
                         this.Columns = 3;
                         this.Rows = 3;
                         break;
                     }
-                case PrintFormat.Image_3X4:
+                case PrintFormat.Images3X4:
                     {
                         this.Columns = 4;
                         this.Rows = 3;
                         break;
                     }
-                case PrintFormat.Image_3X5:
+                case PrintFormat.Images3X5:
                     {
                         this.Columns = 5;
                         this.Rows = 3;
