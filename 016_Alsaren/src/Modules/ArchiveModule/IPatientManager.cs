@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 using System.Threading;
+using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.ArchiveModule.CustomEventArgs;
 using Alsaren.Modules.ExamInfoModule;
 
@@ -28,8 +29,14 @@ namespace Alsaren.Modules.ArchiveModule
         /// <summary>Loads the patients the filter takes (all when null) into Patients, then calls onLoaded.</summary>
         void LoadPatientProxies(Expression<Func<PatientInfo, bool>> filter, bool includeExamTables, Action onLoaded);
 
-        /// <summary>Loads the patient with its exams (no scans).</summary>
-        PatientInfo BeginLoadPatientWithExamProfile(Guid patientKey, bool includeScans);
+        /// <summary>
+        /// Loads the patients the filter takes from the archive, or from the export database an
+        /// import reads, into the collection given.
+        /// </summary>
+        void LoadPatientProxies(ICollection<PatientInfoProxy> patients, bool fromExportDatabase, Expression<Func<PatientInfo, bool>> filter, bool includeExamTables = false);
+
+        /// <summary>Loads the patient with its exams (no scans), from the archive or the export database.</summary>
+        PatientInfo BeginLoadPatientWithExamProfile(Guid patientKey, bool fromExportDatabase);
 
         /// <summary>Loads the patients of the keys; with exams, their exams, scans and images.</summary>
         List<PatientInfo> LoadPatientInfoes(IEnumerable<Guid> patientKeys, bool exams = true, bool includeDocuments = true, string documentTrait = null);
@@ -63,5 +70,17 @@ namespace Alsaren.Modules.ArchiveModule
 
         /// <summary>Removes the clip image from the archive and raises ImageDeleted.</summary>
         void DeleteImage(ClipImage image);
+
+        /// <summary>The demo patients of the archive (their ids start "Demo-" or "Demo_").</summary>
+        IReadableList<PatientInfo> GetDemoPatients();
+
+        /// <summary>
+        /// Copies the clip image (its record and files) into a new scan of the demo patient's
+        /// latest exam, or of a new exam when the patient has none, and stores it.
+        /// </summary>
+        void CopyActiveReplayVisualImage(ClipImage image, PatientInfo demoPatient);
+
+        /// <summary>Opens the new-patient form (the touch panel's New patient).</summary>
+        void ShowNewPatientUi();
     }
 }
