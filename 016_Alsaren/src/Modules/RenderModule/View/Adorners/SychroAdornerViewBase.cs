@@ -558,7 +558,7 @@ namespace Alsaren.Modules.RenderModule.View.Adorners
             get { return Adorner; }
         }
 
-        protected SychroAdornerViewModel(T adorner, Models.Base.ViewPorts.IViewPort viewPort)
+        protected SychroAdornerViewModel(T adorner, Models.Base.ViewPorts.IViewPort viewPort = null)
         {
             if (adorner == null)
             {

@@ -1,7 +1,6 @@
 using System; using System.Collections.Generic; using System.Diagnostics.CodeAnalysis; using System.Windows;
 using Alsaren.Modules.ECG.Adorners;
 using Alsaren.Modules.RenderModule.View.Adorners.Geometries;
-using Alsaren.Modules.NotificationCommuication.Command;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.ViewPorts;
 

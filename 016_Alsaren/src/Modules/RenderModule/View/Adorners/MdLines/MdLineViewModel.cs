@@ -6,7 +6,6 @@ using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Modules.MAM;
 using Alsaren.Modules.RenderModule.View.Adorners.Geometries;
-using Alsaren.Modules.RenderModule.ViewModels.Adorners;
 
 namespace Alsaren.Modules.RenderModule.View.Adorners.MdLines
 {

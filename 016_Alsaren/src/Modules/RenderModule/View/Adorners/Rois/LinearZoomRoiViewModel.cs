@@ -2,8 +2,6 @@ using Alsaren.Models.Zoom.Rois;
 using Alsaren.Modules.RenderModule.View.Adorners.Geometries;
 using System;
 
-using Alsaren.Infrastructure.Utilities.Events;
-using Alsaren.Infrastructure.Utilities.Events.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.ViewPorts;

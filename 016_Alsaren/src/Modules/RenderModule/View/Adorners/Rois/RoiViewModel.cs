@@ -1,10 +1,8 @@
-using Alsaren.Infrastructure.Utilities.Events;
 using Alsaren.Models.Adorners.Rois;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.IO;
-using Alsaren.Models.Roi.Domains;
 
 namespace Alsaren.Modules.RenderModule.View.Adorners.Rois
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Alsaren.Infrastructure.Maths;
 using Alsaren.Models.Adorners.ScaleBars;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.ViewPorts;

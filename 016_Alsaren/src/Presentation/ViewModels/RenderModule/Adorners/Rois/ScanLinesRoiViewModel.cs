@@ -2,7 +2,6 @@ using System;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.SpecificImpl.Adorner;
-using Alsaren.Models.SpecificImpl.PWV;
 using Alsaren.Modules.RenderModule.View.Adorners.Rois;
 
 namespace Alsaren.Presentation.ViewModels.RenderModule.Adorners.Rois
