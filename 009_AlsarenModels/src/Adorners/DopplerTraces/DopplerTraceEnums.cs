@@ -32,6 +32,8 @@ namespace Alsaren.Models.Adorners.DopplerTraces
         // both (for the heart rate); the mean of the SVI tracking follows as a new member.
         NoneTrace = Off, MaxTracking = Max, VaildSpeed = Max, TClinical = Max,
         MeanTracking = Mean, Backscatter = Mean, TAMean = Mean, HR = Both,
+        // the render module's names: PW draws the maximum, CW the mean, Mix both
+        PW = Max, CW = Mean, Mix = Both,
         MeanTrackingSVI
     };
 

@@ -7,6 +7,7 @@ using System.Windows.Media;
 using System.Windows.Data;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Infrastructure.Collections;
+using Alsaren.DataTypes;
 using GeometriesRectangle = Alsaren.Modules.RenderModule.View.Adorners.Geometries.Rectangle;
 
 namespace Alsaren.Modules.RenderModule.View.Extensions
@@ -156,8 +157,8 @@ namespace Alsaren.Modules.RenderModule.View.Extensions
             var dopplerTrace = geometry as IDopplerTraceGeometry;
             if (dopplerTrace != null)
             {
-                IReadableList<Point> newMaxCurve = matrix.TransformTo(dopplerTrace.MaxTraceLine);
-                IReadableList<Point> newMeanCurve = matrix.TransformTo(dopplerTrace.MeanTraceLine);
+                IReadableList<DPoint> newMaxCurve = matrix.TransformTo(dopplerTrace.MaxTraceLine);
+                IReadableList<DPoint> newMeanCurve = matrix.TransformTo(dopplerTrace.MeanTraceLine);
                 IReadableList<CardiacCycle> cardiacCycles = matrix.TransformTo(dopplerTrace.CardiacCycles);
                 return new DopplerTraceGeometry(dopplerTrace.TraceType, dopplerTrace.AvgHeartCycle, newMaxCurve, newMeanCurve, cardiacCycles, false);
             }
@@ -232,11 +233,11 @@ namespace Alsaren.Modules.RenderModule.View.Extensions
             return points;
         }
 
-        public static IReadableList<Point> TransformTo(this Matrix matrix, IReadableList<Point> sourcePoints)
+        public static IReadableList<DPoint> TransformTo(this Matrix matrix, IReadableList<DPoint> sourcePoints)
         {
             // A fresh NotificationList is built even for empty input, so callers never share the
             // source list.
-            var points = new NotificationList<Point>();
+            var points = new NotificationList<DPoint>();
             if (sourcePoints != null && sourcePoints.Count != 0)
             {
                 for (var i = 0; i < sourcePoints.Count; i++) points.Add(matrix.Transform(sourcePoints[i]));

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis; using System.Windows; using System.Windows.Media;
 using System.Windows.Media.Effects;
+using System.Linq;
 using Alsaren.Models.Adorners.DopplerTraces;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Infrastructure.Utilities;
@@ -105,7 +106,7 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.DopplerTraces
                 // The figure's start point takes the first point, and the segment keeps the rest,
                 // so the line begins exactly at the first trace sample instead of at the default
                 // origin.
-                _maxTraceLine.Points = new PointCollection(geometry.MaxTraceLine);
+                _maxTraceLine.Points = new PointCollection(geometry.MaxTraceLine.Select(p => (Point)p));
                 // With two or fewer points the collection is left whole and StartPoint keeps its
                 // previous value, so a very short trace is drawn from the old start point.
                 if (_maxTraceLine.Points.Count > 2)
@@ -116,7 +117,7 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.DopplerTraces
 
                 // Same split as the max line: the first point becomes the figure start and the
                 // remaining points form the segment.
-                _meanTraceLine.Points = new PointCollection(geometry.MeanTraceLine);
+                _meanTraceLine.Points = new PointCollection(geometry.MeanTraceLine.Select(p => (Point)p));
                 if (_meanTraceLine.Points.Count > 2)
                 {
                     _meanTracePathFigure.StartPoint = _meanTraceLine.Points[0];

@@ -16,5 +16,10 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.Geometries
         }
 
         public Point[] Points { get; private set; }
+
+        public Point this[int index]
+        {
+            get { return Points[index]; }
+        }
     }
 }
