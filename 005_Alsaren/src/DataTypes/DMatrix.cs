@@ -30,6 +30,11 @@ namespace Alsaren.DataTypes
 
         public static DMatrix Identity => default(DMatrix);
 
+        // Written for the build: the render module's view models (016) keep the coordinate transforms as WPF matrices.
+        public static implicit operator System.Windows.Media.Matrix(DMatrix m) => new System.Windows.Media.Matrix(m.M11, m.M12, m.M21, m.M22, m.OffsetX, m.OffsetY);
+
+        public static implicit operator DMatrix(System.Windows.Media.Matrix m) => new DMatrix(m.M11, m.M12, m.M21, m.M22, m.OffsetX, m.OffsetY);
+
         public double M11 { get => _d11 + 1; set => _d11 = value - 1; }
         public double M12 { get => _m12; set => _m12 = value; }
         public double M21 { get => _m21; set => _m21 = value; }

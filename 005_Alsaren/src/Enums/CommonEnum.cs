@@ -93,8 +93,8 @@ namespace Alsaren.Infrastructure.Enums
         Quad,
         FormatOneVertical,
         Triplex,
-        // The name the adorner views give the one-image layout.
-        FullScreen = Single,
+        // Written for the build: no image shown (the render module's visuals show no active border then).
+        NoDisplay,
     }
     /// <summary>
     /// 测量过程中的多重采样模式
@@ -801,7 +801,11 @@ namespace Alsaren.Infrastructure.Enums
         Graphy,
         // Written for the build: the names the measure module (013) gives these areas (the 3D render,
         // the ECG trace, and the M-mode tissue strip its LV line groups are placed on).
-        Render3D = Tissue3D, ECGTraceArea = Ecg, Static2DImage = TissueTimeMotion
+        Render3D = Tissue3D, ECGTraceArea = Ecg, Static2DImage = TissueTimeMotion,
+        // the render module's (016) names: its automatic time-motion area as a new member (after the last value), and the
+        // 2D and 3D tissue, the M-mode strip, the plain time-motion area and the Doppler spectrum.
+        TimeMotionAutoMode = Graphy + 1,
+        TwoD = Tissue, ThreeD = Tissue3D, TimeMotionMMode = TissueTimeMotion, TimeMotionTmaMode = TimeMotion, Spectrum = DopplerTimeMotion
     }
     /// <summary>
     /// 成患状态枚举

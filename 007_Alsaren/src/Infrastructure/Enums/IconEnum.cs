@@ -34,6 +34,10 @@ namespace Alsaren.Infrastructure.Enums
 
         CursorType5Icon = 13,
 
+        // Written for the build: the cursor shapes the auxiliary line (016) draws for the five cursor types.
+        MouseShapeCross = CursorType1Icon, MouseShapeBias = CursorType2Icon, MouseShapeBiasCross = CursorType3Icon,
+        MouseShapeRightBiasCross = CursorType4Icon, MouseShapeRectangularCross = CursorType5Icon,
+
         Delete,
 
         DeleteAll,

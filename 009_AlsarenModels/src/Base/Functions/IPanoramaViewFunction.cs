@@ -20,7 +20,9 @@ namespace Alsaren.Models.Base.Functions
         //combine frame num could >max frame num for zoom 
         Review=2,
         //exit run control.
-        Exit=3
+        Exit=3,
+        // Written for the build: the render module's (016) name for the frozen review
+        Freezing=Review
     }
     /// <summary>
     /// Zoom is one of the review modes, so zoom only applies in the review phase.
@@ -30,7 +32,9 @@ namespace Alsaren.Models.Base.Functions
         FullResolutionPanorama=0,
         AutoFitPanorama=1,
         RawFrame=2,
-        Zoom=3
+        Zoom=3,
+        // Written for the build: the render module's (016) name for the review of the raw frames
+        FullFrame=RawFrame
     }
     public interface IPanoramaViewFunction:IFunction, INamedObject<string>
     {

@@ -148,6 +148,8 @@ namespace Alsaren.Modules.RenderModule
         MouseLeftUp = MouseUp, Up = MouseUp, Cancel = MouseUp, Move2 = MouseUp, MovePoint = MouseUp, Middle = MouseUp, Pick = MouseUp, ContextMenu = MouseUp, LeftDoubleClick = MouseUp, LButtonDoubleClick = MouseUp, None = MouseUp,
         LeftClick = MouseDown, Confirm = MouseDown, Start = MouseDown, ButtonDown = MouseDown, Replace = MouseDown, SingleClick = MouseDown, Click = MouseDown, Down = MouseDown, RightButtonUp = MouseDown, RButtonUp = MouseDown, EndRunning = MouseDown,
         DoubleClick = MouseDoubleClick, Finish = MouseDoubleClick,
-        RightTap, Pull, PreciseMove
+        RightTap, Pull, PreciseMove,
+        // the visual area's (016) name for the left-button press it forwards
+        MouseLeftDown = MouseDown
     }
 }

@@ -239,7 +239,7 @@ namespace Alsaren.Modules.RenderModule.View.Adorners
         // Using a DependencyProperty as the backing store for ScanImageDisplayFormat.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty ScanImageDisplayFormatProperty =
             DependencyProperty.Register("ScanImageDisplayFormat", typeof(MultiDisplayFormatEnum), typeof(SychroAdornerViewBase),
-                                        new PropertyMetadata(MultiDisplayFormatEnum.FullScreen, OnProperyChaned));
+                                        new PropertyMetadata(MultiDisplayFormatEnum.Single, OnProperyChaned));
 
         #endregion
 

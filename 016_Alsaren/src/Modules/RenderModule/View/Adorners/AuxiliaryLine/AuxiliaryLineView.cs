@@ -261,7 +261,7 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.AuxiliaryLine
                     var scanImageViewModel = scanImage.DataContext as ScanImageViewModel;
                     // In a relaid-out, non-Peripheral display, the image is divided into two
                     // halves by CoerciveOffset, and x is shifted to match that split.
-                    if (scanImageViewModel != null && (scanImageViewModel.ImageRelayout && scanImageViewModel.DisplayFormat != OrganCategory.Peripheral))
+                    if (scanImageViewModel != null && (scanImageViewModel.ImageRelayout && scanImageViewModel.DisplayFormat != MultiDisplayFormatEnum.Single))
                     {
                         // With width 800 and offset 20, the four bounds are 20, 380, 420 and 780.
                         var first = scanImageViewModel.CoerciveOffset;

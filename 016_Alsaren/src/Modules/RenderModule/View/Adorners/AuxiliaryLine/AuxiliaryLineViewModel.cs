@@ -268,7 +268,7 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.AuxiliaryLine
 
         private void OnCursorTypeChanged(object sender, EventArgs e)
         {
-            CursorType = AuxiliaryLineAdorner.CursorType;
+            CursorType = IconEnum.CursorType1Icon + (int)AuxiliaryLineAdorner.CursorType;
         }
 
         /// <summary>

@@ -822,7 +822,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
 
         private PointInfo CreatePointInfo(Point logicPoint, Point phyPoint, PointAction pointAction, object originalSource = null, object dragItem = null)
         {
-            return new PointInfo(VisualArea, pointAction,
+            return new PointInfo(VisualArea, pointAction, Mouse.LeftButton == MouseButtonState.Pressed,
                 logicPoint, phyPoint,
                 GetAreaBound(), Coordinate.XUnit, Coordinate.YUnit, originalSource, dragItem);
         }
@@ -1086,7 +1086,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
             if (AuxiliaryLineLayer != null)
 			{
 				AuxiliaryLineLayer.CursorSize = CursorSize;
-				AuxiliaryLineLayer.CursorType = CursorType;
+				AuxiliaryLineLayer.CursorType = (CursorTypeEnum)(CursorType - IconEnum.CursorType1Icon);
                 AuxiliaryLineLayer.MouseLocation = MouseLocationOnScanImage;
 				AuxiliaryLineLayer.AuxiliaryType = AuxiliaryType;
                 AuxiliaryLineLayer.ExtendedRegion = ExtendedRegion;

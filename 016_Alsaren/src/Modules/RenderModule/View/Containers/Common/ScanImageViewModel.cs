@@ -17,6 +17,7 @@ using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.Visuals;
+using Alsaren.Models.Zoom;
 using Alsaren.Modules.RenderModule.View.Adorners;
 using Alsaren.Services.SystemServices;
 
@@ -46,7 +47,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
 
         public MultiDisplayFormatEnum DisplayFormat
         {
-            get { return _scanImage == null ? MultiDisplayFormatEnum.OneScreen : _scanImage.DisplayFormat; }
+            get { return _scanImage == null ? MultiDisplayFormatEnum.Single : _scanImage.DisplayFormat; }
         }
 
         public MultiDisplayFormatEnum LayoutSchemaFormat
@@ -54,7 +55,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
             // Scale maps the scan image's native size to view units; with the clamps below it
             // stays between 0.5 and 1 times the height-fit scale, so cropping never removes more
             // than half the width.
-            get { return _scanImage == null ? MultiDisplayFormatEnum.OneScreen : _scanImage.LayoutSchema.Layout; }
+            get { return _scanImage == null ? MultiDisplayFormatEnum.Single : _scanImage.LayoutSchema.Layout; }
         }
 
         public double Width
@@ -615,7 +616,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
 
             if (ImageRelayout)
             {
-                if (DisplayFormat != MultiDisplayFormatEnum.OneScreen)
+                if (DisplayFormat != MultiDisplayFormatEnum.Single)
                 {
                     // In split layouts each half is offset by a quarter of the overflow and
                     // clipped to its own half; a single screen centres by half the overflow. E.g.

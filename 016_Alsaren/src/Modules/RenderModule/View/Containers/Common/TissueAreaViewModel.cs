@@ -8,6 +8,8 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
     using Alsaren.Infrastructure;
     using Alsaren.Infrastructure.Enums;
     using Alsaren.Models.Adorners.Rois;
+    using Alsaren.Models.Adorners.CenterLines;
+    using Alsaren.Models.Adorners.TgcBars;
     using Alsaren.Models.Base.Parameters;
     using Alsaren.Models.Base.ParamMetas;
     using Alsaren.Modules.RenderModule.Enums;

@@ -502,6 +502,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
                         visualAreaViewModel = new TissueAreaViewModel(this);
                         break;
                     case VisualAreaTypeEnum.Flow:
+                    case VisualAreaTypeEnum.Doppler:
                         visualAreaViewModel = new FlowAreaViewModel(this);
                         break;
                     case VisualAreaTypeEnum.TimeMotionMMode:
@@ -615,7 +616,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
             if (IsEnabled)
             {
                 double scale = _owner.Scale;
-                Int32Rect region = Visual.RenderRegion;
+                var region = Visual.RenderRegion;
 
                 //set UseRenderOrigo flag
                 UseRenderOrigo = (Visual.RenderRegion != Visual.Region);
@@ -627,11 +628,11 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
                     // Left-side panels shift right by the coercive offset and right-side ones
                     // shift left; other areas get no shift. E.g. offset 10 at scale 2: X 100
                     // becomes 210 on the left, 190 on the right.
-                    if (Area == ReferenceAreaEnum.BiPtLeft || Area == ReferenceAreaEnum.QuadrantTopLeft)
+                    if (Area == ReferenceAreaEnum.A)
                     {
                         horizontalOffset = _owner.CoerciveOffset;
                     }
-                    else if (Area == ReferenceAreaEnum.BiPtRight || Area == ReferenceAreaEnum.QuadrantBtmRight)
+                    else if (Area == ReferenceAreaEnum.B || Area == ReferenceAreaEnum.D)
                     {
                         horizontalOffset = -_owner.CoerciveOffset;
                     }

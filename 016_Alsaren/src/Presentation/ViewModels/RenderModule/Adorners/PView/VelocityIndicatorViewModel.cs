@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.AdditionalFeatures.PView;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.ViewPorts;
