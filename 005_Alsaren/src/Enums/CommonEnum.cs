@@ -157,6 +157,9 @@ namespace Alsaren.Infrastructure.Enums
         RF2B4ISingle = 13,
         RF2B4IFreeze = 14,
         None = 15,
+        // Written for the build: the 4D layouts, one render or several (the body mark keeps clear of their scale bar)
+        Single4D = 16,
+        Multi4D = 17,
     }
 
     /// <summary>

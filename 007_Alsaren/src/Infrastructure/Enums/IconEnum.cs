@@ -281,12 +281,12 @@ namespace Alsaren.Infrastructure.Enums
         Usb = ToUsbIcon, USBControl = ToUsbIcon, UsbDiscIcon = ToUsbIcon, Dvd = ToDVDIcon, ROM = ToDVDIcon,
         DvdDiscIcon = ToDVDIcon, Server = ToServerIcon, StorageServerIcon = ToServerIcon, More = ToMoreIcon,
         EDIT = EditIcon, RENAME_PROBE = RenameIcon, RESET = ResetIcon, DELETE_CATEGORY_DIALOG = Delete,
-        FILE_ITEM = DeleteAll, FullScreen = FullScreenZoomIcon, ImageDisplay_ExitZoom = ExitLcdTestIcon,
+        FILE_ITEM = DeleteAll, Clear = DeleteAll, FullScreen = FullScreenZoomIcon, ImageDisplay_ExitZoom = ExitLcdTestIcon,
         manual = UserManul, ImageAreaFormat_fw = SingleImageIcon, ImageAreaFormat_bw = DualImageIcon,
         ImageAreaFormat_fbw = QuadImageIcon, EXPORT_VRD_FORMAT = ExportAsVRD, EXPORT_DICOM_FORMAT = ExportAsDICOM,
         EXPORT_IMAGEFORMAT = ExportAsImage,
         // icons of the 016 measure, touch-panel, 4D and CBI view models that none of the above shows
-        Icon_OBGraph, Icon_DataViewer, Icon_FetalMeasurement, ShakeOff, Close, Target, 兩份比對,
+        Icon_OBGraph = FirmwareUpgrade + 1, Icon_DataViewer, Icon_FetalMeasurement, ShakeOff, Close, Target, 兩份比對,
         // names those view models give the icons above
         Icon_Comment = CommentsIcon, Icon_BodyMark = BodyPatternIcon, Icon_Setting = SystemSettingIcon,
         MeasureItem_Master_SelectAll = SelectAllIcon, Edit = EditIcon, Print = PrintIcon,

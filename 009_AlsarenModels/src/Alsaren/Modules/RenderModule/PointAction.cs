@@ -150,6 +150,8 @@ namespace Alsaren.Modules.RenderModule
         DoubleClick = MouseDoubleClick, Finish = MouseDoubleClick,
         RightTap, Pull, PreciseMove,
         // the visual area's (016) name for the left-button press it forwards
-        MouseLeftDown = MouseDown
+        MouseLeftDown = MouseDown,
+        // and the comment window's (016): a held touch, the drop of a palette item, and the touch menu's move as a new member
+        TouchHold = HoldGesture, MouseUpForTouchDrag = Drop, TouchMenu = PreciseMove + 1
     }
 }

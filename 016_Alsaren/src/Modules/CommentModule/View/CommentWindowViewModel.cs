@@ -117,12 +117,12 @@ namespace Alsaren.Modules.CommentModule.View
 			{
 				Description = "Delete",
 				IsChecked = false,
-				Icon = Enums.IconEnum.Delete
+				Icon = Infrastructure.Enums.IconEnum.Delete
 			};
 			Clear = new ButtonCommand("DeleteAll", OnDeleteAllCommandExecute)
 			{
 				Description = "DeleteAll",
-				Icon = Enums.IconEnum.Clear
+				Icon = Infrastructure.Enums.IconEnum.Clear
 			};
 			Cancel.Description = "Exit";
 			TouchLeaveCommand = new Command("TouchLeave", OnTouchLeaveCommandExecute)
@@ -515,7 +515,7 @@ namespace Alsaren.Modules.CommentModule.View
 									// rather than placed at the finger. Grabbing a note off-centre
 									// therefore does not make it jump. The result is then clamped
 									// into the view port.
-									annotation.TopLeft += pointInfo.LogicPoint - _lastMovePoint;
+									annotation.TopLeft += (Point)pointInfo.LogicPoint - _lastMovePoint;
 									annotation.TopLeft = LimitPointBoundary(pointInfo.VisualArea, annotation.TopLeft);
 									var sequenceManager = ServiceManager.Instance.GetService<ISequenceManager>();
 									sequenceManager.EditEntry(annotation);
@@ -545,7 +545,7 @@ namespace Alsaren.Modules.CommentModule.View
 						}
 						else
 						{
-							annotationOnImage = pointInfo.OriginalSource.GetParentObject<AnnotationOnImage>();
+							annotationOnImage = ((DependencyObject)pointInfo.OriginalSource).GetParentObject<AnnotationOnImage>();
 							if (annotationOnImage != null)
 							{
 								_initialPoint = pointInfo;
@@ -592,7 +592,7 @@ namespace Alsaren.Modules.CommentModule.View
 										_lastMovePoint = pointInfo.LogicPoint;
 										// Touching empty image while idle starts a new empty text
 										// note there.
-										LastClickedVisualArea = e.PointInfo.OriginalSource.GetParentObject<VisualAreaControlBase>();
+										LastClickedVisualArea = ((DependencyObject)e.PointInfo.OriginalSource).GetParentObject<VisualAreaControlBase>();
 										var annotation = new TextAnnotation { TopLeft = new Point(pointInfo.LogicPoint.X, pointInfo.LogicPoint.Y) };
 										pointInfo.VisualArea.Adorners.Add(annotation);
 										var sequenceManager = ServiceManager.Instance.GetService<ISequenceManager>();
@@ -614,7 +614,7 @@ namespace Alsaren.Modules.CommentModule.View
 				case PointAction.TouchUp:
 					{
 						_initialPoint = null;
-						annotationOnImage = pointInfo.OriginalSource.GetParentObject<AnnotationOnImage>();
+						annotationOnImage = ((DependencyObject)pointInfo.OriginalSource).GetParentObject<AnnotationOnImage>();
 						if (annotationOnImage != null)
 						{
 							// Lifting a finger on a note always closes any open edit before
@@ -669,7 +669,7 @@ namespace Alsaren.Modules.CommentModule.View
 							{
 								if (pointInfo.VisualArea.Adorners.Contains(annotation))
 								{
-									annotation.TopLeft += pointInfo.LogicPoint - _lastMovePoint;
+									annotation.TopLeft += (Point)pointInfo.LogicPoint - _lastMovePoint;
 									annotation.TopLeft = LimitPointBoundary(pointInfo.VisualArea, annotation.TopLeft);
 									_lastMovePoint = pointInfo.LogicPoint;
 									var sequenceManager = ServiceManager.Instance.GetService<ISequenceManager>();
@@ -719,7 +719,7 @@ namespace Alsaren.Modules.CommentModule.View
 						break;
 					}
 				case PointAction.TouchHold:
-					annotationOnImage = pointInfo.OriginalSource.GetParentObject<AnnotationOnImage>();
+					annotationOnImage = ((DependencyObject)pointInfo.OriginalSource).GetParentObject<AnnotationOnImage>();
 					_initialPoint = null;
 					if (annotationOnImage != null)
 					{
@@ -742,7 +742,7 @@ namespace Alsaren.Modules.CommentModule.View
 							pointInfo.VisualArea.Adorners.Add(annotation);
 							var sequenceManager = ServiceManager.Instance.GetService<ISequenceManager>();
 							sequenceManager.AddEntry(annotation);
-							LastClickedVisualArea = e.PointInfo.OriginalSource.GetParentObject<VisualAreaControlBase>();
+							LastClickedVisualArea = ((DependencyObject)e.PointInfo.OriginalSource).GetParentObject<VisualAreaControlBase>();
 						}
 					}
 					break;

@@ -10,6 +10,7 @@ using Alsaren.Services.SystemServices;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Print;
+using ResultEnum = Alsaren.Infrastructure.ViewModels.ModalUiViewModel.ModalUiResult;
 
 namespace Alsaren.Modules.MeasureModule.View
 {

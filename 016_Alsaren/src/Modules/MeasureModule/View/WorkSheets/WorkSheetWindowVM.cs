@@ -217,7 +217,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
                         {
                             // Every worksheet print is forced to a single image copy without
                             // background, whatever the stored configuration says.
-                            configuration.Format = PrintFormat.Image;
+                            configuration.Format = PrintFormat.Images1X1;
                             configuration.IsDrawBackground = false;
                             configuration.NumberOfCopies = 1;
 
