@@ -95,7 +95,10 @@ namespace Alsaren.Models.Adorners.Rois
 
         protected ConvexRoi(string name) : base(name, new ConvexRoiBoundaryGenerator())
         {
+            ConvexData = new ConvexRoiData();
         }
+
+        public ConvexRoiData ConvexData { get; private set; }
 
         public double StartAngle { get; set; }
 
@@ -108,5 +111,13 @@ namespace Alsaren.Models.Adorners.Rois
         public double Radius { get; set; }
 
         public bool InvertDirection { get; set; }
+    }
+
+    public class ConvexRoiData
+    {
+        /// <summary>
+        /// The beam a pre-3D box is turned to, in degrees.
+        /// </summary>
+        public double BeamPosition { get; set; }
     }
 }
