@@ -605,6 +605,13 @@ namespace Alsaren.Infrastructure.Enums
         Left = KeyboardLeft,
         Right = KeyboardRight,
         GeneralGainControl = KeyboardGain,
+        // the spin buttons under the touch panel, as the touch panel names them
+        RotaryUpdownKey0 = Updown1,
+        RotaryUpdownKey1 = Updown2,
+        RotaryUpdownKey2 = Updown3,
+        RotaryUpdownKey3 = Updown4,
+        RotaryUpdownKey4 = Updown5,
+        RotaryUpdownKey5 = Updown6,
     }
 
     public enum SticDisplayFormatEnum

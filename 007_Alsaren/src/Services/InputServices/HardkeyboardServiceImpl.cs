@@ -4,6 +4,7 @@ using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.PrintModule.KeyAction;
+using Alsaren.Services.InputServices.CustomEventArgs;
 using Alsaren.Services.InputServices.KeyboardViewModels;
 using HardKeyboardAdapter;
 
@@ -47,6 +48,8 @@ namespace Alsaren.Services.InputServices
 
         public event EventHandler<KeyCommandEventArgs> PreKeyCommandExecuted;
 
+        public event EventHandler<HardkeyboardEventArgs> SpinButtonPressed;
+
         public IList<Tuple<ManagedParamIds, int>> GetKeyStates()
         {
             lock (_keyStates)
@@ -66,6 +69,15 @@ namespace Alsaren.Services.InputServices
             if (args.Handled)
             {
                 return;
+            }
+            if (id >= ManagedParamIds.Updown1 && id <= ManagedParamIds.Updown6)
+            {
+                // a spin button: a step (its sign the direction) while held, 0 when released
+                var spinHandler = SpinButtonPressed;
+                if (spinHandler != null)
+                {
+                    spinHandler(this, new HardkeyboardEventArgs(id, value, value != 0));
+                }
             }
             var command = Keys.GetKeyCommand(id) ?? Keys.UpDownKeys.TryGetItem(id);
             if (command != null)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Services.InputServices.CustomEventArgs;
 using Alsaren.Services.InputServices.KeyboardViewModels;
 
 namespace Alsaren.Services.InputServices
@@ -19,6 +20,11 @@ namespace Alsaren.Services.InputServices
         /// Raised before a key's command runs; a handler that sets Handled keeps the command from running.
         /// </summary>
         event EventHandler<KeyCommandEventArgs> PreKeyCommandExecuted;
+
+        /// <summary>
+        /// Raised when a spin button (the up/down keys under the touch panel) is pressed or released.
+        /// </summary>
+        event EventHandler<HardkeyboardEventArgs> SpinButtonPressed;
 
         /// <summary>
         /// The keys the keyboard reports as held, each with its last delta (rotaries: the turn).

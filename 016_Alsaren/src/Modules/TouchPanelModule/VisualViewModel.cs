@@ -2,7 +2,6 @@ using System;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Infrastructure.Properties;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;

@@ -12,7 +12,6 @@ using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.ClipboardModule.CustomEventArgs;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
-using Alsaren.Models.Base.Visuals.Interfaces;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 
 namespace Alsaren.Modules.TouchPanelModule.ColorMapPresetViewModels

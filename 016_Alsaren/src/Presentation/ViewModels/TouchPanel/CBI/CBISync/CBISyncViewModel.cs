@@ -11,7 +11,6 @@ using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.SpecificImpl.Functions.CBISync;
 using Alsaren.Models.SpecificImpl.Modes;
-using Alsaren.Models.SpecificImpl.Modes.CBI;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;

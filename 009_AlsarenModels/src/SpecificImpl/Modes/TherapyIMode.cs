@@ -1,0 +1,40 @@
+using System;
+using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Visuals;
+
+namespace Alsaren.Models.SpecificImpl.Modes
+{
+    /// <summary>
+    /// Written from its callers (the CBI sync page and the therapy switch of the touch panel): the contrast
+    /// therapy mode of a visual. It starts in the pre-therapy stage; leaving or entering that stage raises
+    /// IsPreTherapyIChanged, and therapy runs while the mode is visible after the pre-therapy stage.
+    /// </summary>
+    public class TherapyIMode : ModeBase, ITherapy
+    {
+        private bool _isPreTherapyI = true;
+
+        public TherapyIMode(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+
+        public event EventHandler IsPreTherapyIChanged;
+
+        public bool IsTherapyRunning
+        {
+            get { return Visible && !IsPreTherapyI; }
+        }
+
+        public bool IsPreTherapyI
+        {
+            get { return _isPreTherapyI; }
+            set
+            {
+                if (_isPreTherapyI == value) return;
+                _isPreTherapyI = value;
+                var handler = IsPreTherapyIChanged;
+                if (handler != null) handler(this, EventArgs.Empty);
+            }
+        }
+    }
+}
