@@ -19,5 +19,10 @@ namespace Alsaren.Models.Base
         /// Has an effect only when IsEnabled holds.
         /// </summary>
         void SetFullScreen(bool open);
+
+        /// <summary>
+        /// The touch panel's and the extended output's switch: true while the image is shown full screen.
+        /// </summary>
+        bool FullScreen { get; set; }
     }
 }

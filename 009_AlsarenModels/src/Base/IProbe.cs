@@ -15,6 +15,11 @@ namespace Alsaren.Models.Base
 
         string Name { get; }
 
+        /// <summary>
+        /// The probe manager the probe is connected through.
+        /// </summary>
+        IProbeManager Manager { get; }
+
         string PhysicalDisplayName { get; }
 
         ProbePhysicalEnum ProbePhysical { get; }

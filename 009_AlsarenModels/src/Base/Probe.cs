@@ -27,6 +27,11 @@ namespace Alsaren.Models.Base
             get { return TypeInfo.Name; }
         }
 
+        public IProbeManager Manager
+        {
+            get { return Infrastructure.ServiceManager.Instance.GetService<IProbeManager>(); }
+        }
+
         public string PhysicalDisplayName
         {
             get

@@ -42,6 +42,19 @@ namespace Alsaren.Models.Functions
 
         public double TherapyTi { get { return _therapyTi; } set { _therapyTi = value; OnOutputLevelChanged(); } }
 
+        /// <summary>
+        /// The key of a thermal index kind as the title bar shows it (TIS, TIB, TIC): a value naming the kind
+        /// (soft tissue, bone, cranial, or its letter) gives "TI" and its first letter; a key stays as it is.
+        /// </summary>
+        public static string GetTIKey(string value)
+        {
+            if (string.IsNullOrEmpty(value) || value.StartsWith("TI", StringComparison.OrdinalIgnoreCase))
+            {
+                return value;
+            }
+            return "TI" + char.ToUpperInvariant(value[0]);
+        }
+
         private void OnOutputLevelChanged()
         {
             var handler = OutputLevelChanged;

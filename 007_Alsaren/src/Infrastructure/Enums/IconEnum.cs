@@ -286,5 +286,16 @@ namespace Alsaren.Infrastructure.Enums
         // names those view models give the icons above
         Icon_Comment = CommentsIcon, Icon_BodyMark = BodyPatternIcon, Icon_Setting = SystemSettingIcon,
         MeasureItem_Master_SelectAll = SelectAllIcon, Edit = EditIcon, Print = PrintIcon,
+        // icons of the 016 touch-panel view models that none of the above shows
+        ProbeNotesSave, HARMONIC, TISSUE, DUALVISUALFREQ, SyncDisplay, MicroImaging, PanelTDI, M_Mode, PWVStart, PWVStop,
+        VCOMMAND, SyncTimeline, DOWNLOAD, ImagesReturnIcon, ImagesSavetopresetsIcon, StartIcon, NoTestIcon, Function, Add, Stop,
+        // names the touch-panel view models give the icons above
+        NewPatient = NewPatientIcon, Archive = ArchiveIcon, Comments = CommentsIcon, ProbApp = ProbApplicationIcon,
+        Measure = MeasureIcon, SysSetting = SystemSettingIcon, BodyPattern = BodyPatternIcon, Duplex = DuplexIcon,
+        CenterLine = CenterLineIcon, NeedleEnhance = NeedleEnhanceIcon, pView = WideViewIcon, tView = TViewIcon,
+        ECG = ECGIcon, CineSingle = SingleCineIcon, ElasticImage = ElastrographyIcon, Invert = InvertIcon,
+        DopplerInvert = InvertIcon, Reverse = InvertIcon, LEFTRIGHT_FORMAT = LeftRightIcon, UPDOWN_FORMAT = UpDownIcon,
+        Exit = ExitToScanIcon, Frequency = AutoFrequency,
+        Redo = ReDo,
     }
 }

@@ -50,6 +50,8 @@ namespace Alsaren.Services.InputServices
 
         public event EventHandler<HardkeyboardEventArgs> SpinButtonPressed;
 
+        public event EventHandler RunTimeOpenCursorOnTouchScreen;
+
         public IList<Tuple<ManagedParamIds, int>> GetKeyStates()
         {
             lock (_keyStates)

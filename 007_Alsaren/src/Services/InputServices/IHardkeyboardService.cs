@@ -27,6 +27,11 @@ namespace Alsaren.Services.InputServices
         event EventHandler<HardkeyboardEventArgs> SpinButtonPressed;
 
         /// <summary>
+        /// Raised when the run-time choice of a cursor on the touch screen (runtime resource OpenCursorOnTouch) changes.
+        /// </summary>
+        event EventHandler RunTimeOpenCursorOnTouchScreen;
+
+        /// <summary>
         /// The keys the keyboard reports as held, each with its last delta (rotaries: the turn).
         /// </summary>
         IList<Tuple<ManagedParamIds, int>> GetKeyStates();

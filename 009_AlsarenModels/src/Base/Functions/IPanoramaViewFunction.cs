@@ -21,6 +21,8 @@ namespace Alsaren.Models.Base.Functions
         Review=2,
         //exit run control.
         Exit=3
+        // the touch panel's names of these phases
+        ,Before = PreRunning, Running = Acquisition, AfterRunning = Review
     }
     /// <summary>
     /// Zoom is one of the review modes, so zoom only applies in the review phase.
@@ -31,6 +33,8 @@ namespace Alsaren.Models.Base.Functions
         AutoFitPanorama=1,
         RawFrame=2,
         Zoom=3
+        // the touch panel's names: the panorama, and the original frames under review
+        ,PView = AutoFitPanorama, Reviewing = RawFrame
     }
     public interface IPanoramaViewFunction:IFunction, INamedObject<string>
     {

@@ -10,6 +10,15 @@ namespace Alsaren.Models.Base.Modes
 		IMamFunction Function { get; }
 
 		/// <summary>
+		/// The touch panel's view of the function: MAM can be turned on, is on, shows several sample lines.
+		/// </summary>
+		bool CanTurnOnMAM { get; }
+
+		bool MAMOn { get; }
+
+		bool MultiLineSupports { get; }
+
+		/// <summary>
 		/// Loads persisted values for the case where the MAM has no content.
 		/// </summary>
 		void LoadFromPersistForEmptyMam();

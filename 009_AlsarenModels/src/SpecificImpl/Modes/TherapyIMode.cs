@@ -6,10 +6,10 @@ namespace Alsaren.Models.SpecificImpl.Modes
 {
     /// <summary>
     /// Written from its callers (the CBI sync page and the therapy switch of the touch panel): the contrast
-    /// therapy mode of a visual. It starts in the pre-therapy stage; leaving or entering that stage raises
+    /// therapy mode of a visual, a flow mode. It starts in the pre-therapy stage; leaving or entering that stage raises
     /// IsPreTherapyIChanged, and therapy runs while the mode is visible after the pre-therapy stage.
     /// </summary>
-    public class TherapyIMode : ModeBase, ITherapy
+    public class TherapyIMode : FlowMode, ITherapy
     {
         private bool _isPreTherapyI = true;
 

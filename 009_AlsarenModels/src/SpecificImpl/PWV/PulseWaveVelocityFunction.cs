@@ -1,5 +1,6 @@
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Models.Base;
+using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Models.SpecificImpl.PWV
@@ -10,7 +11,7 @@ namespace Alsaren.Models.SpecificImpl.PWV
     /// measurement resumes when the image runs again. Each change raises StateChanged. A visual lists it under
     /// the name N.PWV.
     /// </summary>
-    public class PulseWaveVelocityFunction : FunctionBase
+    public class PulseWaveVelocityFunction : FunctionBase, IPwvFunction
     {
         private PWVState _runningState = PWVState.Idle;
 

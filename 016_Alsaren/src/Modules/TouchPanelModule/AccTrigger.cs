@@ -44,7 +44,7 @@ namespace Alsaren.Modules.TouchPanelModule
             _timer.Start();
         }
 
-        public static void ChangeValue(NamedViewModelBase rotary, int value, float accFactor)
+        public static void ChangeValue(NamedViewModelBase rotary, int value, float accFactor = 1f)
         {
 
             if (accFactor != 1f)

@@ -1,3 +1,7 @@
+using Alsaren.Models.Zoom;
+using Alsaren.Models.AdditionalFeatures.NeedleEnhance;
+using Alsaren.Models.SpecificImpl.Probes;
+using Alsaren.Models.SpecificImpl.Modes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -190,7 +190,7 @@ namespace Alsaren.Modules.TouchPanelModule
                 }
             }
             var tmpSvc1 = ServiceManager.Instance.GetService<ArchiveModule.IArchiveService>();
-            tmpSvc1.ShowView("ArchiveWindow");
+            tmpSvc1.ShowView("ArchiveWindow", null);
         }
 
         private void OnCommentsExecuted(object parameters)

@@ -1,4 +1,6 @@
 using Alsaren.Models.Base;
+using Alsaren.Models.Base.Functions;
+using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Visuals;
 
 namespace Alsaren.Models.SpecificImpl.Functions.CBISync
@@ -7,7 +9,7 @@ namespace Alsaren.Models.SpecificImpl.Functions.CBISync
     /// The contrast (CBI) image shown side by side with its synchronised image on a visual; Running turns it on and off and
     /// raises StateChanged. A visual lists it under the name "CBISyncDisplayFunction".
     /// </summary>
-    public class CBISyncDisplayFunction : FunctionBase
+    public class CBISyncDisplayFunction : FunctionBase, ICBISyncDisplayFunction
     {
         private bool _running;
 
@@ -18,6 +20,18 @@ namespace Alsaren.Models.SpecificImpl.Functions.CBISync
         }
 
         public IVisual Visual { get; private set; }
+
+        /// <summary>
+        /// The replayed contrast image shown beside the tissue image, and the tissue mode the sync page works on.
+        /// </summary>
+        public IReplayVisual CBISyncVisual { get; set; }
+
+        public IMode Tissue { get; set; }
+
+        /// <summary>
+        /// Set while the touch panel's CBI sync page is the active one.
+        /// </summary>
+        public bool IsCBISyncActive { get; set; }
 
         public bool Running
         {

@@ -1,3 +1,4 @@
+using Alsaren.Models.SpecificImpl.Modes;
 using System.Collections.Generic;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;

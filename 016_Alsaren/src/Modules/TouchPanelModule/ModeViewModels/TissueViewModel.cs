@@ -1,3 +1,4 @@
+using Alsaren.Models.SpecificImpl.Probes;
 using System.Collections.Generic;
 using System.Linq;
 using Alsaren.DataManager.Infrastructure;
@@ -437,7 +438,7 @@ namespace Alsaren.Modules.TouchPanelModule.ModeViewModels {
             var cbiMode = Mode.Visual.AvailableModes.FirstOrDefault(x => x is ICBI);
             if (cbiMode != null) {
                 ((ICBI) cbiMode).PreviousTissue = Mode;
-                Mode.Visual.Manager.ScanImage.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.Single, ReferenceAreaEnum.Right, isUpdateReferenceArea: false);
+                Mode.Visual.Manager.ScanImage.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.Single, Mode.Visual.Manager.ScanImage.ActiveImageArea);
                 cbiMode.Visible = true;
             }
         }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alsaren.Modules.TouchPanelModule.Interfaces;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
-using Alsaren.Modules.TouchPanelModule.Resources;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
@@ -12,12 +10,10 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.ViewModels.Constraints;
 
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Functions;
-using Alsaren.Models.Base.ScanApi;
 using Alsaren.Models.AdditionalFeatures.PView;
 using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
 namespace Alsaren.Modules.TouchPanelModule.PView

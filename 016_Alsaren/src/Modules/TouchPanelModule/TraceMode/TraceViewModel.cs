@@ -1,3 +1,4 @@
+using Alsaren.Modules.ECG.Modes;
 using System.Collections.Generic;
 using System.Linq;
 using Alsaren.Infrastructure;

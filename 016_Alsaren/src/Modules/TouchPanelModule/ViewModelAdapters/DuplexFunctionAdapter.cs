@@ -5,7 +5,6 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModelAdapters;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Configurations;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.SpecificImpl.Functions;
 

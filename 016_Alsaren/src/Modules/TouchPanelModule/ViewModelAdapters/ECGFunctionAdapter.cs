@@ -4,11 +4,9 @@ using System.Globalization;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Configurations;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.ECG;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
-using Alsaren.Modules.TouchPanelModule.SwitchViewModels;
 using Alsaren.Modules.TouchPanelModule.TraceMode;
 using Alsaren.Infrastructure.ViewModelAdapters;
 

@@ -5,10 +5,8 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModelAdapters;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Configurations;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.AdditionalFeatures;
-using Alsaren.Modules.ClipboardModule.Infrastructure;
 
 namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
 {

@@ -1,3 +1,4 @@
+using Alsaren.Models.SpecificImpl.Modes;
 using Alsaren.Models.Base.Modes;
 namespace Alsaren.Modules.TouchPanelModule.ModeViewModels.Providers {
     /// <summary>

@@ -1,3 +1,5 @@
+using Alsaren.Models.SpecificImpl.Modes;
+
 
 namespace Alsaren.Modules.TouchPanelModule.ModeViewModels.Providers
 {

@@ -1,3 +1,4 @@
+using Alsaren.Models.SpecificImpl.Modes;
 using System;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;

@@ -37,7 +37,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.CBI
                     var tissue = cbiSyncFunction.Tissue;
                     // The tissue parameter is found by this adapter's name converted to an enum,
                     // so the name must match a parameter id.
-                    var param = tissue.Parameters.GetItem(this.Name.ToEnum());
+                    var param = tissue.Parameters.GetItem(VName.ToEnum(this.Name));
 
                     if (param != null)
                     {

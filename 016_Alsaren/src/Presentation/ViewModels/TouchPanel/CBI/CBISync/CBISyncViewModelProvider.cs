@@ -1,3 +1,4 @@
+using Alsaren.Models.SpecificImpl.Modes.CBI;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Models.Base.Modes;
 

@@ -53,7 +53,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.ModeViewModels.Providers
         {
             // Drops the first parameter before base teardown. This assumes slot 0 holds the item
             // inserted by PreLoadParameters.
-            Paras.RemoveAt(0);
+            ((NamedList<NamedViewModelBase>)Paras).RemoveAt(0);
 
             base.OnUninitialized(oldMode);
 

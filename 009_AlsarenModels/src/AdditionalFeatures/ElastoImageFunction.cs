@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using Alsaren.Models.Base;
+using Alsaren.Models.Base.Functions;
+using Alsaren.Models.Base.Visuals;
+
+namespace Alsaren.Models.AdditionalFeatures
+{
+    /// <summary>
+    /// Written from its callers (the touch panel's elastosonography switch): the elasto imaging of a visual, opened and closed by IsOpen.
+    /// A visual lists it under the name N.EI; each change of its state raises StateChanged.
+    /// </summary>
+    public class ElastoImageFunction : FunctionBase, IFunctionTurnOn
+    {
+        public ElastoImageFunction(IVisual visual)
+        {
+            Name = Alsaren.DataManager.Infrastructure.N.EI;
+            Visual = visual;
+            IsEnabled = true;
+        }
+
+        public IVisual Visual { get; private set; }
+
+        /// <summary>
+        /// Whether the visual's probe and application offer it.
+        /// </summary>
+        public bool IsEnabled { get; set; }
+
+        private bool _isOpen;
+
+        public bool IsOpen
+        {
+            get { return _isOpen; }
+            set
+            {
+                if (Equals(_isOpen, value)) return;
+                _isOpen = value;
+                OnStateChanged();
+            }
+        }
+    }
+}

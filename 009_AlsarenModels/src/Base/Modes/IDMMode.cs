@@ -1,0 +1,38 @@
+using System;
+using System.Globalization;
+using Alsaren.DataManager.Infrastructure;
+
+namespace Alsaren.Models.Base.Modes
+{
+    /// <summary>
+    /// Written from its callers (the touch panel's image angle readout): a mode whose parameters are read as
+    /// its record of the data manager's parameters.
+    /// </summary>
+    public interface IDMMode : IMode
+    {
+        ModeRecord ModeRecord { get; }
+    }
+
+    /// <summary>
+    /// The parameters of a mode read by their record id; a parameter the mode lacks reads as the default.
+    /// </summary>
+    public class ModeRecord
+    {
+        private readonly IMode _mode;
+
+        public ModeRecord(IMode mode)
+        {
+            _mode = mode;
+        }
+
+        public T GetParameter<T>(RecordParams id, T defaultValue)
+        {
+            var parameter = _mode.Parameters.TryGetItem(id);
+            if (parameter == null || parameter.GetAsObject() == null)
+            {
+                return defaultValue;
+            }
+            return (T)Convert.ChangeType(parameter.GetAsObject(), typeof(T), CultureInfo.InvariantCulture);
+        }
+    }
+}

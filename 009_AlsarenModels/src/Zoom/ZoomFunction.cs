@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using Alsaren.Models.Base;
+using Alsaren.Models.Base.Functions;
+using Alsaren.Models.Base.Visuals;
+
+namespace Alsaren.Models.Zoom
+{
+    /// <summary>
+    /// Written from its callers (the touch panel's function buttons): the zoom of a visual, zooming while Running.
+    /// A visual lists it under the name "ZoomFunction"; each change of its state raises StateChanged.
+    /// </summary>
+    public class ZoomFunction : FunctionBase
+    {
+        public ZoomFunction(IVisual visual)
+        {
+            Name = "ZoomFunction";
+            Visual = visual;
+            IsEnabled = true;
+        }
+
+        public IVisual Visual { get; private set; }
+
+        /// <summary>
+        /// Whether the visual's probe and application offer it.
+        /// </summary>
+        public bool IsEnabled { get; set; }
+
+        private bool _running;
+
+        public bool Running
+        {
+            get { return _running; }
+            set
+            {
+                if (Equals(_running, value)) return;
+                _running = value;
+                OnStateChanged();
+            }
+        }
+    }
+}
