@@ -23,6 +23,8 @@ namespace Alsaren.Models.Base.Functions
         Exit=3,
         // Written for the build: the render module's (016) name for the frozen review
         Freezing=Review
+        // the touch panel's names of these phases
+        ,Before = PreRunning, Running = Acquisition, AfterRunning = Review
     }
     /// <summary>
     /// Zoom is one of the review modes, so zoom only applies in the review phase.
@@ -35,6 +37,8 @@ namespace Alsaren.Models.Base.Functions
         Zoom=3,
         // Written for the build: the render module's (016) name for the review of the raw frames
         FullFrame=RawFrame
+        // the touch panel's names: the panorama, and the original frames under review
+        ,PView = AutoFitPanorama, Reviewing = RawFrame
     }
     public interface IPanoramaViewFunction:IFunction, INamedObject<string>
     {
