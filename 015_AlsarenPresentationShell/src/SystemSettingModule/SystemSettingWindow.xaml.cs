@@ -7,6 +7,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.SystemSettingModule;
+using Alsaren.Modules.SystemSettingModule.ViewModels.DateTime;
 using Alsaren.Presentation.Controls.Commons;
 using Alsaren.Presentation.Controls.Primitives;
 
@@ -191,6 +192,18 @@ namespace Alsaren.Presentation.Shell.SystemSettingModule
                 }
 
                 return null;
+            }
+
+            /// <summary>
+            /// The time field's enter command opens the time dialog over a fresh snapshot of the clock;
+            /// its confirm or close command ends in OnWindowClosed.
+            /// </summary>
+            private void OnPopupTimeSettingWindow(object sender, EventArgs e)
+            {
+                var timeSettingViewModel = new TimeSettingViewModel("TimeSetting");
+                timeSettingViewModel.WindowClosed += OnWindowClosed;
+                _timeSettingWindow = new TimeSettingWindow { DataContext = timeSettingViewModel };
+                _timeSettingWindow.ShowDialog();
             }
 
             /// <summary>
