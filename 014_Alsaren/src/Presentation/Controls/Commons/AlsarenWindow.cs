@@ -520,9 +520,8 @@ namespace Alsaren.Presentation.Controls.Commons
                 _slideInOperation.UpdateSlideOffset(point);
                 if (_slideInOperation.IsSlideStart)
                 {
-                    // The first move past the tolerance sends a second Starting, and after that
-                    // Move.
-                    OnSlideIn(new SlideEventArgs(_slideInOperation.SlideInPosition, _slideInOperation.Offset, wasSlideStart != _slideInOperation.IsSlideStart ? SlideAction.Starting : SlideAction.Move));
+                    // The first move past the tolerance sends Start, and after that Move.
+                    OnSlideIn(new SlideEventArgs(_slideInOperation.SlideInPosition, _slideInOperation.Offset, wasSlideStart != _slideInOperation.IsSlideStart ? SlideAction.Start : SlideAction.Move));
                     return true;
                 }
             }
@@ -532,7 +531,7 @@ namespace Alsaren.Presentation.Controls.Commons
                 _slideOutOperation.UpdateSlideOffset(point);
                 if (_slideOutOperation.IsSlideStart)
                 {
-                    OnSlideOut(new SlideEventArgs(_slideOutOperation.SlideInPosition, _slideOutOperation.Offset, wasSlideStart != _slideOutOperation.IsSlideStart ? SlideAction.Starting : SlideAction.Move));
+                    OnSlideOut(new SlideEventArgs(_slideOutOperation.SlideInPosition, _slideOutOperation.Offset, wasSlideStart != _slideOutOperation.IsSlideStart ? SlideAction.Start : SlideAction.Move));
                     return true;
                 }
             }

@@ -5,7 +5,9 @@ namespace Alsaren.Presentation.Controls.Commons
     /// </summary>
     public enum SlideInPosition
     {
-        None, Top, Left, Right, Bottom
+        None, Top, Left, Right, Bottom,
+        // The touch keys panel's name for no edge (a slide it makes itself).
+        Undefined = None
     }
 
     public enum SlideOrientation
@@ -15,7 +17,10 @@ namespace Alsaren.Presentation.Controls.Commons
 
     public enum SlideAction
     {
-        Starting, Start, Move, Completed, Cancel
+        Starting, Start, Move, Completed, Cancel,
+        // The universal command panel's names: the veto query before any movement, the start, each move;
+        // the touch keys panel shows it at once with a start and a completion.
+        QueryCanSlide = Starting, SlideStart = Start, Slide = Move, StandardIn = Start, Pinned = Completed
     }
 
     /// <summary>
