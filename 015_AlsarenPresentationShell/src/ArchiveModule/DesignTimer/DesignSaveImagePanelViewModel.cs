@@ -18,7 +18,7 @@ namespace Alsaren.Presentation.Shell.ArchiveModule.DesignTimer
         {
             var images = new ObservableCollection<ViewModeImage>
                              {
-                                 new ViewModeImage(new ExamInfo(new PatientInfo(), null).GetClipImage()),
+                                 new ViewModeImage(new ExamInfo(new PatientInfo(System.Guid.NewGuid()), null).GetClipImage()),
                              };
             return images;
         }

@@ -10,7 +10,7 @@ namespace Alsaren.Presentation.Shell.ArchiveModule.DesignTimer
             : base(new ArchivePanelViewModel(null))
         {
             // Sample exam with a fixed id. Only its ScanInfos feed ClipImages.
-            var examInfo = new ExamInfo(new PatientInfo(), null) {ExamId = "00001"};
+            var examInfo = new ExamInfo(new PatientInfo(System.Guid.NewGuid()), null) {ExamId = "00001"};
             var viewModeImages = new ViewModeImage(examInfo.GetClipImage());
             var viewModeImages2 = new ViewModeImage(examInfo.GetClipImage());
             ClipImages.SetSource(examInfo.ScanInfos);
