@@ -9,6 +9,7 @@ using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.vCloud.Protocol.Messages.Client.LiveTalking;
 using Alsaren.vCloud.RTC;
 using vCloud.Windows.Player;
+using vCloud.Windows.Utilities;
 
 namespace vCloud.Windows.Common
 {

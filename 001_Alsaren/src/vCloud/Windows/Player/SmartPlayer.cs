@@ -7,7 +7,11 @@ using Alsaren.vCloud.Push.Configuration;
 
 namespace vCloud.Windows.Player
 {
-    public class SmartPlayer : ILiveVideoPlayer, IDisposable
+    /// <summary>
+    /// The Smart SDK's player, in this process. As the client's ILiveVideoPlayer it runs the player
+    /// program (WindowsPlayerProcess).
+    /// </summary>
+    public class SmartPlayer : WindowsPlayerProcess, IDisposable
     {
         /// <summary>
         /// Milliseconds a buffering phase must last before buffering status is reported, so short
@@ -86,7 +90,7 @@ namespace vCloud.Windows.Player
         /// Native setup runs in a fixed order: init the SDK, open a handle, then set options on
         /// that handle. Any non-zero result throws, and the object is never built.
         /// </summary>
-        public SmartPlayer(string url)
+        public SmartPlayer(string url) : base(url)
         {
             // Default buffer in the unit the SDK's buffer call takes; it is only sent to the
             // player when Play runs.

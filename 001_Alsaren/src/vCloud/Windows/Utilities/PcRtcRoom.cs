@@ -2,6 +2,7 @@ using System;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Push.Configuration;
+using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 using Alsaren.vCloud.Protocol.Messages.Client.LiveTalking;
 
 namespace vCloud.Windows.Utilities

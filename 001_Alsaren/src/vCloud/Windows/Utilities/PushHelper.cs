@@ -8,9 +8,9 @@ namespace vCloud.Windows.Utilities
 {
     /// <summary>
     /// Chooses the pusher type from the configuration: device pushers at 1080p 25 fps, screen
-    /// pushers at 720p 18 fps.
+    /// pushers at 720p 18 fps. As the client's IPushHelper it runs the push program (PushAppProcess).
     /// </summary>
-    public class PushHelper : IPushHelper
+    public class PushHelper : PushAppProcess, IPushHelper
     {
         public ILivePusher CreatePusher(SmartPushConfiguration pushConfiguration, string url)
         {

@@ -188,7 +188,7 @@ namespace vCloud.Windows.Utilities
 
         private bool UpdateMicListenValue(short value)
         {
-            var store = _selectedMicDevice.GetPropertyInformation(StorageAccessMode.Read);
+            _selectedMicDevice.GetPropertyInformation(StorageAccessMode.Read);
             PropertyKey listen = new PropertyKey(new Guid("24dbb0fc-9311-4b3d-9cf0-18ff155639d4"), 1);
             if (_selectedMicDevice.Properties.Contains(listen))
             {

@@ -5,6 +5,7 @@ namespace vCloud.Windows.Utilities
     using Alsaren.vCloud.Protocol.Infrastructures;
     using Alsaren.vCloud.Protocol.Messages.Client.LiveTalking;
     using Alsaren.vCloud.Push.Configuration;
+    using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
     using Alsaren.vCloud.RTC;
     using ManageLiteAV;
     using global::System;

@@ -38,6 +38,21 @@ namespace Alsaren.Services.StorageVolumeService.Devices
             IsOnline = isOnline;
         }
 
+        /// <summary>
+        /// A queue as the cart system's printer manager lists it: online or not as it says, with the
+        /// driver's additional information and whether the queue talks both ways.
+        /// </summary>
+        public Printer(PrintQueue queue, bool isOnline, PrinterAdditionalInformation printerAdditionalInformation, bool isSupportBidi)
+        {
+            var printer = FromQueue(queue);
+            FullName = printer.FullName;
+            PortName = printer.PortName;
+            PrinterType = printer.PrinterType;
+            IsOnline = isOnline;
+            PrinterAdditionalInformation = printerAdditionalInformation;
+            IsSupportBidi = isSupportBidi;
+        }
+
         internal static Printer FromQueue(PrintQueue queue)
         {
             queue.Refresh();

@@ -126,7 +126,7 @@ namespace vCloud.Windows.CartSystem.Printer
                       new ObjectIdentifier(LocalNetworkPrinterDiscoverer.PrinterCollectionOID),
                       list,
                       5000,
-                      WalkMode.WithinSubtree);
+                      WalkMode.WithinSubtree) > 0;
             }
             catch (SocketException exSocket)
             {

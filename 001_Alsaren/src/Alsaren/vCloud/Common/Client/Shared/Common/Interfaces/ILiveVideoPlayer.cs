@@ -18,5 +18,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
         void Start();
 
         void Stop();
+
+        /// <summary>
+        /// The client's name of FrameReceived.
+        /// </summary>
+        event EventHandler<VideoFrameData> VideoFrameReceived;
+
+        bool IsPlaying { get; }
+
+        /// <summary>
+        /// The client's name of Start.
+        /// </summary>
+        void Play();
     }
 }

@@ -108,11 +108,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
 
     public class VideoFrameData
     {
-        public int Width { get; }
+        public int Width { get; set; }
 
-        public int Height { get; }
+        public int Height { get; set; }
 
-        public byte[] Data { get; }
+        public byte[] Data { get; set; }
 
         public VideoFrameData(int width, int height, byte[] data)
         {

@@ -45,6 +45,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         bool IsConnected { get; }
 
         /// <summary>
+        /// Whether the client is leaving the server (logging off without keeping the connection).
+        /// </summary>
+        bool IsExisting { get; }
+
+        /// <summary>
         /// 软件更新管理
         /// </summary>
         IUpgrader Upgrader { get; }

@@ -110,6 +110,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             get { return Leaf != null && Leaf.Online; }
         }
 
+        /// <summary>
+        /// Set while the client leaves the server (a log-off that keeps no connection), until the next login.
+        /// </summary>
+        public bool IsExisting { get; private set; }
+
         public IUpgrader Upgrader { get; private set; }
 
         public ILorvizo Lorvizo { get; }
@@ -326,6 +331,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
 
         public LoginStatus Login(string accountName, string password, LoginSource loginSource, bool isOffine = false)
         {
+            IsExisting = false;
             lock (_clientLoker)
             {
                 // Credentials are cached before the connectivity check so OnOfflined can re-login
@@ -428,6 +434,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
 
         public async Task<LogoffStatus> LogoutAsync(bool keepConnection = false)
         {
+            IsExisting = !keepConnection;
             try
             {
                 var local = AppManager.Instance.GetManager<ILocalDataManager>();
