@@ -69,7 +69,7 @@ namespace vCloud.Windows.CartSystem
             RealTimeStatusWatcher = new RealTimeStatusWatcher();
             RealTimeStatusWatcher.RefreshCaseHappened += OnRefreshCaseHappened;
             _vCloudClientManager = AppManager.Instance.GetManager<IvCloudClientManager>();
-            _vCloudClientManager.ConnectionReplacing += OnConnectionReplacing;
+            _vCloudClientManager.ConnectionReplaced += OnConnectionReplacing;
         }
 
         /// <summary>

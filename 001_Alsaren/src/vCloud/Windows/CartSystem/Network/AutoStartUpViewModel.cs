@@ -7,9 +7,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
+using ButtonCommand = Alsaren.Infrastructure.Commands.ButtonCommand;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.IUS.Common.Log;
+using Logger = Alsaren.IUS.Common.Log.Logger;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 

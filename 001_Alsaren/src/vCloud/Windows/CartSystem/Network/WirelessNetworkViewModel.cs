@@ -9,7 +9,9 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using Alsaren.Infrastructure.Commands;
+using ButtonCommand = Alsaren.Infrastructure.Commands.ButtonCommand;
 using OperationStatus = Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus;
+using WirelessNetwork = Alsaren.Services.SystemServices.ManagedNetwork.WirelessNetwork;
 
 namespace vCloud.Windows.CartSystem.Network
 {

@@ -87,6 +87,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
 
         public virtual void Dispose()
         {
+            DoDispose();
+        }
+
+        /// <summary>
+        /// What the view model lets go of when it is disposed.
+        /// </summary>
+        protected virtual void DoDispose()
+        {
         }
     }
 }

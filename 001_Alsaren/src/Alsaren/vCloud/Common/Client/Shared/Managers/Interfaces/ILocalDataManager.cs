@@ -44,6 +44,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// </summary>
         T Get<T>(string id) where T : class, IStorage;
 
+        /// <summary>
+        /// The one stored T (a setting kept once per account); null when none is stored.
+        /// </summary>
+        T Get<T>() where T : class, IStorage;
+
         IEnumerable<T> GetAll<T>() where T : class, IStorage;
 
         /// <summary>用于Group</summary>

@@ -351,6 +351,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
             throw new NotSupportedException("Get single storage item failed: Not support storage type.");
         }
 
+        public T Get<T>() where T : class, IStorage
+        {
+            return GetAll<T>().FirstOrDefault();
+        }
+
         public IEnumerable<T> GetAll<T>() where T : class, IStorage
         {
             var type = typeof (T);
