@@ -9,13 +9,13 @@ using Alsaren.vCloud.Common.Storage;
 
 namespace vCloud.Windows.Helpers
 {
-    public class BitmapSourceHelper
+    public static class BitmapSourceHelper
     {
         /// <summary>
         /// Null or empty bytes return null without the poster fallback. A decode failure falls back
         /// to the default poster only when param is non-empty. Otherwise it returns null.
         /// </summary>
-        public static BitmapSource BytesToBitmapSource(byte[] bytes, string param = "")
+        public static BitmapSource BytesToBitmapSource(this byte[] bytes, string param = "")
         {
             try
             {
