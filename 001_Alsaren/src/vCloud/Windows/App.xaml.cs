@@ -218,7 +218,7 @@ namespace vCloud.Windows
                 AppManager.Instance.RegisterManager<IVBoxControlManager>(new VBoxControlManager());
                 AppManager.Instance.RegisterManager<ICartSystemPrinterManager>(new CartSystemPrinterManager());
                 AppManager.Instance.RegisterManager<IRealTimeVideoManager>(new RealTimeVideoManager());
-                User32RelatedHelper.ScreenResolutionRelated.Validate1080PResolutin();
+                Displayers.CarotidDisplayer.Utilities.User32RelatedHelper.ScreenResolutionRelated.Validate1080PResolutin();
             }
             AppManager.Instance.RegisterManager<ICreateNewExamManager>(new CreateNewExamManager());
             AppManager.Instance.RegisterManager<ISmallClassTrainingManager>(new SmallClassTrainingManager());
