@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace vCloud.Windows.Common
 {
@@ -36,6 +38,10 @@ namespace vCloud.Windows.Common
         public bool IsCloudVersion => !IsAllInOneVersion;
 
         public bool IsLocalServerStarted => IsAllInOneVersion && Process.GetProcessesByName(LocalServerName).Any();
+
+        public string AccountName => AppManager.Instance.GetManager<ILocalDataManager>().ProfileOfLastLogin?.AccountName;
+
+        public bool HasServerManagementPermission => AppManager.Instance.GetManager<IAccountManager>().CurrentAccountDetail?.UserPermission == UserPermissions.High;
 
         public bool IsSingleLogin { get; set; }
 

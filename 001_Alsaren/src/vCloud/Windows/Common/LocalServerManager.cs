@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
@@ -44,6 +45,14 @@ namespace vCloud.Windows.Common
                     await Task.Delay(500);
                 }
             }, token);
+        }
+
+        public void LoginManagement()
+        {
+            var profile = AppManager.Instance.GetManager<ILocalDataManager>().ProfileOfLastLogin;
+            var loginSource = AppManager.Instance.GetManager<IPlatformManager>().LoginSource;
+            Logger.WriteLineInfo($"Logging on to the local server again as {profile.AccountName}");
+            _ = AppManager.Instance.GetManager<ILoginManager>().LoginAsync(0, profile.AccountName, profile.AccountPassord, loginSource);
         }
 
         protected override void OnDisposeManagedResource()

@@ -6,6 +6,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Enums
     /// </summary>
     public enum MessageBoxResult
     {
+        None = 0,
+
         Ok = 1,
 
         Cancel = 2,

@@ -17,6 +17,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         bool IsLocalServerStarted { get; }
 
         /// <summary>
+        /// The account the client logged on with last.
+        /// </summary>
+        string AccountName { get; }
+
+        /// <summary>
+        /// Whether the logged-on account may manage the server (its permission is High): an
+        /// all-in-one then offers backing up and restoring the local server's data.
+        /// </summary>
+        bool HasServerManagementPermission { get; }
+
+        /// <summary>
         /// Set when the client was started with a login link.
         /// </summary>
         bool IsSingleLogin { get; set; }

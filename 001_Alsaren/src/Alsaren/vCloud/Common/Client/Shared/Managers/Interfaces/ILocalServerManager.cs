@@ -6,5 +6,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
     /// </summary>
     public interface ILocalServerManager : IClientManager
     {
+        /// <summary>
+        /// Logs the client on again to the (restarted) local server with the last log-on's account.
+        /// </summary>
+        void LoginManagement();
     }
 }
