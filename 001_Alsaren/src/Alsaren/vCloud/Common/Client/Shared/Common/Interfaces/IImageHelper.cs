@@ -24,5 +24,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
         /// Quality and the maximum size limit the output; isAlbum is off unless set.
         /// </summary>
         byte[] CompressImage(string imagePath, int quality, int maxWidth, int maxHeight, bool isAlbum = false);
+
+        /// <summary>
+        /// Writes the image to path; true only when it was written.
+        /// </summary>
+        bool StoreImageToLocal(byte[] image, string path = "");
     }
 }
