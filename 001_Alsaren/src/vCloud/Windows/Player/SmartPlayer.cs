@@ -23,10 +23,9 @@ namespace vCloud.Windows.Player
 
         private byte[] _frameBuffer = new byte[] { };
         /// <summary>
-        /// Starts ten seconds back so the first qualifying speed report is not held back by the
-        /// one-minute throttle.
+        /// Starts ten seconds back, on the UTC clock the one-minute throttle reads.
         /// </summary>
-        private DateTime _lastTime = DateTime.Now.AddSeconds(-10);
+        private DateTime _lastTime = DateTime.UtcNow.AddSeconds(-10);
 
         private VideoFrameData _videoFrameData;
         private readonly IntPtr _playerHandle;
