@@ -47,6 +47,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
                     PlatformManager.DbHelper.CreateTable<Feature>();
                     PlatformManager.DbHelper.CreateTable<LocalCourse>();
                     PlatformManager.DbHelper.CreateTable<TeacherInfo>();
+                    PlatformManager.DbHelper.CreateTable<Interfaces.Data.VBoxNetWork.VBoxNetWorkData>();
                 }
             }
         }
