@@ -4,6 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Documents;
 using vCloud.Windows.Extensions;
+using BoolToVisibilityConverterExtension = Alsaren.Controls.Extensions.BoolToVisibilityConverterExtension;
 using Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate.Sections;
 
 namespace vCloud.Windows.ReportTemplate.Converters

@@ -14,6 +14,8 @@ namespace Alsaren.vCloud.Common.Vid2.Visuals
         Colorbar,
         Tissue3D,
         ZoomTissue, ZoomFlow,
-        AssociateTissue, AssociateFlow
+        AssociateTissue, AssociateFlow,
+        // Written for the build: the cloud display's replay visual tells the TView linear layout by these two areas.
+        ElectronicLener, ElasticBox
     }
 }

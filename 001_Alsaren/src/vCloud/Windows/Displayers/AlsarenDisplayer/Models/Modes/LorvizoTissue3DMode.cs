@@ -3,6 +3,7 @@ using vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas;
 using System;
 using System.Linq;
 using System.Windows;
+using Alsaren.DataTypes;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.FourDMode;
@@ -27,7 +28,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         /// <summary>
         /// 获取指定VisualArea对象返回的坐标Rect
         /// </summary>
-        private Rect[] GetVisualAreaRegions(IVisualArea area, Rect[] original)
+        private DRect[] GetVisualAreaRegions(IVisualArea area, DRect[] original)
         {
             //修正Lorvizo新的3D获取坐标系统，通过VinnoImage格式的3D信息获取，从 AlsarenImage.Visual[0] Alsaren3DVisual 有 3D4D bounds信息
             var rmtArea = area as LorvizoTissue3DArea;
@@ -41,20 +42,20 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
                 if (visual != null)
                 {
                     // Area indicators with no case below fall back to the tissue bounds.
-                    var indicator = AlsarenAreaIndicator.TissueArea;
+                    var indicator = AlsarenAreaIndicator.Global;
                     switch (rmtArea.Indicator)
                     {
-                        case VisualAreaIndicator.FlowArea:
-                            indicator = AlsarenAreaIndicator.FlowArea;
+                        case VisualAreaIndicator.A:
+                            indicator = AlsarenAreaIndicator.A;
                             break;
-                        case VisualAreaIndicator.FlowMArea:
-                            indicator = AlsarenAreaIndicator.FlowMArea;
+                        case VisualAreaIndicator.B:
+                            indicator = AlsarenAreaIndicator.B;
                             break;
-                        case VisualAreaIndicator.DopplerTVTissueArea:
-                            indicator = AlsarenAreaIndicator.DopplerTVTissueArea;
+                        case VisualAreaIndicator.C:
+                            indicator = AlsarenAreaIndicator.C;
                             break;
-                        case VisualAreaIndicator.AppendixVisualArea:
-                            indicator = AlsarenAreaIndicator.AppendixVisual;
+                        case VisualAreaIndicator.ThreeD:
+                            indicator = AlsarenAreaIndicator.ThreeD;
                             break;
                     }
                     var old3DBounds = visual.Tissue3DAreas.FirstOrDefault(x => x.Indicator == indicator);
@@ -69,7 +70,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
                         var height = old3DBounds.Bounds.Height / image.Height;
                         var rect = new Rect(left, top, width, height);
                         // The same rect is used for both entries.
-                        return new Rect[] { rect, rect };
+                        return new DRect[] { rect, rect };
                     }
                 }
             }

@@ -35,31 +35,31 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.PhysicalCoordinates
                     IVisual visual = ServiceManager.Instance.GetService<IProbeManager>().ScanImage.ActiveVisual;
                     // B is the default when there is no active visual or its area indicator is not
                     // listed.
-                    AlsarenVisualIndicator activeIndicator = AlsarenVisualIndicator.B;
+                    AlsarenVisualIndicator activeIndicator = AlsarenVisualIndicator.A;
                     if (visual != null)
                     {
                         switch (visual.AreaIndicator)
                         {
-                            case ReferenceAreaEnum.B_MODE:
+                            case ReferenceAreaEnum.A:
+                                activeIndicator = AlsarenVisualIndicator.A;
+                                break;
+                            case ReferenceAreaEnum.B:
                                 activeIndicator = AlsarenVisualIndicator.B;
                                 break;
-                            case ReferenceAreaEnum.M_MODE:
-                                activeIndicator = AlsarenVisualIndicator.M;
+                            case ReferenceAreaEnum.C:
+                                activeIndicator = AlsarenVisualIndicator.C;
                                 break;
-                            case ReferenceAreaEnum.COLOR_MODE:
-                                activeIndicator = AlsarenVisualIndicator.Color;
-                                break;
-                            case ReferenceAreaEnum.DOPPLER_MODE:
-                                activeIndicator = AlsarenVisualIndicator.Doppler;
+                            case ReferenceAreaEnum.D:
+                                activeIndicator = AlsarenVisualIndicator.D;
                                 break;
                         }
 
                         var fullVisual = mode.Image.Visuals.FirstOrDefault(x => x.Indicator == activeIndicator) as Alsaren2DVisual;
                         // Both dictionaries must hold a B entry, or nothing is changed.
-                        if (fullVisual != null && fullVisual.PhysicalCoordinates.ContainsKey(AlsarenVisualAreaType.B) && fullVisual.LogicalCoordinates.ContainsKey(AlsarenVisualAreaType.B))
+                        if (fullVisual != null && fullVisual.PhysicalCoordinates.ContainsKey(AlsarenVisualAreaType.Tissue) && fullVisual.LogicalCoordinates.ContainsKey(AlsarenVisualAreaType.Tissue))
                         {
-                            AlsarenConvexTVTissuePhysicalCoordinate physical = fullVisual.PhysicalCoordinates[AlsarenVisualAreaType.B] as AlsarenConvexTVTissuePhysicalCoordinate;
-                            AlsarenLogicalCoordinate logical = fullVisual.LogicalCoordinates[AlsarenVisualAreaType.B];
+                            AlsarenConvexTVTissuePhysicalCoordinate physical = fullVisual.PhysicalCoordinates[AlsarenVisualAreaType.Tissue] as AlsarenConvexTVTissuePhysicalCoordinate;
+                            AlsarenLogicalCoordinate logical = fullVisual.LogicalCoordinates[AlsarenVisualAreaType.Tissue];
                             // A B entry that is not TV convex geometry fails the cast, so the
                             // existing values are kept.
                             if (physical != null)

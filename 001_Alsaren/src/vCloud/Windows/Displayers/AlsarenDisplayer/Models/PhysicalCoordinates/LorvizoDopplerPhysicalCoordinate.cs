@@ -34,22 +34,22 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.PhysicalCoordinates
                     IVisual visual = ServiceManager.Instance.GetService<IProbeManager>().ScanImage.ActiveVisual;
                     // B is the default when there is no active visual or its area indicator is not
                     // listed.
-                    AlsarenVisualIndicator activeIndicator = AlsarenVisualIndicator.B;
+                    AlsarenVisualIndicator activeIndicator = AlsarenVisualIndicator.A;
                     if (visual != null)
                     {
                         switch (visual.AreaIndicator)
                         {
-                            case ReferenceAreaEnum.B_MODE:
+                            case ReferenceAreaEnum.A:
+                                activeIndicator = AlsarenVisualIndicator.A;
+                                break;
+                            case ReferenceAreaEnum.B:
                                 activeIndicator = AlsarenVisualIndicator.B;
                                 break;
-                            case ReferenceAreaEnum.M_MODE:
-                                activeIndicator = AlsarenVisualIndicator.M;
+                            case ReferenceAreaEnum.C:
+                                activeIndicator = AlsarenVisualIndicator.C;
                                 break;
-                            case ReferenceAreaEnum.COLOR_MODE:
-                                activeIndicator = AlsarenVisualIndicator.Color;
-                                break;
-                            case ReferenceAreaEnum.DOPPLER_MODE:
-                                activeIndicator = AlsarenVisualIndicator.Doppler;
+                            case ReferenceAreaEnum.D:
+                                activeIndicator = AlsarenVisualIndicator.D;
                                 break;
                         }
 
@@ -77,7 +77,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.PhysicalCoordinates
                                 // by the region above.
                                 logicalCoordinate.IsFlipVertical = logical.IsFlipVertical;
 
-                                logicalCoordinate.YUnit = logical.YUnit;
+                                logicalCoordinate.YUnit = (Unit)logical.YUnit;
                             }
                         }
                     }

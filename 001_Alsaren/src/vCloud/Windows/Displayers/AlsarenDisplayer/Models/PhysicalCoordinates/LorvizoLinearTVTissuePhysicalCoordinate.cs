@@ -38,22 +38,22 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.PhysicalCoordinates
                     var visual = ServiceManager.Instance.GetService<IProbeManager>().ScanImage.ActiveVisual;
                     // Defaults to the tissue visual when there is no active visual's area or it
                     // has any other indicator.
-                    var activeIndicator = AlsarenVisualIndicator.TissueVisual;
+                    var activeIndicator = AlsarenVisualIndicator.A;
                     if (visual != null)
                     {
                         switch (visual.AreaIndicator)
                         {
-                            case ReferenceAreaEnum.TissueArea:
-                                activeIndicator = AlsarenVisualIndicator.TissueVisual;
+                            case ReferenceAreaEnum.A:
+                                activeIndicator = AlsarenVisualIndicator.A;
                                 break;
-                            case ReferenceAreaEnum.FlowArea:
-                                activeIndicator = AlsarenVisualIndicator.FlowVisual;
+                            case ReferenceAreaEnum.B:
+                                activeIndicator = AlsarenVisualIndicator.B;
                                 break;
-                            case ReferenceAreaEnum.FlowMArea:
-                                activeIndicator = AlsarenVisualIndicator.FlowMVisual;
+                            case ReferenceAreaEnum.C:
+                                activeIndicator = AlsarenVisualIndicator.C;
                                 break;
-                            case ReferenceAreaEnum.DopplerTVTissueArea:
-                                activeIndicator = AlsarenVisualIndicator.DopplerVisual;
+                            case ReferenceAreaEnum.D:
+                                activeIndicator = AlsarenVisualIndicator.D;
                                 break;
                         }
                         // Only a 2D visual carries these coordinate tables; any other visual type
@@ -62,11 +62,11 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.PhysicalCoordinates
                         // Both tables must hold the tissue area, since the indexers below would
                         // throw on a missing key.
                         if (visualSchema != null
-                            && visualSchema.PhysicalCoordinates.ContainsKey(AlsarenVisualAreaType.TissueArea)
-                            && visualSchema.LogicalCoordinates.ContainsKey(AlsarenVisualAreaType.TissueArea))
+                            && visualSchema.PhysicalCoordinates.ContainsKey(AlsarenVisualAreaType.Tissue)
+                            && visualSchema.LogicalCoordinates.ContainsKey(AlsarenVisualAreaType.Tissue))
                         {
-                            var physicalCoordinate = visualSchema.PhysicalCoordinates[AlsarenVisualAreaType.TissueArea] as AlsarenLinearTVTissuePhysicalCoordinate;
-                            var originalLogicalCoordinate = visualSchema.LogicalCoordinates[AlsarenVisualAreaType.TissueArea];
+                            var physicalCoordinate = visualSchema.PhysicalCoordinates[AlsarenVisualAreaType.Tissue] as AlsarenLinearTVTissuePhysicalCoordinate;
+                            var originalLogicalCoordinate = visualSchema.LogicalCoordinates[AlsarenVisualAreaType.Tissue];
 
                             if (physicalCoordinate != null)
                             {

@@ -35,22 +35,22 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.PhysicalCoordinates
                     var activeVisual = ServiceManager.Instance.GetService<IProbeManager>().ScanImage.ActiveVisual;
                     // Falls back to the tissue visual when the active visual's area is not one of
                     // the cases below.
-                    var activeIndicator = AlsarenVisualIndicator.TissueVisual;
+                    var activeIndicator = AlsarenVisualIndicator.A;
                     if (activeVisual != null)
                     {
                         switch (activeVisual.AreaIndicator)
                         {
-                            case ReferenceAreaEnum.TissueArea:
-                                activeIndicator = AlsarenVisualIndicator.TissueVisual;
+                            case ReferenceAreaEnum.A:
+                                activeIndicator = AlsarenVisualIndicator.A;
                                 break;
-                            case ReferenceAreaEnum.FlowArea:
-                                activeIndicator = AlsarenVisualIndicator.FlowVisual;
+                            case ReferenceAreaEnum.B:
+                                activeIndicator = AlsarenVisualIndicator.B;
                                 break;
-                            case ReferenceAreaEnum.FlowMArea:
-                                activeIndicator = AlsarenVisualIndicator.FlowMVisual;
+                            case ReferenceAreaEnum.C:
+                                activeIndicator = AlsarenVisualIndicator.C;
                                 break;
-                            case ReferenceAreaEnum.DopplerTVTissueArea:
-                                activeIndicator = AlsarenVisualIndicator.DopplerVisual;
+                            case ReferenceAreaEnum.D:
+                                activeIndicator = AlsarenVisualIndicator.D;
                                 break;
                         }
 
@@ -58,11 +58,11 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.PhysicalCoordinates
                         // Both tables need the time-motion key, since the indexers below throw on
                         // a missing key.
                         if (to2D != null
-                            && to2D.PhysicalCoordinates.ContainsKey(AlsarenVisualAreaType.TissueTimeMotionArea)
-                            && to2D.LogicalCoordinates.ContainsKey(AlsarenVisualAreaType.TissueTimeMotionArea))
+                            && to2D.PhysicalCoordinates.ContainsKey(AlsarenVisualAreaType.TissueTimeMotion)
+                            && to2D.LogicalCoordinates.ContainsKey(AlsarenVisualAreaType.TissueTimeMotion))
                         {
-                            var physicalCoordinate = to2D.PhysicalCoordinates[AlsarenVisualAreaType.TissueTimeMotionArea] as AlsarenTissueTimeMotionPhysicalCoordinate;
-                            var originalLogicalCoordinate = to2D.LogicalCoordinates[AlsarenVisualAreaType.TissueTimeMotionArea];
+                            var physicalCoordinate = to2D.PhysicalCoordinates[AlsarenVisualAreaType.TissueTimeMotion] as AlsarenTissueTimeMotionPhysicalCoordinate;
+                            var originalLogicalCoordinate = to2D.LogicalCoordinates[AlsarenVisualAreaType.TissueTimeMotion];
 
                             if (physicalCoordinate != null)
                             {
@@ -77,7 +77,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.PhysicalCoordinates
                                 // Only vertical flip and the Y unit are mirrored. The X axis is
                                 // time, so it keeps its own setting.
                                 logicalCoordinate.IsFlipVertical = originalLogicalCoordinate.IsFlipVertical;
-                                logicalCoordinate.YUnit = originalLogicalCoordinate.YUnit;
+                                logicalCoordinate.YUnit = (Unit)originalLogicalCoordinate.YUnit;
                             }
                         }
                     }

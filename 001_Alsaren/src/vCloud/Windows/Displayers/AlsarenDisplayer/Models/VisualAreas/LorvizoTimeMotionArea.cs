@@ -77,7 +77,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
             {
                 // The viewport is marked as modified for the video preview before downloading, so
                 // the download picks up the new frame.
-                this.ViewPort.CheckModify(UpdateIdEnum.VideoPreview);
+                this.ViewPort.CheckModify(UpdateIdEnum.FrameEvent);
 
                 this.ViewPort.Download();
             }

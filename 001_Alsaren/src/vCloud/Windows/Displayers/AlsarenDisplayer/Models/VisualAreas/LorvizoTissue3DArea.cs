@@ -26,7 +26,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
             this.Indicator = indicator;
             // Only the ImageSection indicator yields the 3D area type. Every other indicator is
             // reported as a tissue area.
-            this.VisualAreaType = (indicator == VisualAreaIndicator.ImageSection) ? VisualAreaTypeEnum.Tissue3D : VisualAreaTypeEnum.Tissue;
+            this.VisualAreaType = (indicator == VisualAreaIndicator.ThreeD) ? VisualAreaTypeEnum.Tissue3D : VisualAreaTypeEnum.Tissue;
             this.ViewPort = new LorvizoTissue3DViewPort(this);
             visual.WorkingModesChanged += this.OnWorkingModesChanged;
         }
@@ -76,7 +76,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
         {
             if (this.LorvizoMode != null && this.LorvizoMode.Image != null)
             {
-                this.ViewPort.CheckModify(UpdateIdEnum.VideoPreview);
+                this.ViewPort.CheckModify(UpdateIdEnum.FrameEvent);
 
                 this.ViewPort.Download();
             }

@@ -75,7 +75,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
         {
             if (this.LorvizoMode != null && this.LorvizoMode.Image != null)
             {
-                this.ViewPort.CheckModify(UpdateIdEnum.VideoPreview);
+                this.ViewPort.CheckModify(UpdateIdEnum.FrameEvent);
 
                 this.ViewPort.Download();
             }

@@ -321,29 +321,32 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
                                 {
                                     switch (alsarenVisual.DisplayMode)
                                     {
-                                        case AlsarenDisplayMode.SingleScreenTissue:
-                                            _displayMode = DisplayModeEnum.SingleScreenTissue;
+                                        case AlsarenDisplayMode.Normal:
+                                            _displayMode = DisplayModeEnum.Normal;
                                             break;
-                                        case AlsarenDisplayMode.SingleScreenFlow:
-                                            _displayMode = DisplayModeEnum.SingleScreenFlow;
+                                        case AlsarenDisplayMode.UpDown13B:
+                                            _displayMode = DisplayModeEnum.UpDown13B;
                                             break;
-                                        case AlsarenDisplayMode.SingleScreenDoppler:
-                                            _displayMode = DisplayModeEnum.SingleScreenDoppler;
+                                        case AlsarenDisplayMode.UpDownHalfHalf:
+                                            _displayMode = DisplayModeEnum.UpDownHalfHalf;
                                             break;
-                                        case AlsarenDisplayMode.SingleScreenTissueFlow:
-                                            _displayMode = DisplayModeEnum.SingleScreenTissueFlow;
+                                        case AlsarenDisplayMode.UpDown23B:
+                                            _displayMode = DisplayModeEnum.UpDown23B;
                                             break;
-                                        case AlsarenDisplayMode.SingleScreenTissueDoppler:
-                                            _displayMode = DisplayModeEnum.SingleScreenTissueDoppler;
+                                        case AlsarenDisplayMode.SideBySideHalfHalf:
+                                            _displayMode = DisplayModeEnum.SideBySideHalfHalf;
                                             break;
-                                        case AlsarenDisplayMode.SingleScreenTissueTimeMotion:
-                                            _displayMode = DisplayModeEnum.SingleScreenTissueTimeMotion;
+                                        case AlsarenDisplayMode.SideBySide14BOther:
+                                            _displayMode = DisplayModeEnum.SideBySide14BOther;
                                             break;
-                                        case AlsarenDisplayMode.SingleScreenTissueFlowDoppler:
-                                            _displayMode = DisplayModeEnum.SingleScreenTissueFlowDoppler;
+                                        case AlsarenDisplayMode.FullOther:
+                                            _displayMode = DisplayModeEnum.FullOther;
+                                            break;
+                                        case AlsarenDisplayMode.FullTissue:
+                                            _displayMode = DisplayModeEnum.FullTissue;
                                             break;
                                         default:
-                                            _displayMode = DisplayModeEnum.Unknown;
+                                            _displayMode = DisplayModeEnum.Normal;
                                             break;
                                     }                                    
                                 }
@@ -540,19 +543,19 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
             {
                 return new LorvizoTissueMode(modeName, visual, new LorvizoModeMeta(modeName, displayName, MetaModeEnum.Tissue));
             }
-            else if (modeType == AlsarenModeType.TimeMotion)
+            else if (modeType == AlsarenModeType.FlowM)
             {
                 return new LorvizoFlowMMode(modeName, visual, new LorvizoModeMeta(modeName, displayName, MetaModeEnum.Flow));
             }
-            else if (modeType == AlsarenModeType.DVelocity)
+            else if (modeType == AlsarenModeType.Flow)
             {
                 return new LorvizoFlowMode(modeName, visual, new LorvizoModeMeta(modeName, displayName, MetaModeEnum.Flow));
             }
-            else if (modeType == AlsarenModeType.PW)
+            else if (modeType == AlsarenModeType.Doppler)
             {
                 return new LorvizoDopplerMode(modeName, visual, new LorvizoModeMeta(modeName, displayName, MetaModeEnum.Doppler));
             }
-            else if (modeType == AlsarenModeType.Tissue_M)
+            else if (modeType == AlsarenModeType.TissueTM)
             {
                 return new LorvizoTissueTimeMotionMode(modeName, visual, new LorvizoModeMeta(modeName, displayName, MetaModeEnum.Tissue));
             }
@@ -656,7 +659,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
                     // A 2D visual with exactly image, electronic lener and elastic box areas
                     // counts as this layout, and measuring is then turned off.
                     var isTViewserLinear = physicalCoordinates.Count == 3
-                                           && physicalCoordinates.Any(x => x.Key == AlsarenVisualAreaType.Image)
+                                           && physicalCoordinates.Any(x => x.Key == AlsarenVisualAreaType.Tissue)
                                            && physicalCoordinates.Any(x => x.Key == AlsarenVisualAreaType.ElectronicLener)
                                            && physicalCoordinates.Any(x => x.Key == AlsarenVisualAreaType.ElasticBox);
 

@@ -43,7 +43,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
                 width = height * ratio;
 
             // The casts to int truncate fractional pixels toward zero.
-            return new VisualLayout(new Int32Size((int)width, (int)height), Int32Thickness.Empty);
+            return new VisualLayout(new IntSize((int)width, (int)height), Int32Thickness.Empty);
         }
     }
 }
