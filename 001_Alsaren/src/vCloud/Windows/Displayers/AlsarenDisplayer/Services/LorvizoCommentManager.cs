@@ -13,7 +13,7 @@ using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ProbeAndApplications;
-using Alsaren.Models.Base.UserInterface;
+// using Alsaren.Models.Base.UserInterface; // no version holds this namespace; nothing used from it
 using Alsaren.Models.Base.VisualAreas;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.CommentModule;

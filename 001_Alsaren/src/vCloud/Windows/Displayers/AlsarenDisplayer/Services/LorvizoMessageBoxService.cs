@@ -9,6 +9,8 @@ using Alsaren.Services.UIService;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.Services
 {
+    using MessageBoxWindow = vCloud.Windows.Views.Display.AlsarenDisplayer.MessageBox.MessageBoxWindow; // the display's own, not the client's
+
     /// <summary>
     /// Supplies the base service with the factories that build each kind of message box window.
     /// </summary>

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alsaren.Infrastructure;
-using Alsaren.vCloud.Common.Client.Infrastructure.DataSource.Manager;
+// using Alsaren.vCloud.Common.Client.Infrastructure.DataSource.Manager; // no version holds this namespace; nothing used from it
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Utilities;
+// using Alsaren.vCloud.Common.Client.Utilities; // no version holds this namespace; nothing used from it
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using System.Windows.Media.Imaging;
 using System.Windows;

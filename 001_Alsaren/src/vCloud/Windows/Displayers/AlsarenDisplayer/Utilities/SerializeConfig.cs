@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using Alsaren.Models.Base.Persistence;
 using System.Windows;
-using Alsaren.Presentation.Utilities;
+// using Alsaren.Presentation.Utilities; // no version holds this namespace; nothing used from it
 using Alsaren.Models.Base;
 using Alsaren.Mode.Interfaces;
-using Alsaren.Models.Base.Extensions;
+// using Alsaren.Models.Base.Extensions; // no version holds this namespace; nothing used from it
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.Elements;
-using Alsaren.Models.Base.Utils;
+// using Alsaren.Modules.MeasureModule.Elements; // no version holds this namespace; nothing used from it
+// using Alsaren.Models.Base.Utils; // no version holds this namespace; nothing used from it
 using Alsaren.Modules.MeasureModule.Primitives.CFVelocityProfile;
 using Alsaren.Modules.MeasureModule.Primitives;
-using Alsaren.Modules.MeasureModule.Primitives.VasPlaques;
+// using Alsaren.Modules.MeasureModule.Primitives.VasPlaques; // no version holds this namespace; nothing used from it
 using Alsaren.Modules.MeasureModule.Primitives.LvStudy;
 using Alsaren.Modules.CommentModule;
-using Alsaren.Modules.MeasureModule.Data;
+// using Alsaren.Modules.MeasureModule.Data; // no version holds this namespace; nothing used from it
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.Utilities
 {

@@ -25,6 +25,18 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         }
 
         /// <summary>
+        /// Written for the build: an image of a carotid exam also keeps its scan type (the display and the
+        /// carotid measure button pass it).
+        /// </summary>
+        public LocalExamImage(byte[] imageBytes, string examRecordId, string examDataId, string carotidScanType)
+            : this(imageBytes, examRecordId, examDataId)
+        {
+            CarotidScanType = carotidScanType;
+        }
+
+        public string CarotidScanType { get; }
+
+        /// <summary>
         /// Rebuilds an image that already has an id, for example one loaded back from storage.
         /// </summary>
         public LocalExamImage(string id, byte[] imageBytes, string examRecordId)
