@@ -1,4 +1,4 @@
-using Alsaren.Models.Base.ParamCategories;
+using Alsaren.Models.Base.Modes.ParamCategories;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Measure.Settings
 {

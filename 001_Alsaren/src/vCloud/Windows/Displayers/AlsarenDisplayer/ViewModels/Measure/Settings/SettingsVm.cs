@@ -6,7 +6,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Common.Commands;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.SystemServices;
 
