@@ -103,7 +103,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
 		{
 			//新建系统自带的密码备用文件
 
-			var clientConfigManager = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Managers.Interfaces.IClientConfigurationManager>();
+			var clientConfigManager = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IClientConfigurationManager>();
 			var path = Path.Combine(SecretQuestionConstant.Folder, MD5EncryptionHelper.Md5Encrypt(clientConfigManager.AccountName.ToLower()));
 			var content = Newtonsoft.Json.JsonConvert.SerializeObject(new SecretQuestionData(Questions.IndexOf(SelectedQuestion), MD5EncryptionHelper.Md5Encrypt(Answer) ));
 			using (StreamWriter sw = new StreamWriter(path, false, Encoding.UTF8))
