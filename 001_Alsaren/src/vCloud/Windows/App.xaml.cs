@@ -181,6 +181,7 @@ namespace vCloud.Windows
             }
 
             // Register ulti carotid manager instances
+            AppManager.Instance.RegisterManager<ICarotidMeasureManager>(new Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.CarotidMeasureManager());
             AppManager.Instance.RegisterManager<IMeasureImageManager>(new MeasureImageManager());
             AppManager.Instance.RegisterManager<IParse3DModelManager>(new Parse3DModelManager());
             AppManager.Instance.RegisterManager<ICarotidModelAdjustManager>(new CarotidModelAdjustManager());

@@ -13,7 +13,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels
     /// Owns the measure and comment menus and keeps at most one of them active; both are shown only
     /// in measure mode.
     /// </summary>
-    public class Carotid3DMenusViewModel : Alsaren.IUS.Common.Client.ViewModels.ViewModel
+    public class Carotid3DMenusViewModel : Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.ViewModel
     {
         private readonly IMeasureImageManager _measureImageManager;
         /// <summary>

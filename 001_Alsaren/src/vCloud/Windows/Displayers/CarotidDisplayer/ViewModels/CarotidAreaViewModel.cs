@@ -1,3 +1,4 @@
+using Alsaren.Infrastructure.DataTypes;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;

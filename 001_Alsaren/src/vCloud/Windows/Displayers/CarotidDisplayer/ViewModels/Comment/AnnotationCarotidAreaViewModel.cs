@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using Alsaren.IUS.Common.Args;
+using Alsaren.vCloud.Common.Client.Shared.Common.Args;
 using Alsaren.Infrastructure.DataTypes;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes;
 using Alsaren.vCloud.Common.Client.Shared.Managers;

@@ -5,7 +5,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Featur
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes;
 using System.Linq;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
-using Alsaren.IUS.Common.Args;
+using Alsaren.vCloud.Common.Client.Shared.Common.Args;
 
 namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Measure
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Alsaren.IUS.Common.Args;
+using Alsaren.vCloud.Common.Client.Shared.Common.Args;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Features;

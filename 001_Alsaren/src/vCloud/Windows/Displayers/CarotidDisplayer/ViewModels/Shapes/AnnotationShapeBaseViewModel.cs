@@ -1,3 +1,4 @@
+using Alsaren.DataTypes;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;

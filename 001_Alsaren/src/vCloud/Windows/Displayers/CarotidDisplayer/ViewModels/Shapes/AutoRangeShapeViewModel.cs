@@ -1,3 +1,4 @@
+using Alsaren.Infrastructure.DataTypes;
 using System;
 using System.Drawing;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;

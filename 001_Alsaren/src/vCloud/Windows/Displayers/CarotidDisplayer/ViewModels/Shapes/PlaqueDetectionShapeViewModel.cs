@@ -1,3 +1,4 @@
+using Alsaren.Infrastructure.DataTypes;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -87,6 +87,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
 
         public virtual void Dispose()
         {
+            DoDispose();
+        }
+
+        /// <summary>
+        /// Written for the build: the view models' own clean-up (about 50 of them override it), run by Dispose.
+        /// </summary>
+        protected virtual void DoDispose()
+        {
         }
     }
 }

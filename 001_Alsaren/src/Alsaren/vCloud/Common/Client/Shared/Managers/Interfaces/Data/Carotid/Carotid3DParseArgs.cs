@@ -9,11 +9,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid
     {
         public Carotid3DParseArgs(Carotid3DParseState state, string message)
         {
-            State = state;
+            ParseState = state;
             Message = message;
         }
 
-        public Carotid3DParseState State { get; }
+        public Carotid3DParseState ParseState { get; }
 
         public string Message { get; }
     }
