@@ -10,6 +10,7 @@ using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using vCloud.Windows.CartSystem.Network.ManagedNetwork;
 using Alsaren.Infrastructure.Commands;
 using ButtonCommand = Alsaren.Infrastructure.Commands.ButtonCommand;
+using ToggleCommand = Alsaren.Infrastructure.Commands.ToggleCommand;
 using OperationStatus = Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus;
 using WirelessNetwork = Alsaren.Services.SystemServices.ManagedNetwork.WirelessNetwork;
 
