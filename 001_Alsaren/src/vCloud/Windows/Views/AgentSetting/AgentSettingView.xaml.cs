@@ -7,7 +7,6 @@ using CefSharp;
 using CefSharp.WinForms;
 
 using vCloud.Windows.CartSystem;
-using vCloud.Windows.ViewInterfaces.Common.Controls;
 
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;

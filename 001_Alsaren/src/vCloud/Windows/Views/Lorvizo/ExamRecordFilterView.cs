@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Common.Models;
-using Alsaren.vCloud.Common.Client.DB.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using vCloud.Windows.ViewModels.Lorvizo.ExamInfoList;
 using vCloud.Windows.Views.Controls;
 
 namespace vCloud.Windows.Views.Lorvizo

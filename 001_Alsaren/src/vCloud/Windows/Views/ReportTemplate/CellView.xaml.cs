@@ -1,17 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
-using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels;
 using System.Media;
-using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels.Controls;
-using Alsaren.vCloud.Report.Enum;
-using Alsaren.vCloud.ReportTemplate.ViewModel.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Controls;
 using System.Windows.Media.Animation;
-using Alsaren.vCloud.Report.ViewModels;
 using System.Windows.Controls.Primitives;
-using Alsaren.Core;
-using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels.SingleControl;
 
 namespace vCloud.Windows.Views.ReportTemplate
 {

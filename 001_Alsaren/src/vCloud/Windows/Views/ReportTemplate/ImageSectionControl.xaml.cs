@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using Alsaren.IUS.Common.Utilities;
-using vCloud.Windows.ReportTemplate.Sections.ImageSection;
 
 namespace vCloud.Windows.Views.ReportTemplate
 {

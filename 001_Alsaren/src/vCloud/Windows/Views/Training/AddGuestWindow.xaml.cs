@@ -1,6 +1,3 @@
-using Alsaren.Presentation.ViewModels.Training;
-using Alsaren.vCloud.Common.Client.Shared.Common.Training;
-using Alsaren.vCloud.Common.Client.Services;
 
 namespace vCloud.Windows.Views.Training
 {

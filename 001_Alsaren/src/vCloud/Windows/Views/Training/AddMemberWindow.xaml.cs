@@ -1,7 +1,4 @@
 using System.Windows.Controls;
-using Alsaren.Presentation.ViewModels.Training;
-using Alsaren.vCloud.Common.Client.Shared.Common.Training;
-using Alsaren.vCloud.Common.Client.Services;
 
 namespace vCloud.Windows.Views.Training
 {

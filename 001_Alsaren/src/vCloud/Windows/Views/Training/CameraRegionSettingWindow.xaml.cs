@@ -1,11 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.vCloud.Common.Client.Shared.Common.Training;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Services;
-using Alsaren.vCloud.Common.Service;
-using vCloud.Windows.Controls;
-using vCloud.Windows.ViewModels.Training;
 
 namespace vCloud.Windows.Views.Training
 {

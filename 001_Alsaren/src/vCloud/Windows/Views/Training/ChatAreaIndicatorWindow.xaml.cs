@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Alsaren.vCloud.Common.Client.Services;
-using Alsaren.vCloud.Common.Service;
 
 
 namespace vCloud.Windows.Views.Training

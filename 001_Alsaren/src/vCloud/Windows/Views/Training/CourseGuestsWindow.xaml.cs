@@ -1,8 +1,5 @@
 using System.Windows.Controls;
-using Alsaren.Presentation.ViewModels.Training;
-using Alsaren.vCloud.Common.Client.Shared.Common.Training;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Services;
 
 namespace vCloud.Windows.Views.Training
 {
