@@ -3,13 +3,13 @@ using System.Windows.Media;
 
 namespace vCloud.Windows.Utilities
 {
-    public class FindVisualChildHelper
+    public static class FindVisualChildHelper
     {
         /// <summary>
         /// Depth-first search: it returns the first match found, checking each child before that
         /// child's own subtree, or null if nothing matches.
         /// </summary>
-        public static T FindVisualChild<T>(DependencyObject obj) where T : DependencyObject
+        public static T FindVisualChild<T>(this DependencyObject obj) where T : DependencyObject
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
             {

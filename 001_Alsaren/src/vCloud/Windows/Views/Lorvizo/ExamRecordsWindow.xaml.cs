@@ -1,4 +1,3 @@
-using vCloud.ViewModels.Lorvizo;
 using vCloud.Windows.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;

@@ -1,3 +1,5 @@
+using System;
+
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {
     /// <summary>
@@ -5,5 +7,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
     /// </summary>
     public interface IRealTimeVideoManager : IClientManager, ILoadDataBeforeShowMainPageManager
     {
+        /// <summary>
+        /// The VBox entered (true) or left (false) its local acquisition mode.
+        /// </summary>
+        event EventHandler<bool> LocalMiningModeStateReceived;
     }
 }

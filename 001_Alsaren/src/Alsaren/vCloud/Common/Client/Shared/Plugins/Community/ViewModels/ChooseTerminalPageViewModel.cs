@@ -126,6 +126,24 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             }
         }
 
+        /// <summary>
+        /// The list window opened: the list follows the manager's terminals again and is read anew.
+        /// </summary>
+        public void InitTerminals()
+        {
+            _liveManager.TerminalsChanged -= OnTerminalsChanged;
+            _liveManager.TerminalsChanged += OnTerminalsChanged;
+            ReloadTerminals();
+        }
+
+        /// <summary>
+        /// The list window closed: the manager's changes no longer reach the list.
+        /// </summary>
+        public void UnInitTerminals()
+        {
+            _liveManager.TerminalsChanged -= OnTerminalsChanged;
+        }
+
         public override void Dispose()
         {
             _liveManager.TerminalsChanged -= OnTerminalsChanged;

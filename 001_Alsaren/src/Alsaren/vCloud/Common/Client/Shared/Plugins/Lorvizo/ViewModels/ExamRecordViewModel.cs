@@ -53,6 +53,20 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
 
         public event EventHandler ExamRecordRecoverEnded;
 
+        private bool _isFilterOpen;
+        /// <summary>
+        /// Whether the row's filter panel is open (the list opens it over the selected record).
+        /// </summary>
+        public bool IsFilterOpen
+        {
+            get { return _isFilterOpen; }
+            set
+            {
+                _isFilterOpen = value;
+                OnPropertyChanged(() => IsFilterOpen);
+            }
+        }
+
         private bool _isFinished;
         /// <summary>
         /// Finished and open states show disjoint buttons: Finish, Report and Share only while

@@ -88,6 +88,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
 
         public ButtonCommand SearchMoreCommand { get; }
         public ICommand FuzzySearchCommand { get; }
+
+        /// <summary>
+        /// Raised once a search has replaced the record list, so the list view goes back to its top.
+        /// </summary>
+        public event EventHandler ExamRecordRefresh;
         #endregion
 
         public ExamRecordsPageViewModel(string chatTableId)
@@ -200,6 +205,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
                 {
                     ExamRecords.Add(item);
                 }
+                ExamRecordRefresh?.Invoke(this, EventArgs.Empty);
             }
             catch (Exception ex)
             {

@@ -30,6 +30,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         private readonly IExamDataManager _examDataManager;
         private readonly IPlatformManager _platformManager;
         private readonly IUIManager _uiManager;
+        private readonly IRealTimeVideoManager _realTimeVideoManager;
 
         private bool _isInShareMode;
         private bool _isTodoMenu;
@@ -138,6 +139,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
 
         public ICommand FuzzySearchCommand { get; }
 
+        /// <summary>
+        /// Raised once a search has replaced the record list, so the list view goes back to its top.
+        /// </summary>
+        public event EventHandler ExamRecordRefresh;
+
+        /// <summary>
+        /// The cart system's local acquisition mode started (true) or ended (false).
+        /// </summary>
+        public event EventHandler<bool> LocalMiningModeIsRunning;
+
         #endregion
 
         #region Ctor
@@ -171,6 +182,13 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             _examRecordManager.ExamRecordFilter.InternalExecuted += OnExamRecordFilterInternalExecuted;
 
             _examRecordManager.ExamRecordFinished += ExamRecordManager_ExamRecordFinished;
+
+            // Only a cart system has the live-video manager that knows the local acquisition mode.
+            if (AppManager.Instance.GetManager<IClientConfigurationManager>().IsCartSystemVersion)
+            {
+                _realTimeVideoManager = AppManager.Instance.GetManager<IRealTimeVideoManager>();
+                _realTimeVideoManager.LocalMiningModeStateReceived += OnLocalMiningModeStateReceived;
+            }
 
             DownloadStatus = new DownloadStatusViewModel();
             SearchCommand = new ButtonCommand(OnExecuteSearch, "Search");
@@ -234,6 +252,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         #endregion
 
         #region Methods
+
+        private void OnLocalMiningModeStateReceived(object sender, bool isRunning)
+        {
+            LocalMiningModeIsRunning?.Invoke(this, isRunning);
+        }
 
         private void OnFuzzySearch()
         {
@@ -376,6 +399,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
                 SearchMoreCommand.IsVisible = ExamRecords.Count ==
                                               _examRecordManager.ExamRecordFilter.Count;
             });
+            ExamRecordRefresh?.Invoke(this, EventArgs.Empty);
         }
 
         private void OnExecuteSearch(object o)
@@ -498,6 +522,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             _examRecordManager.ExamRecordFinished -= ExamRecordManager_ExamRecordFinished;
             _examRecordManager.ExamRecordFilter.InternalExecuted -= OnExamRecordFilterInternalExecuted;
             Filter.SearchHandler -= OnSearchHandler;
+            if (_realTimeVideoManager != null)
+            {
+                _realTimeVideoManager.LocalMiningModeStateReceived -= OnLocalMiningModeStateReceived;
+            }
         }
 
         #endregion
