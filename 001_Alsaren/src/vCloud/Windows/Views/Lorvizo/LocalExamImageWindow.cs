@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
 namespace vCloud.Windows.Views.Lorvizo
 {
