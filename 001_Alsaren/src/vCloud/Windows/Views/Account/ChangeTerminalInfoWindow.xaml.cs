@@ -5,6 +5,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignTerminal;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using System.Windows.Forms;
 using Alsaren.IUS.Common.Utilities;
 
@@ -27,7 +28,7 @@ namespace vCloud.Windows.Views.Account
                     Filter = TranslateHelper.Translate("ImageMessage") + "|*.png;*.jpg;*.jpeg",
                     Multiselect = false
                 };
-                if (fileDialog.ShowDialog() == DialogResult.OK)
+                if (fileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     // The 2 here matches the 2 shown in the hint below, the 2 MB cover size limit.
                     if (FileHelper.HasExceededMaxFileSize(fileDialog.FileName, 2))
@@ -54,7 +55,7 @@ namespace vCloud.Windows.Views.Account
         {
             try
             {
-                AppManager.Instance.GetManager<IAccountManager>().PreviewTermianlCover(file, false);
+                AppManager.Instance.GetManager<IAccountManager>().PreviewTermianlCover(file);
             }
             catch (Exception ex)
             {

@@ -8,6 +8,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignTerminal;
 
@@ -55,7 +56,7 @@ namespace vCloud.Windows.Views.Account
 
         private void ChangeCover(string file)
         {
-            AppManager.Instance.GetManager<IAccountManager>().PreviewTermianlCover(file, false);
+            AppManager.Instance.GetManager<IAccountManager>().PreviewTermianlCover(file);
         }
 
         /// <summary>
