@@ -15,6 +15,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using vCloud.Windows.Helpers;
+using vCloud.Windows.Utilities;
 using vCloud.Windows.Views.Training;
 
 // ReSharper disable once CheckNamespace
