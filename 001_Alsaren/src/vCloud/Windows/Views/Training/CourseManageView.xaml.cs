@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using vCloud.Windows.Utilities;
 
 namespace vCloud.Windows.Views.Training
