@@ -95,6 +95,8 @@ namespace Alsaren.Infrastructure.Enums
         Triplex,
         // Written for the build: no image shown (the render module's visuals show no active border then).
         NoDisplay,
+        // the name the clipboard view model gives it
+        None = NoDisplay,
     }
     /// <summary>
     /// 测量过程中的多重采样模式

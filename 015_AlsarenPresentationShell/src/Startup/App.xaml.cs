@@ -101,7 +101,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new VTissueWindowServiceImpl(CreateVTissueWindow), typeof(IVTissueWindowService)),
                 new ServiceRegistration(() => _mainWindow = new MainWindow(), typeof(IAnimationSupport)),
                 new ServiceRegistration(() => new PowerManagerImpl(), typeof(IPowerManager)),
-                new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService)),
+                new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService), typeof(ICursorService)),
                 new ServiceRegistration(() => new DeviceManagerImpl(), typeof(IDeviceManager)),
                 new ServiceRegistration(() => new ClipboardServiceImpl(), typeof(IClipboardService)),
                 new ServiceRegistration(() => new DicomServiceImpl(), typeof(IDicomService)),

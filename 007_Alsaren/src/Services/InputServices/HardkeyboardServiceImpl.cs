@@ -14,8 +14,10 @@ namespace Alsaren.Services.InputServices
     /// Written from its callers: the hard keyboard service over the keyboard's HID link
     /// (<see cref="Hardkeyboard"/>). The keys are those of the keyboard the link finds; the
     /// rotaries it reports run their key's command, and their last turn is the key's state.
+    /// The keyboard's trackball is the screen's pointer: the service is also the cursor service
+    /// (ICursorService), whose Cursor key shows or hides the cursor over the image.
     /// </summary>
-    public class HardkeyboardServiceImpl : IHardkeyboardService, IHardkeyboardCallback, IDisposable
+    public class HardkeyboardServiceImpl : IHardkeyboardService, ICursorService, IHardkeyboardCallback, IDisposable
     {
         private const byte KbdNotJudged = 0x00;
         private const byte KbdJudgeError = 0xFF;
@@ -53,6 +55,37 @@ namespace Alsaren.Services.InputServices
 
         public event EventHandler RunTimeOpenCursorOnTouchScreen;
 
+        public event EventHandler CursorStateChanged;
+
+        public bool ShowCursor { get; private set; }
+
+        /// <summary>The pointer the trackball moves, in screen pixels.</summary>
+        public System.Windows.Point CenterPointOnScreen
+        {
+            get
+            {
+                var position = System.Windows.Forms.Control.MousePosition;
+                return new System.Windows.Point(position.X, position.Y);
+            }
+        }
+
+        /// <summary>The runtime resource OpenCursorOnTouch: touching the screen opens the cursor.</summary>
+        public bool IsRunTimeOpenCursorOnTouch
+        {
+            get { return ResourceManager.GetRuntimeResource("OpenCursorOnTouch", false); }
+        }
+
+        public void RunTimeOpenCursorOnTouch(bool open)
+        {
+            if (IsRunTimeOpenCursorOnTouch == open) return;
+            ResourceManager.SetRuntimeResource("OpenCursorOnTouch", open);
+            var handler = RunTimeOpenCursorOnTouchScreen;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
         public IList<Tuple<ManagedParamIds, int>> GetKeyStates()
         {
             lock (_keyStates)
@@ -72,6 +105,15 @@ namespace Alsaren.Services.InputServices
             if (args.Handled)
             {
                 return;
+            }
+            if (id == ManagedParamIds.Cursor)
+            {
+                ShowCursor = !ShowCursor;
+                var cursorHandler = CursorStateChanged;
+                if (cursorHandler != null)
+                {
+                    cursorHandler(this, EventArgs.Empty);
+                }
             }
             if (id >= ManagedParamIds.Updown1 && id <= ManagedParamIds.Updown6)
             {

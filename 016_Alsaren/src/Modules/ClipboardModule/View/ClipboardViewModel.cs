@@ -428,7 +428,7 @@ namespace Alsaren.Modules.ClipboardModule.View
                 {
                     flag = true;
 
-                    var function = visual.SupportedFunctions.TryGetItem("Tissue4DFunction") as Tissue4DFunction;
+                    var function = visual.SupportedFunctions.TryGetItem("Tissue4DFunction") as Alsaren.Models.Base.Functions.ITissue4DFunction;
                     if (function != null)
                     {
                         function.EnableTrackballOperation = true;
