@@ -181,6 +181,7 @@ namespace vCloud.Windows
             }
 
             // Register ulti carotid manager instances
+            AppManager.Instance.RegisterManager<ICarotidMeasureManager>(new Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.CarotidMeasureManager());
             AppManager.Instance.RegisterManager<IMeasureImageManager>(new MeasureImageManager());
             AppManager.Instance.RegisterManager<IParse3DModelManager>(new Parse3DModelManager());
             AppManager.Instance.RegisterManager<ICarotidModelAdjustManager>(new CarotidModelAdjustManager());
@@ -218,7 +219,7 @@ namespace vCloud.Windows
                 AppManager.Instance.RegisterManager<IVBoxControlManager>(new VBoxControlManager());
                 AppManager.Instance.RegisterManager<ICartSystemPrinterManager>(new CartSystemPrinterManager());
                 AppManager.Instance.RegisterManager<IRealTimeVideoManager>(new RealTimeVideoManager());
-                User32RelatedHelper.ScreenResolutionRelated.Validate1080PResolutin();
+                Displayers.CarotidDisplayer.Utilities.User32RelatedHelper.ScreenResolutionRelated.Validate1080PResolutin();
             }
             AppManager.Instance.RegisterManager<ICreateNewExamManager>(new CreateNewExamManager());
             AppManager.Instance.RegisterManager<ISmallClassTrainingManager>(new SmallClassTrainingManager());

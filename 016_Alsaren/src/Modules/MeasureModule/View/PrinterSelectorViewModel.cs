@@ -10,6 +10,7 @@ using Alsaren.Services.SystemServices;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Print;
+using ResultEnum = Alsaren.Infrastructure.ViewModels.ModalUiViewModel.ModalUiResult;
 
 namespace Alsaren.Modules.MeasureModule.View
 {
@@ -115,7 +116,7 @@ namespace Alsaren.Modules.MeasureModule.View
             var printerInfo = sender as PrinterInfoViewModel;
             if (printerInfo != null)
             {
-                if (printerInfo.Result!= ResultEnum.OK)
+                if (printerInfo.Result!= ModalUiViewModel.ModalUiResult.OK)
                 {
                     _printerInfo.CloseViewRequested -= PrinterInfoOnCloseViewRequested;
                     _printerInfo = new PrinterInfoViewModel(_printConfiguration);
