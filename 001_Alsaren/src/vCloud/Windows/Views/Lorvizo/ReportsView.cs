@@ -1,15 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Common.BusinessLogic;
 using Alsaren.vCloud.Common.Client.Shared.Common.Models;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
-using Alsaren.vCloud.Common.Client.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
 using Alsaren.vCloud.Report;
 using vCloud.Windows.ReportTemplate;
-using vCloud.Windows.Setting;
-using vCloud.Windows.ViewModels.Lorvizo.ExamInfoList;
 
 namespace vCloud.Windows.Views.Lorvizo
 {
