@@ -4,10 +4,12 @@ using System.Windows.Forms;
 using System.Windows.Media.Media3D;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.IUS.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
+using EditCoursePageViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels.UsCoursePageViewModel;
 
 namespace vCloud.Windows.Views.Training
 {
@@ -37,7 +39,7 @@ namespace vCloud.Windows.Views.Training
                     Multiselect = false
                 };
 
-                if (dialog.ShowDialog() != DialogResult.OK)
+                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
@@ -64,7 +66,7 @@ namespace vCloud.Windows.Views.Training
                     return;
                 }
 
-                vm.SubmitResult = CourseResult.Ok;
+                vm.SubmitResult = CourseResult.Success;
             }
         }
     }

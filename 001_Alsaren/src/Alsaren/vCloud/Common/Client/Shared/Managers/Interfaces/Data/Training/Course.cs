@@ -49,6 +49,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training
         CourseHasApprovedOrInApproval,
         BeforeCourseNotEnd,
         CourseHasOverdue,
-        NetworkDisconnection
+        NetworkDisconnection,
+        ErrorWhenIsNotNumber
     }
 }
