@@ -612,6 +612,12 @@ namespace Alsaren.Infrastructure.Enums
         RotaryUpdownKey3 = Updown4,
         RotaryUpdownKey4 = Updown5,
         RotaryUpdownKey5 = Updown6,
+        // the keys the touch panel's speech commands press
+        KeyAuto = Auto, KeyMeasureEnter = Enter, KeyMeasure = Measure, KeyMeasureClear = Clear,
+        KeyZoom = KeyboardZoom, KeyRotate = KeyboardRotation, KeyROI = KeyboardROISize,
+        KeyModeB = KeyboardB, KeyModeHAR = KeyboardHarmonic, KeyModeM = KeyboardM, KeyModeCFI = KeyboardCF,
+        KeyModePDI = KeyboardPDI, KeyModePWD = KeyboardPW, KeyModeCWD = KeyboardCW, KeyModeTVD = KeyboardTDI,
+        KeyModeTVI = KeyboardTVI,
     }
 
     public enum SticDisplayFormatEnum

@@ -288,7 +288,7 @@ namespace Alsaren.Infrastructure.Enums
         MeasureItem_Master_SelectAll = SelectAllIcon, Edit = EditIcon, Print = PrintIcon,
         // icons of the 016 touch-panel view models that none of the above shows
         ProbeNotesSave, HARMONIC, TISSUE, DUALVISUALFREQ, SyncDisplay, MicroImaging, PanelTDI, M_Mode, PWVStart, PWVStop,
-        VCOMMAND, SyncTimeline, DOWNLOAD, ImagesReturnIcon, ImagesSavetopresetsIcon, StartIcon, NoTestIcon, Function, Add, Stop,
+        VCOMMAND, SyncTimeline, DOWNLOAD, ImagesReturnIcon, ImagesSavetopresetsIcon, StartIcon, NoTestIcon, Function, Add, Stop, YellowMeasureSetCancel,
         // names the touch-panel view models give the icons above
         NewPatient = NewPatientIcon, Archive = ArchiveIcon, Comments = CommentsIcon, ProbApp = ProbApplicationIcon,
         Measure = MeasureIcon, SysSetting = SystemSettingIcon, BodyPattern = BodyPatternIcon, Duplex = DuplexIcon,

@@ -88,6 +88,11 @@ namespace Alsaren.Services.InputServices
             }
         }
 
+        public void ExecuteAction(ManagedParamIds id, int value, bool longPress, bool repeated)
+        {
+            ExecuteAction(id, value);
+        }
+
         public void Rotate(SpecialKeyId id, int val)
         {
             ManagedParamIds key;

@@ -40,6 +40,12 @@ namespace Alsaren.Services.InputServices
         /// Runs the command of a key as if the key was pressed (or turned by value).
         /// </summary>
         void ExecuteAction(ManagedParamIds id, int value = 0);
+
+        /// <summary>
+        /// The form the speech commands and the CBI pages call (both flags false there): runs the key's
+        /// command as ExecuteAction(id, value) does.
+        /// </summary>
+        void ExecuteAction(ManagedParamIds id, int value, bool longPress, bool repeated);
     }
 
     /// <summary>

@@ -86,3 +86,74 @@ namespace Alsaren.Models.SpecificImpl.Modes
         }
     }
 }
+
+namespace Alsaren.Models.SpecificImpl.Modes
+{
+    // The kinds of tissue and flow modes the touch panel's speech commands tell apart.
+
+    /// <summary>
+    /// Plain 2D tissue imaging.
+    /// </summary>
+    public class TwoDMode : TissueMode
+    {
+        public TwoDMode(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Harmonic tissue imaging.
+    /// </summary>
+    public class HarMode : TissueMode
+    {
+        public HarMode(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Colour flow imaging (CFI).
+    /// </summary>
+    public class CFMode : FlowMode
+    {
+        public CFMode(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Tissue velocity imaging (TVI).
+    /// </summary>
+    public class TVIMode : FlowMode
+    {
+        public TVIMode(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Colour M: the colour flow of an M line over time.
+    /// </summary>
+    public class FMMode : FlowMode, IFlowM
+    {
+        public FMMode(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Tissue velocity M: the tissue velocity of an M line over time.
+    /// </summary>
+    public class TVMMode : FlowMode, IFlowM
+    {
+        public TVMMode(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+    }
+}
