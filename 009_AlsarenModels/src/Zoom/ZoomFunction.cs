@@ -1,42 +1,42 @@
-using System;
-using System.Collections.Generic;
+// Written for the build: declared nowhere in the sources. A visual's zoom, listed among its functions under the name
+// "ZoomFunction" (the scan image view model asks whether it runs, the measure module and the visual size trigger
+// read it as IZoomFunction): it runs from the pre-write zoom on, and a change of its status raises StateChanged.
+// No zoom here links two areas: the area asked about is both the slave and the master.
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Functions;
-using Alsaren.Models.Base.Visuals;
+using Alsaren.Models.Base.VisualAreas;
 
 namespace Alsaren.Models.Zoom
 {
-    /// <summary>
-    /// Written from its callers (the touch panel's function buttons): the zoom of a visual, zooming while Running.
-    /// A visual lists it under the name "ZoomFunction"; each change of its state raises StateChanged.
-    /// </summary>
-    public class ZoomFunction : FunctionBase
+    public class ZoomFunction : FunctionBase, IZoomFunction
     {
-        public ZoomFunction(IVisual visual)
+        private ZoomStatus _zoomStatus;
+
+        public ZoomFunction()
         {
-            Name = "ZoomFunction";
-            Visual = visual;
-            IsEnabled = true;
+            Name = FunctionIds.ZoomFunction;
         }
 
-        public IVisual Visual { get; private set; }
-
-        /// <summary>
-        /// Whether the visual's probe and application offer it.
-        /// </summary>
-        public bool IsEnabled { get; set; }
-
-        private bool _running;
+        public ZoomStatus ZoomStatus
+        {
+            get { return _zoomStatus; }
+            set
+            {
+                if (_zoomStatus == value) return;
+                _zoomStatus = value;
+                OnStateChanged();
+            }
+        }
 
         public bool Running
         {
-            get { return _running; }
-            set
-            {
-                if (Equals(_running, value)) return;
-                _running = value;
-                OnStateChanged();
-            }
+            get { return ZoomStatus != ZoomStatus.None; }
+        }
+
+        public void GetVisualAreas(IVisualArea currentVisualArea, out IVisualArea slaveArea, out IVisualArea masterArea)
+        {
+            slaveArea = currentVisualArea;
+            masterArea = currentVisualArea;
         }
     }
 }

@@ -33,6 +33,7 @@ namespace Alsaren.Services.InputServices
 
         private readonly Hardkeyboard _hardkeyboard = new Hardkeyboard();
         private readonly Dictionary<ManagedParamIds, int> _keyStates = new Dictionary<ManagedParamIds, int>();
+        private readonly List<System.Windows.Window> _keyboardHandleWindows = new List<System.Windows.Window>();
 
         public HardkeyboardServiceImpl()
         {
@@ -91,6 +92,18 @@ namespace Alsaren.Services.InputServices
         public void ExecuteAction(ManagedParamIds id, int value, bool longPress, bool repeated)
         {
             ExecuteAction(id, value);
+        }
+
+        /// <summary>
+        /// Keeps the window among those whose handles take the keyboard's input besides the
+        /// active one, while it is open; the keyboard's device layer (a stand-in here) is what
+        /// would deliver to them.
+        /// </summary>
+        public void AddKeyboardHandleWindow(System.Windows.Window window)
+        {
+            if (window == null || _keyboardHandleWindows.Contains(window)) return;
+            _keyboardHandleWindows.Add(window);
+            window.Closed += (sender, e) => _keyboardHandleWindows.Remove(window);
         }
 
         public void Rotate(SpecialKeyId id, int val)

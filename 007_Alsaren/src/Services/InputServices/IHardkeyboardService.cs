@@ -46,6 +46,12 @@ namespace Alsaren.Services.InputServices
         /// command as ExecuteAction(id, value) does.
         /// </summary>
         void ExecuteAction(ManagedParamIds id, int value, bool longPress, bool repeated);
+
+        /// <summary>
+        /// A window shown over the main window that never activates (the report preview) takes
+        /// the keyboard's input too; it is dropped when it closes.
+        /// </summary>
+        void AddKeyboardHandleWindow(System.Windows.Window window);
     }
 
     /// <summary>
