@@ -1,3 +1,4 @@
+using Alsaren.Models.Base.Functions;
 using System;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;

@@ -1,3 +1,4 @@
+using Alsaren.Models.Base.Functions;
 using System.Collections.Generic;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
