@@ -41,8 +41,6 @@ namespace Alsaren.Models.Adorners.CenterLines
 
         private bool _isAvailable = true;
 
-        public event EventHandler IsAvailableChanged;
-
         public bool IsAvailable
         {
             get { return _isAvailable; }
@@ -50,8 +48,7 @@ namespace Alsaren.Models.Adorners.CenterLines
             {
                 if (_isAvailable == value) return;
                 _isAvailable = value;
-                var handler = IsAvailableChanged;
-                if (handler != null) handler(this, EventArgs.Empty);
+                OnStateChanged();
             }
         }
     }
