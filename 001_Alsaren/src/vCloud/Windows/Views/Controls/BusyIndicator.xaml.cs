@@ -47,6 +47,15 @@ namespace vCloud.Windows.Views.Controls
             set => SetValue(TextColorProperty, value);
         }
 
+        /// <summary>
+        /// Shows the indicator (true) or collapses it (false), as the video previews turn it on and off.
+        /// </summary>
+        public bool IsActive
+        {
+            get => Visibility == Visibility.Visible;
+            set => Visibility = value ? Visibility.Visible : Visibility.Collapsed;
+        }
+
         private readonly Storyboard _sb;
         public BusyIndicator()
         {

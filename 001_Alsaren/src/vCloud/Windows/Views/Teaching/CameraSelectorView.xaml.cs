@@ -3,7 +3,7 @@ using System.ComponentModel.Design;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.IUS.Common.Context;
+// using Alsaren.IUS.Common.Context; (declared nowhere; nothing is used from it)
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
