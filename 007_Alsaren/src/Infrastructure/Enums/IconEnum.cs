@@ -303,5 +303,7 @@ namespace Alsaren.Infrastructure.Enums
         DopplerInvert = InvertIcon, Reverse = InvertIcon, LEFTRIGHT_FORMAT = LeftRightIcon, UPDOWN_FORMAT = UpDownIcon,
         Exit = ExitToScanIcon, Frequency = AutoFrequency,
         Redo = ReDo,
+        // names the client's comment view model (001) gives the delete and delete-all icons
+        icon_shape_new_shapeeraser = Delete, icon_shape_new_delete = DeleteAll,
     }
 }

@@ -152,6 +152,8 @@ namespace Alsaren.Modules.RenderModule
         // the visual area's (016) name for the left-button press it forwards
         MouseLeftDown = MouseDown,
         // and the comment window's (016): a held touch, the drop of a palette item, and the touch menu's move as a new member
-        TouchHold = HoldGesture, MouseUpForTouchDrag = Drop, TouchMenu = PreciseMove + 1
+        TouchHold = HoldGesture, MouseUpForTouchDrag = Drop, TouchMenu = PreciseMove + 1,
+        // the client's comment view model (001): the left button's press and release
+        LeftButtonDown = MouseDown, LeftButtonUp = MouseUp
     }
 }

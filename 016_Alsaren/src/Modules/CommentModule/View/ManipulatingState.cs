@@ -19,5 +19,7 @@ namespace Alsaren.Modules.CommentModule.View
         ReadyToTransform = Activating,
         EditingAnnotation = Editing,
         Rotating = 6,
+        // the client's comment view model (001): a palette item dragged, the pointer over an annotation ready to move it, and moving it
+        Dragging = DragDroping, MoveHover = ReadyToTransform, MoveDown = Moving,
     }
 }

@@ -7,8 +7,9 @@ using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Primitives;
+using Alsaren.Modules.MeasureModule.Features;
 using Alsaren.Modules.MeasureModule.Primitives.LvStudy;
-using Alsaren.Modules.MeasureModule.Primitives.VasPlaques;
+using static Alsaren.Modules.MeasureModule.Primitives.VasPlaques;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.MeasureModule.View.Adorners;
 using Alsaren.Modules.RenderModule;
@@ -227,7 +228,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer
         }
 
         /// <summary>
-        /// The shape, not the BaseType, decides the drawing here. A Circle shape is drawn as a half
+        /// The shape, not the BaseType, decides the drawing here. A HalfCircle shape is drawn as a half
         /// circle, and any other shape as a plain straight line. Both share StraightLineViewModel.
         /// </summary>
         private static string ParseStraightLineFeatureTemplate(IAdorner adorner)
@@ -235,7 +236,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer
             var straighLine = adorner as StraightLineFeature;
             if (straighLine != null)
             {
-                if (straighLine.ShapeType == StraightLineShapeEnum.Circle)
+                if (straighLine.ShapeType == StraightLineShapeEnum.HalfCircle)
                 {
                     return "Measure.HalfCircleTemplate";
                 }

@@ -42,6 +42,31 @@ namespace Alsaren.Modules.ClipboardModule.View.CineReplay
         public FrameViewModel CurrentFrame { get; private set; }
         #endregion
 
+        /// <summary>
+        /// The player the bar follows; the cloud client's display panel sets its active image's player here.
+        /// </summary>
+        public ICinePlayer CinePlayer
+        {
+            get
+            {
+                return _player;
+            }
+            set
+            {
+                if (_player != null)
+                {
+                    _player.CurrentFrameChanged -= OnPlayerCurrentFrameChanged;
+                }
+                _player = value;
+                OnPlayerCurrentFrameChanged(_player, EventArgs.Empty);
+                if (_player != null)
+                {
+                    _player.CurrentFrameChanged += OnPlayerCurrentFrameChanged;
+                }
+                IsEnabled = _player != null;
+            }
+        }
+
         public CineProgressbarViewModel()
         {
             StartFrame = new FrameViewModel(0d);

@@ -11,7 +11,8 @@ using Alsaren.Modules.MeasureModule.Results;
 // using Alsaren.Models.Base.Utils; // no version holds this namespace; nothing used from it
 using Alsaren.Modules.MeasureModule.Primitives.CFVelocityProfile;
 using Alsaren.Modules.MeasureModule.Primitives;
-// using Alsaren.Modules.MeasureModule.Primitives.VasPlaques; // no version holds this namespace; nothing used from it
+using Alsaren.Modules.MeasureModule.Features;
+using static Alsaren.Modules.MeasureModule.Primitives.VasPlaques;
 using Alsaren.Modules.MeasureModule.Primitives.LvStudy;
 using Alsaren.Modules.CommentModule;
 // using Alsaren.Modules.MeasureModule.Data; // no version holds this namespace; nothing used from it

@@ -13,7 +13,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.SpecificImpl.Visuals;
+// using Alsaren.Models.SpecificImpl.Visuals; // no version holds this namespace
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.RenderModule.View.Adorners;
 using Alsaren.Modules.RenderModule.View.Adorners.AuxiliaryLine;
@@ -23,7 +23,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Models;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Visuals;
-using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
+// using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis; // no version holds this namespace
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Probes;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals;

@@ -20,7 +20,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Storage;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Visuals;
-using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
+// using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis; // no version holds this namespace
 using Alsaren.vCloud.Push.Configuration;
 using Alsaren.vCloud.Upgrade;
 using Alsaren.vCloud.RTC;
@@ -31,18 +31,19 @@ using vCloud.Windows.Displayers.AlsarenDisplayer.Services;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Services.ImageProcessors;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Utilities;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Replay;
+using Alsaren.Modules.ClipboardModule.View.CineReplay;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Core;
+// using Alsaren.Core; // no version holds this namespace
 
-using Alsaren.Utilities.Collection;
+// using Alsaren.Utilities.Collection; // no version holds this namespace
 using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-using Alsaren.IUS.Common.Client.ViewModels.Shared;
+// using Alsaren.IUS.Common.Client.ViewModels.Shared; // no version holds this namespace
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
-using Alsaren.Models.Base.Probes;
+// using Alsaren.Models.Base.Probes; // no version holds this namespace
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.Applications;

@@ -8,7 +8,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using System.Collections.ObjectModel;
-using vCloud.Video.Management.ViewModels;
+// using vCloud.Video.Management.ViewModels; // no version holds this namespace
 using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.TerminalDatas;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
 using Alsaren.Infrastructure.Utilities;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Replay;
+using Alsaren.Modules.ClipboardModule.View.CineReplay;
 
 namespace vCloud.Windows.Views.Display.AlsarenDisplayer
 {

@@ -9,6 +9,8 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
         ManualPause,
         ManualPlay,
         AutoPause,
-        AutoPlay
+        AutoPlay,
+        // the one-way play the cine view model's loop restart checks for; this player has none, so it never takes it
+        PlaySingleDirect
     }
 }

@@ -2,7 +2,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.IUS.Common.Localizer;
+// using Alsaren.IUS.Common.Localizer; // no version holds this namespace
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.CommentModule;
@@ -16,7 +16,7 @@ using Alsaren.Modules.RenderModule.View.Containers.MainMonitor;
 using Alsaren.Modules.SequenceModule;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using vCloud.Windows.Displayers.AlsarenDisplayer.Views.DisplayerContentHosts.Comments;
+// using vCloud.Windows.Displayers.AlsarenDisplayer.Views.DisplayerContentHosts.Comments; // no version holds this namespace
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -561,7 +561,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Comment
 						_lastMovePoint = pointInfo.LogicPoint;
 
 						// store on which visual area the mouse is clicked
-						LastClickedVisualArea = e.PointInfo.OriginalSource.GetParentObject<VisualAreaControlBase>();
+						LastClickedVisualArea = (e.PointInfo.OriginalSource as DependencyObject).GetParentObject<VisualAreaControlBase>();
 
 						// create an new text annotation.
 						TextAnnotation entry = new TextAnnotation { TopLeft = new Point(pointInfo.LogicPoint.X, pointInfo.LogicPoint.Y) };
@@ -608,7 +608,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Comment
 								// The annotation moves by the mouse delta since the last move and
 								// is then clamped. For example, TopLeft (10,10) with a move from
 								// (50,50) to (55,48) becomes (15,8) before the clamp.
-								annotation.TopLeft = annotation.TopLeft + pointInfo.LogicPoint - _lastMovePoint;
+								annotation.TopLeft = annotation.TopLeft + ((Point)pointInfo.LogicPoint - _lastMovePoint);
 								// put the current item into sequence.
 								annotation.TopLeft = LimitPointBoundary(pointInfo.VisualArea, annotation.TopLeft);
 								ServiceManager.Instance.GetService<ISequenceManager>().EditEntry(annotation);
@@ -646,7 +646,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Comment
 
 							if (pointInfo.VisualArea.Adorners.Contains(annotation))
 							{
-								annotation.TopLeft = annotation.TopLeft + pointInfo.LogicPoint - _lastMovePoint;
+								annotation.TopLeft = annotation.TopLeft + ((Point)pointInfo.LogicPoint - _lastMovePoint);
 								// put the current item into sequence.
 								annotation.TopLeft = LimitPointBoundary(pointInfo.VisualArea, annotation.TopLeft);
 								ServiceManager.Instance.GetService<ISequenceManager>().EditEntry(annotation);

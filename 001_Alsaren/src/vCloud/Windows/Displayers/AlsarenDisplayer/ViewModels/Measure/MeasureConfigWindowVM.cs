@@ -1,6 +1,6 @@
 using System.Windows.Input;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Infrastructure.ViewModels.ModalUiViewModel;
+using static Alsaren.Infrastructure.ViewModels.ModalUiViewModel;
 using Alsaren.Modules.MeasureModule.View.Config;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Measure

@@ -4,7 +4,7 @@ using vCloud.Windows.Displayers.AlsarenDisplayer.Utilities;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.ViewModels.ModalUiViewModel;
+using static Alsaren.Infrastructure.ViewModels.ModalUiViewModel;
 using Alsaren.Modules.MeasureModule.View.OBGraphs;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Measure

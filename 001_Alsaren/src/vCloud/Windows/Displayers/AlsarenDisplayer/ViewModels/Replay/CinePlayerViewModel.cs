@@ -8,7 +8,7 @@ using Alsaren.Infrastructure.CustomEventArgs;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Enums;
+// using Alsaren.Models.Base.Enums; // no version holds this namespace
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.MeasureModule;
@@ -16,7 +16,7 @@ using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.SequenceModule;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.OwnerDrawer;
+// using Alsaren.vCloud.Common.Client.Shared.Managers.OwnerDrawer; // no version holds this namespace
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Replay
 {
@@ -370,7 +370,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Replay
                                 // repeat, unless the player is in PlaySingleDirect state.
                                 // lorvizoCinePlayer is null when the sender is not a
                                 // LorvizoCinePlayer; that exception is caught and logged below.
-                                if ((Progress == 0) && (lorvizoCinePlayer.State != PlaybackState.PlaySingleDirect))
+                                if ((Progress == 0) && (lorvizoCinePlayer.State != LorvizoCinePlayerState.PlaySingleDirect))
                                 {
                                     OnPlayExecute(null);
                                 }

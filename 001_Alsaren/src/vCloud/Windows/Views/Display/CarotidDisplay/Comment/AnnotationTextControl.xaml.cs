@@ -1,3 +1,4 @@
+using Alsaren.DataTypes;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;
 using System.Windows;
 using System.Windows.Controls;
