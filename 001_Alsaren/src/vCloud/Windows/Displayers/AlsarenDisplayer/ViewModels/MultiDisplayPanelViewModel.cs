@@ -13,6 +13,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.ViewModels;
+using Command = Alsaren.Infrastructure.Commands.Command;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -242,7 +243,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
             }
         }
 
-        private readonly Alsaren.IUS.Common.Setting.ConfigModel.Parameters.BoolParameter _autoPlayCine;
+        private readonly Alsaren.IUS.Common.ConfigModel.Parameters.BoolParameter _autoPlayCine;
         private readonly EnumStringParameter _cinePlayMode;
         private readonly BoolParameter _aiDiagnosis;
 
@@ -870,7 +871,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
         /// Only a displayer whose start frame matches the downloaded index and whose end frame is
         /// positive reloads, so one arriving image refreshes at most the first such cell.
         /// </summary>
-        private void OnImageAchieved(object sender, Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.DownloadImageIndexArgs e)
+        private void OnImageAchieved(object sender, Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.DownloadImageIndexArgs e)
         {
             var displayer = Displayers.FirstOrDefault(x => x.StartFrameIndex == e.Index && x.EndFrameIndex > 0);
             if (displayer != null)

@@ -7,6 +7,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid
     {
         public string Id { get; set; }
 
+        /// <summary>
+        /// The exam record the exam belongs to (a stored measure image is kept under it).
+        /// </summary>
+        public string ExamRecordId { get; set; }
+
         public CarotidInfo CarotidInfo { get; set; }
     }
 }
