@@ -10,6 +10,7 @@ using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.IUS.Common.Log;
+using Logger = Alsaren.IUS.Common.Log.Logger;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.Visuals;
@@ -407,19 +408,19 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
             }
 
             AlsarenImage image = AlsarenImage.FromBytes(imageBytes);
-            // An area outside One to Four keeps indicator 0, and FirstOrDefault returns null when
+            // An area outside A to D keeps indicator 0, and FirstOrDefault returns null when
             // no visual carries that indicator. In that case SetRecord receives null.
             AlsarenVisualIndicator indicator = 0;
             switch (rdVisual.AreaIndicator)
             {
-                case ReferenceAreaEnum.One:
-                    indicator = AlsarenVisualIndicator.One; break;
-                case ReferenceAreaEnum.Two:
-                    indicator = AlsarenVisualIndicator.Two; break;
-                case ReferenceAreaEnum.Three:
-                    indicator = AlsarenVisualIndicator.Three; break;
-                case ReferenceAreaEnum.Four:
-                    indicator = AlsarenVisualIndicator.Four; break;
+                case ReferenceAreaEnum.A:
+                    indicator = AlsarenVisualIndicator.A; break;
+                case ReferenceAreaEnum.B:
+                    indicator = AlsarenVisualIndicator.B; break;
+                case ReferenceAreaEnum.C:
+                    indicator = AlsarenVisualIndicator.C; break;
+                case ReferenceAreaEnum.D:
+                    indicator = AlsarenVisualIndicator.D; break;
                 default:
                     break;
             }
