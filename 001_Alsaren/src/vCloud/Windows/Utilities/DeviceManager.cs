@@ -82,6 +82,13 @@ namespace vCloud.Windows.Utilities
             }
         }
 
+        public bool IsMicTesting { get; set; }
+
+        public void EliminateNoise()
+        {
+            StopPlayMic(MicPlaySource.Main, true);
+        }
+
         /// <summary>
         /// A failure is logged and swallowed, so the lists may be left partly refreshed; video is
         /// refreshed before audio.

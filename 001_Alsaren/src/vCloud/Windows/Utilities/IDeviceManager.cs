@@ -36,5 +36,15 @@ namespace vCloud.Windows.Utilities
         /// Stops the source's microphone playback; stopAll stops every source's.
         /// </summary>
         void StopPlayMic(MicPlaySource source, bool stopAll = false);
+
+        /// <summary>
+        /// Set while a microphone test runs; the test views' level meters poll it and stop when it is cleared.
+        /// </summary>
+        bool IsMicTesting { get; set; }
+
+        /// <summary>
+        /// After the device settings' microphone test: no microphone is left playing on the speakers.
+        /// </summary>
+        void EliminateNoise();
     }
 }
