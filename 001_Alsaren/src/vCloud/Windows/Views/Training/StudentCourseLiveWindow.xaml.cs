@@ -18,6 +18,8 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using vCloud.Windows.Helpers;
+using vCloud.Windows.Utilities;
+using BaseCoursePageViewModel = Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.BasePageViewModel;
 using vCloud.Windows.Views.Training;
 
 namespace vCloud.Windows.Views.Training

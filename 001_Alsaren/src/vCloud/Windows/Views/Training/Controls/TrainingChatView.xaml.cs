@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
+using CourseMemberChatViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ChatTablePageViewModel;
 
 namespace vCloud.Windows.Views.Training.Controls
 {

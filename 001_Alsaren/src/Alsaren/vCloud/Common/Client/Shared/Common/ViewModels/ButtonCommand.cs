@@ -34,6 +34,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
             }
         }
 
+        /// <summary>
+        /// Runs the command with no parameter, as the views call it.
+        /// </summary>
+        public void Execute()
+        {
+            Execute(null);
+        }
+
         public void OnCanExecuteChanged()
         {
             CanExecuteChanged?.Invoke(this, EventArgs.Empty);

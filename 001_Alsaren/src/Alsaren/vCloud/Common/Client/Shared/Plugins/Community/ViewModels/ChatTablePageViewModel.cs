@@ -37,10 +37,33 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         private bool _isLoading;
         private bool _disposed;
         private bool _sendTextAlwaysShow;
+        private bool _messageAutoScrollToEnd = true;
 
         #region Properties
 
         public event EventHandler<bool> MessagesScrollToEnd;
+
+        /// <summary>
+        /// Raised once a typed text has been handed to the message manager (the course chat closes its emoticons).
+        /// </summary>
+        public event EventHandler<Training.ViewModels.SendMessageState> MessageSendEvent;
+
+        /// <summary>
+        /// Whether the message list follows new messages to its end: set by the course chat's view while its list
+        /// stands at the end, cleared when the user scrolls away from it.
+        /// </summary>
+        public bool MessageAutoScrollToEnd
+        {
+            get => _messageAutoScrollToEnd;
+            set
+            {
+                if (_messageAutoScrollToEnd != value)
+                {
+                    _messageAutoScrollToEnd = value;
+                    OnPropertyChanged(nameof(MessageAutoScrollToEnd));
+                }
+            }
+        }
 
         /// <summary>
         /// Raised when a terminal's live, asked for from a live message, has opened.
@@ -576,6 +599,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             var text = EditingText;
             _messageManager.SendMessage(new TextMessageParameter(IdHelper.Generate<string>(), _chatTableId, text));
             EditingText = String.Empty;
+            MessageSendEvent?.Invoke(this, Training.ViewModels.SendMessageState.Sent);
         }
 
         private void AddMessage(ChatMessageBaseViewModel message)
