@@ -5,7 +5,7 @@ namespace Alsaren.Presentation.Controls.Commons
     /// <summary>
     /// Trigger that runs its actions when RoutedEvent is raised on the element it is attached to.
     /// </summary>
-    public class RoutedEventTrigger : System.Windows.Interactivity.TriggerBase
+    public class RoutedEventTrigger : System.Windows.Interactivity.TriggerBase<DependencyObject>
     {
         public virtual RoutedEvent RoutedEvent { get; set; }
 
