@@ -11,5 +11,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
         EFW,
         // the name the worksheet views (016) give the fetal weight tables
         Fetal = EFW,
+        // the extra femur and head tables the OB graph (016) lists beside an author's growth tables
+        Femur = EFW + 1, Head,
     }
 }

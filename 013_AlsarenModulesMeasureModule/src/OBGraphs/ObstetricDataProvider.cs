@@ -202,6 +202,10 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                         descriptions.AddRange(items);
                     }
                     break;
+                case OBTableCategory.Femur:
+                case OBTableCategory.Head:
+                    // no extra femur or head tables are loaded
+                    break;
                 default:
                     throw new NotSupportedException();
             }

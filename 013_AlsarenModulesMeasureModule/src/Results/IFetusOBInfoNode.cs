@@ -31,5 +31,7 @@ namespace Alsaren.Modules.MeasureModule.Results
         bool HasValideAvgValues { get; }
 
         bool IsEmpty { get; }
+
+        bool TryGetAvgUsValue(string featureName, out FloatValue value);
     }
 }

@@ -34,7 +34,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
 
         public ButtonCommand DeleteCurrentLine { get; private set; }
 
-        public BarGraph(ObGraphViewModel graphViewModel, int fetusIndex, bool syncToOthers)
+        public BarGraph(ObGraphViewModel graphViewModel, int fetusIndex, bool syncToOthers = false)
             : base(graphViewModel)
         {
             _fetusIndex = fetusIndex;
@@ -165,7 +165,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 var fetus = node.TryGetItem(_fetusIndex.ToString(CultureInfo.InvariantCulture));
                 if (fetus != null && fetus.AvgUsOBInfo != null)
                 {
-                    fetus.AvgUsOBInfo.TryGetAvgUsValue(table.Description.MeasureNomenclature, ref tableValue);
+                    fetus.AvgUsOBInfo.TryGetAvgUsValue(table.Description.MeasureNomenclature, out tableValue);
                 }
             }
             // -1 marks a value the table did not supply, or a fetus with no averaged measurement.
@@ -173,13 +173,13 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
             if (tableValue != null)
             {
                 var ageRange = table.GetGestationalAgeRange(tableValue);
-                var temp = ageRange.FirstOrDefault(x => x.Name == FetalGrowthViewSource.ValueSpec.TableAvg.ToString());
+                var temp = ageRange.FirstOrDefault(x => x.Name == FetalGrowthViewSource.ValueSpec.Mean.ToString());
                 if (temp != null)
                     tableAvg = temp.Value;
-                temp = ageRange.FirstOrDefault(x => x.Name == FetalGrowthViewSource.ValueSpec.TableMin.ToString());
+                temp = ageRange.FirstOrDefault(x => x.Name == FetalGrowthViewSource.ValueSpec.Min.ToString());
                 if (temp != null)
                     tableMin = temp.Value;
-                temp = ageRange.FirstOrDefault(x => x.Name == FetalGrowthViewSource.ValueSpec.TableMax.ToString());
+                temp = ageRange.FirstOrDefault(x => x.Name == FetalGrowthViewSource.ValueSpec.Max.ToString());
                 if (temp != null)
                     tableMax = temp.Value;
             }

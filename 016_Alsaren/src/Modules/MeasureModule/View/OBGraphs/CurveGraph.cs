@@ -195,15 +195,15 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
         protected override void UpdateGraph()
         {
             // A trailing "*" marks a custom-priority table in the title.
-            var author = SelectedTable.Description.Priority == TablePriorityEnum.Custom ? SelectedTable.Description.Author + "*" : SelectedTable.Description.Author;
+            var author = SelectedTable.Description.Priority == TablePriorityEnum.UserDefined ? SelectedTable.Description.Author + "*" : SelectedTable.Description.Author;
             Name = string.Format("{0}({1})", SelectedTable.Description.MeasureNomenclature, author);
             HistoricalData.Clear();
             var source = SelectedTable.GetFetalGrowthViewSource();
-            var points = source.GetLinePoints(FetalGrowthViewSource.ValueSpec.TableAvg);
+            var points = source.GetLinePoints(FetalGrowthViewSource.ValueSpec.Mean);
             TableMeanData = points.ToArray();
-            points = source.GetLinePoints(FetalGrowthViewSource.ValueSpec.TableMin);
+            points = source.GetLinePoints(FetalGrowthViewSource.ValueSpec.Min);
             TableMinData = points.ToArray();
-            points = source.GetLinePoints(FetalGrowthViewSource.ValueSpec.TableMax);
+            points = source.GetLinePoints(FetalGrowthViewSource.ValueSpec.Max);
             TableMaxData = points.ToArray();
             RaisePropertyChanged(() => TableMeanData);
             RaisePropertyChanged(() => TableMinData);
@@ -253,7 +253,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 {
                     var node = GraphViewModel.SelectedScanNode.ScanNode;
                     var measureNomenclature = SelectedTable.Description.MeasureNomenclature;
-                    var hideGeneticAge = GraphViewModel.GestationAgeOrigin == GestationalAgeOrigin.Unknown;
+                    var hideGeneticAge = GraphViewModel.GestationAgeOrigin == GestationalAgeOrigin.None;
 
                     foreach (var fetusIndex in _fetusIndexList)
                     {
@@ -261,7 +261,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                         if (fetus != null && fetus.AvgUsOBInfo != null)
                         {
                             FloatValue measuredValue = null;
-                            if (fetus.AvgUsOBInfo.TryGetAvgUsValue(measureNomenclature, ref measuredValue))
+                            if (fetus.AvgUsOBInfo.TryGetAvgUsValue(measureNomenclature, out measuredValue))
                             {
                                 if (measuredValue != null)
                                 {

@@ -159,7 +159,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
             {
                 var measureService = ServiceManager.Instance.GetService<IMeasureService>();
                 string currentAuthor = this.GraphViewModel.FetalGrowthTables.SelectedValue.Value;
-                var regularTables = measureService.ObstetricDataProvider.GetTableDescriptions(OBTableCategory.Regular, currentAuthor);
+                var regularTables = measureService.ObstetricDataProvider.GetTableDescriptions(OBTableCategory.FG, currentAuthor);
                 var extraFemurTables = measureService.ObstetricDataProvider.GetTableDescriptions(OBTableCategory.Femur, currentAuthor).ToList();
                 var extraHeadTables = measureService.ObstetricDataProvider.GetTableDescriptions(OBTableCategory.Head, currentAuthor).ToList();
                 // A femur table whose nomenclature a regular table already covers is dropped, so

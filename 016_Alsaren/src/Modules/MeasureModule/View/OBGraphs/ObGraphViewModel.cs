@@ -26,19 +26,13 @@ using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.ClipboardModule.Models;
 using Alsaren.Modules.Dicom.Print;
 using Alsaren.Modules.ExamInfoModule;
-using Alsaren.Modules.ExamInfoModule.Enums;
-using Alsaren.Modules.ExamInfoModule.Exceptions;
 using Alsaren.Modules.MeasureModule.OBGraphs;
 using Alsaren.Modules.MeasureModule.Results;
-using Alsaren.Modules.MeasureModule.View.Utilities;
 using Alsaren.Modules.MeasureModule.View.WorkSheets;
 using Alsaren.Modules.PrintModule;
-using Alsaren.Modules.SystemSettingModule.Enums;
-
-using Alsaren.Modules.PrintModule.Extension;
 
 
-using Alsaren.Infrastructure.Utilities.Extensions;
+
 using Alsaren.Modules.SystemSettingModule.ViewModels.Print;
 
 namespace Alsaren.Modules.MeasureModule.View.OBGraphs
@@ -584,7 +578,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 }
                 if (_scanNodes.Count > 0)
                 {
-                    currentScanNodeId = exam.GetCurrentScanNodeId();
+                    currentScanNodeId = ScanNodeContext.GetCurrentScanNodeId(exam);
                 }
                 // The preferred node is the one named by the exam's current scan node ID.
                 // Otherwise the last non-empty node is used, or null when there are none.
@@ -918,7 +912,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 File.Create(expectedPath);
                 #endregion
 
-                var snapshot = clipboardService.TakeSnapShot(SnapshotType.ObstetricGrowthChart, false, true);
+                var snapshot = clipboardService.TakeSnapShot(SnapshotType.OBGraph, false, true);
                 var obGraphImage = snapshot.GetBitmap();
                 image.SavePreviewImages(obGraphImage, true);
 
@@ -953,7 +947,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
         {
             // The command re-checks that a USB volume is present, since the drive may have been
             // removed since CanExecute was last raised.
-            if (!SaveToUsbCommand.CanExecute(null))
+            if (!((System.Windows.Input.ICommand)SaveToUsbCommand).CanExecute(null))
             {
                 return;
             }
@@ -961,7 +955,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
             try
             {
                 var manager = ServiceManager.Instance.GetService<IDeviceManager>();
-                var volume = manager.RetrieveStorageVolume(StorageVolumeType.UDisk);
+                var volume = manager.RetrieveStorageVolume(StorageVolumeType.USB);
                 if (volume == null)
                 {
                     ServiceManager.Instance.GetService<IStatusInfoDisplay>().StatusText = TranslateHelper.Translate("OBGraphUsbMissing");
@@ -979,7 +973,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 string filePath = Utility.GenerateUniqueFilePath(path, "OB.png", "({0})");
 
                 var clipboardService = ServiceManager.Instance.GetService<IClipboardService>();
-                var snapshot = clipboardService.TakeSnapShot(SnapshotType.ObstetricGrowthChart, false, true);
+                var snapshot = clipboardService.TakeSnapShot(SnapshotType.OBGraph, false, true);
                 var obGraphImage = snapshot.GetBitmap();
                 SaveImageToFile(obGraphImage, filePath);
 
@@ -998,12 +992,12 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
         private bool OnCanExecuteSaveToUsbCommand(object arg)
         {
             var manager = ServiceManager.Instance.GetService<IDeviceManager>();
-            return manager != null && manager.RetrieveStorageVolumes(StorageVolumeType.UDisk).Count > 0;
+            return manager != null && manager.RetrieveStorageVolumes(StorageVolumeType.USB).Count > 0;
         }
 
         private void OnStorageVolumeChanged(object sender, Alsaren.Services.StorageVolumeService.CustomEventArgs.StorageVolumeEventArgs e)
         {
-            if (e.StorageVolumeType == StorageVolumeType.UDisk)
+            if (e.StorageVolumeType == StorageVolumeType.USB)
             {
                 SaveToUsbCommand.RaiseCanExecuteChanged();
             }
@@ -1097,12 +1091,12 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                         break;
                     case GestationalAgeOrigin.LMP:
                         // For LMP and BBT, GA is derived from ExamDate, not today's date.
-                        gaInDays = gaByClinical = ExamDate.CalculateGAbyLMPorBBT(LMP);
-                        edd = ExamDate.CalculateEDD(gaInDays);
+                        gaInDays = gaByClinical = PatientUtilities.CalculateGAbyLMPorBBT(ExamDate, LMP);
+                        edd = PatientUtilities.CalculateEDD(ExamDate, gaInDays);
                         break;
                     case GestationalAgeOrigin.BBT:
-                        gaInDays = gaByClinical = ExamDate.CalculateGAbyLMPorBBT(BBT);
-                        edd = ExamDate.CalculateEDD(gaInDays);
+                        gaInDays = gaByClinical = PatientUtilities.CalculateGAbyLMPorBBT(ExamDate, BBT);
+                        edd = PatientUtilities.CalculateEDD(ExamDate, gaInDays);
                         break;
                     default:
                         break;
@@ -1118,7 +1112,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                         // whole days. The US EDD may add a week depending on the measure settings.
                         gaByUs = (int)fetus.AvgUsOBInfo.GAInDays;
                         var addOneWeekForEDD = ServiceManager.Instance.GetService<IMeasureService>().Settings.AddOneWeekForEDD;
-                        eddByUs = ExamDate.CalculateEDD(gaByUs, addOneWeekForEDD);
+                        eddByUs = PatientUtilities.CalculateEDD(ExamDate, gaByUs, addOneWeekForEDD);
                     }
                 }
             }//ExamDate是在OB界面的时间
@@ -1158,7 +1152,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 var clipboardService = ServiceManager.Instance.GetService<IClipboardService>();
                 if (clipboardService != null)
                 {
-                    var snapshot = clipboardService.TakeSnapShot(SnapshotType.ObstetricGrowthChart, false, true);
+                    var snapshot = clipboardService.TakeSnapShot(SnapshotType.OBGraph, false, true);
                     var obGraphImage = snapshot.GetBitmap();
 
                     var printService = ServiceManager.Instance.GetService<IPrintService>();
@@ -1187,7 +1181,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                         {
                             // Always printed as one image per page, with no background and a
                             // single copy, whatever the saved printer settings say.
-                            params2.Format = PrintFormat.Single;
+                            params2.Format = PrintFormat.Images1X1;
                             params2.IsDrawBackground = false;
                             params2.NumberOfCopies = 1;
 
