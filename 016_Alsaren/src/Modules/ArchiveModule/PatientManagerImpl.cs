@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.Entity;
+using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Services.MessageService;
 using Alsaren.Infrastructure.Utilities;
@@ -50,9 +52,18 @@ namespace Alsaren.Modules.ArchiveModule
 
         public void LoadPatientProxies(Expression<Func<PatientInfo, bool>> filter, bool includeExamTables, Action onLoaded)
         {
+            LoadPatientProxies(_patients, false, filter, includeExamTables);
+            if (onLoaded != null)
+            {
+                onLoaded();
+            }
+        }
+
+        public void LoadPatientProxies(ICollection<PatientInfoProxy> target, bool fromExportDatabase, Expression<Func<PatientInfo, bool>> filter, bool includeExamTables = false)
+        {
             List<PatientInfoProxy> proxies;
             using (new AuditTrial("PatientManager.LoadPatientProxies"))
-            using (var db = new PatientDbContext(true))
+            using (var db = Open(fromExportDatabase))
             {
                 IQueryable<PatientInfo> patients = db.Patients;
                 if (filter != null)
@@ -62,26 +73,18 @@ namespace Alsaren.Modules.ArchiveModule
                 proxies = Order(patients).Select(x => new { x.Pkey, x.ImageSize }).ToList()
                     .Select(x => new PatientInfoProxy(x.Pkey, x.ImageSize)).ToList();
             }
-            _patients.Clear();
+            target.Clear();
             foreach (var proxy in proxies)
             {
-                _patients.Add(proxy);
-            }
-            if (onLoaded != null)
-            {
-                onLoaded();
+                target.Add(proxy);
             }
         }
 
-        public PatientInfo BeginLoadPatientWithExamProfile(Guid patientKey, bool includeScans)
+        public PatientInfo BeginLoadPatientWithExamProfile(Guid patientKey, bool fromExportDatabase)
         {
-            using (var db = new PatientDbContext(true))
+            using (var db = Open(fromExportDatabase))
             {
                 IQueryable<PatientInfo> patients = db.Patients.Include(x => x.ExamEntities);
-                if (includeScans)
-                {
-                    patients = patients.Include(x => x.ExamEntities.Select(e => e.ScanEntities.Select(s => s.ImageEntities)));
-                }
                 var patient = patients.FirstOrDefault(x => x.Pkey == patientKey);
                 var proxy = _patients.FirstOrDefault(x => x.PatientPrimaryKey == patientKey);
                 if (proxy != null && patient != null)
@@ -97,7 +100,7 @@ namespace Alsaren.Modules.ArchiveModule
             var keys = patientKeys.ToList();
             using (var db = new PatientDbContext(true))
             {
-                IQueryable<PatientInfo> patients = db.Patients.Include(x => x.ExamEntities.Select(e => e.ScanEntities.Select(s => s.ImageEntities)));
+                IQueryable<PatientInfo> patients = exams ? db.Patients.Include(x => x.ExamEntities.Select(e => e.ScanEntities.Select(s => s.ImageEntities))) : db.Patients;
                 var result = patients.Where(x => keys.Contains(x.Pkey)).ToList();
                 foreach (var image in from patient in result
                                       from exam in patient.ExamInfos
@@ -282,10 +285,58 @@ namespace Alsaren.Modules.ArchiveModule
             if (handler != null) handler(this, new ClipImageDeletedEventArgs(image));
         }
 
+        public IReadableList<PatientInfo> GetDemoPatients()
+        {
+            using (var db = new PatientDbContext(true))
+            {
+                return new NotificationList<PatientInfo>(db.Patients.Where(x => x.PatientId.StartsWith("Demo")).ToList()
+                    .Where(x => x.IsDemoPatient));
+            }
+        }
+
+        public void CopyActiveReplayVisualImage(ClipImage image, PatientInfo demoPatient)
+        {
+            ExamInfo exam;
+            using (var db = new PatientDbContext(true))
+            {
+                exam = db.Exams.Include(x => x.Patient).Where(x => x.Patient.Pkey == demoPatient.Pkey)
+                    .OrderByDescending(x => x.ExamDate).FirstOrDefault();
+            }
+            if (exam == null)
+            {
+                exam = new ExamInfo(demoPatient);
+            }
+            var runningExam = ServiceManager.Instance.GetService<IRunningExam>();
+            var scan = image.Scan.Clone(exam);
+            scan.ScanId = runningExam.GenerateUid();
+            scan.ScanDate = DateTime.UtcNow;
+            var copy = image.Clone(scan);
+            copy.ImageId = runningExam.GenerateUid();
+            var source = image.GetImageFilePathPattern();
+            var target = copy.GetImageFilePathPattern();
+            var sourceFolder = Path.GetDirectoryName(source);
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            foreach (var file in Directory.GetFiles(sourceFolder, Path.GetFileName(source) + ".*"))
+            {
+                File.Copy(file, target + file.Substring(source.Length), true);
+            }
+            SubmitChange(exam);
+        }
+
+        public void ShowNewPatientUi()
+        {
+            ServiceManager.Instance.GetService<IArchiveService>().ShowView("NewPatientForm", null);
+        }
+
+        private static PatientDbContext Open(bool exportDatabase)
+        {
+            return exportDatabase ? PatientDbContext.ForExportDatabase(true) : new PatientDbContext(true);
+        }
+
         /// <summary>
         /// Marks the exam, its scans and images added or modified as the database holds them.
         /// </summary>
-        private static void Store(PatientDbContext db, ExamInfo exam)
+        internal static void Store(PatientDbContext db, ExamInfo exam)
         {
             db.Entry(exam).State = db.Exams.Any(x => x.ExamId == exam.ExamId) ? EntityState.Modified : EntityState.Added;
             foreach (var scan in exam.ScanInfos)
