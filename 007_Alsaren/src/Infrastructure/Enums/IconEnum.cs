@@ -280,6 +280,7 @@ namespace Alsaren.Infrastructure.Enums
         Select = SelectCurrentPatientIcon, SelectAll = SelectAllIcon, SELECTALL = SelectAllIcon,
         DeSelectAll = UnSelectPatient, ADMIN_LOGIN_HOLDING = UnSelectPatient, UnSelectIcon = UnSelectPatient,
         Send = SendIcon, COMMUNICATION_UPLOAD = SendIcon, ADMIN_SELECTED = ContinueIcon, StartImportingIcon = ImportIcon,
+        Import = ImportIcon, Selectall = SelectAllIcon, Unselect = UnSelectPatient,
         Usb = ToUsbIcon, USBControl = ToUsbIcon, UsbDiscIcon = ToUsbIcon, Dvd = ToDVDIcon, ROM = ToDVDIcon,
         DvdDiscIcon = ToDVDIcon, Server = ToServerIcon, StorageServerIcon = ToServerIcon, More = ToMoreIcon,
         EDIT = EditIcon, RENAME_PROBE = RenameIcon, RESET = ResetIcon, DELETE_CATEGORY_DIALOG = Delete,
