@@ -22,6 +22,8 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
 
         INamedList<IFetalBPSMethod> BPSMethods { get; }
 
+        IReadableList<string> GetTableAuthors(OBTableCategory category);
+
         IReadableList<OBTableDescription> GetTableDescriptions(OBTableCategory category, string author);
 
         bool TableExists(OBTableCategory category, string author, string measureItem);

@@ -40,7 +40,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
     /// <summary>
     /// Provide OB graph view's business logic, control the UI part
     /// </summary>
-    public class ObGraphViewModel : ModalUiViewModel, IDisposable
+    public partial class ObGraphViewModel : ModalUiViewModel, IDisposable
     {
         // On hold tables temporarily.
         private static readonly string[] ExcludeTables = { "Nelson", "Robinson", "Yarkoni" };
