@@ -1,3 +1,4 @@
+using Alsaren.Models.Adorners.Rois.RoiBoundaryGenerators;
 using Alsaren.Models.Zoom.Rois;
 using Alsaren.Modules.RenderModule.View.Adorners.Geometries;
 using System;
@@ -36,6 +37,9 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.Rois
         {
             if(IsVisible)
             {
+                var space = Adorner.ZoomSpace;
+                var boundary = (LinearRoiBoundary)space.Components.GetBoundaryGenerator<IRoiBoundaryGenerator>().Generate(ViewPort, space);
+                ZoomSpace = new Rectangle(boundary.TopLeft, boundary.TopRight, boundary.BottomLeft, boundary.BottomRight, space.RoiType);
                 RaisePropertyChanged(() => ZoomSpace);
             }
         }
