@@ -38,5 +38,10 @@ namespace Alsaren.Modules.BodyPatternModule.View
         {
             return fileInfo != null && fileInfo.Exists ? new ImageViewModel(fileInfo, selectionChanged) : null;
         }
+
+        public static ImageViewModel CreateImageViewModel(string filePath, Action<ImageViewModel> selectionChanged)
+        {
+            return CreateImageViewModel(new FileInfo(filePath), selectionChanged);
+        }
     }
 }
