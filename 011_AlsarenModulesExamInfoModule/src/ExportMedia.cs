@@ -26,6 +26,6 @@ namespace Alsaren.Modules.ExamInfoModule
         FullFunction = Backup, ExportDataOnly = Backup, Export = Backup, SaveImageOnly = SaveImage, ExportImageOnly = SaveImage,
         ExportDataAndImage = UploadDcm,
         // usages no window here opens
-        RepairTransfer, ExportOfficeReport
+        RepairTransfer = SaveImage + 1, ExportOfficeReport
     }
 }
