@@ -43,6 +43,8 @@ namespace vCloud.Windows.Common
 
         public bool HasServerManagementPermission => AppManager.Instance.GetManager<IAccountManager>().CurrentAccountDetail?.UserPermission == UserPermissions.High;
 
+        public bool IsFirstLogin => AppManager.Instance.GetManager<ILoginManager>().IsFirstLogin;
+
         public bool IsSingleLogin { get; set; }
 
         public int SingleMode { get; set; }

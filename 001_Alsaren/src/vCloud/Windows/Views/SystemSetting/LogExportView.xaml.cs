@@ -55,7 +55,7 @@ namespace vCloud.Windows.Views.SystemSetting
                                 var comboxItem = SpanSelection.SelectedItem as ComboBoxItem;
                                 ui.ShowMessageBox(Alsaren.IUS.Common.Utilities.TranslateHelper.Translate("SystemTips"),
                                     comboxItem.Content.ToString() + Alsaren.IUS.Common.Utilities.TranslateHelper.Translate("LogExportSuccess"),
-                                    Alsaren.IUS.Common.Client.Enums.MessageBoxButtonEnum.OK);
+                                    Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxButtonEnum.Ok);
                             });
                        
                     }

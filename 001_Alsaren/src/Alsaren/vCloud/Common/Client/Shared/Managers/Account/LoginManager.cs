@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -49,6 +50,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
                     // Offline, the account id comes from local data because the client account is
                     // not used.
                     var accountId = isOffine ? localDataManager.AccountId :  client.Account.AccountId;
+                    IsFirstLogin = profileConfig.AccountProfileItem?.Profiles.All(p => p.AccountId != accountId) ?? true;
                     profileConfig.AddOrUpate(processId, accountId, accountName, password, rememberPassword, autoLogin);
                     localDataManager.Store(profileConfig);
                 }
@@ -67,6 +69,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
         public event EventHandler<LogOffArgs> Logoff;
 
         public bool Logined { get; private set; }
+
+        public bool IsFirstLogin { get; private set; }
 
         /// <summary>
         /// Always ends signed out and raises Logoff, even when the server call throws; the result

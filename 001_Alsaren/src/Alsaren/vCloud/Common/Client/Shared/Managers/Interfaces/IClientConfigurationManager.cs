@@ -28,6 +28,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         bool HasServerManagementPermission { get; }
 
         /// <summary>
+        /// Whether the account just logged on had never logged on to this client before (a
+        /// carotid system or all-in-one then asks it to change its password first).
+        /// </summary>
+        bool IsFirstLogin { get; }
+
+        /// <summary>
         /// Set when the client was started with a login link.
         /// </summary>
         bool IsSingleLogin { get; set; }

@@ -11,6 +11,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
     {
         bool Logined { get; }
 
+        /// <summary>
+        /// Whether the last log-on was the account's first on this client: no profile of it was
+        /// stored for this server before.
+        /// </summary>
+        bool IsFirstLogin { get; }
+
         event EventHandler<LoginArgs> Login;
 
         event EventHandler<LogOffArgs> Logoff;

@@ -19,6 +19,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels
         private string _newPassword;
         private string _confirmNewPassword;
         private string _errorText;
+        private readonly Action _changed;
 
         /// <summary>
         /// 初始化
@@ -27,6 +28,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels
         {
             _accountManager = AppManager.Instance.GetManager<IAccountManager>();
             ConfirmCommand = new ButtonCommand(OnConfirmExecute, "Submit");
+        }
+
+        /// <summary>
+        /// The page a log-on opens: once the password is changed, <paramref name="changed"/> runs
+        /// (the first log-on goes on to its security questions). The page reads the same whether
+        /// or not <paramref name="isFirstLogin"/> is set.
+        /// </summary>
+        public AlterPasswordViewModel(Action changed, bool isFirstLogin) : this()
+        {
+            _changed = changed;
         }
 
         public string OriginalPassword
@@ -116,6 +127,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels
                         // Only success closes the page. Every other result keeps it open with
                         // ErrorText set.
                         OnClosedRequest();
+                        _changed?.Invoke();
 
                         break;
                     case ChangePasswordResult.WrongOriginalPassword:
