@@ -13,6 +13,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.ViewModels;
+using Command = Alsaren.Infrastructure.Commands.Command;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -20,7 +21,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Storage;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Visuals;
-using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
+// using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis; // no version holds this namespace
 using Alsaren.vCloud.Push.Configuration;
 using Alsaren.vCloud.Upgrade;
 using Alsaren.vCloud.RTC;
@@ -31,18 +32,19 @@ using vCloud.Windows.Displayers.AlsarenDisplayer.Services;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Services.ImageProcessors;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Utilities;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Replay;
+using Alsaren.Modules.ClipboardModule.View.CineReplay;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Core;
+// using Alsaren.Core; // no version holds this namespace
 
-using Alsaren.Utilities.Collection;
+// using Alsaren.Utilities.Collection; // no version holds this namespace
 using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-using Alsaren.IUS.Common.Client.ViewModels.Shared;
+// using Alsaren.IUS.Common.Client.ViewModels.Shared; // no version holds this namespace
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
-using Alsaren.Models.Base.Probes;
+// using Alsaren.Models.Base.Probes; // no version holds this namespace
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.Applications;
@@ -241,7 +243,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
             }
         }
 
-        private readonly Alsaren.IUS.Common.Setting.ConfigModel.Parameters.BoolParameter _autoPlayCine;
+        private readonly Alsaren.IUS.Common.ConfigModel.Parameters.BoolParameter _autoPlayCine;
         private readonly EnumStringParameter _cinePlayMode;
         private readonly BoolParameter _aiDiagnosis;
 
@@ -869,7 +871,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
         /// Only a displayer whose start frame matches the downloaded index and whose end frame is
         /// positive reloads, so one arriving image refreshes at most the first such cell.
         /// </summary>
-        private void OnImageAchieved(object sender, Alsaren.vCloud.Common.Client.Managers.Interfaces.Data.DownloadImageIndexArgs e)
+        private void OnImageAchieved(object sender, Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.DownloadImageIndexArgs e)
         {
             var displayer = Displayers.FirstOrDefault(x => x.StartFrameIndex == e.Index && x.EndFrameIndex > 0);
             if (displayer != null)
