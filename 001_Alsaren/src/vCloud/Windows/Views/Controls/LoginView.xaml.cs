@@ -176,7 +176,7 @@ namespace vCloud.Windows.Views.Controls
                 {
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        _uiManager.ShowPageAsync<IAlterPasswordPageViewModel>(new AlterPasswordViewModel(ShowSecretQuestionPage, true), false, false, null, true);
+                        _uiManager.ShowPageAsync<IAlterPasswordPageViewModel>(new AlterPasswordViewModel(ShowSecretQuestionPage, true), false, false);
                     }));
                     return;
                 }

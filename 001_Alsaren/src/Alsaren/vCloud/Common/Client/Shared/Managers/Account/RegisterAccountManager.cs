@@ -36,6 +36,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
             }
         }
 
+        /// <summary>
+        /// No protocol message sets an account's password before it has logged on, so the server
+        /// can't be asked: the recovery answers UpdateFail and the password stays as it is.
+        /// </summary>
+        public Task<RecoverPasswordStatus> RecoverPassword(string accountName, string password)
+        {
+            Logger.WriteLineError($"RecoverPassword for {accountName}: no server request resets a password before log-on");
+            return Task.FromResult(RecoverPasswordStatus.UpdateFail);
+        }
+
         public RegisterAccountManager()
         {
             _vCloudClientManager = AppManager.Instance.GetManager<IvCloudClientManager>();

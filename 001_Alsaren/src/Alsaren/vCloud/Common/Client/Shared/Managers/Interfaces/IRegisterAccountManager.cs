@@ -45,5 +45,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// succeeds so subscribers see one place of notification.
         /// </summary>
         void OnRegisterSuccessful(CurrentRegisterAccount account);
+
+        /// <summary>
+        /// Sets a new password for the account once its secret question was answered on this client.
+        /// </summary>
+        Task<RecoverPasswordStatus> RecoverPassword(string accountName, string password);
     }
 }
