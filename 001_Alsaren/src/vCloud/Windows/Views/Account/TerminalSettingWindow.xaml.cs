@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Forms;
 using Alsaren.IUS.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignTerminal;
@@ -28,7 +29,7 @@ namespace vCloud.Windows.Views.Account
                     Multiselect = false
                 };
                 // Cancelling the dialog leaves the current cover unchanged.
-                if (dialog.ShowDialog() == DialogResult.OK)
+                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     //Limits the size of the upload file
                     if (FileHelper.HasExceededMaxFileSize(dialog.FileName, 2))
@@ -49,8 +50,8 @@ namespace vCloud.Windows.Views.Account
 
         private void ChangeCover(string file)
         {
-            // Hands the chosen path to the account manager with false as the second argument.
-            AppManager.Instance.GetManager<IAccountManager>().PreviewTermianlCover(file, false);
+            // Hands the chosen path to the account manager.
+            AppManager.Instance.GetManager<IAccountManager>().PreviewTermianlCover(file);
         }
 
     }
