@@ -7,10 +7,10 @@ namespace vCloud.Windows.Views.FrontPage
     using Alsaren.vCloud.Common.Client.Shared.Managers;
     using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
     using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
-    using Alsaren.vCloud.Common.Client.Constants.Message.Account;
-    using Alsaren.vCloud.Common.Client.Constants.Message.ReportEditorPage;
+    //using Alsaren.vCloud.Common.Client.Constants.Message.Account;
+    //using Alsaren.vCloud.Common.Client.Constants.Message.ReportEditorPage;
     using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage.ViewModels;
-    using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.Events;
+    //using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.Events;
     using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
     using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 
