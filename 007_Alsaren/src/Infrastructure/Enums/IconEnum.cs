@@ -280,6 +280,7 @@ namespace Alsaren.Infrastructure.Enums
         Select = SelectCurrentPatientIcon, SelectAll = SelectAllIcon, SELECTALL = SelectAllIcon,
         DeSelectAll = UnSelectPatient, ADMIN_LOGIN_HOLDING = UnSelectPatient, UnSelectIcon = UnSelectPatient,
         Send = SendIcon, COMMUNICATION_UPLOAD = SendIcon, ADMIN_SELECTED = ContinueIcon, StartImportingIcon = ImportIcon,
+        Import = ImportIcon, Selectall = SelectAllIcon, Unselect = UnSelectPatient,
         Usb = ToUsbIcon, USBControl = ToUsbIcon, UsbDiscIcon = ToUsbIcon, Dvd = ToDVDIcon, ROM = ToDVDIcon,
         DvdDiscIcon = ToDVDIcon, Server = ToServerIcon, StorageServerIcon = ToServerIcon, More = ToMoreIcon,
         EDIT = EditIcon, RENAME_PROBE = RenameIcon, RESET = ResetIcon, DELETE_CATEGORY_DIALOG = Delete,
@@ -288,12 +289,12 @@ namespace Alsaren.Infrastructure.Enums
         ImageAreaFormat_fbw = QuadImageIcon, EXPORT_VRD_FORMAT = ExportAsVRD, EXPORT_DICOM_FORMAT = ExportAsDICOM,
         EXPORT_IMAGEFORMAT = ExportAsImage,
         // icons of the 016 measure, touch-panel, 4D and CBI view models that none of the above shows
-        Icon_OBGraph = FirmwareUpgrade + 1, Icon_DataViewer, Icon_FetalMeasurement, ShakeOff, Close, Target, 兩份比對,
+        Icon_OBGraph = patientRecordPicture + 1, Icon_DataViewer, Icon_FetalMeasurement, ShakeOff, Close, Target, 兩份比對,
         // names those view models give the icons above
         Icon_Comment = CommentsIcon, Icon_BodyMark = BodyPatternIcon, Icon_Setting = SystemSettingIcon,
         MeasureItem_Master_SelectAll = SelectAllIcon, Edit = EditIcon, Print = PrintIcon,
         // icons of the 016 touch-panel view models that none of the above shows
-        ProbeNotesSave, HARMONIC, TISSUE, DUALVISUALFREQ, SyncDisplay, MicroImaging, PanelTDI, M_Mode, PWVStart, PWVStop,
+        ProbeNotesSave = 兩份比對 + 1, HARMONIC, TISSUE, DUALVISUALFREQ, SyncDisplay, MicroImaging, PanelTDI, M_Mode, PWVStart, PWVStop,
         VCOMMAND, SyncTimeline, DOWNLOAD, ImagesReturnIcon, ImagesSavetopresetsIcon, StartIcon, NoTestIcon, Function, Add, Stop, YellowMeasureSetCancel,
         // names the touch-panel view models give the icons above
         NewPatient = NewPatientIcon, Archive = ArchiveIcon, Comments = CommentsIcon, ProbApp = ProbApplicationIcon,
