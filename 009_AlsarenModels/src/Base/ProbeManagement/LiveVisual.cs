@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Alsaren.Infrastructure.CustomEventArgs;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Visuals;
@@ -8,17 +9,22 @@ namespace Alsaren.Models.Base
     /// <summary>
     /// Written from its callers: the live visual of the scan image. It scans with the probe of
     /// the active slot and is live or frozen; the acquisition engine that fills it with frames is
-    /// a stand-in here, so it has no modes and no frame.
+    /// a stand-in here, so it has no modes and no frame. Its functions come from the function factory.
     /// </summary>
     public class LiveVisual : VisualBase, ILiveVisual
     {
         private bool _freezed = true;
         private BaseState _lockLevel;
 
-        public LiveVisual(IProbeManager probeManager)
+        public LiveVisual(IProbeManager probeManager, IFunctionFactory functionFactory)
             : base(probeManager)
         {
             _state = VisualStates.FreezedSingle;
+            foreach (var function in functionFactory.CreateMandatoryFunctions(this).Concat(functionFactory.CreateFunctions(this)))
+            {
+                SupportedFunctions.Add(function);
+            }
+            functionFactory.InitializeFunctions(this);
         }
 
         public event EventHandler FreezeStateLockChanged;

@@ -74,12 +74,9 @@ namespace Alsaren.Models.Base
         }
 
         /// <summary>
-        /// The layout of the areas is the renderer's; none here.
+        /// The layout of the screen; the sizes of the areas are the renderer's.
         /// </summary>
-        public ILayoutSchema LayoutSchema
-        {
-            get { return null; }
-        }
+        public ILayoutSchema LayoutSchema { get; private set; }
 
         public ReferenceAreaEnum ActiveImageArea
         {
@@ -151,7 +148,9 @@ namespace Alsaren.Models.Base
         public void Initialize()
         {
             Raise(Initializing);
-            var liveVisual = new LiveVisual(_probeManager);
+            LayoutSchema = new LayoutSchema();
+            LayoutSchema.Initialize(this);
+            var liveVisual = new LiveVisual(_probeManager, new FunctionFactory());
             LiveVisual = liveVisual;
             liveVisual.ActiveModeChanged += (s, e) => Raise(ActiveVisualActiveModeChanged, s);
             liveVisual.StateChanged += (s, e) => Raise(ActiveVisualStateChanged, s);
