@@ -15,6 +15,7 @@ using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Dicom.Replay.Modes;
 using Alsaren.Models.Dicom.ReplayV1.Modes;
 using Alsaren.Models.Img.Replay.Modes;
+using Alsaren.Models.SpecificImpl.Modes;
 using Alsaren.Modules.ProbApplicationModule.View;
 using Alsaren.Modules.TouchPanelModule.CommonPanel;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
@@ -461,8 +462,8 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
             var service = ServiceManager.Instance.GetService<IMessageBoxService>();
             if (service != null)
             {
-               var caption = TranslateHelper.Translate("Warning", isCanTranslate: true);
-               var text = TranslateHelper.Translate("ConfirmSave", isCanTranslate: true);
+               var caption = TranslateHelper.Translate("Warning");
+               var text = TranslateHelper.Translate("ConfirmSave");
                var result = service.ShowMessageBox(caption, text, MessageBoxButtonEnum.OkCancel, true);
 
                // Any result other than Ok, including a closed dialog, cancels the save.
