@@ -131,6 +131,8 @@ namespace Alsaren.Infrastructure.Enums
         YES = Ok,
         OkOrYesCancelOrNo = YesNo,
         OK_Cancel = OkCancel,
+        // the RF data page's delete prompt: Yes deletes, the other button does not
+        YesCancel = YesNo,
     }
 
     /// <summary>

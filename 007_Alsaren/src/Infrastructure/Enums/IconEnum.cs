@@ -303,5 +303,8 @@ namespace Alsaren.Infrastructure.Enums
         DopplerInvert = InvertIcon, Reverse = InvertIcon, LEFTRIGHT_FORMAT = LeftRightIcon, UPDOWN_FORMAT = UpDownIcon,
         Exit = ExitToScanIcon, Frequency = AutoFrequency,
         Redo = ReDo,
+        // icons of the RF data page that none of the above shows, and the names it gives the others
+        Freeze = YellowMeasureSetCancel + 1, SingleHarmonic, cardExport,
+        delete = Delete, SelectTextAll = SelectAllIcon, Unselectall = UnSelectPatient,
     }
 }

@@ -19,6 +19,7 @@ using Alsaren.Models.Base.Modes;
 using Alsaren.Services.SystemServices;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.ParamMetas;
+using Alsaren.Infrastructure.FileFolder;
 
 namespace Alsaren.Modules.RFExport.ViewModels
 {

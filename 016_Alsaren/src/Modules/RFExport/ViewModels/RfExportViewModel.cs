@@ -23,7 +23,6 @@ using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Services.SystemServices;
-using Alsaren.Infrastructure.DataTypes.Exceptions;
 using System.Collections.Generic;
 using Alsaren.Services.StorageVolumeService.CustomEventArgs;
 using Alsaren.Infrastructure.FileFolder;
