@@ -10,7 +10,6 @@ namespace Alsaren.Models.Functions
     public class FullScreenFunction : IFullScreenFunction
     {
         private FullscreenStatus _status = FullscreenStatus.Normal;
-        private bool _isEnabled = true;
 
         public event EventHandler FullScreenChanged;
 
@@ -30,18 +29,12 @@ namespace Alsaren.Models.Functions
             }
         }
 
+        /// <summary>
+        /// Nothing here turns the switch off.
+        /// </summary>
         public bool IsEnabled
         {
-            get { return _isEnabled; }
-            set
-            {
-                if (_isEnabled != value)
-                {
-                    _isEnabled = value;
-                    var handler = IsEnabledChanged;
-                    if (handler != null) handler(this, EventArgs.Empty);
-                }
-            }
+            get { return true; }
         }
 
         public bool FullScreen
