@@ -20,6 +20,8 @@ namespace Alsaren.Modules.BodyPatternModule
 
         IReadableList<string> Categories { get; }
 
+        IReadableList<BodyPatternInfo> BodyMarks { get; }
+
         bool IsRunning { get; set; }
 
         ImageSource GetBodyPatternImage(string bodyPatternName);
@@ -29,5 +31,9 @@ namespace Alsaren.Modules.BodyPatternModule
         List<FileInfo> LoadBodyPatternImageFilesFromDirectory(DirectoryInfo sourcePath);
 
         void MergeBodyPatternInfos(string category, IList<FileInfo> bodyPatterns);
+
+        void SetActiveImageBodyPattern(BodyPatternInfo bodyPattern);
+
+        void EnterImportView(string targetCategory);
     }
 }

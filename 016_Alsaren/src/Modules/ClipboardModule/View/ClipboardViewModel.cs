@@ -24,6 +24,7 @@ using Alsaren.Modules.ClipboardModule.CustomEventArgs;
 using Alsaren.Modules.ClipboardModule.Models;
 using Alsaren.Modules.ClipboardModule.View.ClipImage;
 using Alsaren.Services.InputServices;
+using Tissue4DFunction = Alsaren.Models.Base.Functions.ITissue4DFunction;
 
 namespace Alsaren.Modules.ClipboardModule.View
 {
@@ -278,7 +279,7 @@ namespace Alsaren.Modules.ClipboardModule.View
                 // Each replay visual is given to the first image whose id it matches and then
                 // taken out of the list, so it counts toward one image only.
                 areaIndicatorList.Clear();
-                if (probeLogicImage.DisplayFormat != MultiDisplayFormatEnum.None)
+                if (probeLogicImage.DisplayFormat != MultiDisplayFormatEnum.NoDisplay)
                 {
                     if (replayVisuals.Count > 0)
                     {
