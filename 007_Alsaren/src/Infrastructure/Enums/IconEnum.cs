@@ -34,6 +34,10 @@ namespace Alsaren.Infrastructure.Enums
 
         CursorType5Icon = 13,
 
+        // Written for the build: the cursor shapes the auxiliary line (016) draws for the five cursor types.
+        MouseShapeCross = CursorType1Icon, MouseShapeBias = CursorType2Icon, MouseShapeBiasCross = CursorType3Icon,
+        MouseShapeRightBiasCross = CursorType4Icon, MouseShapeRectangularCross = CursorType5Icon,
+
         Delete,
 
         DeleteAll,
@@ -264,6 +268,8 @@ namespace Alsaren.Infrastructure.Enums
         Uninstall,
         UsbEnable,
         FirmwareUpgrade,
+        // the icon the image-maintain window's delete button names, and the report window's
+        FrenchRuler, Images_low, PrintImageAll, patientRecordPicture,
         // Written for the build: the name the comment module (013) gives the annotation icon.
         AnnoteIcon = CommentsIcon,
         // names the 016 view models give the icons above
@@ -277,14 +283,25 @@ namespace Alsaren.Infrastructure.Enums
         Usb = ToUsbIcon, USBControl = ToUsbIcon, UsbDiscIcon = ToUsbIcon, Dvd = ToDVDIcon, ROM = ToDVDIcon,
         DvdDiscIcon = ToDVDIcon, Server = ToServerIcon, StorageServerIcon = ToServerIcon, More = ToMoreIcon,
         EDIT = EditIcon, RENAME_PROBE = RenameIcon, RESET = ResetIcon, DELETE_CATEGORY_DIALOG = Delete,
-        FILE_ITEM = DeleteAll, FullScreen = FullScreenZoomIcon, ImageDisplay_ExitZoom = ExitLcdTestIcon,
+        FILE_ITEM = DeleteAll, Clear = DeleteAll, FullScreen = FullScreenZoomIcon, ImageDisplay_ExitZoom = ExitLcdTestIcon,
         manual = UserManul, ImageAreaFormat_fw = SingleImageIcon, ImageAreaFormat_bw = DualImageIcon,
         ImageAreaFormat_fbw = QuadImageIcon, EXPORT_VRD_FORMAT = ExportAsVRD, EXPORT_DICOM_FORMAT = ExportAsDICOM,
         EXPORT_IMAGEFORMAT = ExportAsImage,
         // icons of the 016 measure, touch-panel, 4D and CBI view models that none of the above shows
-        Icon_OBGraph, Icon_DataViewer, Icon_FetalMeasurement, ShakeOff, Close, Target, 兩份比對,
+        Icon_OBGraph = FirmwareUpgrade + 1, Icon_DataViewer, Icon_FetalMeasurement, ShakeOff, Close, Target, 兩份比對,
         // names those view models give the icons above
         Icon_Comment = CommentsIcon, Icon_BodyMark = BodyPatternIcon, Icon_Setting = SystemSettingIcon,
         MeasureItem_Master_SelectAll = SelectAllIcon, Edit = EditIcon, Print = PrintIcon,
+        // icons of the 016 touch-panel view models that none of the above shows
+        ProbeNotesSave, HARMONIC, TISSUE, DUALVISUALFREQ, SyncDisplay, MicroImaging, PanelTDI, M_Mode, PWVStart, PWVStop,
+        VCOMMAND, SyncTimeline, DOWNLOAD, ImagesReturnIcon, ImagesSavetopresetsIcon, StartIcon, NoTestIcon, Function, Add, Stop,
+        // names the touch-panel view models give the icons above
+        NewPatient = NewPatientIcon, Archive = ArchiveIcon, Comments = CommentsIcon, ProbApp = ProbApplicationIcon,
+        Measure = MeasureIcon, SysSetting = SystemSettingIcon, BodyPattern = BodyPatternIcon, Duplex = DuplexIcon,
+        CenterLine = CenterLineIcon, NeedleEnhance = NeedleEnhanceIcon, pView = WideViewIcon, tView = TViewIcon,
+        ECG = ECGIcon, CineSingle = SingleCineIcon, ElasticImage = ElastrographyIcon, Invert = InvertIcon,
+        DopplerInvert = InvertIcon, Reverse = InvertIcon, LEFTRIGHT_FORMAT = LeftRightIcon, UPDOWN_FORMAT = UpDownIcon,
+        Exit = ExitToScanIcon, Frequency = AutoFrequency,
+        Redo = ReDo,
     }
 }

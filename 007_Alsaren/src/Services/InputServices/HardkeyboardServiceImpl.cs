@@ -4,6 +4,7 @@ using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.PrintModule.KeyAction;
+using Alsaren.Services.InputServices.CustomEventArgs;
 using Alsaren.Services.InputServices.KeyboardViewModels;
 using HardKeyboardAdapter;
 
@@ -32,6 +33,7 @@ namespace Alsaren.Services.InputServices
 
         private readonly Hardkeyboard _hardkeyboard = new Hardkeyboard();
         private readonly Dictionary<ManagedParamIds, int> _keyStates = new Dictionary<ManagedParamIds, int>();
+        private readonly List<System.Windows.Window> _keyboardHandleWindows = new List<System.Windows.Window>();
 
         public HardkeyboardServiceImpl()
         {
@@ -46,6 +48,10 @@ namespace Alsaren.Services.InputServices
         public KeyboardViewModel Keys { get; private set; }
 
         public event EventHandler<KeyCommandEventArgs> PreKeyCommandExecuted;
+
+        public event EventHandler<HardkeyboardEventArgs> SpinButtonPressed;
+
+        public event EventHandler RunTimeOpenCursorOnTouchScreen;
 
         public IList<Tuple<ManagedParamIds, int>> GetKeyStates()
         {
@@ -67,11 +73,32 @@ namespace Alsaren.Services.InputServices
             {
                 return;
             }
+            if (id >= ManagedParamIds.Updown1 && id <= ManagedParamIds.Updown6)
+            {
+                // a spin button: a step (its sign the direction) while held, 0 when released
+                var spinHandler = SpinButtonPressed;
+                if (spinHandler != null)
+                {
+                    spinHandler(this, new HardkeyboardEventArgs(id, value, value != 0));
+                }
+            }
             var command = Keys.GetKeyCommand(id) ?? Keys.UpDownKeys.TryGetItem(id);
             if (command != null)
             {
                 command.Execute(value);
             }
+        }
+
+        /// <summary>
+        /// Keeps the window among those whose handles take the keyboard's input besides the
+        /// active one, while it is open; the keyboard's device layer (a stand-in here) is what
+        /// would deliver to them.
+        /// </summary>
+        public void AddKeyboardHandleWindow(System.Windows.Window window)
+        {
+            if (window == null || _keyboardHandleWindows.Contains(window)) return;
+            _keyboardHandleWindows.Add(window);
+            window.Closed += (sender, e) => _keyboardHandleWindows.Remove(window);
         }
 
         public void Rotate(SpecialKeyId id, int val)

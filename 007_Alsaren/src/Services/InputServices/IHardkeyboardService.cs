@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Services.InputServices.CustomEventArgs;
 using Alsaren.Services.InputServices.KeyboardViewModels;
 
 namespace Alsaren.Services.InputServices
@@ -21,6 +22,16 @@ namespace Alsaren.Services.InputServices
         event EventHandler<KeyCommandEventArgs> PreKeyCommandExecuted;
 
         /// <summary>
+        /// Raised when a spin button (the up/down keys under the touch panel) is pressed or released.
+        /// </summary>
+        event EventHandler<HardkeyboardEventArgs> SpinButtonPressed;
+
+        /// <summary>
+        /// Raised when the run-time choice of a cursor on the touch screen (runtime resource OpenCursorOnTouch) changes.
+        /// </summary>
+        event EventHandler RunTimeOpenCursorOnTouchScreen;
+
+        /// <summary>
         /// The keys the keyboard reports as held, each with its last delta (rotaries: the turn).
         /// </summary>
         IList<Tuple<ManagedParamIds, int>> GetKeyStates();
@@ -29,6 +40,12 @@ namespace Alsaren.Services.InputServices
         /// Runs the command of a key as if the key was pressed (or turned by value).
         /// </summary>
         void ExecuteAction(ManagedParamIds id, int value = 0);
+
+        /// <summary>
+        /// A window shown over the main window that never activates (the report preview) takes
+        /// the keyboard's input too; it is dropped when it closes.
+        /// </summary>
+        void AddKeyboardHandleWindow(System.Windows.Window window);
     }
 
     /// <summary>

@@ -20,7 +20,11 @@ namespace Alsaren.Models.Base.Functions
         //combine frame num could >max frame num for zoom 
         Review=2,
         //exit run control.
-        Exit=3
+        Exit=3,
+        // Written for the build: the render module's (016) name for the frozen review
+        Freezing=Review
+        // the touch panel's names of these phases
+        ,Before = PreRunning, Running = Acquisition, AfterRunning = Review
     }
     /// <summary>
     /// Zoom is one of the review modes, so zoom only applies in the review phase.
@@ -30,7 +34,11 @@ namespace Alsaren.Models.Base.Functions
         FullResolutionPanorama=0,
         AutoFitPanorama=1,
         RawFrame=2,
-        Zoom=3
+        Zoom=3,
+        // Written for the build: the render module's (016) name for the review of the raw frames
+        FullFrame=RawFrame
+        // the touch panel's names: the panorama, and the original frames under review
+        ,PView = AutoFitPanorama, Reviewing = RawFrame
     }
     public interface IPanoramaViewFunction:IFunction, INamedObject<string>
     {

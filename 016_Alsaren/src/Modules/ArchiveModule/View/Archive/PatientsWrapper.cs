@@ -7,16 +7,14 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
 {
     /// <summary>
     /// The patient list of an archive panel: the patients its provider gives and the one selected,
-    /// whose change it announces. The list loads lazily: a proxy's patient record is read from the
-    /// patient manager when the list shows it (the first LoadStep patients, then a step more each
-    /// time the list is scrolled to the last loaded ones); proxies that come loaded are kept.
+    /// whose change it announces. The list's records load lazily: a page of patients from the
+    /// first one in view (the list scrolls by items) gets its record from the patient manager.
     /// </summary>
     public class PatientsWrapper
     {
-        private const int LoadStep = 50;
-
+        private const int PageSize = 30;
         private PatientInfoProxy _selectedPatient;
-        private int _loadedCount;
+        private int _firstVisible;
 
         public PatientsWrapper(ReadOnlyObservableCollection<PatientInfoProxy> patients, ArchiveProviderBase provider)
         {
@@ -47,61 +45,53 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
             }
         }
 
-        /// <summary>The list gained or lost patients: those up to the loaded count are loaded.</summary>
+        /// <summary>Patients were added or removed: the page in view loads the records it lacks.</summary>
         public void UpdatePatientProxy(bool loadExternalData)
         {
-            Load(Math.Max(_loadedCount, LoadStep), loadExternalData);
+            LoadPage(loadExternalData);
         }
 
-        /// <summary>The list was loaded anew: its first patients are loaded.</summary>
+        /// <summary>The list was replaced: the first page loads.</summary>
         public void Reset(bool loadExternalData)
         {
-            _loadedCount = 0;
-            Load(LoadStep, loadExternalData);
+            _firstVisible = 0;
+            LoadPage(loadExternalData);
         }
 
-        /// <summary>
-        /// The list scrolled (the offset counts items): once the last loaded patients come into view,
-        /// the next step is loaded. A scroll that only grows the list loads nothing.
-        /// </summary>
+        /// <summary>The list scrolled to the offset (in items): the page from there loads.</summary>
         public void UpdatePatientProxyTriggerByScroll(double verticalOffset, double extentHeightChange, bool loadExternalData)
         {
-            if (extentHeightChange == 0 && verticalOffset + LoadStep >= _loadedCount && _loadedCount < Patients.Count)
-            {
-                Load(_loadedCount + LoadStep, loadExternalData);
-            }
+            _firstVisible = Math.Max(0, (int)verticalOffset);
+            LoadPage(loadExternalData);
         }
 
         /// <summary>
-        /// True when the patient stands past the loaded ones: its record was read for the selection
-        /// alone, and the caller drops it when the selection leaves it.
+        /// True when the patient left selected is not in the page in view (or no longer in the
+        /// list), so its record can be dropped.
         /// </summary>
-        public bool RemoveInvisibleSelectedPatient(Guid patientPrimaryKey)
+        public bool RemoveInvisibleSelectedPatient(Guid patientKey)
         {
-            for (int i = 0; i < Patients.Count; i++)
-            {
-                if (Patients[i].PatientPrimaryKey == patientPrimaryKey)
-                {
-                    return i >= _loadedCount;
-                }
-            }
-            return false;
+            var index = Patients.TakeWhile(x => x.PatientPrimaryKey != patientKey).Count();
+            return index == Patients.Count || index < _firstVisible || index >= _firstVisible + PageSize;
         }
 
-        private void Load(int count, bool loadExternalData)
+        /// <summary>
+        /// Loads the records of the page's patients that have none; with loadExternalData their
+        /// exams, scans and images too.
+        /// </summary>
+        private void LoadPage(bool loadExternalData)
         {
-            count = Math.Min(count, Patients.Count);
-            var unloaded = Patients.Take(count).Where(x => x.Patient == null).ToList();
-            if (unloaded.Count > 0)
+            var missing = Patients.Skip(_firstVisible).Take(PageSize).Where(x => x.Patient == null).ToList();
+            if (missing.Count == 0)
             {
-                var patientManager = ServiceManager.Instance.GetService<IPatientManager>();
-                var patients = patientManager.LoadPatientInfoes(unloaded.Select(x => x.PatientPrimaryKey), loadExternalData);
-                foreach (var proxy in unloaded)
-                {
-                    proxy.Patient = patients.FirstOrDefault(x => x.Pkey == proxy.PatientPrimaryKey);
-                }
+                return;
             }
-            _loadedCount = count;
+            var patients = ServiceManager.Instance.GetService<IPatientManager>()
+                .LoadPatientInfoes(missing.Select(x => x.PatientPrimaryKey), loadExternalData);
+            foreach (var proxy in missing)
+            {
+                proxy.Patient = patients.FirstOrDefault(x => x.Pkey == proxy.PatientPrimaryKey);
+            }
         }
     }
 }
