@@ -175,7 +175,7 @@ namespace Alsaren.Presentation.Shell.BodyPatternModule
         private void UpdateBodyPatternLocation() 
         {
             if (!IsLoaded) return;
-            if (CustomizedLocation != BodyPattern.InvalidLocation)
+            if (CustomizedLocation != (Point)BodyPattern.InvalidLocation)
             {
                 if (_freeLocationContent != null && _freeLocationContent.ActualWidth > 0 && _freeLocationContent.ActualHeight > 0 &&
                         _visualControl != null && _visualControl.ActualWidth > 0 && _visualControl.ActualHeight > 0 &&
@@ -444,7 +444,7 @@ namespace Alsaren.Presentation.Shell.BodyPatternModule
         private void OnControlSizeChanged(object sender, SizeChangedEventArgs e)
         {
             // Default placement is not refreshed here. Only custom locations follow size changes.
-            if (CustomizedLocation != BodyPattern.InvalidLocation)
+            if (CustomizedLocation != (Point)BodyPattern.InvalidLocation)
             {
                 UpdateBodyPatternLocation();
             }
@@ -452,7 +452,7 @@ namespace Alsaren.Presentation.Shell.BodyPatternModule
 
         private void UpdateMarginBinding()
         {
-            if (CustomizedLocation == BodyPattern.InvalidLocation && _defaultLocationContent != null)
+            if (CustomizedLocation == (Point)BodyPattern.InvalidLocation && _defaultLocationContent != null)
             {
                 var binding = _defaultLocationContent.GetBindingExpression(MarginProperty);
                 if (binding != null)

@@ -66,5 +66,11 @@ namespace Alsaren.Modules.RenderModule
         /// items move the cursor there, the body pattern service tests it against its mark).
         /// </summary>
         DPoint ConvertToScreenPosition(IVisualArea visualArea, DPoint logicalPoint);
+
+        /// <summary>
+        /// The view showing an area hands in how its logical points land on the screen (null: the
+        /// area is no longer shown); ConvertToScreenPosition then uses it.
+        /// </summary>
+        void RegisteToScreenPointConverter(IVisualArea visualArea, Func<System.Windows.Point, System.Windows.Point> converter);
     }
 }

@@ -21,6 +21,8 @@ namespace Alsaren.Modules.RenderModule
     public class RenderServiceImpl : IRenderService, IPostInitialize
     {
         private readonly ICrossRegionPointConverter _pointConverter;
+        private readonly System.Collections.Generic.Dictionary<IVisualArea, Func<System.Windows.Point, System.Windows.Point>> _screenPointConverters =
+            new System.Collections.Generic.Dictionary<IVisualArea, Func<System.Windows.Point, System.Windows.Point>>();
 
         public RenderServiceImpl(ICrossRegionPointConverter pointConverter)
         {
@@ -236,10 +238,28 @@ namespace Alsaren.Modules.RenderModule
             return new CrossRegionOperationTransaction(this);
         }
 
-        // Written for the build: the point converter the service is made with places points on the screen.
+        // Written for the build: the converter the area's view registered places points on the screen;
+        // an area no view shows goes through the point converter the service is made with.
         Alsaren.DataTypes.DPoint IRenderService.ConvertToScreenPosition(IVisualArea visualArea, Alsaren.DataTypes.DPoint logicalPoint)
         {
+            Func<System.Windows.Point, System.Windows.Point> converter;
+            if (visualArea != null && _screenPointConverters.TryGetValue(visualArea, out converter))
+            {
+                return converter(logicalPoint);
+            }
             return _pointConverter.ToScreen(visualArea, logicalPoint);
+        }
+
+        void IRenderService.RegisteToScreenPointConverter(IVisualArea visualArea, Func<System.Windows.Point, System.Windows.Point> converter)
+        {
+            if (converter == null)
+            {
+                _screenPointConverters.Remove(visualArea);
+            }
+            else
+            {
+                _screenPointConverters[visualArea] = converter;
+            }
         }
 
         /// <summary>
