@@ -24,7 +24,6 @@ using Alsaren.Modules.ClipboardModule.CustomEventArgs;
 using Alsaren.Modules.ClipboardModule.Models;
 using Alsaren.Modules.ClipboardModule.View.ClipImage;
 using Alsaren.Services.InputServices;
-using Tissue4DFunction = Alsaren.Models.Base.Functions.ITissue4DFunction;
 
 namespace Alsaren.Modules.ClipboardModule.View
 {
@@ -279,7 +278,7 @@ namespace Alsaren.Modules.ClipboardModule.View
                 // Each replay visual is given to the first image whose id it matches and then
                 // taken out of the list, so it counts toward one image only.
                 areaIndicatorList.Clear();
-                if (probeLogicImage.DisplayFormat != MultiDisplayFormatEnum.NoDisplay)
+                if (probeLogicImage.DisplayFormat != MultiDisplayFormatEnum.None)
                 {
                     if (replayVisuals.Count > 0)
                     {
@@ -429,7 +428,7 @@ namespace Alsaren.Modules.ClipboardModule.View
                 {
                     flag = true;
 
-                    var function = visual.SupportedFunctions.TryGetItem("Tissue4DFunction") as Tissue4DFunction;
+                    var function = visual.SupportedFunctions.TryGetItem("Tissue4DFunction") as Alsaren.Models.Base.Functions.ITissue4DFunction;
                     if (function != null)
                     {
                         function.EnableTrackballOperation = true;
