@@ -60,10 +60,10 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
 
             OBTableDescriptions = new ObservableCollection<OBTableDescription>();
             SelectedTableDescItems = new ObservableCollection<OBTableDescription>();
-            // The two collections made above are replaced here: the list becomes the BASIC tables
-            // followed by the FUR tables.
-            OBTableDescriptions = LoadOBTables(OBTableCategory.BASIC);
-            var furOBTableDescriptions = LoadOBTables(OBTableCategory.FUR);
+            // The two collections made above are replaced here: the list becomes the GA tables
+            // followed by the FG tables.
+            OBTableDescriptions = LoadOBTables(OBTableCategory.GA);
+            var furOBTableDescriptions = LoadOBTables(OBTableCategory.FG);
             OBTableDescriptions.AddRange(furOBTableDescriptions);
             IDeviceManager deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
             if (deviceManager != null)
@@ -121,7 +121,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
                     // The parser reports its outcome through this string, so it is reset before
                     // each file.
                     description = "";
-                    var isSucceed = fileParser.ParserFile(file, ref description);
+                    var isSucceed = fileParser.ParserFile(file, out description);
                     if (!isSucceed)
                     {
                         // Any failure other than "table already exists" aborts the whole import.
@@ -149,7 +149,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
                         {
                             // A failed save stops the import, but files saved before it are kept
                             // and the list is not reloaded.
-                            if (!fileParser.SaveToXml(ref description))
+                            if (!fileParser.SaveToXml(out description))
                                 return;
                             successImportFiles.Add(file);
                         }
@@ -163,9 +163,9 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
                 // The list is reloaded from disk, not patched, so it matches exactly what the
                 // parser wrote.
                 OBTableDescriptions.Clear();
-                var obDescriptions = LoadOBTables(OBTableCategory.BASIC);
+                var obDescriptions = LoadOBTables(OBTableCategory.GA);
                 OBTableDescriptions.AddRange(obDescriptions);
-                var furOBDescriptions = LoadOBTables(OBTableCategory.FUR);
+                var furOBDescriptions = LoadOBTables(OBTableCategory.FG);
                 OBTableDescriptions.AddRange(furOBDescriptions);
                 // The settings must be rebuilt from the fresh list before the measure service
                 // reloads its tables.
@@ -335,8 +335,8 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
                             var values = dictiontry[parameter.Name].ToList();
                             var spLen = values.Count;
                             
-                            var basicTableAuthors = GetTableAuthors(OBTableCategory.BASIC, parameter.Name);
-                            var furTableAuthors = GetTableAuthors(OBTableCategory.FUR, parameter.Name);
+                            var basicTableAuthors = GetTableAuthors(OBTableCategory.GA, parameter.Name);
+                            var furTableAuthors = GetTableAuthors(OBTableCategory.FG, parameter.Name);
                             foreach (var measure in basicTableAuthors)
                             {
                                 var measureTag = measure + "*";
@@ -369,15 +369,15 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
         }
 
         /// <summary>
-        /// Maps each per-item GA parameter to the names of its built-in XML tables. The BASIC
-        /// folder is used first, and FUR only when BASIC has no subfolder for the item.
+        /// Maps each per-item GA parameter to the names of its built-in XML tables. The GA
+        /// folder is used first, and FG only when GA has no subfolder for the item.
         /// </summary>
         private Dictionary<string, List<string>> LoadGASpecificItemAuthors()
         {
             Dictionary<string, List<string>> dictionary = new Dictionary<string, List<string>>();
             string folder = Path.Combine(ServiceManager.RootPath,
-                ResourceManager.GetValue<string>("PathManager", "OBTableFolder", @"..\etc\OBTables"), OBTableCategory.BASIC.ToString());
-            // With no BASIC folder the result is empty, so every per-item parameter is skipped
+                ResourceManager.GetValue<string>("PathManager", "OBTableFolder", @"..\etc\OBTables"), OBTableCategory.GA.ToString());
+            // With no GA folder the result is empty, so every per-item parameter is skipped
             // later.
             if (!Directory.Exists(folder)) return dictionary;
             ISystemSettingManager systemSettingManager = ServiceManager.Instance.GetService<ISystemSettingManager>();
@@ -403,7 +403,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
                                 if (!Directory.Exists(subFolder))
                                 {
                                     var furTableFolder = Path.Combine(ServiceManager.RootPath,
-                                        ResourceManager.GetValue<string>("PathManager", "OBTableFolder", @"..\etc\OBTables"), OBTableCategory.FUR.ToString());
+                                        ResourceManager.GetValue<string>("PathManager", "OBTableFolder", @"..\etc\OBTables"), OBTableCategory.FG.ToString());
                                     subFolder = Path.Combine(furTableFolder, parameter.Name);
                                 }
                                 foreach (var filePath in Directory.EnumerateFiles(subFolder, "*.xml", SearchOption.AllDirectories))
@@ -447,7 +447,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
                 var filename = Path.GetFileNameWithoutExtension(file);
                 if (mode == 0)
                 {
-                    obTableDescriptions.Add(new OBTableDescription(file, filename, meausreDir, category, SpeciesType.Human, TablePriorityEnum.UserAdded));
+                    obTableDescriptions.Add(new OBTableDescription(file, filename, meausreDir, category, SpeciesType.Human, TablePriorityEnum.UserDefined));
                 }
                 else if (mode == 1)
                 {
@@ -460,7 +460,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
                             break;
                         }
                     }
-                    obTableDescriptions.Add(new OBTableDescription(file, filename, meausreDir, category, species, TablePriorityEnum.UserAdded));
+                    obTableDescriptions.Add(new OBTableDescription(file, filename, meausreDir, category, species, TablePriorityEnum.UserDefined));
                 }
             }
             return obTableDescriptions;
