@@ -102,14 +102,14 @@ namespace Alsaren.Presentation.Shell.TouchPanelModule.DesignTimer
                 new UpDownViewModel("Persistence"),
                 new UpDownViewModel("Frequency"),
                 new UpDownViewModel("ImageAngle"),
-                new BoolViewModel("Format(L/R)") { Icon = Infrastructure.Enums.IconEnum.BMode_Orientation, Description = "Format(L/R)" },
+                new BoolViewModel("Format(L/R)") { Icon = Infrastructure.Enums.IconEnum.LEFTRIGHT_FORMAT, Description = "Format(L/R)" },
                 new UpDownViewModel("LineDensity"),
                 new UpDownViewModel("AcousticPower"),
                 new UpDownViewModel("GrayFilter"),
                 new UpDownViewModel("Smooth"),
                 new UpDownViewModel("VSpeckle"),
                 new UpDownViewModel("Suppression"),
-                new BoolViewModel("Format(U/D)") { Icon = Infrastructure.Enums.IconEnum.BMode_Reverse, Description = "Format(U/D)" },
+                new BoolViewModel("Format(U/D)") { Icon = Infrastructure.Enums.IconEnum.UPDOWN_FORMAT, Description = "Format(U/D)" },
                 new BoolViewModel("AutoFrequencyEnabled"),
             };
         }
@@ -138,7 +138,7 @@ namespace Alsaren.Presentation.Shell.TouchPanelModule.DesignTimer
             {
                 new UpDownViewModel("Persistence"),
                 new UpDownViewModel("AcousticPower"),
-                new BoolViewModel("Invert") { Icon = Infrastructure.Enums.IconEnum.CMode_Invert },
+                new BoolViewModel("Invert") { Icon = Infrastructure.Enums.IconEnum.Invert },
                 new UpDownViewModel("BaseLine"),
                 new UpDownViewModel("FlashReduction"),
                 new UpDownViewModel("LineDensity"),
@@ -178,7 +178,7 @@ namespace Alsaren.Presentation.Shell.TouchPanelModule.DesignTimer
         {
             return new List<NamedViewModelBase>
             {
-                new BoolViewModel("Invert") { Icon = Infrastructure.Enums.IconEnum.CMode_Invert},
+                new BoolViewModel("Invert") { Icon = Infrastructure.Enums.IconEnum.Invert},
                 new UpDownViewModel("AcousticPower"),
                 new UpDownViewModel("GrayFilter"),
                 new UpDownViewModel("Trace Sensitive"),
