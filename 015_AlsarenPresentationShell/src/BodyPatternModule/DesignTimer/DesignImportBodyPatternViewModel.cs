@@ -27,7 +27,7 @@ namespace Alsaren.Presentation.Shell.BodyPatternModule.DesignTimer
                 _projectPath = fullPath[0];
             }
             // One view model instance is added eleven times, so every item shares its state.
-            var imageVm = ImageViewModel.CreateImageViewModel(Path.Combine(_projectPath, @"..\etc\BodyPatterns\ABD\abdo_01.bmp"), null);
+            var imageVm = ImageViewModel.CreateImageViewModel(new FileInfo(Path.Combine(_projectPath, @"..\etc\BodyPatterns\ABD\abdo_01.bmp")), null);
 
             BodyPatterns.Add(imageVm);
             BodyPatterns.Add(imageVm);
