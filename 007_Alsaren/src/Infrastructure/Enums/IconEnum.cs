@@ -309,5 +309,7 @@ namespace Alsaren.Infrastructure.Enums
         // icons of the RF data page that none of the above shows, and the names it gives the others
         Freeze = YellowMeasureSetCancel + 1, SingleHarmonic, cardExport,
         delete = Delete, SelectTextAll = SelectAllIcon, Unselectall = UnSelectPatient,
+        // the name the tutorials page gives the settings icon
+        Settings = SystemSettingIcon,
     }
 }

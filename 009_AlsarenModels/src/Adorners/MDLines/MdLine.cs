@@ -47,12 +47,29 @@ namespace Alsaren.Models.Adorners.MDLines
         public double SampleVolumeAngle { get; private set; }
     }
 
+    /// <summary>
+    /// The sample volume (gate) of a line: its size and its angle correction, as the pre-Doppler page sets them.
+    /// </summary>
+    public class SampleVolumeData
+    {
+        public float RoiSize { get; set; }
+
+        public float Angle { get; set; }
+    }
+
     public class MdLine : SychroAdorner
     {
+        private readonly SampleVolumeData _sampleVolumeData = new SampleVolumeData();
+
         private SampleLineBoundary[] _sampleVolumeBoundaries = new SampleLineBoundary[0];
 
         public MdLine() : base("MdLine")
         {
+        }
+
+        public SampleVolumeData SampleVolumeData
+        {
+            get { return _sampleVolumeData; }
         }
 
         public SampleLineBoundary[] SampleVolumeBoundaries

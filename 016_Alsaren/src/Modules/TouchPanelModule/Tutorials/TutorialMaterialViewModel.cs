@@ -4,7 +4,8 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Models.AdditionalFeatures.Tutorials;
+using Alsaren.Mode.Interfaces.Tutorials;
+using ITutorialReplayImage = Alsaren.Models.Base.IReplayImage;
 
 namespace Alsaren.Modules.TouchPanelModule.Tutorials
 {
@@ -89,7 +90,7 @@ namespace Alsaren.Modules.TouchPanelModule.Tutorials
         private void OnChoose(object obj)
         {
             // Only the type is set; the service is expected to act on the change.
-            if (_tutorialsService != null) { _tutorialsService.TutorialType = MeterialType; }
+            if (_tutorialsService != null) { _tutorialsService.TutorialMeterialType = MeterialType; }
         }
 
         #endregion Methods

@@ -5,7 +5,7 @@ namespace Alsaren.Modules.TouchPanelModule.Tutorials
     using Alsaren.Models.Base;
     using Alsaren.Models.Base.Utilities;
     using System.Windows;
-    using Alsaren.Models.AdditionalFeatures.Tutorials;
+    using Alsaren.Mode.Interfaces.Tutorials;
     using System;
     using Alsaren.Services.SystemServices;
     using Alsaren.Models.Base.Parameters;
@@ -13,7 +13,6 @@ namespace Alsaren.Modules.TouchPanelModule.Tutorials
     using Alsaren.Infrastructure;
     using System.IO;
     using Alsaren.Infrastructure.Commands;
-    using Alsaren.Infrastructure.Input;
     using System.Windows.Input;
     using System.Windows.Media;
 
@@ -99,7 +98,7 @@ namespace Alsaren.Modules.TouchPanelModule.Tutorials
                 return;
             _tutorialsService.ZoomChanged += TutorialServiceOnZoomChanged;
             _tutorialsService.ServiceStatusChanged += TutorialServiceOnServiceStatusChanged;
-            _tutorialsService.TutorialMaterialTypeChanged += TutorialsServiceOnTutorialMaterialTypeChanged;
+            _tutorialsService.TutorialMeterialTypeChanged += TutorialsServiceOnTutorialMaterialTypeChanged;
             _tutorialsService.TutorialMaterialChanged += TutorialsServiceOnTutorialMaterialChanged;
 
             // With null event args the zoom handler changes nothing, so the size stays 400x400
@@ -198,7 +197,7 @@ namespace Alsaren.Modules.TouchPanelModule.Tutorials
         /// </summary>
         private void Update()
         {
-            var type = _tutorialsService.TutorialType;
+            var type = _tutorialsService.TutorialMeterialType;
             var applicationTutorialMaterial = _tutorialsService.ApplicationTutorialMaterial;
             if (applicationTutorialMaterial != null)
             {

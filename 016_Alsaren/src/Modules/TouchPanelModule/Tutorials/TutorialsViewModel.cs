@@ -10,7 +10,7 @@ namespace Alsaren.Modules.TouchPanelModule.Tutorials
     using Alsaren.Presentation.ViewModels.TouchPanel.Tutorials;
     using System.Collections.ObjectModel;
     using Alsaren.Infrastructure.Collections;
-    using Alsaren.Models.AdditionalFeatures.Tutorials;
+    using Alsaren.Mode.Interfaces.Tutorials;
     using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
     using Alsaren.Models.Base;
     using Alsaren.Models.Base.Parameters;

@@ -24,7 +24,26 @@ namespace Alsaren.Mode.Interfaces.Tutorials
 
         ScanMotionVoice = 0x04,
 
-        Tanslated = 0x08
+        Tanslated = 0x08,
+
+        // The names the touch panel's tutorial pages give the kinds: the scan method's video, the scan motion's voice.
+        Video = ScanMethod,
+
+        Voice = ScanMotionVoice
+    }
+
+    /// <summary>
+    /// The kind of file a material is, by its extension.
+    /// </summary>
+    public enum TutorialMeterialMediaEnum
+    {
+        Image,
+
+        Video,
+
+        Audio,
+
+        Picture = Image
     }
 
     public interface ITutorialMaterialInfo
@@ -82,6 +101,11 @@ namespace Alsaren.Mode.Interfaces.Tutorials
         event EventHandler TutorialMaterialChanged;
 
         event EventHandler TutorialMeterialTypeChanged;
+
+        /// <summary>
+        /// The sub-items of an organ: each subfolder of mediaDirectory\category\organ by its name and full path.
+        /// </summary>
+        System.Collections.Generic.IDictionary<string, string> GetOrganSubItemsInfo(string mediaDirectory, string category, string organ);
 
         void ZoomIn();
 

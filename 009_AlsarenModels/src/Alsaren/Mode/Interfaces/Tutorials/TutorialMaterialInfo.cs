@@ -15,6 +15,9 @@ namespace Alsaren.Mode.Interfaces.Tutorials
             set { _meterialType = value; }
         }
 
+        [XmlAttribute("MediaType")]
+        public TutorialMeterialMediaEnum MediaType { get; set; }
+
         private string _sourceFile;
         [XmlAttribute("SourceFile")]
         public string SourceFile
@@ -31,6 +34,12 @@ namespace Alsaren.Mode.Interfaces.Tutorials
         {
             MeterialType = meterialType;
             SourceFile = sourceFile;
+        }
+
+        public TutorialMaterialInfo(TutorialMeterialMediaEnum mediaType, TutorialMeterialTypeEnum meterialType, string sourceFile)
+            : this(meterialType, sourceFile)
+        {
+            MediaType = mediaType;
         }
 
         /// <summary>

@@ -56,6 +56,15 @@ namespace Alsaren.Mode.Interfaces.Tutorials
         /// Id holds the organ id while Name holds the folder name; the folder is scanned right away
         /// in the constructor.
         /// </summary>
+        /// <summary>
+        /// An empty set, filled by its caller (and by XmlSerializer).
+        /// </summary>
+        public ApplicationTutorialMaterial()
+        {
+            Materials = new List<TutorialMaterialInfo>();
+            Details = new List<Description>();
+        }
+
         public ApplicationTutorialMaterial(string organId, AlsarenDirectoryInfo directoryInfo)
         {
             Id = organId;

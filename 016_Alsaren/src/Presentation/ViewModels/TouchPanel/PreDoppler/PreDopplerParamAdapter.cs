@@ -40,7 +40,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.PreDoppler
 
             if (Parameter != null && mdLine != null)
             {
-                switch (Parameter.NameId)
+                switch (Parameter.NameId())
                 {
                     case RecordParams.SampleVolume:
                         // Both parameters are cast to FloatParameter; any other parameter type

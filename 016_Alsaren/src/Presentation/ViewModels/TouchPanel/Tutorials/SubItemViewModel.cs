@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Models.AdditionalFeatures.Tutorials;
+using Alsaren.Mode.Interfaces.Tutorials;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Services.SystemServices;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Models.AdditionalFeatures.Tutorials;
+using Alsaren.Mode.Interfaces.Tutorials;
 using Alsaren.Modules.TouchPanelModule.Tutorials;
 using System.IO;
 

@@ -11,7 +11,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Infrastructure.ViewModels;
-using Alsaren.Models.AdditionalFeatures.Tutorials;
+using Alsaren.Mode.Interfaces.Tutorials;
 using Alsaren.Modules.TouchPanelModule.Tutorials;
 using MediaPlayer = System.Windows.Media.MediaPlayer;
 
