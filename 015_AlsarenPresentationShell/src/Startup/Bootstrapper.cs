@@ -84,6 +84,7 @@ namespace Alsaren.Presentation.Shell.Startup
 
             Register(wpfServices);
             Register(Services());
+            AdornerConfiguration.LoadConfiguration();
         }
 
         /// <summary>
