@@ -311,5 +311,9 @@ namespace Alsaren.Infrastructure.Enums
         delete = Delete, SelectTextAll = SelectAllIcon, Unselectall = UnSelectPatient,
         // the name the tutorials page gives the settings icon
         Settings = SystemSettingIcon,
+        // icons of the CBI page that none of the above shows, and the names it gives the others
+        CBITherapy = cardExport + 1, CBIHarm, CBIDestroy, CBIAutoSave, CBIAnalysis, CBIParametricImaging,
+        CBILaunch = StartIcon, CBIStop = Stop, CBIQuit = ImagesReturnIcon, CBISave = ImagesSavetopresetsIcon,
+        ImageFormat = LeftRightIcon, ImageFormatI = UpDownIcon,
     }
 }

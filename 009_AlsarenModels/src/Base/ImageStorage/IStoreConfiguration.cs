@@ -29,6 +29,8 @@ namespace Alsaren.Models.Base.ImageStorage
         DVD,
         Vstation,
         DicomMwl,
+        // every destination the store is set to (the CBI page's auto save)
+        All,
         // Names the print module's store keys use for the destinations above.
         LocalMachine = HDD, Pc = HDD, Usb = USB, Server = FileServer, AlsarenServer = FileServer,
         DicomServer = DICOMImageServer, ServerStorage = DICOMImageServer, Ftp = FtpServer,

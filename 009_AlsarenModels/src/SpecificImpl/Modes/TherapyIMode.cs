@@ -7,7 +7,7 @@ namespace Alsaren.Models.SpecificImpl.Modes
     /// <summary>
     /// Written from its callers (the CBI sync page and the therapy switch of the touch panel): the contrast
     /// therapy mode of a visual, a flow mode. It starts in the pre-therapy stage; leaving or entering that stage raises
-    /// IsPreTherapyIChanged, and therapy runs while the mode is visible after the pre-therapy stage.
+    /// IsPreTherapyIChanged, and therapy runs while the mode is visible after the pre-therapy stage; its firing circle reports its progress.
     /// </summary>
     public class TherapyIMode : FlowMode, ITherapy
     {
@@ -19,6 +19,16 @@ namespace Alsaren.Models.SpecificImpl.Modes
         }
 
         public event EventHandler IsPreTherapyIChanged;
+
+        public TherapyCircle Circle { get; } = new TherapyCircle();
+
+        /// <summary>
+        /// The therapy page's start/stop: leaves the pre-therapy stage (therapy runs) or goes back to it.
+        /// </summary>
+        public void SwitchTherapyI()
+        {
+            IsPreTherapyI = !IsPreTherapyI;
+        }
 
         public bool IsTherapyRunning
         {

@@ -14,6 +14,7 @@ using Alsaren.Modules.TouchPanelModule.PView;
 using Alsaren.Presentation.Shell.TouchPanelModule.Simple.PView;
 using Alsaren.Presentation.ViewModels.TouchPanel.CBI.CBISync;
 using Alsaren.Presentation.Shell.TouchPanelModule.Simple.CBIMode;
+using CBIPanelCommon = Alsaren.Presentation.Shell.TouchPanelModule.Simple.CBIMode.CBIPanelCommon;
 using Alsaren.Presentation.Shell.TouchPanelModule.CBIMode.CBISyncMode;
 using Alsaren.Modules.CBI.View;
 using Alsaren.Modules.RFExport.ViewModels;

@@ -221,7 +221,7 @@ namespace Alsaren.Modules.CBI.View
                 {
                     // The resolution parameter is switched off every time the panel becomes
                     // visible; the lookup tolerates modes that lack it.
-                    ParameterBase paresp = Mode.Parameters.FirstOrDefault(x => (int)x.NameId == CBIParameterNames.dbaResolution);
+                    ParameterBase paresp = Mode.Parameters.FirstOrDefault(x => (int)x.NameId() == CBIParameterNames.dbaResolution);
                     if (paresp != null)
                     {
                         paresp.SetFromObject(false);

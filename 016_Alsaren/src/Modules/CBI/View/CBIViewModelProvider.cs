@@ -1,6 +1,7 @@
 namespace Alsaren.Modules.CBI.View
 {
     using Alsaren.Models.Base.Modes;
+    using Alsaren.Models.SpecificImpl.Modes;
     using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 
     public class CBIViewModelProvider : IModeViewModelProvider

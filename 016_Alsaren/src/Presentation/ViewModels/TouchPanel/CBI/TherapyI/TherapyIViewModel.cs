@@ -11,6 +11,7 @@ using Alsaren.Modules.CBI.View;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Models.Base.Modes;
+using Alsaren.Models.SpecificImpl.Modes;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Models.Base;
 
