@@ -20,7 +20,7 @@ namespace Alsaren.Presentation.Shell.TouchPanelModule {
     /// <summary>
     ///     TouchKeysPanel.xaml 的交互逻辑
     /// </summary>
-    public partial class TouchKeysPanel : AlsarenWindow {
+    public partial class TouchKeysPanel : AlsarenWindow, ITouchKeysPanel {
         private readonly ITabGenerator _tabGenerator;
         private readonly UniversalCommandPanel _universalCommandPanel;
 
@@ -90,6 +90,10 @@ namespace Alsaren.Presentation.Shell.TouchPanelModule {
         /// <param name="tabGenerator"></param>
         public void RegisterTabGenerator(ITabGenerator tabGenerator) {
             _tabGenerator.RegisterGenerator(tabGenerator);
+        }
+
+        void ITouchKeysPanel.RegisterTabGenerator(object tabGenerator) {
+            RegisterTabGenerator((ITabGenerator)tabGenerator);
         }
 
         private void OnShowUniversalPanelButtonClicked(object sender, RoutedEventArgs e) {

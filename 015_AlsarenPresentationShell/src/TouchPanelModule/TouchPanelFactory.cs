@@ -4,7 +4,7 @@ namespace Alsaren.Presentation.Shell.TouchPanelModule {
     /// <summary>
     /// TouchPanel 和 TouchPanelViewModel 工厂类
     /// </summary>
-    public class TouchPanelFactory {
+    public class TouchPanelFactory : ITouchPanelFactory {
         /// <summary>
         /// Virtual so that a subclass can supply a different view model or panel type.
         /// </summary>
@@ -14,6 +14,10 @@ namespace Alsaren.Presentation.Shell.TouchPanelModule {
 
         public virtual TouchKeysPanel CreateTouchPanel() {
             return new TouchKeysPanel();
+        }
+
+        ITouchKeysPanel ITouchPanelFactory.CreateTouchPanel() {
+            return CreateTouchPanel();
         }
     }
 }
