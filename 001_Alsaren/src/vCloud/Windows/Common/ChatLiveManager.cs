@@ -18,6 +18,13 @@ namespace vCloud.Windows.Common
 
         public IChatLiveRecipient Recipient => _recipient;
 
+        public event Action Disconnected;
+
+        public ChatLiveManager()
+        {
+            _recipient.Ended += () => Disconnected?.Invoke();
+        }
+
         private class ChatLiveRecipient : IChatLiveRecipient
         {
             public CurrentChatInfo CurrentChatInfo { get; private set; }
@@ -30,9 +37,16 @@ namespace vCloud.Windows.Common
                 ChatAccepted?.Invoke(this, chatInfo);
             }
 
+            public event Action Ended;
+
             public void End()
             {
+                var wasChatting = CurrentChatInfo != null;
                 CurrentChatInfo = null;
+                if (wasChatting)
+                {
+                    Ended?.Invoke();
+                }
             }
         }
     }

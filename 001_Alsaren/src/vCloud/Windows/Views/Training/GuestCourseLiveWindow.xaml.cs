@@ -122,7 +122,7 @@ namespace vCloud.Windows.Views.Training
                 if (DataContext is GuestCourseLivePageViewModel viewModel)
                 {
                     ILoginManager loginManager = AppManager.Instance.GetManager<ILoginManager>();
-                    if (loginManager.LoginArgs != null && loginManager.LoginArgs.LoginStatus == Alsaren.vCloud.Protocol.Infrastructures.LoginStatus.Online)
+                    if (loginManager.LoginArgs != null && loginManager.LoginArgs.LoginStatus == Alsaren.vCloud.Protocol.Infrastructures.LoginStatus.Success)
                     {
                         viewModel.CloseCommand.Execute(null);
                     }

@@ -158,7 +158,7 @@ namespace vCloud.Windows.Views.Training
                     var loginManager = AppManager.Instance.GetManager<ILoginManager>();
                     // LoginArgs may be null before any login, so it is checked before reading the
                     // status.
-                    if (loginManager.LoginArgs != null && loginManager.LoginArgs.LoginStatus == LoginStatus.Exited)
+                    if (loginManager.LoginArgs != null && loginManager.LoginArgs.LoginStatus == LoginStatus.Success)
                     {
                         participantCourseLivePageViewModel.CloseCommand.Execute(null);
                     }

@@ -7,18 +7,18 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Push.Configuration;
 using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
-using vCloud.Video.Management.Helpers;
+// using vCloud.Video.Management.Helpers; (declared by no version; nothing used from it)
 using Control = System.Windows.Controls.Control;
 using Size = System.Windows.Size;
 using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
-using Alsaren.vCloud.Common.Client.Tools.Helpers;
-using Alsaren.vCloud.Common.Client.Shared.Common.Push;
-using Alsaren.vCloud.Common.Client.Shared.Common.RTP;
-using Alsaren.vCloud.Common.Client.Controls.Interfaces;
-using Alsaren.vCloud.Common.Client.Controls.Training;
-using Alsaren.vCloud.Common.Client.Controls.Training.Models;
-using Alsaren.vCloud.Common.Client.Controls.Training.ViewModels;
-using Alsaren.vCloud.Common.Client.Tools;
+using vCloud.Windows.Helpers; // was Alsaren.vCloud.Common.Client.Tools.Helpers (declared by no version): UIHelper
+// using Alsaren.vCloud.Common.Client.Shared.Common.Push; (declared by no version; nothing used from it)
+// using Alsaren.vCloud.Common.Client.Shared.Common.RTP; (declared by no version; nothing used from it)
+// using Alsaren.vCloud.Common.Client.Controls.Interfaces; (declared by no version; nothing used from it)
+// using Alsaren.vCloud.Common.Client.Controls.Training; (declared by no version; nothing used from it)
+// using Alsaren.vCloud.Common.Client.Controls.Training.Models; (declared by no version; nothing used from it)
+// using Alsaren.vCloud.Common.Client.Controls.Training.ViewModels; (declared by no version; nothing used from it)
+// using Alsaren.vCloud.Common.Client.Tools; (declared by no version; nothing used from it)
 using System.Windows.Controls.Primitives;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
-using Alsaren.IUS.Common.Utilities.Extensions;
+// using Alsaren.IUS.Common.Utilities.Extensions; (declared by no version; nothing used from it)
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -114,7 +114,7 @@ namespace vCloud.Windows.Views.Training
 
                     // CloseCommand runs only while the user is logged in normally, so no close
                     // request is sent after logout or a lost login.
-                    if (lm.LoginArgs != null && lm.LoginArgs.LoginStatus == Alsaren.vCloud.Protocol.Infrastructures.LoginStatus.Normal)
+                    if (lm.LoginArgs != null && lm.LoginArgs.LoginStatus == Alsaren.vCloud.Protocol.Infrastructures.LoginStatus.Success)
                     {
                         viewModel.CloseCommand.Execute();
                     }

@@ -5,7 +5,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Alsaren.IUS.Common.Log;
-using Alsaren.IUS.Common.Utilities.Extensions;
+// using Alsaren.IUS.Common.Utilities.Extensions; (declared by no version; nothing used from it)
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;

@@ -9,5 +9,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
         /// Returns a player bound to the url; the caller starts and stops it.
         /// </summary>
         ILiveVideoPlayer ApplyPlayer(string liveVideoUrl);
+
+        /// <summary>
+        /// Makes a room of the platform's real-time talk engine.
+        /// </summary>
+        Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IRtcRoom CreateRtcRoom();
     }
 }

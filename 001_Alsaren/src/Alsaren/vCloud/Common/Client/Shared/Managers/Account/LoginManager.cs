@@ -165,13 +165,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
             });
         }
 
+        public LoginArgs LoginArgs { get; private set; }
+
         protected virtual void OnAccountLogin(LoginArgs loginArgs)
         {
+            LoginArgs = loginArgs;
             Login?.Invoke(this, loginArgs);
         }
 
         private void OnAccountLogoff(LogOffArgs logOffArgs)
         {
+            LoginArgs = null;
             Logoff?.Invoke(this, logOffArgs);
         }
     }

@@ -15,6 +15,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// The side that receives calls.
         /// </summary>
         IChatLiveRecipient Recipient { get; }
+
+        /// <summary>
+        /// The chat under way has ended (the connection to the other side is gone).
+        /// </summary>
+        event Action Disconnected;
     }
 
     public interface IChatLiveRecipient

@@ -19,6 +19,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 
         event EventHandler<LoginArgs> Login;
 
+        /// <summary>
+        /// The last log-on's result; null before a log-on and after a log-off.
+        /// </summary>
+        LoginArgs LoginArgs { get; }
+
         event EventHandler<LogOffArgs> Logoff;
 
         /// <summary>

@@ -1,3 +1,5 @@
+using System;
+
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {
     /// <summary>
@@ -5,5 +7,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
     /// </summary>
     public interface IRtcRoom
     {
+        /// <summary>
+        /// A camera frame of a user in the room.
+        /// </summary>
+        event EventHandler<RemoteVideoFrameData> RemoteVideoFrameArrived;
+
+        /// <summary>
+        /// A frame of the screen a user in the room shares.
+        /// </summary>
+        event EventHandler<RemoteVideoFrameData> RemoteVideoScreenFrameArrived;
+
+        /// <summary>
+        /// A user (id) left the room (reason).
+        /// </summary>
+        event Action<string, int> RemoteUserLeaveRoomArrived;
     }
 }

@@ -33,6 +33,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         bool CourseUpdateNotNotify { get; set; }
 
         /// <summary>
+        /// The settings of the teacher's own course live (the full-screen window reads whether new messages are noted).
+        /// </summary>
+        TeacherLiveSetting TeacherLive { get; }
+
+        /// <summary>
         /// 已经报名的课程
         /// </summary>
         IEnumerable<LocalCourse> SignedUpCourses { get; }

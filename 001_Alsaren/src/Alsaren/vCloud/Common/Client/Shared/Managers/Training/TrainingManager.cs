@@ -25,6 +25,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Training
         private string _teachingCourseId;
         public bool CourseUpdateNotNotify { get; set; }
 
+        public TeacherLiveSetting TeacherLive { get; } = new TeacherLiveSetting();
+
         public TrainingManager()
         {
             // The lists notify through these callbacks, which pass the added and removed items on

@@ -32,6 +32,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         private readonly IContactsManager _contactsManager;
         private readonly ILiveUSManager _liveUsManager;
         private readonly LocalChatTable _localChatTable;
+        private bool _isExtendChatViewVisible;
+        private bool _isExtentChatViewIndicatorVisible;
         private string _title;
         private string _editingText;
         private bool _isLoading;
@@ -141,6 +143,38 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         }
 
         public string Id => _chatTableId;
+
+        /// <summary>
+        /// The chat beside a full-screen course picture is shown (the full-screen window opens or reopens it).
+        /// </summary>
+        public bool IsExtendChatViewVisible
+        {
+            get => _isExtendChatViewVisible;
+            set
+            {
+                if (_isExtendChatViewVisible != value)
+                {
+                    _isExtendChatViewVisible = value;
+                    OnPropertyChanged(nameof(IsExtendChatViewVisible));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The small indicator that reopens the chat beside a full-screen course picture is shown.
+        /// </summary>
+        public bool IsExtentChatViewIndicatorVisible
+        {
+            get => _isExtentChatViewIndicatorVisible;
+            set
+            {
+                if (_isExtentChatViewIndicatorVisible != value)
+                {
+                    _isExtentChatViewIndicatorVisible = value;
+                    OnPropertyChanged(nameof(IsExtentChatViewIndicatorVisible));
+                }
+            }
+        }
 
         public ChatDetailViewModel ChatDetailViewModel { get; private set; }
         public ICommand ShowChatDetailCommand { get; private set; }
