@@ -57,16 +57,20 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
 
         private void OnRemoteVideoFrameArrived(object sender, RemoteVideoFrameData e)
         {
-            ParticipantMemberPlayerViewModel member = null;
-            _platformManager.MainDispatcher.Invoke(() =>
+            var member = Members.FirstOrDefault(m => m.UserId == e.UserId);
+            if (member == null)
             {
-                member = Members.FirstOrDefault(m => m.UserId == e.UserId);
-                if (member == null)
+                // A user's first frame adds the user's player; the list is changed on the UI thread.
+                _platformManager.MainDispatcher.Invoke(() =>
                 {
-                    member = new ParticipantMemberPlayerViewModel(e.UserId);
-                    Members.Add(member);
-                }
-            });
+                    member = Members.FirstOrDefault(m => m.UserId == e.UserId);
+                    if (member == null)
+                    {
+                        member = new ParticipantMemberPlayerViewModel(e.UserId);
+                        Members.Add(member);
+                    }
+                });
+            }
             member.OnVideoFrameArrived(e);
         }
 
