@@ -4,6 +4,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewModels;
 using Alsaren.IUS.Common.Utilities;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 
 namespace vCloud.Windows.Views.BasicData
 {

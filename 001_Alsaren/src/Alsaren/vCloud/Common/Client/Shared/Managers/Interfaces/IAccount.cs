@@ -44,6 +44,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         Task<IEnumerable<TerminalInfo>> GetAssignedTerminalsAsync(string searchWord);
 
         /// <summary>
+        /// One page of the users, terminals and agents the account administers; the terminals it serves after sales.
+        /// </summary>
+        Task<IList<AccountDetail>> FindUsersAsync(int pageIndex, int pageSize, string keyword);
+
+        Task<IList<TerminalInfo>> FindTerminalsByAdminAsync(int pageIndex, int pageSize, string keyword);
+
+        Task<IList<AccountDetail>> FindAdminsAsync(int pageIndex, int pageSize, string keyword);
+
+        Task<IList<TerminalInfo>> FindTerminalsBySalesUserAsync();
+
+        /// <summary>
         /// Get storage url.
         /// </summary>
         string GetStorageUrl();

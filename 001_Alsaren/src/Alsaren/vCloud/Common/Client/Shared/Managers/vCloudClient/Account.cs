@@ -12,6 +12,8 @@ using Alsaren.vCloud.Protocol.Messages.Client.Account;
 using Alsaren.vCloud.Protocol.Messages.Client.AddressBook;
 using Alsaren.vCloud.Protocol.Messages.Client.Live;
 using Alsaren.vCloud.Protocol.Messages.Common;
+using Admin = Alsaren.vCloud.Protocol.Messages.Admin;
+using AfterSales = Alsaren.vCloud.Protocol.Messages.Client.AfterSales;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
 {
@@ -161,6 +163,55 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                     m.TerminalModel, m.OrganizationId, m.OrganizationDescription, m.FileToken, m.OrganizationName, m.CreatorUserId, m.SupportLive, m.CreateTime));
             }
             return new List<TerminalInfo>();
+        }
+
+        /// <summary>
+        /// One page of the users this account administers (protocol's FindUserInfoesRequest); none on a timeout or another reply.
+        /// </summary>
+        public async Task<IList<AccountDetail>> FindUsersAsync(int pageIndex, int pageSize, string keyword)
+        {
+            var resultMessage = await _clientLeaf?.SendAsync(new Admin.FindUserInfoesRequest(_accountId, pageIndex, pageSize, keyword ?? string.Empty, false), 10 * 1000);
+            var result = resultMessage == null ? null : Admin.FindUserInfoesResult.Convert(resultMessage);
+            return result == null ? new List<AccountDetail>() : result.UserInfoes.Select(m => new AccountDetail
+            {
+                Id = m.Id, Name = m.Name, FirstName = m.FirstName, LastName = m.LastName, Phone = m.Phone, Email = m.Email,
+                UserPermission = m.UserPermission
+            }).ToList();
+        }
+
+        /// <summary>
+        /// One page of the terminals this account administers (protocol's FindTerminalsByAdminRequest).
+        /// </summary>
+        public async Task<IList<TerminalInfo>> FindTerminalsByAdminAsync(int pageIndex, int pageSize, string keyword)
+        {
+            var resultMessage = await _clientLeaf?.SendAsync(new Admin.FindTerminalsByAdminRequest(_accountId, pageIndex, pageSize, keyword ?? string.Empty), 10 * 1000);
+            var result = resultMessage == null ? null : Admin.FindTerminalsByAdminResult.Convert(resultMessage);
+            return result == null ? new List<TerminalInfo>() : result.TerminalMessages.Select(m => new TerminalInfo(m.Id, m.Description, false, m.Name,
+                m.Model, m.OrganizationId, string.Empty, string.Empty, m.OrganizationName, string.Empty, m.SupportLive, m.CreateTime)).ToList();
+        }
+
+        /// <summary>
+        /// One page of the agents (protocol's FindAdminsRequest).
+        /// </summary>
+        public async Task<IList<AccountDetail>> FindAdminsAsync(int pageIndex, int pageSize, string keyword)
+        {
+            var resultMessage = await _clientLeaf?.SendAsync(new Admin.FindAdminsRequest(pageIndex, pageSize, keyword ?? string.Empty), 10 * 1000);
+            var result = resultMessage == null ? null : Admin.FindAdminsResult.Convert(resultMessage);
+            return result == null ? new List<AccountDetail>() : result.AdminInfoes.Select(m => new AccountDetail
+            {
+                Id = m.Id, Name = m.Name, FirstName = m.FirstName, LastName = m.LastName, Phone = m.Phone, Email = m.Email
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The terminals this account serves as after-sales user (protocol's FindTerminalsBySalesUserRequest), all in one answer.
+        /// </summary>
+        public async Task<IList<TerminalInfo>> FindTerminalsBySalesUserAsync()
+        {
+            var resultMessage = await _clientLeaf?.SendAsync(new AfterSales.FindTerminalsBySalesUserRequest(_accountId), 10 * 1000);
+            var result = resultMessage == null ? null : AfterSales.FindTerminalsBySalesUserResult.Convert(resultMessage);
+            return result == null ? new List<TerminalInfo>() : result.EntityMessages.Select(m => new TerminalInfo(m.Id, m.Description, false, m.Name,
+                m.Model, string.Empty, m.OrganizationDescription, string.Empty, string.Empty, string.Empty, false)).ToList();
         }
 
         /// <summary>

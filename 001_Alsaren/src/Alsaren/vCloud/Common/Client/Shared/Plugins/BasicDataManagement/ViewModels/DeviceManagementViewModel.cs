@@ -1,8 +1,13 @@
 using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.Interfaces;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewModels
@@ -12,12 +17,24 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewMo
     /// </summary>
     internal class DeviceManagementViewModel : MainMenuItemViewModel, IDeviceManagementViewModel
     {
+        private const int PageSize = 20;
         private readonly IUIManager _uiManager;
+        private int _pageIndex;
+
+        public ObservableCollection<TerminalInfo> Terminals { get; } = new ObservableCollection<TerminalInfo>();
+
+        public ButtonCommand SearchMoreCommand { get; }
+
+        /// <summary>
+        /// Raised once the first page has replaced the list, so the list view goes back to its top.
+        /// </summary>
+        public event EventHandler DataGridRefreshed;
 
         public DeviceManagementViewModel()
         {
             PluginType = PluginType.DeviceManagement;
             _uiManager = AppManager.Instance.GetManager<IUIManager>();
+            SearchMoreCommand = new ButtonCommand(OnExecuteSearchMore, "SearchMore");
         }
 
         protected override async void OnClickMenuItem(object o)
@@ -25,10 +42,57 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewMo
             try
             {
                 await _uiManager.ShowPageAsync<IDeviceManagementViewModel>(this);
+                await SearchAsync(true);
             }
             catch (Exception ex)
             {
                 Logger.WriteLineError($"Show device management page ex :{ex}");
+            }
+        }
+
+        private async void OnExecuteSearchMore(object o)
+        {
+            try
+            {
+                await SearchAsync(false);
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLineError($"DeviceManagement search more ex :{ex}");
+            }
+        }
+
+        /// <summary>
+        /// The first search starts the list again from page one; a later one appends the next page.
+        /// </summary>
+        private async Task SearchAsync(bool first)
+        {
+            if (first)
+            {
+                _pageIndex = 0;
+            }
+            else if (!SearchMoreCommand.IsVisible)
+            {
+                return;
+            }
+            var items = await AppManager.Instance.GetManager<IvCloudClientManager>().Account.FindTerminalsByAdminAsync(_pageIndex + 1, PageSize, string.Empty);
+            AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
+            {
+                if (first)
+                {
+                    Terminals.Clear();
+                }
+                foreach (var item in items)
+                {
+                    Terminals.Add(item);
+                }
+            });
+            _pageIndex++;
+            // A short page was the last one.
+            SearchMoreCommand.IsVisible = items.Count == PageSize;
+            if (first)
+            {
+                DataGridRefreshed?.Invoke(this, EventArgs.Empty);
             }
         }
     }
