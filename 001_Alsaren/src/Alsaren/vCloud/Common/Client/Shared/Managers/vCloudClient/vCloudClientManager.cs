@@ -155,6 +155,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             var systemManager = AppManager.Instance.GetManager<ISystemManager>();
             _tcpCreator = new TcpCreator(systemManager.ServerAddress, systemManager.Port);
             ClientTagsInitializer.Initialize();
+            // The user, device and agent pages send Admin messages, the after-sales page AfterSales ones.
+            AdminTagsInitializer.Initialize();
+            AfterSalesClientTagsInitializer.Initialize();
 
             Leaf = new ClientLeaf(new LeafIdContext(), LeafMode.Dual, _tcpCreator);
         }

@@ -73,28 +73,37 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels
             {
                 _pageIndex = 0;
             }
-            else if (!SearchMoreCommand.IsVisible)
+            // The list's scroll asks again while a page is on its way: that page is not asked twice.
+            else if (!SearchMoreCommand.IsVisible || IsBusy)
             {
                 return;
             }
-            var items = first ? (_all = await AppManager.Instance.GetManager<IvCloudClientManager>().Account.FindTerminalsBySalesUserAsync()) : _all;
-            items = items.Skip(_pageIndex * PageSize).Take(PageSize).ToList();
-            AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
+            IsBusy = true;
+            try
             {
+                var items = first ? (_all = await AppManager.Instance.GetManager<IvCloudClientManager>().Account.FindTerminalsBySalesUserAsync()) : _all;
+                items = items.Skip(_pageIndex * PageSize).Take(PageSize).ToList();
+                AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
+                {
+                    if (first)
+                    {
+                        Terminals.Clear();
+                    }
+                    foreach (var item in items)
+                    {
+                        Terminals.Add(item);
+                    }
+                });
+                _pageIndex++;
+                SearchMoreCommand.IsVisible = _all.Count > _pageIndex * PageSize;
                 if (first)
                 {
-                    Terminals.Clear();
+                    TerminalRefresh?.Invoke(this, EventArgs.Empty);
                 }
-                foreach (var item in items)
-                {
-                    Terminals.Add(item);
-                }
-            });
-            _pageIndex++;
-            SearchMoreCommand.IsVisible = _all.Count > _pageIndex * PageSize;
-            if (first)
+            }
+            finally
             {
-                TerminalRefresh?.Invoke(this, EventArgs.Empty);
+                IsBusy = false;
             }
         }
     }

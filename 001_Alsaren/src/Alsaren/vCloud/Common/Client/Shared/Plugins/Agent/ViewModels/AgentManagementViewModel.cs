@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
@@ -66,25 +65,34 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Agent.ViewModels
             {
                 _pageIndex = 0;
             }
-            else if (!ShowMoreCommand.IsVisible)
+            // The list's scroll asks again while a page is on its way: that page is not asked twice.
+            else if (!ShowMoreCommand.IsVisible || IsBusy)
             {
                 return;
             }
-            var items = await AppManager.Instance.GetManager<IvCloudClientManager>().Account.FindAdminsAsync(_pageIndex + 1, PageSize, string.Empty);
-            AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
+            IsBusy = true;
+            try
             {
-                if (first)
+                var items = await AppManager.Instance.GetManager<IvCloudClientManager>().Account.FindAdminsAsync(_pageIndex + 1, PageSize, string.Empty);
+                AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
                 {
-                    Agents.Clear();
-                }
-                foreach (var item in items)
-                {
-                    Agents.Add(item);
-                }
-            });
-            _pageIndex++;
-            // A short page was the last one.
-            ShowMoreCommand.IsVisible = items.Count == PageSize;
+                    if (first)
+                    {
+                        Agents.Clear();
+                    }
+                    foreach (var item in items)
+                    {
+                        Agents.Add(item);
+                    }
+                });
+                _pageIndex++;
+                // A short page was the last one.
+                ShowMoreCommand.IsVisible = items.Count == PageSize;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
     }
 }

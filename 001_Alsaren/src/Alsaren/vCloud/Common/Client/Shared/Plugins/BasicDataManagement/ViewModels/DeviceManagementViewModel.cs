@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
@@ -71,28 +70,37 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.BasicDataManagement.ViewMo
             {
                 _pageIndex = 0;
             }
-            else if (!SearchMoreCommand.IsVisible)
+            // The list's scroll asks again while a page is on its way: that page is not asked twice.
+            else if (!SearchMoreCommand.IsVisible || IsBusy)
             {
                 return;
             }
-            var items = await AppManager.Instance.GetManager<IvCloudClientManager>().Account.FindTerminalsByAdminAsync(_pageIndex + 1, PageSize, string.Empty);
-            AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
+            IsBusy = true;
+            try
             {
+                var items = await AppManager.Instance.GetManager<IvCloudClientManager>().Account.FindTerminalsByAdminAsync(_pageIndex + 1, PageSize, string.Empty);
+                AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
+                {
+                    if (first)
+                    {
+                        Terminals.Clear();
+                    }
+                    foreach (var item in items)
+                    {
+                        Terminals.Add(item);
+                    }
+                });
+                _pageIndex++;
+                // A short page was the last one.
+                SearchMoreCommand.IsVisible = items.Count == PageSize;
                 if (first)
                 {
-                    Terminals.Clear();
+                    DataGridRefreshed?.Invoke(this, EventArgs.Empty);
                 }
-                foreach (var item in items)
-                {
-                    Terminals.Add(item);
-                }
-            });
-            _pageIndex++;
-            // A short page was the last one.
-            SearchMoreCommand.IsVisible = items.Count == PageSize;
-            if (first)
+            }
+            finally
             {
-                DataGridRefreshed?.Invoke(this, EventArgs.Empty);
+                IsBusy = false;
             }
         }
     }
