@@ -31,6 +31,8 @@ namespace Alsaren.DataManager.Infrastructure
         public static string UrmCBI = "UrmCBI", UrmCBISync = "UrmCBISync", UrmB = "UrmB", URM = "URM";
         public static string Flow3D = "Flow3D", CFIFree3D = "CFIFree3D", CFIV3D = "CFIV3D", PDIFree3D = "PDIFree3D", PDIV3D = "PDIV3D";
         public static string PWV = "PWV", PWVTM = "PWVTM";
+        // the function name the 4D pages look the tissue 3D/4D function up by (009 FunctionIds.Tissue4DFunction)
+        public static string Tissue4DFunction = "Tissue4DFunction";
         // the parameter names the touch panel's EI page names its controls by
         public static string Persistence = "Persistence", AcousticPower = "AcousticPower", Invert = "Invert", BaseLine = "BaseLine", FlashReduction = "FlashReduction", LineDensity = "LineDensity", FocusPosition = "FocusPosition", Smooth = "Smooth",
             Map = "Map", Frequency = "Frequency", PRF = "PRF", WallFilter = "WallFilter", PacketSize = "PacketSize", ColorLevel = "ColorLevel", Sensitivity = "Sensitivity", AutoFrequencyEnabled = "AutoFrequencyEnabled",

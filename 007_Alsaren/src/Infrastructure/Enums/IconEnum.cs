@@ -306,5 +306,7 @@ namespace Alsaren.Infrastructure.Enums
         Redo = ReDo,
         // names the client's comment view model (001) gives the delete and delete-all icons
         icon_shape_new_shapeeraser = Delete, icon_shape_new_delete = DeleteAll,
+        // the render ROI's curve and fix toggles of the 3D pre-ROI page (016 FourD EditRoiViewModel)
+        ImageConvert3DRoiEditCurvePath = ROITopCurveIcon, ImageConvert3DRoiFixRoiPath = FixROI,
     }
 }

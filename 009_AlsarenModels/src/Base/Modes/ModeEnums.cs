@@ -40,7 +40,9 @@ namespace Alsaren.Models.Base.Modes
 		Move,
 		Resize,
 		Curve,
-		Fixed
+		Fixed,
+		Rendering,
+		Rendered
 	}
 	public enum UrmStatus
 	{

@@ -6,6 +6,7 @@ namespace Alsaren.Modules.FourD.View
     using Alsaren.DataManager.Infrastructure;
     using Alsaren.Infrastructure;
     using Alsaren.Models.Base;
+    using Alsaren.Models.Base.ParamMetas;
     using Alsaren.Models.FourDMode;
     using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
 

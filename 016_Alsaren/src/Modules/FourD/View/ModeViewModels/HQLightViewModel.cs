@@ -1,17 +1,14 @@
 using System;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Base.UpFieldBindings;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Models;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Natives;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.FourDMode;
 using Alsaren.Models.SpecificImpl.FourDMode;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.DataManager.Infrastructure;
-using Alsaren.Infrastructure.Base.UpRequestResponses;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Services.InputServices;
@@ -139,7 +136,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
                 // showing the cursor turns lighting off.
                 if (HQLightOn.IsChecked && _cursorService.ShowCursor)
                 {
-                    ServiceManager.Instance.GetService<IHardkeyboardService>().ExecuteAction(ManagedParamIds.CursorVisibility);
+                    ServiceManager.Instance.GetService<IHardkeyboardService>().ExecuteAction(ManagedParamIds.Cursor);
                 }
                 _mode.Visual.SetParameter(RecordParams.HQLightOn, HQLightOn.IsChecked);
             }

@@ -1,0 +1,188 @@
+using System;
+using Alsaren.DataManager.Infrastructure;
+using Alsaren.Models.Base;
+using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Parameters;
+using Alsaren.Models.Base.Visuals;
+using Alsaren.Models.SpecificImpl.Modes;
+
+namespace Alsaren.Models.FourDMode
+{
+    // Written from their callers (the 4D touch panel pages: the 3D, 4D and STIC mode pages, the render
+    // ROI toggles, the STIC image reference): the tissue 3D/4D modes of a visual. No volume is rendered
+    // here; the mode holds the 3D/4D state the pages show and switch, and its parameters.
+
+    /// <summary>
+    /// A tissue volume mode: its 3D/4D state (FourDState, raising FourDStateChanged on each change) and
+    /// the render ROI's edit (curve) and fix toggles, which are the mode's Convex3DeditRoi and
+    /// Convex3DfixRoi parameters.
+    /// </summary>
+    public abstract class Tissue4DModeBase : TissueMode
+    {
+        protected Tissue4DModeBase(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+
+        private BaseState _fourDState = ThreeDModeStates.Pre3D;
+
+        public event EventHandler FourDStateChanged;
+
+        public BaseState FourDState
+        {
+            get { return _fourDState; }
+            protected set
+            {
+                if (_fourDState == value) return;
+                _fourDState = value;
+                var handler = FourDStateChanged;
+                if (handler != null) handler(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Turns the render ROI's curve edit on or off.
+        /// </summary>
+        public void ExecuteCurve(bool on)
+        {
+            SetBoolParameter(RecordParams.Convex3DeditRoi, on);
+        }
+
+        /// <summary>
+        /// Fixes or frees the render ROI.
+        /// </summary>
+        public void ExecuteRoiFix(bool on)
+        {
+            SetBoolParameter(RecordParams.Convex3DfixRoi, on);
+        }
+
+        protected void SetBoolParameter(RecordParams id, bool on)
+        {
+            var parameter = Parameters.TryGetItem(id) as BoolParameter;
+            if (parameter == null || parameter.Value == on) return;
+            parameter.Value = on;
+            UploadValue(parameter);
+        }
+    }
+
+    /// <summary>
+    /// The tissue 3D mode: Start3DBuildRequest builds the volume (Render3D), End3DBuildRequest leaves it
+    /// (Pre3D); MultiCut3D, Srv3D, FreeView and MagicCut enter their view from the rendered volume and
+    /// leave it back to Render3D.
+    /// </summary>
+    public class Tissue3DModeImpl : Tissue4DModeBase
+    {
+        public Tissue3DModeImpl(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+
+        public void Start3DBuildRequest()
+        {
+            FourDState = ThreeDModeStates.Render3D;
+        }
+
+        public void End3DBuildRequest()
+        {
+            FourDState = ThreeDModeStates.Pre3D;
+        }
+
+        public bool MultiCut3D
+        {
+            get { return FourDState == ThreeDModeStates.Multicut3D; }
+            set { SwitchView(ThreeDModeStates.Multicut3D, value); }
+        }
+
+        public bool Srv3D
+        {
+            get { return FourDState == ThreeDModeStates.Srv3D; }
+            set { SwitchView(ThreeDModeStates.Srv3D, value); }
+        }
+
+        public bool FreeView
+        {
+            get { return FourDState == ThreeDModeStates.FreeView; }
+            set { SwitchView(ThreeDModeStates.FreeView, value); }
+        }
+
+        public bool MagicCut
+        {
+            get { return FourDState == ThreeDModeStates.MagicCut; }
+            set { SwitchView(ThreeDModeStates.MagicCut, value); }
+        }
+
+        private void SwitchView(BaseState view, bool on)
+        {
+            if (on)
+            {
+                FourDState = view;
+            }
+            else if (FourDState == view)
+            {
+                FourDState = ThreeDModeStates.Render3D;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The tissue 4D mode: Start4D starts live 4D (Live4D) or stops it to the rendered volume (Render4D);
+    /// MultiCut4D enters the 4D multi-cut view and leaves it back to the rendered volume.
+    /// </summary>
+    public class Tissue4DModeImpl : Tissue4DModeBase
+    {
+        public Tissue4DModeImpl(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+
+        public bool Auto4DVolume { get; set; }
+
+        public bool Start4D
+        {
+            get { return FourDState == FourDModeStates.Live4D; }
+            set
+            {
+                if (value)
+                {
+                    FourDState = FourDModeStates.Live4D;
+                }
+                else if (FourDState == FourDModeStates.Live4D)
+                {
+                    FourDState = FourDModeStates.Render4D;
+                }
+            }
+        }
+
+        public bool MultiCut4D
+        {
+            get { return FourDState == FourDModeStates.Multicut4D; }
+            set
+            {
+                if (value)
+                {
+                    FourDState = FourDModeStates.Multicut4D;
+                }
+                else if (FourDState == FourDModeStates.Multicut4D)
+                {
+                    FourDState = FourDModeStates.Render4D;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// The tissue STIC mode: the STIC page hands it the state the user selects (render or MPR).
+    /// </summary>
+    public class TissueSTICMode : Tissue4DModeBase
+    {
+        public TissueSTICMode(string name, IVisual visual, IModeMeta meta)
+            : base(name, visual, meta)
+        {
+        }
+
+        public void UpdateSelectedSticState(BaseState state)
+        {
+            FourDState = state;
+        }
+    }
+}
