@@ -306,6 +306,9 @@ namespace Alsaren.Infrastructure.Enums
         Redo = ReDo,
         // names the client's comment view model (001) gives the delete and delete-all icons
         icon_shape_new_shapeeraser = Delete, icon_shape_new_delete = DeleteAll,
+        // icons of the RF data page that none of the above shows, and the names it gives the others
+        Freeze = YellowMeasureSetCancel + 1, SingleHarmonic, cardExport,
+        delete = Delete, SelectTextAll = SelectAllIcon, Unselectall = UnSelectPatient,
         // the render ROI's curve and fix toggles of the 3D pre-ROI page (016 FourD EditRoiViewModel)
         ImageConvert3DRoiEditCurvePath = ROITopCurveIcon, ImageConvert3DRoiFixRoiPath = FixROI,
     }
