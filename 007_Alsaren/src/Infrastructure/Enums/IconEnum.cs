@@ -315,5 +315,7 @@ namespace Alsaren.Infrastructure.Enums
         CBITherapy = cardExport + 1, CBIHarm, CBIDestroy, CBIAutoSave, CBIAnalysis, CBIParametricImaging,
         CBILaunch = StartIcon, CBIStop = Stop, CBIQuit = ImagesReturnIcon, CBISave = ImagesSavetopresetsIcon,
         ImageFormat = LeftRightIcon, ImageFormatI = UpDownIcon,
+        // the render ROI's curve and fix toggles of the 3D pre-ROI page (016 FourD EditRoiViewModel)
+        ImageConvert3DRoiEditCurvePath = ROITopCurveIcon, ImageConvert3DRoiFixRoiPath = FixROI,
     }
 }
