@@ -4,6 +4,7 @@ using Alsaren.Models.AdditionalFeatures.MicroImage;
 using Alsaren.Models.AdditionalFeatures.NeedleEnhance;
 using Alsaren.Models.AdditionalFeatures.PView;
 using Alsaren.Models.Adorners.CenterLines;
+using Alsaren.Models.Adorners.RoiLayers;
 using Alsaren.Models.Adorners.TgcBars;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Functions;
@@ -57,7 +58,9 @@ namespace Alsaren.Models.Base
                 new TViewFunction(visual),
                 new ZoomFunction(),
                 new OutputLevelFunction(),
-                new TgcBarFunction()
+                new TgcBarFunction(),
+                new PreDopplerFunction(visual),
+                new MdLineLayer()
             };
         }
 
