@@ -48,7 +48,7 @@ namespace Alsaren.Tests.TouchPanel
             _settings.Services.RegisterService(typeof(IProbeManager), manager);
             _settings.Services.RegisterService(typeof(IProbeService), new InterfaceDouble<IProbeService>().Object);
 
-            var container = new ModesContainer();
+            var container = new ButtonsOnlyContainer();
             container.Initialize(manager);
             var buttons = container.Funtions;
 
@@ -71,6 +71,14 @@ namespace Alsaren.Tests.TouchPanel
 
             // no ECG function on this visual: its button stays hidden
             Assert.False(buttons["ECG"].IsVisible);
+        }
+
+        /// <summary>The container without its mode pages (they read the system settings, not set up here).</summary>
+        private class ButtonsOnlyContainer : ModesContainer
+        {
+            protected override void GenerateSupportedModeViewModels()
+            {
+            }
         }
     }
 }

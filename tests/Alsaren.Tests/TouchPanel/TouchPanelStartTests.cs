@@ -53,6 +53,9 @@ namespace Alsaren.Tests.TouchPanel
             var modes = new ModesContainer();
 
             modes.Initialize(manager);
+            // the container registers the providers of its modes: the tissue page and the DICOM replay page among them
+            Assert.Contains(modes.Items, x => x is TissueViewModel);
+            Assert.Contains(modes.Items, x => x is Alsaren.Modules.Dicom.View.ViewModels.DicomViewModel);
 
             var buttons = modes.Funtions;
             buttons["Duplex"].Index = 1;

@@ -80,15 +80,15 @@ namespace Alsaren.Modules.TouchPanelModule.ModeViewModels
         #region Constructors
         public ModesContainer()
         {
-            // The base generator only clears the list; the derived classes register their
-            // providers there, and this runs before Funtions is created.
+            // The generator registers the providers of the supported modes (a derived container
+            // adds its own after them); their pages read the function buttons, made before.
             _mainWindowLayoutSolution = Convert.ToInt32(ResourceManager.AppSettings("WindowLayout", "MainWindowLayoutSolution", "2"));
             _providers = new List<IModeViewModelProvider>();
             _items = new NamedList<ModeViewModelBase>();
             Visual = new VisualViewModel();
             UniversalCommands = new UniversalCommands();
-            GenerateSupportedModeViewModels();
             Funtions = new FunctionViewModels(this);
+            GenerateSupportedModeViewModels();
         }
 
         /// <summary>
@@ -270,6 +270,19 @@ namespace Alsaren.Modules.TouchPanelModule.ModeViewModels
         protected virtual void GenerateSupportedModeViewModels()
         {
             _items.Clear();
+            RegisterModeViewModelProvider(new Providers.TissueViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Presentation.ViewModels.TouchPanel.CBI.CBISync.CBISyncViewModelProvider());
+            RegisterModeViewModelProvider(new Providers.FlowViewModelProvider());
+            RegisterModeViewModelProvider(new Providers.DopplerViewModelProvider());
+            RegisterModeViewModelProvider(new Providers.MModeViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Presentation.ViewModels.TouchPanel.PWV.PWVViewModelProvider());
+            RegisterModeViewModelProvider(new EI.EIViewModelProvider());
+            RegisterModeViewModelProvider(new TraceMode.TraceViewModelProvider());
+            RegisterModeViewModelProvider(new PView.PViewViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Modules.RFExport.ViewModels.RfExportViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Modules.Img.View.ViewModels.ImgViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Modules.Avi.View.ViewModels.AviViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Modules.Dicom.View.ViewModels.DicomViewModelProvider());
         }
 
         public void UpdateViewModelsState()
