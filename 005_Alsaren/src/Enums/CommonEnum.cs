@@ -810,6 +810,8 @@ namespace Alsaren.Infrastructure.Enums
         // the render module's (016) names: its automatic time-motion area as a new member (after the last value), and the
         // 2D and 3D tissue, the M-mode strip, the plain time-motion area and the Doppler spectrum.
         TimeMotionAutoMode = Graphy + 1,
+        // the title bar's (016) high-frequency image area of a dual-frequency replay, whose depth it shows (a new member).
+        HF = TimeMotionAutoMode + 1,
         TwoD = Tissue, ThreeD = Tissue3D, TimeMotionMMode = TissueTimeMotion, TimeMotionTmaMode = TimeMotion, Spectrum = DopplerTimeMotion
     }
     /// <summary>

@@ -21,6 +21,7 @@ using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Modules.RemoteDiagnosis;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.SequenceModule;
+using Alsaren.Modules.SimpleUIModule.View;
 using Alsaren.Modules.StatusInfoModule;
 using Alsaren.Services.ServiceManagerImpl;
 using Alsaren.Services.StorageVolumeService;
@@ -84,6 +85,7 @@ namespace Alsaren.Presentation.Shell.Startup
 
             Register(wpfServices);
             Register(Services());
+            SimpleUiHelper.InitializeSimpleUiProbeService(ServiceManager.Instance, ServiceManager.Instance.GetService<IProbeManager>());
         }
 
         /// <summary>
@@ -122,6 +124,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new MsMonitorSettingsServiceImpl(), typeof(IMonitorSettingsService)),
                 new ServiceRegistration(CreateProbeManager, typeof(IProbeManager)),
                 new ServiceRegistration(() => new ProbeServiceImpl(ServiceManager.Instance.GetService<IProbeManager>()), typeof(IProbeService)),
+                new ServiceRegistration(() => new ParametersServiceImpl(ServiceManager.Instance.GetService<IProbeManager>()), typeof(IParametersService)),
                 new ServiceRegistration(() => new RenderServiceImpl(new CrossRegionPointConverter()), typeof(IRenderService)),
                 new ServiceRegistration(() => new RunningExamImpl(), typeof(IRunningExam)),
                 new ServiceRegistration(() => new ExtraRunningExamImpl(), typeof(IExtraRunningExam)),
@@ -144,6 +147,7 @@ namespace Alsaren.Presentation.Shell.Startup
         /// </summary>
         private static object CreateProbeManager()
         {
+            SimpleUiHelper.InitializeSimpleUiService(ServiceManager.Instance);
             var probeManager = new ProbeManager(ServiceManager.FactoryDefaultPath);
             probeManager.Initialize();
             return probeManager;

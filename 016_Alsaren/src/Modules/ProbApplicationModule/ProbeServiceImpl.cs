@@ -36,11 +36,19 @@ namespace Alsaren.Modules.ProbApplicationModule
         public void ChooseProbeAndApp()
         {
             var uiService = ServiceManager.Instance.GetService<IUiService>();
-            var window = uiService.CreateWindow("ProbAppForm");
+            var window = uiService.CreateWindow(WindowKey);
             if (window != null)
             {
                 uiService.ShowUi(window);
             }
+        }
+
+        /// <summary>
+        /// The key of the probe and application window.
+        /// </summary>
+        protected virtual string WindowKey
+        {
+            get { return "ProbAppForm"; }
         }
 
         public void ToggleUserOperated()

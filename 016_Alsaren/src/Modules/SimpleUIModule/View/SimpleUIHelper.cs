@@ -4,7 +4,6 @@ using Alsaren.Modules.TouchPanelModule;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.ProbeAndApplications;
-using Alsaren.Modules.IO.BusinessService.System;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Modules.SimpleUIModule.View.V2;
@@ -12,7 +11,6 @@ using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 
 using Alsaren.Services.SystemServices;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Modules.TouchPanelModule.MeasureAndCalcProviders;
 using Alsaren.Infrastructure.DataTypes;
 
 namespace Alsaren.Modules.SimpleUIModule.View
