@@ -86,6 +86,7 @@ namespace Alsaren.Presentation.Shell.Startup
             Register(wpfServices);
             Register(Services());
             SimpleUiHelper.InitializeSimpleUiProbeService(ServiceManager.Instance, ServiceManager.Instance.GetService<IProbeManager>());
+            AdornerConfiguration.LoadConfiguration();
         }
 
         /// <summary>
