@@ -22,6 +22,7 @@ using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.SystemServices;
 using Alsaren.Services.UIService;
 using Alsaren.Services.UIService.ViewModels;
+using UtilityService;
 
 namespace Alsaren.Presentation.Shell.Startup
 {
@@ -88,7 +89,8 @@ namespace Alsaren.Presentation.Shell.Startup
         /// <summary>
         /// The services whose classes hold WPF or printing types: the windows' services (019),
         /// the main window as the touch screen's host, and the devices' and modules' services that
-        /// keep a window, a WPF timer, a print queue or the hard keyboard's HID link.
+        /// keep a window, a WPF timer, a print queue or the hard keyboard's HID link, and the host
+        /// (which shuts the application down).
         /// </summary>
         private IEnumerable<ServiceRegistration> WpfServices()
         {
@@ -100,6 +102,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new WizardServiceImpl(CreateWizardWindow), typeof(IWizardManager)),
                 new ServiceRegistration(() => new VTissueWindowServiceImpl(CreateVTissueWindow), typeof(IVTissueWindowService)),
                 new ServiceRegistration(() => _mainWindow = new MainWindow(), typeof(IAnimationSupport)),
+                new ServiceRegistration(() => new HostManager(), typeof(IHostManager)),
                 new ServiceRegistration(() => new PowerManagerImpl(), typeof(IPowerManager)),
                 new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService), typeof(ICursorService)),
                 new ServiceRegistration(() => new DeviceManagerImpl(), typeof(IDeviceManager)),
