@@ -131,6 +131,11 @@ namespace Alsaren.Services.InputServices
             }
         }
 
+        public void ExecuteAction(ManagedParamIds id, int value, bool longPress, bool repeated)
+        {
+            ExecuteAction(id, value);
+        }
+
         /// <summary>
         /// Keeps the window among those whose handles take the keyboard's input besides the
         /// active one, while it is open; the keyboard's device layer (a stand-in here) is what

@@ -42,6 +42,12 @@ namespace Alsaren.Services.InputServices
         void ExecuteAction(ManagedParamIds id, int value = 0);
 
         /// <summary>
+        /// The form the speech commands and the CBI pages call (both flags false there): runs the key's
+        /// command as ExecuteAction(id, value) does.
+        /// </summary>
+        void ExecuteAction(ManagedParamIds id, int value, bool longPress, bool repeated);
+
+        /// <summary>
         /// A window shown over the main window that never activates (the report preview) takes
         /// the keyboard's input too; it is dropped when it closes.
         /// </summary>

@@ -10,10 +10,11 @@ using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.IUS.Common.Log;
+using Logger = Alsaren.IUS.Common.Log.Logger;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.SpecificImpl.Visuals;
+// using Alsaren.Models.SpecificImpl.Visuals; // no version holds this namespace
 using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.RenderModule.View.Adorners;
 using Alsaren.Modules.RenderModule.View.Adorners.AuxiliaryLine;
@@ -23,7 +24,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Models;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Visuals;
-using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
+// using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis; // no version holds this namespace
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Probes;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals;
@@ -407,19 +408,19 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
             }
 
             AlsarenImage image = AlsarenImage.FromBytes(imageBytes);
-            // An area outside One to Four keeps indicator 0, and FirstOrDefault returns null when
+            // An area outside A to D keeps indicator 0, and FirstOrDefault returns null when
             // no visual carries that indicator. In that case SetRecord receives null.
             AlsarenVisualIndicator indicator = 0;
             switch (rdVisual.AreaIndicator)
             {
-                case ReferenceAreaEnum.One:
-                    indicator = AlsarenVisualIndicator.One; break;
-                case ReferenceAreaEnum.Two:
-                    indicator = AlsarenVisualIndicator.Two; break;
-                case ReferenceAreaEnum.Three:
-                    indicator = AlsarenVisualIndicator.Three; break;
-                case ReferenceAreaEnum.Four:
-                    indicator = AlsarenVisualIndicator.Four; break;
+                case ReferenceAreaEnum.A:
+                    indicator = AlsarenVisualIndicator.A; break;
+                case ReferenceAreaEnum.B:
+                    indicator = AlsarenVisualIndicator.B; break;
+                case ReferenceAreaEnum.C:
+                    indicator = AlsarenVisualIndicator.C; break;
+                case ReferenceAreaEnum.D:
+                    indicator = AlsarenVisualIndicator.D; break;
                 default:
                     break;
             }
