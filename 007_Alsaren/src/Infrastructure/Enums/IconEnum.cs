@@ -306,5 +306,8 @@ namespace Alsaren.Infrastructure.Enums
         Redo = ReDo,
         // names the client's comment view model (001) gives the delete and delete-all icons
         icon_shape_new_shapeeraser = Delete, icon_shape_new_delete = DeleteAll,
+        // icons of the RF data page that none of the above shows, and the names it gives the others
+        Freeze = YellowMeasureSetCancel + 1, SingleHarmonic, cardExport,
+        delete = Delete, SelectTextAll = SelectAllIcon, Unselectall = UnSelectPatient,
     }
 }
