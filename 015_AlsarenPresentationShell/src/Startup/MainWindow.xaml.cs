@@ -2,7 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.Controls.Interfaces;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Models.Base;
+using Alsaren.Modules.StatusInfoModule.View.ViewModels;
 
 namespace Alsaren.Presentation.Shell.Startup
 {
@@ -19,10 +22,11 @@ namespace Alsaren.Presentation.Shell.Startup
         }
 
         /// <summary>
-        /// After logon: the main monitor.
+        /// After logon: the main monitor, its title bar over the scan image.
         /// </summary>
         public void ShowWorkstation()
         {
+            Titlebar.DataContext = new TitlebarViewModel(ServiceManager.Instance.GetService<IProbeManager>().ScanImage);
             MainMonitor.Visibility = Visibility.Visible;
         }
 
