@@ -618,6 +618,8 @@ namespace Alsaren.Infrastructure.Enums
         KeyModeB = KeyboardB, KeyModeHAR = KeyboardHarmonic, KeyModeM = KeyboardM, KeyModeCFI = KeyboardCF,
         KeyModePDI = KeyboardPDI, KeyModePWD = KeyboardPW, KeyModeCWD = KeyboardCW, KeyModeTVD = KeyboardTDI,
         KeyModeTVI = KeyboardTVI,
+        // the cursor key as the perfusion pages press it to show the cursor
+        CursorEnable_5050 = Cursor,
     }
 
     public enum SticDisplayFormatEnum
