@@ -5,19 +5,19 @@ using System.Windows.Controls;
 using vCloud.Windows.Displayers.CarotidDisplayer.Manager;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels;
 using Alsaren.IUS.Common.Log;
-using Alsaren.IUS.Common.Setting;
-using Alsaren.vCloud.Common.Client.Business;
+//using Alsaren.IUS.Common.Setting; (declared nowhere; nothing of it is used)
+//using Alsaren.vCloud.Common.Client.Business; (declared nowhere; nothing of it is used)
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Common.ViewModels;
+//using Alsaren.vCloud.Common.Client.Shared.Plugins.Common.ViewModels; (declared nowhere; nothing of it is used)
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.Carotid3D;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Reporting.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.WorkList.ViewModels.Common;
-using Alsaren.vCloud.Common.Data;
-using Alsaren.vCloud.Common.Storage.Entity;
+//using Alsaren.vCloud.Common.Client.Shared.Plugins.Reporting.ViewModels; (declared nowhere; nothing of it is used)
+//using Alsaren.vCloud.Common.Client.Shared.Plugins.WorkList.ViewModels.Common; (declared nowhere; nothing of it is used)
+//using Alsaren.vCloud.Common.Data; (declared nowhere; nothing of it is used)
+//using Alsaren.vCloud.Common.Storage.Entity; (declared nowhere; nothing of it is used)
 using vCloud.Windows.Utilities;
 using vCloud.Windows.Views.Display.CarotidDisplay;
-using vCloud.Windows.Views.Reporting.ViewModels;
+//using vCloud.Windows.Views.Reporting.ViewModels; (declared nowhere; nothing of it is used)
 
 namespace vCloud.Windows.Views.Display.CarotidDisplay
 {
