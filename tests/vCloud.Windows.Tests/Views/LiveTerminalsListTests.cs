@@ -77,6 +77,7 @@ namespace vCloud.Windows.Tests.Views
             public Task<bool> PlayTerminalVideoAsync(string terminalId, Action timeoutAction) => Task.FromResult(false);
             public Task CloseTerminalVideoAsync() => Task.CompletedTask;
             public Task<bool> Retry(Action timeoutAction) => Task.FromResult(false);
+            public IEnumerable<string> GetUrlFromRequest(string userId, string terminalId) => new string[0];
             public void Dispose() { }
         }
 

@@ -55,5 +55,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// Replays the terminal in PlayingTerminalId.
         /// </summary>
         Task<bool> Retry(Action timeoutAction);
+
+        /// <summary>
+        /// The live addresses the server last sent for the terminal's video (none before it was
+        /// opened); the user id names the asking account, empty for the logged-on one.
+        /// </summary>
+        IEnumerable<string> GetUrlFromRequest(string userId, string terminalId);
     }
 }

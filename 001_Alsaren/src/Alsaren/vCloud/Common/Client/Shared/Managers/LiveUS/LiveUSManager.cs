@@ -36,6 +36,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.LiveUS
         public event EventHandler TerminalsChanged;        
         public event Action<string, string> EndRecordingAtTheEndOfLiveEventHandler;
         public string ExportFilePath { get; set; }
+        private readonly Dictionary<string, List<string>> _liveUrls = new Dictionary<string, List<string>>();
         
         /// <summary>
         /// Signalled when a URL arrives or when playback is closed. This wakes the timeout wait
@@ -61,6 +62,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.LiveUS
             {
                 return;
             }            
+
+            foreach (var terminalUrls in urlNotifications.Where(u => u != null).GroupBy(u => u.Id))
+            {
+                _liveUrls[terminalUrls.Key] = terminalUrls.Select(u => u.LiveUrl).ToList();
+            }
 
             _waitLive.Set();
             LiveUrlActived?.Invoke(this, urlNotifications);
@@ -174,6 +180,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.LiveUS
         public async Task<bool> Retry(Action timecoutAction)
         {
             return await PlayTerminalVideoAsync(_playingTerminalId, timecoutAction);            
+        }
+
+        public IEnumerable<string> GetUrlFromRequest(string userId, string terminalId)
+        {
+            return _liveUrls.TryGetValue(terminalId, out var urls) ? urls : new List<string>();
         }
 
         public void EndRecordingAtTheEndOfLive(string recordFolderCachePath, string startRecordTime)
