@@ -309,5 +309,7 @@ namespace Alsaren.Infrastructure.Enums
         // icons of the RF data page that none of the above shows, and the names it gives the others
         Freeze = YellowMeasureSetCancel + 1, SingleHarmonic, cardExport,
         delete = Delete, SelectTextAll = SelectAllIcon, Unselectall = UnSelectPatient,
+        // the render ROI's curve and fix toggles of the 3D pre-ROI page (016 FourD EditRoiViewModel)
+        ImageConvert3DRoiEditCurvePath = ROITopCurveIcon, ImageConvert3DRoiFixRoiPath = FixROI,
     }
 }
