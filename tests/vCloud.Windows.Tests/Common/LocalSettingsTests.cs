@@ -92,6 +92,7 @@ namespace vCloud.Windows.Tests.Common
             public bool LockScreenBright { set { } }
             public float Scale => 1;
             public IMainDispatcher MainDispatcher => null;
+            public IInteligentAudioManager InteligentAudioManager => null;
             public IDbHelper DbHelper => null;
             public IImageHelper ImageHelper => null;
             public IUserSettingHelper UserCommonSettingHelper => null;

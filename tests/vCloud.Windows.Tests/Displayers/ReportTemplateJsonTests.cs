@@ -100,6 +100,7 @@ namespace vCloud.Windows.Tests.Displayers
             public bool LockScreenBright { set { } }
             public float Scale => 1;
             public IMainDispatcher MainDispatcher => null;
+            public IInteligentAudioManager InteligentAudioManager => null;
             public IDbHelper DbHelper => null;
             public IImageHelper ImageHelper => null;
             public IUserSettingHelper UserCommonSettingHelper => null;

@@ -90,6 +90,7 @@ namespace vCloud.Windows.Tests.Views
             public void BeginInvoke(Action action) => action();
             public void DoModalAction(Action action, string description = null) => action();
             public IMainDispatcher MainDispatcher => this;
+            public IInteligentAudioManager InteligentAudioManager => null;
             public ISettingHelper SettingHelper => null;
             public OSType OSType => OSType.Windows;
             public LoginSource LoginSource => LoginSource.PC;

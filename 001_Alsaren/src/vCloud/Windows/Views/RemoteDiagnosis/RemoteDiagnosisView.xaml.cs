@@ -1,16 +1,16 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using vCloud.Windows.CloseReport;
-using Alsaren.IUS.Common.Client.Helpers;
+// using vCloud.Windows.CloseReport;
+// using Alsaren.IUS.Common.Client.Helpers;
 using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Models;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Helpers;
+// using Alsaren.vCloud.Common.Client.Models;
+// using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Helpers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
-using Alsaren.vCloud.Common.Protocol.Service.Model;
-using Alsaren.vCloud.ReportTemplate.ViewModel;
+// using Alsaren.vCloud.Common.Protocol.Service.Model;
+// using Alsaren.vCloud.ReportTemplate.ViewModel;
 
 namespace vCloud.Windows.Views.RemoteDiagnosis
 {

@@ -53,6 +53,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
         /// </summary>
         IMainDispatcher MainDispatcher { get;  }
 
+        /// <summary>
+        /// Dictation: turns the microphone's speech into text.
+        /// </summary>
+        IInteligentAudioManager InteligentAudioManager { get; }
+
         IDbHelper DbHelper { get;  }
         
         IImageHelper ImageHelper { get;  }

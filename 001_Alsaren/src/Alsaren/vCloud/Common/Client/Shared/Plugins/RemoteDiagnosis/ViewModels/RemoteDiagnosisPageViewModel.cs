@@ -18,6 +18,18 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels
         {
             PluginType = PluginType.RemoteDiagnosis;
             _uiManager = AppManager.Instance.GetManager<IUIManager>();
+            SearchMoreCommand = new ButtonCommand(OnExecuteSearchMore, "SearchMore");
+        }
+
+        /// <summary>
+        /// Run when the page's list is scrolled to its end. No server message lists consultation
+        /// records, so there is no next page to load.
+        /// </summary>
+        public ButtonCommand SearchMoreCommand { get; }
+
+        private void OnExecuteSearchMore(object o)
+        {
+            Logger.WriteLineInfo("Search more consultation records: no server message lists them");
         }
 
         protected override async void OnClickMenuItem(object o)
