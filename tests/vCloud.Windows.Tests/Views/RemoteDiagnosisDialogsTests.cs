@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
@@ -60,6 +63,19 @@ namespace vCloud.Windows.Tests.Views
 
             Assert.True(closed);
             Assert.Equal(ModalPageResult.Submit, dialog.Result);
+        }
+
+        [Fact]
+        public void ExportSubmitHandsTheChosenConsultationsToTheWindow()
+        {
+            var records = new List<ConsultationRecord> { new ConsultationRecord { PatientName = "p" } };
+            var dialog = new ExportConsultationsViewModel(records);
+            List<ConsultationRecord> exported = null;
+            dialog.ExportRequest += (s, e) => exported = e;
+
+            dialog.SubmitCommand.Execute(null);
+
+            Assert.Same(records, exported);
         }
 
         private sealed class Dictation : IInteligentAudioManager

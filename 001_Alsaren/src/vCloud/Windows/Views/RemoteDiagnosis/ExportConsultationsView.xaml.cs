@@ -69,7 +69,7 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
 
                 //正文样式
                 ICellStyle cellStyle = builder.CreateCellStyle();
-                cellStyle.Alignment = HorizontalAlignment.Center;
+                cellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
                 cellStyle.BorderLeft = BorderStyle.Thin;
                 cellStyle.BorderTop = BorderStyle.Thin;
                 cellStyle.BorderRight = BorderStyle.Thin;
@@ -79,7 +79,7 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
                 ICellStyle dateStyle = builder.CreateCellStyle();
                 // Shows only hours and minutes; the date is already in the group row above.
                 dateStyle.DataFormat = builder.CreateDataFormat().GetFormat("hh:mm");
-                dateStyle.Alignment = HorizontalAlignment.Left;
+                dateStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Left;
                 dateStyle.BorderLeft = BorderStyle.Thin;
                 dateStyle.BorderTop = BorderStyle.Thin;
                 dateStyle.BorderRight = BorderStyle.Thin;
@@ -87,7 +87,7 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
 
                 //年龄样式
                 ICellStyle numStyle = builder.CreateCellStyle();
-                numStyle.Alignment = HorizontalAlignment.Left;
+                numStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Left;
                 numStyle.BorderLeft = BorderStyle.Thin;
                 numStyle.BorderTop = BorderStyle.Thin;
                 numStyle.BorderRight = BorderStyle.Thin;
@@ -98,7 +98,7 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
                 IFont orgFont = builder.CreateFont();
                 orgFont.IsBold = true;
                 orgFont.FontHeightInPoints = 16;
-                orgStyle.Alignment = HorizontalAlignment.Center;
+                orgStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
                 orgStyle.SetFont(orgFont);
                 orgStyle.BorderLeft = BorderStyle.Thin;
                 orgStyle.BorderTop = BorderStyle.Thin;
@@ -110,7 +110,7 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
                 IFont headerFont = builder.CreateFont();
                 headerFont.IsBold = true;
                 headerFont.FontHeightInPoints = 12;
-                headerStyle.Alignment = HorizontalAlignment.Center;
+                headerStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
                 headerStyle.SetFont(headerFont);
                 headerStyle.BorderLeft = BorderStyle.Thin;
                 headerStyle.BorderTop = BorderStyle.Thin;
