@@ -248,7 +248,7 @@ namespace vCloud.Windows.Views.Lorvizo
 
                     // If the copy above fails it is logged and a frame is still returned with
                     // whatever data was copied.
-                    cp_ffd = new VideoFrameData((int)this._writeableBitmap.Width, (int)this._writeableBitmap.Height, data, null);
+                    cp_ffd = new VideoFrameData((int)this._writeableBitmap.Width, (int)this._writeableBitmap.Height, data);
                 }
                 catch (System.Exception ex)
                 {

@@ -1,4 +1,5 @@
 using System;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {
@@ -11,5 +12,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// The VBox entered (true) or left (false) its local acquisition mode.
         /// </summary>
         event EventHandler<bool> LocalMiningModeStateReceived;
+
+        /// <summary>
+        /// A frame of the live picture.
+        /// </summary>
+        event EventHandler<VideoFrameData> VideoFrameReceived;
+
+        /// <summary>
+        /// The local acquisition is being closed.
+        /// </summary>
+        event Action OnLocalMiningClose;
     }
 }
