@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using vCloud.Windows.Views.Controls;
+using Command = Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.ButtonCommand;
 
 namespace vCloud.Windows.Views.Teaching
 {
