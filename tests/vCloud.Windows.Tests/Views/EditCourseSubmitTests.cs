@@ -101,6 +101,8 @@ namespace vCloud.Windows.Tests.Views
             public Task<CourseChannelData> GetCourseChannelDataAsync(string courseId) => throw new NotImplementedException();
             public Task<CourseChannelData> GetCourseChannelDataByStudentAsync(string courseId) => throw new NotImplementedException();
             public void StopPusher() => throw new NotImplementedException();
+            public Task BrowsedVideo(string videoId, string userId) => throw new NotImplementedException();
+            public Task<bool> AddFinishedVideoUserId(string userId, string videoId) => throw new NotImplementedException();
             public Task<byte[]> GetCoursePosterAsync(string imageToken) => throw new NotImplementedException();
             public Task<IEnumerable<Student>> GetSignedUpStudents(string courseId) => throw new NotImplementedException();
             public Task<bool> SetStudentStateAsync(string courseId, IEnumerable<string> studentIds, StudentState state, bool isAllNoSpeaking) => throw new NotImplementedException();

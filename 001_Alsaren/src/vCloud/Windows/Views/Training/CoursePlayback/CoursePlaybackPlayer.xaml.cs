@@ -19,11 +19,12 @@ using vCloud.Windows.Utilities;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
 using System.IO;
-using Alsaren.IUS.Common.Client.Extensions;
+//using Alsaren.IUS.Common.Client.Extensions;
 using System.Windows.Shell;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
+using MenuHandler = vCloud.Windows.Views.AgentSetting.MenuHandler;
 
 namespace vCloud.Windows.Views.Training.CoursePlayback
 {
@@ -214,7 +215,7 @@ namespace vCloud.Windows.Views.Training.CoursePlayback
 
                 }
             }
-            else if (DataContext is Alsaren.vCloud.Common.Client.Plugins.Community.ViewModels.ChatPlayVideoViewModel)//聊天室分享视频实时播放
+            else if (DataContext is ChatPlayVideoViewModel)//聊天室分享视频实时播放
             {
                 _dataContext3 = this.DataContext as ChatPlayVideoViewModel;
 

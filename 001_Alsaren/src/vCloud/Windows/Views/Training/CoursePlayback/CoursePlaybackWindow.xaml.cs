@@ -11,10 +11,10 @@ namespace vCloud.Windows.Views.Training.CoursePlayback
     using Alsaren.IUS.Common.Log;
     using Alsaren.IUS.Common.Utilities;
     using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
-    using Alsaren.vCloud.Common.Client.Services.Localize;
+    //using Alsaren.vCloud.Common.Client.Services.Localize;
     using Alsaren.vCloud.Common.Vid2;
-    using Alsaren.vCloud.Common.Vid2Codec;
-    using vCloud.Windows.Vid2;
+    //using Alsaren.vCloud.Common.Vid2Codec;
+    //using vCloud.Windows.Vid2;
     using vCloud.Windows.Views.Controls;
 
     /// <summary>

@@ -141,5 +141,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// 停止推流
         /// </summary>
         void StopPusher();
+
+        /// <summary>
+        /// Counts a view of a training video by the user (no server message: kept on this client).
+        /// </summary>
+        Task BrowsedVideo(string videoId, string userId);
+
+        /// <summary>
+        /// Marks a training video as watched to its end by the user (no server message: kept on this
+        /// client); true once it is marked.
+        /// </summary>
+        Task<bool> AddFinishedVideoUserId(string userId, string videoId);
     }
 }

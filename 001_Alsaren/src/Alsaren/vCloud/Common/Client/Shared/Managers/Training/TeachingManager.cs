@@ -811,5 +811,39 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Training
             var course = this._appliedCourses.FirstOrDefault(c => c.Id == courseId);
             this._appliedCourses.Remove(course);
         }
+
+        /// <summary>
+        /// The views of each training video (its id) on this client, and the users who watched it to
+        /// its end; no protocol message carries either.
+        /// </summary>
+        private readonly Dictionary<string, List<string>> _videoViewers = new Dictionary<string, List<string>>();
+
+        private readonly Dictionary<string, HashSet<string>> _videoFinishedUsers = new Dictionary<string, HashSet<string>>();
+
+        public Task BrowsedVideo(string videoId, string userId)
+        {
+            lock (_videoViewers)
+            {
+                if (!_videoViewers.TryGetValue(videoId, out var viewers))
+                {
+                    _videoViewers[videoId] = viewers = new List<string>();
+                }
+                viewers.Add(userId);
+            }
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> AddFinishedVideoUserId(string userId, string videoId)
+        {
+            lock (_videoFinishedUsers)
+            {
+                if (!_videoFinishedUsers.TryGetValue(videoId, out var users))
+                {
+                    _videoFinishedUsers[videoId] = users = new HashSet<string>();
+                }
+                users.Add(userId);
+            }
+            return Task.FromResult(true);
+        }
     }
 }
