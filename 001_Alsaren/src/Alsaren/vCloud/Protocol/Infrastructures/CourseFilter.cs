@@ -9,6 +9,10 @@ namespace Alsaren.vCloud.Protocol.Infrastructures
         MyCreated,
         OtherCourse,
         Subscribed,
-        HasEnded
+        HasEnded,
+        /// <summary>
+        /// The training page's tab of the courses not signed up for (a tab of this client, not sent).
+        /// </summary>
+        UnSubscribed
     }
 }

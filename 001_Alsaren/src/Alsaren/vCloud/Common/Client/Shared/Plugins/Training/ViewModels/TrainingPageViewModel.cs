@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Alsaren.vCloud.Common.Client.Shared.Common.Args;
@@ -6,17 +7,47 @@ using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
+using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
 {
     /// <summary>
-    /// The mobile training menu: the courses not started yet and the courses signed up for, kept
-    /// in step with the training manager; a click on the menu reloads both from the server.
+    /// The training menu and page: the courses not started yet and the courses signed up for, kept
+    /// in step with the training manager, each list a tab of the page; a click on the menu shows
+    /// the page and reloads both from the server.
     /// </summary>
-    internal class TrainingPageViewModel : MainMenuItemViewModel
+    internal class TrainingPageViewModel : MainMenuItemViewModel, ITrainingPageViewModel
     {
         private readonly ITrainingManager _trainingManager;
         private readonly IPlatformManager _platformManager;
+        private readonly IUIManager _uiManager;
+        private TabItemViewModel _selectedTabItem;
+
+        /// <summary>
+        /// Raised when the lists are loaded anew from the server (the view scrolls the tab's list to its top).
+        /// </summary>
+        public event EventHandler CourseRefresh;
+
+        public ObservableCollection<TabItemViewModel> TabItems { get; }
+
+        public TabItemViewModel SelectedTabItem
+        {
+            get { return _selectedTabItem; }
+            set
+            {
+                if (_selectedTabItem != value)
+                {
+                    _selectedTabItem = value;
+                    OnPropertyChanged(() => SelectedTabItem);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Appends the next page of the shown tab's courses (the view runs it at the list's end).
+        /// </summary>
+        public ButtonCommand ShowMoreCommand { get; }
 
         public ObservableCollection<CourseItemCellViewModel> NotStartedCourses { get; }
 
@@ -31,13 +62,41 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
             SignedUpCourses = new ObservableCollection<CourseItemCellViewModel>(_trainingManager.SignedUpCourses.Select(c => new CourseItemCellViewModel(c)));
             _trainingManager.NotStartedCourseCollectionChanged += OnNotStartedCourseCollectionChanged;
             _trainingManager.SignedUpCourseCollectionChanged += OnSignedUpCourseCollectionChanged;
+            _uiManager = AppManager.Instance.GetManager<IUIManager>();
+            TabItems = new ObservableCollection<TabItemViewModel>
+            {
+                new CourseTabItemViewModel("SubscribedCourses", CourseFilter.Subscribed, SignedUpCourses),
+                new CourseTabItemViewModel("UnSubscribedCourses", CourseFilter.UnSubscribed, NotStartedCourses)
+            };
+            _selectedTabItem = TabItems[0];
+            ShowMoreCommand = new ButtonCommand(OnExecuteShowMore, "ShowMore");
         }
 
         protected override async void OnClickMenuItem(object o)
         {
             IsBusy = true;
+            await _uiManager.ShowPageAsync<ITrainingPageViewModel>(this);
             await _trainingManager.RefreshNotStartedCoursesAsync();
             await _trainingManager.RefreshSignedUpCoursesAsync();
+            IsBusy = false;
+            CourseRefresh?.Invoke(this, EventArgs.Empty);
+        }
+
+        private async void OnExecuteShowMore(object o)
+        {
+            if (IsBusy || !(SelectedTabItem is CourseTabItemViewModel tab))
+            {
+                return;
+            }
+            IsBusy = true;
+            if (tab.CourseFilter == CourseFilter.Subscribed)
+            {
+                await _trainingManager.ShowMoreSignedUpCoursesAsync();
+            }
+            else
+            {
+                await _trainingManager.ShowMoreNotStartedCoursesAsync();
+            }
             IsBusy = false;
         }
 
