@@ -1,18 +1,18 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Alsaren.vCloud.Common.Client.Commands;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Measure.Configuration;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Measure.PubSubEvents;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.MultipleWindow.Views;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.PubSubEvents;
+//using Alsaren.vCloud.Common.Client.Commands;
+//using Alsaren.vCloud.Common.Client.Shared.Plugins.Measure.Configuration;
+//using Alsaren.vCloud.Common.Client.Shared.Plugins.Measure.PubSubEvents;
+//using Alsaren.vCloud.Common.Client.Shared.Plugins.MultipleWindow.Views;
+//using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.PubSubEvents;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
-using Alsaren.vCloud.Common.Client.ViewModels;
-using Alsaren.vCloud.Common.Client.Views;
-using Alsaren.vCloud.Common.Storage.ViewModel;
-using Alsaren.vCloud.ReportTemplate.ViewModel;
-using Alsaren.vCloud.Video.Management.ViewModel;
-using Alsaren.vCloud.Video.Management.Views;
+//using Alsaren.vCloud.Common.Client.ViewModels;
+//using Alsaren.vCloud.Common.Client.Views;
+//using Alsaren.vCloud.Common.Storage.ViewModel;
+//using Alsaren.vCloud.ReportTemplate.ViewModel;
+//using Alsaren.vCloud.Video.Management.ViewModel;
+//using Alsaren.vCloud.Video.Management.Views;
 
 namespace vCloud.Windows.Views.Teaching
 {

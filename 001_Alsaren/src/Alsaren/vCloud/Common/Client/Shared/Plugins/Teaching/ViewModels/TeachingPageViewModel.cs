@@ -170,6 +170,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 
         public PrimarySearchBarViewModel SearchViewModel { get; private set; }
 
+        /// <summary>
+        /// The role panel of the account logged on when the page is shown (the view picks the panel by its type).
+        /// </summary>
+        public ViewModel CurrentRoleViewModel { get; private set; }
+
         public ObservableCollection<CourseGroupViewModel> Groups { get; private set; }
 
         /// <summary>
@@ -238,6 +243,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
             {
                 IsBusy = true;
 
+                CurrentRoleViewModel = AppManager.Instance.GetManager<IAccountManager>().CurrentAccountDetail?.UserType == UserTypes.Expert
+                    ? (ViewModel)new ExpertViewModel()
+                    : new StudentViewModel();
                 await _uiManager.ShowPageAsync<ITeachingPageViewModel>(this);
                 // Opening the page always starts on My courses with empty search text. If
                 // FilterMyCourseState was already true, no search runs from the setter and only
