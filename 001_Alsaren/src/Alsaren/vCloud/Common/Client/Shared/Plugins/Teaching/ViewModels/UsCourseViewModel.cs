@@ -53,6 +53,24 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 
         public bool HasEnded { get; set; }
 
+        private bool _isFilterOpen;
+
+        /// <summary>
+        /// Whether the course's list of actions is open (the course manage view opens it with its More button).
+        /// </summary>
+        public bool IsFilterOpen
+        {
+            get { return _isFilterOpen; }
+            set
+            {
+                if (_isFilterOpen != value)
+                {
+                    _isFilterOpen = value;
+                    OnPropertyChanged(() => IsFilterOpen);
+                }
+            }
+        }
+
         public UsCourseViewModel(LocalCourse course)
             : base(course)
         {
