@@ -184,6 +184,7 @@ namespace vCloud.Windows.Tests.Views
 
         private class TestPlatform : IPlatformManager, IMainDispatcher
         {
+            public IInteligentAudioManager InteligentAudioManager => null;
             public Action<Action> UIInvoke { get; set; }
             public void Invoke(Action action) => action();
             public void BeginInvoke(Action action) => action();
