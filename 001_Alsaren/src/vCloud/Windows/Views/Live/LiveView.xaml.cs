@@ -3,6 +3,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using vCloud.Windows.Utilities;
+using Command = Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.ButtonCommand;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -25,11 +25,22 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
         private readonly IvCloudClientManager _clientManager;
         private readonly IPlatformManager _platformManager;
 
+        /// <summary>
+        /// The flat Terminals list shows the manager's list a page at a time; ShowMoreCommand adds the next.
+        /// </summary>
+        private const int PageSize = 20;
+        private int _shownCount = PageSize;
+
         #endregion
 
         #region Public Properties
 
         public event EventHandler TerminalsUpdated;
+
+        /// <summary>
+        /// Raised when a load has listed the first page again (the list view scrolls to its top).
+        /// </summary>
+        public event EventHandler<bool> TerminalsRefreshed;
 
         #endregion
 
@@ -77,6 +88,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
         #region Public ICommands
 
         public ICommand RefreshTerminalsCommand { get; }
+        public ButtonCommand ShowMoreCommand { get; }
         public PrimarySearchBarViewModel SearchViewModel { get; }
 
         #endregion
@@ -95,6 +107,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
 
             RefreshTerminalsCommand = new ButtonCommand(LoadTerminals);
             SearchViewModel = new PrimarySearchBarViewModel(SearchTerminals);
+            ShowMoreCommand = new ButtonCommand(ShowMoreTerminals, "ShowMore");
 
             // Seeds Terminals from the manager's cached list, so the page has items before the
             // first TerminalsChanged event. View models built here get displayMenu false.
@@ -104,6 +117,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
                 var terminalViewModels = _liveUsManager.Terminals
                     .OrderByDescending(m => m.IsOnline)
                     .ThenByDescending(m => m.CreateTime)
+                    .Take(_shownCount)
                     .Select(m => new TerminalViewModel(m, false));
                 Terminals = new ObservableCollection<TerminalViewModel>(terminalViewModels);
             }
@@ -166,6 +180,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
         /// </summary>
         private void UpdateTerminals(IList<TerminalInfo> terminals)
         {
+            ShowMoreCommand.IsVisible = terminals.Count > _shownCount;
+            terminals = terminals.Take(_shownCount).ToList();
             AddNewTerminals(terminals);
             RemoveDeletedTerminals(terminals);
             TerminalsUpdated?.Invoke(this, EventArgs.Empty);
@@ -250,6 +266,21 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
         {
             RefreshTerminals(false);
         }
+
+        /// <summary>
+        /// The list scrolled to its end: the next page of the manager's list is shown.
+        /// </summary>
+        private void ShowMoreTerminals(object o)
+        {
+            if (!ShowMoreCommand.IsVisible || IsBusy || _liveUsManager.Terminals == null)
+            {
+                return;
+            }
+            _shownCount += PageSize;
+            UpdateTerminals(_liveUsManager.Terminals
+                .OrderByDescending(m => m.IsOnline)
+                .ThenByDescending(m => m.CreateTime).ToList());
+        }
         
         /// <summary>
         /// This is async void, so exceptions must be caught here. While the request runs, the busy
@@ -272,12 +303,20 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
 
                 // The updated list comes back through TerminalsChanged, not through this result. A
                 // false result only triggers a hint message keyed by a translation resource name.
+                _shownCount = PageSize;
                 var result = await _liveUsManager.RefreshTerminalsAsync(accessCode, forceRefresh);
 
                 if (!result)
                 {
                     var uiManager = AppManager.Instance.GetManager<IUIManager>();
                     uiManager.ShowHintMessage("CanNotGetUSListFromServer");
+                }
+                else if (_liveUsManager.Terminals != null)
+                {
+                    UpdateTerminals(_liveUsManager.Terminals
+                        .OrderByDescending(m => m.IsOnline)
+                        .ThenByDescending(m => m.CreateTime).ToList());
+                    TerminalsRefreshed?.Invoke(this, true);
                 }
             }
             catch (Exception ex)
