@@ -10,6 +10,7 @@ using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using FileHelper = Alsaren.vCloud.Common.Client.Shared.Common.Utilities.FileHelper;
 
 namespace vCloud.Windows.Views.Account
 {
@@ -129,7 +130,7 @@ namespace vCloud.Windows.Views.Account
         {
             MessageBoxWindow messageBoxWindow = new MessageBoxWindow(TranslateHelper.Translate("Prompt"), TranslateHelper.Translate("IfDeleteSignature"), MessageBoxButtonEnum.OkCancel);
             var result = messageBoxWindow.Show();
-            if (result == Alsaren.IUS.Common.Client.Enums.MessageBoxResult.OK)
+            if (result == Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxResult.Ok)
             {
                 // The current signature token is passed as the path to delete. An empty token
                 // skips the delete, but the buttons are still refreshed.

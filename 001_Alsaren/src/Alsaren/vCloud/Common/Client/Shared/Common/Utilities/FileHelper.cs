@@ -97,5 +97,13 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Utilities
             // count as over the limit.
             return GetFileSize(filePath) > maxFileSize;
         }
+
+        /// <summary>
+        /// Is file under min file size (in M, sizes rounded down as above).
+        /// </summary>
+        public static bool HasExceededMinFileSize(string filePath, int minFileSize)
+        {
+            return GetFileSize(filePath) < minFileSize;
+        }
     }
 }

@@ -220,6 +220,64 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
             }
         }
 
+        /// <summary>
+        /// The signature goes to storage like the avatar; its token and image stay on this client
+        /// (the account's local record and image cache): no server message sets a signature.
+        /// </summary>
+        public async Task<bool> ChangeAccountSignatureAsync(string imagePath)
+        {
+            try
+            {
+                var url = _vCloudClientManager.Account.GetStorageUrl();
+                if (string.IsNullOrWhiteSpace(url) || !File.Exists(imagePath))
+                {
+                    return false;
+                }
+
+                var signature = File.ReadAllBytes(imagePath);
+                var imageToken = await StorageHelper.UploadFileAsync(new TcpCreator(url), signature);
+                if (string.IsNullOrWhiteSpace(imageToken))
+                {
+                    return false;
+                }
+
+                _localDataManager.Store(new ImageData { Id = GetImageIdFromToken(imageToken), ImageDatas = signature });
+                if (!string.IsNullOrWhiteSpace(_accountDetail.SignatureImageToken))
+                {
+                    _localDataManager.Delete(new ImageData { Id = GetImageIdFromToken(_accountDetail.SignatureImageToken) });
+                }
+                _accountDetail.SignatureImageToken = imageToken;
+                _accountDetail.SmallSignature = signature;
+                UpdateAccountDetailToLocal(_accountDetail);
+                return true;
+            }
+            catch (Exception e)
+            {
+                Logger.WriteLineError($"Change Account Signature Failed: {e}");
+                return false;
+            }
+        }
+
+        public Task<bool> DeleteSignatureFromLocaldbAndClouddbAndLocalfile(string imageToken)
+        {
+            try
+            {
+                _localDataManager.Delete(new ImageData { Id = GetImageIdFromToken(imageToken) });
+                if (_accountDetail.SignatureImageToken == imageToken)
+                {
+                    _accountDetail.SignatureImageToken = null;
+                    _accountDetail.SmallSignature = null;
+                    UpdateAccountDetailToLocal(_accountDetail);
+                }
+                return Task.FromResult(true);
+            }
+            catch (Exception e)
+            {
+                Logger.WriteLineError($"Delete Account Signature Failed: {e}");
+                return Task.FromResult(false);
+            }
+        }
+
         public async Task<byte[]> GetAccountAvatarAsync(string imageToken, byte[] smallAvatar)
         {
             // Lookup order: the local cache by token id, then the server, then the given small

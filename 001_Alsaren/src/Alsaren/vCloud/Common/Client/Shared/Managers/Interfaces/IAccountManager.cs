@@ -58,6 +58,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         Task<bool> ChangeAccountAvatarAsync(string imagePath);
 
         /// <summary>
+        /// Uploads the signature image to storage and keeps its token on the current account
+        /// (this client only: no server message sets an account's signature).
+        /// </summary>
+        Task<bool> ChangeAccountSignatureAsync(string imagePath);
+
+        /// <summary>
+        /// Drops the signature of the given token from the current account and the local cache.
+        /// </summary>
+        Task<bool> DeleteSignatureFromLocaldbAndClouddbAndLocalfile(string imageToken);
+
+        /// <summary>
         /// Get account avatar
         /// </summary>
         Task<byte[]> GetAccountAvatarAsync(string imageToken, byte[] smallAvatar);

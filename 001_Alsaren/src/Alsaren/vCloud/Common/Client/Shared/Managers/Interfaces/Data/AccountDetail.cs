@@ -22,6 +22,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         public UserPermissions UserPermission { get; set; }
 
         /// <summary>
+        /// The storage token of the account's signature image, and the image itself; kept on this
+        /// client only (no server message carries an account's signature).
+        /// </summary>
+        public string SignatureImageToken { get; set; }
+
+        public byte[] SmallSignature { get; set; }
+
+        /// <summary>
         /// The avatar starts as an empty array rather than null.
         /// </summary>
         public AccountDetail()
