@@ -5,10 +5,10 @@ using System.Windows.Media.Imaging;
 using Alsaren.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RecoverPassword;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Shared.Managers.UserLoginService;
-using Alsaren.vCloud.Common.Client.Services;
+// using Alsaren.vCloud.Common.Client.Shared.Managers.UserLoginService; (declared by no version; nothing used from it)
+// using Alsaren.vCloud.Common.Client.Services; (declared by no version; nothing used from it)
 using vCloud.Windows.Properties;
-using vCloud.Windows.ViewModels;
+// using vCloud.Windows.ViewModels; (declared by no version; nothing used from it)
 
 namespace vCloud.Windows.Views.RecoverPassword
 {
