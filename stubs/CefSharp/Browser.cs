@@ -177,9 +177,15 @@ namespace CefSharp
             CanGoBack = canGoBack;
             CanGoForward = canGoForward;
             IsLoading = isLoading;
+            CanReload = !isLoading;
         }
 
         public IBrowser Browser { get; }
+
+        /// <summary>
+        /// A page that has finished loading can be reloaded.
+        /// </summary>
+        public bool CanReload { get; }
 
         public bool CanGoBack { get; }
 

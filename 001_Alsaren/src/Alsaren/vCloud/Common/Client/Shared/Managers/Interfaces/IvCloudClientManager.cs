@@ -110,6 +110,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         void SetLeafNull();
 
         /// <summary>
+        /// Opens the video management program's case upload with the case fields a page hands
+        /// over (the two flags as the case-sharing page passes them).
+        /// </summary>
+        void RunVideoManagement(bool showUpload, bool isCase, System.Collections.Generic.Dictionary<string, string> parameters);
+
+        /// <summary>
         /// Connects anew to the server the settings now name (after the default server changed).
         /// </summary>
         void ResetClientLeafWithLock();

@@ -307,6 +307,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             }
         }
 
+        /// <summary>
+        /// The video management program (case upload) is not in the sources, so nothing can be
+        /// opened: callers get the failure they already show as a hint.
+        /// </summary>
+        public void RunVideoManagement(bool showUpload, bool isCase, System.Collections.Generic.Dictionary<string, string> parameters)
+        {
+            throw new NotSupportedException("The video management program is not part of this client.");
+        }
+
         public void ResetClientLeafWithLock()
         {
             lock (_clientLoker)

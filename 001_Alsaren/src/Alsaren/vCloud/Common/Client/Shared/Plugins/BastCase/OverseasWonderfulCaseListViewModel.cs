@@ -19,6 +19,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.BastCase
             _uiManager = AppManager.Instance.GetManager<IUIManager>();
         }
 
+        /// <summary>
+        /// The case sharing site the page shows.
+        /// </summary>
+        public WonderfulCaseListViewModel WonderfulCaseListViewModel { get; } = new WonderfulCaseListViewModel();
+
         protected override async void OnClickMenuItem(object o)
         {
             try
