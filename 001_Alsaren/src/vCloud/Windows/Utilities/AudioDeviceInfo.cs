@@ -25,6 +25,11 @@ namespace vCloud.Windows.Utilities
         public AudioDeviceInfo(string name, string path) : base(name, path)
         {
         }
+
+        /// <summary>
+        /// The device's id, the path it is made with; the "SystemMIC" setting holds it.
+        /// </summary>
+        public string Id => Source;
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 namespace Alsaren.vCloud.Protocol.Infrastructures
 {
     /// <summary>
-    /// Ten implicit values run from Community 0 to SalesAgent 9, and declaration order fixes each
+    /// Eleven implicit values run from Community 0 to Doctor 10, and declaration order fixes each
     /// number.
     /// </summary>
     public enum FeatureSource
@@ -16,5 +16,6 @@ namespace Alsaren.vCloud.Protocol.Infrastructures
         WorkOrder,
         Service,
         SalesAgent,
+        Doctor,
     }
 }

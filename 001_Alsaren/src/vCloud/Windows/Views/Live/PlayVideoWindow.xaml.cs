@@ -12,10 +12,13 @@ using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Models;
+// using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Models; (declared by no version; nothing used from it)
+using Alsaren.vCloud.Push.Configuration;
 using vCloud.Windows.Helpers;
-using vCloud.Windows.Views.LiveUs;
-using MessageBoxResult = Alsaren.IUS.Common.Client.Enums.MessageBoxResult;
+// using vCloud.Windows.Views.LiveUs; (declared by no version; nothing used from it)
+using vCloud.Windows.Utilities;
+using MessageBoxResult = Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxResult;
+using MultiLivePageViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels.LivePageViewModel;
 
 namespace vCloud.Windows.Views.Live
 {
@@ -273,7 +276,7 @@ namespace vCloud.Windows.Views.Live
                     // pick another drive while recording continues.
                     if (!CheckHardDisk(saveFileDialog.FileName))
                     {
-                        if (_uiManager.ShowMessageBox("Prompt", "InsufficientHardDiskSpace", MessageBoxButtonEnum.OK, this) == MessageBoxResult.OK)
+                        if (_uiManager.ShowMessageBox("Prompt", "InsufficientHardDiskSpace", MessageBoxButtonEnum.Ok, this) == MessageBoxResult.Ok)
                         {
                             // Reopens the dialog. The return means the outer call does not stop
                             // the recording or delete the cache a second time.

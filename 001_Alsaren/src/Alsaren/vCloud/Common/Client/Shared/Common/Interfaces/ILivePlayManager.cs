@@ -14,5 +14,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
         /// Makes a room of the platform's real-time talk engine.
         /// </summary>
         Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.IRtcRoom CreateRtcRoom();
+
+        /// <summary>
+        /// Makes a pusher that records the window with the microphone at the index.
+        /// </summary>
+        Alsaren.vCloud.Push.Configuration.ILivePusher CreateRecorderPusher(string url, int audioDeviceId, System.IntPtr windoAddress);
     }
 }

@@ -62,4 +62,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// </summary>
         IEnumerable<string> GetUrlFromRequest(string userId, string terminalId);
     }
+
+    public static class LiveUSManagerExtensions
+    {
+        /// <summary>
+        /// The form the live window calls, with the asker's login source and feature; nothing uses
+        /// them, so the terminal's live addresses are those of the two-argument form.
+        /// </summary>
+        public static IEnumerable<string> GetUrlFromRequest(this ILiveUSManager liveUSManager, string userId, string terminalId,
+            Alsaren.vCloud.Protocol.Infrastructures.LoginSource loginSource, Alsaren.vCloud.Protocol.Infrastructures.FeatureSource featureSource)
+        {
+            return liveUSManager.GetUrlFromRequest(userId, terminalId);
+        }
+    }
 }

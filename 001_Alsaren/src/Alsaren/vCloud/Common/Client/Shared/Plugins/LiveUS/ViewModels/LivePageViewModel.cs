@@ -7,6 +7,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Commands;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
@@ -22,6 +23,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
         private readonly IPlatformManager _platformManager;
         private TerminalViewModel _selectedTerminal;
         private bool _isExpander;
+        private bool _isRecording;
 
         /// <summary>
         /// 主视频, 即是设备视频
@@ -32,6 +34,24 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
         /// 辅视频, 即是摄像头视频
         /// </summary>
         public LiveCameraViewModel DeputyVideoViewModel { get; }
+
+        /// <summary>
+        /// The player of the terminal being shown, live once its addresses arrive.
+        /// </summary>
+        public LiveAreaViewModel LiveArea { get; } = new LiveAreaViewModel();
+
+        /// <summary>
+        /// Whether the window is recording the live picture.
+        /// </summary>
+        public bool IsRecording
+        {
+            get => _isRecording;
+            set
+            {
+                _isRecording = value;
+                this.OnPropertyChanged(() => IsRecording);
+            }
+        }
 
         /// <summary>
         /// 当前选中的终端
@@ -104,6 +124,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
             // from the constructor; a terminal ID not in Terminals leaves it null.
             this._selectedTerminal = Terminals.FirstOrDefault(t => t.CurrentTerminalInfo.Id == terminalId);
             this._liveUsManager = AppManager.Instance.GetManager<ILiveUSManager>();
+            this.LiveArea.LivePlayers.Add(new TerminalPlayerViewModel(this._selectedTerminal?.CurrentTerminalInfo ?? new TerminalInfo { Id = terminalId, Description = description }));
             // Detached again in ClearPlayerResources; without that the manager would keep pushing
             // URLs into this page after it closes.
             this._liveUsManager.LiveUrlActived += OnLiveUrlActived;
@@ -131,6 +152,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
                 this.DeputyVideoViewModel.IsVisible = false;
                 this.DeputyVideoViewModel.CloseVideoPlayer();
                 this.MainVideoViewModel.CloseVideoPlayer();
+                this.LiveArea.LivePlayers.ForEach(p => p.Dispose());
+                this.LiveArea.LivePlayers.Clear();
+                this.LiveArea.LivePlayers.Add(new TerminalPlayerViewModel(this._selectedTerminal.CurrentTerminalInfo));
 
                 // begin show new terminal livevideo loading...
                 this.MainVideoViewModel.VideoStatus = ActivatorStatus.Loading;
@@ -235,6 +259,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
             this._liveUsManager.LiveUrlActived -= OnLiveUrlActived;
             MainVideoViewModel.CloseVideoPlayer();
             DeputyVideoViewModel.CloseVideoPlayer();
+            LiveArea.LivePlayers.ForEach(p => p.Dispose());
             await this._liveUsManager.CloseTerminalVideoAsync();
         }
 
