@@ -212,7 +212,7 @@ namespace vCloud.Windows.Views.Lorvizo.Report
             // Any other format leaves the dialog with no filter set.
             switch (format)
             {
-                case FormatEnum.Jpeg:
+                case FormatEnum.Image:
                     saveFileDialog.FilterIndex = 2;
                     saveFileDialog.Filter = TranslateHelper.Translate("ReportFileDialogFilterJpeg");
                     break;
