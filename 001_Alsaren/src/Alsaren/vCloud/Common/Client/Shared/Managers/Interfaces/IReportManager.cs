@@ -88,5 +88,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// 清理报告缓存
         /// </summary>
         Task CleanReportCache();
+
+        /// <summary>
+        /// The report of a template report shown on the secondary screen; null when there is no report
+        /// </summary>
+        Alsaren.vCloud.Report.Managers.SecondaryScreensReport CreateSecondaryScreensReport(Alsaren.vCloud.Report.Models.ReportInfo reportInfo);
     }
 }

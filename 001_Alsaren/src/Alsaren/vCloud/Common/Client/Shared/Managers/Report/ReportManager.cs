@@ -165,6 +165,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
         ///     清除报告缓存
         /// </summary>
         /// <returns></returns>
+        public Alsaren.vCloud.Report.Managers.SecondaryScreensReport CreateSecondaryScreensReport(Alsaren.vCloud.Report.Models.ReportInfo reportInfo)
+        {
+            return reportInfo == null ? null : new Alsaren.vCloud.Report.Managers.SecondaryScreensReport(reportInfo);
+        }
+
         public async Task CleanReportCache()
         {
             await Task.Run(() =>
