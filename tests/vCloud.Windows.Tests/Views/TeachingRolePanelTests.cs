@@ -140,6 +140,8 @@ namespace vCloud.Windows.Tests.Views
             public event EventHandler<TerminalCoverIamgeChangedArgs> TermianlCoverChanged { add { } remove { } }
             public event EventHandler<bool> RequestFinished { add { } remove { } }
             public Task<bool> ChangeAccountAvatarAsync(string imagePath) => throw new NotImplementedException();
+            public Task<bool> ChangeAccountSignatureAsync(string imagePath) => throw new NotImplementedException();
+            public Task<bool> DeleteSignatureFromLocaldbAndClouddbAndLocalfile(string imageToken) => throw new NotImplementedException();
             public Task<byte[]> GetAccountAvatarAsync(string imageToken, byte[] smallAvatar) => throw new NotImplementedException();
             public Task<bool> ChangeAccountInfoAsync(string nickName, GenderType genderType, string region, string hospital, string department) => throw new NotImplementedException();
             public Task<ChangePasswordResult> ChangeAccountPasswordAsync(string originalPassword, string newPassword) => throw new NotImplementedException();
