@@ -15,7 +15,11 @@ using Alsaren.Modules.BodyPatternModule;
 using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.Dicom;
 using Alsaren.Modules.PrintModule;
+using Alsaren.Modules.SimpleUIModule.View;
+using Alsaren.Models.Base;
 using Alsaren.Presentation.Shell.Logon;
+using Alsaren.Presentation.Shell.TouchPanelModule;
+using Alsaren.Presentation.ViewModels.TouchPanel.Zoom;
 using Alsaren.Services.InputServices;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
@@ -28,8 +32,8 @@ namespace Alsaren.Presentation.Shell.Startup
 {
     /// <summary>
     /// The workstation program: starts the services (Bootstrapper), holds a refused licence,
-    /// logs on (the window of key "LoginWindow" on the touch screen) and, once a user is logged
-    /// on, shows the main window's workstation.
+    /// shows the touch panel (the touch screen's root), logs on (the window of key "LoginWindow"
+    /// over it) and, once a user is logged on, shows the main window's workstation.
     /// </summary>
     public partial class App
     {
@@ -66,6 +70,7 @@ namespace Alsaren.Presentation.Shell.Startup
             MainWindow = _mainWindow;
             _mainWindow.Show();
 
+            uiService.ShowUi(CreateTouchPanel());
             uiService.UserLogon += OnUserLogon;
             uiService.ShowUi(uiService.CreateWindow("LoginWindow"));
         }
@@ -84,6 +89,29 @@ namespace Alsaren.Presentation.Shell.Startup
         {
             ((IUiService)sender).UserLogon -= OnUserLogon;
             _mainWindow.ShowWorkstation();
+        }
+
+        /// <summary>
+        /// The touch panel (the first window shown, the one the UI service falls back to): its view
+        /// models with the zoom page (over every mode) and the simple UI's pages, over the probe manager,
+        /// active from the start.
+        /// </summary>
+        private static IWindow CreateTouchPanel()
+        {
+            var touchPanelFactory = new TouchPanelFactory();
+            var touchPanelViewModels = touchPanelFactory.CreateTouchPanelViewModel();
+            touchPanelViewModels.RegisterModeViewModelProvider(new ZoomPanelViewModelProvider());
+            foreach (var provider in SimpleUiHelper.GenerateModeViewModelProviders())
+            {
+                touchPanelViewModels.RegisterModeViewModelProvider(provider);
+            }
+            touchPanelViewModels.Initialize(ServiceManager.Instance.GetService<IProbeManager>());
+            touchPanelViewModels.OnPostInitialized();
+            touchPanelViewModels.IsActive = true;
+
+            var touchPanel = touchPanelFactory.CreateTouchPanel();
+            touchPanel.DataContext = touchPanelViewModels;
+            return touchPanel;
         }
 
         /// <summary>

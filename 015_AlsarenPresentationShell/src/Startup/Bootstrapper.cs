@@ -23,6 +23,8 @@ using Alsaren.Modules.RenderModule;
 using Alsaren.Modules.SequenceModule;
 using Alsaren.Modules.SimpleUIModule.View;
 using Alsaren.Modules.StatusInfoModule;
+using Alsaren.Modules.TouchPanelModule.Tutorials;
+using Alsaren.Mode.Interfaces.Tutorials;
 using Alsaren.Services.ServiceManagerImpl;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.BacklightConfig;
@@ -139,6 +141,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new SequenceManagerImpl(), typeof(ISequenceManager)),
                 new ServiceRegistration(() => new MeasureServiceImpl(), typeof(IMeasureService)),
                 new ServiceRegistration(() => new CommentManagerImpl(), typeof(ICommentManager)),
+                new ServiceRegistration(() => new TutorialsServiceImpl(), typeof(ITutorialsService)),
             };
         }
 

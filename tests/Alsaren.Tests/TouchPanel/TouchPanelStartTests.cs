@@ -56,6 +56,12 @@ namespace Alsaren.Tests.TouchPanel
             // the container registers the providers of its modes: the tissue page and the DICOM replay page among them
             Assert.Contains(modes.Items, x => x is TissueViewModel);
             Assert.Contains(modes.Items, x => x is Alsaren.Modules.Dicom.View.ViewModels.DicomViewModel);
+            // and the pre-Doppler, tutorial, CBI and therapy pages (the zoom page holds WPF types: the start adds it)
+            Assert.Contains(modes.Items, x => x is Alsaren.Modules.TouchPanelModule.Tutorials.TutorialsViewModel);
+            Assert.Contains(modes.Items, x => x is Alsaren.Modules.CBI.View.CBIViewModel);
+            // the start activates the panel: the pages follow the live image, whose missing probe hides the comments
+            modes.IsActive = true;
+            Assert.False(modes.UniversalCommands["Comments"].IsVisible);
 
             var buttons = modes.Funtions;
             buttons["Duplex"].Index = 1;

@@ -272,14 +272,18 @@ namespace Alsaren.Modules.TouchPanelModule.ModeViewModels
             _items.Clear();
             RegisterModeViewModelProvider(new Providers.TissueViewModelProvider());
             RegisterModeViewModelProvider(new Alsaren.Presentation.ViewModels.TouchPanel.CBI.CBISync.CBISyncViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Presentation.ViewModels.TouchPanel.CBI.TherapyI.TherapyIViewModelProvider());
             RegisterModeViewModelProvider(new Providers.FlowViewModelProvider());
             RegisterModeViewModelProvider(new Providers.DopplerViewModelProvider());
             RegisterModeViewModelProvider(new Providers.MModeViewModelProvider());
             RegisterModeViewModelProvider(new Alsaren.Presentation.ViewModels.TouchPanel.PWV.PWVViewModelProvider());
             RegisterModeViewModelProvider(new EI.EIViewModelProvider());
             RegisterModeViewModelProvider(new TraceMode.TraceViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Modules.CBI.View.CBIViewModelProvider());
+            RegisterModeViewModelProvider(new Alsaren.Presentation.ViewModels.TouchPanel.PreDoppler.PreDopplerViewModelProvider());
             RegisterModeViewModelProvider(new PView.PViewViewModelProvider());
             RegisterModeViewModelProvider(new Alsaren.Modules.RFExport.ViewModels.RfExportViewModelProvider());
+            RegisterModeViewModelProvider(new Tutorials.TutorialsViewModelProvider());
             RegisterModeViewModelProvider(new Alsaren.Modules.Img.View.ViewModels.ImgViewModelProvider());
             RegisterModeViewModelProvider(new Alsaren.Modules.Avi.View.ViewModels.AviViewModelProvider());
             RegisterModeViewModelProvider(new Alsaren.Modules.Dicom.View.ViewModels.DicomViewModelProvider());
