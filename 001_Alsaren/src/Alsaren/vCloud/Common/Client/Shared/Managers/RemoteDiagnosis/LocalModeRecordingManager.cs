@@ -29,7 +29,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.RemoteDiagnosis
 
         public bool IsRecording { get; private set; }
 
-        public string RecordFolder => Path.Combine(AppManager.Instance.GetManager<IPlatformManager>().AccountIdFolder, "LocalModeRecords");
+        /// <summary>
+        /// The file of the recording running or last ended.
+        /// </summary>
+        public string RecordFile { get; private set; }
+
+        public virtual string RecordFolder => Path.Combine(AppManager.Instance.GetManager<IPlatformManager>().AccountIdFolder, "LocalModeRecords");
 
         public void StartRecord()
         {
@@ -40,8 +45,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.RemoteDiagnosis
                     return;
                 }
                 Directory.CreateDirectory(RecordFolder);
-                var file = Path.Combine(RecordFolder, $"{DateTime.Now:yyyyMMddHHmmssfff}.frames");
-                _recordWriter = new BinaryWriter(File.Create(file));
+                RecordFile = Path.Combine(RecordFolder, $"{DateTime.Now:yyyyMMddHHmmssfff}.frames");
+                _recordWriter = new BinaryWriter(File.Create(RecordFile));
                 IsRecording = true;
             }
         }
