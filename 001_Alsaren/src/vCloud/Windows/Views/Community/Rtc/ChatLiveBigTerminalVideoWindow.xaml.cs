@@ -12,7 +12,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
-using Alsaren.vCloud.Common.Client.ViewModels.Interfaces.Pacs;
+//using Alsaren.vCloud.Common.Client.ViewModels.Interfaces.Pacs;
 using Alsaren.vCloud.Push.Configuration;
 using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
 
