@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.RemoteDiagnosis;
+using Xunit;
+
+namespace vCloud.Windows.Tests.Views
+{
+    /// <summary>
+    /// The consultation picture's recording (CaptureControl over RemoteDiagnosisStoreManager).
+    /// </summary>
+    public class ConsultationCaptureTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "consult-" + Guid.NewGuid().ToString("N"));
+
+        public ConsultationCaptureTests()
+        {
+            AppManager.Instance.Clear();
+            AppManager.Instance.RegisterManager<IPlatformManager>(new Platform(_folder).GetTransparentProxy() as IPlatformManager);
+        }
+
+        public void Dispose()
+        {
+            AppManager.Instance.Clear();
+            if (Directory.Exists(_folder))
+            {
+                Directory.Delete(_folder, true);
+            }
+        }
+
+        [Fact]
+        public void ARecordingKeepsFramesOfItsSizeAndADroppedOneLeavesNoFile()
+        {
+            var store = RemoteDiagnosisStoreManager.Instance;
+            var changes = new List<bool>();
+            EventHandler<bool> onChanged = (s, recording) => changes.Add(recording);
+            store.IsRecordingChanged += onChanged;
+            try
+            {
+                store.StartRecord(2, 1);
+                store.AddImage(1, 1, new byte[4]);
+                store.AddImage(2, 1, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+                store.StopRecord(true);
+                var kept = store.RecordFile;
+                store.StartRecord(2, 1);
+                store.StopRecord(false);
+
+                Assert.Equal(new[] { true, false, true, false }, changes);
+                Assert.Equal(new[] { kept }, Directory.GetFiles(Path.Combine(_folder, "RemoteDiagnosisRecords")));
+                Assert.Equal(12 + 8, new FileInfo(kept).Length);
+            }
+            finally
+            {
+                store.IsRecordingChanged -= onChanged;
+            }
+        }
+
+        private sealed class Platform : RealProxy
+        {
+            private readonly string _folder;
+
+            public Platform(string folder) : base(typeof(IPlatformManager))
+            {
+                _folder = folder;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+                var result = call.MethodName == "get_AccountIdFolder" ? _folder
+                    : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
