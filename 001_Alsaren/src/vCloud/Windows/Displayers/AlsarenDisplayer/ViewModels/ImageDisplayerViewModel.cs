@@ -24,7 +24,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Models;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Visuals;
-// using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis; // no version holds this namespace
+using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Probes;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages;
 using vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals;

@@ -21,7 +21,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Storage;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Visuals;
-// using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis; // no version holds this namespace
+using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
 using Alsaren.vCloud.Push.Configuration;
 using Alsaren.vCloud.Upgrade;
 using Alsaren.vCloud.RTC;

@@ -37,6 +37,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         Task GetSelectedExamDatasAsync(bool isRefresh = false);
 
         /// <summary>
+        /// A quality review was submitted: the selected record's exam data is fetched again.
+        /// </summary>
+        Task ExamDataManager_OnSubmitQCHandler(object sender, EventArgs e);
+
+        /// <summary>
         /// Keeps the local cache folder in step with the exam data item.
         /// </summary>
         void SyncExamDataCache(ExamData examData, string cacheFolder);

@@ -224,6 +224,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
             }
         }
 
+        public Task ExamDataManager_OnSubmitQCHandler(object sender, EventArgs e)
+        {
+            return GetSelectedExamDatasAsync(true);
+        }
+
         public async Task DeleteCommentAsync(string examDataId)
         {
             await this._vCloudClientManager.Lorvizo.DeleteExamDataCommentAsync(examDataId);

@@ -1,0 +1,67 @@
+// Written: the AI diagnosis results the display draws (declared by no version, and no protocol message carries them).
+// Only the members the display's view models use; the results are the client's own data, held on ExamData.
+using System;
+using System.Collections.Generic;
+
+namespace Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis
+{
+    /// <summary>
+    /// The AI diagnosis result of one frame of an exam's image.
+    /// </summary>
+    public class AIDiagResultInfo
+    {
+        public int Index { get; set; }
+
+        public int FrameCount { get; set; }
+
+        public AIDiagResult AIDiagResult { get; set; }
+    }
+
+    public class AIDiagResult
+    {
+        public List<AIDiagResultPerOrganInfo> OrganDiagResults { get; set; }
+    }
+
+    public class AIDiagResultPerOrganInfo
+    {
+        public List<DetectedObjectInfo> DetectedObjects { get; set; }
+    }
+
+    public class DetectedObjectInfo
+    {
+        public AILabelEnum Label { get; set; }
+
+        public List<AIDiagnosisDescriptionInfo> Descriptions { get; set; }
+    }
+
+    public class AIDiagnosisDescriptionInfo
+    {
+        public string Description { get; set; }
+    }
+
+    /// <summary>
+    /// Kind of a detected object, in the order the display compares them: nothing found, lesions
+    /// (up to Malign), drawn shapes from Circle on, the skeleton lines last.
+    /// </summary>
+    public enum AILabelEnum
+    {
+        Invalid = 0,
+        Malign,
+        Circle,
+        Skeleton
+    }
+
+    /// <summary>
+    /// What the image displayer hands its view to draw one frame's findings: the result and the image's size.
+    /// </summary>
+    public class DrawAIRectangleInfo : EventArgs
+    {
+        public int ImageWidth { get; set; }
+
+        public int ImageHeight { get; set; }
+
+        public AIDiagResultInfo AIDiagResultInfo { get; set; }
+
+        public double LengthPerPixel { get; set; }
+    }
+}
