@@ -132,6 +132,9 @@ namespace vCloud.Windows.Tests.Views
             public AccountDetail CurrentAccountDetail { get; set; }
             public IReadOnlyList<OrganizationInfo> Organizations { get; set; }
             public IReadOnlyList<TerminalInfo> Terminals { get; set; }
+            public IReadOnlyList<Feature> Features { get; set; }
+            public bool HasAIDiagnosis { get; set; }
+            public bool ifHasQCPermission { get; set; }
             public IReadOnlyList<TerminalInfo> LiveTerminals { get; set; }
             public event EventHandler<AccountDetailUpdatedArgs> AccountDetailUpdated { add { } remove { } }
             public event EventHandler<CollectionChangedArgs<Feature>> FeatureCollectionChanged { add { } remove { } }

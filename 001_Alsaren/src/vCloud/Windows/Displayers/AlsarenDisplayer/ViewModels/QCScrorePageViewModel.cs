@@ -8,12 +8,13 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using System.Collections.ObjectModel;
-// using vCloud.Video.Management.ViewModels; // no version holds this namespace
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels; // was vCloud.Video.Management.ViewModels, which no version holds
 using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.TerminalDatas;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
 using Alsaren.Infrastructure.Utilities;
 using System.Text.RegularExpressions;
 using Alsaren.IUS.Common.Utilities;
+using TranslateHelper = Alsaren.IUS.Common.Utilities.TranslateHelper;
 using Newtonsoft.Json;
 
 namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels

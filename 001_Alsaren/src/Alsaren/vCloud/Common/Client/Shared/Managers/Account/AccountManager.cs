@@ -47,6 +47,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
 
         public IReadOnlyList<TerminalInfo> Terminals => _terminals;
 
+        public IReadOnlyList<Feature> Features => (IReadOnlyList<Feature>)_features ?? new List<Feature>();
+
+        public bool HasAIDiagnosis => Features.Any(x => x.Name == "AIDiagnosis");
+
+        public bool ifHasQCPermission => Features.Any(x => x.Name == "QualityControl");
+
         public IReadOnlyList<TerminalInfo> LiveTerminals => _liveTerminals;
 
         public bool IsVisitor { get; set; }

@@ -37,6 +37,21 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// </summary>
         IReadOnlyList<TerminalInfo> LiveTerminals { get; }
 
+        /// <summary>
+        /// The account's features (empty before they are loaded).
+        /// </summary>
+        IReadOnlyList<Feature> Features { get; }
+
+        /// <summary>
+        /// The account may see AI diagnosis results: only when its features hold "AIDiagnosis".
+        /// </summary>
+        bool HasAIDiagnosis { get; }
+
+        /// <summary>
+        /// The account may enter image quality reviews: only when its features hold "QualityControl".
+        /// </summary>
+        bool ifHasQCPermission { get; }
+
         event EventHandler<AccountDetailUpdatedArgs> AccountDetailUpdated;
 
         event EventHandler<CollectionChangedArgs<Feature>> FeatureCollectionChanged;

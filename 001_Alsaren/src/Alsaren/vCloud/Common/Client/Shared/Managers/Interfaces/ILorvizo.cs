@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.TerminalDatas;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {
@@ -125,5 +126,32 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// <param name="examDataCommentId"></param>
         /// <returns></returns>
         Task DeleteExamDataCommentAsync(string examDataCommentId);
+
+        // Image quality reviews: no protocol message carries them, the client keeps them itself.
+        event EventHandler IfShowTextBoxHandler;
+
+        event EventHandler LoadOpinionIntoTextboxHandler;
+
+        event EventHandler OnDeleteQC;
+
+        /// <summary>
+        /// Visibility of the review page's input area ("Visible" or "Collapsed"); setting it raises IfShowTextBoxHandler.
+        /// </summary>
+        string IfShowTextBox { get; set; }
+
+        /// <summary>
+        /// True while the current account's own review is loaded for editing: a submit edits it instead of adding one.
+        /// </summary>
+        bool LoadOpinionIntoTextbox { get; set; }
+
+        string SelectedImgId { get; set; }
+
+        GetQCDataByIdResult GetQualityControlDatasById(string imageId);
+
+        Task<bool> AddQC(string imageId, string accountId, string opinion, List<QualityControlScoreItemClientMessage> scoreItems);
+
+        Task<bool> EditQC(string imageId, string accountId, string opinion, List<QualityControlScoreItemClientMessage> scoreItems);
+
+        bool IfCurrenntAccountHasQualityControlJurisdiction();
     }
 }

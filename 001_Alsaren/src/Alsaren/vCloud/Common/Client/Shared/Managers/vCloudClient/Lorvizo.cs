@@ -653,5 +653,115 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                 throw new InvalidOperationException("DeleteExamDataComment");
             }
         }
+
+        #region Quality control (kept by the client: no protocol message for it)
+
+        private readonly Dictionary<string, List<QualityControlMessage2>> _qualityControlDatas = new Dictionary<string, List<QualityControlMessage2>>();
+        private string _ifShowTextBox;
+
+        public event EventHandler IfShowTextBoxHandler;
+
+        public event EventHandler LoadOpinionIntoTextboxHandler;
+
+        public event EventHandler OnDeleteQC;
+
+        public string IfShowTextBox
+        {
+            get { return _ifShowTextBox; }
+            set
+            {
+                _ifShowTextBox = value;
+                IfShowTextBoxHandler?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public bool LoadOpinionIntoTextbox { get; set; }
+
+        public string SelectedImgId { get; set; }
+
+        public GetQCDataByIdResult GetQualityControlDatasById(string imageId)
+        {
+            if (imageId == null)
+            {
+                return null;
+            }
+            lock (_qualityControlDatas)
+            {
+                List<QualityControlMessage2> datas;
+                _qualityControlDatas.TryGetValue(imageId, out datas);
+                return new GetQCDataByIdResult { QualityControlDatas = datas == null ? new List<QualityControlMessage2>() : new List<QualityControlMessage2>(datas) };
+            }
+        }
+
+        public Task<bool> AddQC(string imageId, string accountId, string opinion, List<QualityControlScoreItemClientMessage> scoreItems)
+        {
+            return Task.FromResult(SetQC(imageId, accountId, opinion, scoreItems, false));
+        }
+
+        public Task<bool> EditQC(string imageId, string accountId, string opinion, List<QualityControlScoreItemClientMessage> scoreItems)
+        {
+            return Task.FromResult(SetQC(imageId, accountId, opinion, scoreItems, true));
+        }
+
+        /// <summary>
+        /// Adds the account's review of the image (refused when it has one) or replaces it (refused when it has none).
+        /// The review's score is the sum of its item scores.
+        /// </summary>
+        private bool SetQC(string imageId, string accountId, string opinion, List<QualityControlScoreItemClientMessage> scoreItems, bool edit)
+        {
+            if (imageId == null || accountId == null || scoreItems == null)
+            {
+                return false;
+            }
+            lock (_qualityControlDatas)
+            {
+                List<QualityControlMessage2> datas;
+                if (!_qualityControlDatas.TryGetValue(imageId, out datas))
+                {
+                    datas = new List<QualityControlMessage2>();
+                    _qualityControlDatas[imageId] = datas;
+                }
+                var index = datas.FindIndex(x => x.ControlPersonId == accountId);
+                if (edit != (index >= 0))
+                {
+                    return false;
+                }
+                var items = new List<QualityControlScoreItemClientMessage>(scoreItems);
+                items.Sort((a, b) => a.Sort.CompareTo(b.Sort));
+                double score = 0;
+                foreach (var item in items)
+                {
+                    score += item.Score;
+                }
+                var data = new QualityControlMessage2
+                {
+                    ControlPersonId = accountId,
+                    ControlPersonName = accountId,
+                    Opinion = opinion,
+                    Score = score,
+                    ControlTime = DateTime.UtcNow,
+                    ScoreItems = items
+                };
+                if (edit)
+                {
+                    datas[index] = data;
+                }
+                else
+                {
+                    datas.Add(data);
+                }
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// No account data grants the quality control jurisdiction (no server message for it).
+        /// </summary>
+        public bool IfCurrenntAccountHasQualityControlJurisdiction()
+        {
+            return false;
+        }
+
+        #endregion
     }
 }

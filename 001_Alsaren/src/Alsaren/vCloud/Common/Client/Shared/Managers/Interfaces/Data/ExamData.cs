@@ -5,6 +5,7 @@ using Alsaren.vCloud.Common.Client.Shared.Common.Args;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Models;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
 {
@@ -116,6 +117,22 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         /// Files and Comments start as empty lists, so callers can add to them without a null
         /// check.
         /// </summary>
+        // Quality review and AI diagnosis state of the image, kept by the client (no protocol message carries them).
+        [IgnoreDataMember]
+        public bool IfShowQCLogo { get; set; }
+
+        [IgnoreDataMember]
+        public double CurrentQCScore { get; set; }
+
+        [IgnoreDataMember]
+        public int QualityControlCount { get; set; }
+
+        [IgnoreDataMember]
+        public int AIDiagnosisStatus { get; set; }
+
+        [IgnoreDataMember]
+        public List<AIDiagResultInfo> AIDiagResults { get; set; }
+
         public ExamData()
         {
             Files = new List<ExamDataFileInfo>();
