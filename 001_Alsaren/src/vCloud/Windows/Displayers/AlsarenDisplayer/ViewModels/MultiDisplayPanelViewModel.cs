@@ -13,7 +13,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.ViewModels;
-using Command = Alsaren.Infrastructure.Commands.Command;
+using Command = Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.ButtonCommand;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -22,6 +22,8 @@ using Alsaren.vCloud.Common.Storage;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Visuals;
 using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
+using RtpAIRectType = Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis.AILabelEnum;
+using MessageBoxButtonEnum = Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxButtonEnum;
 using Alsaren.vCloud.Push.Configuration;
 using Alsaren.vCloud.Upgrade;
 using Alsaren.vCloud.RTC;
@@ -335,7 +337,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
             }
 
             // Before any channel loads, the active visual is the scan image's zero-area visual.
-            _activeVisual = lorvizoProbeManager.ScanImage.CurrentVisuals[ReferenceAreaEnum.Zero];
+            _activeVisual = lorvizoProbeManager.ScanImage.CurrentVisuals[ReferenceAreaEnum.A];
 
             Displayers = displayerList.AsReadOnly();
             Menus = new MenusViewModel(this);
@@ -451,7 +453,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
 
         private void OnEntriesCollectionChanged(object sender, Alsaren.Infrastructure.Collections.CollectionChangedArgs<Alsaren.Models.Base.Visuals.IAdornerEntry> e)
         {
-            AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
+            AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.IPlatformManager>().MainDispatcher.Invoke(() =>
             {
                 ClearAllCommand.IsVisible = _sequenceManager.Entries.Count > 0;
             });
@@ -967,8 +969,8 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
         {
             try
             {
-                var fileInfo = _displayChannel.ExamData.Files.FirstOrDefault(f => f.ImageQuality == ImageQuality.Original);
-                ShareImage(System.Web.HttpUtility.UrlEncode(fileInfo?.FileTokenString), _displayChannel.ExamData.DataType == VidType.MovieRtp || _displayChannel.ExamData.DataType == VidType.Movie10);
+                var fileInfo = _displayChannel.ExamData.Files.FirstOrDefault(f => f.ImageQuality == ImageQuality.High);
+                ShareImage(System.Web.HttpUtility.UrlEncode(fileInfo?.FileTokenString), _displayChannel.ExamData.DataType == VidType.AlsarenVidMovie || _displayChannel.ExamData.DataType == VidType.ThirdVidMovie);
             }
             catch (Exception ex)
             {
@@ -1088,7 +1090,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
                 // SequentialCycle moves to the next cell, turning the page after the last cell.
                 if (currentFrameIndex >= _activeDisplayer.EndFrameIndex)
                 {
-                    if (playMode == CinePlayMode.SinglePlay)
+                    if (playMode == CinePlayMode.NoCycle)
                     { //单次播放模式
                         rdCinePlayer.AutoPause();
                     }
@@ -1135,7 +1137,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
                         }
                     }
                 }
-                else if (_autoPlayCine.Value && currentFrameIndex < _activeDisplayer.StartFrameIndex - 1 && playMode == CinePlayMode.SinglePlay)
+                else if (_autoPlayCine.Value && currentFrameIndex < _activeDisplayer.StartFrameIndex - 1 && playMode == CinePlayMode.NoCycle)
                 {
                 }
                 else
@@ -1353,9 +1355,9 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
                 if (visual2d != null)
                 {
                     var logicalCoordinates = visual2d.LogicalCoordinates;
-                    if (logicalCoordinates.Count > 0 && logicalCoordinates.ContainsKey(AlsarenVisualAreaType.Physics))
+                    if (logicalCoordinates.Count > 0 && logicalCoordinates.ContainsKey(AlsarenVisualAreaType.Tissue))
                     {
-                        AlsarenLogicalCoordinate coordinate = logicalCoordinates[AlsarenVisualAreaType.Physics];
+                        AlsarenLogicalCoordinate coordinate = logicalCoordinates[AlsarenVisualAreaType.Tissue];
                         AlsarenRect region = coordinate.Region;
                         AlsarenUnit unit = coordinate.XUnit;
                         double regionHeight = region.Height;
@@ -1561,7 +1563,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
             //smallest left space is 1GB
             if (GetHardDiskFreeSpace("c") <= 1024)
             {
-                AppManager.Instance.GetManager<IUIManager>().ShowMessageBoxAsync("HardDiskNotEnough", "HardDiskForSaveIsNotEnough", MessageBoxButtonEnum.Close);
+                AppManager.Instance.GetManager<IUIManager>().ShowMessageBoxAsync("HardDiskNotEnough", "HardDiskForSaveIsNotEnough", MessageBoxButtonEnum.Ok);
             }
         }
 

@@ -13,6 +13,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         event EventHandler CurrentDisplayChannelChanged;
         event EventHandler<bool> IsLoagingStateChanged;
 
+        event EventHandler<double> DownloadProgressChanged;
+
+        void SaveLocalImageStatusUpdate(bool isSaving);
+
         IDisplayChannel CurrentDisplayChannel { get; }
 
         /// <summary>

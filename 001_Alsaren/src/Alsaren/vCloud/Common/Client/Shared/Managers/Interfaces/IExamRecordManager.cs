@@ -23,6 +23,18 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 
         ExamRecord SelectedExamRecord { get; set; }
 
+        // The quality review button of the display: the sender is a boxed bool (shown / scoring label).
+        event EventHandler OnIfShowQCScoreCommandChangedHandler;
+
+        event EventHandler OnChangeQCScoreCommandDiscriptionHandler;
+
+        /// <summary>
+        /// The exam record a chat opened (with its id), shown when no record is selected.
+        /// </summary>
+        string ExamRecordIdOfChat { get; set; }
+
+        ExamRecord examRecordOfChat { get; set; }
+
         IExamRecordFilter ExamRecordFilter { get; }
 
         IReadOnlyList<ExamRecord> ExamRecords { get; }

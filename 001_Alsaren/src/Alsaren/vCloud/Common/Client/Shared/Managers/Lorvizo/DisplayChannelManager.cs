@@ -24,6 +24,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
 
 		public event EventHandler<bool> IsLoagingStateChanged;
 
+		/// <summary>
+		/// The current channel's download progress.
+		/// </summary>
+		public event EventHandler<double> DownloadProgressChanged;
+
 		public IDisplayChannel CurrentDisplayChannel
 		{
 			get { return _currentDisplayChannel; }
@@ -35,10 +40,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
 				{
 					if (_currentDisplayChannel != null)
 					{
+						_currentDisplayChannel.DownloadProgressChanged -= OnChannelDownloadProgressChanged;
 						_currentDisplayChannel.Dispose();
 					}
 
 					_currentDisplayChannel = value;
+					if (_currentDisplayChannel != null)
+					{
+						_currentDisplayChannel.DownloadProgressChanged += OnChannelDownloadProgressChanged;
+					}
 
 					OnCurrentDisplayChannelChanged();
 				}
@@ -218,6 +228,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
 			base.OnDisposeManagedResource();
 
 			await this.CloseCurrentDisplayChannelAsync();
+		}
+
+		private void OnChannelDownloadProgressChanged(object sender, DownloadProgressEventArgs e)
+		{
+			DownloadProgressChanged?.Invoke(this, e.Progress);
+		}
+
+		/// <summary>
+		/// The display's images are being stored (true) or done (false): shown as the loading state.
+		/// </summary>
+		public void SaveLocalImageStatusUpdate(bool isSaving)
+		{
+			OnIsLoagingStateChanged(isSaving);
 		}
 
 		protected virtual void OnIsLoagingStateChanged(bool e)

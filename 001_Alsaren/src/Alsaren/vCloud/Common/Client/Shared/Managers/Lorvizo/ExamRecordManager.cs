@@ -32,6 +32,18 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
         public event EventHandler<ExamRecordFinishedArgs> ExamRecordFinished;
         public event EventHandler OnGotoReportListHandler;
 
+        public event EventHandler OnIfShowQCScoreCommandChangedHandler;
+
+
+        public event EventHandler OnChangeQCScoreCommandDiscriptionHandler;
+
+
+        public string ExamRecordIdOfChat { get; set; }
+
+
+        public ExamRecord examRecordOfChat { get; set; }
+
+
         public ExamRecord SelectedExamRecord
         {
             get

@@ -133,6 +133,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         [IgnoreDataMember]
         public List<AIDiagResultInfo> AIDiagResults { get; set; }
 
+        [IgnoreDataMember]
+        public Carotid.CarotidInfo CarotidInfo { get; set; }
+
         public ExamData()
         {
             Files = new List<ExamDataFileInfo>();

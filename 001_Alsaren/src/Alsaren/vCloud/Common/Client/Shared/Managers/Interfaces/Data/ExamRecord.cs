@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
 using Alsaren.IUS.Common;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.IUS.Common.Utilities;
@@ -52,5 +54,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         public string AccessionNumber { get; set; }
 
         public string ExpertId { get; set; }
+
+        /// <summary>
+        /// The record's AI diagnosis results, kept by the client (no protocol message carries them).
+        /// </summary>
+        [CustomIgnore]
+        public List<AIDiagResultInfo> AIDiagnosisRecordInfos { get; set; }
     }
 }

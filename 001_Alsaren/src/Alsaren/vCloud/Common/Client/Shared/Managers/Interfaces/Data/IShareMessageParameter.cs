@@ -6,7 +6,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
     public enum ShareType
     {
         Live,
-        ExamRecord
+        ExamRecord,
+        // an exam image or movie of the display
+        Image,
+        Movie
     }
 
     /// <summary>
