@@ -309,6 +309,12 @@ namespace Alsaren.Infrastructure.Enums
         // icons of the RF data page that none of the above shows, and the names it gives the others
         Freeze = YellowMeasureSetCancel + 1, SingleHarmonic, cardExport,
         delete = Delete, SelectTextAll = SelectAllIcon, Unselectall = UnSelectPatient,
+        // the name the tutorials page gives the settings icon
+        Settings = SystemSettingIcon,
+        // icons of the CBI page that none of the above shows, and the names it gives the others
+        CBITherapy = cardExport + 1, CBIHarm, CBIDestroy, CBIAutoSave, CBIAnalysis, CBIParametricImaging,
+        CBILaunch = StartIcon, CBIStop = Stop, CBIQuit = ImagesReturnIcon, CBISave = ImagesSavetopresetsIcon,
+        ImageFormat = LeftRightIcon, ImageFormatI = UpDownIcon,
         // the render ROI's curve and fix toggles of the 3D pre-ROI page (016 FourD EditRoiViewModel)
         ImageConvert3DRoiEditCurvePath = ROITopCurveIcon, ImageConvert3DRoiFixRoiPath = FixROI,
     }
