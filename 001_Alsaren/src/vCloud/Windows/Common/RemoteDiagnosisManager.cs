@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 
@@ -40,6 +45,29 @@ namespace vCloud.Windows.Common
         public void SetCheckScreenNumberFunction(Func<int> checkScreenNumber)
         {
             _checkScreenNumber = checkScreenNumber;
+        }
+
+        // No message gives a consultation's files in this version: they are read from where the
+        // consultation stored them on this computer.
+        public List<ConsultationRecordImage> GetSpecifiedImageFile(string consultationRecordId)
+        {
+            return GetConsultationFiles(consultationRecordId, "Images", "*.jpg")
+                .Select(f => new ConsultationRecordImage { Id = Path.GetFileNameWithoutExtension(f), ConsultationRecordId = consultationRecordId, ImageBytes = File.ReadAllBytes(f) })
+                .ToList();
+        }
+
+        public List<ConsultationRecordVideo> GetSpecifiedVideoFile(string consultationRecordId)
+        {
+            return GetConsultationFiles(consultationRecordId, "Videos", "*.fvid")
+                .Select(f => new ConsultationRecordVideo { Id = Path.GetFileNameWithoutExtension(f), ConsultationRecordId = consultationRecordId, ImageBytes = File.ReadAllBytes(f) })
+                .ToList();
+        }
+
+        private static string[] GetConsultationFiles(string consultationRecordId, string folder, string pattern)
+        {
+            var platformManager = AppManager.Instance.GetManager<IPlatformManager>();
+            var path = Path.Combine(platformManager.AccountIdFolder, "ConsultationRecords", consultationRecordId, folder);
+            return Directory.Exists(path) ? Directory.GetFiles(path, pattern) : new string[0];
         }
 
         protected override void OnDisposeManagedResource()

@@ -24,6 +24,7 @@ using Alsaren.vCloud.Common.Storage;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Vid2.Codec;
 using Alsaren.vCloud.Common.Vid2.Visuals;
+using AlsarenStreamReader = Alsaren.vCloud.Common.Vid2.AlsarenStreamReader;
 
 namespace vCloud.Windows.Helpers
 {

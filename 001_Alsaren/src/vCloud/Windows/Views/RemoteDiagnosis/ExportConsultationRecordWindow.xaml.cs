@@ -10,7 +10,8 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using vCloud.Video.Management.Utilities;
+// using vCloud.Video.Management.Utilities; // no version declares this namespace; ExcelBuilder is in vCloud.Windows.Utilities
+using vCloud.Windows.Utilities;
 using vCloud.Windows.Helpers;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
@@ -20,7 +21,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Alsaren.vCloud.Protocol.Messages.Client.RemoteDiagnosis;
-using Alsaren.vCloud.Report.PdfSharp;
+// using Alsaren.vCloud.Report.PdfSharp; // no version declares this namespace; nothing of it is used
 using Alsaren.vCloud.Upgrade;
 
 namespace vCloud.Windows.Views.RemoteDiagnosis

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 {
@@ -34,5 +36,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// Gives the manager the way to count the screens attached to this computer.
         /// </summary>
         void SetCheckScreenNumberFunction(Func<int> checkScreenNumber);
+
+        /// <summary>
+        /// The images of the consultation kept on this computer (ConsultationRecords\{id}\Images).
+        /// </summary>
+        List<ConsultationRecordImage> GetSpecifiedImageFile(string consultationRecordId);
+
+        /// <summary>
+        /// The videos of the consultation kept on this computer (ConsultationRecords\{id}\Videos).
+        /// </summary>
+        List<ConsultationRecordVideo> GetSpecifiedVideoFile(string consultationRecordId);
     }
 }

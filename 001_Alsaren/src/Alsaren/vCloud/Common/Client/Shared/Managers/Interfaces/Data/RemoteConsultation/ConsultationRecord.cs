@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Alsaren.vCloud.Protocol.Messages.Client.RemoteDiagnosis;
 using Alsaren.vCloud.Protocol.Infrastructures;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation
@@ -41,5 +43,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteCon
         /// The part of the patient examined.
         /// </summary>
         public string CheckPoint { get; set; }
+
+        /// <summary>
+        /// Where the consultation stands: Handled, Started, ReportUploading, ReportUploadFailed, Withdrawn,
+        /// Qualified, Unqualified, ...
+        /// </summary>
+        public string State { get; set; }
+
+        public List<ReportPreviewPdfMessage> ReportPreviewPdfs { get; set; } = new List<ReportPreviewPdfMessage>();
+
+        public List<string> ImageTokens { get; set; } = new List<string>();
+
+        public List<VideoTokenInfo> VideoTokens { get; set; } = new List<VideoTokenInfo>();
     }
 }
