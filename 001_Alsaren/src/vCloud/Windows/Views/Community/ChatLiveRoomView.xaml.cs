@@ -20,7 +20,8 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ConsultationViewModel;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Models;
 using vCloud.Windows.Helpers;
-using MessageBoxResult = Alsaren.IUS.Common.Client.Enums.MessageBoxResult;
+using Alsaren.vCloud.Push.Configuration;
+using MessageBoxResult = Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxResult;
 
 namespace vCloud.Windows.Views.Community
 {
