@@ -20,6 +20,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ConsultationViewModel;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Models;
 using vCloud.Windows.Helpers;
+using MeetingTerminalViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ChatTerminalViewModel;
 using Alsaren.vCloud.Push.Configuration;
 using MessageBoxResult = Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxResult;
 
