@@ -8,6 +8,8 @@ namespace Alsaren.vCloud.Report.Models
 {
     public class ReportInfo
     {
+        public string Id { get; set; }
+
         public ReportTemplate Template { get; set; } = new ReportTemplate();
 
         public Dictionary<ElementTag, ElementValue> ElementValues { get; } = new Dictionary<ElementTag, ElementValue>();

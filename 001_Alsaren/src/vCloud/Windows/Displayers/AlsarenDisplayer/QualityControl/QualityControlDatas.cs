@@ -41,4 +41,20 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.TerminalDatas
     {
         public List<QualityControlMessage2> QualityControlDatas { get; set; }
     }
+
+    /// <summary>
+    /// A report of an exam record that holds reviews.
+    /// </summary>
+    public class QualityControlGroupData
+    {
+        public string ReportId { get; set; }
+    }
+
+    /// <summary>
+    /// The reports of an exam record that hold reviews.
+    /// </summary>
+    public class GetAllQCInfosOfReportResult
+    {
+        public List<QualityControlGroupData> QualityControlGroupDatas { get; set; }
+    }
 }

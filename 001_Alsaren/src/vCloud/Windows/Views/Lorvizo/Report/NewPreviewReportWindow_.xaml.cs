@@ -7,7 +7,7 @@ using System.Windows.Threading;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
-using Alsaren.vCloud.Core;
+// using Alsaren.vCloud.Core; (a namespace no version declares; nothing here uses it)
 using Alsaren.vCloud.Report;
 using Alsaren.vCloud.Report.Models;
 

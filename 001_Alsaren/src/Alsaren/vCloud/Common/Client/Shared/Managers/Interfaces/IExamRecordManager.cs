@@ -23,6 +23,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 
         ExamRecord SelectedExamRecord { get; set; }
 
+        /// <summary>
+        /// True while the selected record was reached through remote diagnosis.
+        /// </summary>
+        bool IfFromRemoteDiagnosis { get; set; }
+
         // The quality review button of the display: the sender is a boxed bool (shown / scoring label).
         event EventHandler OnIfShowQCScoreCommandChangedHandler;
 

@@ -153,5 +153,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         Task<bool> EditQC(string imageId, string accountId, string opinion, List<QualityControlScoreItemClientMessage> scoreItems);
 
         bool IfCurrenntAccountHasQualityControlJurisdiction();
+
+        /// <summary>
+        /// The reviews of a report, kept under the report's id as an image's are under the image's.
+        /// </summary>
+        Task<GetQCDataByIdResult> ReportGetQualityControlDatasById(string reportId);
+
+        /// <summary>
+        /// The reports of an exam record that hold reviews.
+        /// </summary>
+        GetAllQCInfosOfReportResult GetAllQCInfosOfReportByRecordId(string recordId);
     }
 }

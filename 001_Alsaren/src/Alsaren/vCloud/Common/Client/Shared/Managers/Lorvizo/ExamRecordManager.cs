@@ -44,6 +44,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
         public ExamRecord examRecordOfChat { get; set; }
 
 
+        public bool IfFromRemoteDiagnosis { get; set; }
+
         public ExamRecord SelectedExamRecord
         {
             get

@@ -693,6 +693,29 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             }
         }
 
+        public Task<GetQCDataByIdResult> ReportGetQualityControlDatasById(string reportId)
+        {
+            return Task.FromResult(GetQualityControlDatasById(reportId));
+        }
+
+        public GetAllQCInfosOfReportResult GetAllQCInfosOfReportByRecordId(string recordId)
+        {
+            var result = new GetAllQCInfosOfReportResult { QualityControlGroupDatas = new List<QualityControlGroupData>() };
+            if (recordId == null)
+            {
+                return result;
+            }
+            var reports = AppManager.Instance.GetManager<IvCloudClientManager>().Report.GetReports(recordId);
+            foreach (var report in reports ?? new List<Interfaces.Data.Report.ReportInfo>())
+            {
+                if (GetQualityControlDatasById(report.Id)?.QualityControlDatas.Count > 0)
+                {
+                    result.QualityControlGroupDatas.Add(new QualityControlGroupData { ReportId = report.Id });
+                }
+            }
+            return result;
+        }
+
         public Task<bool> AddQC(string imageId, string accountId, string opinion, List<QualityControlScoreItemClientMessage> scoreItems)
         {
             return Task.FromResult(SetQC(imageId, accountId, opinion, scoreItems, false));
