@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
@@ -61,6 +62,17 @@ namespace vCloud.Windows.Common
             return GetConsultationFiles(consultationRecordId, "Videos", "*.fvid")
                 .Select(f => new ConsultationRecordVideo { Id = Path.GetFileNameWithoutExtension(f), ConsultationRecordId = consultationRecordId, ImageBytes = File.ReadAllBytes(f) })
                 .ToList();
+        }
+
+        public Task<string> GetConsulationInfoByRoomIdRequest(string roomId)
+        {
+            // No message asks the server; the room's consultation is the local record kept under the room's id.
+            return Task.FromResult(GetConsultationRecord(roomId)?.Id);
+        }
+
+        public ConsultationRecord GetConsultationRecord(string consultationRecordId)
+        {
+            return AppManager.Instance.GetManager<ILocalDataManager>().Get<ConsultationRecord>(consultationRecordId);
         }
 
         private static string[] GetConsultationFiles(string consultationRecordId, string folder, string pattern)

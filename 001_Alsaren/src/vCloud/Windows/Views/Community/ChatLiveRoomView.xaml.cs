@@ -18,7 +18,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.RemoteDiagnosis;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ConsultationViewModel;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Models;
+// using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Models; (declared by no version; nothing used from it)
 using vCloud.Windows.Helpers;
 using MeetingTerminalViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ChatTerminalViewModel;
 using Alsaren.vCloud.Push.Configuration;
@@ -342,7 +342,7 @@ namespace vCloud.Windows.Views.Community
                 }
                 else
                 {
-                    this._viewModel.ChatTableUltrasound.CloseFenPingWindow();
+                    this._viewModel.ChatTableUltrasound.Close();
                 }
             }
             // The recorder is created once and reused for later recordings until the window
@@ -360,7 +360,7 @@ namespace vCloud.Windows.Views.Community
                 // Passes -1 when no device list is available. IndexOf also gives -1 when the
                 // selected device is not in the list.
                 int selectIndex = _platformManager.DeviceManager?.MicDevices.IndexOf(select) ?? -1;
-                _liveRecorde = mgr.CreateRecorderPusher(audioDevice: selectIndex,windowHandle: _remoteDiagnosisManager.CurrentConferenceWindowHandle);
+                _liveRecorde = mgr.CreateRecorderPusher(string.Empty, selectIndex, _remoteDiagnosisManager.CurrentConferenceWindowHandle);
 
             }
             if (!Directory.Exists(_recordFolderCachePath))
@@ -368,7 +368,7 @@ namespace vCloud.Windows.Views.Community
                 Directory.CreateDirectory(_recordFolderCachePath);
             }
 
-            _liveRecorde.SetRecordParameter(_recordFolderCachePath, _maxSize, "ConsultationRecord");
+            _liveRecorde.SetRecordParameter(_recordFolderCachePath, _maxSize, "ConsultationRecord", false);
             _liveRecorde.Record();
             // The start timestamp is taken after recording begins and becomes part of every saved
             // file name.
@@ -418,7 +418,7 @@ namespace vCloud.Windows.Views.Community
                     {
                         var chatTable = UIHelper.FindVisualParent<ChatTableWindow>(this);
 
-                        if (this._uiManager.ShowMessageBox("Prompt", "InsufficientHardDiskSpace", MessageBoxButtonEnum.OK, chatTable) == MessageBoxResult.OK) 
+                        if (this._uiManager.ShowMessageBox("Prompt", "InsufficientHardDiskSpace", MessageBoxButtonEnum.Ok, chatTable) == MessageBoxResult.Ok) 
                         { 
                             retried = true;
                             SaveRecordVideo();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
@@ -46,5 +47,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// The videos of the consultation kept on this computer (ConsultationRecords\{id}\Videos).
         /// </summary>
         List<ConsultationRecordVideo> GetSpecifiedVideoFile(string consultationRecordId);
+
+        /// <summary>
+        /// The id of the consultation held in the chat room, or null when none is kept on this computer.
+        /// </summary>
+        Task<string> GetConsulationInfoByRoomIdRequest(string roomId);
+
+        /// <summary>
+        /// The consultation record kept on this computer under the id, or null.
+        /// </summary>
+        ConsultationRecord GetConsultationRecord(string consultationRecordId);
     }
 }
