@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 {
@@ -9,7 +10,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
     /// The chat table of a consultation appointment (ChatTableWindow, ChatTableAppointmentView):
     /// its room is the chat table, the patient is the one of the room's consultation.
     /// </summary>
-    internal class ChatTableAppointmentPageViewModel : ChatTablePageViewModel
+    internal class ChatTableAppointmentPageViewModel : ChatTablePageViewModel, IChatTableAppointmentViewModel
     {
         public ChatTableAppointmentPageViewModel(LocalChatTable chatTable) : base(chatTable)
         {
