@@ -17,6 +17,12 @@ namespace Dicom
             Element = element;
         }
 
+        /// <summary>Cine Rate (0018,0040), IS.</summary>
+        public static readonly DicomTag CineRate = new DicomTag(0x0018, 0x0040);
+
+        /// <summary>Recommended Display Frame Rate (0008,2144), IS.</summary>
+        public static readonly DicomTag RecommendedDisplayFrameRate = new DicomTag(0x0008, 0x2144);
+
         public ushort Group { get; private set; }
 
         public ushort Element { get; private set; }
@@ -59,6 +65,14 @@ namespace Dicom
             if (typeof(T) == typeof(byte[])) return (T)(object)value;
             if (typeof(T) == typeof(string)) return (T)(object)Encoding.ASCII.GetString(value).TrimEnd(' ', '\0');
             throw new NotSupportedException("Value type " + typeof(T).Name);
+        }
+
+        /// <summary>The element's first value, read from its text (IS, DS and the like); throws when the element is absent.</summary>
+        public T GetSingleValue<T>(DicomTag tag)
+        {
+            if (!Contains(tag)) throw new KeyNotFoundException(string.Format("Tag ({0:X4},{1:X4}) not found", tag.Group, tag.Element));
+            var text = Get(tag, string.Empty).Split('\\')[0].Trim();
+            return (T)Convert.ChangeType(text, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 

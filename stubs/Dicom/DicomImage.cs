@@ -1,6 +1,8 @@
 // Stand-in for fo-dicom's image rendering (Dicom.Imaging.DicomImage). Decoding and rendering pixel
 // data is a renderer's work and is not rebuilt here: rendering fails with NotSupportedException.
+// The frame count is read from the file's data set.
 using System;
+using System.Drawing;
 
 namespace Dicom.Imaging
 {
@@ -17,5 +19,27 @@ namespace Dicom.Imaging
         {
             throw new NotSupportedException(string.Format("Rendering frame {0} of {1}: no DICOM renderer in this build", frame, _fileName));
         }
+
+        /// <summary>Number of Frames (0028,0008); 1 when the file does not give it.</summary>
+        public int NumberOfFrames
+        {
+            get
+            {
+                var dataset = DicomFile.Open(_fileName).Dataset;
+                var tag = new DicomTag(0x0028, 0x0008);
+                return dataset.Contains(tag) ? dataset.GetSingleValue<int>(tag) : 1;
+            }
+        }
+
+        public IImage RenderImage(int frame)
+        {
+            throw new NotSupportedException(string.Format("Rendering frame {0} of {1}: no DICOM renderer in this build", frame, _fileName));
+        }
+    }
+
+    /// <summary>A rendered frame.</summary>
+    public interface IImage : IDisposable
+    {
+        Bitmap AsClonedBitmap();
     }
 }

@@ -337,7 +337,7 @@ namespace vCloud.Windows.Helpers
                                 // SetPixels points the SKBitmap at the locked buffer without
                                 // copying, so encoding has to finish before UnlockBits.
                                 bitmap.SetPixels(imageData.Scan0);
-                                var currentFrameData = imageEncoder.Encode(bitmap);
+                                var currentFrameData = imageEncoder.Encode(new Bitmap(width, height, imageData.Stride, currentFrameBitmap.PixelFormat, imageData.Scan0));
 
                                 // Only frame 0 fills DicomFrameInfo. If that frame is skipped or
                                 // throws, DicomFrameInfo stays unset.

@@ -8,6 +8,8 @@ namespace Alsaren.vCloud.Common.Vid2
         Undefined,
         Linear,
         Convex,
-        Sector
+        Sector,
+        // The DICOM export names the convex probe so.
+        CurveArray = Convex
     }
 }

@@ -13,6 +13,9 @@ namespace Alsaren.vCloud.Common.Vid2
         /// <summary>
         /// 负责画面输出.
         /// </summary>
-        Create
+        Create,
+
+        // The export helper opens a file for writing under this name.
+        Write = Create
     }
 }

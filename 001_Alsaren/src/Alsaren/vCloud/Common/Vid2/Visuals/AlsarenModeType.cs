@@ -11,6 +11,8 @@ namespace Alsaren.vCloud.Common.Vid2.Visuals
         Doppler,
         TissueTM,
         Tissue3D,
-        FlowM
+        FlowM,
+        // The DICOM export names the 2D tissue mode so.
+        Precise2D = Tissue
     }
 }

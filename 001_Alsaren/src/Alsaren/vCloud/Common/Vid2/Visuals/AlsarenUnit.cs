@@ -145,5 +145,9 @@ namespace Alsaren.vCloud.Common.Vid2.Visuals
         /// </summary>
         gm2 = 200,
         cm2m2 = 210,
+        /// <summary>
+        /// Written for the build: a fraction of the whole (0..1), beside percent in the unitless group.
+        /// </summary>
+        Ratio = 2,
     }
 }

@@ -16,6 +16,8 @@ namespace Alsaren.vCloud.Common.Vid2.Visuals
         ZoomTissue, ZoomFlow,
         AssociateTissue, AssociateFlow,
         // Written for the build: the cloud display's replay visual tells the TView linear layout by these two areas.
-        ElectronicLener, ElasticBox
+        ElectronicLener, ElasticBox,
+        // The DICOM export names the tissue area so.
+        TissueArea = Tissue
     }
 }
