@@ -43,13 +43,25 @@ namespace Dicom
         }
     }
 
-    public class DicomDataset
+    public class DicomDataset : IEnumerable<DicomItem>
     {
         private readonly Dictionary<DicomTag, byte[]> _values = new Dictionary<DicomTag, byte[]>();
+        private readonly List<DicomItem> _items = new List<DicomItem>();
 
-        internal void Add(DicomTag tag, byte[] value)
+        internal void Add(DicomTag tag, string vr, byte[] value)
         {
             _values[tag] = value;
+            _items.Add(DicomItem.Create(tag, vr, value));
+        }
+
+        public IEnumerator<DicomItem> GetEnumerator()
+        {
+            return _items.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         public bool Contains(DicomTag tag)
@@ -130,13 +142,14 @@ namespace Dicom
         {
             var tag = new DicomTag(reader.ReadUInt16(), reader.ReadUInt16());
             uint length;
+            string vr = null;
             if (tag.Group == 0xFFFE)
             {
                 length = reader.ReadUInt32();
             }
             else if (explicitVr)
             {
-                var vr = Encoding.ASCII.GetString(reader.ReadBytes(2));
+                vr = Encoding.ASCII.GetString(reader.ReadBytes(2));
                 if (LongVrs.Contains(vr))
                 {
                     reader.ReadUInt16();
@@ -168,7 +181,7 @@ namespace Dicom
             else
             {
                 var value = reader.ReadBytes((int)length);
-                if (dataset != null) dataset.Add(tag, value);
+                if (dataset != null) dataset.Add(tag, vr, value);
             }
             return tag;
         }
