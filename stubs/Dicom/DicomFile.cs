@@ -17,6 +17,12 @@ namespace Dicom
             Element = element;
         }
 
+        /// <summary>Cine Rate (0018,0040), IS.</summary>
+        public static readonly DicomTag CineRate = new DicomTag(0x0018, 0x0040);
+
+        /// <summary>Recommended Display Frame Rate (0008,2144), IS.</summary>
+        public static readonly DicomTag RecommendedDisplayFrameRate = new DicomTag(0x0008, 0x2144);
+
         public ushort Group { get; private set; }
 
         public ushort Element { get; private set; }
@@ -37,13 +43,25 @@ namespace Dicom
         }
     }
 
-    public class DicomDataset
+    public class DicomDataset : IEnumerable<DicomItem>
     {
         private readonly Dictionary<DicomTag, byte[]> _values = new Dictionary<DicomTag, byte[]>();
+        private readonly List<DicomItem> _items = new List<DicomItem>();
 
-        internal void Add(DicomTag tag, byte[] value)
+        internal void Add(DicomTag tag, string vr, byte[] value)
         {
             _values[tag] = value;
+            _items.Add(DicomItem.Create(tag, vr, value));
+        }
+
+        public IEnumerator<DicomItem> GetEnumerator()
+        {
+            return _items.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         public bool Contains(DicomTag tag)
@@ -59,6 +77,14 @@ namespace Dicom
             if (typeof(T) == typeof(byte[])) return (T)(object)value;
             if (typeof(T) == typeof(string)) return (T)(object)Encoding.ASCII.GetString(value).TrimEnd(' ', '\0');
             throw new NotSupportedException("Value type " + typeof(T).Name);
+        }
+
+        /// <summary>The element's first value, read from its text (IS, DS and the like); throws when the element is absent.</summary>
+        public T GetSingleValue<T>(DicomTag tag)
+        {
+            if (!Contains(tag)) throw new KeyNotFoundException(string.Format("Tag ({0:X4},{1:X4}) not found", tag.Group, tag.Element));
+            var text = Get(tag, string.Empty).Split('\\')[0].Trim();
+            return (T)Convert.ChangeType(text, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -116,13 +142,14 @@ namespace Dicom
         {
             var tag = new DicomTag(reader.ReadUInt16(), reader.ReadUInt16());
             uint length;
+            string vr = null;
             if (tag.Group == 0xFFFE)
             {
                 length = reader.ReadUInt32();
             }
             else if (explicitVr)
             {
-                var vr = Encoding.ASCII.GetString(reader.ReadBytes(2));
+                vr = Encoding.ASCII.GetString(reader.ReadBytes(2));
                 if (LongVrs.Contains(vr))
                 {
                     reader.ReadUInt16();
@@ -154,7 +181,7 @@ namespace Dicom
             else
             {
                 var value = reader.ReadBytes((int)length);
-                if (dataset != null) dataset.Add(tag, value);
+                if (dataset != null) dataset.Add(tag, vr, value);
             }
             return tag;
         }
