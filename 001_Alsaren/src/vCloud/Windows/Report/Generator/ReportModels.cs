@@ -12,7 +12,14 @@ namespace Alsaren.vCloud.Report.Models
 
         public ReportTemplate Template { get; set; } = new ReportTemplate();
 
-        public Dictionary<ElementTag, ElementValue> ElementValues { get; } = new Dictionary<ElementTag, ElementValue>();
+        public Dictionary<ElementTag, IElementValue> ElementValues { get; } = new Dictionary<ElementTag, IElementValue>();
+    }
+
+    /// <summary>
+    /// A report made from a template in a consultation, kept as a file under its home path.
+    /// </summary>
+    public class ConsultationReportInfo : ReportInfo
+    {
     }
 
     public class ReportTemplate
@@ -38,7 +45,7 @@ namespace Alsaren.vCloud.Report.Models
         public List<string> Items { get; } = new List<string>();
     }
 
-    public abstract class ElementValue
+    public abstract class ElementValue : IElementValue
     {
         public abstract object GetValue();
     }

@@ -16,6 +16,7 @@ using Alsaren.vCloud.Report.Interfaces;
 using Alsaren.vCloud.Report.Models;
 using Alsaren.vCloud.ReportGenerator;
 using vCloud.Windows.Report;
+using SaveAs = vCloud.Windows.Report.SaveAs;
 using Screen = System.Windows.Forms.Screen;
 
 namespace vCloud.Windows.Views.Lorvizo.Report

@@ -118,7 +118,34 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
                 _topPageType = type;
             }
 
+            if (_nextPageOwner != null)
+            {
+                instance.SetOnwer(_nextPageOwner);
+            }
+            _nextPageOwner = null;
+
             await instance.ShowPageAsync();
+        }
+
+        private IPage _nextPageOwner;
+
+        /// <summary>
+        /// Shows the page owned by the page shown under ownerPageType (a dialog over an editor window). With
+        /// needChangeTopPage false the owner stays the top page while the page is up.
+        /// </summary>
+        public async Task ShowPageAsync<T>(IPageViewModel dataContext, bool needCached, bool needDisposeLastPage, Type ownerPageType, bool needChangeTopPage)
+            where T : IPageViewModel
+        {
+            var topPage = _topPage;
+            var topPageType = _topPageType;
+            _nextPageOwner = topPageType == ownerPageType ? topPage : _cachedPages.TryGetValue(ownerPageType, out var cached) ? cached : null;
+            var showing = ShowPageAsync<T>(dataContext, needCached, needDisposeLastPage);
+            if (!needChangeTopPage)
+            {
+                _topPage = topPage;
+                _topPageType = topPageType;
+            }
+            await showing;
         }
 
         protected virtual void OnTopPageChanged(TopPageChangedEvent args)

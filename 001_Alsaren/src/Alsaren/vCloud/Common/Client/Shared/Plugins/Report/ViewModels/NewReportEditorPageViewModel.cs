@@ -17,6 +17,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
 
         public TemplateReportInfo ReportInfo { get; }
 
+        /// <summary>
+        /// The template element view model the user last worked in; picked terms go into it.
+        /// </summary>
+        public object CurrentElement { get; set; }
+
         public Task UpdateRemoteImages()
         {
             return Task.Run(() => ReportViewModel.ProcessSelectedRemoteImages());
