@@ -23,7 +23,7 @@ namespace vCloud.Windows.Views.ReportTemplate
             var newTemplateWindow = Helpers.UIHelper.FindVisualParent<Views.Lorvizo.Report.NewReportEditorWindow>(this);
             if(newTemplateWindow != null)
             {
-                var viewModel = newTemplateWindow.DataContext as Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels.NewReportEditorPageViewModel; 
+                var viewModel = newTemplateWindow.DataContext as Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.NewReportEditorPageViewModel; 
 
                 if(viewModel != null)
                 {
@@ -40,7 +40,7 @@ namespace vCloud.Windows.Views.ReportTemplate
             var reportWindow = Helpers.UIHelper.FindVisualParent<Views.Lorvizo.Report.ConsultationReportEditorWindow>(this);
             if (reportWindow != null)
             {
-                var viewModel = reportWindow.DataContext as Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels.ConsultationReportEditorPageViewModel;
+                var viewModel = reportWindow.DataContext as Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.ConsultationReportEditorPageViewModel;
 
                 if (viewModel != null)
                 {
