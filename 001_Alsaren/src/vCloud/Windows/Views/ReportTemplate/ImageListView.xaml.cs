@@ -49,7 +49,7 @@ namespace vCloud.Windows.Views.ReportTemplate
             var reportWindow = Helpers.UIHelper.FindVisualParent<Views.Lorvizo.Report.ConsultationReportEditorWindow>(this);
             if (reportWindow != null)
             {
-                var viewModel = reportWindow.DataContext as Alsaren.vCloud.Common.Client.Plugins.Report.ViewModels.ConsultationReportEditorPageViewModel;
+                var viewModel = reportWindow.DataContext as Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.ConsultationReportEditorPageViewModel;
 
                 if (viewModel != null)
                 {

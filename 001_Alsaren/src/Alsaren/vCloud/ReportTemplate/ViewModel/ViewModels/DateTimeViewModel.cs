@@ -3,7 +3,7 @@ using Alsaren.vCloud.Report.Models;
 
 namespace Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels
 {
-    public class DateTimeViewModel : InputTextViewModel
+    public class DateTimeViewModel : ElementViewModel
     {
         public DateTimeViewModel(Element element) : base(element)
         {

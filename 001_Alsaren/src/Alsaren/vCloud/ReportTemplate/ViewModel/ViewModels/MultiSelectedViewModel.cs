@@ -6,7 +6,7 @@ using Alsaren.vCloud.Report.Models;
 
 namespace Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels
 {
-    public class MultiSelectedViewModel : InputTextViewModel
+    public class MultiSelectedViewModel : ElementViewModel
     {
         public MultiSelectedViewModel(SingleSelected element) : base(element)
         {
@@ -31,10 +31,13 @@ namespace Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels
         }
     }
 
-    public class MultiSelectedVerticalViewModel : MultiSelectedViewModel
+    public class MultiSelectedVerticalViewModel : ElementViewModel
     {
         public MultiSelectedVerticalViewModel(SingleSelected element) : base(element)
         {
+            Items = (element?.Items ?? new List<string>()).Select(i => new MultiSelectedViewModel.CheckedItem { Name = i }).ToList();
         }
+
+        public List<MultiSelectedViewModel.CheckedItem> Items { get; }
     }
 }

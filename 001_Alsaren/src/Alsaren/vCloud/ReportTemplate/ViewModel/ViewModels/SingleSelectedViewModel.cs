@@ -5,7 +5,7 @@ using Alsaren.vCloud.Report.Models;
 
 namespace Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels
 {
-    public class SingleSelectedViewModel : InputTextViewModel
+    public class SingleSelectedViewModel : ElementViewModel
     {
         public SingleSelectedViewModel(SingleSelected element) : base(element)
         {
@@ -15,10 +15,13 @@ namespace Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels
         public List<string> Items { get; }
     }
 
-    public class SingleSelectedVerticalViewModel : SingleSelectedViewModel
+    public class SingleSelectedVerticalViewModel : ElementViewModel
     {
         public SingleSelectedVerticalViewModel(SingleSelected element) : base(element)
         {
+            Items = element?.Items ?? new List<string>();
         }
+
+        public List<string> Items { get; }
     }
 }
