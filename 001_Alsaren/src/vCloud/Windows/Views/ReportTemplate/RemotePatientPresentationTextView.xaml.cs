@@ -5,10 +5,11 @@ using System.Windows.Input;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels;
-using vCloud.Video.Management.Helpers;
+using vCloud.Windows.Helpers;
 using vCloud.Windows.Views.Lorvizo.Report;
 
 namespace vCloud.Windows.Views.ReportTemplate
