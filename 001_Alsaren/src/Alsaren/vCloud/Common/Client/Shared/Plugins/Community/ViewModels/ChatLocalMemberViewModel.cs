@@ -5,7 +5,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
     /// <summary>
     /// This client in a live talk.
     /// </summary>
-    public class ChatLocalMemberViewModel : ViewModel
+    public class ChatLocalMemberViewModel : ChatTalkingMemberViewModel
     {
     }
 }

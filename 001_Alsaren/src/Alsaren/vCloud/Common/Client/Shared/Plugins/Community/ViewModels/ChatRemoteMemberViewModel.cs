@@ -5,7 +5,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
     /// <summary>
     /// Another user taking part in a live talk.
     /// </summary>
-    public class ChatRemoteMemberViewModel : ViewModel
+    public class ChatRemoteMemberViewModel : ChatTalkingMemberViewModel
     {
     }
 }
