@@ -24,6 +24,8 @@ namespace Alsaren.DataManager
 
         Next = 17,
         Unknown = Int32.MaxValue,
+        // Written for the build: the name the 4D pages give the default category.
+        Normal = Default,
     }
 
 

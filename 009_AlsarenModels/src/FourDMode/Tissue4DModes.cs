@@ -5,12 +5,14 @@ using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.SpecificImpl.Modes;
+using Alsaren.Models.SpecificImpl.FourDMode.Vocal;
 
 namespace Alsaren.Models.FourDMode
 {
     // Written from their callers (the 4D touch panel pages: the 3D, 4D and STIC mode pages, the render
-    // ROI toggles, the STIC image reference): the tissue 3D/4D modes of a visual. No volume is rendered
-    // here; the mode holds the 3D/4D state the pages show and switch, and its parameters.
+    // ROI toggles, the STIC image reference, the touch rotation): the tissue 3D/4D modes of a visual. No
+    // volume is rendered here; the mode holds the 3D/4D state the pages show and switch, and its parameters
+    // (the rotation angles among them).
 
     /// <summary>
     /// A tissue volume mode: its 3D/4D state (FourDState, raising FourDStateChanged on each change) and
@@ -22,7 +24,13 @@ namespace Alsaren.Models.FourDMode
         protected Tissue4DModeBase(string name, IVisual visual, IModeMeta meta)
             : base(name, visual, meta)
         {
+            VocalFunction = new VocalFunction(this);
         }
+
+        /// <summary>
+        /// The VOCAL volume calculation on this mode's volume.
+        /// </summary>
+        public VocalFunction VocalFunction { get; private set; }
 
         private BaseState _fourDState = ThreeDModeStates.Pre3D;
 
@@ -31,7 +39,7 @@ namespace Alsaren.Models.FourDMode
         public BaseState FourDState
         {
             get { return _fourDState; }
-            protected set
+            protected internal set
             {
                 if (_fourDState == value) return;
                 _fourDState = value;
@@ -54,6 +62,97 @@ namespace Alsaren.Models.FourDMode
         public void ExecuteRoiFix(bool on)
         {
             SetBoolParameter(RecordParams.Convex3DfixRoi, on);
+        }
+
+        /// <summary>
+        /// Back to the volume's acquisition set-up (Pre3D), as a live 3D/4D page does when it becomes active.
+        /// </summary>
+        public void GoToPre3D()
+        {
+            FourDState = ThreeDModeStates.Pre3D;
+        }
+
+        private static readonly RecordParams[] RotateParams = { RecordParams.D3_ROTATE_X, RecordParams.D3_ROTATE_Y, RecordParams.D3_ROTATE_Z };
+        private double _touchStartX, _touchStartY;
+        private float _touchStartAngleX, _touchStartAngleY;
+
+        /// <summary>
+        /// The volume's rotation about an axis (degrees), null when the mode has no such parameter.
+        /// </summary>
+        public FloatParameter GetRotateParameter(AxisEnum axis)
+        {
+            return Parameters.TryGetItem(RotateParams[(int)axis]) as FloatParameter;
+        }
+
+        /// <summary>
+        /// The volume axis a screen axis turns: the render here is not reoriented, so each is its own.
+        /// </summary>
+        public AxisEnum ConverterRotateAxis(AxisEnum axis)
+        {
+            return axis;
+        }
+
+        /// <summary>
+        /// Turns the volume about one axis to the angle it had when the turn began plus the finger's angle.
+        /// </summary>
+        public void TouchRotateWithAxis(AxisEnum axis, int angle, int firstAngle)
+        {
+            SetRotateAngle(GetRotateParameter(axis), firstAngle + angle);
+        }
+
+        /// <summary>
+        /// One finger turns the volume: x and y are the finger's place as parts of the area's width and height.
+        /// On TouchDown the place and the angles are kept; each TouchUpdate turns the volume about Y by the move
+        /// across the area and about X by the move down it, 180° for the whole area.
+        /// </summary>
+        public void TouchRotate(TouchState touchState, double x, double y)
+        {
+            var angleX = GetRotateParameter(AxisEnum.X);
+            var angleY = GetRotateParameter(AxisEnum.Y);
+            if (angleX == null || angleY == null) return;
+            if (touchState == TouchState.TouchDown)
+            {
+                _touchStartX = x;
+                _touchStartY = y;
+                _touchStartAngleX = angleX.Value;
+                _touchStartAngleY = angleY.Value;
+                return;
+            }
+            SetRotateAngle(angleY, _touchStartAngleY + (float)((x - _touchStartX) * 180.0));
+            SetRotateAngle(angleX, _touchStartAngleX + (float)((y - _touchStartY) * 180.0));
+        }
+
+        /// <summary>
+        /// Turns the volume back to no rotation about any axis.
+        /// </summary>
+        public void ResetRotate()
+        {
+            foreach (var axis in new[] { AxisEnum.X, AxisEnum.Y, AxisEnum.Z })
+            {
+                SetRotateAngle(GetRotateParameter(axis), 0);
+            }
+        }
+
+        private void SetRotateAngle(FloatParameter parameter, float angle)
+        {
+            if (parameter == null) return;
+            angle %= 360;
+            if (parameter.Value == angle) return;
+            parameter.Value = angle;
+            UploadValue(parameter);
+        }
+
+        /// <summary>
+        /// How far a drag has moved the rendered image (pixels).
+        /// </summary>
+        public System.Windows.Vector RenderPan { get; private set; }
+
+        /// <summary>
+        /// A drag on the render with the HQ light on moves the image instead of turning it.
+        /// </summary>
+        public void Tissue3DRenderTouchMove(int dx, int dy)
+        {
+            RenderPan += new System.Windows.Vector(dx, dy);
         }
 
         protected void SetBoolParameter(RecordParams id, bool on)
@@ -184,5 +283,14 @@ namespace Alsaren.Models.FourDMode
         {
             FourDState = state;
         }
+    }
+
+    /// <summary>
+    /// The step of a one-finger touch rotation of the volume: the finger goes down, then moves.
+    /// </summary>
+    public enum TouchState
+    {
+        TouchDown,
+        TouchUpdate
     }
 }

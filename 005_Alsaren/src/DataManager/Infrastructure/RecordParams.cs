@@ -165,6 +165,13 @@ namespace Alsaren.DataManager.Infrastructure
         DISPLAY_FORMAT,
         MULTI_GATE_DISPLAY_TYPE,
         MULTI_SAMPLE_VOLUME_DISPLAY_TYPE,
+        // the 4D pages' display format (flow type) and gray map parameters
+        FlowType,
+        B_GrayVelocityMode,
+        // the volume's rotation about its X, Y and Z axes (degrees), which the 4D touch rotation turns
+        D3_ROTATE_X,
+        D3_ROTATE_Y,
+        D3_ROTATE_Z,
     }
 
     public static class RecordParamsExtensions

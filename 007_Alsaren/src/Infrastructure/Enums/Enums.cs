@@ -620,6 +620,8 @@ namespace Alsaren.Infrastructure.Enums
         KeyModeTVI = KeyboardTVI,
         // the cursor key as the perfusion pages press it to show the cursor
         CursorEnable_5050 = Cursor,
+        // the keys the 4D pages press: the cursor key to show the cursor, the B key to go back to B mode
+        HardKeyBoardCursor = Cursor, BackToB = KeyboardB,
     }
 
     public enum SticDisplayFormatEnum
@@ -627,5 +629,7 @@ namespace Alsaren.Infrastructure.Enums
         STICRender,
         MPR,
         Mcut,
+        // the names the STIC page gives them (the cut view is the MPR state, MprStic)
+        Render = STICRender, Cut = MPR, Multicut = Mcut,
     }
 }

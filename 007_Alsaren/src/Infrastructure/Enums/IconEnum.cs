@@ -317,5 +317,12 @@ namespace Alsaren.Infrastructure.Enums
         ImageFormat = LeftRightIcon, ImageFormatI = UpDownIcon,
         // the render ROI's curve and fix toggles of the 3D pre-ROI page (016 FourD EditRoiViewModel)
         ImageConvert3DRoiEditCurvePath = ROITopCurveIcon, ImageConvert3DRoiFixRoiPath = FixROI,
+        // the names the 3D/4D mode pages (016 FourD ModeViewModels) give the icons above, then those none shows
+        C3DSart = StartEnd3DIcon, Start = StartIcon, SRV = D3SrvIcon, Revocation = UnDo, Renew = Reset, Rebuild = ReDo,
+        Start4D = StartEnd4DIcon, BackTo4D = StartEnd4DIcon, SliceViewOpen = Mcut, Cuts = Mcut, SavePreset = ImagesSavetopresetsIcon,
+        SmartVolumeCalc = Vocal, Done = VocalDone, ContinuePlayback4D = ContinueIcon, OpacityMap = DepthMapping,
+        Roi = ROIRectangleIcon, Lock = LockROI, Pin = FixROI, ReEditFourDModeKey = ReEdit, RedoFourDModeKey = ReDo,
+        AdjustTISSUE = VTissueIcon,
+        Back = CBIParametricImaging + 1, Rotate, Box, SliceViewClose, Next, Previous,
     }
 }

@@ -10,6 +10,9 @@ namespace Alsaren.Models.Base.Modes
         /// </summary>
         X,
         Y,
-        Z
+        Z,
+        // Written for the build: the axis the 4D touch rotation's guide ring turns the volume about (the C
+        // plane's normal)
+        C = Z
     }
 }

@@ -9,6 +9,8 @@ namespace Alsaren.Models.Base.Modes
         Capture,
         Release,
         MouseDown,
-        ThreeDCursorMove
+        ThreeDCursorMove,
+        // Written for the build: the names the 4D touch rotation gives the press and the release on the render
+        StartEditCaoPan = MouseDown, EditRoiMouseUp = Release
     }
 }

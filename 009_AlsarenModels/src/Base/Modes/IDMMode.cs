@@ -34,5 +34,14 @@ namespace Alsaren.Models.Base.Modes
             }
             return (T)Convert.ChangeType(parameter.GetAsObject(), typeof(T), CultureInfo.InvariantCulture);
         }
+
+        /// <summary>
+        /// A parameter of one of the data manager's tables (the 4D pages read the pre-image mark so): the mode
+        /// keeps one list for all its tables, so it is read there; one the mode lacks reads as default(T).
+        /// </summary>
+        public T GetParameter<T>(Alsaren.DataManager.ParamCategoryEnum category, RecordParams id)
+        {
+            return GetParameter(id, default(T));
+        }
     }
 }

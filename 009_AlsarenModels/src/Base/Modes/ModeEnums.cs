@@ -10,7 +10,10 @@ namespace Alsaren.Models.Base.Modes
 		Edit,
 		Done,
 		ReDo,
-		ReEdit
+		ReEdit,
+		// the requests the 4D pages hand the VOCAL function: enter VOCAL, leave it
+		Vocaling,
+		Normal
 	}
 
 	public enum VocalOperationType

@@ -25,7 +25,7 @@ namespace Alsaren.Presentation.Shell.FourD.DesignTime
                 }
                 else
                 {
-                    newModeParam.UpdateValue("1");
+                    newModeParam.UpdateValue("1", 0);
                 }
             }
             DisplayFormat.UpdateValues("Single", "Dual", "MPR", "Quad");

@@ -26,7 +26,7 @@ namespace Alsaren.Presentation.Shell.FourD.DesignTime
                 }
                 else
                 {
-                    newModeParam.UpdateValue("1");
+                    newModeParam.UpdateValue("1", 0);
                 }
             }
 

@@ -27,7 +27,7 @@ namespace Alsaren.Presentation.Shell.FourD.DesignTime
                 }
                 else
                 {
-                    item.UpdateValue("1");
+                    item.UpdateValue("1", 0);
                 }
             }
             // Runs after the loop, so these lists replace any generic "1" to "4" values given

@@ -154,6 +154,8 @@ namespace Alsaren.Modules.RenderModule
         // and the comment window's (016): a held touch, the drop of a palette item, and the touch menu's move as a new member
         TouchHold = HoldGesture, MouseUpForTouchDrag = Drop, TouchMenu = PreciseMove + 1,
         // the client's comment view model (001): the left button's press and release
-        LeftButtonDown = MouseDown, LeftButtonUp = MouseUp
+        LeftButtonDown = MouseDown, LeftButtonUp = MouseUp,
+        // the names the 4D touch rotation gives a finger's touch down and up, then its pinch's start and end
+        StartTouch = TouchDown, EndTouch = TouchUp, BeginZoom = TouchMenu + 1, EndZoom
     }
 }

@@ -34,6 +34,15 @@ namespace Alsaren.Models.SpecificImpl.FourDMode.Vocal
 
         public List<Point> VocalSamplePoints { get; private set; }
 
+        /// <summary>
+        /// Drops the traced contour and its sample line.
+        /// </summary>
+        public void Clear()
+        {
+            VocalSamplePoints.Clear();
+            PolyLine = new List<Point>();
+        }
+
         public bool EnableDrawCurve
         {
             get { return _enableDrawCurve; }

@@ -25,6 +25,13 @@ namespace Alsaren.Modules.FourD.View
         TranspMin_TranspXRay = 6,
     }
 
+    // Written for the build: the gray maps the 3D render parameter (D3_RENDER_GRAY_MAP_NAME) offers. Only
+    // Kidney is named by the code and nothing tells its place in the list: only it is declared.
+    internal enum RenderGrayMapsEnum
+    {
+        Kidney,
+    }
+
     /// <summary>
     /// Render types; each value selects the color map enum used with it.
     /// </summary>

@@ -5,7 +5,7 @@ using System.Linq;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Commands;
-using Alsaren.Infrastructure.Configuration;
+//using Alsaren.Infrastructure.Configuration;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.ViewModelAdapters;
 using Alsaren.Infrastructure.ViewModels;
@@ -497,27 +497,27 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
 
         protected override IList<NamedViewModelBase> PreLoadParameters()
         {
-            var colorRenderType = new ChoicesViewModel(Name: "ColorRenderType", UseFrom: false);
+            var colorRenderType = new ChoicesViewModel("ColorRenderType", false);
             colorRenderType.SelectItemChanged += OnRenderTypeChanged;
 
-            var renderGrayMaps_Gray = new ChoicesViewModel(Name: "RenderGrayMaps_Surface", UseFrom: false)
+            var renderGrayMaps_Gray = new ChoicesViewModel("RenderGrayMaps_Surface", false)
             {
                 Description = "Surface"
             };
 
-            var srvRenderGrayMaps_Gray = new ChoicesViewModel(Name: "SrvRenderGrayMaps_Surface", UseFrom: false)
+            var srvRenderGrayMaps_Gray = new ChoicesViewModel("SrvRenderGrayMaps_Surface", false)
             {
                 Description = "Surface"
             };
 
-            var renderGrayMaps_Perspective = new ChoicesViewModel(Name: "RenderGrayMaps_Perspective", UseFrom: false)
+            var renderGrayMaps_Perspective = new ChoicesViewModel("RenderGrayMaps_Perspective", false)
             {
                 Description = "PerspectiveRender"
             };
             // Picking a perspective map swaps Threshold and Transparency for empty slots, so the
             // keys are rebuilt.
             renderGrayMaps_Perspective.SelectItemChanged += RenderGrayMapsPerspectiveOnSelectItemChanged;
-            var renderGrayMaps_Mix = new ChoicesViewModel(Name: "RenderGrayMaps_Mix", UseFrom: false)
+            var renderGrayMaps_Mix = new ChoicesViewModel("RenderGrayMaps_Mix", false)
             {
                 Description = "MixRender"
             };
@@ -539,7 +539,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
                     renderGrayMaps_Perspective, 
                 }, true);
 
-            var renderColorMaps = new ChoicesViewModel(Name: "RenderColorMaps", UseFrom: false);
+            var renderColorMaps = new ChoicesViewModel("RenderColorMaps", false);
 
             _colorRenderMode = new CompositeChoicesViewModel("Render",
                 new ChoicesViewModel[]
@@ -547,12 +547,12 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
                     renderColorMaps,
                 }, true);
 
-            var renderGrayColorMaps_Gray = new ChoicesViewModel(Name: "RenderGrayColorMaps_Gray", UseFrom: false)
+            var renderGrayColorMaps_Gray = new ChoicesViewModel("RenderGrayColorMaps_Gray", false)
             {
                 Description = "ColorRenderTypeGray"
             };
 
-            var renderGrayColorMaps_Color = new ChoicesViewModel(Name: "RenderGrayColorMaps_Color", UseFrom: false)
+            var renderGrayColorMaps_Color = new ChoicesViewModel("RenderGrayColorMaps_Color", false)
             {
                 Description = "ColorRenderTypeColor"
             };
@@ -568,26 +568,26 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
             // parameters are still being built.
             _renderMode = _grayRenderMode;
 
-            var sliceThickness = new UpDownViewModel(Name: "SliceThickness");
+            var sliceThickness = new UpDownViewModel("SliceThickness");
 
-            var srvASlicePosition = new UpDownViewModel(Name: "SrvASlicePosition")
+            var srvASlicePosition = new UpDownViewModel("SrvASlicePosition")
             {
                 Description = "SlicePosition"
             };
 
-            var srvBSlicePosition = new UpDownViewModel(Name: "SrvBSlicePosition")
+            var srvBSlicePosition = new UpDownViewModel("SrvBSlicePosition")
             {
                 Description = "SlicePosition"
             };
 
-            var srvCSlicePosition = new UpDownViewModel(Name: "SrvCSlicePosition")
+            var srvCSlicePosition = new UpDownViewModel("SrvCSlicePosition")
             {
                 Description = "SlicePosition"
             };
 
 
 
-            var volumeByVolume = new UpDownViewModel(Name: "VolByVol")
+            var volumeByVolume = new UpDownViewModel("VolByVol")
             {
                 Adapter = new VolByVolAdapter()
             };

@@ -6,16 +6,16 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
     using Alsaren.DataManager.Infrastructure;
     using Alsaren.Infrastructure;
     using Alsaren.Infrastructure.Enums;
-    using Alsaren.Infrastructure.Mediators;
+    //using Alsaren.Infrastructure.Mediators;
     using Alsaren.Infrastructure.ViewModels;
     using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
-    using Alsaren.Models.AdditionalFeatures.Features;
+    //using Alsaren.Models.AdditionalFeatures.Features;
     using Alsaren.Models.Base;
     using Alsaren.Models.Base.Visuals;
     using Alsaren.Models.FourDMode;
-    using Alsaren.Presentation.Resources;
+    //using Alsaren.Presentation.Resources;
     using Alsaren.Presentation.ViewModels.TouchPanel.ViewModelAdapters;
-    using Alsaren.Presentation.ViewModels.TouchPanel.ViewModels;
+    //using Alsaren.Presentation.ViewModels.TouchPanel.ViewModels;
 
     /// <summary>
     /// The ViewModel of STIC mode, and activate it will show the STIC side panel setting.

@@ -9,10 +9,10 @@ using Alsaren.DataManager.Infrastructure;
 
 using Alsaren.Mode.Interfaces;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Analysis;
-using Alsaren.Models.Base.Presets;
+//using Alsaren.Models.Base.Analysis;
+//using Alsaren.Models.Base.Presets;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Models.Base.Measurements;
+//using Alsaren.Models.Base.Measurements;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Models.Base.Visuals;
@@ -21,7 +21,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
-using Alsaren.Infrastructure.Events;
+//using Alsaren.Infrastructure.Events;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.ProbApplicationModule;
@@ -29,14 +29,16 @@ using Alsaren.Infrastructure.Utilities;
 using Alsaren.Services.InputServices;
 using Alsaren.Services.MessageService;
 using Alsaren.Utilities;
-using Alsaren.Infrastructure.Events.EventAggregation;
+//using Alsaren.Infrastructure.Events.EventAggregation;
 
 
 using Alsaren.Infrastructure.ViewModelAdapters;
 using Alsaren.Modules.SimpleUIModule;
 using Alsaren.Modules.TouchPanelModule;
+using Alsaren.Modules.TouchPanelModule.ModeViewModels;
+using PV = Alsaren.DataManager.Infrastructure.RecordParams;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
-using Alsaren.Modules.ProbApplicationModule.MmtPreset;
+//using Alsaren.Modules.ProbApplicationModule.MmtPreset;
 using Alsaren.Modules.TouchPanelModule.ViewModelAdapters;
 
 using Alsaren.Services.SystemServices;

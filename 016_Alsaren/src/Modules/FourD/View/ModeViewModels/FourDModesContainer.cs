@@ -17,7 +17,7 @@ using Alsaren.Models.SpecificImpl.FourDMode;
 using Alsaren.Modules.TouchPanelModule;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Services.InputServices;
-using Alsaren.Modules.FourD.View.Panel;
+//using Alsaren.Modules.FourD.View.Panel;
 
 namespace Alsaren.Modules.FourD.View.ModeViewModels
 {

@@ -19,9 +19,9 @@ using Alsaren.Models.FourDMode;
 using Alsaren.Models.FourDMode.Adorners;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Models.Base.Parameters;
-using Alsaren.Modules.IO;
+//using Alsaren.Modules.IO;
 using Alsaren.Models.Base.Modes;
-using Alsaren.Modules.RenderModule.View.Containers.FourDMode;
+//using Alsaren.Modules.RenderModule.View.Containers.FourDMode;
 using Alsaren.Modules.CommentModule;
 
 namespace Alsaren.Modules.FourD.View.ModeViewModels
