@@ -93,12 +93,12 @@ namespace Alsaren.Presentation.Shell.Startup
 
         /// <summary>
         /// The touch panel (the first window shown, the one the UI service falls back to): its view
-        /// models with the zoom page (over every mode) and the simple UI's pages, over the probe manager,
-        /// active from the start.
+        /// models with the 3D/4D pages (the 4D factory's), the zoom page (over every mode) and the simple
+        /// UI's pages, over the probe manager, active from the start.
         /// </summary>
         private static IWindow CreateTouchPanel()
         {
-            var touchPanelFactory = new TouchPanelFactory();
+            var touchPanelFactory = new FourD.SimpleUiFourDTouchPanelFactory();
             var touchPanelViewModels = touchPanelFactory.CreateTouchPanelViewModel();
             touchPanelViewModels.RegisterModeViewModelProvider(new ZoomPanelViewModelProvider());
             foreach (var provider in SimpleUiHelper.GenerateModeViewModelProviders())

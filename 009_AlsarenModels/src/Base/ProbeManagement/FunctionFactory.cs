@@ -41,7 +41,8 @@ namespace Alsaren.Models.Base
                 new SteerFunction(visual),
                 new ColorMapConfigFunction(visual),
                 new PulseWaveVelocityFunction(visual),
-                new CBISyncDisplayFunction(visual)
+                new CBISyncDisplayFunction(visual),
+                new Alsaren.Models.FourDMode.Tissue4DFunction(visual)
             };
         }
 
