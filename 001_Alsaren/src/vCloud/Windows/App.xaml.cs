@@ -991,6 +991,9 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<IMutualEvaluationCheckViewModel>(() => { return new Views.Teaching.MutualEvaluationCheckView(); });
             uiManager.RegisterPageCreator<IMutualEvaluationResultViewModel>(() => { return new Views.Teaching.MutualEvaluationResultView(); });
             uiManager.RegisterPageCreator<IMutualEvaluationReviewViewModel>(() => { return new Views.Teaching.MutualEvaluationReviewView(); });
+            uiManager.RegisterPageCreator<IUsCoursePageViewModel>(() => { return new Views.Teaching.UsCourseWindow(); });
+            uiManager.RegisterPageCreator<ILiveUsCoursePageViewModel>(() => { return new Views.Teaching.LiveUsCourseWindow(); });
+            uiManager.RegisterPageCreator<IStudentLiveCoursePageViewModel>(() => { return new Views.Teaching.StudentLiveCourseWindow(); });
             uiManager.RegisterPageCreator<IProbeApplicationSettingPageViewModel>(() => { return new Views.AfterSales.ProbeApplicationSettingWindow(); });
             uiManager.RegisterPageCreator<IAfterSaleSystemSettingPageViewModel>(() => { return new Views.AfterSales.SystemSettingWindow(); });
             uiManager.RegisterPageCreator<IBuyCourseViewModel>(() => { return new Views.Training.BuyCourseWindow(); });

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
-using Alsaren.vCloud.Common.Client.Management.Rtm.Mboxes;
+//using Alsaren.vCloud.Common.Client.Management.Rtm.Mboxes;
 using vCloud.Windows;
 
 namespace vCloud.Windows.Views.Teaching

@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Management.Media;
-using Alsaren.vCloud.Common.Client.Management.Media.Models;
+//using Alsaren.vCloud.Common.Client.Management.Media;
+//using Alsaren.vCloud.Common.Client.Management.Media.Models;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;

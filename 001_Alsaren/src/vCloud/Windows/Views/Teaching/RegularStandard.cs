@@ -7,7 +7,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Microsoft.Win32;
-using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Command = Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.ButtonCommand;
 
 namespace vCloud.Windows.Views.Teaching
 {

@@ -22,6 +22,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         public UserPermissions UserPermission { get; set; }
 
         /// <summary>
+        /// The account's teaching role, read from its user type as the teaching page chooses its role panel.
+        /// </summary>
+        public RoleType RoleType => UserType == UserTypes.Expert ? RoleType.Teacher : RoleType.Student;
+
+        /// <summary>
         /// The storage token of the account's signature image, and the image itself; kept on this
         /// client only (no server message carries an account's signature).
         /// </summary>
