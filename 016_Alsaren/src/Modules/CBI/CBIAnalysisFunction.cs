@@ -1,7 +1,12 @@
 // Written for the build: declared nowhere in the sources. The contrast (CBI) time-intensity analysis of a visual,
 // listed among its functions under the name "CBIAnalysisFunction": whether it is offered (Enabled) and whether it runs;
-// a change of either raises StateChanged. The analysis itself (its regions' curves) belongs to the acquisition
-// engine, which is not here.
+// a change of either raises StateChanged. Its results (AnalysisResults; a change of the list raises
+// AnalysisResultsChanged), how its regions are drawn (DrawingStyle) and whether a new rectangle copies the size of the
+// last (CopyRectSize) are the analysis page's. The analysis itself (its regions' curves) belongs to the acquisition
+// engine, which is not here: it fills AnalysisResults.
+using System;
+using Alsaren.Infrastructure.Collections;
+using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
 
 namespace Alsaren.Modules.CBI
@@ -11,10 +16,20 @@ namespace Alsaren.Modules.CBI
         private bool _running;
         private bool _enabled;
 
+        public event EventHandler<CollectionChangedArgs<AnalysisResult>> AnalysisResultsChanged;
+
         public CBIAnalysisFunction()
         {
             Name = "CBIAnalysisFunction";
+            AnalysisResults = new NotificationList<AnalysisResult>(OnAnalysisResultsChanged);
+            CopyRectSize = new BoolViewModel("CopyRectSize");
         }
+
+        public NotificationList<AnalysisResult> AnalysisResults { get; private set; }
+
+        public BoolViewModel CopyRectSize { get; private set; }
+
+        public DrawingStyle DrawingStyle { get; set; }
 
         public bool Enabled
         {
@@ -36,6 +51,12 @@ namespace Alsaren.Modules.CBI
                 _running = value;
                 OnStateChanged();
             }
+        }
+
+        private void OnAnalysisResultsChanged(object sender, CollectionChangedArgs<AnalysisResult> e)
+        {
+            var handler = AnalysisResultsChanged;
+            if (handler != null) handler(this, e);
         }
     }
 }
