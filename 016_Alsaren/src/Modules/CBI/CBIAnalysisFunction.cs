@@ -2,10 +2,13 @@
 // listed among its functions under the name "CBIAnalysisFunction": whether it is offered (Enabled) and whether it runs;
 // a change of either raises StateChanged. Its results (AnalysisResults; a change of the list raises
 // AnalysisResultsChanged), how its regions are drawn (DrawingStyle) and whether a new rectangle copies the size of the
-// last (CopyRectSize) are the analysis page's. The analysis itself (its regions' curves) belongs to the acquisition
-// engine, which is not here: it fills AnalysisResults.
+// last (CopyRectSize) are the analysis page's, which opens (window key "CBIAnalysisView", with the function) when the
+// analysis starts. The analysis itself (its regions' curves) belongs to the acquisition engine, which is not here: it
+// fills AnalysisResults.
 using System;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
+using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
 
@@ -50,6 +53,11 @@ namespace Alsaren.Modules.CBI
                 if (_running == value) return;
                 _running = value;
                 OnStateChanged();
+                if (_running)
+                {
+                    var uiService = ServiceManager.Instance.GetService<IUiService>();
+                    uiService.ShowUi(uiService.CreateWindow("CBIAnalysisView", this));
+                }
             }
         }
 
