@@ -93,14 +93,16 @@ namespace Alsaren.Presentation.Shell.Startup
 
         /// <summary>
         /// The touch panel (the first window shown, the one the UI service falls back to): its view
-        /// models with the 3D/4D pages (the 4D factory's), the zoom page (over every mode) and the simple
-        /// UI's pages, over the probe manager, active from the start.
+        /// models with the 3D/4D pages (the 4D factory's), the zoom page (over every mode), the replayed
+        /// 3D/4D volume's page (its tab from the 4D replay tab generator) and the simple UI's pages, over
+        /// the probe manager, active from the start.
         /// </summary>
         private static IWindow CreateTouchPanel()
         {
             var touchPanelFactory = new FourD.SimpleUiFourDTouchPanelFactory();
             var touchPanelViewModels = touchPanelFactory.CreateTouchPanelViewModel();
             touchPanelViewModels.RegisterModeViewModelProvider(new ZoomPanelViewModelProvider());
+            touchPanelViewModels.RegisterModeViewModelProvider(new Alsaren.Modules.FourD.View.Replay.D3D4ViewModelProvider());
             foreach (var provider in SimpleUiHelper.GenerateModeViewModelProviders())
             {
                 touchPanelViewModels.RegisterModeViewModelProvider(provider);
@@ -110,6 +112,7 @@ namespace Alsaren.Presentation.Shell.Startup
             touchPanelViewModels.IsActive = true;
 
             var touchPanel = touchPanelFactory.CreateTouchPanel();
+            touchPanel.RegisterTabGenerator(new FourD.Replay.D3D4TabGenerator());
             touchPanel.DataContext = touchPanelViewModels;
             return touchPanel;
         }
