@@ -22,10 +22,7 @@ namespace Alsaren.Infrastructure.Enums
         C = 2,
         D = 3,
         // Written for the build: the sequence manager (013) names the image's first area so.
-        Image = A,
-        // the names the 3D/4D pages give the image reference's choices: the three planes and the fourth (the
-        // render, which the STIC MPR view hides)
-        LeftRight = A, UpDown = B, FrontBackwards = C, CGVASampling = D
+        Image = A
     }
 
     /// <summary>

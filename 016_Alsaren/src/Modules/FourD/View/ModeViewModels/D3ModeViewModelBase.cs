@@ -656,15 +656,15 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
             // on the bar.
             switch ((ReferenceAreaEnum)ActiveImageReference.Index)
             {
-                case ReferenceAreaEnum.LeftRight:
+                case ReferenceAreaEnum.A:
                     BottomKeys.Add(SrvASlicePosition);
                     break;
 
-                case ReferenceAreaEnum.UpDown:
+                case ReferenceAreaEnum.B:
                     BottomKeys.Add(SrvBSlicePosition);
                     break;
 
-                case ReferenceAreaEnum.FrontBackwards:
+                case ReferenceAreaEnum.C:
                     BottomKeys.Add(SrvCSlicePosition);
                     break;
             }

@@ -615,7 +615,7 @@ public abstract class D4ModeVMBase : ModeViewModelBase
             ReferenceAreaEnum imageReference = (ReferenceAreaEnum)ActiveImageReference.Index;
             // With CGVA sampling as the image reference, only a warning is shown and volume
             // calculation is not entered.
-            if (imageReference == ReferenceAreaEnum.CGVASampling)
+            if (imageReference == ReferenceAreaEnum.D)
             {
                 var messageService = ServiceManager.Instance.GetService<IMessageBoxService>();
                 messageService.ShowMessageBox("Warning", "VocalMessage3DForVocal", MessageBoxButtonEnum.OK);
