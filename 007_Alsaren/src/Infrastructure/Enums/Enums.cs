@@ -620,8 +620,6 @@ namespace Alsaren.Infrastructure.Enums
         KeyModeTVI = KeyboardTVI,
         // the cursor key as the perfusion pages press it to show the cursor
         CursorEnable_5050 = Cursor,
-        // the keys the 4D pages press: the cursor key to show the cursor, the B key to go back to B mode
-        HardKeyBoardCursor = Cursor, BackToB = KeyboardB,
     }
 
     public enum SticDisplayFormatEnum

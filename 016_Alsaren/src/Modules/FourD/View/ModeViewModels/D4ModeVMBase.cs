@@ -382,7 +382,7 @@ public abstract class D4ModeVMBase : ModeViewModelBase
         if (cursorService != null && !cursorService.ShowCursor)
         {
             IHardkeyboardService keyboardservice = ServiceManager.Instance.GetService<IHardkeyboardService>();
-            keyboardservice.ExecuteAction(ManagedParamIds.HardKeyBoardCursor, 0);
+            keyboardservice.ExecuteAction(ManagedParamIds.Cursor, 0);
         }
     }
 

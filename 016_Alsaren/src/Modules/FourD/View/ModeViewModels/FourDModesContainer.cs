@@ -215,7 +215,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
             }
             else
             {
-                ServiceManager.Instance.GetService<IHardkeyboardService>().ExecuteAction(ManagedParamIds.BackToB);
+                ServiceManager.Instance.GetService<IHardkeyboardService>().ExecuteAction(ManagedParamIds.KeyboardB);
             }
         }
 
