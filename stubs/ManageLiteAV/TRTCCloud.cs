@@ -2,7 +2,8 @@
 // a cloud service reached through a native library that is not rebuilt: the engine keeps its
 // listeners, but a speed test reaches no server, so no result comes back; entering a room reaches
 // no server either, so no callback comes, no remote user appears and no frame is rendered; it
-// captures nothing and lists no screen to share.
+// captures nothing and lists no screen to share; it opens no microphone or speaker, so a device
+// test reports no volume.
 using System;
 using System.Collections.Generic;
 
@@ -34,6 +35,47 @@ namespace ManageLiteAV
     public interface ITRTCCloudCallback
     {
         void onSpeedTest(TRTCSpeedTestResult currentResult, uint finishedCount, uint totalCount);
+
+        void onTestMicVolume(uint volume);
+
+        void onTestSpeakerVolume(uint volume);
+    }
+
+    public enum TXMediaDeviceType
+    {
+        TXMediaDeviceTypeMic,
+        TXMediaDeviceTypeSpeaker
+    }
+
+    /// <summary>
+    /// The engine's audio devices: the stand-in opens none, so a microphone or speaker test
+    /// reports no volume.
+    /// </summary>
+    public class ITXDeviceManager
+    {
+        public void setCurrentDevice(TXMediaDeviceType type, string deviceId)
+        {
+        }
+
+        public void setCurrentDeviceVolume(TXMediaDeviceType type, uint volume)
+        {
+        }
+
+        public void startMicDeviceTest(uint interval)
+        {
+        }
+
+        public void stopMicDeviceTest()
+        {
+        }
+
+        public void startSpeakerDeviceTest(string filePath)
+        {
+        }
+
+        public void stopSpeakerDeviceTest()
+        {
+        }
     }
 
     public abstract class ITRTCCloud
@@ -52,6 +94,13 @@ namespace ManageLiteAV
         public abstract void startSpeedTest(uint sdkAppId, string userId, string userSig);
 
         public abstract void stopSpeedTest();
+
+        private readonly ITXDeviceManager _deviceManager = new ITXDeviceManager();
+
+        public ITXDeviceManager getDeviceManager()
+        {
+            return _deviceManager;
+        }
 
         public string getSDKVersion()
         {

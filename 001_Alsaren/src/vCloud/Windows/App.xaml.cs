@@ -967,6 +967,8 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<IAgentManagementViewModel>(() => { return new Views.Agent.AgentManagementView(); });
             uiManager.RegisterPageCreator<INewReportEditorPageViewModel>(() => { return new Views.Lorvizo.Report.NewReportEditorWindow(); });
             uiManager.RegisterPageCreator<INewPreviewReportPageViewModel>(() => { return new Views.Lorvizo.Report.NewPreviewReportWindow(); });
+            uiManager.RegisterPageCreator<IReportEditorPageViewModel>(() => { return new Views.Lorvizo.Report.ReportEditorWindow(); });
+            uiManager.RegisterPageCreator<IPreviewReportPageViewModel>(() => { return new Views.Lorvizo.Report.PreviewReportWindow(); });
             uiManager.RegisterPageCreator<ICarotidDisplayPageViewModel>(() => { return new Views.Display.CarotidDisplay.CarotidDisplayWindow(); });
             uiManager.RegisterPageCreator<IUserManagementViewModel>(() => { return new Views.BasicData.UserManagement(); });
             uiManager.RegisterPageCreator<IDeviceManagementViewModel>(() => { return new Views.BasicData.DeviceManagement(); });

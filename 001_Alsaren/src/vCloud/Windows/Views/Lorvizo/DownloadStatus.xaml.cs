@@ -1,4 +1,4 @@
-using vCloud.ViewModels.Lorvizo;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

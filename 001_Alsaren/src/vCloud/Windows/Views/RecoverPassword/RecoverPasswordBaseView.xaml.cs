@@ -5,7 +5,7 @@ using System.Windows.Input;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using vCloud.Windows.Views.Controls;
-using vCloud.Video.Management.Helpers;
+using vCloud.Windows.Helpers;
 using System.Threading.Tasks;
 using System.Threading;
 using Alsaren.IUS.Common.Utilities;

@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Alsaren.Core.Helpers;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
-using Alsaren.vCloud.Common.Common;
-using Alsaren.vCloud.Common.Util;
 using Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels;
 
 namespace vCloud.Windows.Views.ReportTemplate

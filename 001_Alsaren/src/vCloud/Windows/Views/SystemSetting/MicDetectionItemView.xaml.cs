@@ -35,7 +35,7 @@ namespace vCloud.Windows.Views.SystemSetting
             this.TestSuccessPanel.Visibility = Visibility.Collapsed;
             // Samples from an earlier run must not count toward this run's result.
             this._voiceList.Clear();
-            if (this.MicComboBox.SelectedItem is Alsaren.vCloud.Common.Client.Plugins.Training.Models.AudioDeviceInfo info)
+            if (this.MicComboBox.SelectedItem is Windows.Utilities.AudioDeviceInfo info)
             {
                 var speaker = AppManager.Instance.GetManager<Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.ISystemManager>().GetParameter<EnumStringParameter>("SystemSpeaker")?.Value ?? string.Empty;
                 Windows.Utilities.TrtcTester.Instance.StartMicTest(info.Id, speaker, this.MicTestResultCallBack);
@@ -73,7 +73,7 @@ namespace vCloud.Windows.Views.SystemSetting
             _tokenSource?.Cancel();
             if (this.DataContext is MicTestItem micTestItem)
             {
-                micTestItem.Quality = reachVoice ? Alsaren.vCloud.Common.Client.Plugins.System.Interfaces.Quality.Perfect: Alsaren.vCloud.Common.Client.Plugins.System.Interfaces.Quality.Bad;
+                micTestItem.Quality = reachVoice ? Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces.Quality.Perfect: Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces.Quality.Bad;
             }
         }
 

@@ -33,7 +33,7 @@ namespace vCloud.Windows.Views.SystemSetting
             this.SetResultPanel.Visibility = Visibility.Visible;
             this.PeakProgressBar.Visibility = Visibility.Visible;
 
-            if (this.SpeakerComboBox.SelectedItem is Alsaren.vCloud.Common.Client.Plugins.Training.Models.AudioDeviceInfo info)
+            if (this.SpeakerComboBox.SelectedItem is Windows.Utilities.AudioDeviceInfo info)
             {
                 var scanId = Assembly.GetEntryAssembly().FullName.Split(',').First();
                 string path = string.Empty;

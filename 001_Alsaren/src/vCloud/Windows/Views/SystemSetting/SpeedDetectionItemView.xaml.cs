@@ -31,7 +31,7 @@ namespace vCloud.Windows.Views.SystemSetting
             var visible = (bool)e.NewValue;
             if (visible)
             {
-                if (this.DataContext is NetworkTestItem networkTestItem && networkTestItem.Quality != Alsaren.vCloud.Common.Client.Plugins.System.Interfaces.Quality.Unknown)
+                if (this.DataContext is NetworkTestItem networkTestItem && networkTestItem.Quality != Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces.Quality.Unknown)
                 {
                     this.StartTestBtn.Visibility = Visibility.Collapsed;
                     this.ResultList.Visibility = Visibility.Visible;

@@ -12,7 +12,6 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
-using Alsaren.vCloud.Common.Client.Shared.Utilities;
 using vCloud.Windows.Report.SaveAs;
 
 namespace vCloud.Windows.Views.Lorvizo.Report

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
-using Alsaren.vCloud.Common.Client.Services.Localize;
 
 namespace vCloud.Windows.Views.Training.Controls
 {
