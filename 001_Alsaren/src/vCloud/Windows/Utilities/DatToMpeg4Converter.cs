@@ -12,6 +12,7 @@ using vCloud.Windows.FFmpeg;
 using vCloud.Windows.FFmpeg.Settings;
 using vCloud.Windows.FFmpeg.Video;
 using vCloud.Windows.FFmpeg.Video.Codecs;
+using LocalImageViewModel = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.LocalExamImage;
 
 namespace vCloud.Windows.Utilities
 {

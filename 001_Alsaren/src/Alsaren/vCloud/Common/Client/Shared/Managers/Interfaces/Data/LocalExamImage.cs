@@ -37,6 +37,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         public string CarotidScanType { get; }
 
         /// <summary>
+        /// Written for the build: chosen in the local images tab for export (LocalExamImagesView).
+        /// </summary>
+        public bool IsSelected { get; set; }
+
+        /// <summary>
         /// Rebuilds an image that already has an id, for example one loaded back from storage.
         /// </summary>
         public LocalExamImage(string id, byte[] imageBytes, string examRecordId)

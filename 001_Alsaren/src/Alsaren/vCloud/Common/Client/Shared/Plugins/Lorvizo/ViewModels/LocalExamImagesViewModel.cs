@@ -109,6 +109,20 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             }
         }
 
+        /// <summary>
+        /// Written from its caller (LocalExamImagesView's export): true when an image is selected;
+        /// otherwise a hint asks for one.
+        /// </summary>
+        public bool ValidateData()
+        {
+            if (Images.Any(x => x.IsSelected))
+            {
+                return true;
+            }
+            AppManager.Instance.GetManager<IUIManager>().ShowHintMessage("SelectOneExamData");
+            return false;
+        }
+
         public override void Dispose()
         {
             _localExamImageManager.LocalExamImageCollectionChanged -= OnLocalExamImageCollectionChanged;
