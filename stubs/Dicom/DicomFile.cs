@@ -23,6 +23,12 @@ namespace Dicom
         /// <summary>Recommended Display Frame Rate (0008,2144), IS.</summary>
         public static readonly DicomTag RecommendedDisplayFrameRate = new DicomTag(0x0008, 0x2144);
 
+        /// <summary>Patient's Name (0010,0010), PN.</summary>
+        public static readonly DicomTag PatientName = new DicomTag(0x0010, 0x0010);
+
+        /// <summary>Patient ID (0010,0020), LO.</summary>
+        public static readonly DicomTag PatientID = new DicomTag(0x0010, 0x0020);
+
         public ushort Group { get; private set; }
 
         public ushort Element { get; private set; }
@@ -85,6 +91,12 @@ namespace Dicom
             if (!Contains(tag)) throw new KeyNotFoundException(string.Format("Tag ({0:X4},{1:X4}) not found", tag.Group, tag.Element));
             var text = Get(tag, string.Empty).Split('\\')[0].Trim();
             return (T)Convert.ChangeType(text, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The element's first value, or defaultValue when the element is absent or holds no value.</summary>
+        public T GetSingleValueOrDefault<T>(DicomTag tag, T defaultValue)
+        {
+            return Get(tag, string.Empty).Length == 0 ? defaultValue : GetSingleValue<T>(tag);
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for fo-dicom's image rendering (Dicom.Imaging.DicomImage). Decoding and rendering pixel
 // data is a renderer's work and is not rebuilt here: rendering fails with NotSupportedException.
-// The frame count is read from the file's data set.
+// The frame count is read from the data set (the one given, or the file's).
 using System;
 using System.Drawing;
 
@@ -9,10 +9,16 @@ namespace Dicom.Imaging
     public class DicomImage
     {
         private readonly string _fileName;
+        private readonly DicomDataset _dataset;
 
         public DicomImage(string fileName)
         {
             _fileName = fileName;
+        }
+
+        public DicomImage(DicomDataset dataset)
+        {
+            _dataset = dataset;
         }
 
         public object RenderImageSource(int frame)
@@ -25,7 +31,7 @@ namespace Dicom.Imaging
         {
             get
             {
-                var dataset = DicomFile.Open(_fileName).Dataset;
+                var dataset = _dataset ?? DicomFile.Open(_fileName).Dataset;
                 var tag = new DicomTag(0x0028, 0x0008);
                 return dataset.Contains(tag) ? dataset.GetSingleValue<int>(tag) : 1;
             }

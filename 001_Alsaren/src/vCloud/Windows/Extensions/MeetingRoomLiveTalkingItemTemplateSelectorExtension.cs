@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ConsultationViewModel;
+using MeetingTerminalViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ChatTerminalViewModel;
 namespace vCloud.Windows.Extensions
 {
     [MarkupExtensionReturnType(typeof(DataTemplateSelector))]

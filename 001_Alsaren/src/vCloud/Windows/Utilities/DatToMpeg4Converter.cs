@@ -7,6 +7,7 @@ using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Display;
+using LocalImageViewModel = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.LocalExamImage;
 using SkiaSharp;
 using vCloud.Windows.FFmpeg;
 using vCloud.Windows.FFmpeg.Settings;

@@ -1,5 +1,5 @@
 // Written: the AI diagnosis results the display draws (declared by no version, and no protocol message carries them).
-// Only the members the display's view models use; the results are the client's own data, held on ExamData.
+// Only the members the display's view models and ImageTemplate use; the results are the client's own data, held on ExamData.
 using System;
 using System.Collections.Generic;
 
@@ -32,11 +32,17 @@ namespace Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis
         public AILabelEnum Label { get; set; }
 
         public List<AIDiagnosisDescriptionInfo> Descriptions { get; set; }
+
+        /// <summary>The object's outline in image pixels (ImageTemplate draws it).</summary>
+        public List<System.Windows.Point> Contor { get; set; }
     }
 
     public class AIDiagnosisDescriptionInfo
     {
         public string Description { get; set; }
+
+        /// <summary>What the description tells; "LesionSize" holds the lesion's measuring points (ImageTemplate draws them).</summary>
+        public string DescriptionType { get; set; }
     }
 
     /// <summary>
