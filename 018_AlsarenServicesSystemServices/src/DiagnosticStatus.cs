@@ -11,5 +11,7 @@ namespace Alsaren.Services.SystemServices
         Warning = 1,
         [Description("DiagnosticStatus_Alarm")]
         Alarm = 2,
+        // name the status bar gives the level between healthy and alarm (shown yellow)
+        Info = Warning,
     }
 }

@@ -113,6 +113,9 @@ namespace Alsaren.DataTypes
             _y = y;
         }
 
+        // Written for the build: the extended video output maps a WPF vector through a visual area's DMatrix.
+        public static implicit operator DVector(System.Windows.Vector vector) => new DVector(vector.X, vector.Y);
+
 
         /// <summary>
         ///     X - double.  Default value is 0.

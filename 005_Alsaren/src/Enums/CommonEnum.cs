@@ -677,6 +677,8 @@ namespace Alsaren.Infrastructure.Enums
         [Description("Day")] d = day,
         [Description("Day")] DAY_OF_WEEK = day,
         [Description("Week")] GESTATIONAL_WEEK = week,
+        // the unit the extended video output reads the exam's gestational age in: PatientOBInfo.GestationalAge counts days
+        [Description("Day")] WeekGestational = day,
         [Description("WeekDay")] GAWeek = week_day,
         // the names the measure views (015) give them
         [Description("Day")] Days = day,

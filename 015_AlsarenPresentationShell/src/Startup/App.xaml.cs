@@ -68,6 +68,7 @@ namespace Alsaren.Presentation.Shell.Startup
             uiService.CacheWindows();
 
             MainWindow = _mainWindow;
+            _mainWindow.ShowStatusbar();
             _mainWindow.Show();
 
             uiService.ShowUi(CreateTouchPanel());

@@ -5,6 +5,7 @@ using Alsaren.Controls.Interfaces;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
+using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.StatusInfoModule.View.ViewModels;
 
 namespace Alsaren.Presentation.Shell.Startup
@@ -19,6 +20,16 @@ namespace Alsaren.Presentation.Shell.Startup
         public MainWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Before logon: the status bar over the scan image's layout (it takes the operator's name
+        /// from the logon), with the clipboard's asynchronous store when there is one.
+        /// </summary>
+        public void ShowStatusbar()
+        {
+            Statusbar.DataContext = new StatusbarViewModel(ServiceManager.Instance.GetService<IProbeManager>().ScanImage.LayoutSchema,
+                ClipImageFileOperator.ReplayController);
         }
 
         /// <summary>

@@ -13,6 +13,8 @@ namespace Alsaren.Services.StorageVolumeService.Enums
         UsbDrive = USB, NFS = Network, DvdRecorder = CDRom, NetworkFileServer = Network, Dvd = CDRom,
         Removable = USB,
         // and those the import window uses
-        USBDisk = USB, OpticalDisk = CDRom, RemoteStorage = Network
+        USBDisk = USB, OpticalDisk = CDRom, RemoteStorage = Network,
+        // and those the status bar uses (its USB icon counts the removable volumes, its server icon follows the network ones)
+        SDCard = USB, Server = Network
     }
 }

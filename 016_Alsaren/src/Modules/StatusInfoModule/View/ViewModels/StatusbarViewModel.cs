@@ -18,11 +18,14 @@ namespace Alsaren.Modules.StatusInfoModule.View.ViewModels
     using Alsaren.Modules.ClipboardModule;
     using Alsaren.Modules.ClipboardModule.CustomEventArgs;
     using Alsaren.Modules.ExamInfoModule;
+#if MEASURE_INPUT_DECLARED // Alsaren.Modules.MeasureModule.Input is declared nowhere, and nothing here uses it
     using Alsaren.Modules.MeasureModule.Input;
+#endif
     using Alsaren.Modules.StatusInfoModule.View.ViewModels.Upload;
     using Alsaren.Presentation.ViewModels.StatusInfoModule;
     using Alsaren.Services.StorageVolumeService;
     using Alsaren.Services.StorageVolumeService.CustomEventArgs;
+    using Enums = Alsaren.Services.StorageVolumeService.Enums;
     using Alsaren.Services.SystemServices;
 
     public class StatusbarViewModel : StatusbarVmBase

@@ -38,7 +38,7 @@ namespace Alsaren.Modules.StatusInfoModule.View.ViewModels.Print {
         private void OnPrintActionTriggered(object sender, PrintActionTriggeredArgs e) {
             if (e != null && e.PrintJob != null) {
                 _printJob = e.PrintJob;
-                var format = e.PrintJob.Format;
+                var format = (PrintFormat)e.PrintJob.Format;
                 var formatRowCount = GetRowCount(format);
                 var formatColumnCount = GetColumnCount(format);
 
@@ -50,6 +50,28 @@ namespace Alsaren.Modules.StatusInfoModule.View.ViewModels.Print {
             if (e != null && e.PrintJob == null) {
                 this.IsVisible = false;
             }
+        }
+
+        /// <summary>
+        /// The print module's layouts (Alsaren.Modules.PrintModule.PrintFormat) under the names this
+        /// view model counts their cells by: each name is the layout of the same rows and columns.
+        /// </summary>
+        private enum PrintFormat
+        {
+            OriginalImage1X1 = Alsaren.Modules.PrintModule.PrintFormat.Images1X1,
+            OriginalImage2X2 = Alsaren.Modules.PrintModule.PrintFormat.Images1X2,
+            OriginalImage4X4 = Alsaren.Modules.PrintModule.PrintFormat.Images1X3,
+            ImageAndReport1X2 = Alsaren.Modules.PrintModule.PrintFormat.Images2X1,
+            ImageAndReport2X2 = Alsaren.Modules.PrintModule.PrintFormat.Images2X2,
+            ImageAndReport2X3 = Alsaren.Modules.PrintModule.PrintFormat.Images2X3,
+            ImageAndReport2X21X2Report = Alsaren.Modules.PrintModule.PrintFormat.Images3X1,
+            ImageAndReport2X31X3Report = Alsaren.Modules.PrintModule.PrintFormat.Images3X3,
+            ImageAndReport3X2 = Alsaren.Modules.PrintModule.PrintFormat.Images3X4,
+            ImageAndReport3X3 = Alsaren.Modules.PrintModule.PrintFormat.Images3X5,
+            ImageAndReport1X2Report3 = Alsaren.Modules.PrintModule.PrintFormat.Images3X2,
+            ImageAndReport1X2Report4 = Alsaren.Modules.PrintModule.PrintFormat.ImageOnlyA42X3,
+            ImageAndReport2X1Report4 = Alsaren.Modules.PrintModule.PrintFormat.ImageOnly6R2X3,
+            ImageAndReport1X2Report6 = Alsaren.Modules.PrintModule.PrintFormat.ImageOnlyS8R2X4,
         }
 
         /// <summary>
