@@ -2,10 +2,14 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Alsaren.Controls.Interfaces;
+using Alsaren.ExtendVideoOutput;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Modules.ClipboardModule;
+using Alsaren.Modules.Common.ViewModels;
+using Alsaren.Modules.MeasureModule;
+using Alsaren.Modules.MeasureModule.View;
 using Alsaren.Modules.StatusInfoModule.View.ViewModels;
 
 namespace Alsaren.Presentation.Shell.Startup
@@ -33,12 +37,17 @@ namespace Alsaren.Presentation.Shell.Startup
         }
 
         /// <summary>
-        /// After logon: the main monitor, its title bar over the scan image.
+        /// After logon: the main monitor, its title bar over the scan image, and the extended video
+        /// output, which mirrors the bars, the scan image's info groups and the measure results.
         /// </summary>
         public void ShowWorkstation()
         {
-            Titlebar.DataContext = new TitlebarViewModel(ServiceManager.Instance.GetService<IProbeManager>().ScanImage);
+            var scanImage = ServiceManager.Instance.GetService<IProbeManager>().ScanImage;
+            var titlebar = new TitlebarViewModel(scanImage);
+            Titlebar.DataContext = titlebar;
             MainMonitor.Visibility = Visibility.Visible;
+            ExtendVideoOutputManager.Initialize(titlebar, (StatusbarViewModel)Statusbar.DataContext, new InfoWindowViewModel(scanImage),
+                ScanImage, new ResultsControlVM(ServiceManager.Instance.GetService<IMeasureService>()));
         }
 
         #region IAnimationSupport

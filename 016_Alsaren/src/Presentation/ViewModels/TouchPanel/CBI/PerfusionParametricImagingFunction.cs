@@ -2,10 +2,13 @@
 // them (the views of 015 and the adapter find them there). The contrast (CBI) perfusion parametric imaging of a
 // visual, listed among its functions under the name "PerfusionParametricImagingFunction": whether it is offered
 // (Enabled) and whether it runs; a change of either raises StateChanged. Its parametric images (PPIImages), the one
-// chosen and how its region is drawn (DrawingStyle, raising DrawingStyleChanged) are the pages'; computing the images
-// belongs to the acquisition engine, which is not here. The replay keeps the images of a stored run.
+// chosen and how its region is drawn (DrawingStyle, raising DrawingStyleChanged) are the page's, which opens (window key
+// "PPIView", with the function) when the imaging starts; computing the images belongs to the acquisition engine, which
+// is not here. The replay keeps the images of a stored run.
 using System;
 using System.Collections.Generic;
+using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Manager;
 using Alsaren.Models.SpecificImpl.Modes.CBI;
@@ -64,6 +67,11 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.CBI
                 if (_running == value) return;
                 _running = value;
                 OnStateChanged();
+                if (_running)
+                {
+                    var uiService = ServiceManager.Instance.GetService<IUiService>();
+                    uiService.ShowUi(uiService.CreateWindow("PPIView", this));
+                }
             }
         }
     }
