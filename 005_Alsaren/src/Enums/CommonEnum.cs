@@ -20,9 +20,7 @@ namespace Alsaren.Infrastructure.Enums
         A = 0,
         B = 1,
         C = 2,
-        D = 3,
-        // Written for the build: the sequence manager (013) names the image's first area so.
-        Image = A
+        D = 3
     }
 
     /// <summary>

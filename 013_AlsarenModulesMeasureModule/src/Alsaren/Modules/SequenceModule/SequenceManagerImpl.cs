@@ -199,7 +199,7 @@ namespace Alsaren.Modules.SequenceModule
             // reports later changes.
             _scanImage = ServiceManager.Instance.GetService<IProbeManager>().ScanImage;
             _scanImage.ImageAreaContentChanged += OnImageAreaContentChanged;
-            OnImageAreaContentChanged(null, new CollectionChangedArgs<ReferenceAreaEnum>(null, new[] { ReferenceAreaEnum.Image }));
+            OnImageAreaContentChanged(null, new CollectionChangedArgs<ReferenceAreaEnum>(null, new[] { ReferenceAreaEnum.A }));
         }
 
         /// <summary>
