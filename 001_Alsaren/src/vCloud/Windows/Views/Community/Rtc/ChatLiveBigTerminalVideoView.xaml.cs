@@ -11,7 +11,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Push.Configuration;
 using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.VideoFrameData;
-using vCloud.Windows.ViewModels;
+// using vCloud.Windows.ViewModels; (declared by no version; nothing used from it)
 using WPF = System.Windows.Controls;
 using Alsaren.IUS.Common.Utilities;
 using System.Windows.Threading;

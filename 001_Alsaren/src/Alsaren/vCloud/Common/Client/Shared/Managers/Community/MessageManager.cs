@@ -335,6 +335,29 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
             return _localDataManager.GetMany<LocalTableMember>(m => m.TableId == localTableId && !m.IsRemoved);
         }
 
+        public Task<bool> StoreMessageVideoToLocalAsync(string chatTableId, string videoToken, string filePath)
+        {
+            return Task.Run(() =>
+            {
+                try
+                {
+                    var creator = new TcpCreator(MessageBaseParameter.GetStorageServerPathFromToken(videoToken));
+                    var data = StorageFileHelper.DownloadFile(MessageBaseParameter.GetTokenIdFromToken(videoToken), creator);
+                    if (!data.Any())
+                    {
+                        return false;
+                    }
+                    File.WriteAllBytes(filePath, data);
+                    return true;
+                }
+                catch (Exception e)
+                {
+                    Logger.WriteLineError($"Store video {videoToken} of chat {chatTableId} failed:{e}");
+                    return false;
+                }
+            });
+        }
+
         public async Task SetMessageToReadStatusAsync(string chatTableId)
         {
             await Task.Run(() =>

@@ -83,6 +83,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// </summary>
         Task SetMessageToReadStatusAsync(String chatTableId);
 
+        /// <summary>
+        /// Downloads the video of a message of the table from the chat storage server into the file;
+        /// answers whether it was written.
+        /// </summary>
+        Task<bool> StoreMessageVideoToLocalAsync(string chatTableId, string videoToken, string filePath);
+
         void UpdateChatTableName(string tableId, string newName);
 
         void ShareMessage(IShareContext context);

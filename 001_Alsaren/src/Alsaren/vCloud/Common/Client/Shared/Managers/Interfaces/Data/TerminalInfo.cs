@@ -58,6 +58,18 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         public bool SupportLive { get; set; }
 
         /// <summary>
+        /// In a live talk: the terminal publishes its ultrasound live.
+        /// </summary>
+        [CustomIgnore]
+        public bool TerminalLiveEnabled { get; set; }
+
+        /// <summary>
+        /// In a live talk: the terminal publishes its camera live.
+        /// </summary>
+        [CustomIgnore]
+        public bool CameraLiveEnabled { get; set; }
+
+        /// <summary>
         /// Both display names prefer the description and fall back to the plain name when it is
         /// null or whitespace.
         /// </summary>

@@ -1,5 +1,8 @@
 using System;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 {
@@ -9,8 +12,40 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
     /// </summary>
     public class ChatTerminalViewModel : ViewModel
     {
+        private readonly IRtcRoom _rtcRoom;
+
+        public ChatTerminalViewModel()
+        {
+        }
+
         /// <summary>
-        /// Raised with true when the small player moves to the right edge, false when it goes back.
+        /// The terminal's lives in the room: its shared screen is the ultrasound live, its video
+        /// the camera live.
+        /// </summary>
+        public ChatTerminalViewModel(IRtcRoom rtcRoom, TerminalInfo terminalInfo)
+        {
+            _rtcRoom = rtcRoom;
+            TerminalInfo = terminalInfo;
+            RefreshTerminalLive(false);
+        }
+
+        /// <summary>
+        /// A frame of the terminal's ultrasound live.
+        /// </summary>
+        public event EventHandler<VideoFrameData> TerminalFrameDataReceived;
+
+        /// <summary>
+        /// A frame of the terminal's camera live.
+        /// </summary>
+        public event EventHandler<VideoFrameData> CameraFrameDataReceived;
+
+        /// <summary>
+        /// Raised when the terminal changes what it publishes while the talk goes on.
+        /// </summary>
+        public event EventHandler<TerminalInfo> TerminalInfoChangedWhileLiving;
+
+        /// <summary>
+        /// Raised with true when the small player moves to the left edge, false when it goes to the right.
         /// </summary>
         public event EventHandler<bool> SmallPlayerPositionChanged;
 
@@ -23,7 +58,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         /// <summary>
         /// What the terminal publishes in the talk.
         /// </summary>
-        public ChatTerminalLiveInfo TerminalInfo { get; set; }
+        public TerminalInfo TerminalInfo { get; set; }
+
+        /// <summary>
+        /// Where the terminal stands among the talk's players, "column:count" (e.g. "1:2").
+        /// </summary>
+        public string PositionOnCollection { get; set; }
+
+        /// <summary>
+        /// True when the talk is an appointment's (consultation) talk.
+        /// </summary>
+        public bool IsAppointment { get; set; }
 
         /// <summary>
         /// True while the terminal's live is shown on another screen.
@@ -39,15 +84,56 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         {
             CameraPositionChanged?.Invoke(this, isTerminalLiveLarge);
         }
-    }
 
-    /// <summary>
-    /// The lives a terminal publishes in a live talk.
-    /// </summary>
-    public class ChatTerminalLiveInfo
-    {
-        public bool TerminalLiveEnabled { get; set; }
+        public void OnSmallPlayerPositionChanged(bool isLeft)
+        {
+            SmallPlayerPositionChanged?.Invoke(this, isLeft);
+        }
 
-        public bool CameraLiveEnabled { get; set; }
+        /// <summary>
+        /// Takes the terminal's frames from the room again (after a refresh the players wait for
+        /// the next frames) and gives what the terminal publishes.
+        /// </summary>
+        public TerminalInfo RefreshTerminalLive(bool isRefresh)
+        {
+            if (_rtcRoom != null)
+            {
+                _rtcRoom.RemoteVideoScreenFrameArrived -= OnRemoteVideoScreenFrameArrived;
+                _rtcRoom.RemoteVideoFrameArrived -= OnRemoteVideoFrameArrived;
+                _rtcRoom.RemoteVideoScreenFrameArrived += OnRemoteVideoScreenFrameArrived;
+                _rtcRoom.RemoteVideoFrameArrived += OnRemoteVideoFrameArrived;
+            }
+            if (isRefresh)
+            {
+                TerminalInfoChangedWhileLiving?.Invoke(this, TerminalInfo);
+            }
+            return TerminalInfo;
+        }
+
+        private void OnRemoteVideoScreenFrameArrived(object sender, RemoteVideoFrameData e)
+        {
+            if (e.UserId == TerminalInfo?.Id)
+            {
+                TerminalFrameDataReceived?.Invoke(this, e);
+            }
+        }
+
+        private void OnRemoteVideoFrameArrived(object sender, RemoteVideoFrameData e)
+        {
+            if (e.UserId == TerminalInfo?.Id)
+            {
+                CameraFrameDataReceived?.Invoke(this, e);
+            }
+        }
+
+        protected override void DoDispose()
+        {
+            if (_rtcRoom != null)
+            {
+                _rtcRoom.RemoteVideoScreenFrameArrived -= OnRemoteVideoScreenFrameArrived;
+                _rtcRoom.RemoteVideoFrameArrived -= OnRemoteVideoFrameArrived;
+            }
+            base.DoDispose();
+        }
     }
 }

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -15,6 +17,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
     {
         private readonly ILiveUSManager _liveUSManager;
         private bool _isLive;
+        private ILiveVideoPlayer _player;
 
         public TerminalPlayerViewModel(TerminalInfo terminal)
         {
@@ -24,6 +27,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
         }
 
         public TerminalInfo Terminal { get; }
+
+        /// <summary>
+        /// A frame of the terminal's live, played from the address the server gave.
+        /// </summary>
+        public event EventHandler<VideoFrameData> TerminalFrameDataReceived;
 
         public bool IsLive
         {
@@ -40,15 +48,36 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
 
         private void OnLiveUrlActived(object sender, IEnumerable<UrlNotification> urls)
         {
-            if (urls.Any(u => u.Id == Terminal.Id))
+            var url = urls.FirstOrDefault(u => u.Id == Terminal.Id);
+            if (url != null)
             {
+                ClosePlayer();
+                _player = AppManager.Instance.GetManager<IPlatformManager>().LivePlayManager.ApplyPlayer(url.LiveUrl);
+                _player.FrameReceived += OnFrameReceived;
+                _player.Start();
                 IsLive = true;
+            }
+        }
+
+        private void OnFrameReceived(object sender, VideoFrameData e)
+        {
+            TerminalFrameDataReceived?.Invoke(this, e);
+        }
+
+        private void ClosePlayer()
+        {
+            if (_player != null)
+            {
+                _player.FrameReceived -= OnFrameReceived;
+                _player.Stop();
+                _player = null;
             }
         }
 
         protected override void DoDispose()
         {
             _liveUSManager.LiveUrlActived -= OnLiveUrlActived;
+            ClosePlayer();
             IsLive = false;
             base.DoDispose();
         }
