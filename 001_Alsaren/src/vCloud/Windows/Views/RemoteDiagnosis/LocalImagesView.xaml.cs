@@ -7,8 +7,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 
 using vCloud.Windows.Helpers;
-using VideoPlayer;
-using VideoDecodeHelper;
+// using VideoPlayer; (declared by no version; nothing used from it)
+// using VideoDecodeHelper; (declared by no version; nothing used from it)
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.Models;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;

@@ -2,8 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using vCloud.Windows.Helpers;
-using VideoDecodeHelper;
-using VideoPlayer;
+// using VideoDecodeHelper; (declared by no version; nothing used from it)
+// using VideoPlayer; (declared by no version; nothing used from it)
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;

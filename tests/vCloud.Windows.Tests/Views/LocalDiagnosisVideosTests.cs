@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
+using vCloud.Windows.Common;
+using Xunit;
+
+namespace vCloud.Windows.Tests.Views
+{
+    /// <summary>
+    /// The consultation's local videos tab (LocalVideosView over LocalDiagnosisVideosViewModel).
+    /// </summary>
+    public class LocalDiagnosisVideosTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "localvideos-" + Guid.NewGuid().ToString("N"));
+
+        public LocalDiagnosisVideosTests()
+        {
+            AppManager.Instance.Clear();
+            AppManager.Instance.RegisterManager<IPlatformManager>(new Platform(_folder).GetTransparentProxy() as IPlatformManager);
+            AppManager.Instance.RegisterManager<IRemoteDiagnosisManager>(new RemoteDiagnosisManager());
+        }
+
+        public void Dispose()
+        {
+            AppManager.Instance.Clear();
+            if (Directory.Exists(_folder))
+            {
+                Directory.Delete(_folder, true);
+            }
+        }
+
+        [Fact]
+        public void TheTabListsTheConsultationsRecordingsAndTheSelectedOneGivesItsFile()
+        {
+            var videos = Path.Combine(_folder, "ConsultationRecords", "c1", "Videos");
+            Directory.CreateDirectory(videos);
+            File.WriteAllBytes(Path.Combine(videos, "v1.fvid"), new byte[] { 1 });
+            File.WriteAllBytes(Path.Combine(videos, "note.txt"), new byte[] { 2 });
+            Directory.CreateDirectory(Path.Combine(_folder, "ConsultationRecords", "c2", "Videos"));
+            File.WriteAllBytes(Path.Combine(_folder, "ConsultationRecords", "c2", "Videos", "v2.fvid"), new byte[] { 3 });
+
+            var tab = new LocalDiagnosisVideosViewModel("c1");
+
+            Assert.Equal(new[] { "v1" }, tab.Videos.Select(v => v.Id));
+            Assert.Null(tab.Url);
+            tab.SelectVideo = tab.Videos[0];
+            Assert.Equal(Path.Combine(videos, "v1.fvid"), tab.Url);
+            Assert.Empty(new LocalDiagnosisVideosViewModel("c3").Videos);
+        }
+
+        private sealed class Platform : RealProxy
+        {
+            private readonly string _folder;
+
+            public Platform(string folder) : base(typeof(IPlatformManager))
+            {
+                _folder = folder;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+                var result = call.MethodName == "get_AccountIdFolder" ? _folder
+                    : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
