@@ -78,7 +78,9 @@ namespace Alsaren.vCloud.Push.Configuration
         Stopped,
         Released,
         RecordError,
-        Error
+        Error,
+        Publishing,
+        Ready
     }
 
     /// <summary>

@@ -193,6 +193,7 @@ namespace vCloud.Windows
             AppManager.Instance.RegisterManager<IClientServerConfigManager>(new ClientServerConfigManager(systemManager));
             AppManager.Instance.RegisterManager<IChatLiveManager>(new ChatLiveManager());
             AppManager.Instance.RegisterManager<IRemoteDiagnosisManager>(new RemoteDiagnosisManager());
+            AppManager.Instance.RegisterManager<IMeetingLiveManager>(new MeetingLiveManager(AppManager.Instance.GetManager<IChatLiveManager>(), AppManager.Instance.GetManager<IRemoteDiagnosisManager>()));
             if (clientConfigurationManager.IsAllInOneVersion)
             {
                 AppManager.Instance.RegisterManager<ILocalServerManager>(new LocalServerManager((ClientConfigurationManager)clientConfigurationManager, AppManager.Instance.GetManager<IvCloudClientManager>(), AppDomain.CurrentDomain.BaseDirectory));

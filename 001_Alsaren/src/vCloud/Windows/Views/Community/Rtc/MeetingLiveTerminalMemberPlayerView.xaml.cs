@@ -10,8 +10,8 @@ using VideoFrameData = Alsaren.vCloud.Common.Client.Shared.Common.Interfaces.Vid
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;
-using Alsaren.vCloud.Protocol.Drawing;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Configurations;
+// using Alsaren.vCloud.Protocol.Drawing; (declared by no version; nothing used from it)
+// using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Configurations; (declared by no version; nothing used from it)
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;

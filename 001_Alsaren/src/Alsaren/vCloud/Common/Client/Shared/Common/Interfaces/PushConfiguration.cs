@@ -114,6 +114,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
 
         public byte[] Data { get; set; }
 
+        /// <summary>
+        /// The id of the user or terminal the frame comes from, when it is known.
+        /// </summary>
+        public string Key { get; set; }
+
         public VideoFrameData(int width, int height, byte[] data)
         {
             Width = width;

@@ -10,6 +10,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         public RemoteVideoFrameData(string userId, int width, int height, byte[] data) : base(width, height, data)
         {
             UserId = userId;
+            Key = userId;
         }
 
         public string UserId { get; }
