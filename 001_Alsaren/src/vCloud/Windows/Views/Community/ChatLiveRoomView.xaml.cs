@@ -20,7 +20,6 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ConsultationViewModel;
 // using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Models; (declared by no version; nothing used from it)
 using vCloud.Windows.Helpers;
-using MeetingTerminalViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ChatTerminalViewModel;
 using Alsaren.vCloud.Push.Configuration;
 using MessageBoxResult = Alsaren.vCloud.Common.Client.Shared.Common.Enums.MessageBoxResult;
 

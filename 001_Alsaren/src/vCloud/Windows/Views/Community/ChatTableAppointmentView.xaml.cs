@@ -15,7 +15,6 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Protocol.Messages.Client.LiveTalking;
 using vCloud.Windows.Utilities;
-using MeetingTerminalViewModel = Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ChatTerminalViewModel;
 
 namespace vCloud.Windows.Views.Community
 {
