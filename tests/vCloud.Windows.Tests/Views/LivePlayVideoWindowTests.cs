@@ -30,7 +30,8 @@ namespace vCloud.Windows.Tests.Views
             EventHandler<IEnumerable<UrlNotification>> liveUrlActived = null;
             AppManager.Instance.Clear();
             var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("MainDispatcher", dispatcher).Object);
+            var livePlayManager = new InterfaceDouble<ILivePlayManager>().Answer("ApplyPlayer", new InterfaceDouble<ILiveVideoPlayer>().Object).Object;
+            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("MainDispatcher", dispatcher).Answer("LivePlayManager", livePlayManager).Object);
             AppManager.Instance.RegisterManager<IvCloudClientManager>(new InterfaceDouble<IvCloudClientManager>().Object);
             AppManager.Instance.RegisterManager<IScreenStatusManager>(new InterfaceDouble<IScreenStatusManager>().Object);
             AppManager.Instance.RegisterManager<ILiveUSManager>(new InterfaceDouble<ILiveUSManager>()
