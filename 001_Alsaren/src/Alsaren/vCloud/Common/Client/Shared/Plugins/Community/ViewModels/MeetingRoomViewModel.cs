@@ -1,3 +1,5 @@
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.ConsultationViewModel;
+
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 {
     /// <summary>
@@ -17,9 +19,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 
         public ChatTableUltrasoundVideoViewModel ChatTableUltrasound { get; set; }
 
-        public new ChatTerminalViewModel ChatTeminalLiveViewModel
+        public new MeetingTerminalViewModel ChatTeminalLiveViewModel
         {
-            get => base.ChatTeminalLiveViewModel as ChatTerminalViewModel;
+            get => base.ChatTeminalLiveViewModel as MeetingTerminalViewModel;
             set => base.ChatTeminalLiveViewModel = value;
         }
     }
