@@ -13,6 +13,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
     public class ChatTerminalViewModel : ViewModel
     {
         private readonly IRtcRoom _rtcRoom;
+        private TerminalInfo _terminalInfo;
 
         public ChatTerminalViewModel()
         {
@@ -40,7 +41,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         public event EventHandler<VideoFrameData> CameraFrameDataReceived;
 
         /// <summary>
-        /// Raised when the terminal changes what it publishes while the talk goes on.
+        /// Raised when the terminal's publishing (TerminalInfo) is set anew while the talk goes on.
         /// </summary>
         public event EventHandler<TerminalInfo> TerminalInfoChangedWhileLiving;
 
@@ -58,7 +59,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         /// <summary>
         /// What the terminal publishes in the talk.
         /// </summary>
-        public TerminalInfo TerminalInfo { get; set; }
+        public TerminalInfo TerminalInfo
+        {
+            get => _terminalInfo;
+            set
+            {
+                _terminalInfo = value;
+                TerminalInfoChangedWhileLiving?.Invoke(this, value);
+            }
+        }
 
         /// <summary>
         /// Where the terminal stands among the talk's players, "column:count" (e.g. "1:2").
@@ -91,8 +100,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         }
 
         /// <summary>
-        /// Takes the terminal's frames from the room again (after a refresh the players wait for
-        /// the next frames) and gives what the terminal publishes.
+        /// Takes the terminal's frames from the room again (isRefresh: a player asks after it cleared
+        /// its pictures, and waits for the next frames) and gives what the terminal publishes.
         /// </summary>
         public TerminalInfo RefreshTerminalLive(bool isRefresh)
         {
@@ -102,10 +111,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
                 _rtcRoom.RemoteVideoFrameArrived -= OnRemoteVideoFrameArrived;
                 _rtcRoom.RemoteVideoScreenFrameArrived += OnRemoteVideoScreenFrameArrived;
                 _rtcRoom.RemoteVideoFrameArrived += OnRemoteVideoFrameArrived;
-            }
-            if (isRefresh)
-            {
-                TerminalInfoChangedWhileLiving?.Invoke(this, TerminalInfo);
             }
             return TerminalInfo;
         }
