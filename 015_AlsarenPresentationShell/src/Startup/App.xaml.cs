@@ -117,7 +117,7 @@ namespace Alsaren.Presentation.Shell.Startup
 
         /// <summary>
         /// The services whose classes hold WPF or printing types: the windows' services (019),
-        /// the main window as the touch screen's host, and the devices' and modules' services that
+        /// the main window as the touch screen's host (and its maximized state), and the devices' and modules' services that
         /// keep a window, a WPF timer, a print queue or the hard keyboard's HID link, and the host
         /// (which shuts the application down).
         /// </summary>
@@ -131,6 +131,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new WizardServiceImpl(CreateWizardWindow), typeof(IWizardManager)),
                 new ServiceRegistration(() => new VTissueWindowServiceImpl(CreateVTissueWindow), typeof(IVTissueWindowService)),
                 new ServiceRegistration(() => _mainWindow = new MainWindow(), typeof(IAnimationSupport)),
+                new ServiceRegistration(() => new MainWindowManager(_mainWindow), typeof(IMainWindowManager)),
                 new ServiceRegistration(() => new HostManager(), typeof(IHostManager)),
                 new ServiceRegistration(() => new PowerManagerImpl(), typeof(IPowerManager)),
                 new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService), typeof(ICursorService)),

@@ -130,6 +130,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new ParametersServiceImpl(ServiceManager.Instance.GetService<IProbeManager>()), typeof(IParametersService)),
                 new ServiceRegistration(() => new RenderServiceImpl(new CrossRegionPointConverter()), typeof(IRenderService)),
                 new ServiceRegistration(() => new RunningExamImpl(), typeof(IRunningExam)),
+                new ServiceRegistration(() => new LastReplayedScanManager(), typeof(ILastReplayedScanManager)),
                 new ServiceRegistration(() => new ExtraRunningExamImpl(), typeof(IExtraRunningExam)),
                 new ServiceRegistration(() => new ReadIdExtraRunningExamImp(), typeof(IReadIdExtraRunningExam)),
                 new ServiceRegistration(() => new IdGeneratorService(), typeof(IIdGeneratorService)),
