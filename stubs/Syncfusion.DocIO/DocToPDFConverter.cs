@@ -1,7 +1,8 @@
-// Stand-in for Syncfusion's DocToPDFConverter: lays a Word document's paragraphs out as lines of text on A4 pages.
-using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
+// Stand-in for Syncfusion's DocToPDFConverter: lays a Word document's paragraphs out as lines of text on A4 pages,
+// drawn with the served PDFsharp package in the font its FailsafeFontResolver gives.
+using PdfSharp.Drawing;
+using PdfSharp.Fonts;
+using PdfSharp.Snippets.Font;
 using Syncfusion.DocIO.DLS;
 using Syncfusion.Pdf;
 
@@ -13,25 +14,27 @@ namespace Syncfusion.DocToPDFConverter
 
         public PdfDocument ConvertToPDF(WordDocument document)
         {
-            var pages = new List<string>();
-            var content = new StringBuilder();
-            var line = 0;
-            foreach (var paragraph in document.Paragraphs)
+            GlobalFontSettings.FallbackFontResolver = new FailsafeFontResolver();
+            var pdf = new PdfSharp.Pdf.PdfDocument();
+            // Page content left unpacked: the lines read plainly in the file.
+            pdf.Options.CompressContentStreams = false;
+            var font = new XFont("Arial", 11);
+            var paragraphs = document.Paragraphs;
+            for (var first = 0; first == 0 || first < paragraphs.Count; first += LinesPerPage)
             {
-                if (line == LinesPerPage)
+                var page = pdf.AddPage();
+                page.Size = PdfSharp.PageSize.A4;
+                using (var graphics = XGraphics.FromPdfPage(page))
                 {
-                    pages.Add(content.ToString());
-                    content.Clear();
-                    line = 0;
+                    // 11pt lines 14 points apart, 50 points in from the top and left edges.
+                    for (var line = 0; line < LinesPerPage && first + line < paragraphs.Count; line++)
+                    {
+                        graphics.DrawString(paragraphs[first + line], font, XBrushes.Black, 50, 50 + line * 14, XStringFormats.BaseLineLeft);
+                    }
                 }
-
-                // 12pt lines from the top of an A4 page (595 x 842 points), 50 points in from the edges.
-                content.AppendFormat(CultureInfo.InvariantCulture, "BT /F1 11 Tf 50 {0} Td ({1}) Tj ET\n", 792 - line * 14, PdfDocument.Escape(paragraph));
-                line++;
             }
 
-            pages.Add(content.ToString());
-            return new PdfDocument(pages);
+            return new PdfDocument(pdf);
         }
     }
 }
