@@ -627,5 +627,7 @@ namespace Alsaren.Infrastructure.Enums
         STICRender,
         MPR,
         Mcut,
+        // the names the STIC page gives them (the cut view is the MPR state, MprStic)
+        Render = STICRender, Cut = MPR, Multicut = Mcut,
     }
 }
