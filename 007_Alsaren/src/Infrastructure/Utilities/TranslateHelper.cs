@@ -20,9 +20,9 @@ namespace Alsaren.Infrastructure.Utilities
         /// to; probe display names and product terms replace texts of the same key. With a second
         /// language mapped for the language in bilingualMapping, its texts are the bilingual ones.
         /// </summary>
-        public static void Initialize(string language, Dictionary<string, string> nationalToLanguage,
-            IList<KeyValuePair<string, string>> probeDisplayNames, IList<KeyValuePair<string, string>> productRedirectTerm,
-            Dictionary<string, string> bilingualMapping)
+        public static void Initialize(string language, Dictionary<string, string> nationalToLanguage = null,
+            IList<KeyValuePair<string, string>> probeDisplayNames = null, IList<KeyValuePair<string, string>> productRedirectTerm = null,
+            Dictionary<string, string> bilingualMapping = null)
         {
             string mapped;
             if (nationalToLanguage != null && language != null && nationalToLanguage.TryGetValue(language, out mapped))

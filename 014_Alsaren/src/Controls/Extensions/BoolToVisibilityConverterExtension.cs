@@ -16,7 +16,9 @@ namespace Alsaren.Controls.Extensions
         NormalVisible = 0,
         Revert = 1,
         Invisible = 2,
-        InverseAndCollapsed = Revert
+        InverseAndCollapsed = Revert,
+        // the name the client's player buttons (001) give the default
+        Visible = NormalVisible
     }
 
     /// <summary>

@@ -21,5 +21,7 @@ namespace Alsaren.Modules.CommentModule.View
         Rotating = 6,
         // the client's comment view model (001): a palette item dragged, the pointer over an annotation ready to move it, and moving it
         Dragging = DragDroping, MoveHover = ReadyToTransform, MoveDown = Moving,
+        // the client's preset-comment panel and text annotation (001): a palette item pressed / chosen, an annotation pressed; Render and Measure are read there, set by nothing
+        ItemPressed = 7, ItemSelected = 8, AdornerPressed = 9, Render = 10, Measure = 11,
     }
 }

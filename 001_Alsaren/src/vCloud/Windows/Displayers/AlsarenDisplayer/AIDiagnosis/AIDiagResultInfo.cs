@@ -32,10 +32,52 @@ namespace Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis
         public AILabelEnum Label { get; set; }
 
         public List<AIDiagnosisDescriptionInfo> Descriptions { get; set; }
+
+        /// <summary>
+        /// The outline of the object, in image pixels (the display panel and the image template draw it).
+        /// </summary>
+        public List<AIDiagnosisPoint> Contor { get; set; }
+
+        /// <summary>
+        /// The box around the object, in image pixels (the display panel frames and hit-tests it).
+        /// </summary>
+        public VcloudRectangle BondingBox { get; set; }
+    }
+
+    public class AIDiagnosisPoint
+    {
+        public int X { get; set; }
+
+        public int Y { get; set; }
+    }
+
+    public class VcloudRectangle
+    {
+        public int Left { get; set; }
+
+        public int Top { get; set; }
+
+        public int Right { get; set; }
+
+        public int Bottom { get; set; }
+
+        public int Width => Right - Left;
+
+        public int Height => Bottom - Top;
+    }
+
+    /// <summary>
+    /// What a description tells; LesionSize holds the end points of the measured lines as JSON.
+    /// </summary>
+    public enum DiagnosisDescriptionEnum
+    {
+        LesionSize
     }
 
     public class AIDiagnosisDescriptionInfo
     {
+        public DiagnosisDescriptionEnum DescriptionType { get; set; }
+
         public string Description { get; set; }
     }
 

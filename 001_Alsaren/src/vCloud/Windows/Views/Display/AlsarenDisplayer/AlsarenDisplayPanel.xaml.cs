@@ -9,28 +9,18 @@ using System.Windows.Shapes;
 using Newtonsoft.Json.Linq;
 using Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Models;
-using vCloud.Windows.Model.Measurement;
-using vCloud.Windows.UserControls;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.IUS.Common.Log;
 using vCloud.Windows.Displayers.AlsarenDisplayer;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels;
-using vCloud.Windows.Displayers.AlsarenDisplayer.Whiteboard;
-using vCloud.Windows.Displayers.AlsarenDisplayer.Whiteboard.Graphics;
-using vCloud.Windows.Enums;
-using vCloud.Windows.Graphic;
 using vCloud.Windows.Helpers;
-using vCloud.Windows.Plugins.Measure.Manager;
 using DicomPoint = System.Windows.Point;
-using vCloud.Windows.Views.Display.AlsarenDisplayer.UComps;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
-using vCloud.Windows.Helpers.ExtensionsMethod;
 using System.Windows.Ink;
 using vCloud.Windows.Views.Display.AlsarenDisplayer.Comment;
 using vCloud.Windows.Displayers;
 using System.Windows.Controls.Primitives;
 using System.Threading.Tasks;
-using vCloud.Windows.Views.ExamInfo;
 
 namespace vCloud.Windows.Views.Display.AlsarenDisplayer
 {

@@ -1,5 +1,5 @@
 // Written for the build: the page of IAlsarenDisplayPageViewModel (App.CreateAlsarenDisplayWindow), declared nowhere
-// in the first commit. Laid out like CarotidDisplayWindow; holds only what its callers use.
+// in the first commit. Laid out like CarotidDisplayWindow; holds only what its callers use, and the multi-display panel.
 using System.Windows;
 
 namespace vCloud.Windows.Views.Display.AlsarenDisplayer

@@ -32,6 +32,8 @@ using vCloud.Windows.Resources.AlsarenDisplayer;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Logger = Alsaren.IUS.Common.Log.Logger;
+using AdornerConfiguration = vCloud.Windows.Displayers.AlsarenDisplayer.AdornerConfiguration;
 
 namespace vCloud.Windows.Views.Display.AlsarenDisplayer
 {

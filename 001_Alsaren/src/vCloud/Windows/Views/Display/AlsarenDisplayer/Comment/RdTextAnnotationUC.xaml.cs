@@ -4,6 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Alsaren.Infrastructure.Utilities;
 using Alsaren.Modules.CommentModule;
+using Alsaren.Modules.CommentModule.View;
 using Alsaren.Modules.RenderModule.View.Adorners;
 using Alsaren.Modules.RenderModule.View.Adorners.Annotation;
 using Alsaren.Modules.RenderModule.View.Containers;

@@ -60,5 +60,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         /// </summary>
         [CustomIgnore]
         public List<AIDiagResultInfo> AIDiagnosisRecordInfos { get; set; }
+
+        /// <summary>
+        /// Where the record comes from; the display panels offer measuring only on records that are
+        /// neither local nor forwarded.
+        /// </summary>
+        [CustomIgnore]
+        public ExamDatasourceType ExamDatasource { get; set; }
+    }
+
+    public enum ExamDatasourceType
+    {
+        Cloud,
+        Local,
+        Forward
     }
 }

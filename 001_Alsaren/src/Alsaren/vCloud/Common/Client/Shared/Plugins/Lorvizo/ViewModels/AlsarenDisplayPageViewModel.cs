@@ -50,6 +50,23 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
 
         public AbstractExamDatasViewModel ExamDatasViewModel { get; }
 
+        /// <summary>
+        /// The AI findings the display panel shows or points at, keyed by their number on the image; null for none.
+        /// </summary>
+        public Dictionary<int, Protocol.Infrastructures.AIDiagnosis.DetectedObjectInfo> VaidDescriptions { get; private set; }
+
+        public double VaidLengthPerPixel { get; private set; }
+
+        /// <summary>
+        /// Written for the display panel (AlsarenDisplayPanel), which hands over the findings to describe.
+        /// </summary>
+        public void UpdateVaidDescription(Dictionary<int, Protocol.Infrastructures.AIDiagnosis.DetectedObjectInfo> descriptions, double lengthPerPixel)
+        {
+            VaidLengthPerPixel = lengthPerPixel;
+            VaidDescriptions = descriptions;
+            OnPropertyChanged(() => VaidDescriptions);
+        }
+
         public AlsarenDisplayPageViewModel(AbstractExamDatasViewModel examDatasViewModel = null)
         {
             ExamDatasViewModel = examDatasViewModel;
