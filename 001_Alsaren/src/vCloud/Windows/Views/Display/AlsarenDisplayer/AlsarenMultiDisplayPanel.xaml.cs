@@ -117,7 +117,8 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
         private void Initialize()
         {
             // Load the assemblies from current directory into the application domain
-            System.Reflection.Assembly.Load("Alsaren.Presentation.Shell");
+            // The workstation's shell is built into its one assembly, Alsaren.
+            System.Reflection.Assembly.Load("Alsaren");
 
             try
             {
