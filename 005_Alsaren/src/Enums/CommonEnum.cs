@@ -685,6 +685,8 @@ namespace Alsaren.Infrastructure.Enums
         [Description("WeekDay")] WeekAndDay = week_day,
         // the names the 016 view models give them
         [Description("Week")] Weeks = week,
+        // the name the client's OB bar graph (001) gives it
+        [Description("Week")] GA = week,
         [Description("g")] GrammageInGram = g,
         [Description("m/s")] mPers = ms,
         [Description("cm³")] CM3 = cm3,

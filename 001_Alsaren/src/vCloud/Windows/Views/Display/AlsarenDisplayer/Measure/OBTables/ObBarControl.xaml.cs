@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.View.OBGraphs;
