@@ -373,30 +373,30 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
 
         private void ImageMarker_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (_mainModel.ScrorePageViewModel.ImageSharpnessScore != ImageMarker.Text)
+            if (_mainModel.ScrorePageViewModel.ImageMarkerScore != ImageMarker.Text)
             {
-                _mainModel.ScrorePageViewModel.ImageSharpnessScore = ImageMarker.Text;
+                _mainModel.ScrorePageViewModel.ImageMarkerScore = ImageMarker.Text;
             }
         }
         private void ImageBodyMark_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (_mainModel.ScrorePageViewModel.ImageSharpnessScore != ImageBodyMark.Text)
+            if (_mainModel.ScrorePageViewModel.ImageBodyMarkScore != ImageBodyMark.Text)
             {
-                _mainModel.ScrorePageViewModel.ImageSharpnessScore = ImageBodyMark.Text;
+                _mainModel.ScrorePageViewModel.ImageBodyMarkScore = ImageBodyMark.Text;
             }
         }
         private void CenterImage_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (_mainModel.ScrorePageViewModel.ImageSharpnessScore != CenterImage.Text)
+            if (_mainModel.ScrorePageViewModel.CenterImageScore != CenterImage.Text)
             {
-                _mainModel.ScrorePageViewModel.ImageSharpnessScore = CenterImage.Text;
+                _mainModel.ScrorePageViewModel.CenterImageScore = CenterImage.Text;
             }
         }
         private void PositiveLesionMeasurement_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (_mainModel.ScrorePageViewModel.ImageSharpnessScore != PositiveLesionMeasurement.Text)
+            if (_mainModel.ScrorePageViewModel.PositiveLesionMeasurementScore != PositiveLesionMeasurement.Text)
             {
-                _mainModel.ScrorePageViewModel.ImageSharpnessScore = PositiveLesionMeasurement.Text;
+                _mainModel.ScrorePageViewModel.PositiveLesionMeasurementScore = PositiveLesionMeasurement.Text;
             }
         }
     }
