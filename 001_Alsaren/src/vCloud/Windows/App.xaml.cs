@@ -967,6 +967,8 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<IAgentManagementViewModel>(() => { return new Views.Agent.AgentManagementView(); });
             uiManager.RegisterPageCreator<INewReportEditorPageViewModel>(() => { return new Views.Lorvizo.Report.NewReportEditorWindow(); });
             uiManager.RegisterPageCreator<INewPreviewReportPageViewModel>(() => { return new Views.Lorvizo.Report.NewPreviewReportWindow(); });
+            uiManager.RegisterPageCreator<IReportEditorPageViewModel>(() => { return new Views.Lorvizo.Report.ReportEditorWindow(); });
+            uiManager.RegisterPageCreator<IPreviewReportPageViewModel>(() => { return new Views.Lorvizo.Report.PreviewReportWindow(); });
             uiManager.RegisterPageCreator<ICarotidDisplayPageViewModel>(() => { return new Views.Display.CarotidDisplay.CarotidDisplayWindow(); });
             uiManager.RegisterPageCreator<IUserManagementViewModel>(() => { return new Views.BasicData.UserManagement(); });
             uiManager.RegisterPageCreator<IDeviceManagementViewModel>(() => { return new Views.BasicData.DeviceManagement(); });
@@ -991,6 +993,9 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<IMutualEvaluationCheckViewModel>(() => { return new Views.Teaching.MutualEvaluationCheckView(); });
             uiManager.RegisterPageCreator<IMutualEvaluationResultViewModel>(() => { return new Views.Teaching.MutualEvaluationResultView(); });
             uiManager.RegisterPageCreator<IMutualEvaluationReviewViewModel>(() => { return new Views.Teaching.MutualEvaluationReviewView(); });
+            uiManager.RegisterPageCreator<IUsCoursePageViewModel>(() => { return new Views.Teaching.UsCourseWindow(); });
+            uiManager.RegisterPageCreator<ILiveUsCoursePageViewModel>(() => { return new Views.Teaching.LiveUsCourseWindow(); });
+            uiManager.RegisterPageCreator<IStudentLiveCoursePageViewModel>(() => { return new Views.Teaching.StudentLiveCourseWindow(); });
             uiManager.RegisterPageCreator<IProbeApplicationSettingPageViewModel>(() => { return new Views.AfterSales.ProbeApplicationSettingWindow(); });
             uiManager.RegisterPageCreator<IAfterSaleSystemSettingPageViewModel>(() => { return new Views.AfterSales.SystemSettingWindow(); });
             uiManager.RegisterPageCreator<IBuyCourseViewModel>(() => { return new Views.Training.BuyCourseWindow(); });

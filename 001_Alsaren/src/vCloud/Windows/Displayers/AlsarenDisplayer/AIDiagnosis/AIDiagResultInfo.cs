@@ -1,5 +1,5 @@
 // Written: the AI diagnosis results the display draws (declared by no version, and no protocol message carries them).
-// Only the members the display's view models use; the results are the client's own data, held on ExamData.
+// Only the members the display's view models, ImageTemplate and AlsarenDisplayPanel use; the results are the client's own data, held on ExamData.
 using System;
 using System.Collections.Generic;
 
@@ -33,22 +33,11 @@ namespace Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis
 
         public List<AIDiagnosisDescriptionInfo> Descriptions { get; set; }
 
-        /// <summary>
-        /// The outline of the object, in image pixels (the display panel and the image template draw it).
-        /// </summary>
-        public List<AIDiagnosisPoint> Contor { get; set; }
+        /// <summary>The object's outline in image pixels (ImageTemplate draws it).</summary>
+        public List<System.Windows.Point> Contor { get; set; }
 
-        /// <summary>
-        /// The box around the object, in image pixels (the display panel frames and hit-tests it).
-        /// </summary>
+        /// <summary>The box around the object in image pixels (AlsarenDisplayPanel frames and hit-tests it).</summary>
         public VcloudRectangle BondingBox { get; set; }
-    }
-
-    public class AIDiagnosisPoint
-    {
-        public int X { get; set; }
-
-        public int Y { get; set; }
     }
 
     public class VcloudRectangle
@@ -66,19 +55,12 @@ namespace Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis
         public int Height => Bottom - Top;
     }
 
-    /// <summary>
-    /// What a description tells; LesionSize holds the end points of the measured lines as JSON.
-    /// </summary>
-    public enum DiagnosisDescriptionEnum
-    {
-        LesionSize
-    }
-
     public class AIDiagnosisDescriptionInfo
     {
-        public DiagnosisDescriptionEnum DescriptionType { get; set; }
-
         public string Description { get; set; }
+
+        /// <summary>What the description tells; "LesionSize" holds the lesion's measuring points (ImageTemplate draws them).</summary>
+        public string DescriptionType { get; set; }
     }
 
     /// <summary>
