@@ -15,13 +15,13 @@ namespace vCloud.Windows.Tests.Display
         [Fact]
         public void TheShippedFactoryValuesAndTheGivenLanguageAreRead()
         {
-            // The manager looks beside its caller's assembly; the runner runs a shadow copy of it,
-            // so what the build shipped beside it is put there too.
+            // The manager looks beside its caller's assembly; where the runner runs a shadow copy of it,
+            // what the build shipped beside it is put there too.
             const string folder = "Displayers/AlsarenDisplay/SystemSetting";
             var shipped = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, folder);
             var beside = Path.Combine(Path.GetDirectoryName(typeof(DisplaySettingsTests).Assembly.Location), folder);
             Directory.CreateDirectory(beside);
-            foreach (var file in Directory.GetFiles(shipped))
+            foreach (var file in Path.GetFullPath(shipped) == Path.GetFullPath(beside) ? new string[0] : Directory.GetFiles(shipped))
             {
                 File.Copy(file, Path.Combine(beside, Path.GetFileName(file)), true);
             }
