@@ -182,6 +182,7 @@ namespace vCloud.Windows
 
             // Register ulti carotid manager instances
             AppManager.Instance.RegisterManager<ICarotidMeasureManager>(new Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.CarotidMeasureManager());
+            AppManager.Instance.RegisterManager<ICarotidManager>(new Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidManager());
             AppManager.Instance.RegisterManager<IMeasureImageManager>(new MeasureImageManager());
             AppManager.Instance.RegisterManager<IParse3DModelManager>(new Parse3DModelManager());
             AppManager.Instance.RegisterManager<ICarotidModelAdjustManager>(new CarotidModelAdjustManager());
@@ -224,6 +225,8 @@ namespace vCloud.Windows
             AppManager.Instance.RegisterManager<ICreateNewExamManager>(new CreateNewExamManager());
             AppManager.Instance.RegisterManager<ISmallClassTrainingManager>(new SmallClassTrainingManager());
 
+            // The teaching course windows ask for it; PlatformManager makes it.
+            AppManager.Instance.RegisterManager<IDeviceManager>(_platformManager.DeviceManager);
             // DeviceManager may be null here. In that case the live-talking device refresh is
             // skipped.
             _platformManager.DeviceManager?.UpdateLiveTalkingDevices();
