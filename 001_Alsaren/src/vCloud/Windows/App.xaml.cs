@@ -78,6 +78,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Statistics;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces;
 using System.Security.Cryptography;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage;
@@ -907,6 +908,10 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<ITerminalsPageViewModel>(() => { return new Views.Live.LiveView(); });
             uiManager.RegisterPageCreator<ITerminalVideoPageViewModel>(() => { return new Views.Live.PlayVideoWindow(); });
             uiManager.RegisterPageCreator<ITermsViewViewModel>(() => { return new Views.Term.DiagnosisTermView(); });
+            uiManager.RegisterPageCreator<IReportTemplatePageViewModel>(() => { return new Views.ReportTemplate.ReportTemplateView(); });
+            uiManager.RegisterPageCreator<IReportTemplateSaveAsPageViewModel>(() => { return new Views.ReportTemplate.ReportTemplateSaveAsWindow(); });
+            uiManager.RegisterPageCreator<IDigitalSignatureNamePageViewModel>(() => { return new Views.ReportTemplate.DigitalSignatureNameWindow(); });
+            uiManager.RegisterPageCreator<IAutoFinishRecordSettingViewModel>(() => { return new Views.Lorvizo.Report.AutoFinishRecordSettingWindow(); });
             uiManager.RegisterPageCreator<IShareTerminalsPageViewModel>(() => { return new Views.Live.ShareWindow(); });
             uiManager.RegisterPageCreator<IAddFriendsPageViewModel>(() => { return new Views.Community.AddFriendView(); });
             uiManager.RegisterPageCreator<INewFriendsPageViewModel>(() => { return new Views.Community.NewFriendsView(); });
