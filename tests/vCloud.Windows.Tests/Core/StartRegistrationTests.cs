@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
 using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
@@ -58,6 +60,9 @@ namespace vCloud.Windows.Tests.Core
             Assert.NotNull(app.GetManager<ITeachingManager>());
             Assert.NotNull(app.GetManager<IWorkOrderManager>());
             Assert.NotNull(app.GetManager<IDrawManager>());
+            // App.OnStartup then follows these two settings.
+            Assert.NotNull(app.GetManager<ISystemManager>().GetParameter<EnumStringParameter>("Language"));
+            Assert.NotNull(app.GetManager<ISystemManager>().GetParameter<EnumStorageDiskParametrer>("StorageDisks"));
         }
     }
 }
