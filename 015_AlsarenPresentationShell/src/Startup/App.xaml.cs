@@ -94,14 +94,16 @@ namespace Alsaren.Presentation.Shell.Startup
 
         /// <summary>
         /// The touch panel (the first window shown, the one the UI service falls back to): its view
-        /// models with the zoom page (over every mode) and the simple UI's pages, over the probe manager,
-        /// active from the start.
+        /// models with the 3D/4D pages (the 4D factory's), the zoom page (over every mode), the replayed
+        /// 3D/4D volume's page (its tab from the 4D replay tab generator) and the simple UI's pages, over
+        /// the probe manager, active from the start.
         /// </summary>
         private static IWindow CreateTouchPanel()
         {
-            var touchPanelFactory = new TouchPanelFactory();
+            var touchPanelFactory = new FourD.SimpleUiFourDTouchPanelFactory();
             var touchPanelViewModels = touchPanelFactory.CreateTouchPanelViewModel();
             touchPanelViewModels.RegisterModeViewModelProvider(new ZoomPanelViewModelProvider());
+            touchPanelViewModels.RegisterModeViewModelProvider(new Alsaren.Modules.FourD.View.Replay.D3D4ViewModelProvider());
             foreach (var provider in SimpleUiHelper.GenerateModeViewModelProviders())
             {
                 touchPanelViewModels.RegisterModeViewModelProvider(provider);
@@ -111,13 +113,14 @@ namespace Alsaren.Presentation.Shell.Startup
             touchPanelViewModels.IsActive = true;
 
             var touchPanel = touchPanelFactory.CreateTouchPanel();
+            touchPanel.RegisterTabGenerator(new FourD.Replay.D3D4TabGenerator());
             touchPanel.DataContext = touchPanelViewModels;
             return touchPanel;
         }
 
         /// <summary>
         /// The services whose classes hold WPF or printing types: the windows' services (019),
-        /// the main window as the touch screen's host, and the devices' and modules' services that
+        /// the main window as the touch screen's host (and its maximized state), and the devices' and modules' services that
         /// keep a window, a WPF timer, a print queue or the hard keyboard's HID link, and the host
         /// (which shuts the application down).
         /// </summary>
@@ -131,6 +134,7 @@ namespace Alsaren.Presentation.Shell.Startup
                 new ServiceRegistration(() => new WizardServiceImpl(CreateWizardWindow), typeof(IWizardManager)),
                 new ServiceRegistration(() => new VTissueWindowServiceImpl(CreateVTissueWindow), typeof(IVTissueWindowService)),
                 new ServiceRegistration(() => _mainWindow = new MainWindow(), typeof(IAnimationSupport)),
+                new ServiceRegistration(() => new MainWindowManager(_mainWindow), typeof(IMainWindowManager)),
                 new ServiceRegistration(() => new HostManager(), typeof(IHostManager)),
                 new ServiceRegistration(() => new PowerManagerImpl(), typeof(IPowerManager)),
                 new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService), typeof(ICursorService)),

@@ -195,6 +195,7 @@ namespace vCloud.Windows
             AppManager.Instance.RegisterManager<IClientServerConfigManager>(new ClientServerConfigManager(systemManager));
             AppManager.Instance.RegisterManager<IChatLiveManager>(new ChatLiveManager());
             AppManager.Instance.RegisterManager<IRemoteDiagnosisManager>(new RemoteDiagnosisManager());
+            AppManager.Instance.RegisterManager<IMeetingLiveManager>(new MeetingLiveManager(AppManager.Instance.GetManager<IChatLiveManager>(), AppManager.Instance.GetManager<IRemoteDiagnosisManager>()));
             if (clientConfigurationManager.IsAllInOneVersion)
             {
                 AppManager.Instance.RegisterManager<ILocalServerManager>(new LocalServerManager((ClientConfigurationManager)clientConfigurationManager, AppManager.Instance.GetManager<IvCloudClientManager>(), AppDomain.CurrentDomain.BaseDirectory));
@@ -975,6 +976,8 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<IAgentManagementViewModel>(() => { return new Views.Agent.AgentManagementView(); });
             uiManager.RegisterPageCreator<INewReportEditorPageViewModel>(() => { return new Views.Lorvizo.Report.NewReportEditorWindow(); });
             uiManager.RegisterPageCreator<INewPreviewReportPageViewModel>(() => { return new Views.Lorvizo.Report.NewPreviewReportWindow(); });
+            uiManager.RegisterPageCreator<IReportEditorPageViewModel>(() => { return new Views.Lorvizo.Report.ReportEditorWindow(); });
+            uiManager.RegisterPageCreator<IPreviewReportPageViewModel>(() => { return new Views.Lorvizo.Report.PreviewReportWindow(); });
             uiManager.RegisterPageCreator<ICarotidDisplayPageViewModel>(() => { return new Views.Display.CarotidDisplay.CarotidDisplayWindow(); });
             uiManager.RegisterPageCreator<IUserManagementViewModel>(() => { return new Views.BasicData.UserManagement(); });
             uiManager.RegisterPageCreator<IDeviceManagementViewModel>(() => { return new Views.BasicData.DeviceManagement(); });

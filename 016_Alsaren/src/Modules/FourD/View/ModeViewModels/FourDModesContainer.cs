@@ -17,7 +17,7 @@ using Alsaren.Models.SpecificImpl.FourDMode;
 using Alsaren.Modules.TouchPanelModule;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Services.InputServices;
-using Alsaren.Modules.FourD.View.Panel;
+//using Alsaren.Modules.FourD.View.Panel;
 
 namespace Alsaren.Modules.FourD.View.ModeViewModels
 {
@@ -215,7 +215,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
             }
             else
             {
-                ServiceManager.Instance.GetService<IHardkeyboardService>().ExecuteAction(ManagedParamIds.BackToB);
+                ServiceManager.Instance.GetService<IHardkeyboardService>().ExecuteAction(ManagedParamIds.KeyboardB);
             }
         }
 

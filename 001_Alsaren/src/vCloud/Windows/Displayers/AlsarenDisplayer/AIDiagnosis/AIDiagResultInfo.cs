@@ -1,5 +1,5 @@
 // Written: the AI diagnosis results the display draws (declared by no version, and no protocol message carries them).
-// Only the members the display's view models and ImageTemplate use; the results are the client's own data, held on ExamData.
+// Only the members the display's view models, ImageTemplate and AlsarenDisplayPanel use; the results are the client's own data, held on ExamData.
 using System;
 using System.Collections.Generic;
 
@@ -35,6 +35,24 @@ namespace Alsaren.vCloud.Protocol.Infrastructures.AIDiagnosis
 
         /// <summary>The object's outline in image pixels (ImageTemplate draws it).</summary>
         public List<System.Windows.Point> Contor { get; set; }
+
+        /// <summary>The box around the object in image pixels (AlsarenDisplayPanel frames and hit-tests it).</summary>
+        public VcloudRectangle BondingBox { get; set; }
+    }
+
+    public class VcloudRectangle
+    {
+        public int Left { get; set; }
+
+        public int Top { get; set; }
+
+        public int Right { get; set; }
+
+        public int Bottom { get; set; }
+
+        public int Width => Right - Left;
+
+        public int Height => Bottom - Top;
     }
 
     public class AIDiagnosisDescriptionInfo
