@@ -4,9 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Models.Base.Parameters;
+using Alsaren.Modules.FTP;
 using Alsaren.Modules.PrintModule.KeyAction;
 using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Services.SystemServices;
@@ -72,6 +75,16 @@ namespace Alsaren.Tests.Startup
             var settings = ServiceManager.Instance.GetService<ISystemSettingManager>();
             Assert.Equal("English", ServiceManager.Instance.GetService<ISystemSettingValues>().GetParameterValue("Language"));
             Assert.True(settings.UserRepository.IsUserNameValid("admin"));
+            // The settings read by GetItem or the indexer (which throw on a missing key) as the
+            // services start and the windows open: the FTP service's, the DICOM service's (each key
+            // SysSettingParamKeys names but the Test ones it adds itself), the status bar's, the main
+            // window's image area's, the settings window's and its pages'.
+            new FtpServiceImplBase().PostInitialize();
+            var keys = typeof(SysSettingParamKeys).GetFields().Select(x => (string)x.GetValue(null)).Where(x => !x.EndsWith("Test"))
+                .Concat(new[] { "Dateformat", "Timeformat", "Hospitalname", "CursorSize", "CursorType", "DREnhance", "DREnhanceLinear",
+                    "DREnhanceSector", "License", "Copyright", "DemoMode", "ServerPath", "IsAuthentication", "ServerUser", "ServerPwd" });
+            Assert.All(keys, key => Assert.NotNull(settings.Parameters.TryGetItem(key)));
+            Assert.IsType<FloatParameter>(settings.Parameters.TryGetItem("BodyPatternSize"));
             // The probe manager holds the machine's probe ports, the first active.
             Assert.True(ServiceManager.Instance.GetService<IProbeManager>().ProbeSlots[0].IsActive);
             // No dongle here: the licence is refused.
