@@ -31,11 +31,6 @@ namespace Alsaren.Models.SpecificImpl.FourDMode
         {
             return probe != null && probe.TypeInfo != null && probe.TypeInfo.SupportFree3D;
         }
-
-        public bool InPre3D
-        {
-            get { return FourDState == ThreeDModeStates.Pre3D; }
-        }
     }
 
     public class Tissue4DMode : Tissue4DModeImpl
