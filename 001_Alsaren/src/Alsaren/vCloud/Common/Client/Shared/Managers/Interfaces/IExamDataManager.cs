@@ -16,9 +16,27 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
 
         event EventHandler<ExamDataDownloadArgs> ExamDataDownloadInfoChanged;
 
+        /// <summary>
+        /// Raised once the exam data asked for by DownLoad(examDataIds) are on disk, with their
+        /// download folders.
+        /// </summary>
+        event EventHandler<IEnumerable<string>> ExamDataDownLoaded;
+
+        /// <summary>
+        /// An export tells of its downloading ("downloading", then "downloaded").
+        /// </summary>
+        event EventHandler<string> Downloading;
+
         IEnumerable<ExamData> ExamDatas { get; }
 
         void DownLoad();
+
+        /// <summary>
+        /// Downloads the given exam data of the selected record, then raises ExamDataDownLoaded.
+        /// </summary>
+        void DownLoad(IEnumerable<string> examDataIds);
+
+        void RaiseDownloadingEvent(string state);
 
         Task CreateCommentAsync(ExamDataComment dataComment);
 

@@ -23,6 +23,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
 
         public event EventHandler<ExamDataDownloadArgs> ExamDataDownloadInfoChanged;
 
+        public event EventHandler<IEnumerable<string>> ExamDataDownLoaded;
+
+        public event EventHandler<string> Downloading;
+
         #endregion
 
         #region Fields
@@ -368,6 +372,53 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
                     }
                 }
             });
+        }
+
+        /// <summary>
+        /// Fire-and-forget, like DownLoad(): each given exam data of the selected record that is not
+        /// downloaded yet is fetched into its download folder; a failure is logged and its folder is
+        /// still reported, so the caller finds it empty.
+        /// </summary>
+        public void DownLoad(IEnumerable<string> examDataIds)
+        {
+            Task.Run(() =>
+            {
+                var folders = new List<string>();
+                var examRecordId = this._examRecordManager.SelectedExamRecord?.Id;
+                foreach (var examData in this._examDatas.Where(x => examRecordId != null && examDataIds.Contains(x.Id)).ToList())
+                {
+                    var folder = ExamRecordStorage.GetDownloadExamDataFilesStorgeFolder(examRecordId, examData.Id);
+                    try
+                    {
+                        if (examData.DownloadState != DownloadState.Downloaded)
+                        {
+                            foreach (var file in examData.Files)
+                            {
+                                using (IDisplayChannel displayChannel = this._vCloudClientManager.Lorvizo.CreateDisplayChannel(examData, file.ImageQuality, folder))
+                                {
+                                    displayChannel.DownloadImageDatas();
+                                }
+                            }
+
+                            examData.DownloadState = DownloadState.Downloaded;
+                            this._localDataManager.Store(examData);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.WriteLineError($"Downloading exam data with id {examData.Id} for export failed, ex:{e}.");
+                    }
+
+                    folders.Add(folder);
+                }
+
+                this.ExamDataDownLoaded?.Invoke(this, folders);
+            });
+        }
+
+        public void RaiseDownloadingEvent(string state)
+        {
+            this.Downloading?.Invoke(this, state);
         }
 
         public string GetPatientInfoByUserPermission(string patientValue, int setonlydisplayInfoLength = -1)

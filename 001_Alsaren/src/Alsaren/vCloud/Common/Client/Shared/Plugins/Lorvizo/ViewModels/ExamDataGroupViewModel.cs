@@ -38,6 +38,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
 
         public ICommand SelectExamDataGroupCommand { get; }
 
+        /// <summary>
+        /// Groups under this one and its carotid sides, whose selections the export clears; the
+        /// lists of this version fill none of them.
+        /// </summary>
+        public ObservableCollection<ExamDataGroupViewModel> ChildGroups { get; } = new ObservableCollection<ExamDataGroupViewModel>();
+
+        public ExamDataGroupViewModel LeftCarotidGroup { get; }
+
+        public ExamDataGroupViewModel RightCarotidGroup { get; }
+
         public ExamDataGroupViewModel()
         {
             ExamDatas = new ObservableCollection<ExamDataViewModel>();

@@ -20,12 +20,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
 
         public ButtonCommand OpenCommand { get; }
 
+        /// <summary>
+        /// Downloads the selected exam data for the export; the manager's ExamDataDownLoaded tells
+        /// when they are on disk.
+        /// </summary>
+        public ButtonCommand SaveCommand { get; }
+
         public ExamDatasViewModel()
         {
             this.Description = "Remote";
             this.DownloadCommand = new ButtonCommand(OnExecuteDownload,"DownloadAll");
             this.RefreshCommand = new ButtonCommand(OnRefresh,"Refresh");
             this.OpenCommand = new ButtonCommand(OnOpen, "Open");
+            this.SaveCommand = new ButtonCommand(OnSave, "Export");
             // The subscription depends on IssGroupbyApplication being set by the base constructor;
             // if it is null, collection changes are never mirrored and only InitializeDatas fills
             // the list.
@@ -94,6 +101,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             {
                 this.IsBusy = false;
             }
+        }
+
+        private void OnSave(object o)
+        {
+            ExamDataManager.DownLoad(this.Groups.SelectMany(g => g.ExamDatas.Concat(g.ChildGroups.SelectMany(c => c.ExamDatas)))
+                .Where(d => d.IsSelected).Select(d => d.Id).ToList());
         }
 
         private void OnExecuteDownload(object o)
