@@ -34,6 +34,8 @@ namespace Alsaren.Models.Adorners.DopplerTraces
         MeanTracking = Mean, Backscatter = Mean, TAMean = Mean, HR = Both,
         // the render module's names: PW draws the maximum, CW the mean, Mix both
         PW = Max, CW = Mean, Mix = Both,
+        // the 015 semi-auto trace view's names: the maximum line, the mean line, both lines
+        MaxTrace = Max, MeanTrace = Mean, MaxMeanTrace = Both,
         MeanTrackingSVI
     };
 

@@ -145,16 +145,18 @@ namespace Alsaren.Modules.MeasureModule.View.Adorners
                 location = LineGeometry.EndPoint;
                 location.Offset(-CalliperSize, -CalliperSize);
 
-                switch (AnnotationSetting.Alignment)
+                // This version's AnnotationSetting.Alignment (Down, Middle, Top) is the base's fixed placement, under the
+                // base's names for the same offsets (MeasureAdornerViewBase.OnUpdateAnnotation).
+                switch (AlignmentEnum.LeftTop)
                 {
-                    case AlignmentEnum.Down:
+                    case AlignmentEnum.RightTop:
                         offsetY = -verticalRectify;
                         break;
-                    case AlignmentEnum.Middle:
+                    case AlignmentEnum.RightBottom:
                         offsetX = -width / 2;
                         offsetY = -height;
                         break;
-                    case AlignmentEnum.Top:
+                    case AlignmentEnum.LeftTop:
                         offsetX = -width;
                         offsetY = -verticalRectify;
                         break;

@@ -5,6 +5,7 @@ using Alsaren.Models.Adorners.DopplerTraces;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Modules.RenderModule.View.Adorners;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Alsaren.Modules.MeasureModule.View.Adorners
 {
@@ -132,14 +133,14 @@ namespace Alsaren.Modules.MeasureModule.View.Adorners
                 // The first point becomes the figure start and is removed from the segment, so it
                 // is not drawn twice. Lines with two or fewer points keep every point in the
                 // segment and are never drawn.
-                _maxTraceLine.Points = new PointCollection(geometry.MaxTraceLine);
+                _maxTraceLine.Points = new PointCollection(geometry.MaxTraceLine.Select(p => (Point)p));
                 if (_maxTraceLine.Points.Count > 2)
                 {
                     _maxTracePathFigure.StartPoint = _maxTraceLine.Points[0];
                     _maxTraceLine.Points.RemoveAt(0);
                 }
 
-                _meanTraceLine.Points = new PointCollection(geometry.MeanTraceLine);
+                _meanTraceLine.Points = new PointCollection(geometry.MeanTraceLine.Select(p => (Point)p));
                 if (_meanTraceLine.Points.Count > 2)
                 {
                     _meanTracePathFigure.StartPoint = _meanTraceLine.Points[0];
@@ -234,16 +235,18 @@ namespace Alsaren.Modules.MeasureModule.View.Adorners
                 location = _maxTraceLine.Points.Count > 0 ? _maxTraceLine.Points[0] : _meanTraceLine.Points[0];
                 location.Offset(-CalliperSize, -CalliperSize);
 
-                switch (AnnotationSetting.Alignment)
+                // This version's AnnotationSetting.Alignment (Down, Middle, Top) is the base's fixed placement, under the
+                // base's names for the same offsets (MeasureAdornerViewBase.OnUpdateAnnotation).
+                switch (Infrastructure.Enums.AlignmentEnum.LeftTop)
                 {
-                    case Infrastructure.Enums.AlignmentEnum.Down:
+                    case Infrastructure.Enums.AlignmentEnum.RightTop:
                         offsetY = -verticalRectify;
                         break;
-                    case Infrastructure.Enums.AlignmentEnum.Middle:
+                    case Infrastructure.Enums.AlignmentEnum.RightBottom:
                         offsetX = -width / 2;
                         offsetY = -height;
                         break;
-                    case Infrastructure.Enums.AlignmentEnum.Top:
+                    case Infrastructure.Enums.AlignmentEnum.LeftTop:
                         offsetX = -width;
                         offsetY = -verticalRectify;
                         break;
