@@ -419,10 +419,7 @@ namespace Alsaren.Modules.RemoteDiagnosis
                                 XmlNode birthdayNode = patInfoNode.SelectSingleNode("Birthday");
                                 if (birthdayNode != null)
                                 {
-                                    // Save writes dates with the invariant culture, but this parse
-                                    // uses the current culture. A date saved as "03/04/2020
-                                    // 00:00:00" is read as 4 March under a day-first culture.
-                                    patientInfo.Birthday = DateTime.Parse(birthdayNode.InnerText);
+                                    patientInfo.Birthday = DateTime.Parse(birthdayNode.InnerText, CultureInfo.InvariantCulture);
                                 }
 
                                 XmlNode isMaleNode = patInfoNode.SelectSingleNode("IsMale");
@@ -434,16 +431,13 @@ namespace Alsaren.Modules.RemoteDiagnosis
                                 XmlNode weightNode = patInfoNode.SelectSingleNode("Weight");
                                 if (weightNode != null)
                                 {
-                                    // This parse also uses the current culture, while Save writes
-                                    // "72.5" with a dot. Under a comma-decimal culture that text
-                                    // is read differently or throws.
-                                    patientInfo.Weight = double.Parse(weightNode.InnerText);
+                                    patientInfo.Weight = double.Parse(weightNode.InnerText, CultureInfo.InvariantCulture);
                                 }
 
                                 XmlNode heightNode = patInfoNode.SelectSingleNode("Height");
                                 if (heightNode != null)
                                 {
-                                    patientInfo.Height = double.Parse(heightNode.InnerText);
+                                    patientInfo.Height = double.Parse(heightNode.InnerText, CultureInfo.InvariantCulture);
                                 }
 
                                 XmlNode patientObInfoNode = patInfoNode.SelectSingleNode("PatientObInfo");
@@ -453,13 +447,13 @@ namespace Alsaren.Modules.RemoteDiagnosis
                                     XmlNode bbtNode = patientObInfoNode.SelectSingleNode("BBT");
                                     if (bbtNode != null)
                                     {
-                                        patientInfo.PatientObInfo.BBT = DateTime.Parse(bbtNode.InnerText);
+                                        patientInfo.PatientObInfo.BBT = DateTime.Parse(bbtNode.InnerText, CultureInfo.InvariantCulture);
                                     }
 
                                     XmlNode dueDateNode = patientObInfoNode.SelectSingleNode("EstimateDueDate");
                                     if (dueDateNode != null)
                                     {
-                                        patientInfo.PatientObInfo.EstimateDueDate = DateTime.Parse(dueDateNode.InnerText);
+                                        patientInfo.PatientObInfo.EstimateDueDate = DateTime.Parse(dueDateNode.InnerText, CultureInfo.InvariantCulture);
                                     }
 
                                     XmlNode fetusNumberNode = patientObInfoNode.SelectSingleNode("FetusNumber");
@@ -501,7 +495,7 @@ namespace Alsaren.Modules.RemoteDiagnosis
                                     XmlNode lmpNode = patientObInfoNode.SelectSingleNode("LMP");
                                     if (lmpNode != null)
                                     {
-                                        patientInfo.PatientObInfo.LMP = DateTime.Parse(lmpNode.InnerText);
+                                        patientInfo.PatientObInfo.LMP = DateTime.Parse(lmpNode.InnerText, CultureInfo.InvariantCulture);
                                     }
 
                                     XmlNode paraNode = patientObInfoNode.SelectSingleNode("Para");
@@ -518,13 +512,13 @@ namespace Alsaren.Modules.RemoteDiagnosis
                                     XmlNode psaNode = patientUrInfoNode.SelectSingleNode("PSA");
                                     if (psaNode != null)
                                     {
-                                        patientInfo.PatientUrInfo.PSA = double.Parse(psaNode.InnerText);
+                                        patientInfo.PatientUrInfo.PSA = double.Parse(psaNode.InnerText, CultureInfo.InvariantCulture);
                                     }
 
                                     XmlNode coefficientNode = patientUrInfoNode.SelectSingleNode("PPSACoefficient");
                                     if (coefficientNode != null)
                                     {
-                                        patientInfo.PatientUrInfo.PPSACoefficient = double.Parse(coefficientNode.InnerText);
+                                        patientInfo.PatientUrInfo.PPSACoefficient = double.Parse(coefficientNode.InnerText, CultureInfo.InvariantCulture);
                                     }
                                 }
 
@@ -553,7 +547,7 @@ namespace Alsaren.Modules.RemoteDiagnosis
                                     XmlNode lmpNode = patientGynInfoNode.SelectSingleNode("LMP");
                                     if (lmpNode != null)
                                     {
-                                        patientInfo.PatientGynInfo.LMP = DateTime.Parse(lmpNode.InnerText);
+                                        patientInfo.PatientGynInfo.LMP = DateTime.Parse(lmpNode.InnerText, CultureInfo.InvariantCulture);
                                     }
 
                                     XmlNode paraNode = patientGynInfoNode.SelectSingleNode("Para");
