@@ -3,7 +3,10 @@ using System.Globalization;
 using System.IO;
 using System.Threading;
 using Alsaren.Infrastructure;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Parameters;
+using Alsaren.Modules.PrintModule;
+using Alsaren.Modules.PrintModule.KeyAction;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Models;
@@ -31,9 +34,9 @@ namespace Alsaren.Tests.SystemServices
             _settings.Services.RegisterService(typeof(IDeviceManager), new InterfaceDouble<IDeviceManager>().Object);
             Directory.CreateDirectory(ServiceManager.UserDefinedPath);
             _settings.Write(Path.Combine("etc", "systemsetting", "systemsetting.tbl"),
-                "[General]\nLanguage = [\"English\"]\nDateformat = [\"yyyy-MM-dd\"]\nSelectedPrinter = string\n[Keys]\nStoretoUSB = string\nPrint = string\nFootSwitch = string\n");
+                "[General]\nLanguage = [\"English\"]\nDateformat = [\"yyyy-MM-dd\"]\nSelectedPrinter = string\n[Keys]\nStoretoUSB = string\nPrint = string\nFootSwitch = string\nIncludingPatientInfoOnSnapshot = boolean\nAlwaysStoreSingleFrameImage = boolean\n");
             _settings.Write(Path.Combine("etc", "systemsetting", "systemsetting.ini"),
-                "[General]\nLanguage = \"English\"\nDateformat = \"yyyy-MM-dd\"\nSelectedPrinter = \"\"\n[Keys]\nStoretoUSB = \"\"\nPrint = \"\"\nFootSwitch = \"\"\n");
+                "[General]\nLanguage = \"English\"\nDateformat = \"yyyy-MM-dd\"\nSelectedPrinter = \"\"\n[Keys]\nStoretoUSB = \"\"\nPrint = \"\"\nFootSwitch = \"\"\nIncludingPatientInfoOnSnapshot = False\nAlwaysStoreSingleFrameImage = False\n");
         }
 
         public void Dispose()
@@ -62,6 +65,11 @@ namespace Alsaren.Tests.SystemServices
             Assert.Equal("PrintAction|PrinterProviderName:Local|PrintConfiguration|PrinterName:HP;Format:0;NumberOfCopies:1;IsDrawBackground:False",
                 Value(next, "Print"));
             Assert.Equal("DoNothingAction|DoNothingAction", Value(next, "FootSwitch"));
+            // The store key reads its upgraded setting as a store to USB.
+            _settings.Services.RegisterService(typeof(ISystemSettingManager), next);
+            var store = Assert.IsType<StoreAction>(new PrintServiceImpl().GetPressKeyAction("StoretoUSB"));
+            Assert.Equal(StoreDestinationEnum.USB, store.StoreConfiguration.StoreDestination);
+            Assert.False(store.StoreConfiguration.KeepFileOnLocalMachine);
         }
     }
 }
