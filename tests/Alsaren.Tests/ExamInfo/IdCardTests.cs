@@ -20,7 +20,7 @@ namespace Alsaren.Tests.ExamInfo
     public class IdCardTests
     {
         [Fact]
-        public void ACardReadWhileLoggedOnFillsThePatientAndOneReadUnderADialogIsIgnored()
+        public void ACardReadFillsThePatientAndOneReadWhileADialogIsOpenIsIgnored()
         {
             using (var settings = new ModelSettings())
             {
