@@ -10,9 +10,7 @@ namespace Alsaren.Modules.ExamInfoModule
         SharedFileServer,
         FtpServer,
         DcmServer,
-        vCloud,
-        // names the 016 export view models use
-        DVD = Dvd, FileServer = SharedFileServer, FileSystem = SharedFileServer, DicomServer = DcmServer, RdServer = vCloud
+        vCloud
     }
     /// <summary>
     /// Purpose of an export, independent of the chosen medium.

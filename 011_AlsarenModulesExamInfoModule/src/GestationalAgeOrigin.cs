@@ -14,14 +14,6 @@ namespace Alsaren.Modules.ExamInfoModule
         [Description("BBT")]
         BBT,
         [Description("Avg.US")]
-        AverageUS,
-
-        // Written for the build: the names the worksheet and OB graph views (016) give these origins.
-        [Description("GA")]
-        GA = None,
-        [Description("Avg.US")]
-        Avg_US = AverageUS,
-        [Description("Avg.US")]
-        US = AverageUS
+        AverageUS
     }
 }

@@ -474,10 +474,10 @@ namespace Alsaren.Modules.MeasureModule
 
         private static readonly Dictionary<string, Unit> DopplerTraceAvailableOutputs = new Dictionary<string, Unit>
                 {
-                    { "PS", Unit.Mps}, { "ED", Unit.Mps}, {"PS/ED", Unit.None}, {"ED/PS", Unit.None}, {"MD", Unit.Mps}, {"HR", Unit.Bpm}, {"Acceleration", Unit.Aa },
-                    { "AT", Unit.Ms }, { "PI", Unit.None}, {"PI(MD)", Unit.None}, {"RI", Unit.None}, {"RI(MD)", Unit.None}, { "Max PG", Unit.mmHg},
-                    { "Vmax", Unit.Mps}, { "Peak PG", Unit.mmHg }, { "TAMAX", Unit.Mps }, { "TAMEAN", Unit.Mps }, { "VTI", Unit.Cm }, { "VTI(Mean)", Unit.Cm }, { "MPG", Unit.mmHg },{ "MMPG", Unit.mmHg },
-                    { "Ti Env", Unit.Ms }
+                    { "PS", Unit.ms}, { "ED", Unit.ms}, {"PS/ED", Unit.None}, {"ED/PS", Unit.None}, {"MD", Unit.ms}, {"HR", Unit.HR}, {"Acceleration", Unit.cms2 },
+                    { "AT", Unit.msec }, { "PI", Unit.None}, {"PI(MD)", Unit.None}, {"RI", Unit.None}, {"RI(MD)", Unit.None}, { "Max PG", Unit.mmHg},
+                    { "Vmax", Unit.ms}, { "Peak PG", Unit.mmHg }, { "TAMAX", Unit.ms }, { "TAMEAN", Unit.ms }, { "VTI", Unit.cm }, { "VTI(Mean)", Unit.cm }, { "MPG", Unit.mmHg },{ "MMPG", Unit.mmHg },
+                    { "Ti Env", Unit.msec }
                 };
 
         /// <summary>

@@ -2464,7 +2464,7 @@ namespace Alsaren.Modules.MeasureModule
             private readonly StringParameter _lengthTypeUnitParameter;
             private readonly BoolParameter _showArrowCursorParameter;
 
-            private StatisticEnum _defaultStatistic = StatisticEnum.StatisticAverage;
+            private StatisticEnum _defaultStatistic = StatisticEnum.Average;
             private readonly StringParameter _defaultStatisticParameter;
             private readonly StringParameter _highFrequencyProbeLengthUnitParameter;
 
@@ -2720,16 +2720,16 @@ namespace Alsaren.Modules.MeasureModule
                     switch (_defaultStatisticParameter.Value)
                     {
                         case "StatisticAverage":
-                            temp = StatisticEnum.StatisticAverage;
+                            temp = StatisticEnum.Average;
                             break;
                         case "StatisticMin":
-                            temp = StatisticEnum.StatisticMin;
+                            temp = StatisticEnum.Min;
                             break;
                         case "StatisticMax":
-                            temp = StatisticEnum.StatisticMax;
+                            temp = StatisticEnum.Max;
                             break;
                         case "StatisticLast":
-                            temp = StatisticEnum.StatisticLast;
+                            temp = StatisticEnum.Last;
                             break;
                         default:
                             break;
@@ -2959,7 +2959,7 @@ namespace Alsaren.Modules.MeasureModule
                 }
                 else
                 {
-                    GAUnit = Unit.GAWeek;
+                    GAUnit = Unit.week_day;
                 }
             }
 
@@ -2974,13 +2974,13 @@ namespace Alsaren.Modules.MeasureModule
                     && !string.IsNullOrEmpty(_lengthTypeUnitParameter.Value)
                     && Enum.TryParse(_lengthTypeUnitParameter.Value, true, out unit))
                 {
-                    if (unit.GetConvertibleUnits().Contains(Unit.Millimeter))
+                    if (unit.GetConvertibleUnits().Contains(Unit.mm))
                     {
                         LengthTypeUnit = unit;
                         return;
                     }
                 }
-                LengthTypeUnit = Unit.Millimeter;
+                LengthTypeUnit = Unit.mm;
             }
 
             void OnHighFrequencyProbeLengthUnitChanged(object sender, EventArgs e)
@@ -2990,13 +2990,13 @@ namespace Alsaren.Modules.MeasureModule
                     && !string.IsNullOrEmpty(_highFrequencyProbeLengthUnitParameter.Value)
                     && Enum.TryParse(_highFrequencyProbeLengthUnitParameter.Value, true, out unit))
                 {
-                    if (unit.GetConvertibleUnits().Contains(Unit.Millimeter))
+                    if (unit.GetConvertibleUnits().Contains(Unit.mm))
                     {
                         HighFrequencyProbeLengthUnit = unit;
                         return;
                     }
                 }
-                HighFrequencyProbeLengthUnit = Unit.Millimeter;
+                HighFrequencyProbeLengthUnit = Unit.mm;
             }
             /// <summary>
             /// An empty or missing value becomes "auto".

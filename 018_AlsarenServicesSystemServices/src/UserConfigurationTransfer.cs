@@ -172,7 +172,7 @@ namespace Alsaren.Services.SystemServices
             try
             {
                 var deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
-                _usbDrive = deviceManager.RetrieveStorageVolume(StorageVolumeType.Removable);
+                _usbDrive = deviceManager.RetrieveStorageVolume(StorageVolumeType.USB);
                 if (_usbDrive != null)
                 {
                     /// Directory tree.
@@ -328,7 +328,7 @@ namespace Alsaren.Services.SystemServices
             IDeviceManager deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
             try
             {
-                DriveInfo usbDrive = deviceManager.RetrieveStorageVolume(StorageVolumeType.Removable);
+                DriveInfo usbDrive = deviceManager.RetrieveStorageVolume(StorageVolumeType.USB);
                 if (usbDrive != null)
                 {
                     inputSource = Path.Combine(usbDrive.RootDirectory.FullName, ImportExportRootPath);
@@ -790,7 +790,7 @@ namespace Alsaren.Services.SystemServices
         {
             switch (storageVolume)
             {
-                case StorageVolumeType.Removable:// Alsaren USB.
+                case StorageVolumeType.USB:// Alsaren USB.
                     ExportToUSB();
                     break;
                 default:
@@ -814,7 +814,7 @@ namespace Alsaren.Services.SystemServices
 
             switch (storageVolume)
             {
-                case StorageVolumeType.Removable:// Alsaren USB.
+                case StorageVolumeType.USB:// Alsaren USB.
                     ImportFromUSB();
                     break;
                 default:

@@ -35,7 +35,5 @@ namespace Alsaren.Models.FourDMode
         B = 2,
         C = 3,
         ThreeD = 4,
-        // Written for the build: the name the 4D touch rotation gives the 3D area.
-        ThreeDArea = ThreeD,
     }
 }

@@ -80,15 +80,15 @@ namespace Alsaren.Modules.MeasureModule.Calculators
             }
             if (PrimaryOutput != null )
             {
-                if (PrimaryOutput.Unit==Unit.IntegralNumber)
+                if (PrimaryOutput.Unit==Unit.percent)
                 {
                     // An integral-number output shows the ratio as a percentage, e.g. 0.254
                     // becomes RoundValue(25.4).
-                    RefItem.Feature.UpdateValue(PrimaryOutput,RoundValue(result*100),Unit.IntegralNumber);
+                    RefItem.Feature.UpdateValue(PrimaryOutput,RoundValue(result*100),Unit.percent);
                 }
                 else
                 {
-                    RefItem.Feature.UpdateValue(PrimaryOutput, RoundValue(result), Unit.Default);	
+                    RefItem.Feature.UpdateValue(PrimaryOutput, RoundValue(result), Unit.None);	
                 }
             }
             else

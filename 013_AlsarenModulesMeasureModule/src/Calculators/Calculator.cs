@@ -471,13 +471,13 @@ namespace Alsaren.Modules.MeasureModule.Calculators
             {
                 switch (item.Unit.Value)
                 {
-                    case Unit.CM:
+                    case Unit.cm:
                         digits = 3;
                         break;
-                    case Unit.CMPS:
+                    case Unit.cms:
                         digits = 4;
                         break;
-                    case Unit.SqCM:
+                    case Unit.cm2:
                         digits = 5;
                         break;
                 }

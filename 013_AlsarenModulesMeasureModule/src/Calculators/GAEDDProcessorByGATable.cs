@@ -215,7 +215,7 @@ namespace Alsaren.Modules.MeasureModule.Calculators
                             values["GA"] = new FloatValue("GA")
                             {
                                 Description = "GA",
-                                Unit = Unit.Day,
+                                Unit = Unit.day,
                                 TargetUnit = _measureService.Settings.GAUnit,
                                 Value = indexGA.GrowthAge.Days,
                                 WorksheetAffinity = false,
@@ -229,8 +229,8 @@ namespace Alsaren.Modules.MeasureModule.Calculators
                             {
                                 Description = "EDD",
                                 Value = indexGA.EstimateDueDate.Value.Ticks,
-                                Unit = Unit.DateTicks,
-                                TargetUnit = Unit.DateTicks,
+                                Unit = Unit.Tick,
+                                TargetUnit = Unit.Tick,
                                 WorksheetAffinity = false,
                             };
                         }

@@ -62,11 +62,11 @@ namespace Alsaren.Modules.MeasureModule.Calculators
 
                 float stenosis = GeneralFormulas.Stenosis(sA,sB);
                 // The rounded value is stored under the first supported key, in percent.
-                RefItem.Feature.UpdateValue(PrimaryOutput, RoundValue(stenosis), Unit.Percent, true);               
+                RefItem.Feature.UpdateValue(PrimaryOutput, RoundValue(stenosis), Unit.percent, true);               
             }
             else
             {
-                RefItem.Feature.UpdateValue(PrimaryOutput, float.NaN, Unit.Percent, true);
+                RefItem.Feature.UpdateValue(PrimaryOutput, float.NaN, Unit.percent, true);
             }
         }
     }

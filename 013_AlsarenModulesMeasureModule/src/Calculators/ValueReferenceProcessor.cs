@@ -246,7 +246,7 @@ namespace Alsaren.Modules.MeasureModule.Calculators
                         ecgRate = new FloatValue("HR")
                                   {
                                       Value = (float)ecgTraceAdorner.HeartRate,
-                                      Unit = Unit.HeartRate
+                                      Unit = Unit.HR
                                   };
                     }
                 }

@@ -17,7 +17,7 @@ using Alsaren.Models.Base.Measure;
         /// <summary>
         /// The default when no modes are given. B2D is in the list together with B.
         /// </summary>
-        private static readonly ModeTypeEnum[] AllModes = {ModeTypeEnum.B2D, ModeTypeEnum.B, ModeTypeEnum.M, ModeTypeEnum.PW};
+        private static readonly ModeTypeEnum[] AllModes = {ModeTypeEnum.Tissue, ModeTypeEnum.Tissue, ModeTypeEnum.TissueTM, ModeTypeEnum.Doppler};
 
         /// <summary>
         /// 元数据分区的创建器
@@ -37,9 +37,9 @@ using Alsaren.Models.Base.Measure;
             var modeList = new List<ModeTypeEnum>(modes ?? AllModes);
             // Any type that supports B2D also supports B; B is added at the end if missing. For
             // example, {B2D, M} becomes {B2D, M, B}.
-            if (modeList.Contains(ModeTypeEnum.B2D) && !modeList.Contains(ModeTypeEnum.B))
+            if (modeList.Contains(ModeTypeEnum.Tissue) && !modeList.Contains(ModeTypeEnum.Tissue))
             {
-                modeList.Add(ModeTypeEnum.B);
+                modeList.Add(ModeTypeEnum.Tissue);
             }
             this.SupportedModes = new NotificationList<ModeTypeEnum>(modeList);
             this.IsMultiMethod = isMultiMethod;

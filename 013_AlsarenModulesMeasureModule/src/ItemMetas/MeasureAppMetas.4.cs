@@ -471,7 +471,7 @@ using Alsaren.Models.Base.Measure;
                     if (metaItem.SectionType == MeasureSectionType.Item)
                     {
                         MeasureMetaSection itemOfOutput = metaItem as MeasureMetaSection;
-                        itemOfOutput.Add(this.CreateCalculatorWithOutputUnit("Distance", Unit.Cm));
+                        itemOfOutput.Add(this.CreateCalculatorWithOutputUnit("Distance", Unit.cm));
                     }
                 }
 
@@ -487,7 +487,7 @@ using Alsaren.Models.Base.Measure;
                               MeasureTypes.AreaPerimeterTwoDistance, MeasureTypes.Distance,
                               "D1", "D2", outPutsUnit:
                               new Dictionary<string, Unit>
-                              { {"Area", Unit.Cm2}, {"Perimeter", Unit.Cm} }
+                              { {"Area", Unit.cm2}, {"Perimeter", Unit.cm} }
                               , briefAnnotation:"LH Stress");
 
                 // The parent already owns a Calculator holding the Area and Perimeter units. The
@@ -498,7 +498,7 @@ using Alsaren.Models.Base.Measure;
                     if (metaItem.SectionType == MeasureSectionType.Item)
                     {
                         MeasureMetaSection itemOfOutput = metaItem as MeasureMetaSection;
-                        itemOfOutput.Add(this.CreateCalculatorWithOutputUnit("Distance", Unit.Cm));
+                        itemOfOutput.Add(this.CreateCalculatorWithOutputUnit("Distance", Unit.cm));
                     }
                 }
 
@@ -521,7 +521,7 @@ using Alsaren.Models.Base.Measure;
                     this.CreateItem("Bladder", MeasureTypes.Bladder, prefix: "Bladder",
                     description: "Bladder Vol."
                     , coefficient: GeneralFormulas.BladderVolumeCoefficient.ToString(CultureInfo.InvariantCulture)
-                    , outPutsUnit: new Dictionary<string, Unit>() { { "Volume", Unit.Cm3} });
+                    , outPutsUnit: new Dictionary<string, Unit>() { { "Volume", Unit.cm3} });
                 // The working method is set after creation because CreateItem has no parameter for
                 // it.
                 bladderMeta.Attributes[MeasureParam.WorkingMethodKey] = "Manual";

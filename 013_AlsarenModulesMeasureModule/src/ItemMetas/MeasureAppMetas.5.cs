@@ -454,8 +454,8 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                     null, null, null, 
                     "LV Study;LVEDV;LVESV;SV;CO;CI;LVd Mass;EF;%FS;%IVS;%LVPW", 
                     null, null,
-                    new Dictionary<string, Unit> { { "LVd Mass", Unit.Gram },
-                    { "LVd Mass(ASE)", Unit.Gram }, { "LVs Mass", Unit.Gram }, { "LVs Mass(ASE)", Unit.Gram }},
+                    new Dictionary<string, Unit> { { "LVd Mass", Unit.g },
+                    { "LVd Mass(ASE)", Unit.g }, { "LVs Mass", Unit.g }, { "LVs Mass(ASE)", Unit.g }},
                     null, null, null, false, default(RepetitionType?), null,
                     new Dictionary<string, string>
                     {
@@ -542,22 +542,22 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                     CreateItem(
                         "A2C LVEDV",
                         MeasureTypes.AreaStraightLine,
-                        null,null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.MilliLiter } }));
+                        null,null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.ml } }));
                 generalSection.Add(
                     CreateItem(
                         "A4C LVEDV",
                         MeasureTypes.AreaStraightLine,
-                        null,null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.MilliLiter } }));
+                        null,null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.ml } }));
                 generalSection.Add(
                     CreateItem(
                         "A2C LVESV",
                         MeasureTypes.AreaStraightLine,
-                        null,null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.MilliLiter } }));
+                        null,null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.ml } }));
                 generalSection.Add(
                     CreateItem(
                         "A4C LVESV",
                         MeasureTypes.AreaStraightLine,
-                        null,null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.MilliLiter } }));
+                        null,null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.ml } }));
                 // The long valve and vessel names here and below pass a short form in the eleventh
                 // slot, for example "MV Ann D". Items that leave the slot null keep only their
                 // full name.
@@ -685,22 +685,22 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                     CreateItem(
                         "A2C LAEDV",
                         MeasureTypes.AreaStraightLine,
-                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.MilliLiter } }));
+                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.ml } }));
                 generalSection.Add(
                     CreateItem(
                         "A2C LAESV",
                         MeasureTypes.AreaStraightLine,
-                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.MilliLiter } }));
+                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.ml } }));
                 generalSection.Add(
                     CreateItem(
                         "A4C LAEDV",
                         MeasureTypes.AreaStraightLine,
-                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.MilliLiter } }));
+                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.ml } }));
                 generalSection.Add(
                     CreateItem(
                         "A4C LAESV",
                         MeasureTypes.AreaStraightLine,
-                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.MilliLiter } }));
+                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Volume", Unit.ml } }));
                 generalSection.Add(
                     CreateItem(
                     "RVAWd",
@@ -946,14 +946,14 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                         MeasureTypes.Volume,
                         "L;LW;LWH",
                         null,
-                        null, null, "Volume;Avg", null, null,new Dictionary<string,Unit>{ {"Avg",Unit.CubicMillimeter}}));
+                        null, null, "Volume;Avg", null, null,new Dictionary<string,Unit>{ {"Avg",Unit.mm3}}));
                 generalSection.Add(
                     CreateMultiMethodItem(
                         "Follicle(R)",
                         MeasureTypes.Volume,
                         "L;LW;LWH",
                         null,
-                        null, null, "Volume;Avg", null, null, new Dictionary<string, Unit> { { "Avg", Unit.CubicMillimeter } }));
+                        null, null, "Volume;Avg", null, null, new Dictionary<string, Unit> { { "Avg", Unit.mm3 } }));
 
                 // BNR, BNS, UTDMAX and RADMAX share the depth-to-baseline type. UTDMAX and RADMAX
                 // add a centimetre unit for their "Distance" result, while BNR and BNS leave it at
@@ -988,12 +988,12 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                     CreateItem(
                         "UTDMAX",
                         MeasureTypes.DepthToBaseLine,
-                        null, null, null, null, null, null, new Dictionary<string, Unit>{{"Distance",Unit.CentiMeter}}));
+                        null, null, null, null, null, null, new Dictionary<string, Unit>{{"Distance",Unit.cm}}));
                 generalSection.Add(
                     CreateItem(
                         "RADMAX",
                         MeasureTypes.DepthToBaseLine,
-                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Distance", Unit.CentiMeter } }));
+                        null, null, null, null, null, null, new Dictionary<string, Unit> { { "Distance", Unit.cm } }));
                 // Rectocele and levator-hiatus stress are built by their own helpers.
                 generalSection.Add(
                     CreateRectocele());

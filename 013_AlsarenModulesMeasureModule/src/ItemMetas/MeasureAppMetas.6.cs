@@ -179,11 +179,11 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                     outputs: "LV Study;LVEDV;LVESV;SV;CO;CI;LVd Mass;EF;%FS;%IVS;%LVPW",
                     outPutsUnit: new Dictionary<string, Unit>()
                     {
-                        { "LVd Mass", Unit.Centigram},
-                        { "LVd Mass(ASE)", Unit.Centigram},
+                        { "LVd Mass", Unit.g},
+                        { "LVd Mass(ASE)", Unit.g},
 
-                        { "LVs Mass", Unit.Centigram},
-                        { "LVs Mass(ASE)", Unit.Centigram},
+                        { "LVs Mass", Unit.g},
+                        { "LVs Mass(ASE)", Unit.g},
                     },
                     outputsBriefDesc: new Dictionary<string, string>
                     {

@@ -26,9 +26,9 @@ using Alsaren.Models.Base.Measure;
             var args = new Dictionary<string, List<KeyValuePair<string, string>>>
                        {
                            { "IMT", new List<KeyValuePair<string, string>> { CreatePlaceHoldArg(isEnabled: true) } },
-                           { Alsaren.Modules.MeasureModule.Primitives.ImtNt.AutoIMT.AutoIMTCal.AverageKey, new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.Millimetre) } },
-                           { Alsaren.Modules.MeasureModule.Primitives.ImtNt.AutoIMT.AutoIMTCal.MaxKey, new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.Millimetre) } },
-                           { Alsaren.Modules.MeasureModule.Primitives.ImtNt.AutoIMT.AutoIMTCal.MinKey, new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.Millimetre) } },
+                           { Alsaren.Modules.MeasureModule.Primitives.ImtNt.AutoIMT.AutoIMTCal.AverageKey, new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.mm) } },
+                           { Alsaren.Modules.MeasureModule.Primitives.ImtNt.AutoIMT.AutoIMTCal.MaxKey, new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.mm) } },
+                           { Alsaren.Modules.MeasureModule.Primitives.ImtNt.AutoIMT.AutoIMTCal.MinKey, new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.mm) } },
                            { Alsaren.Modules.MeasureModule.Primitives.ImtNt.AutoIMT.AutoIMTCal.SuccessfulPointsKey, new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(MeasureParam.DescriptionKey, "Valid Points") } },
                        };
             var outputs = new List<KeyValuePair<string, string>>
@@ -56,7 +56,7 @@ using Alsaren.Models.Base.Measure;
                        };
             var args = new Dictionary<string, List<KeyValuePair<string, string>>>
                        {
-                           { "Distance", new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.Millimetre) } },
+                           { "Distance", new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.mm) } },
                        };
             // Manual NT is a plain Distance with the same calliper, and the distance is reported
             // in millimetres.
@@ -298,7 +298,7 @@ using Alsaren.Models.Base.Measure;
             var args = new Dictionary<string, List<KeyValuePair<string, string>>>
                        {
                            { "LvEdv", new List<KeyValuePair<string, string>> { CreatePlaceHoldArg(isEnabled: true) } },
-                           { "L", new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.Centimetre) } }
+                           { "L", new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.cm) } }
                        };
             List<MeasureMetaSection> childSections = null;
             if (baseType == MultiSimpsonPath)
@@ -411,7 +411,7 @@ using Alsaren.Models.Base.Measure;
                                "IVS",
                                new List<KeyValuePair<string, string>>
                                    {
-                                       CreateUnitArgument(Unit.Centimetre),
+                                       CreateUnitArgument(Unit.cm),
                                        new KeyValuePair<string, string>(MeasureParam.IndispensableKey, true.ToString(CultureInfo.InvariantCulture))
                                    }
                            },
@@ -419,7 +419,7 @@ using Alsaren.Models.Base.Measure;
                                "LVID",
                                new List<KeyValuePair<string, string>>
                                    {
-                                       CreateUnitArgument(Unit.Centimetre),
+                                       CreateUnitArgument(Unit.cm),
                                        new KeyValuePair<string, string>(MeasureParam.IndispensableKey, true.ToString(CultureInfo.InvariantCulture))
                                    }
                            },
@@ -427,7 +427,7 @@ using Alsaren.Models.Base.Measure;
                                "LVPW",
                                new List<KeyValuePair<string, string>>
                                    {
-                                       CreateUnitArgument(Unit.Centimetre),
+                                       CreateUnitArgument(Unit.cm),
                                        new KeyValuePair<string, string>(MeasureParam.IndispensableKey, true.ToString(CultureInfo.InvariantCulture))
                                    }
                            }
@@ -551,7 +551,7 @@ using Alsaren.Models.Base.Measure;
             // children.
             var args = new Dictionary<string, List<KeyValuePair<string, string>>>
                        {
-                           { "Ratio", new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.Percentage) } }
+                           { "Ratio", new List<KeyValuePair<string, string>> { CreateUnitArgument(Unit.percent) } }
                        };
             var item = CreateItemMetaSectionFull(baseType, isEnabled: true, args: args, childSections: sections);
 

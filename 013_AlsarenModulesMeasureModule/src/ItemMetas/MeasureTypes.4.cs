@@ -141,7 +141,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                                       "Volume",
                                       new List<KeyValuePair<string, string>>
                                           {
-                                              CreateUnitArgument(Unit.CmCube)
+                                              CreateUnitArgument(Unit.cm3)
                                           }
                                       }
                               };

@@ -132,111 +132,111 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
             // must match the output id exactly or the output gets no default unit.
             return new Dictionary<string, Unit>
                        {
-                           { "HC", Unit.UnitMm },//out
-                           { "BPD", Unit.UnitMm },//out
-                           { "AC", Unit.UnitMm },//out
-                           { "FL", Unit.UnitMm },//out
-                           { "TTD", Unit.UnitMm },//out
-                           { "FTA", Unit.UnitCm2 },
-                           { "APTD", Unit.UnitMm },
-                           { "THD", Unit.UnitMm },
-                           { "OFD", Unit.UnitMm },
-                           { "APAD", Unit.UnitMm },//out
-                           { "TAD", Unit.UnitMm },//out
-                           { "AxT", Unit.UnitCm2 },//out
-                           { "SL", Unit.UnitMm },//out
-                           { "TCD", Unit.UnitMm },//out
-                           { "AFI", Unit.UnitMm },//out
-                           { "Baseline", Unit.UnitKHz },//out
-                           { "Depth", Unit.UnitMm },//out
-                           { "Distance", Unit.UnitMm },//out
-                           { "Perimeter", Unit.UnitMm },//out
-                           { "Area", Unit.UnitCm2 },//out
-                           { "Volume", Unit.UnitCc },//out
-                           { "Angle", Unit.UnitKHz },//out
-                           { "%Stenosis", Unit.UnitPercent },//out
-                           { "A/B Ratio", Unit.UnitNone },//out
-                           { "Time", Unit.UnitS }, // formular得,不可见
-                           { "Timespan", Unit.UnitS },
-                           { "Velocity", Unit.UnitCms },//out
-                           { "HR", Unit.UnitBpmf },//out
-                           { "Acceleration", Unit.UnitCmS2 },//out
-                           { "PS", Unit.UnitCms },//out
-                           { "ED", Unit.UnitCms },//out
-                           { "MD", Unit.UnitCms },//out
-                           { "TAMAX", Unit.UnitCms },//out
-                           { "TAMEAN", Unit.UnitCms },//out
-                           { "TAMIN", Unit.UnitCms },//out
-                           { "PI", Unit.UnitNone },//out
-                           { "RI", Unit.UnitNone },//out
-                           { "FLOW VOL", Unit.UnitMlMin},
-                           { "FLOW VOL(MAX)", Unit.UnitMlMin },
-                           { "Max PG", Unit.UnitMmHg },
-                           { "Mean PG", Unit.UnitMmHg},
-                           { "PG", Unit.UnitMmHg },
-                           { "Flow Area", Unit.UnitCm2 },
-                           { "Bladder", Unit.UnitMl },
-                           { "Bladder Vol.", Unit.UnitMl },
-                           { "Renal", Unit.UnitMm },
-                           { "Renal Vol.(L)", Unit.UnitCc},
-                           { "Renal Vol.(R)", Unit.UnitCc },
-                           { "Prostate", Unit.UnitCc },
-                           { "BNR", Unit.UnitMm }, { "BNS", Unit.UnitMm }, { "BND", Unit.UnitMm }, { "DWT", Unit.UnitMm }, { "RUV", Unit.UnitMl }, { "UTDMAX", Unit.UnitCm }, { "RADMAX", Unit.UnitCm },
-                           { "Rectocele", Unit.UnitNone },
-                           { "Levator Hiatus Stress", Unit.UnitMm },
-                           { "Prostate Volume", Unit.UnitCc },
+                           { "HC", Unit.mm },//out
+                           { "BPD", Unit.mm },//out
+                           { "AC", Unit.mm },//out
+                           { "FL", Unit.mm },//out
+                           { "TTD", Unit.mm },//out
+                           { "FTA", Unit.cm2 },
+                           { "APTD", Unit.mm },
+                           { "THD", Unit.mm },
+                           { "OFD", Unit.mm },
+                           { "APAD", Unit.mm },//out
+                           { "TAD", Unit.mm },//out
+                           { "AxT", Unit.cm2 },//out
+                           { "SL", Unit.mm },//out
+                           { "TCD", Unit.mm },//out
+                           { "AFI", Unit.mm },//out
+                           { "Baseline", Unit.KHz },//out
+                           { "Depth", Unit.mm },//out
+                           { "Distance", Unit.mm },//out
+                           { "Perimeter", Unit.mm },//out
+                           { "Area", Unit.cm2 },//out
+                           { "Volume", Unit.cm3 },//out
+                           { "Angle", Unit.KHz },//out
+                           { "%Stenosis", Unit.percent },//out
+                           { "A/B Ratio", Unit.None },//out
+                           { "Time", Unit.s }, // formular得,不可见
+                           { "Timespan", Unit.s },
+                           { "Velocity", Unit.cms },//out
+                           { "HR", Unit.HR },//out
+                           { "Acceleration", Unit.cms2 },//out
+                           { "PS", Unit.cms },//out
+                           { "ED", Unit.cms },//out
+                           { "MD", Unit.cms },//out
+                           { "TAMAX", Unit.cms },//out
+                           { "TAMEAN", Unit.cms },//out
+                           { "TAMIN", Unit.cms },//out
+                           { "PI", Unit.None },//out
+                           { "RI", Unit.None },//out
+                           { "FLOW VOL", Unit.mlmin},
+                           { "FLOW VOL(MAX)", Unit.mlmin },
+                           { "Max PG", Unit.mmHg },
+                           { "Mean PG", Unit.mmHg},
+                           { "PG", Unit.mmHg },
+                           { "Flow Area", Unit.cm2 },
+                           { "Bladder", Unit.ml },
+                           { "Bladder Vol.", Unit.ml },
+                           { "Renal", Unit.mm },
+                           { "Renal Vol.(L)", Unit.cm3},
+                           { "Renal Vol.(R)", Unit.cm3 },
+                           { "Prostate", Unit.cm3 },
+                           { "BNR", Unit.mm }, { "BNS", Unit.mm }, { "BND", Unit.mm }, { "DWT", Unit.mm }, { "RUV", Unit.ml }, { "UTDMAX", Unit.cm }, { "RADMAX", Unit.cm },
+                           { "Rectocele", Unit.None },
+                           { "Levator Hiatus Stress", Unit.mm },
+                           { "Prostate Volume", Unit.cm3 },
                            { "PSAD", Unit.UnitMlSqcm },
-                           { "PSA", Unit.UnitNgMl },
-                           { "PPSA", Unit.UnitNone },
-                           { "PPSA Coefficient", Unit.UnitNone },
-                           { "LV Study", Unit.UnitNone },
-                           { "BSA", Unit.UnitM2 },
-                           { "EDV", Unit.UnitCc },
-                           { "ESV", Unit.UnitCc },
-                           { "SI", Unit.UnitMlBeatM2 },
-                           { "SV", Unit.UnitMl },
-                           { "EF", Unit.UnitPercent },
-                           { "CO", Unit.UnitLMin },
-                           { "CI", Unit.UnitLMinM2 },
-                           { "IVSd", Unit.UnitMm },
-                           { "LVIDd", Unit.UnitMm },
-                           { "LVPWd", Unit.UnitMm },
-                           { "IVSs", Unit.UnitMm },
-                           { "LVIDs", Unit.UnitMm },
-                           { "LVPWs", Unit.UnitMm },
-                           { "LVEDV", Unit.UnitMl },
-                           { "LVESV", Unit.UnitMl },
-                           { "LVIDd Index", Unit.UnitNone },
-                           { "LVd Mass", Unit.UnitG },
-                           { "LVd Mass Index", Unit.UnitNone },
-                           { "LVd Mass(ASE)", Unit.UnitG },
-                           { "LVd Mass Index(ASE)", Unit.UnitNone },
-                           { "LVIDs Index", Unit.UnitNone },
-                           { "LVs Mass", Unit.UnitG },
-                           { "LVs Mass Index", Unit.UnitNone },
-                           { "LVs Mass(ASE)", Unit.UnitG },
-                           { "LVs Mass Index(ASE)", Unit.UnitNone },
-                           { "%FS", Unit.UnitPercent },
-                           { "%IVS", Unit.UnitPercent },
-                           { "%LVPW", Unit.UnitPercent },
-                           { "RWT", Unit.UnitMm },
-                           { "LVET", Unit.UnitS },
-                           { "MVcf", Unit.UnitMSec },
-                           { "Strain", Unit.UnitPercent },
-                           { "Tei Index", Unit.UnitNone },
-                           { "VTI", Unit.UnitMm },
-                           { "VTI(Mean)", Unit.UnitMm },
-                           { "Peak PG", Unit.UnitMmHg },
-                           { "Ti Env", Unit.UnitS },
-                           { "MMPG", Unit.UnitMmHg },
-                           { "MPG", Unit.UnitMmHg },
-                           { "Vmax", Unit.UnitCms },
-                           { "AT", Unit.UnitS },
-                           { "Angle α", Unit.UnitKHz },
-                           { "Angle β", Unit.UnitKHz },
-                           { "Slope", Unit.UnitCms },
-                           { "DT", Unit.UnitS },
-                           { "Avg", Unit.UnitMm }
+                           { "PSA", Unit.ngml },
+                           { "PPSA", Unit.None },
+                           { "PPSA Coefficient", Unit.None },
+                           { "LV Study", Unit.None },
+                           { "BSA", Unit.m2 },
+                           { "EDV", Unit.cm3 },
+                           { "ESV", Unit.cm3 },
+                           { "SI", Unit.mlm2 },
+                           { "SV", Unit.ml },
+                           { "EF", Unit.percent },
+                           { "CO", Unit.Lmin },
+                           { "CI", Unit.Lminm2 },
+                           { "IVSd", Unit.mm },
+                           { "LVIDd", Unit.mm },
+                           { "LVPWd", Unit.mm },
+                           { "IVSs", Unit.mm },
+                           { "LVIDs", Unit.mm },
+                           { "LVPWs", Unit.mm },
+                           { "LVEDV", Unit.ml },
+                           { "LVESV", Unit.ml },
+                           { "LVIDd Index", Unit.None },
+                           { "LVd Mass", Unit.g },
+                           { "LVd Mass Index", Unit.None },
+                           { "LVd Mass(ASE)", Unit.g },
+                           { "LVd Mass Index(ASE)", Unit.None },
+                           { "LVIDs Index", Unit.None },
+                           { "LVs Mass", Unit.g },
+                           { "LVs Mass Index", Unit.None },
+                           { "LVs Mass(ASE)", Unit.g },
+                           { "LVs Mass Index(ASE)", Unit.None },
+                           { "%FS", Unit.percent },
+                           { "%IVS", Unit.percent },
+                           { "%LVPW", Unit.percent },
+                           { "RWT", Unit.mm },
+                           { "LVET", Unit.s },
+                           { "MVcf", Unit.msec },
+                           { "Strain", Unit.percent },
+                           { "Tei Index", Unit.None },
+                           { "VTI", Unit.mm },
+                           { "VTI(Mean)", Unit.mm },
+                           { "Peak PG", Unit.mmHg },
+                           { "Ti Env", Unit.s },
+                           { "MMPG", Unit.mmHg },
+                           { "MPG", Unit.mmHg },
+                           { "Vmax", Unit.cms },
+                           { "AT", Unit.s },
+                           { "Angle α", Unit.KHz },
+                           { "Angle β", Unit.KHz },
+                           { "Slope", Unit.cms },
+                           { "DT", Unit.s },
+                           { "Avg", Unit.mm }
                        };
         }
 
@@ -254,7 +254,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                 return outDefaultUnit;
             }
 
-            return Unit.UnitNone;
+            return Unit.None;
         }
         #endregion
         #endregion
@@ -626,7 +626,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
 
                 var defaultUnit = GetDefaultUnit(outputId);
                 //添加默认测量单位
-                if (defaultUnit != Unit.UnitNone) outputSection.Attributes[MeasureParam.UnitKey] = defaultUnit.ToString();
+                if (defaultUnit != Unit.None) outputSection.Attributes[MeasureParam.UnitKey] = defaultUnit.ToString();
                 outputs += outputId + ";";
             }
 

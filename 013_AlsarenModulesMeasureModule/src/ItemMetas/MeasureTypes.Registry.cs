@@ -27,11 +27,11 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
             _disabledBaseTypes = new NamedList<BaseType>();
             _units = InitializeDefaultUnits();
 
-            var b = new[] { ModeTypeEnum.B2D };
-            var m = new[] { ModeTypeEnum.M };
-            var pw = new[] { ModeTypeEnum.PW };
-            var bPw = new[] { ModeTypeEnum.B2D, ModeTypeEnum.PW };
-            var mPw = new[] { ModeTypeEnum.M, ModeTypeEnum.PW };
+            var b = new[] { ModeTypeEnum.Tissue };
+            var m = new[] { ModeTypeEnum.TissueTM };
+            var pw = new[] { ModeTypeEnum.Doppler };
+            var bPw = new[] { ModeTypeEnum.Tissue, ModeTypeEnum.Doppler };
+            var mPw = new[] { ModeTypeEnum.TissueTM, ModeTypeEnum.Doppler };
             var doppler = new DopplerTraceBase.DopplerTraceCalBase();
             var area = new[] { "Area", "Perimeter" };
 

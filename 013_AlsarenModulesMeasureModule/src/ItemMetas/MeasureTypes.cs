@@ -665,10 +665,10 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas {
             //Placehold隐藏
             outputArgsDict[Pisa.PlaceholderKey] = new List<KeyValuePair<string, string>>() { CreatePlaceHoldArg(true)};
             //强制单位
-            outputArgsDict[Pisa.VmaxKey] = new List<KeyValuePair<string, string>>() { CreateUnitArgument(Unit.cmPerS) };
-            outputArgsDict[Pisa.RVKey] = new List<KeyValuePair<string, string>>() { CreateUnitArgument(Unit.mL) };
+            outputArgsDict[Pisa.VmaxKey] = new List<KeyValuePair<string, string>>() { CreateUnitArgument(Unit.cms) };
+            outputArgsDict[Pisa.RVKey] = new List<KeyValuePair<string, string>>() { CreateUnitArgument(Unit.ml) };
             outputArgsDict[Pisa.EROAKey] = new List<KeyValuePair<string, string>>() { CreateUnitArgument(Unit.cm2) };
-            outputArgsDict[Pisa.FlowRateKey] = new List<KeyValuePair<string, string>>() { CreateUnitArgument(Unit.mLPerS) };
+            outputArgsDict[Pisa.FlowRateKey] = new List<KeyValuePair<string, string>>() { CreateUnitArgument(Unit.mls) };
 
             //计算method
             var methods = new List<MeasureMetaSection>{

@@ -423,7 +423,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                 // Measured values must be g, kg, mm_hg or ml_per_kg, or p. Age units must be day,
                 // week or week_day.
                 if (!(unit != Unit.g && unit != Unit.kg &&
-                    unit != Unit.mm_hg && unit != Unit.ml_per_kg) ||
+                    unit != Unit.mmHg && unit != Unit.ml_per_kg) ||
                     unit == Unit.p)
                     result = true;
             }

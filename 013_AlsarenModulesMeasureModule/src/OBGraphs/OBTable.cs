@@ -103,7 +103,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
             var result = this._tableUnits.TryGetValue(patternName, out unit);
             if (!result)
             {
-                unit = Unit.NONE;
+                unit = Unit.None;
             }
 
             return unit;
@@ -115,7 +115,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
             var result = this._tableUnits.TryGetValue("MEAS", out unit);
             if (!result)
             {
-                unit = Unit.NONE;
+                unit = Unit.None;
             }
 
             return unit;
@@ -158,7 +158,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                     }
                     else // Convert to week day.
                     {
-                        if (minRepresent.Unit == Unit.DAY_OF_WEEK || minRepresent.Unit == Unit.GESTATIONAL_WEEK)
+                        if (minRepresent.Unit == Unit.day || minRepresent.Unit == Unit.week)
                         {
                             setExcludeSdValues = true;
                             var tableMinValueForAgeMonth = GestationalAgeToWeekValue(minRepresent);
@@ -181,7 +181,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                     }
                     else
                     {// Convert to week day.
-                        if (maxRepresent.Unit == Unit.DAY_OF_WEEK || maxRepresent.Unit == Unit.GESTATIONAL_WEEK)
+                        if (maxRepresent.Unit == Unit.day || maxRepresent.Unit == Unit.week)
                         {
                             setExcludeSdValues = true;
                             var tableMaxValueForAgeMonth = GestationalAgeToWeekValue(maxRepresent);
@@ -210,10 +210,10 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                     }
                     else
                     {
-                        if(sdRepresent.Unit == Unit.DAY_OF_WEEK || sdRepresent.Unit == Unit.GESTATIONAL_WEEK)
+                        if(sdRepresent.Unit == Unit.day || sdRepresent.Unit == Unit.week)
                         {
                             var sdValue = sdRepresent.Value;
-                            if (sdRepresent.Unit == Unit.DAY_OF_WEEK)
+                            if (sdRepresent.Unit == Unit.day)
                             {
                                 sdValue /= TableDataParser.DaysOfWeek;
                             }
@@ -352,7 +352,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                 throw new NotSupportedException();
             }
 
-            if (representation.Unit == Unit.DAY_OF_WEEK)
+            if (representation.Unit == Unit.day)
             {
                 result /= TableDataParser.DaysOfWeek;
             }
@@ -388,7 +388,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                 result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Mean.ToString())
                 {
                     Value = meanValue,
-                    Unit = Unit.GESTATIONAL_WEEK
+                    Unit = Unit.week
                 });
 
                 var minRepresent = targetValue.FirstOrDefault(x => x.Description == "MIN");
@@ -409,17 +409,17 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                             result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Min.ToString())
                             {
                                 Value = meanValue,
-                                Unit = Unit.GESTATIONAL_WEEK
+                                Unit = Unit.week
                             });
                         }
                     }
-                    else if (minRepresent.Unit == Unit.DAY_OF_WEEK || minRepresent.Unit == Unit.GESTATIONAL_WEEK)
+                    else if (minRepresent.Unit == Unit.day || minRepresent.Unit == Unit.week)
                     {
                         containsMinOrMax = true;
                         result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Min.ToString())
                         {
                             Value = this.GestationalAgeToWeekValue(minRepresent),
-                            Unit = Unit.GESTATIONAL_WEEK
+                            Unit = Unit.week
                         });
                     }
                     else
@@ -443,17 +443,17 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                             result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Max.ToString())
                             {
                                 Value = meanValue,
-                                Unit = Unit.GESTATIONAL_WEEK
+                                Unit = Unit.week
                             });
                         }
                     }
-                    else if(maxRepresent.Unit == Unit.DAY_OF_WEEK || maxRepresent.Unit == Unit.GESTATIONAL_WEEK)
+                    else if(maxRepresent.Unit == Unit.day || maxRepresent.Unit == Unit.week)
                     {
                         containsMinOrMax = true;
                         result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Max.ToString())
                         {
                             Value = this.GestationalAgeToWeekValue(maxRepresent),
-                            Unit = Unit.GESTATIONAL_WEEK
+                            Unit = Unit.week
                         });
                     }
                     else
@@ -478,7 +478,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                             result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Min.ToString())
                             {
                                 Value = meanValue,
-                                Unit = Unit.GESTATIONAL_WEEK
+                                Unit = Unit.week
                             });
                         }
 
@@ -490,15 +490,15 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                             result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Max.ToString())
                             {
                                 Value = meanValue,
-                                Unit = Unit.GESTATIONAL_WEEK
+                                Unit = Unit.week
                             });
 
                         }
                     }
-                    else if (sdRepresent.Unit == Unit.DAY_OF_WEEK || sdRepresent.Unit == Unit.GESTATIONAL_WEEK)
+                    else if (sdRepresent.Unit == Unit.day || sdRepresent.Unit == Unit.week)
                     {
                         var sdValue = sdRepresent.Value;
-                        if (sdRepresent.Unit == Unit.DAY_OF_WEEK)
+                        if (sdRepresent.Unit == Unit.day)
                         {
                             sdValue /= 7;
                         }
@@ -506,13 +506,13 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                         result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Max.ToString())
                         {
                             Value = sdCalcRef + sdValue,
-                            Unit = Unit.GESTATIONAL_WEEK
+                            Unit = Unit.week
                         });
 
                         result.Add(new FloatValue(FetalGrowthViewSource.ValueSpec.Min.ToString())
                         {
                             Value = sdCalcRef - sdValue,
-                            Unit = Unit.GESTATIONAL_WEEK
+                            Unit = Unit.week
                         });
                     }
                     else

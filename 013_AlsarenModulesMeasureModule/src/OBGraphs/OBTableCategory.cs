@@ -9,8 +9,6 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
         GA,
         FG,
         EFW,
-        // the name the worksheet views (016) give the fetal weight tables
-        Fetal = EFW,
         // the extra femur and head tables the OB graph (016) lists beside an author's growth tables
         Femur = EFW + 1, Head,
     }

@@ -490,7 +490,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                     float targetValue;
                     // If the interpolated age cannot be converted to days, the result stays Failed
                     // even though the table covered the value.
-                    if (UnitExtension.TryConvertUnit(calculatedAge.Value, calculatedAge.Unit, Unit.Day, out targetValue))
+                    if (UnitExtension.TryConvertUnit(calculatedAge.Value, calculatedAge.Unit, Unit.day, out targetValue))
                     {
                         growthAge = (float)Math.Round(targetValue, 0);
                         result = GrowthIndexValueStatus.Success;

@@ -60,7 +60,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
             {
                 if (result == Unit.DAY_OF_YEAR)
                 {
-                    result = Unit.DAY_OF_WEEK;
+                    result = Unit.day;
                 }
             }
 

@@ -171,13 +171,13 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         // 90.
                         var lfAngle = Math.Abs(Vector.AngleBetween(d, e));
 
-                        RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(lfAngle), Unit.DEGREE, true);
+                        RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(lfAngle), Unit.degree, true);
                     }
                     else
                     {
                         // With fewer than three points the angle is reported as NaN rather than
                         // keeping an earlier value.
-                        RefItem.GeoFeature.UpdateValue(PrimaryOutput, Single.NaN, Unit.DEGREE, true);
+                        RefItem.GeoFeature.UpdateValue(PrimaryOutput, Single.NaN, Unit.degree, true);
                     }
                 }
             }

@@ -90,8 +90,8 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             float depthFromBNS;
                             // Both depths are converted to centimetres before the formula, so
                             // inputs in other units give the same result.
-                            if (valueOfBNR.Value.TryConvertUnit(valueOfBNR.Unit, Unit.CM, out depthFromBNR) &&
-                                valueOfBNS.Value.TryConvertUnit(valueOfBNS.Unit, Unit.CM, out depthFromBNS))
+                            if (valueOfBNR.Value.TryConvertUnit(valueOfBNR.Unit, Unit.cm, out depthFromBNR) &&
+                                valueOfBNS.Value.TryConvertUnit(valueOfBNS.Unit, Unit.cm, out depthFromBNS))
                             {
                                 retValue = UrologyFormulas.BND(depthFromBNR, depthFromBNS);
                                  
@@ -100,7 +100,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     }
                     // The result is always written, NaN included, so a stale value does not remain
                     // after a depth is removed.
-                    RefItem.Feature.UpdateValue(PrimaryOutput, RoundValue(retValue), Unit.CM, true);
+                    RefItem.Feature.UpdateValue(PrimaryOutput, RoundValue(retValue), Unit.cm, true);
                 }
             }
         }

@@ -222,11 +222,11 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         // Abs makes the result direction-free. Example: baseline (10,0) and axis
                         // (0,10) give 90.
                         var tmpValue = Math.Abs(Vector.AngleBetween(l1, l2));
-                        this.RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(tmpValue), Unit.Degree, true);
+                        this.RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(tmpValue), Unit.degree, true);
                     }
                     else
                     {
-                        this.RefItem.GeoFeature.UpdateValue(PrimaryOutput, float.NaN, Unit.Degree, true);
+                        this.RefItem.GeoFeature.UpdateValue(PrimaryOutput, float.NaN, Unit.degree, true);
                     }
                 }
             }

@@ -289,7 +289,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             strainValue = elasto.ComputeStrain(this.RefItem.GeoFeature.HostArea, System.Array.ConvertAll(points, x => (Alsaren.DataTypes.DPoint)x), GeometryType.Circle).DefaultIfEmpty(double.NaN).Average() * 100;
                         }
                     }
-                    this.RefItem.GeoFeature.UpdateValue(this.PrimaryOutput, this.RoundValue(strainValue, 2), Alsaren.Infrastructure.Enums.Unit.Percent, true);
+                    this.RefItem.GeoFeature.UpdateValue(this.PrimaryOutput, this.RoundValue(strainValue, 2), Alsaren.Infrastructure.Enums.Unit.percent, true);
                 }
             }
 

@@ -111,7 +111,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
 
                     // NaN is written while either child is missing, so the output stays empty
                     // until both parts are drawn.
-                    this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(distance), Alsaren.Infrastructure.Enums.Unit.MM, true);
+                    this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(distance), Alsaren.Infrastructure.Enums.Unit.mm, true);
                 }
             }
         }

@@ -71,7 +71,7 @@ using Alsaren.Modules.RenderModule;
         /// </summary>
         internal override Modules.MeasureModule.Results.MeasuredFeature CreateMeasureFeature(Alsaren.Infrastructure.Collections.IReadableDictionary<Alsaren.Modules.MeasureModule.Results.ValueBase> values)
         {
-            var feature = new DopplerTraceFeature(this, default(Point), Unit.Unknown, Unit.Unknown);
+            var feature = new DopplerTraceFeature(this, default(Point), Unit.None, Unit.None);
             foreach (var item in values)
             {
                 ((NotifyDictionary<string, ValueBase>)feature.Values)[item.Key] = item.Value;

@@ -64,7 +64,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
         internal override MeasuredFeature CreateMeasureFeature(IReadableDictionary<ValueBase> values)
         {
             // Create the feature and copy the values.
-            var ellipseFeature = new EllipseFeature(new Point(), this, Unit.Point, Unit.Point);
+            var ellipseFeature = new EllipseFeature(new Point(), this, Unit.Pixel, Unit.Pixel);
             foreach (var keyValuePair in values)
             {
                 ellipseFeature.Values[keyValuePair.Key] = keyValuePair.Value;
@@ -319,7 +319,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     // 0.5235987755982988 is π/6, so the volume is π/6·L·W·W, with the longer axis
                     // used once and the shorter axis twice.
                     double volume = 0.5235987755982988d * maxAxis * minAxis * minAxis;
-                    this.RefItem.GeoFeature.UpdateValue(this.PrimaryOutput, this.RoundValue(volume, this.GetResultDigits(this.PrimaryOutput)), Infrastructure.Enums.Unit.Volume, true);
+                    this.RefItem.GeoFeature.UpdateValue(this.PrimaryOutput, this.RoundValue(volume, this.GetResultDigits(this.PrimaryOutput)), Infrastructure.Enums.Unit.ml, true);
                 }
             }
         }
@@ -348,7 +348,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         var area = (float)this.RefItem.GeoFeature.Area;
                         // The area unit is square mm only when XUnit is MM; any other unit falls
                         // back to square cm.
-                        this.RefItem.GeoFeature.UpdateValue(outputItem, this.RoundValue(area, this.GetResultDigits(this.PrimaryOutput)), this.RefItem.GeoFeature.XUnit == Unit.MM ? Unit.SquareMM : Unit.SquareCM, true);
+                        this.RefItem.GeoFeature.UpdateValue(outputItem, this.RoundValue(area, this.GetResultDigits(this.PrimaryOutput)), this.RefItem.GeoFeature.XUnit == Unit.mm ? Unit.mm2 : Unit.cm2, true);
                     }
                     else if (string.Equals(outputItem.Name, "Perimeter"))
                     {

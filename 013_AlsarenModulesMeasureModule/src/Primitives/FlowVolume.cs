@@ -106,7 +106,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     if (RefItem.Diam.GeoFeature != null
                         && ((float)RefItem.Diam.GeoFeature.Length).TryConvertUnit(
                             RefItem.Diam.GeoFeature.XUnit,
-                            Unit.Centimeter, out diamLength))
+                            Unit.cm, out diamLength))
                     {
                         // The area is rounded before it feeds the flow formulas, so both flow
                         // outputs use the same rounded area that is shown as "Flow Area".
@@ -139,17 +139,17 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         if (string.Equals(output.Name, "FLOW VOL"))
                         {
                             RefItem.Feature.UpdateValue(output, RoundValue(averageFlowVol),
-                                Unit.MilliliterPerSecond);
+                                Unit.mls);
                         }
                         else if (string.Equals(output.Name, "FLOW VOL(MAX)"))
                         {
                             RefItem.Feature.UpdateValue(output, RoundValue(flowVolTamax),
-                                Unit.MilliliterPerSecond);
+                                Unit.mls);
                         }
                         else if(string.Equals(output.Name, "Flow Area"))
                         {
                             RefItem.Feature.UpdateValue(output, RoundValue(diamArea),
-                                Unit.SquareCentimeter);
+                                Unit.cm2);
                         }
                     }
                 }
@@ -366,7 +366,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     if (RefItem.Diam.GeoFeature != null
                         && ((float)RefItem.Diam.GeoFeature.Length).TryConvertUnit(
                             RefItem.Diam.GeoFeature.XUnit,
-                            Unit.Centimeter, out diamLength))
+                            Unit.cm, out diamLength))
                     {
                         // The area is rounded before it is used in the flow formula, matching the
                         // "Flow Area" output.
@@ -397,12 +397,12 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         if (string.Equals(output.Name, "FLOW VOL"))
                         {
                             RefItem.Feature.UpdateValue(output, RoundValue(flowVol),
-                                Unit.Milliliter);
+                                Unit.ml);
                         }
                         if (string.Equals(output.Name, "Flow Area"))
                         {
                             RefItem.Feature.UpdateValue(output, RoundValue(flowArea),
-                                Unit.SquareCentimeter);
+                                Unit.cm2);
                         }
                     }
                 }

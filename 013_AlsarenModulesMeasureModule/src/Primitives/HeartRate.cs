@@ -110,7 +110,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     // The parameter value is truncated to an integer cycle count.
                     var heartCycle = (int)RefItem.HeartCycle.Value; // 给参数赋初值
                     // Output unit define
-                    Unit hrUnit = Unit.BeatsPerMinute;
+                    Unit hrUnit = Unit.HR;
 
                     var timeValue = RefItem.Time.Feature.Value as FloatValue;
                     if (timeValue != null)

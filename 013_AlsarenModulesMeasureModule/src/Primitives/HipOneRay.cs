@@ -105,7 +105,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                 {
                     RefItem.Feature.Values.Clear(); // events
                     // Output unit define
-                    Unit angleUnit = Unit.Degree;
+                    Unit angleUnit = Unit.degree;
 
                     // HIP(α) should be clean
                     var hip = Outputs.FirstOrDefault(x => string.Equals(x.Name, "HIP(α)"));

@@ -221,11 +221,11 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         }
                         else if (output.Name == "Angle α")
                         {
-                            RefItem.Feature.UpdateValue(output, RoundValue(angleAlpha), Unit.Degree);
+                            RefItem.Feature.UpdateValue(output, RoundValue(angleAlpha), Unit.degree);
                         }
                         else if (output.Name == "Angle β")
                         {
-                            RefItem.Feature.UpdateValue(output, RoundValue(angleBeta), Unit.Degree);
+                            RefItem.Feature.UpdateValue(output, RoundValue(angleBeta), Unit.degree);
                         }
                         else if (output.Name == "Type")
                         {

@@ -360,7 +360,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     }
                     else if (string.Equals(output.Name, "PG"))
                     {
-                        RefItem.GeoFeature.UpdateValue(output, RoundValue(pressure), Unit.Pressure);
+                        RefItem.GeoFeature.UpdateValue(output, RoundValue(pressure), Unit.mmHg);
                     }
                 }
             }

@@ -98,7 +98,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         var lfOTDiam = Single.NaN;
                         // The diameter is converted to centimetres first, so the area comes out in
                         // cm² whatever unit the image was measured in.
-                        if (((float)RefItem.OTDiam.GeoFeature.Length).TryConvertUnit(RefItem.OTDiam.GeoFeature.XUnit, Unit.CM, out lfOTDiam))
+                        if (((float)RefItem.OTDiam.GeoFeature.Length).TryConvertUnit(RefItem.OTDiam.GeoFeature.XUnit, Unit.cm, out lfOTDiam))
                         {
                             var otVtiValue = otTraceFeature.AutoMeasureValues.TryGetItem("VTI");
                             var vtiVtiValue = vtiTraceFeature.AutoMeasureValues.TryGetItem("VTI");
@@ -119,7 +119,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         // are left untouched.
                         if (string.Equals(outputItem.Name, "Flow Area"))
                         {
-                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfArea), Unit.CM2, true);
+                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfArea), Unit.cm2, true);
                         }
                     }
                 }
@@ -175,8 +175,8 @@ namespace Alsaren.Modules.MeasureModule.Primitives
             {
                 Value = 40f,
                 Description = "Aliasing Velocity",
-                Unit = Unit.CMPERSECOND,
-                TargetUnit = Unit.CMPERSECOND
+                Unit = Unit.cms,
+                TargetUnit = Unit.cms
             };
         }
 
@@ -256,7 +256,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     // blocks every derived result.
                     if (RefItem.Radius.GeoFeature != null)
                     {
-                        ((float)RefItem.Radius.GeoFeature.Length).TryConvertUnit(RefItem.Radius.GeoFeature.XUnit, Unit.CM, out lfRadius);
+                        ((float)RefItem.Radius.GeoFeature.Length).TryConvertUnit(RefItem.Radius.GeoFeature.XUnit, Unit.cm, out lfRadius);
                     }
 
                     #endregion
@@ -288,7 +288,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     if (RefItem.AlsVel != null && !Single.IsNaN(RefItem.AlsVel.Value))
                     {
                         RefItem.AlsVel.Value.TryConvertUnit(
-                            RefItem.AlsVel.Unit, Unit.CMPERSECOND, out lfAlsVel);
+                            RefItem.AlsVel.Unit, Unit.cms, out lfAlsVel);
                     }
 
                     #endregion
@@ -317,25 +317,25 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     {
                         if (string.Equals(outputItem.Name, VmaxKey))
                         {
-                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfVmax), Unit.CMPERSECOND, true);
+                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfVmax), Unit.cms, true);
                         }
                         else if (string.Equals(outputItem.Name, RVKey))
                         {
-                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfRV), Unit.ML, true);
+                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfRV), Unit.ml, true);
                         }
                         else if (string.Equals(outputItem.Name, FlowRateKey))
                         {
-                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfFlowRate), Unit.MLPERSECOND, true);
+                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfFlowRate), Unit.mls, true);
                         }
                         else if (string.Equals(outputItem.Name, EROAKey))
                         {
-                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfEROA), Unit.CM2, true);
+                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfEROA), Unit.cm2, true);
                         }
                         else if (string.Equals(outputItem.Name, AlsVelKey))
                         {
                             // The aliasing velocity is also written out so the report shows the
                             // value the results were based on.
-                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfAlsVel), Unit.CMPERSECOND, true);
+                            RefItem.Feature.UpdateValue(outputItem, RoundValue(lfAlsVel), Unit.cms, true);
                         }
                     }
                 }
@@ -518,7 +518,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     // The unit is taken from the last quadrant that has a value, and no conversion
                     // is done, so all four are assumed to share one unit; with none measured it
                     // stays NONE.
-                    Unit newUnit = Unit.NONE;
+                    Unit newUnit = Unit.None;
 
                     // get Q1, Q2, Q3, Q4 values
                     if (RefItem.Q1.Feature != null)

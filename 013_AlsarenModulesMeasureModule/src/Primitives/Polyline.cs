@@ -396,7 +396,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         {
                             // Area is reported in the squared form of the X unit. Both outputs are
                             // rounded to the digits of the primary output.
-                            RefItem.GeoFeature.UpdateValue(output, RoundValue(area, GetResultDigits(PrimaryOutput)), RefItem.GeoFeature.XUnit == Unit.PHYSICAL ? Unit.PHYSICAL_SQUARE : Unit.LOGICAL_SQUARE, true);
+                            RefItem.GeoFeature.UpdateValue(output, RoundValue(area, GetResultDigits(PrimaryOutput)), RefItem.GeoFeature.XUnit == Unit.cm ? Unit.cm2 : Unit.LOGICAL_SQUARE, true);
                         }
                         else if (string.Equals(output.Name, "Perimeter"))
                         {

@@ -50,7 +50,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
 
         internal override MeasuredFeature CreateMeasureFeature(IReadableDictionary<ValueBase> values)
         {
-            var feature = new RayFeature(new Point(), InitialAngle, this, Unit.Unknown, Unit.Unknown);
+            var feature = new RayFeature(new Point(), InitialAngle, this, Unit.None, Unit.None);
             foreach (var value in values)
             {
                 feature.Values[value.Key] = value.Value;
@@ -160,7 +160,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
             {
                 if (RefItem.GeoFeature != null)
                 {
-                    RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(RefItem.GeoFeature.Angle), Unit.Degree);
+                    RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(RefItem.GeoFeature.Angle), Unit.degree);
                 }
             }
         }

@@ -275,7 +275,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         if (result == null || result.Values == null || result.Geometries == null) {
                             // A failed or partial detection still writes NaN, so an old value does
                             // not stay on screen.
-                            this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(val), Unit.Millimeter, true);
+                            this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(val), Unit.mm, true);
                             return;
                         }
                         List<GeometryFeature> childs = new List<GeometryFeature>();
@@ -306,7 +306,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         rect.UpdateChildFeatures(childs);
                     }
                 }
-                this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(val), Unit.Millimeter, true);
+                this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(val), Unit.mm, true);
             }
         }
 
@@ -345,7 +345,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         AutoMeasurePlacement placement = new AutoMeasurePlacement(rect.HostArea, tag, new[] { rect.TopLeft, rect.BottomRight });
                         var result = func.Calculate(placement);
                         if (result == null || result.Values == null || result.Geometries == null) {
-                            this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(val), Unit.Millimeter, true);
+                            this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(val), Unit.mm, true);
                             return;
                         }
                         List<GeometryFeature> childs = new List<GeometryFeature>();
@@ -377,7 +377,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         rect.UpdateChildFeatures(childs);
                     }
                 }
-                this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(val), Unit.Millimeter, true);
+                this.RefItem.Feature.UpdateValue(this.PrimaryOutput, this.RoundValue(val), Unit.mm, true);
             }
         }
 

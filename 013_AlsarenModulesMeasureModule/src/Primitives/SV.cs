@@ -70,7 +70,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                 float distance;
                 // The diameter must convert to millimetres before being passed to the stroke
                 // volume formula.
-                if(diam != null && trace != null && ((float)diam.Length).TryConvertUnit(diam.XUnit, Unit.Millimeter, out distance)) {
+                if(diam != null && trace != null && ((float)diam.Length).TryConvertUnit(diam.XUnit, Unit.mm, out distance)) {
                     var vti = trace.AutoMeasureValues.TryGetItem("VTI");
                     var hr = ValueReferenceProcessor.FindHeartRateValue(this.RefItem, diam.HostArea);
                     float sv = float.NaN;
@@ -99,21 +99,21 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         if (string.Equals(output.Name, "SV")) {
                             // SV and SI are always written, even as NaN; CO and CI are written
                             // only when they were computed.
-                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(sv), Unit.Milliliter, true);
+                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(sv), Unit.ml, true);
                         }
                         else if (string.Equals(output.Name, "CO") && !float.IsNaN(co)) {
-                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(co), Unit.LiterPerMinute, true);
+                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(co), Unit.Lmin, true);
                         }
                         else if (string.Equals(output.Name, "SI")) {
-                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(si), Unit.MilliliterPerSquareMeter, true);
+                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(si), Unit.mlm2, true);
                         }
                         else if (string.Equals(output.Name, "CI") && !float.IsNaN(ci)) {
-                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(ci), Unit.LiterPerMinutePerSquareMeter, true);
+                            this.RefItem.Feature.UpdateValue(output, this.RoundValue(ci), Unit.Lminm2, true);
                         }
                     }
                 }
                 else {
-                    this.RefItem.Feature.UpdateValue(this.PrimaryOutput, float.NaN, Unit.CentimeterPerSecond, true);
+                    this.RefItem.Feature.UpdateValue(this.PrimaryOutput, float.NaN, Unit.cms, true);
                 }
             }
         }

@@ -35,7 +35,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
         /// </summary>
         internal override MeasuredFeature CreateMeasureFeature(IReadableDictionary<ValueBase> values)
         {
-            var straightLineFeature = new StraightLineFeature(new Point(), new Point(), this, Unit.Unknown, Unit.Unknown);
+            var straightLineFeature = new StraightLineFeature(new Point(), new Point(), this, Unit.None, Unit.None);
             foreach (var value in values)
             {
                 straightLineFeature.Values[value.Key] = value.Value;
@@ -422,7 +422,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     var volume = GeneralFormulas.Volume(yValue);
                     // Volume is given in milliliters only when the line is in centimeters; any
                     // other unit is left unknown.
-                    RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(volume, GetResultDigits(PrimaryOutput)), RefItem.GeoFeature.YUnit == Unit.Centimeter ? Unit.Milliliter : Unit.Unknown);
+                    RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(volume, GetResultDigits(PrimaryOutput)), RefItem.GeoFeature.YUnit == Unit.cm ? Unit.ml : Unit.None);
                 }
             }
         }
@@ -517,7 +517,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             // Slope runs from start to end point and is labeled in cm/s regardless
                             // of the axis units.
                             var slope = GeneralFormulas.Slope(geoFeature.StartPoint, geoFeature.EndPoint);
-                            geoFeature.UpdateValue(outputItem, RoundValue(slope), Unit.CentimeterPerSecond);
+                            geoFeature.UpdateValue(outputItem, RoundValue(slope), Unit.cms);
                         }
                     }
                 }
@@ -563,7 +563,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         else if (String.Equals(outputItem.Name, "Acceleration"))
                         {
                             var acceleration = GeneralFormulas.Slope(geoFeature.StartPoint, geoFeature.EndPoint);
-                            geoFeature.UpdateValue(outputItem, RoundValue(acceleration), Unit.CentimeterPerSquareSecond);
+                            geoFeature.UpdateValue(outputItem, RoundValue(acceleration), Unit.cms2);
                         }
                         else if (String.Equals(outputItem.Name, "PHT"))
                         {
@@ -585,7 +585,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             // otherwise it stays zero.
                             if (pht > 0)
                                 mva = CardiacFormulas.MvaByPht(pht);
-                            geoFeature.UpdateValue(outputItem, RoundValue(mva), Unit.CentimeterSquare);
+                            geoFeature.UpdateValue(outputItem, RoundValue(mva), Unit.cm2);
                         }
                     }
                 }
@@ -628,8 +628,8 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             // set to an empty string.
                             var distance = (float)(geoFeature.EndPoint - geoFeature.StartPoint).Length;
                             float mm;
-                            UnitExtension.TryConvertUnit(distance, geoFeature.YUnit, Unit.Millimeter, out mm);
-                            geoFeature.UpdateValue(outputItem, RoundValue(mm), Unit.Millimeter);
+                            UnitExtension.TryConvertUnit(distance, geoFeature.YUnit, Unit.mm, out mm);
+                            geoFeature.UpdateValue(outputItem, RoundValue(mm), Unit.mm);
                         }
                         else if (String.Equals(outputItem.Name, IMTKey))
                         {
@@ -680,7 +680,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             var pht = RoundValue(Math.Abs(geoFeature.EndPoint.X - geoFeature.StartPoint.X));
                             if (pht > 0)
                                 area = CardiacFormulas.MvaByPht(pht);
-                            geoFeature.UpdateValue(outputItem, RoundValue(area), Unit.CentimeterSquare);
+                            geoFeature.UpdateValue(outputItem, RoundValue(area), Unit.cm2);
                         }
                         else if (String.Equals(outputItem.Name, "Vmax"))
                         {
@@ -691,12 +691,12 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         else if (String.Equals(outputItem.Name, "Max PG"))
                         {
                             var maxPg = GeneralFormulas.Pressure(geoFeature.StartPoint.Y);
-                            geoFeature.UpdateValue(outputItem, RoundValue(maxPg), Unit.MillimeterMercury);
+                            geoFeature.UpdateValue(outputItem, RoundValue(maxPg), Unit.mmHg);
                         }
                         else if (String.Equals(outputItem.Name, "Slope"))
                         {
                             var slope = GeneralFormulas.Slope(geoFeature.StartPoint, geoFeature.EndPoint);
-                            geoFeature.UpdateValue(outputItem, RoundValue(slope), Unit.CentimeterPerSquareSecond);
+                            geoFeature.UpdateValue(outputItem, RoundValue(slope), Unit.cms2);
                         }
                         else if (String.Equals(outputItem.Name, "DT"))
                         {

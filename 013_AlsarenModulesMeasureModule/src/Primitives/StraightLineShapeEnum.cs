@@ -5,7 +5,5 @@ namespace Alsaren.Modules.MeasureModule.Primitives
     {
         StraightLine,
         HalfCircle,
-        // the name the measure adorner view model (016) gives the straight line
-        Line = StraightLine,
     }
 }

@@ -119,7 +119,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         // supported too.
                         if (string.Equals(output.Name, "B/A"))
                         {
-                            RefItem.Feature.UpdateValue(output, RoundValue(result), Unit.Unitless, true);
+                            RefItem.Feature.UpdateValue(output, RoundValue(result), Unit.None, true);
                             break;
                         }
                     }

@@ -143,7 +143,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             var folder = ValueReferenceProcessor.FindMeasureItemFolder(service.Results, service.ObstetricDataProvider.SelectedFetusIndex, RefItem);
                             var lvet = ValueReferenceProcessor.FindReferenceValues(folder, RefItem.Feature, new NotificationList<string> { "LVET" }).FirstOrDefault();
                             value = measured && lvet != null ? CardiacFormulas.MVcfMeanVcf(d1, d2, lvet.Value) : float.NaN;
-                            valueUnit = Unit.UnitMSec;
+                            valueUnit = Unit.msec;
                             break;
                         case "Avg":
                             value = measured ? (d1 + d2) / 2 : float.NaN;

@@ -126,7 +126,7 @@ namespace Alsaren.Modules.MeasureModule.Results
                 _maxColumnsCount = maxColumnsCount.Value;
             }
             // Median is used when the measure service or its settings are unavailable.
-            StatisticEnum defUnit = StatisticEnum.Median;
+            StatisticEnum defUnit = StatisticEnum.Average;
             var service = ServiceManager.Instance.GetService<IMeasureService>();
             if (service != null && service.Settings != null)
             {
@@ -438,7 +438,7 @@ namespace Alsaren.Modules.MeasureModule.Results
                 IsWorking = SerializeHelper.ParseAttributeValue(xmlElement, "IsWorking",  false);
                 // The setter raises StatisticChanged, so loading fires the event when the value
                 // differs from the default.
-                Statistic = SerializeHelper.ParseAttributeValue(xmlElement, "Statistic", StatisticEnum.Median);
+                Statistic = SerializeHelper.ParseAttributeValue(xmlElement, "Statistic", StatisticEnum.Average);
                 var columnsXmlNode = xmlElement.SelectSingleNode("Columns");
                 if (columnsXmlNode != null)
                 {

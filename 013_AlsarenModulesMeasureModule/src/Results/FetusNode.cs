@@ -873,7 +873,7 @@ namespace Alsaren.Modules.MeasureModule.Results
                         {
                             float inDays;
                             if (!floatValue.IsNaN && 
-                                UnitExtension.TryConvertUnit(floatValue.Value, floatValue.Unit, Unit.d, out inDays)
+                                UnitExtension.TryConvertUnit(floatValue.Value, floatValue.Unit, Unit.day, out inDays)
                                 && PatientUtilities.IsValidGA(inDays))
                             {
                                 gaRowList.Add(inDays);

@@ -123,7 +123,7 @@ namespace Alsaren.Modules.MeasureModule.WorkSheets
                 { StatisticEnum.Average, null },
                 { StatisticEnum.Max, null },
                 { StatisticEnum.Min, null },
-                { StatisticEnum.FirstValue, null }
+                { StatisticEnum.Last, null }
             };
 
             this.ValueName = valueName;
@@ -253,11 +253,11 @@ namespace Alsaren.Modules.MeasureModule.WorkSheets
             var firstFValue = measureList.LastOrDefault();
             if (firstFValue != null)
             {
-                _results[StatisticEnum.FirstValue] = firstFValue.Clone();
+                _results[StatisticEnum.Last] = firstFValue.Clone();
             }
             else
             {
-                _results[StatisticEnum.FirstValue] = null;
+                _results[StatisticEnum.Last] = null;
             }
 
             // set result

@@ -290,8 +290,8 @@ namespace Alsaren.Modules.MeasureModule.WorkSheets
                     var description = SerializeHelper.ParseAttributeValue(xmlElement, "Description", string.Empty);
                     var briefDesc = SerializeHelper.ParseAttributeValue(xmlElement, "BriefDescription", string.Empty);
                     var valueName = SerializeHelper.ParseAttributeValue(xmlElement, "ValueName", string.Empty);
-                    // A missing unit attribute falls back to Unit.Unknown.
-                    var unit = SerializeHelper.ParseAttributeValue(xmlElement, "Unit", Unit.Unknown);
+                    // A missing unit attribute falls back to Unit.None.
+                    var unit = SerializeHelper.ParseAttributeValue(xmlElement, "Unit", Unit.None);
 
                     var vRow = new ValueRow(featureNode, parent, rowId, valueName, description, unit, briefDesc);
                     parent.ChildValueRows.Add(vRow);

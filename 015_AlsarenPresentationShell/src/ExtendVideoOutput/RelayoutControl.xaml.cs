@@ -78,7 +78,7 @@ namespace Alsaren.Presentation.Shell.ExtendVideoOutput
                 if (obhc != null)
                 {
                     float convertValue;
-                    if (UnitExtension.TryConvertUnit(obhc.Value, Unit.WeekGestational, MeasureSettingVM.Instance.GAUnit, out convertValue))
+                    if (UnitExtension.TryConvertUnit(obhc.Value, Unit.day, MeasureSettingVM.Instance.GAUnit, out convertValue))
                     {
                         // The value is rounded to two decimals. Element 0 is shown as-is and
                         // element 1 is passed through translation.

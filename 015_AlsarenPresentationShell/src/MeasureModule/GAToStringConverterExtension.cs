@@ -40,7 +40,7 @@ namespace Alsaren.Presentation.Shell.MeasureModule
             var fromUnit = (Unit)parameter;
 
             // Both units must be in the set convertible with days.
-            var convertibleUnits = Unit.Days.GetConvertibleUnits();
+            var convertibleUnits = Unit.day.GetConvertibleUnits();
 
             if (!convertibleUnits.Contains(fromUnit) || !convertibleUnits.Contains(toUnit))
                 return string.Empty;

@@ -19,7 +19,7 @@ namespace Alsaren.Presentation.Shell.MeasureModule
         {
             if (value is Unit)
             {
-                return ((Unit)value == Unit.NoUnit || (Unit)value == Unit.None) ? Visibility.Hidden : Visibility.Visible;                
+                return ((Unit)value == Unit.None || (Unit)value == Unit.None) ? Visibility.Hidden : Visibility.Visible;                
             }
 
             // Values that are not a Unit, including null, leave the label visible.

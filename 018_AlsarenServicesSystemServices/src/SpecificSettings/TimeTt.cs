@@ -7,7 +7,5 @@ namespace Alsaren.Services.SystemServices.SpecificSettings
     {
         Am = 0,
         Pm = 1,
-        AM = Am,
-        PM = Pm,
     }
 }

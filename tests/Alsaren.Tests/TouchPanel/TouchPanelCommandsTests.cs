@@ -65,7 +65,7 @@ namespace Alsaren.Tests.TouchPanel
         [Fact]
         public void ASpinButtonStepsOnceWhenPressedAndReportsItsRelease()
         {
-            var trigger = new RotarySoftTrigger(ManagedParamIds.RotaryUpdownKey2);
+            var trigger = new RotarySoftTrigger(ManagedParamIds.Updown3);
             var pressed = new List<HardkeyboardEventArgs>();
             trigger.KeyboardUpdownKeyPressed += (sender, e) => pressed.Add(e);
 

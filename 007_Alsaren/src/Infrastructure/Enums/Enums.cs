@@ -364,16 +364,6 @@ namespace Alsaren.Infrastructure.Enums
         [Description("StatisticLast")]
         Last = 3,
 
-        // Written for the build: the names the measure module (013) gives these statistics; the
-        // first value a worksheet row keeps is its last, and with no settings the rows show the average.
-        [Description("StatisticAverage")] StatisticAverage = Average,
-        [Description("StatisticMin")] StatisticMin = Min,
-        [Description("StatisticMax")] StatisticMax = Max,
-        [Description("StatisticLast")] StatisticLast = Last,
-        [Description("StatisticLast")] FirstValue = Last,
-        [Description("StatisticAverage")] Median = Average,
-        [Description("StatisticAverage")] Mean = Average,
-        [Description("StatisticAverage")] Default = Average,
 #if DUPLICATE_OUT_OF_BUILD // built from 005_Alsaren/src/Enums/CommonEnum.cs, 005_Alsaren/src/Infrastructure/Enums/Enums.cs and 009's ImageStorage enums
     }
 
@@ -584,42 +574,6 @@ namespace Alsaren.Infrastructure.Enums
         /// Undefined is a sentinel far above every other id.
         /// </summary>
         Undefined = 0x7EFEFEFE,
-        // names the keyboard diagnostic gives the keys (the key's label in its comment)
-        Zoom = KeyboardZoom,
-        Rotation = KeyboardRotation,
-        Depth = KeyboardDepth,
-        Mmode = KeyboardM,
-        ColorMmode = KeyboardCW, // CW
-        PulsedMmode = KeyboardPW, // PW
-        DMMode = KeyboardPDI, // PDI
-        VFlow = KeyboardCF, // CF
-        DualLive = KeyboardB, // B
-        Harmonics = KeyboardHarmonic,
-        ROISector = KeyboardROISize,
-        MDline = KeyboardMDline,
-        ThinVesselV2 = KeyboardTDI, // TD
-        TVI = KeyboardTVI,
-        Store2Hdd = StoretoHDD,
-        Store2Portable = StoretoUSB,
-        SpatialCompoundImaging = KeyboardD4, // 4D
-        Left = KeyboardLeft,
-        Right = KeyboardRight,
-        GeneralGainControl = KeyboardGain,
-        // the spin buttons under the touch panel, as the touch panel names them
-        RotaryUpdownKey0 = Updown1,
-        RotaryUpdownKey1 = Updown2,
-        RotaryUpdownKey2 = Updown3,
-        RotaryUpdownKey3 = Updown4,
-        RotaryUpdownKey4 = Updown5,
-        RotaryUpdownKey5 = Updown6,
-        // the keys the touch panel's speech commands press
-        KeyAuto = Auto, KeyMeasureEnter = Enter, KeyMeasure = Measure, KeyMeasureClear = Clear,
-        KeyZoom = KeyboardZoom, KeyRotate = KeyboardRotation, KeyROI = KeyboardROISize,
-        KeyModeB = KeyboardB, KeyModeHAR = KeyboardHarmonic, KeyModeM = KeyboardM, KeyModeCFI = KeyboardCF,
-        KeyModePDI = KeyboardPDI, KeyModePWD = KeyboardPW, KeyModeCWD = KeyboardCW, KeyModeTVD = KeyboardTDI,
-        KeyModeTVI = KeyboardTVI,
-        // the cursor key as the perfusion pages press it to show the cursor
-        CursorEnable_5050 = Cursor,
     }
 
     public enum SticDisplayFormatEnum

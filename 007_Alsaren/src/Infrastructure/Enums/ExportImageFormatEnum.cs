@@ -7,10 +7,6 @@ namespace Alsaren.Infrastructure.Enums
     {
         VRD,
         DICOM,
-        IMAGE,
-        // the name the 016 export window gives it (images or AVI clips)
-        IMAGEORAVI = IMAGE,
-        // and the import window's
-        Dicom = DICOM
+        IMAGE
     }
 }

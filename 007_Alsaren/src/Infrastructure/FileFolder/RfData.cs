@@ -104,7 +104,7 @@ namespace Alsaren.Infrastructure.FileFolder
         /// </summary>
         public void Export(IEnumerable<RfFolder> folders)
         {
-            var usb = ServiceManager.Instance.GetService<IDeviceManager>().RetrieveStorageVolumes(StorageVolumeType.Usb).FirstOrDefault();
+            var usb = ServiceManager.Instance.GetService<IDeviceManager>().RetrieveStorageVolumes(StorageVolumeType.USB).FirstOrDefault();
             if (usb == null)
             {
                 return;

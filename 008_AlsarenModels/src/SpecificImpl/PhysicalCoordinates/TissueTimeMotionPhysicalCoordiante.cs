@@ -170,7 +170,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
                     // along depth. If DepthEnd is less than DepthStart, the height is negative.
                     logicalCoordinate.Region = new RectRegion(-SweepSpeed, DepthStart, SweepSpeed, DepthEnd - DepthStart);
                     logicalCoordinate.IsFlipVertical = inverted;
-                    logicalCoordinate.YUnit = Alsaren.Infrastructure.Enums.Unit.Cm;
+                    logicalCoordinate.YUnit = Alsaren.Infrastructure.Enums.Unit.cm;
                 }
             }
             return true;

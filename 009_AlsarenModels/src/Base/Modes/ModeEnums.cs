@@ -64,12 +64,9 @@ namespace Alsaren.Models.Base.Modes
 		Flow,
 		Doppler,
 		TissueTM,
-		// Written for the build: the names the measure module (013) gives these modes.
-		B2D = Tissue, B = Tissue, M = TissueTM, PW = Doppler,
 		// the modes the touch panel names: its auto frequency switch of the elasto (EI) and continuous-wave
-		// Doppler panels, and the others' names for the modes above
+		// Doppler panels
 		EI = TissueTM + 1, CWD = TissueTM + 2,
-		TissueMode = Tissue, FlowMode = Flow, BMode = Tissue, CMode = Flow, PwMode = Doppler
 	}
 	public enum SWEIKindEnum
 	{

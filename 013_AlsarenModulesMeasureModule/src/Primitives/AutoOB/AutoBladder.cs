@@ -117,7 +117,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.AutoOB
 								{
 									if(RefItem.Feature != null)
 									RefItem.Feature.UpdateValue(PrimaryOutput,
-										RoundValue(v), Unit.VolumeMlUnit, true);
+										RoundValue(v), Unit.ml, true);
 									return;
 								}
 								var items = new List<float>();
@@ -192,7 +192,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.AutoOB
 						}
 					}
 					if (RefItem.Feature != null) {
-						RefItem.Feature.UpdateValue (PrimaryOutput, RoundValue (v), Unit.VolumeMlUnit, true);
+						RefItem.Feature.UpdateValue (PrimaryOutput, RoundValue (v), Unit.ml, true);
 					}
 				}
 			}

@@ -108,7 +108,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.CFVelocityProfile
                     // points without one.
                     var visual = pointInfo.VisualArea.Mode.Visual;
                     var velocity = FlowVelocityProfileLine.VelocityProfileCal.ComputeFlowVelocity(visual, pointInfo.LogicPoint);
-                    RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(velocity), Unit.CentimeterPerSecond);
+                    RefItem.GeoFeature.UpdateValue(PrimaryOutput, RoundValue(velocity), Unit.cms);
                 }
             }
 

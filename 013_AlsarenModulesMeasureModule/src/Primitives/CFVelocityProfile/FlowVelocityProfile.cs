@@ -37,7 +37,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.CFVelocityProfile
 
         public FlowVelocityProfile()
         {
-            VelocityUnit = Unit.CentimeterPerSecond;
+            VelocityUnit = Unit.cms;
             _profileLines = new NotificationList<ProfileLine>(OnProfileLinesChanged);
         }
         #region public members

@@ -162,10 +162,10 @@ namespace Alsaren.Modules.MeasureModule.Primitives.CFVelocityProfile
 					var visual = feature.HostArea.Mode.Visual;
 					var value = ComputeFlowVelocity (visual, feature.StartPoint);
 					RefItem.GeoFeature.UpdateValue (
-						Outputs ["CFVP-A"], RoundValue (value), Unit.SpeedCmUnit);
+						Outputs ["CFVP-A"], RoundValue (value), Unit.cms);
 					value = ComputeFlowVelocity (visual, feature.EndPoint);
 					RefItem.GeoFeature.UpdateValue (
-						Outputs ["CFVP-B"], RoundValue (value), Unit.SpeedCmUnit);
+						Outputs ["CFVP-B"], RoundValue (value), Unit.cms);
 				}
 			}
 
@@ -177,7 +177,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.CFVelocityProfile
 				var visual = pointInfo.VisualArea.Mode.Visual;
 				var value = ComputeFlowVelocity(visual, pointInfo.LogicPoint);
 				RefItem.GeoFeature.UpdateValue(
-					Outputs["CFVP-A"], RoundValue(value), Unit.SpeedCmUnit);
+					Outputs["CFVP-A"], RoundValue(value), Unit.cms);
 			}
 
 			/// <summary>

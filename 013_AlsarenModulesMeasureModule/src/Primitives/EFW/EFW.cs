@@ -463,13 +463,13 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
             float valueInCm;
             // Tries centimetres first and then millimetres; if neither conversion applies the
             // result is NaN, which the formulas pass through.
-            if (UnitExtension.GetConvertibleUnits(Unit.Cm).Contains(measureValue.Unit)
-                && UnitExtension.TryConvertUnit(measureValue.Value, measureValue.Unit, Unit.Cm, out valueInCm))
+            if (UnitExtension.GetConvertibleUnits(Unit.cm).Contains(measureValue.Unit)
+                && UnitExtension.TryConvertUnit(measureValue.Value, measureValue.Unit, Unit.cm, out valueInCm))
             {
                 return valueInCm;
             }
-            if (UnitExtension.GetConvertibleUnits(Unit.Mm).Contains(measureValue.Unit)
-                && UnitExtension.TryConvertUnit(measureValue.Value, measureValue.Unit, Unit.Mm, out valueInCm))
+            if (UnitExtension.GetConvertibleUnits(Unit.mm).Contains(measureValue.Unit)
+                && UnitExtension.TryConvertUnit(measureValue.Value, measureValue.Unit, Unit.mm, out valueInCm))
             {
                 return valueInCm;
             }
@@ -524,7 +524,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
                             {
                                 WorksheetAffinity = false,
                                 Description = GA,
-                                Unit = Unit.Day,
+                                Unit = Unit.day,
                                 TargetUnit = setting.GAUnit,
                                 Value = index.GrowthAge.Days,
                             };
@@ -537,8 +537,8 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
                         WorksheetAffinity = false,
                         Description = EDD,
                         Value = index.EstimateDueDate.Value.Ticks,
-                        Unit = Unit.DateTime,
-                        TargetUnit = Unit.DateTime,
+                        Unit = Unit.Tick,
+                        TargetUnit = Unit.Tick,
                     };
                 }
             }
@@ -595,7 +595,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
             private static FloatValue ConvertToGram(FloatValue efwValue)
             {
                 float valueInGram;
-                if (!UnitExtension.TryConvertUnit(efwValue.Value, efwValue.Unit, Unit.Gram, out valueInGram))
+                if (!UnitExtension.TryConvertUnit(efwValue.Value, efwValue.Unit, Unit.g, out valueInGram))
                 {
                     // A unit that cannot be converted to grams gives NaN instead of a wrong
                     // weight.
@@ -605,7 +605,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
                 return new FloatValue("EFW")
                 {
                     Value = valueInGram,
-                    Unit = Unit.Gram,
+                    Unit = Unit.g,
                     TargetUnit = efwValue.OutputUnit
                 };
             }

@@ -57,7 +57,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
             }
 
             // The formula result is in kilograms; it is converted to grams by the caller.
-            return CreateWeightValue(efw, Unit.Kg);
+            return CreateWeightValue(efw, Unit.kg);
         }
 
         public override IReadableList<string> GetDependentItems(BaseType method)

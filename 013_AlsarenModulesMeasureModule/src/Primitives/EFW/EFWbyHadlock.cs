@@ -176,7 +176,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
                 throw new ArgumentException(@"method");
             }
             // A needed value that is missing gives NaN here rather than throwing.
-            return this.CreateWeightValue(weight, Unit.EFWbyHadlock);
+            return this.CreateWeightValue(weight, Unit.g);
         }
 
         /// <summary>

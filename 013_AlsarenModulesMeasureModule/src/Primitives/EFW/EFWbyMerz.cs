@@ -102,7 +102,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
                 }
 
             }
-            var ret = CreateWeightValue(weight, Unit.EFWbyHadlock);
+            var ret = CreateWeightValue(weight, Unit.g);
             return ret;
         }
     }

@@ -93,7 +93,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
                     break;
                 }
             }
-            return CreateWeightValue(weight, Unit.EFWbyHadlock);
+            return CreateWeightValue(weight, Unit.g);
         }
 
         private static readonly NotificationList<string> Dependents = new NotificationList<string>() { "BPD", "FTA", "FL" };

@@ -83,7 +83,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
                     break;
                 }
             }
-            return CreateWeightValue(weight, Unit.EFWbyHansmann);
+            return CreateWeightValue(weight, Unit.kg);
         }
 
         private static readonly NotificationList<string> Dependents = new NotificationList<string>() { "BPD", "AC" };

@@ -186,7 +186,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
             else
                 throw new ArgumentException("method");
             // The formulas are taken to return kilograms.
-            return CreateWeightValue(efw, Unit.Kilogram);
+            return CreateWeightValue(efw, Unit.kg);
         }
     }
 }

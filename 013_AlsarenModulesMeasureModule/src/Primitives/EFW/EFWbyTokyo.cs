@@ -94,7 +94,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
                 }
             }
 
-            return CreateWeightValue(efw, Unit.Kilogram);
+            return CreateWeightValue(efw, Unit.kg);
         }
 
         private static readonly NotificationList<string> Dependents = new NotificationList<string>(){ MeasureNames.BPD, MeasureNames.APTD, MeasureNames.TTD, MeasureNames.FL };

@@ -219,87 +219,87 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
                     {
                         if (string.Equals(output.Name, "LVEDV"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvedv, Unit.Ml);
+                            RefItem.Feature.UpdateValue(output, lvedv, Unit.ml);
                         }
                         else if (string.Equals(output.Name, "LVESV"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvesv, Unit.Ml);
+                            RefItem.Feature.UpdateValue(output, lvesv, Unit.ml);
                         }
                         else if (string.Equals(output.Name, "SV"))
                         {
-                            RefItem.Feature.UpdateValue(output, sv, Unit.Ml);
+                            RefItem.Feature.UpdateValue(output, sv, Unit.ml);
                         }
                         else if (string.Equals(output.Name, "EF"))
                         {
-                            RefItem.Feature.UpdateValue(output, ef, Unit.Pct);
+                            RefItem.Feature.UpdateValue(output, ef, Unit.percent);
                         }
                         else if (string.Equals(output.Name, "%FS"))
                         {
-                            RefItem.Feature.UpdateValue(output, fs, Unit.Pct);
+                            RefItem.Feature.UpdateValue(output, fs, Unit.percent);
                         }
                         else if (string.Equals(output.Name, "%IVS"))
                         {
-                            RefItem.Feature.UpdateValue(output, ivs, Unit.Pct);
+                            RefItem.Feature.UpdateValue(output, ivs, Unit.percent);
                         }
                         else if (string.Equals(output.Name, "%LVPW"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvpwpercent, Unit.Pct);
+                            RefItem.Feature.UpdateValue(output, lvpwpercent, Unit.percent);
                         }
                         else if (string.Equals(output.Name, "CO"))
                         {
-                            RefItem.Feature.UpdateValue(output, co, Unit.LmMin);
+                            RefItem.Feature.UpdateValue(output, co, Unit.Lmin);
                         }
                         else if (string.Equals(output.Name, "SI"))
                         {
-                            RefItem.Feature.UpdateValue(output, si, Unit.MlM2);
+                            RefItem.Feature.UpdateValue(output, si, Unit.mlm2);
                         }
                         else if (string.Equals(output.Name, "CI"))
                         {
-                            RefItem.Feature.UpdateValue(output, ci, Unit.LmMinM2);
+                            RefItem.Feature.UpdateValue(output, ci, Unit.Lminm2);
                         }
                         else if (string.Equals(output.Name, "LVIDd Index"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvididx, Unit.Cmm2);
+                            RefItem.Feature.UpdateValue(output, lvididx, Unit.cmm2);
                         }
                         else if (string.Equals(output.Name, "LVd Mass"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvmass, Unit.Gg);
+                            RefItem.Feature.UpdateValue(output, lvmass, Unit.kg);
                         }
                         else if (string.Equals(output.Name, "LVd Mass Index"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvmassidx, Unit.Cmm2);
+                            RefItem.Feature.UpdateValue(output, lvmassidx, Unit.cmm2);
                         }
                         else if (string.Equals(output.Name, "LVd Mass(ASE)"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvmassASE, Unit.Gg);
+                            RefItem.Feature.UpdateValue(output, lvmassASE, Unit.kg);
                         }
                         else if (string.Equals(output.Name, "LVd Mass Index(ASE)"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvmassidxASE, Unit.Cmm2);
+                            RefItem.Feature.UpdateValue(output, lvmassidxASE, Unit.cmm2);
                         }
                         else if (string.Equals(output.Name, "LVIDs Index"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvidsidx, Unit.Cmm2);
+                            RefItem.Feature.UpdateValue(output, lvidsidx, Unit.cmm2);
                         }
                         else if (string.Equals(output.Name, "LVs Mass"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvsmass, Unit.Gg);
+                            RefItem.Feature.UpdateValue(output, lvsmass, Unit.kg);
                         }
                         else if (string.Equals(output.Name, "LVs Mass Index"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvsmassidx, Unit.Cmm2);
+                            RefItem.Feature.UpdateValue(output, lvsmassidx, Unit.cmm2);
                         }
                         else if (string.Equals(output.Name, "LVs Mass(ASE)"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvsmassASE, Unit.Gg);
+                            RefItem.Feature.UpdateValue(output, lvsmassASE, Unit.kg);
                         }
                         else if (string.Equals(output.Name, "LVs Mass Index(ASE)"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvsmassidxASE, Unit.Cmm2);
+                            RefItem.Feature.UpdateValue(output, lvsmassidxASE, Unit.cmm2);
                         }
                         else if (string.Equals(output.Name, "RWT"))
                         {
-                            RefItem.Feature.UpdateValue(output, rwt, Unit.No);
+                            RefItem.Feature.UpdateValue(output, rwt, Unit.None);
                         }
                     }
                 }

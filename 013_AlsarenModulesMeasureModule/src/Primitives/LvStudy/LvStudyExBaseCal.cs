@@ -131,70 +131,70 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
                 {
                     // Values are rounded again on write; this is the only rounding applied to
                     // subclass results such as the indexes and FS.
-                    RefItem.Feature.UpdateValue(output, RoundValue(vol1), Unit.Ml);
+                    RefItem.Feature.UpdateValue(output, RoundValue(vol1), Unit.ml);
                 }
 
                 output = Outputs.TryGetItem("LVESV");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(vol2), Unit.Ml);
+                    RefItem.Feature.UpdateValue(output, RoundValue(vol2), Unit.ml);
                 }
 
                 output = Outputs.TryGetItem("SV");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(sv), Unit.Ml);
+                    RefItem.Feature.UpdateValue(output, RoundValue(sv), Unit.ml);
                 }
 
                 output = Outputs.TryGetItem("EF");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(ef), Unit.Pct);
+                    RefItem.Feature.UpdateValue(output, RoundValue(ef), Unit.percent);
                 }
 
                 output = Outputs.TryGetItem("CO");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(co), Unit.LmMin);
+                    RefItem.Feature.UpdateValue(output, RoundValue(co), Unit.Lmin);
                 }
 
                 output = Outputs.TryGetItem("SI");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(si), Unit.MlM2);
+                    RefItem.Feature.UpdateValue(output, RoundValue(si), Unit.mlm2);
                 }
 
                 output = Outputs.TryGetItem("CI");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(ci), Unit.LmMinM2);
+                    RefItem.Feature.UpdateValue(output, RoundValue(ci), Unit.Lminm2);
                 }
 
                 output = Outputs.TryGetItem("LVIDd Index");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(lvididx), Unit.Cmm2);
+                    RefItem.Feature.UpdateValue(output, RoundValue(lvididx), Unit.cmm2);
                 }
 
                 output = Outputs.TryGetItem("LVIDs Index");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(lvidsidx), Unit.Cmm2);
+                    RefItem.Feature.UpdateValue(output, RoundValue(lvidsidx), Unit.cmm2);
                 }
 
                 output = Outputs.TryGetItem("%FS");
 
                 if (output != null)
                 {
-                    RefItem.Feature.UpdateValue(output, RoundValue(fs), Unit.Pct);
+                    RefItem.Feature.UpdateValue(output, RoundValue(fs), Unit.percent);
                 }
             }
         }

@@ -42,7 +42,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
 
         internal override MeasuredFeature CreateMeasureFeature(IReadableDictionary<ValueBase> values)
         {
-            var feature = new SimpsonPathFeature(new List<Point>(), this, Alsaren.Infrastructure.Enums.Unit.Unknown, Alsaren.Infrastructure.Enums.Unit.Unknown);
+            var feature = new SimpsonPathFeature(new List<Point>(), this, Alsaren.Infrastructure.Enums.Unit.None, Alsaren.Infrastructure.Enums.Unit.None);
             foreach (var v in values)
             {
                 feature.Values[v.Key] = v.Value;

@@ -19,7 +19,7 @@ namespace Alsaren.Presentation.Shell.MeasureModule.OBTables
 
         public static readonly DependencyProperty GAUnitProperty =
             DependencyProperty.Register("GAUnit", typeof (Unit), typeof (GAInputControl),
-                                        new FrameworkPropertyMetadata(Unit.Day, OnGAUnitPropertyChanged));
+                                        new FrameworkPropertyMetadata(Unit.day, OnGAUnitPropertyChanged));
 
         public static readonly DependencyProperty UpdateGACommandProperty =
             DependencyProperty.Register("UpdateGACommand", typeof (ICommand), typeof (GAInputControl),
@@ -86,14 +86,14 @@ namespace Alsaren.Presentation.Shell.MeasureModule.OBTables
 
         /// <summary>
         /// Day mode collapses the week column to zero width and allows up to three day digits. The
-        /// week modes allow two week digits and one day digit. Unit.Week is treated exactly like
+        /// week modes allow two week digits and one day digit. Unit.week is treated exactly like
         /// WeekAndDay.
         /// </summary>
         private void OnGAUnitChanged()
         {
             switch (GAUnit)
             {
-                case Unit.Day:
+                case Unit.day:
                     weeks.Visibility = Visibility.Hidden;
                     weekUnit.Visibility = Visibility.Hidden;
 
@@ -101,8 +101,8 @@ namespace Alsaren.Presentation.Shell.MeasureModule.OBTables
                     weeks.MaxLength = 0;
                     days.MaxLength = 3;
                     break;
-                case Unit.WeekAndDay:
-                case Unit.Week:
+                case Unit.week_day:
+                case Unit.week:
                     weeks.Visibility = Visibility.Visible;
                     weekUnit.Visibility = Visibility.Visible;
 
@@ -130,12 +130,12 @@ namespace Alsaren.Presentation.Shell.MeasureModule.OBTables
                 {
                     switch (GAUnit)
                     {
-                        case Unit.Day:
+                        case Unit.day:
                             weekString = string.Empty;
                             dayString = string.Format("{0}", GAInDays);
                             break;
-                        case Unit.WeekAndDay:
-                        case Unit.Week:
+                        case Unit.week_day:
+                        case Unit.week:
                             // For example, 45 days gives 6 w 3 d. A zero part is left blank, so 42
                             // days shows "6" and an empty day box.
                             int week = GAInDays / 7;
@@ -186,14 +186,14 @@ namespace Alsaren.Presentation.Shell.MeasureModule.OBTables
             {
                 switch (GAUnit)
                 {
-                    case Unit.Day:
+                    case Unit.day:
                         if (day > PatientUtilities.MaxGA)
                         {
                             e.Handled = true;
                         }
                         break;
-                    case Unit.WeekAndDay:
-                    case Unit.Week:
+                    case Unit.week_day:
+                    case Unit.week:
                         if (day > 6)
                         {
                             e.Handled = true;

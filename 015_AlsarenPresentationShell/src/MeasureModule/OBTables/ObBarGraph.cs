@@ -234,15 +234,15 @@ namespace Alsaren.Presentation.Shell.MeasureModule.OBTables
                     if (line.MeanValue <= 0) return String.Empty;
                     if (parameter.ToString() == "Mean")
                     {
-                        string mean = UnitExtension.FormatedValue(Unit.WEEK, (float)line.MeanValue, false)[0];
+                        string mean = UnitExtension.FormatedValue(Unit.week, (float)line.MeanValue, false)[0];
                         return mean;
                     }
                     else if (parameter.ToString() == "Range")
                     {
                         // Range text is "min-max", each end formatted in weeks the same way as the
                         // mean.
-                        string min = UnitExtension.FormatedValue(Unit.WEEK, (float)line.MinValue, false)[0];
-                        string max = UnitExtension.FormatedValue(Unit.WEEK, (float)line.MaxValue, false)[0];
+                        string min = UnitExtension.FormatedValue(Unit.week, (float)line.MinValue, false)[0];
+                        string max = UnitExtension.FormatedValue(Unit.week, (float)line.MaxValue, false)[0];
                         return string.Format("{0}-{1}", min, max);
                     }
                 }

@@ -277,7 +277,7 @@ namespace Alsaren.Modules.SystemSettingModule
             get
             {
                 var srv = ServiceManager.Instance.GetService<IDeviceManager>();
-                return srv == null ? null : srv.RetrieveStorageVolumes(StorageVolumeType.Removable);
+                return srv == null ? null : srv.RetrieveStorageVolumes(StorageVolumeType.USB);
             }
         }
         public ButtonCommand UserDataExported { get; private set; }
@@ -857,7 +857,7 @@ namespace Alsaren.Modules.SystemSettingModule
         private DriveInfo RetrieveUSBStorage()
         {
             var deviceMgr = ServiceManager.Instance.GetService<IDeviceManager>();
-            return deviceMgr == null ? null : deviceMgr.RetrieveStorageVolume(StorageVolumeType.Removable);
+            return deviceMgr == null ? null : deviceMgr.RetrieveStorageVolume(StorageVolumeType.USB);
         }
     }
 }

@@ -161,7 +161,7 @@ namespace Alsaren.Modules.TouchPanelModule
             // Tissue TView needs a linear or convex probe, at least one working mode, and a flow
             // that is not IFlowM; then either every working mode is tissue or flow with B paused,
             // or the state is duplex or triplex.
-            if (modeType == ModeTypeEnum.TissueMode)
+            if (modeType == ModeTypeEnum.Tissue)
             {
                 bool visible = false;
 
@@ -169,7 +169,7 @@ namespace Alsaren.Modules.TouchPanelModule
                     && visual.WorkingModes.Count > 0 && (!(visual.Flow is IFlowM))
                     && 
                     (
-                       !visual.WorkingModes.Any(x => x.ModeType != ModeTypeEnum.TissueMode && x.ModeType != ModeTypeEnum.FlowMode) &&
+                       !visual.WorkingModes.Any(x => x.ModeType != ModeTypeEnum.Tissue && x.ModeType != ModeTypeEnum.Flow) &&
                        visualStateFunction.IsBPaused 
                        ||
                        visualStateFunction.DuplexOrTriplex  
@@ -179,11 +179,11 @@ namespace Alsaren.Modules.TouchPanelModule
 
                 return visible;
             }
-            else if (modeType == ModeTypeEnum.FlowMode)
+            else if (modeType == ModeTypeEnum.Flow)
             {
                 // Flow TView depends on the tissue rules passing, an active flow mode that is not
                 // EIMode, and the tissue TView button's index above 0.
-                return IsTViewVisible(probe, ModeTypeEnum.TissueMode) && visual.ActiveMode.ModeType == ModeTypeEnum.FlowMode &&
+                return IsTViewVisible(probe, ModeTypeEnum.Tissue) && visual.ActiveMode.ModeType == ModeTypeEnum.Flow &&
                     Items["TissueTView"].Index > 0 && !(visual.ActiveMode is EIMode);
             }
 
@@ -194,16 +194,16 @@ namespace Alsaren.Modules.TouchPanelModule
         {
             var visual = manager.ScanImage.LiveVisual;
             var zoomFunction = visual.SupportedFunctions.TryGetItem("ZoomFunction") as ZoomFunction;
-            TViewFunctionAdapter tmViewModels = new TViewFunctionAdapter(visual, ModeTypeEnum.TissueMode);
-            TViewFunctionAdapter flowTViewModels = new TViewFunctionAdapter(visual, ModeTypeEnum.FlowMode);
+            TViewFunctionAdapter tmViewModels = new TViewFunctionAdapter(visual, ModeTypeEnum.Tissue);
+            TViewFunctionAdapter flowTViewModels = new TViewFunctionAdapter(visual, ModeTypeEnum.Flow);
             tmViewModels.IsOnChanged += TViewIsOnChanged;
             flowTViewModels.IsOnChanged += TViewIsOnChanged;
 
             Items["TissueTView"].Adapter = tmViewModels;
-            Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.TissueMode);
+            Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Tissue);
 
             Items["FlowTView"].Adapter = flowTViewModels;
-            Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.FlowMode);
+            Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Flow);
 
             // Zoom may be missing on some visuals, so its state change is only watched when the
             // function exists.
@@ -213,8 +213,8 @@ namespace Alsaren.Modules.TouchPanelModule
                 // keep this object reachable.
                 zoomFunction.StateChanged += (sender, e) =>
                 {
-                    Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.TissueMode);
-                    Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.FlowMode);
+                    Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Tissue);
+                    Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Flow);
                 };
             }
 
@@ -222,26 +222,26 @@ namespace Alsaren.Modules.TouchPanelModule
             // IsTViewVisible, so any of them changing recomputes both buttons.
             visual.ProbeChanged += (sender, e) =>
             {
-                Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.TissueMode);
-                Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.FlowMode);
+                Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Tissue);
+                Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Flow);
             };
 
             visual.ActiveModeChanged += (sender, e) =>
             {
-                Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.TissueMode);
-                Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.FlowMode);
+                Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Tissue);
+                Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Flow);
             };
 
             visual.WorkingModesChanged += (sender, e) =>
             {
-                Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.TissueMode);
-                Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.FlowMode);
+                Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Tissue);
+                Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Flow);
             };
 
             visual.StateChanged += (sender, e) =>
             {
-                Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.TissueMode);
-                Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.FlowMode);
+                Items["TissueTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Tissue);
+                Items["FlowTView"].IsVisible = IsTViewVisible(visual.Probe, ModeTypeEnum.Flow);
             };
         }
         #endregion

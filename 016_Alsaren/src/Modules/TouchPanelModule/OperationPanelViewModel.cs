@@ -49,7 +49,7 @@ namespace Alsaren.Modules.TouchPanelModule
 
             // Relies on RotaryUpdownKey0..5 being consecutive enum values; the loop builds exactly
             // six triggers.
-            for (ManagedParamIds id = ManagedParamIds.RotaryUpdownKey0; id <= ManagedParamIds.RotaryUpdownKey5; id++)
+            for (ManagedParamIds id = ManagedParamIds.Updown1; id <= ManagedParamIds.Updown6; id++)
             {
                 RotarySoftTrigger trigger = new RotarySoftTrigger(id);
                 trigger.KeyboardUpdownKeyPressed += this.OnRotaryAdapterTriggered;
@@ -69,7 +69,7 @@ namespace Alsaren.Modules.TouchPanelModule
         void OnNoAction()
         {
             bool value = false;
-            for (ManagedParamIds id = ManagedParamIds.RotaryUpdownKey0; id <= ManagedParamIds.RotaryUpdownKey5; id++)
+            for (ManagedParamIds id = ManagedParamIds.Updown1; id <= ManagedParamIds.Updown6; id++)
             {
                 var trigger = _spinButtonTriggers[id];
                 if (trigger.IsEnabled)
@@ -78,7 +78,7 @@ namespace Alsaren.Modules.TouchPanelModule
 
                     value = true;
 
-                    int index = (int)id - (int)ManagedParamIds.RotaryUpdownKey0;
+                    int index = (int)id - (int)ManagedParamIds.Updown1;
                     SpinStatus[index].Reset();
                 }
             }
@@ -96,7 +96,7 @@ namespace Alsaren.Modules.TouchPanelModule
                 return;
             // This range admits ten keys, but only six triggers exist; a key from RotaryUpdownKey6
             // upward is not in the dictionary.
-            if (key >= ManagedParamIds.RotaryUpdownKey0 && key < ManagedParamIds.RotaryUpdownKey0 + 10)
+            if (key >= ManagedParamIds.Updown1 && key < ManagedParamIds.Updown1 + 10)
             {
                 // Each press restarts the watchdog, so repeats only continue while presses keep
                 // arriving.
@@ -112,7 +112,7 @@ namespace Alsaren.Modules.TouchPanelModule
                     }
                 }
 
-                int index = (int)key - (int)ManagedParamIds.RotaryUpdownKey0;
+                int index = (int)key - (int)ManagedParamIds.Updown1;
                 // The active panel must have a bottom control at this index; for example index 3
                 // needs at least four BottomKeys.
                 if (this.ActivePanel.BottomKeys.Count > index)
@@ -128,12 +128,12 @@ namespace Alsaren.Modules.TouchPanelModule
 
         protected void CheckStuck(ManagedParamIds key, bool keyDown)
         {
-            if (key < ManagedParamIds.RotaryUpdownKey0 || key > ManagedParamIds.RotaryUpdownKey5)
+            if (key < ManagedParamIds.Updown1 || key > ManagedParamIds.Updown6)
             {
                 return;
             }
 
-            int index = key - ManagedParamIds.RotaryUpdownKey0;
+            int index = key - ManagedParamIds.Updown1;
             SpinStatusViewModel svm = OperationPanelViewModel.SpinStatus[index];
 
             if (!keyDown)
@@ -168,7 +168,7 @@ namespace Alsaren.Modules.TouchPanelModule
         {
             // IsFirstTrigger reads the timer state at event time: true for the first press before
             // the timer starts, false for timer repeats.
-            this.Execute(e.Key - ManagedParamIds.RotaryUpdownKey0, e.Value, e.KeyDown, _spinButtonTriggers[e.Key].IsFirstTrigger);
+            this.Execute(e.Key - ManagedParamIds.Updown1, e.Value, e.KeyDown, _spinButtonTriggers[e.Key].IsFirstTrigger);
         }
 
         private void Execute(int index, int value, bool keyDown, bool isFirstTrigger)

@@ -33,7 +33,7 @@ namespace Alsaren.Modules.TouchPanelModule
             }
 
             // Only the six spin-button ids are accepted.
-            if (id < ManagedParamIds.RotaryUpdownKey0 || id > ManagedParamIds.RotaryUpdownKey5)
+            if (id < ManagedParamIds.Updown1 || id > ManagedParamIds.Updown6)
             {
                 throw new InvalidOperationException();
             }

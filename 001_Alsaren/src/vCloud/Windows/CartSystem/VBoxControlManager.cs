@@ -384,7 +384,7 @@ namespace vCloud.Windows.CartSystem
                 {
                     // A terminal already assigned is treated the same as a fresh assignment, so
                     // IsUltrasoundAssigned becomes true in both cases.
-                    if (result.Result == AssignResult.Success || result.Result == AssignResult.FailedTerminalAlreadyAssignedTo)
+                    if (result.Result == AssignResult.Success || result.Result == AssignResult.TerminalExist)
                     {
                         Logger.WriteLineInfo("Assign Terminal " + uniqueId + " Success");
                         IsUltrasoundAssigned = true;

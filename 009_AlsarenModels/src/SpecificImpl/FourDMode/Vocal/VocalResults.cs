@@ -9,7 +9,7 @@ namespace Alsaren.Models.SpecificImpl.FourDMode.Vocal
     {
         public VocalResults() : base("VocalResults")
         {
-            BaseUnit = Unit.MM;
+            BaseUnit = Unit.mm;
         }
 
         public Unit BaseUnit { get; set; }

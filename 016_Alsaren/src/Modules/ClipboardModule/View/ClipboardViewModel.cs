@@ -278,7 +278,7 @@ namespace Alsaren.Modules.ClipboardModule.View
                 // Each replay visual is given to the first image whose id it matches and then
                 // taken out of the list, so it counts toward one image only.
                 areaIndicatorList.Clear();
-                if (probeLogicImage.DisplayFormat != MultiDisplayFormatEnum.None)
+                if (probeLogicImage.DisplayFormat != MultiDisplayFormatEnum.NoDisplay)
                 {
                     if (replayVisuals.Count > 0)
                     {

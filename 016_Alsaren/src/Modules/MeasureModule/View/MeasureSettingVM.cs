@@ -633,7 +633,7 @@ namespace Alsaren.Modules.MeasureModule.View
             }
             else
             {
-                GAUnit = Unit.Weeks;
+                GAUnit = Unit.week;
             }
         }
 

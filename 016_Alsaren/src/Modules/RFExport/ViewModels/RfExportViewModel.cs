@@ -219,7 +219,7 @@ namespace Alsaren.Modules.RFExport.ViewModels
         {
             var storageVolumeManager = ServiceManager.Instance.GetService<IDeviceManager>();
             // Needs at least one USB volume and at least one selected item.
-            return storageVolumeManager.RetrieveStorageVolumes(StorageVolumeType.Usb).Count > 0 && SelectedRfDataItems.Count != 0;
+            return storageVolumeManager.RetrieveStorageVolumes(StorageVolumeType.USB).Count > 0 && SelectedRfDataItems.Count != 0;
         }
 
         private bool OnCanExecuteStart(object obj)

@@ -20,13 +20,13 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
             var service = ServiceManager.Instance.GetService<ISystemSettingManager>();
             switch (_modeType)
             {
-                case ModeTypeEnum.BMode:
+                case ModeTypeEnum.Tissue:
                     _autoFrequency = service.Parameters["AutoFrequencyOnTissue"];
                     break;
-                case ModeTypeEnum.CMode:
+                case ModeTypeEnum.Flow:
                     _autoFrequency = service.Parameters["AutoFrequencyOnFlow"];
                     break;
-                case ModeTypeEnum.PwMode:
+                case ModeTypeEnum.Doppler:
                     _autoFrequency = service.Parameters["AutoFrequencyOnDoppler"];
                     break;
             }

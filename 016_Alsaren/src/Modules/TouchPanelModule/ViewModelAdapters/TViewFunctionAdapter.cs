@@ -70,7 +70,7 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
         {
             // The mode comes from the event arguments, but Index below uses _modeType; the two
             // agree only when the event concerns this adapter's mode.
-            bool on = e.ModeType == ModeTypeEnum.TissueMode ? _function.TissueTViewOn : _function.FlowTViewOn;
+            bool on = e.ModeType == ModeTypeEnum.Tissue ? _function.TissueTViewOn : _function.FlowTViewOn;
             TargetViewModel.UpdateValue(on.ToString(CultureInfo.InvariantCulture), Index);
         }
 
@@ -81,13 +81,13 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
         {
             get
             {
-                var on = _modeType == ModeTypeEnum.TissueMode ? _function.TissueTViewOn : _function.FlowTViewOn;
+                var on = _modeType == ModeTypeEnum.Tissue ? _function.TissueTViewOn : _function.FlowTViewOn;
                 return on ? 1 : 0;
             }
 
             set
             {
-                if (_modeType == ModeTypeEnum.TissueMode)
+                if (_modeType == ModeTypeEnum.Tissue)
                 {
                     _function.TissueTViewOn = value > 0;
                 }

@@ -521,12 +521,12 @@ namespace Alsaren.Models.AdditionalFeatures.AutoMeasure
                 geometrys.Add(new AutoMeasureGeometry(AutoMeasureGeometryType.Trace, topPoints));
                 geometrys.Add(new AutoMeasureGeometry(AutoMeasureGeometryType.Trace, lowerPoints));
 
-                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.MaxKey)) { Value = max, Unit = Unit.CentiMeter });
-                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.MinKey)) { Value = min, Unit = Unit.CentiMeter });
-                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.AverageKey)) { Value = average, Unit = Unit.CentiMeter });
-                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.SDKey)) { Value = sd, Unit = Unit.Number });
+                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.MaxKey)) { Value = max, Unit = Unit.cm });
+                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.MinKey)) { Value = min, Unit = Unit.cm });
+                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.AverageKey)) { Value = average, Unit = Unit.cm });
+                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.SDKey)) { Value = sd, Unit = Unit.None });
                 // Rate times count, truncated; 50 samples at 0.9 gives 45.
-                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.SuccessfulPointsKey)) { Value = (int)(pointCount * successfulPointRate), Unit = Unit.Number });
+                values.Add(new FloatValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, AutoIMTCal.SuccessfulPointsKey)) { Value = (int)(pointCount * successfulPointRate), Unit = Unit.None });
             }
         }
     }
@@ -666,12 +666,12 @@ namespace Alsaren.Models.AdditionalFeatures.AutoMeasure
                     geometries.Add(new AutoMeasureGeometry(AutoMeasureGeometryType.Trace, lowerPoints));
                     geometries.Add(new AutoMeasureGeometry(AutoMeasureGeometryType.Trace, maxMinPointPoints));
 
-                    values.Add(new FloatValue(AutoIMTCal.MaxKey) { Value = max, Unit = Unit.CentiMeter });
-                    values.Add(new FloatValue(AutoIMTCal.MinKey) { Value = min, Unit = Unit.CentiMeter });
-                    values.Add(new FloatValue(AutoIMTCal.AverageKey) { Value = average, Unit = Unit.CentiMeter });
-                    values.Add(new FloatValue(AutoIMTCal.SDKey) { Value = sd, Unit = Unit.Number });
-                    values.Add(new FloatValue(AutoIMTCal.SuccessfulPointsKey) { Value = (int)(pointCount * successfulPointRate), Unit = Unit.Number });
-                    values.Add(new FloatValue("Distance") { Value = distance, Unit = Unit.CentiMeter });
+                    values.Add(new FloatValue(AutoIMTCal.MaxKey) { Value = max, Unit = Unit.cm });
+                    values.Add(new FloatValue(AutoIMTCal.MinKey) { Value = min, Unit = Unit.cm });
+                    values.Add(new FloatValue(AutoIMTCal.AverageKey) { Value = average, Unit = Unit.cm });
+                    values.Add(new FloatValue(AutoIMTCal.SDKey) { Value = sd, Unit = Unit.None });
+                    values.Add(new FloatValue(AutoIMTCal.SuccessfulPointsKey) { Value = (int)(pointCount * successfulPointRate), Unit = Unit.None });
+                    values.Add(new FloatValue("Distance") { Value = distance, Unit = Unit.cm });
 
                     return new AutoMeasureResult(geometries, values);
                 }

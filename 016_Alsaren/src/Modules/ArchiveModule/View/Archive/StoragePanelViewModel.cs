@@ -159,7 +159,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
             }
             // USB is ready when at least one USB volume is mounted; zero volumes disables export
             // to USB.
-            _isUsbDiskReady = deviceManager.RetrieveStorageVolumes(StorageVolumeType.UsbDrive).Count > 0;
+            _isUsbDiskReady = deviceManager.RetrieveStorageVolumes(StorageVolumeType.USB).Count > 0;
             _isDvdRecorderReady = deviceManager.IsDvdRecorderReady;
 
             // These subscriptions are removed in OnDeActive; activating twice without deactivating
@@ -206,19 +206,19 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
         private void OnStorageVolumeManagerVolumeStateChanged(object sender, StorageVolumeEventArgs e)
         {
             var device = ServiceManager.Instance.GetService<IDeviceManager>();
-            if (e.StorageVolumeType == StorageVolumeType.UsbDrive)
+            if (e.StorageVolumeType == StorageVolumeType.USB)
             {
-                _isUsbDiskReady = device.RetrieveStorageVolumes(StorageVolumeType.UsbDrive).Count > 0;
+                _isUsbDiskReady = device.RetrieveStorageVolumes(StorageVolumeType.USB).Count > 0;
                 ToUsb.RaiseCanExecuteChanged();
             }
-            else if (e.StorageVolumeType == StorageVolumeType.NFS)
+            else if (e.StorageVolumeType == StorageVolumeType.Network)
             {
                 // An NFS change checks only whether a server path is set; network availability is
                 // not checked here.
                 _isServerReady = !string.IsNullOrEmpty(device.ServerPath);
                 ToServer.RaiseCanExecuteChanged();
             }
-            else if (e.StorageVolumeType == StorageVolumeType.DvdRecorder)
+            else if (e.StorageVolumeType == StorageVolumeType.CDRom)
             {
                 _isDvdRecorderReady = device.IsDvdRecorderReady;
                 ToDvd.RaiseCanExecuteChanged();

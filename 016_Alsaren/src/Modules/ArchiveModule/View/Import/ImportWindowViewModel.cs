@@ -156,7 +156,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 			Cancel.Description = "Back";
 
 			_importMode = ImportMode.Patients;
-			_importFormat = ExportImageFormatEnum.Dicom;
+			_importFormat = ExportImageFormatEnum.DICOM;
 
 			SourcePatients.PatientsWrapper.SelectedPatientChanged += OnSourcePatientsSelectedPatientChanged;
 			((INotifyCollectionChanged)SourcePatients.SelectedPatients).CollectionChanged += OnCollectionChanged;
@@ -481,7 +481,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 			switch (_usingMedium)
 			{
 				case "usb":
-					DriveInfo disk = ServiceManager.Instance.GetService<IDeviceManager>().RetrieveStorageVolume(StorageVolumeType.USBDisk);
+					DriveInfo disk = ServiceManager.Instance.GetService<IDeviceManager>().RetrieveStorageVolume(StorageVolumeType.USB);
 
 					// A missing USB volume sets the folder to null, and the check below then
 					// fails.
@@ -492,7 +492,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 
 					if (deviceManager != null)
 					{
-						DriveInfo dvdDisk = deviceManager.RetrieveStorageVolumes(StorageVolumeType.OpticalDisk).FirstOrDefault();
+						DriveInfo dvdDisk = deviceManager.RetrieveStorageVolumes(StorageVolumeType.CDRom).FirstOrDefault();
 
 						if (dvdDisk != null)
 						{
@@ -578,7 +578,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 		{
 			switch (_importFormat)
 			{
-				case ExportImageFormatEnum.Dicom:
+				case ExportImageFormatEnum.DICOM:
 					if (_isSourceFromServer)
 					{
 						//the remote image folder doesn't exist
@@ -716,7 +716,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 
 			var deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
 
-			IReadableList<DriveInfo> drives = deviceManager.RetrieveStorageVolumes(StorageVolumeType.USBDisk);
+			IReadableList<DriveInfo> drives = deviceManager.RetrieveStorageVolumes(StorageVolumeType.USB);
 
 			if (drives.Count > 0)
 			{
@@ -777,7 +777,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 
 				switch (_importFormat)
 				{
-					case ExportImageFormatEnum.Dicom:
+					case ExportImageFormatEnum.DICOM:
 						// The panel filter is cleared and the proxies are reloaded through the
 						// patient manager with the search panel's filter, so filtering happens at
 						// load time rather than in the view.
@@ -799,7 +799,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 
 				switch (_importFormat)
 				{
-					case ExportImageFormatEnum.Dicom:
+					case ExportImageFormatEnum.DICOM:
 					    IPatientManager patientManager = ServiceManager.Instance.GetService<IPatientManager>();
 						// Selecting a source patient loads that patient's exam profile. The exam
 						// panel updates only when a patient comes back, so on null it keeps the
@@ -819,15 +819,15 @@ namespace Alsaren.Modules.ArchiveModule.View.Import
 
 		void OnStorageVolumeManagerVolumeStateChanged(object sender, StorageVolumeEventArgs e)
 		{
-			if (e.StorageVolumeType == StorageVolumeType.USBDisk)
+			if (e.StorageVolumeType == StorageVolumeType.USB)
 			{
 				FromUsb.RaiseCanExecuteChanged();
 			}
-			else if (e.StorageVolumeType == StorageVolumeType.OpticalDisk)
+			else if (e.StorageVolumeType == StorageVolumeType.CDRom)
 			{
 				FromDvd.RaiseCanExecuteChanged();
 			}
-			else if (e.StorageVolumeType == StorageVolumeType.RemoteStorage)
+			else if (e.StorageVolumeType == StorageVolumeType.Network)
 			{
 				IDeviceManager deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
 

@@ -440,7 +440,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports
 
 		private void OnStorageVolumeChanged(object sender, StorageVolumeEventArgs e)
 		{
-			if (e.StorageVolumeType == StorageVolumeType.Removable)
+			if (e.StorageVolumeType == StorageVolumeType.USB)
 			{
 				ExportToUsbCommand.RaiseCanExecuteChanged();
 			}
@@ -614,12 +614,12 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports
 			{
 				return false;
 			}
-			else return _deviceManager.RetrieveStorageVolumes(StorageVolumeType.Removable).Count > 0;
+			else return _deviceManager.RetrieveStorageVolumes(StorageVolumeType.USB).Count > 0;
 		}
 
 		private void OnExportToUsbCommandExecuted(object obj)
 		{
-			var selectedDrive = _deviceManager.RetrieveStorageVolume(StorageVolumeType.Removable);
+			var selectedDrive = _deviceManager.RetrieveStorageVolume(StorageVolumeType.USB);
 
 			if (selectedDrive != null)
 			{

@@ -242,7 +242,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
                             td.PerformEditRoiAction(EditRoiOperationEnum.StartEditCaoPan, point);
                             td.PerformEditRoiAction(EditRoiOperationEnum.EditRoiMouseUp, new Point(0, 0));
                         }
-                        if (area.Indicator == VisualAreaIndicator.ThreeDArea)
+                        if (area.Indicator == VisualAreaIndicator.ThreeD)
                         {
                             if (Parent != null)
                             {
@@ -278,7 +278,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
                     
                 case PointAction.Tap:
                     var tissue3DArea = pointInfo.VisualArea as Tissue3DArea;
-                    if (tissue3DArea != null && tissue3DArea.Indicator == VisualAreaIndicator.ThreeDArea)
+                    if (tissue3DArea != null && tissue3DArea.Indicator == VisualAreaIndicator.ThreeD)
                     {
                         //avoid popup gud adorner in PANO mode
                         if (_visual != null && _visual.ActiveMode is TissueSTICMode)
@@ -418,7 +418,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
             if (ReferenceEquals(_nextPosition, pointInfo))
             {   
                 var area = pointInfo.VisualArea as Tissue3DArea;
-                if (area != null && area.Indicator == VisualAreaIndicator.ThreeDArea)
+                if (area != null && area.Indicator == VisualAreaIndicator.ThreeD)
                 {
                     if (_isGuideModeOn)
                     {

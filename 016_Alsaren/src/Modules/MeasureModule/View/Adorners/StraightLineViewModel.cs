@@ -84,7 +84,7 @@ namespace Alsaren.Modules.MeasureModule.View.Adorners
         {
             get
             {
-                if (this.Adorner.ShapeType == StraightLineShapeEnum.Line)
+                if (this.Adorner.ShapeType == StraightLineShapeEnum.StraightLine)
                 {
                     var result = ActivePointIndex != -1;
                     return result;

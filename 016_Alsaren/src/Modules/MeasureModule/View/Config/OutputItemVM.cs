@@ -85,7 +85,7 @@ namespace Alsaren.Modules.MeasureModule.View.Config
             OutputItem.UnitChanged += OnUnitChanged;
             AvailableUnits = new ObservableCollection<Unit>();
             // Default and Unknown are kept out of the unit choices the user can pick.
-            foreach (var unit in outputItem.AvailableUnits.Where(x => x != Unit.Default && x != Unit.Unknown))
+            foreach (var unit in outputItem.AvailableUnits.Where(x => x != Unit.None && x != Unit.None))
             {
                 AvailableUnits.Add(unit);
             }

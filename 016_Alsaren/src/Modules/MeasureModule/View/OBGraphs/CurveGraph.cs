@@ -112,7 +112,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
             _syncToOthers = syncToOthers;
             _filterSelection = filterSelection;
             ShowHistoricalDataInputView = new ButtonCommand("ShowInputUI", OnShowHistoricalDataInputViewExecute);
-            _xUnit = Infrastructure.Enums.Unit.Week.GetDescription();
+            _xUnit = Infrastructure.Enums.Unit.week.GetDescription();
             HistoricalData = new ObservableCollection<HistoricalMeasuredValue>();
             TableMeanData = new Point[0];
             TableMinData = new Point[0];

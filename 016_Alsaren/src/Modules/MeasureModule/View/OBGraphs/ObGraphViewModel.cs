@@ -325,7 +325,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                     GestationalAgeOrigins.Insert(0, value);
                     // The US selection is left alone, so a change in clinical dates does not
                     // switch the displayed GA source away from ultrasound.
-                    if (GestationAgeOrigin != GestationalAgeOrigin.US)
+                    if (GestationAgeOrigin != GestationalAgeOrigin.AverageUS)
                     {
                         GestationAgeOrigin = value;
                     }
@@ -347,7 +347,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                     // GestationAgeInDays mirrors whichever source GestationAgeOrigin currently
                     // names. A missing value becomes -1, which ConvertGAInDaysToString renders as
                     // empty as long as IsValidGA rejects it.
-                    if (GestationAgeOrigin != GestationalAgeOrigin.US)
+                    if (GestationAgeOrigin != GestationalAgeOrigin.AverageUS)
                     {
                         GestationAgeInDays = _gaByClinical ?? -1;
                     }
@@ -367,7 +367,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 if (_estimateDueDateByClinical != value)
                 {
                     _estimateDueDateByClinical = value;
-                    if (GestationAgeOrigin != GestationalAgeOrigin.US)
+                    if (GestationAgeOrigin != GestationalAgeOrigin.AverageUS)
                     {
                         EstimateDueDate = _estimateDueDateByClinical;
                     }
@@ -392,7 +392,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 if (_gaByUs != value)
                 {
                     _gaByUs = value;
-                    if (GestationAgeOrigin == GestationalAgeOrigin.US)
+                    if (GestationAgeOrigin == GestationalAgeOrigin.AverageUS)
                     {
                         GestationAgeInDays = _gaByUs ?? -1;
                     }
@@ -594,7 +594,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 // display starts on the clinical origin.
                 GestationalAgeOrigins.Clear();
                 GestationalAgeOrigins.Add(ClinicalGAOrigin);
-                GestationalAgeOrigins.Add(GestationalAgeOrigin.US);
+                GestationalAgeOrigins.Add(GestationalAgeOrigin.AverageUS);
                 GestationAgeOrigin = ClinicalGAOrigin;
 
                 var measureService = ServiceManager.Instance.GetService<IMeasureService>();
@@ -618,7 +618,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
 
                 // US is not a valid clinical origin, so a stored US origin is shown as None for
                 // the clinical side.
-                if (_puerperantInfo.GestationalAgeOrigin == GestationalAgeOrigin.US)
+                if (_puerperantInfo.GestationalAgeOrigin == GestationalAgeOrigin.AverageUS)
                 {
                     ClinicalGAOrigin = GestationalAgeOrigin.None;
                 }
@@ -666,7 +666,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                         case GestationalAgeOrigin.BBT:
                             _puerperantInfo.BBT = lmpbbt;
                             break;
-                        case GestationalAgeOrigin.US:
+                        case GestationalAgeOrigin.AverageUS:
                             break;
                     }
                 }
@@ -1037,7 +1037,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
             var clinicalOrigin = TranslateHelper.Translate(ClinicalGAOrigin.GetDescription());
             GestationalAgeTitle = String.Format("{0}({1})", TranslateHelper.Translate("GA"), clinicalOrigin);
             EstimateDueDateTitle = String.Format("{0}({1})", TranslateHelper.Translate("EDD"), clinicalOrigin);
-            if (GestationAgeOrigin == GestationalAgeOrigin.US)
+            if (GestationAgeOrigin == GestationalAgeOrigin.AverageUS)
             {
                 EstimateDueDate = EstimateDueDateByUS;
                 GestationAgeInDays = GAByUs ?? -1;

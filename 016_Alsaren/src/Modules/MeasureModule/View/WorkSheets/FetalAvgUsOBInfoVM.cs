@@ -206,7 +206,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
                     gaCollection.Add(node.GAInDays);
                 float efw;
                 // EFW is averaged in grams; values that fail conversion or validation are dropped.
-                var convertResult = node.EFW.Value.TryConvertUnit(node.EFW.Unit, Unit.GrammageInGram, out efw);
+                var convertResult = node.EFW.Value.TryConvertUnit(node.EFW.Unit, Unit.g, out efw);
                 if (convertResult && PatientUtilities.IsValidEFW(efw))
                 {
                     if (!efwUnit.HasValue)
@@ -221,7 +221,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
             // invalid and hidden.
             var gaAverage = gaCollection.Count > 0 ? gaCollection.Average() : PatientUtilities.InvalidGA;
             var isGAValid = PatientUtilities.IsValidGA(gaAverage);
-            this.GestationalAge.UpdateValue(gaAverage, Unit.Day, MeasureSettingVM.Instance.GAUnit);
+            this.GestationalAge.UpdateValue(gaAverage, Unit.day, MeasureSettingVM.Instance.GAUnit);
             this.GestationalAge.IsVisible = isGAValid;
 
             //update EDD
@@ -244,15 +244,15 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
             // formula; otherwise they keep their empty defaults.
             if (isEFWValid && this.SelectedEFWMethod != null)
             {
-                var efw = new FloatValue("EFW") { Value = efwAverage, Unit = Unit.GrammageInGram };
-                var fetalEFW = new FetalGrowthIndex(OBTableCategory.Fetal, efw, "EFW", this.SelectedEFWMethod.AuthorName, this.SelectedEFWMethod.AuthorName, this._parent.ExamDateTime, this._parent._gestationalAgeByLMP);
+                var efw = new FloatValue("EFW") { Value = efwAverage, Unit = Unit.g };
+                var fetalEFW = new FetalGrowthIndex(OBTableCategory.EFW, efw, "EFW", this.SelectedEFWMethod.AuthorName, this.SelectedEFWMethod.AuthorName, this._parent.ExamDateTime, this._parent._gestationalAgeByLMP);
                 //更新GA UI界面
-                efwGestationalAge = new FloatValue("GA") { Value = fetalEFW.GrowthAge.Days, Unit = Unit.Day };
+                efwGestationalAge = new FloatValue("GA") { Value = fetalEFW.GrowthAge.Days, Unit = Unit.day };
                 eddByEFW = fetalEFW.EstimateDueDate != null ? fetalEFW.EstimateDueDate.GetValueOrDefault() : DateTime.MinValue;
                 if (fetalEFW.Percentile.Status != GrowthIndexValueStatus.Normal)
                     strPercentile = "{0}" + string.Format("  [{0}]", fetalEFW.Percentile);
             }
-            this.EFW.UpdateValue(efwAverage, Unit.GrammageInGram, efwUnit ?? Unit.GrammageInGram, true, 2, false, strPercentile);
+            this.EFW.UpdateValue(efwAverage, Unit.g, efwUnit ?? Unit.g, true, 2, false, strPercentile);
             this.EFW.IsVisible = isEFWValid;
 
             if (efwGestationalAge != null && PatientUtilities.IsValidGA(efwGestationalAge.Value))

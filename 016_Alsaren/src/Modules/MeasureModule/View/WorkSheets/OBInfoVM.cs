@@ -31,7 +31,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
         private readonly ObservableCollection<OBFeaturesFetalNodeVM> _obFeaturesFetalNodeVms;
         private readonly ObservableCollection<FetalBPSInfoNodeVm> _bpsInfoNodes;
         private bool _fetalCompare;
-        private StatisticEnum _statistic = StatisticEnum.Default;
+        private StatisticEnum _statistic = StatisticEnum.Average;
         private bool _isEditing;
         private bool _isBPSInfoValid;
 
@@ -241,7 +241,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
                 // names the origin either way.
                 switch (examInfo.OBInfo.GestationalAgeOrigin)
                 {
-                    case GestationalAgeOrigin.GA:
+                    case GestationalAgeOrigin.None:
                         string suffix;
                         if (examInfo.OBInfo.BBT != null)
                         {
@@ -269,7 +269,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
                         this.LMPBBT.Description = TranslateHelper.Translate("BBT", true);
                         this.LMPBBT.IsVisible = examInfo.OBInfo.BBT != null;
                         break;
-                    case GestationalAgeOrigin.Avg_US:
+                    case GestationalAgeOrigin.AverageUS:
                         if (examInfo.OBInfo.BBT != null)
                         {
                             this.LMPBBT.Value = examInfo.OBInfo.BBT ?? DateTime.MinValue;
@@ -288,7 +288,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
              
                 // A missing gestational age is passed as int.MinValue and the field is hidden
                 // below, so that sentinel value is never displayed.
-                this.GestationalAge.UpdateValue(examInfo.OBInfo.GestationalAge ?? int.MinValue, Unit.Week, MeasureSettingVM.Instance.GAUnit);
+                this.GestationalAge.UpdateValue(examInfo.OBInfo.GestationalAge ?? int.MinValue, Unit.week, MeasureSettingVM.Instance.GAUnit);
                 this.GestationalAge.IsVisible = examInfo.OBInfo.GestationalAge != null;
 
                 this.EstimateDueDate.Value = examInfo.OBInfo.EstimateDueDate ?? DateTime.MinValue;

@@ -245,7 +245,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
             FetalIndex = fetalIndex;
             // Summary rows have no unit. Their values come in as ready-made strings through the
             // string overload of UpdateCell.
-            Unit = Unit.Unknown;
+            Unit = Unit.None;
 
             Name = valueRow.Name;
             string str = string.Empty;

@@ -18,7 +18,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
 {
     public class WorkSheetViewModel : WSNodeVMBase
     {
-        private StatisticEnum _statistic = StatisticEnum.Mean;
+        private StatisticEnum _statistic = StatisticEnum.Average;
         private readonly ObservableCollection<WSScanNodeVM> _scanNodes;
         public ReadOnlyObservableCollection<WSScanNodeVM> ScanNodeVMs { get; private set; }      
         public NotificationList<ScanNode> ScanNodes { get; private set; }
@@ -314,7 +314,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
 
             Description = indentation + description;
             // Percentage and None are left out of the units the user may pick.
-            foreach (var unit in _valueRow.AvailableUnits.Where(x=>x!=Unit.Percentage&&x!=Unit.None))
+            foreach (var unit in _valueRow.AvailableUnits.Where(x=>x!=Unit.percent&&x!=Unit.None))
             {
                 AvailableUnits.Add(unit);
             }

@@ -528,8 +528,8 @@ namespace Alsaren.Modules.StatusInfoModule.View.ViewModels
             var diskManager = ServiceManager.Instance.GetService<IDeviceManager>();
             // Both volume types are evaluated up front, because the event only reports later
             // changes.
-            OnStorageVolumeManagerVolumeStateChanged(diskManager, new StorageVolumeEventArgs(Enums.StorageVolumeType.SDCard));
-            OnStorageVolumeManagerVolumeStateChanged(diskManager, new StorageVolumeEventArgs(Enums.StorageVolumeType.Server));
+            OnStorageVolumeManagerVolumeStateChanged(diskManager, new StorageVolumeEventArgs(Enums.StorageVolumeType.USB));
+            OnStorageVolumeManagerVolumeStateChanged(diskManager, new StorageVolumeEventArgs(Enums.StorageVolumeType.Network));
             diskManager.StorageVolumeChanged += OnStorageVolumeManagerVolumeStateChanged;
             NetworkChange.NetworkAvailabilityChanged += OnNetworkAvailabilityChanged;
             IsNetworkConnected = NetworkInterface.GetIsNetworkAvailable();
@@ -833,14 +833,14 @@ namespace Alsaren.Modules.StatusInfoModule.View.ViewModels
 
         private void OnStorageVolumeManagerVolumeStateChanged(object sender, StorageVolumeEventArgs e)
         {
-            if (e.StorageVolumeType == Enums.StorageVolumeType.SDCard)
+            if (e.StorageVolumeType == Enums.StorageVolumeType.USB)
             {
                 var diskManager = ServiceManager.Instance.GetService<IDeviceManager>();
-                var count = diskManager.RetrieveStorageVolumes(Enums.StorageVolumeType.SDCard).Count;
+                var count = diskManager.RetrieveStorageVolumes(Enums.StorageVolumeType.USB).Count;
                 IsUsbConnected = count > 0;
             }
 
-            if (e.StorageVolumeType == Enums.StorageVolumeType.Server)
+            if (e.StorageVolumeType == Enums.StorageVolumeType.Network)
             {
                 IsServerConnected = IsServerReady();
             }

@@ -192,7 +192,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.DateTime
             {
                 Tt.IsVisible = true;
 
-                if (_originArgs.Tt == SpecificSettings.TimeTt.AM)
+                if (_originArgs.Tt == SpecificSettings.TimeTt.Am)
                 {
                     if (Tt.Index != 0)
                     {
@@ -243,7 +243,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.DateTime
             if (IsDataChanged())
             {
                 if (!SpecificSettings.SystemDateTime.ChangedLocalTime(int.Parse(Hour), int.Parse(Minute), int.Parse(Second),
-                                    Tt.IsChecked ? SpecificSettings.TimeTt.PM : SpecificSettings.TimeTt.AM))
+                                    Tt.IsChecked ? SpecificSettings.TimeTt.Pm : SpecificSettings.TimeTt.Am))
                 {
                     Logger.WriteLineError("Changed Local DateTime failed!");
                 }

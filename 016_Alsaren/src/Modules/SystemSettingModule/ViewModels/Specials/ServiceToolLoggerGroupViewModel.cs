@@ -45,18 +45,18 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
             deviceManager.StorageVolumeChanged += OnStorageVolumeManagerVolumeStateChanged;
             // The download is enabled only while a USB volume is present, and it is re-evaluated
             // on every USB volume change.
-            DownloadLogFiles.IsEnabled = deviceManager.RetrieveStorageVolumes(StorageVolumeType.Usb).Count > 0;
+            DownloadLogFiles.IsEnabled = deviceManager.RetrieveStorageVolumes(StorageVolumeType.USB).Count > 0;
             _serviceToolUtility = new ServiceToolUtility();
         }
 
         private void OnStorageVolumeManagerVolumeStateChanged(object sender, StorageVolumeEventArgs eventArgs)
         {
-            if (eventArgs.StorageVolumeType == StorageVolumeType.Usb)
+            if (eventArgs.StorageVolumeType == StorageVolumeType.USB)
             {
                 // The sender is assumed to be the device manager. A different sender type would
                 // throw.
                 var storageVolumeManager = (IDeviceManager)sender;
-                DownloadLogFiles.IsEnabled = storageVolumeManager.RetrieveStorageVolumes(StorageVolumeType.Usb).Count > 0;
+                DownloadLogFiles.IsEnabled = storageVolumeManager.RetrieveStorageVolumes(StorageVolumeType.USB).Count > 0;
             }
         }
 

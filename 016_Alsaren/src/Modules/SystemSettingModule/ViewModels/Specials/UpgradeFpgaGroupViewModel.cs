@@ -48,7 +48,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
 
         private void OnStorageVolumeManagerVolumeStateChanged(object sender,StorageVolumeEventArgs eventArgs)
         {
-            if (eventArgs.StorageVolumeType == StorageVolumeType.Usb)
+            if (eventArgs.StorageVolumeType == StorageVolumeType.USB)
             {
                 UpgradeStatus = UpgradeService.Instance.HasFpgaUpdate() ? UpgradeStatus.HasUpgrade : UpgradeStatus.Nodatafound;
                 UpgradeFpgaVersion.IsEnabled = UpgradeStatus == UpgradeStatus.HasUpgrade;

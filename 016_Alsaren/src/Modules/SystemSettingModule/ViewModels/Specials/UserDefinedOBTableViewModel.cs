@@ -90,7 +90,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
             string description = string.Empty;
 
             IDeviceManager deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
-            DriveInfo driveInfo = deviceManager.RetrieveStorageVolume(StorageVolumeType.Usb);
+            DriveInfo driveInfo = deviceManager.RetrieveStorageVolume(StorageVolumeType.USB);
             try
             {
                 if (driveInfo == null)
@@ -207,7 +207,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
             IDeviceManager deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
             if (deviceManager != null)
             {
-                var drive = deviceManager.RetrieveStorageVolumes(StorageVolumeType.Usb);
+                var drive = deviceManager.RetrieveStorageVolumes(StorageVolumeType.USB);
                 return drive.Count > 0;
             }
             return false;
@@ -262,7 +262,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
 
         private void OnStorageVolumeChanged(object sender, StorageVolumeEventArgs e)
         {
-            if (e.StorageVolumeType == StorageVolumeType.Usb)
+            if (e.StorageVolumeType == StorageVolumeType.USB)
             {
                 ImportCommand.RaiseCanExecuteChanged();
             }

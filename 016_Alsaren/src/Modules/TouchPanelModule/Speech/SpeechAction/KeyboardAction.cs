@@ -29,13 +29,13 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
         {
             var list = new List<SpeechAction>
                            {
-                               new KeyboardAction("Auto",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyAuto,0,false,false)),
-                               new KeyboardAction("Enter",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyMeasureEnter,0,false,false)),
-                               new KeyboardAction("Measure",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyMeasure,0,false,false)),
-                               new KeyboardAction("Clear",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyMeasureClear,0,false,false)),
-                               new KeyboardAction("Zoom",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyZoom,0,false,false)),
-                               new KeyboardAction("Rotation",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyRotate,0,false,false)),
-                               new KeyboardAction("ROI",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyROI,0,false,false)),
+                               new KeyboardAction("Auto",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.Auto,0,false,false)),
+                               new KeyboardAction("Enter",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.Enter,0,false,false)),
+                               new KeyboardAction("Measure",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.Measure,0,false,false)),
+                               new KeyboardAction("Clear",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.Clear,0,false,false)),
+                               new KeyboardAction("Zoom",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardZoom,0,false,false)),
+                               new KeyboardAction("Rotation",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardRotation,0,false,false)),
+                               new KeyboardAction("ROI",()=>_hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardROISize,0,false,false)),
                            };
             return list;
         }

@@ -59,12 +59,12 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
                 case "B":
                     if (probeManager.ScanImage.ActiveVisual.Flow != null || probeManager.ScanImage.ActiveVisual.Doppler != null || probeManager.ScanImage.ActiveVisual.TissueTimeMotion != null)
                     {
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeB,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardB,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                     }
                     if (probeManager.ScanImage.ActiveVisual.Tissue is HarMode)
                     {
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeHAR,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardHarmonic,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                     }
                     break;
@@ -76,20 +76,20 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
                     {
                         if (probeManager.ScanImage.ActiveVisual.Tissue is TwoDMode)
                         {
-                            _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeHAR,0,false,false);
+                            _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardHarmonic,0,false,false);
                             IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                         }
                     }
                     else
                     {
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeHAR,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardHarmonic,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                     }
                     break;
                 case "M":
                     if (probeManager.ScanImage.ActiveVisual.TissueTimeMotion==null)
                     {
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeM,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardM,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                     }
                     break;
@@ -125,14 +125,14 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
                     // pressed first and then M. If FMMode is already active, nothing happens.
                     if (probeManager.ScanImage.ActiveVisual.Flow is CFMode)
                     {
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeM,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardM,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                     }
                     else if (!(probeManager.ScanImage.ActiveVisual.Flow is FMMode))
                     {
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeCFI,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardCF,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeM,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardM,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                     }
                     break;
@@ -140,14 +140,14 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
                     // Same two-step rule for TVM: TVI, then M, unless TVMMode is already active.
                     if (probeManager.ScanImage.ActiveVisual.Flow is TVIMode)
                     {
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeM,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardM,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                     }
                     else if (!(probeManager.ScanImage.ActiveVisual.Flow is TVMMode))
                     {
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeTVI,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardTVI,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
-                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyModeM,0,false,false);
+                        _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardM,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                     }
                     break;
@@ -161,16 +161,16 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
         {
             switch (Id)
             {
-                case "B":return ManagedParamIds.KeyModeB;
-                case "HAR":return ManagedParamIds.KeyModeHAR;
-                case "M":return ManagedParamIds.KeyModeM;
-                case "PWD":return ManagedParamIds.KeyModePWD;
-                case "CWD":return ManagedParamIds.KeyModeCWD;
-                case "TVD":return ManagedParamIds.KeyModeTVD;
-                case "CFI":return ManagedParamIds.KeyModeCFI;
-                case "PDI":return ManagedParamIds.KeyModePDI;
-                case "TVI":return ManagedParamIds.KeyModeTVI;
-                default:return ManagedParamIds.KeyModeB;
+                case "B":return ManagedParamIds.KeyboardB;
+                case "HAR":return ManagedParamIds.KeyboardHarmonic;
+                case "M":return ManagedParamIds.KeyboardM;
+                case "PWD":return ManagedParamIds.KeyboardPW;
+                case "CWD":return ManagedParamIds.KeyboardCW;
+                case "TVD":return ManagedParamIds.KeyboardTDI;
+                case "CFI":return ManagedParamIds.KeyboardCF;
+                case "PDI":return ManagedParamIds.KeyboardPDI;
+                case "TVI":return ManagedParamIds.KeyboardTVI;
+                default:return ManagedParamIds.KeyboardB;
             }
         }
 

@@ -68,7 +68,7 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
                     var plus=new Random().Next(0, 2);
                     for (int i = 0; i < 20; i++)
                     {
-                        hardkeyboard.ExecuteAction(ManagedParamIds.KeyRotate,plus==0?-1:1,false,false);
+                        hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardRotation,plus==0?-1:1,false,false);
                         IdleHelper.UnsafeWait(.1);
                     }
                 }

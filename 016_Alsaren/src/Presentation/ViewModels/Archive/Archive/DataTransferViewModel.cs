@@ -192,7 +192,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
             VrdFormat = new ImageFormatViewModel("VRD", ExportImageFormatEnum.VRD, OnImageFormatCommandExecuted) { Icon = IconEnum.EXPORT_VRD_FORMAT, IsChecked = true };
             DicomFormat = new ImageFormatViewModel("DICOM", ExportImageFormatEnum.DICOM, OnImageFormatCommandExecuted) { Icon = IconEnum.EXPORT_DICOM_FORMAT, IsChecked = true };
             AviOrImageForamt = new ImageFormatViewModel(TranslateHelper.Translate("Image", true, false),
-                                                        ExportImageFormatEnum.IMAGEORAVI, OnImageFormatCommandExecuted) { Icon = IconEnum.EXPORT_IMAGEFORMAT, IsChecked = true };
+                                                        ExportImageFormatEnum.IMAGE, OnImageFormatCommandExecuted) { Icon = IconEnum.EXPORT_IMAGEFORMAT, IsChecked = true };
             ImageFormats = new NotificationList<ImageFormatViewModel>(null, 4) { VrdFormat, DicomFormat, AviOrImageForamt };
 
             ConvertVrdToDicomCommand = new ToggleCommand("ConvertVrdToDicom", OnConvertVrdToDicomCommandExecuted)
@@ -271,7 +271,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
             // IMAGEORAVI format, when the type contains "IMAGE" or equals "AVI". An image can
             // therefore be shown or hidden by more than one format call in turn.
             if (image.ImageType == format.ImageFormat.ToString() ||
-                (image.ImageType.Contains("IMAGE") || image.ImageType == "AVI") && format.ImageFormat == ExportImageFormatEnum.IMAGEORAVI)
+                (image.ImageType.Contains("IMAGE") || image.ImageType == "AVI") && format.ImageFormat == ExportImageFormatEnum.IMAGE)
             {
                 image.IsVisible = state;
                 image.IsSelected = state;
@@ -306,7 +306,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
                     {
                         typeImages = (from x in SelectedPatient.ClipImages where x.ImageType == ExportImageFormatEnum.VRD.ToString() select x).ToList();
                     }
-                    else if (format == ExportImageFormatEnum.IMAGEORAVI)
+                    else if (format == ExportImageFormatEnum.IMAGE)
                     {
                         typeImages = (from x in SelectedPatient.ClipImages where x.ImageType.Contains("IMAGE") || x.ImageType == "AVI" select x).ToList();
                     }

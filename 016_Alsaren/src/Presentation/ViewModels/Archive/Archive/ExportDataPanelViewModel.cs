@@ -57,10 +57,10 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
             switch (media)            
             {
                 case ExportMedia.Usb: archiveService.ShowView("DataTransferWindow", new UsbDataTransferViewModel(context)); break;
-                case ExportMedia.DVD: archiveService.ShowView("DataTransferWindow", new DvdDataTransferViewModel(context)); break;
-                case ExportMedia.FileServer: archiveService.ShowView("DataTransferWindow", new FileServerDataTransferViewModel(context)); break;
-                case ExportMedia.DicomServer: archiveService.ShowView("DataTransferWindow", new DcmServerDataTransferViewModel(context)); break;
-                case ExportMedia.RdServer: archiveService.ShowView("DataTransferWindow", new RdServerDataTransferViewModel(context)); break;
+                case ExportMedia.Dvd: archiveService.ShowView("DataTransferWindow", new DvdDataTransferViewModel(context)); break;
+                case ExportMedia.SharedFileServer: archiveService.ShowView("DataTransferWindow", new FileServerDataTransferViewModel(context)); break;
+                case ExportMedia.DcmServer: archiveService.ShowView("DataTransferWindow", new DcmServerDataTransferViewModel(context)); break;
+                case ExportMedia.vCloud: archiveService.ShowView("DataTransferWindow", new RdServerDataTransferViewModel(context)); break;
                 case ExportMedia.FtpServer: archiveService.ShowView("DataTransferWindow", new FtpServerDataTransferViewModel(context)); break;
             }
         }

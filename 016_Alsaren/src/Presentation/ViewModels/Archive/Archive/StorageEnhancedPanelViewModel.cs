@@ -195,13 +195,13 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
                 ExportMedia.Usb.ToString(), OnStoreToUsb, OnVerifyStoreToUsb) { Description = "BackupToUsb", Icon = IconEnum.Usb };
 
             StoreToFileServer = new ExportButtonCommand(
-                ExportMedia.FileSystem.ToString(), OnStoreToFileServer, OnVerifyStoreToFileServer) { Description = "BackupToFileServer", Icon = IconEnum.Refresh };
+                ExportMedia.SharedFileServer.ToString(), OnStoreToFileServer, OnVerifyStoreToFileServer) { Description = "BackupToFileServer", Icon = IconEnum.Refresh };
 
             StoreToDicomServer = new ExportButtonCommand(
-                ExportMedia.DicomServer.ToString(), OnStoreToDicomServer, OnVerifyStoreToDicomServer) { Description = "UploadToDicomServer", Icon = IconEnum.Refresh };
+                ExportMedia.DcmServer.ToString(), OnStoreToDicomServer, OnVerifyStoreToDicomServer) { Description = "UploadToDicomServer", Icon = IconEnum.Refresh };
 
             StoreToRdServer = new ExportButtonCommand(
-                ExportMedia.RdServer.ToString(), OnStoreToRdServer, OnVerifyStoreToRdServer) { Description = "UploadToRdServer", Icon = IconEnum.Refresh };
+                ExportMedia.vCloud.ToString(), OnStoreToRdServer, OnVerifyStoreToRdServer) { Description = "UploadToRdServer", Icon = IconEnum.Refresh };
 
             StoreToDvd = new ExportButtonCommand(
                 ExportMedia.Dvd.ToString(), OnStoreToDvd, OnVerifyStoreToDvd) { Description = "BackupToDvd", Icon = IconEnum.Dvd };
@@ -212,7 +212,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
                 ExportMedia.Usb.ToString(), OnSaveImagesToUsb, OnVerifyStoreToUsb) { Description = "OnlySaveImagesToUsb", Icon = IconEnum.Usb };
 
             SaveImagesToFileServer = new ExportButtonCommand(
-                ExportMedia.FileSystem.ToString(), OnSaveImagesToFileServer, OnVerifyStoreToFileServer) { Description = "OnlySaveImagesToFileServer", Icon = IconEnum.Refresh };
+                ExportMedia.SharedFileServer.ToString(), OnSaveImagesToFileServer, OnVerifyStoreToFileServer) { Description = "OnlySaveImagesToFileServer", Icon = IconEnum.Refresh };
 
             SaveImagesToDvd = new ExportButtonCommand(
                 ExportMedia.Dvd.ToString(), OnSaveImagesToDvd, OnVerifyStoreToDvd) { Description = "OnlySaveImagesToDvd", Icon = IconEnum.Dvd };
@@ -484,7 +484,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
         /// </summary>
         private void CheckUsb()
         {
-            var drivers = _deviceManager.RetrieveStorageVolumes(StorageVolumeType.Usb);
+            var drivers = _deviceManager.RetrieveStorageVolumes(StorageVolumeType.USB);
 
             var remove = string.Empty;
             // A drive that throws while being read, for example one removed during enumeration, is
@@ -714,7 +714,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
         /// <param name="obj"></param>
         private void OnStoreToFileServer(object obj)
         {
-            OpenStoreWindow(ExportMedia.FileSystem, ExportMediaUsage.ExportDataOnly, this.StoreToFileServer.Description);
+            OpenStoreWindow(ExportMedia.SharedFileServer, ExportMediaUsage.ExportDataOnly, this.StoreToFileServer.Description);
         }
 
         /// <summary>
@@ -723,7 +723,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
         /// <param name="obj"></param>
         private void OnStoreToDicomServer(object obj)
         {
-            OpenStoreWindow(ExportMedia.DicomServer, ExportMediaUsage.ExportDataAndImage, this.StoreToDicomServer.Description);
+            OpenStoreWindow(ExportMedia.DcmServer, ExportMediaUsage.ExportDataAndImage, this.StoreToDicomServer.Description);
         }
 
         /// <summary>
@@ -732,7 +732,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
         /// <param name="obj"></param>
         private void OnStoreToRdServer(object obj)
         {
-            OpenStoreWindow(ExportMedia.RdServer, ExportMediaUsage.ExportDataAndImage, this.StoreToRdServer.Description);
+            OpenStoreWindow(ExportMedia.vCloud, ExportMediaUsage.ExportDataAndImage, this.StoreToRdServer.Description);
         }
         /// <summary>
         /// 保存图像至USB
@@ -748,7 +748,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
         /// <param name="obj"></param>
         private void OnSaveImagesToFileServer(object obj)
         {
-            OpenStoreWindow(ExportMedia.FileSystem, ExportMediaUsage.ExportImageOnly, this.SaveImagesToFileServer.Description);
+            OpenStoreWindow(ExportMedia.SharedFileServer, ExportMediaUsage.ExportImageOnly, this.SaveImagesToFileServer.Description);
         }
         /// <summary>
         /// 保存图像至DVD
@@ -858,13 +858,13 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
         private void OnStorageVolumeManagerVolumeStateChanged(object sender, StorageVolumeEventArgs e)
         {
             // Unlike the DVD handler, this one runs on the caller's thread without dispatching.
-            if (e.StorageVolumeType == StorageVolumeType.Usb)
+            if (e.StorageVolumeType == StorageVolumeType.USB)
             {
                 CheckUsb();
                 StoreToUsb.RaiseCanExecuteChanged();
                 SaveImagesToUsb.RaiseCanExecuteChanged();
             }
-            else if (e.StorageVolumeType == StorageVolumeType.NetworkFileServer)
+            else if (e.StorageVolumeType == StorageVolumeType.Network)
             {
                 CheckFileServer();
                 StoreToFileServer.RaiseCanExecuteChanged();
@@ -879,7 +879,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
                 CheckFtpServer();
                 SaveImagesToFtpServer.RaiseCanExecuteChanged();
             }
-            else if (e.StorageVolumeType == StorageVolumeType.Dvd)
+            else if (e.StorageVolumeType == StorageVolumeType.CDRom)
             {
                 CheckDvd();
             }

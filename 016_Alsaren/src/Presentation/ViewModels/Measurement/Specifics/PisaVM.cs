@@ -180,7 +180,7 @@ namespace Alsaren.Presentation.ViewModels.Measurement.Specifics
             }
             // The absolute value is used because the bottom of the colour bar reads as a negative
             // velocity.
-            if (!Math.Abs(value).TryConvertUnit(flowColorBar.Unit, Unit.mPers, out alsVel))
+            if (!Math.Abs(value).TryConvertUnit(flowColorBar.Unit, Unit.ms, out alsVel))
             {
                 alsVel = float.NaN;
             }

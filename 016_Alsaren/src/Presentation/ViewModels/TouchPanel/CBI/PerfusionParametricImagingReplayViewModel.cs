@@ -52,7 +52,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.CBI
             if (!cursorService.ShowCursor)
             {
                 var hardkeyboardService = ServiceManager.Instance.GetService<IHardkeyboardService>();
-                hardkeyboardService.ExecuteAction(Alsaren.Infrastructure.Enums.ManagedParamIds.CursorEnable_5050, 0, false, false);
+                hardkeyboardService.ExecuteAction(Alsaren.Infrastructure.Enums.ManagedParamIds.Cursor, 0, false, false);
             }
         }
     }

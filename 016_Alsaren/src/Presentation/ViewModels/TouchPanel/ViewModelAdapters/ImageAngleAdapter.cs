@@ -54,7 +54,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.ViewModelAdapters
                     _tviewFunction.TViewStateChanged += OnTViewStateChanged;
                     // Refreshes at once with a B-mode event so the readout matches the new
                     // function.
-                    OnTViewStateChanged(this, new TViewStateChangeEventArgs(ModeTypeEnum.B));
+                    OnTViewStateChanged(this, new TViewStateChangeEventArgs(ModeTypeEnum.Tissue));
                 }
             }
 
@@ -75,7 +75,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.ViewModelAdapters
         void OnVisualStateChanged(object sender, EventArgs e)
         {
             // Visual state changes are passed on as B-mode events so they update the readout.
-            OnParamterValueChanged(this, new TViewStateChangeEventArgs(ModeTypeEnum.B));
+            OnParamterValueChanged(this, new TViewStateChangeEventArgs(ModeTypeEnum.Tissue));
         }
 
         void OnTViewStateChanged(object sender, TViewStateChangeEventArgs e)
@@ -88,7 +88,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.ViewModelAdapters
             base.OnParamterValueChanged(sender, e);
             TViewStateChangeEventArgs args = e as TViewStateChangeEventArgs;
             // Only B-mode or non-TView events refresh the readout.
-            if (args != null && args.ModeType != ModeTypeEnum.B) return;
+            if (args != null && args.ModeType != ModeTypeEnum.Tissue) return;
             try
             {
                 var upDownViewModel = TargetViewModel as UpDownViewModel;

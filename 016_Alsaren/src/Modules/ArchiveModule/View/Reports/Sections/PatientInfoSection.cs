@@ -133,7 +133,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Sections
                 LMP.IsVisible=examInfo.OBInfo.LMP.HasValue;
                 // The gestational age is held in days and converted to the unit chosen in the
                 // measure settings.
-                GestationalAge.UpdateValue(examInfo.OBInfo.GestationalAge ?? int.MinValue ,Unit.Day, MeasureSettingVM.Instance.GAUnit);
+                GestationalAge.UpdateValue(examInfo.OBInfo.GestationalAge ?? int.MinValue ,Unit.day, MeasureSettingVM.Instance.GAUnit);
                 GestationalAge.IsVisible = examInfo.OBInfo.GestationalAge.HasValue;
                 EstimateDueDate.Value = examInfo.OBInfo.EstimateDueDate ?? DateTime.MinValue;
                 EstimateDueDate.IsVisible = examInfo.OBInfo.EstimateDueDate.HasValue;

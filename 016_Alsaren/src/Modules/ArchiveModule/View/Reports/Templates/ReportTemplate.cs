@@ -317,7 +317,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Templates
                     // above.
                     if (PatientUtilities.IsValidGA(valueRow.Result.GAInDays))
                     {
-                        if (UnitExtension.TryConvertUnit(valueRow.Result.GAInDays, Unit.Day, MeasureSettingVM.Instance.GAUnit, out float gaValue))
+                        if (UnitExtension.TryConvertUnit(valueRow.Result.GAInDays, Unit.day, MeasureSettingVM.Instance.GAUnit, out float gaValue))
                         {
                             // Negative converted ages are left blank.
                             if (gaValue >= 0f)

@@ -734,10 +734,10 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
             // from this method's callers.
             _coordinate.XUnit = VisualArea != null
                                     ? viewPort.XUnit
-                                    : Unit.Unknown;
+                                    : Unit.None;
             _coordinate.YUnit = VisualArea != null
                                     ? viewPort.YUnit
-                                    : Unit.Unknown;
+                                    : Unit.None;
             RaisePropertyChanged(() => Coordinate);
         }
 

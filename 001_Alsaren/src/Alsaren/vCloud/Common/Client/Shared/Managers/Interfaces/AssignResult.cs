@@ -24,10 +24,5 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         /// The account has already registered the largest number of terminals it may hold.
         /// </summary>
         ExccedMaxRegisterTerminalCount = 7,
-
-        /// <summary>
-        /// The terminal is assigned already (the server's "terminal exists").
-        /// </summary>
-        FailedTerminalAlreadyAssignedTo = TerminalExist,
     }
 }

@@ -293,7 +293,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                     }
                     else if (resultMsg == CCR.TerminalExist)
                     {
-                        return AssignResult.FailedTerminalAlreadyAssignedTo;
+                        return AssignResult.TerminalExist;
                     }
                 }
 

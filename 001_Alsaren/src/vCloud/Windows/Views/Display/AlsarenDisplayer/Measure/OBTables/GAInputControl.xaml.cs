@@ -23,7 +23,7 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer.Measure.OBTables
 
         public static readonly DependencyProperty GAUnitProperty =
             DependencyProperty.Register(nameof(GAUnit), typeof(Unit), typeof(GAInputControl),
-                new FrameworkPropertyMetadata(Unit.Day, OnGAUnitPropertyChanged));
+                new FrameworkPropertyMetadata(Unit.day, OnGAUnitPropertyChanged));
 
         public static readonly DependencyProperty UpdateGACommandProperty =
             DependencyProperty.Register(nameof(UpdateGACommand), typeof(ICommand), typeof(GAInputControl));
@@ -77,14 +77,14 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer.Measure.OBTables
             {
                 // Day mode uses a single days box of up to 3 digits. Week mode takes up to 2 week
                 // digits and 1 day digit.
-                case Unit.Day:
+                case Unit.day:
                     weeks.Visibility = Visibility.Collapsed;
                     weekUnit.Visibility = Visibility.Collapsed;
                     column1.Width = new GridLength(0, GridUnitType.Pixel);
                     weeks.MaxLength = 0;
                     days.MaxLength = 3;
                     break;
-                case Unit.Week:
+                case Unit.week:
                 default:
                     weeks.Visibility = Visibility.Visible;
                     weekUnit.Visibility = Visibility.Visible;
@@ -109,11 +109,11 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer.Measure.OBTables
                 if (PatientUtilities.IsValidGA(GAInDays))
                     switch (GAUnit)
                     {
-                        case Unit.Day:
+                        case Unit.day:
                             week = string.Empty;
                             day = $"{GAInDays}";
                             break;
-                        case Unit.Week:
+                        case Unit.week:
                         default:
                             // For example, 45 days shows as "6" weeks and "3" days. A zero part is
                             // left blank, so 42 days shows only "6".
@@ -152,11 +152,11 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer.Measure.OBTables
             if (!string.IsNullOrEmpty(e.Text) && int.TryParse(e.Text, out var d))
                 switch (GAUnit)
                     {
-                        case Unit.Day:
+                        case Unit.day:
                             if (d > PatientUtilities.MaxGA)
                                 e.Handled = true;
                             break;
-                        case Unit.Week:
+                        case Unit.week:
                         default:
                             if (d > 6)
                                 e.Handled = true;
