@@ -32,6 +32,8 @@ using vCloud.Windows.Resources.AlsarenDisplayer;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Logger = Alsaren.IUS.Common.Log.Logger;
+using AdornerConfiguration = vCloud.Windows.Displayers.AlsarenDisplayer.AdornerConfiguration;
 
 namespace vCloud.Windows.Views.Display.AlsarenDisplayer
 {
@@ -115,7 +117,8 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
         private void Initialize()
         {
             // Load the assemblies from current directory into the application domain
-            System.Reflection.Assembly.Load("Alsaren.Presentation.Shell");
+            // The workstation's shell is built into its one assembly, Alsaren.
+            System.Reflection.Assembly.Load("Alsaren");
 
             try
             {
@@ -370,30 +373,30 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
 
         private void ImageMarker_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (_mainModel.ScrorePageViewModel.ImageSharpnessScore != ImageMarker.Text)
+            if (_mainModel.ScrorePageViewModel.ImageMarkerScore != ImageMarker.Text)
             {
-                _mainModel.ScrorePageViewModel.ImageSharpnessScore = ImageMarker.Text;
+                _mainModel.ScrorePageViewModel.ImageMarkerScore = ImageMarker.Text;
             }
         }
         private void ImageBodyMark_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (_mainModel.ScrorePageViewModel.ImageSharpnessScore != ImageBodyMark.Text)
+            if (_mainModel.ScrorePageViewModel.ImageBodyMarkScore != ImageBodyMark.Text)
             {
-                _mainModel.ScrorePageViewModel.ImageSharpnessScore = ImageBodyMark.Text;
+                _mainModel.ScrorePageViewModel.ImageBodyMarkScore = ImageBodyMark.Text;
             }
         }
         private void CenterImage_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (_mainModel.ScrorePageViewModel.ImageSharpnessScore != CenterImage.Text)
+            if (_mainModel.ScrorePageViewModel.CenterImageScore != CenterImage.Text)
             {
-                _mainModel.ScrorePageViewModel.ImageSharpnessScore = CenterImage.Text;
+                _mainModel.ScrorePageViewModel.CenterImageScore = CenterImage.Text;
             }
         }
         private void PositiveLesionMeasurement_FocusableChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (_mainModel.ScrorePageViewModel.ImageSharpnessScore != PositiveLesionMeasurement.Text)
+            if (_mainModel.ScrorePageViewModel.PositiveLesionMeasurementScore != PositiveLesionMeasurement.Text)
             {
-                _mainModel.ScrorePageViewModel.ImageSharpnessScore = PositiveLesionMeasurement.Text;
+                _mainModel.ScrorePageViewModel.PositiveLesionMeasurementScore = PositiveLesionMeasurement.Text;
             }
         }
     }

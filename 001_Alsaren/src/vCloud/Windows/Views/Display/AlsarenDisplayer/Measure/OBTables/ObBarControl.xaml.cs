@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.View.OBGraphs;
@@ -186,12 +187,12 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer.Measure.OBTables
 					// falls through to UnsetValue.
 					if (parameter.ToString() == "Mean")
 					{
-						return UnitExtension.FormatedValue(Alsaren.Infrastructure.Enums.Unit.GA, (float)line.MeanValue, false)[0];
+						return UnitExtension.FormatedValue(Alsaren.Infrastructure.Enums.Unit.week, (float)line.MeanValue, false)[0];
 					}
 					if (parameter.ToString() == "Range")
 					{
-						var min = UnitExtension.FormatedValue(Alsaren.Infrastructure.Enums.Unit.GA, (float)line.MinValue, false)[0];
-						var max = UnitExtension.FormatedValue(Alsaren.Infrastructure.Enums.Unit.GA, (float)line.MaxValue, false)[0];
+						var min = UnitExtension.FormatedValue(Alsaren.Infrastructure.Enums.Unit.week, (float)line.MinValue, false)[0];
+						var max = UnitExtension.FormatedValue(Alsaren.Infrastructure.Enums.Unit.week, (float)line.MaxValue, false)[0];
 						return string.Format("{0}-{1}", min, max);
 					}
 				}
