@@ -31,7 +31,7 @@ namespace Alsaren.Tests.Devices
                 var volumes = new NotificationList<DriveInfo>();
                 EventHandler<StorageVolumeEventArgs> volumesChanged = null;
                 var devices = new InterfaceDouble<IDeviceManager>()
-                    .Answer("RetrieveStorageVolumes", args => (StorageVolumeType)args[0] == StorageVolumeType.Usb ? volumes : new NotificationList<DriveInfo>())
+                    .Answer("RetrieveStorageVolumes", args => (StorageVolumeType)args[0] == StorageVolumeType.USB ? volumes : new NotificationList<DriveInfo>())
                     .Answer("add_StorageVolumeChanged", args => { volumesChanged += (EventHandler<StorageVolumeEventArgs>)args[0]; return null; });
                 settings.Services.RegisterService(typeof(IDeviceManager), devices.Object);
                 settings.Services.RegisterService(typeof(IArchiveService), new InterfaceDouble<IArchiveService>().Object);
