@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
 using Alsaren.DataTypes;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.ViewPorts;
@@ -91,6 +94,24 @@ namespace Alsaren.Models.TView
 		{
 			return Angle.GetHashCode() ^ (_depthStart.GetHashCode()) ^ _depthEnd.GetHashCode() ^
 				   _zeroRadius.GetHashCode();
+		}
+
+		public override Geometry ToGeometry()
+		{
+			StreamGeometry sg = new StreamGeometry();
+
+			// The figure order is top-left, down the left edge, along the sampled bottom arc, up
+			// the right edge, and back across the straight top.
+			using (StreamGeometryContext sgc = sg.Open())
+			{
+				sgc.BeginFigure(TopLeft, true, true);
+				sgc.LineTo(BottomLeft, true, true);
+				sgc.PolyLineTo(BottmRightToBottomLeft.Select(p => (Point)p).ToArray(), true, false);
+				sgc.LineTo(BottomRight, true, true);
+				sgc.LineTo(TopRight, true, true);
+				sgc.LineTo(TopLeft, true, true);
+			}
+			return sg;
 		}
 
 		public DPoint[] BottmRightToBottomLeft { get; set; }

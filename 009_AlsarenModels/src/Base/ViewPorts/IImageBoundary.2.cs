@@ -1,3 +1,4 @@
+using System.Windows.Media;
 using Alsaren.DataTypes;
 
 namespace Alsaren.Models.Base.ViewPorts
@@ -15,5 +16,9 @@ namespace Alsaren.Models.Base.ViewPorts
 
 		double Width { get; }
 		double Height { get; }
+		/// <summary>
+		/// Builds a WPF geometry from the boundary.
+		/// </summary>
+		Geometry ToGeometry();
 	}
 }

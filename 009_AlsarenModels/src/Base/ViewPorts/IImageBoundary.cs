@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Media;
 using Alsaren.DataTypes;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Utilities;
@@ -88,6 +90,19 @@ namespace Alsaren.Models.Base.ViewPorts
             get { return TopRight.X - TopLeft.X; }
         }
 
+        /// <summary>
+        /// The base shape uses only TopLeft, TopRight and BottomLeft as an axis-aligned box, and
+        /// ignores BottomRight.
+        /// </summary>
+        public virtual Geometry ToGeometry()
+        {
+            return new RectangleGeometry(new Rect(
+                TopLeft.X,
+                TopLeft.Y,
+                TopRight.X - TopLeft.X,
+                BottomLeft.Y - TopLeft.Y));
+        }
+
         public BoundaryBase()
         {
             PointList = new List<vector2>() {
@@ -162,6 +177,20 @@ namespace Alsaren.Models.Base.ViewPorts
     /// </summary>
     public class LinearBoundary : BoundaryBase
     {
+        public override Geometry ToGeometry()
+        {
+            var result = new StreamGeometry();
+            using (var ctx = result.Open())
+            {
+                ctx.BeginFigure(TopLeft, true, true);
+                ctx.LineTo(BottomLeft, true, true);
+                ctx.LineTo(BottomRight, true, true);
+                ctx.LineTo(TopRight, true, true);
+                ctx.LineTo(TopLeft, true, true);
+            }
+            return result;
+        }
+
         protected override bool EqualTo(BoundaryBase other)
         {
             // Requires the other side to be linear as well, so a linear and a convex shape with
@@ -195,6 +224,22 @@ namespace Alsaren.Models.Base.ViewPorts
             Angle = angle;
             // Adds the fifth point, the vertex, so PointList[4] exists for this shape only.
             PointList.Add(new vector2());
+        }
+
+        public override Geometry ToGeometry()
+        {
+            var result = new StreamGeometry();
+            var depthRadius = ((Point)TopLeft - (Point)Vertex).Length;
+            var probeRadius = ((Point)BottomLeft - (Point)Vertex).Length;
+            using (var ctx = result.Open())
+            {
+                ctx.BeginFigure(TopLeft, true, true);
+                ctx.LineTo(BottomLeft, true, true);
+                ctx.ArcTo(BottomRight, new Size(probeRadius, probeRadius), 0, false, SweepDirection.Counterclockwise, true, true);
+                ctx.LineTo(TopRight, true, true);
+                ctx.ArcTo(TopLeft, new Size(depthRadius, depthRadius), 0, false, SweepDirection.Clockwise, true, true);
+            }
+            return result;
         }
 
         protected override bool EqualTo(BoundaryBase other)

@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
 using Alsaren.DataTypes;
 using Alsaren.Models.Base.Utilities;
 using Alsaren.Models.Base.ViewPorts;
@@ -104,6 +107,23 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
             }
 
             return false;
+        }
+
+        public override Geometry ToGeometry()
+        {
+            // The outline goes down the left side, along the bottom from left to right, up to the
+            // top right, and back along the reversed top edge. The figure is closed so the last
+            // segment returns to TopLeft.
+            StreamGeometry sg = new StreamGeometry();
+            using (StreamGeometryContext sgc = sg.Open())
+            {
+                sgc.BeginFigure(TopLeft, true, true);
+                sgc.LineTo(BottomLeft, true, true);
+                sgc.PolyLineTo(BottmLeftToBottomRight.Select(p => (Point)p).ToArray(), true, false);
+                sgc.LineTo(TopRight, true, true);
+                sgc.PolyLineTo(TopLetfToTopRight.Reverse().Select(p => (Point)p).ToArray(), true, false);
+            }
+            return sg;
         }
 
         // ReSharper disable once NonReadonlyFieldInGetHashCode
