@@ -35,12 +35,15 @@ namespace vCloud.Windows.Tests.Views
     {
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
         private readonly ConcurrentQueue<string> _asked = new ConcurrentQueue<string>();
+        private readonly Dictionary<string, ServerLeaf> _leaves = new Dictionary<string, ServerLeaf>();
+        private readonly Thread _acceptor;
         private readonly ClientManager _client;
 
         public AdminPagesTests()
         {
             _listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
+            _acceptor = new Thread(Accept) { IsBackground = true };
+            _acceptor.Start();
             AppManager.Instance.Clear();
             AppManager.Instance.RegisterManager<ISystemManager>(new InterfaceDouble<ISystemManager>()
                 .Answer("ServerAddress", "127.0.0.1").Answer("Port", ((IPEndPoint)_listener.LocalEndpoint).Port).Object);
@@ -53,10 +56,16 @@ namespace vCloud.Windows.Tests.Views
             AppManager.Instance.RegisterManager<IvCloudClientManager>(_client);
         }
 
+        /// <summary>
+        /// The client goes as the program's exit lets it go (its manager's Dispose stops the connection keeper and
+        /// closes the leaf); the server stops listening and closes its leaves.
+        /// </summary>
         public void Dispose()
         {
-            _client.Leaf.Close();
+            _client.Dispose();
             _listener.Stop();
+            _acceptor.Join();
+            foreach (var leaf in _leaves.Values) leaf.Close();
             AppManager.Instance.Clear();
         }
 
@@ -118,19 +127,18 @@ namespace vCloud.Windows.Tests.Views
 
         private void Accept()
         {
-            var leaves = new Dictionary<string, ServerLeaf>();
             try
             {
                 while (true)
                 {
                     var context = ChannelContext.Accept(new TcpConnection(_listener.AcceptTcpClient()));
-                    if (leaves.TryGetValue(context.LeafId, out var leaf))
+                    if (_leaves.TryGetValue(context.LeafId, out var leaf))
                     {
                         if (context is InputChannelContext input) leaf.AddInputChannel(input);
                         else leaf.UpdateOutputChannel((OutputChannelContext)context);
                         continue;
                     }
-                    leaves[context.LeafId] = new AdminServerLeaf(context, _asked);
+                    _leaves[context.LeafId] = new AdminServerLeaf(context, _asked);
                 }
             }
             catch (Exception)

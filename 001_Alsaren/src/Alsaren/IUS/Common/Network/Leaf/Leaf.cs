@@ -175,8 +175,8 @@ namespace Alsaren.IUS.Common.Network.Leaf
         }
 
         /// <summary>
-        /// The leaf closes when a main channel closes or no channels remain. In Dual mode with
-        /// fewer than two channels left, it also closes if an echo over the main output fails.
+        /// The leaf closes when a main channel closes or no channels remain. Otherwise, in Dual mode
+        /// with fewer than two channels left, it also closes if an echo over the main output fails.
         /// </summary>
         private void OnChannelClosed(object sender, EventArgs e)
         {
@@ -188,7 +188,7 @@ namespace Alsaren.IUS.Common.Network.Leaf
             _channelCollection.RemoveChannel(channel);
             channel.Closed -= OnChannelClosed;
             var shouldClose = channel == MainInputChannel || channel == MainOutputChannel || _channelCollection.Count == 0;
-            if (Mode == LeafMode.Dual && MainOutputChannel != null && _channelCollection.Count < 2 && !Echo())
+            if (!shouldClose && Mode == LeafMode.Dual && MainOutputChannel != null && _channelCollection.Count < 2 && !Echo())
             {
                 shouldClose = true;
             }
