@@ -78,6 +78,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Statistics;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.System.Interfaces;
 using System.Security.Cryptography;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.FrontPage;
@@ -182,6 +183,7 @@ namespace vCloud.Windows
 
             // Register ulti carotid manager instances
             AppManager.Instance.RegisterManager<ICarotidMeasureManager>(new Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.CarotidMeasureManager());
+            AppManager.Instance.RegisterManager<ICarotidManager>(new Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidManager());
             AppManager.Instance.RegisterManager<IMeasureImageManager>(new MeasureImageManager());
             AppManager.Instance.RegisterManager<IParse3DModelManager>(new Parse3DModelManager());
             AppManager.Instance.RegisterManager<ICarotidModelAdjustManager>(new CarotidModelAdjustManager());
@@ -225,6 +227,8 @@ namespace vCloud.Windows
             AppManager.Instance.RegisterManager<ICreateNewExamManager>(new CreateNewExamManager());
             AppManager.Instance.RegisterManager<ISmallClassTrainingManager>(new SmallClassTrainingManager());
 
+            // The teaching course windows ask for it; PlatformManager makes it.
+            AppManager.Instance.RegisterManager<IDeviceManager>(_platformManager.DeviceManager);
             // DeviceManager may be null here. In that case the live-talking device refresh is
             // skipped.
             _platformManager.DeviceManager?.UpdateLiveTalkingDevices();
@@ -905,6 +909,10 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<ITerminalsPageViewModel>(() => { return new Views.Live.LiveView(); });
             uiManager.RegisterPageCreator<ITerminalVideoPageViewModel>(() => { return new Views.Live.PlayVideoWindow(); });
             uiManager.RegisterPageCreator<ITermsViewViewModel>(() => { return new Views.Term.DiagnosisTermView(); });
+            uiManager.RegisterPageCreator<IReportTemplatePageViewModel>(() => { return new Views.ReportTemplate.ReportTemplateView(); });
+            uiManager.RegisterPageCreator<IReportTemplateSaveAsPageViewModel>(() => { return new Views.ReportTemplate.ReportTemplateSaveAsWindow(); });
+            uiManager.RegisterPageCreator<IDigitalSignatureNamePageViewModel>(() => { return new Views.ReportTemplate.DigitalSignatureNameWindow(); });
+            uiManager.RegisterPageCreator<IAutoFinishRecordSettingViewModel>(() => { return new Views.Lorvizo.Report.AutoFinishRecordSettingWindow(); });
             uiManager.RegisterPageCreator<IShareTerminalsPageViewModel>(() => { return new Views.Live.ShareWindow(); });
             uiManager.RegisterPageCreator<IAddFriendsPageViewModel>(() => { return new Views.Community.AddFriendView(); });
             uiManager.RegisterPageCreator<INewFriendsPageViewModel>(() => { return new Views.Community.NewFriendsView(); });
