@@ -98,10 +98,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                 var id = notification.Id;
                 var tableId = notification.TableId;
                 var senderId = notification.SenderId;
-                // Replace changes every occurrence, not just the prefix, so a body that itself
-                // contains "TEXT:" is altered as well. The stored content and extracted text then
-                // differ from what was sent.
-                var content = notification.Content.Replace("TEXT:", "SENDTEXT:");
+                // Only the "TEXT:" prefix (the parser was chosen by it) becomes "SENDTEXT:"; the body stays as sent.
+                var content = "SEND" + notification.Content;
                 var time = notification.Time.ToLocalTime();
 
                 var text = content.Substring("SENDTEXT:".Length);
