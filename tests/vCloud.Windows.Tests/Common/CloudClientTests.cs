@@ -18,6 +18,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using Alsaren.vCloud.Protocol.Messages.Client.Chat;
 using Alsaren.vCloud.Protocol.Messages.Client.Login;
 using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.TerminialReords;
 using Alsaren.vCloud.Protocol.Messages.Login;
@@ -29,7 +30,7 @@ using ClientManager = Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.
 namespace vCloud.Windows.Tests.Common
 {
     /// <summary>
-    /// The client's log-on and exam records as AppManager joins them: the platform with the client's SQLite helper,
+    /// The client's log-on, exam records and chat as AppManager joins them: the platform with the client's SQLite helper,
     /// the local store, the cloud client on a loopback server, then the exam record manager the Lorvizo tab uses.
     /// </summary>
     public class CloudClientTests : IDisposable
@@ -117,6 +118,22 @@ namespace vCloud.Windows.Tests.Common
             Assert.Equal(new[] { "FailedToGetExamRecordFromServer", "FailedToGetExamRecordFromServer" }, _hints);
             Assert.Equal(new[] { "r1", "r3", "r4", "r5" }, found.Select(r => r.Id).OrderBy(id => id));
             Assert.Equal(new[] { "r1" }, byKeyword.Select(r => r.Id));
+        }
+
+        [Fact]
+        public void ATextMessageISentComesBackFromTheServerAsIWroteIt()
+        {
+            Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
+            var arrived = new BlockingCollection<IChatMessage>();
+            _client.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) arrived.Add(m); };
+
+            _leaves.Values.Single().Push(new PushData("m-1",
+                new ReceiveMessageNotification("table-1", "m-1", "acc-1", "acc-1", DateTime.UtcNow, "TEXT:see TEXT: here")));
+
+            Assert.True(arrived.TryTake(out var message, 10000));
+            var text = Assert.IsType<TextMessage>(message);
+            Assert.True(text.IsFromSelf);
+            Assert.Equal("see TEXT: here", text.Text);
         }
 
         private ExamRecordManager LoggedOnRecordManager()
