@@ -38,17 +38,16 @@ namespace vCloud.Windows.Tests.Common
         private readonly ConcurrentQueue<string> _asked = new ConcurrentQueue<string>();
         private readonly ConcurrentDictionary<string, ServerLeaf> _leaves = new ConcurrentDictionary<string, ServerLeaf>();
         private readonly List<string> _hints = new List<string>();
+        private readonly Thread _acceptor;
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-" + Guid.NewGuid().ToString("N"));
         private readonly LocalDataManager _local;
         private readonly ClientManager _client;
 
         public CloudClientTests()
         {
-            // Closed server leaves of earlier tests wait on pool threads for their echo; the client's blocking sends
-            // need pool threads for their reply and timeout.
-            ThreadPool.SetMinThreads(64, 64);
             _listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
+            _acceptor = new Thread(Accept) { IsBackground = true };
+            _acceptor.Start();
             AppManager.Instance.Clear();
             string accountFolder = null;
             AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>()
@@ -66,10 +65,15 @@ namespace vCloud.Windows.Tests.Common
             AppManager.Instance.RegisterManager<IvCloudClientManager>(_client);
         }
 
+        /// <summary>
+        /// The client goes as the program's exit lets it go (its manager's Dispose stops the connection keeper and
+        /// closes the leaf); the server stops listening and closes its leaves.
+        /// </summary>
         public void Dispose()
         {
-            _client.SetLeafNull();
+            _client.Dispose();
             _listener.Stop();
+            _acceptor.Join();
             foreach (var leaf in _leaves.Values) leaf.Close();
             _local.ClearCache();
             AppManager.Instance.Clear();

@@ -29,22 +29,25 @@ namespace vCloud.Windows.Tests.Common
         private readonly ConcurrentQueue<string> _asked = new ConcurrentQueue<string>();
         private readonly ConcurrentDictionary<string, ServerLeaf> _leaves = new ConcurrentDictionary<string, ServerLeaf>();
         private readonly TcpCreator _storage;
+        private readonly Thread _acceptor;
 
         public FileTransferTests()
         {
-            // Closed server leaves of earlier tests wait on pool threads for their echo; the client's blocking sends
-            // need pool threads for their reply and timeout.
-            ThreadPool.SetMinThreads(64, 64);
             CommonInitializer.Initialize(Path.Combine(Path.GetTempPath(), "vCloud.Windows.Tests"));
             ClientTagsInitializer.Initialize();
             _listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
+            _acceptor = new Thread(Accept) { IsBackground = true };
+            _acceptor.Start();
             _storage = new TcpCreator("127.0.0.1", ((IPEndPoint)_listener.LocalEndpoint).Port);
         }
 
+        /// <summary>
+        /// Each call's client leaf closes when the call ends; the server stops listening and closes its leaves.
+        /// </summary>
         public void Dispose()
         {
             _listener.Stop();
+            _acceptor.Join();
             foreach (var leaf in _leaves.Values) leaf.Close();
         }
 
