@@ -1,6 +1,6 @@
 // Stand-in for the in-house DICOM library's MPPS SCU (modality performed procedure step) and the
-// worklist / MPPS error types. The MPPS SCP is another machine: N-CREATE fails with
-// DicomNetworkUnavailableException (see DicomScu.cs).
+// worklist / MPPS error types. The MPPS SCP is another machine and dcmtk has no MPPS tool to hand
+// the call on to: N-CREATE fails with DicomNetworkUnavailableException (see DicomScu.cs).
 using System;
 
 namespace Alsaren.Models.Dicom.Network.Scu.MPPS

@@ -1,8 +1,13 @@
 // Stand-in for the in-house DICOM library's print SCU (basic grayscale/color print management)
-// and its film job. The film printer is another machine: a job keeps its settings and images,
-// and sending it (film session, film box, image boxes, N-ACTION print) fails with
-// DicomNetworkUnavailableException (see DicomScu.cs).
+// and its film job. The film printer is another machine: a job keeps its settings and images and
+// is handed on to dcmtk's print tools: its images, written as DICOM by img2dcm, become a stored
+// print with dcmpsprt, which dcmprscu sends (film session, film box, image boxes, N-ACTION
+// print). dcmtk prints basic grayscale only, so a color printer gets its images in gray.
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace Alsaren.Models.Dicom.Network.SCU
@@ -100,8 +105,52 @@ namespace Alsaren.Models.Dicom.Network.Scu.Print.PrintJobs
         /// <summary>Sends the film with its images to the printer SCP.</summary>
         public void Print()
         {
-            throw new SCU.DicomNetworkUnavailableException(string.Format("Film print of {0} image(s) to {1}@{2}:{3}: no DICOM network service in this build",
-                _images.Count, _printScu.ScpAet, _printScu.ScpHost, _printScu.ScpPort));
+            var folder = Path.Combine(Path.GetTempPath(), "film-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                // The printer's settings, as dcmtk's print tools read them.
+                var config = Path.Combine(folder, "print.cfg");
+                File.WriteAllText(config, string.Format("[[GENERAL]]\n[DATABASE]\nDirectory = {0}\n[PRINT]\nDirectory = {0}\n{1}" +
+                    "[[COMMUNICATION]]\n[FILM]\nType = PRINTER\nAETitle = {2}\nHostname = {3}\nPort = {4}\nMaxPDU = 32768\n", folder,
+                    string.IsNullOrEmpty(_printScu.LocalAet) ? string.Empty : "[NETWORK]\nAETitle = " + _printScu.LocalAet + "\n",
+                    _printScu.ScpAet, _printScu.ScpHost, _printScu.ScpPort));
+
+                // Images2X3 is 2 columns, 3 rows.
+                var grid = Format.ToString().Substring("Images".Length).Split('X');
+                var args = new List<string> { "-c", config, "-p", "FILM", "-l", grid[0], grid[1],
+                    Orienation == PaperOrienation.Horizontal ? "--landscape" : "--portrait", "--filmsize", FilmSize() };
+                for (var i = 0; i < _images.Count; i++)
+                {
+                    var gray = new FormatConvertedBitmap(_images[i], PixelFormats.Gray8, null, 0);
+                    var pixels = new byte[gray.PixelWidth * gray.PixelHeight];
+                    gray.CopyPixels(pixels, gray.PixelWidth, 0);
+                    var image = Path.Combine(folder, "image" + i + ".dcm");
+                    Alsaren.Models.Dicom.Storage.DicomImageWriter.Write(image, gray.PixelWidth, gray.PixelHeight, 8, pixels);
+                    args.Add(image);
+                }
+                Dcmtk.Check(_printScu, "dcmpsprt", args);
+
+                var storedPrint = Directory.GetFiles(folder, "SP_*.dcm").Single();
+                Dcmtk.Check(_printScu, "dcmprscu", new[] { "-c", config, "-p", "FILM", "--copies", NumberOfCopies.ToString(),
+                    "--medium-type", MediumType.ToString().Replace('_', ' '), storedPrint });
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>The DICOM film size ID: S810 is 8INX10IN, S8511 8_5INX11IN, S2430 24CMX30CM.</summary>
+        private string FilmSize()
+        {
+            var size = Size.ToString();
+            if (size.StartsWith("A")) return size;
+            var digits = size.Substring(1);
+            if (digits.StartsWith("24")) return "24CMX" + digits.Substring(2) + "CM";
+            if (digits == "8511") return "8_5INX11IN";
+            var split = digits.Length == 3 ? 1 : 2;
+            return digits.Substring(0, split) + "INX" + digits.Substring(split) + "IN";
         }
     }
 }

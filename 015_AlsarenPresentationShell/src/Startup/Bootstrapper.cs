@@ -5,6 +5,7 @@ using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Models.Dicom.Storage;
 using Alsaren.Infrastructure.Services;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.BodyPatternModule;
@@ -82,6 +83,8 @@ namespace Alsaren.Presentation.Shell.Startup
 
             ImageStorage = new SnapshotImageStorage();
             ImageStorageFactory.RegisterImageStorage(VrdImageType.Instance, ImageStorage);
+            ImageTypes.AddType(DicomImageType.Instance);
+            ImageStorageFactory.RegisterImageStorage(DicomImageType.Instance, ImageStorage);
             ImageTypes.AddType(ReportDocumentImageType.Instance);
             RegisterStorers();
 

@@ -1,6 +1,7 @@
 using System;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base.Visuals;
+using Alsaren.Models.Dicom.Storage;
 
 namespace Alsaren.Models.Base.ImageStorage
 {
@@ -9,7 +10,7 @@ namespace Alsaren.Models.Base.ImageStorage
     /// sources: it stores the image the capture source shows for the visual at the target path
     /// and raises Stored, with the exception when storing failed. The start registers it for
     /// the image types it serves (ImageStorageFactory.RegisterImageStorage) and sets
-    /// CaptureSource.
+    /// CaptureSource. A DICOM image is the picture written as DICOM with the exam's patient.
     /// </summary>
     public class SnapshotImageStorage : IImageStorage
     {
@@ -28,7 +29,19 @@ namespace Alsaren.Models.Base.ImageStorage
             IsCreatingFile = true;
             try
             {
-                CaptureSource.TakeSnapshot().SaveBitmapToFile(filePath);
+                var snapshot = CaptureSource.TakeSnapshot();
+                if (ImageTypes.CurrentType == DicomImageType.Instance)
+                {
+                    var patient = visual.ExamInfo == null ? null : visual.ExamInfo.Patient;
+                    DicomImageWriter.Write(filePath, snapshot.PixelWidth, snapshot.PixelHeight, 32, snapshot.ToBytes(), "Modality=US",
+                        "PatientName=" + (patient == null ? null : string.Join("^", patient.FamilyName, patient.FirstName, patient.MiddleName).TrimEnd('^')),
+                        "PatientID=" + (patient == null ? null : patient.PatientId),
+                        "AccessionNumber=" + (visual.ExamInfo == null ? null : visual.ExamInfo.AccessionNumber));
+                }
+                else
+                {
+                    snapshot.SaveBitmapToFile(filePath);
+                }
             }
             catch (Exception ex)
             {

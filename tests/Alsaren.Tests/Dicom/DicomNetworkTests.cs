@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Collections;
+using Alsaren.Models.Base;
+using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Models.Base.Parameters;
+using Alsaren.Models.Base.Visuals;
+using Alsaren.Models.Dicom.Network.SCU;
+using Alsaren.Models.Dicom.Network.Scu.Worklist;
+using Alsaren.Models.Dicom.Storage;
+using Alsaren.Modules.Dicom;
+using Alsaren.Modules.ExamInfoModule;
+using Alsaren.Services.SystemServices;
+using Alsaren.Tests.Models;
+using Xunit;
+
+namespace Alsaren.Tests.Dicom
+{
+    /// <summary>
+    /// The DICOM service against dcmtk's own SCPs on loopback ports: echo, a stored picture sent
+    /// to storescp, a worklist query to wlmscpfs. The service is made as in DicomServiceTests
+    /// (its constructor stops at the upload queue under Mono); the settings its PostInitialize
+    /// would fetch are handed to it. Its worklist request runs the query on the stand-in's SCU and
+    /// hands each answer to the main dispatcher with Dispatcher.Invoke(Action), which Mono's
+    /// WindowsBase lacks: the query goes to the SCU and the service turns its answer into a patient.
+    /// </summary>
+    [Collection("Foundation statics")]
+    public class DicomNetworkTests : IDisposable
+    {
+        private readonly ModelSettings _settings = new ModelSettings();
+        private readonly DicomServiceImpl _service = (DicomServiceImpl)FormatterServices.GetUninitializedObject(typeof(DicomServiceImpl));
+
+        public DicomNetworkTests()
+        {
+            Assert.Throws<TargetInvocationException>(() => typeof(DicomServiceImpl).GetConstructor(Type.EmptyTypes).Invoke(_service, null));
+            Use("_localTitleParameter", "WORKSTATION");
+            _settings.Services.RegisterService(typeof(IRunningExam), new InterfaceDouble<IRunningExam>().Answer("GenerateUid", "1.2").Object);
+        }
+
+        public void Dispose() => _settings.Dispose();
+
+        [Fact]
+        public void TheStorageScpAnswersTheEchoAndAWrongPortDoesNot()
+        {
+            using (var scp = new Scp("storescp", "-od", _settings.Root))
+            {
+                var parameters = new NamedList<ParameterBase>
+                {
+                    RuntimeParameters.CreateStringParameter("DICOMLocalTitle", "WORKSTATION"),
+                    RuntimeParameters.CreateStringParameter("DICOMStorageSCPTitle", "PACS"),
+                    RuntimeParameters.CreateStringParameter("DICOMStorageSCPAddress", "127.0.0.1"),
+                    RuntimeParameters.CreateStringParameter("DICOMStorageSCPPort", scp.Port.ToString()),
+                };
+                _settings.Services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>().Answer("Parameters", parameters).Object);
+
+                Assert.True(_service.TestStorageScp(true));
+
+                ((StringParameter)parameters["DICOMStorageSCPPort"]).Value = Scp.FreePort().ToString();
+                Assert.False(_service.TestStorageScp(true));
+            }
+        }
+
+        [Fact]
+        public void AStoredPictureArrivesAtTheStorageScpAsADicomFile()
+        {
+            var received = Path.Combine(_settings.Root, "received");
+            Directory.CreateDirectory(received);
+            var picture = Path.Combine(_settings.Root, "image.dcm");
+            var storage = new SnapshotImageStorage();
+            storage.CaptureSource = new InterfaceDouble<ISnapshotSource>().Answer("TakeSnapshot", new InterfaceDouble<IBitmapSource>()
+                .Answer("PixelWidth", 2).Answer("PixelHeight", 2).Answer("ToBytes", new byte[16]).Object).Object;
+            var patient = new PatientInfo(Guid.NewGuid()) { PatientId = "P001", FamilyName = "Doe", FirstName = "John" };
+            var visual = new InterfaceDouble<IVisual>().Answer("ExamInfo", new Modules.ExamInfoModule.ExamInfo(patient, "Abdomen")).Object;
+            ImageTypes.AddType(DicomImageType.Instance);
+            using (ImageTypes.CreateCurrentImageTypeSetter("DICOM"))
+            {
+                storage.StoreImage(visual, picture, null, null, new ExtraCommand());
+            }
+
+            using (var scp = new Scp("storescp", "-od", received))
+            {
+                Use("_storageScpTitleParameter", "PACS");
+                Use("_storageScpAddressParameter", "127.0.0.1");
+                Use("_storageScpPortParameter", scp.Port.ToString());
+
+                Assert.True(_service.StoreToScp(picture));
+            }
+
+            var bytes = File.ReadAllBytes(Directory.GetFiles(received).Single());
+            Assert.Equal("DICM", Encoding.ASCII.GetString(bytes, 128, 4));
+            Assert.Contains("Doe^John", Encoding.ASCII.GetString(bytes));
+        }
+
+        [Fact]
+        public void AWorklistQueryListsThePatientTheScpHolds()
+        {
+            var worklists = Path.Combine(_settings.Root, "worklists");
+            var dump = _settings.Write("p001.dump", string.Join("\n",
+                "(0008,0050) SH [ACC001]", "(0010,0010) PN [Doe^John]", "(0010,0020) LO [P001]", "(0010,0030) DA [19800102]",
+                "(0010,0040) CS [M]", "(0020,000d) UI [1.2.3.4.5]", "(0032,1060) LO [Abdomen]", "(0040,1001) SH [RP01]",
+                "(0040,0100) SQ", "(fffe,e000) -", "(0008,0060) CS [US]", "(0040,0001) AE [WORKSTATION]", "(0040,0002) DA [20240105]",
+                "(0040,0003) TM [101500]", "(0040,0007) LO [Abdomen scan]", "(0040,0009) SH [SPS01]", "(fffe,e00d) -", "(fffe,e0dd) -"));
+            Directory.CreateDirectory(Path.Combine(worklists, "RIS"));
+            File.WriteAllText(Path.Combine(worklists, "RIS", "lockfile"), string.Empty);
+            Scp.RunTool("dump2dcm", dump + " " + Path.Combine(worklists, "RIS", "p001.wl"));
+            var studies = new List<Study>();
+
+            using (var scp = new Scp("wlmscpfs", "-dfp", worklists))
+            {
+                var scu = DicomScu.CreateScu<DicomWorklistScu>();
+                scu.LocalAet = "WORKSTATION";
+                scu.ScpAet = "RIS";
+                scu.ScpHost = "127.0.0.1";
+                scu.ScpPort = scp.Port;
+                scu.StudyAchieved += (s, e) => studies.Add(e.Study);
+
+                scu.SendWorkListRequest(new DateTime(2024, 1, 1), new DateTime(2024, 1, 10), null, null, null, null, "US", false, false);
+            }
+
+            // Each answer becomes a worklist patient with its exam, as the service's answer handler makes it.
+            Use("_worklistNameFormat", "FamilyName^FirstName");
+            var found = (PatientInfo)typeof(DicomServiceImpl).GetMethod("TransferWorkListPatientToPatientInfo", Private)
+                .Invoke(_service, new object[] { Assert.Single(studies).Patient });
+            Assert.Equal(new[] { "P001", "Doe", "John" }, new[] { found.PatientId, found.FamilyName, found.FirstName });
+            var exam = Assert.Single(found.ExamInfos);
+            Assert.Equal("1.2.3.4.5", exam.ExamId);
+            Assert.Equal(new DateTime(2024, 1, 5, 10, 15, 0), exam.ExamDate);
+        }
+
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        /// <summary>Hands the service a setting its PostInitialize would fetch.</summary>
+        private void Use(string field, string value)
+        {
+            typeof(DicomServiceImpl).GetField(field, Private).SetValue(_service, RuntimeParameters.CreateStringParameter(field, value));
+        }
+
+        /// <summary>A dcmtk SCP on a free loopback port, ended when disposed.</summary>
+        private sealed class Scp : IDisposable
+        {
+            private readonly Process _process;
+
+            public Scp(string tool, params string[] options)
+            {
+                Port = FreePort();
+                _process = Process.Start(new ProcessStartInfo(tool, string.Join(" ", options) + " " + Port) { UseShellExecute = false });
+                for (var tries = 0; tries < 50; tries++)
+                {
+                    try
+                    {
+                        using (new TcpClient("127.0.0.1", Port)) return;
+                    }
+                    catch (SocketException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+                Dispose();
+                throw new TimeoutException(tool + " does not listen");
+            }
+
+            public int Port { get; }
+
+            public static int FreePort()
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                return port;
+            }
+
+            public static void RunTool(string tool, string arguments)
+            {
+                using (var process = Process.Start(new ProcessStartInfo(tool, arguments) { UseShellExecute = false }))
+                {
+                    process.WaitForExit();
+                    Assert.Equal(0, process.ExitCode);
+                }
+            }
+
+            public void Dispose()
+            {
+                _process.Kill();
+                _process.WaitForExit();
+                _process.Dispose();
+            }
+        }
+    }
+}
