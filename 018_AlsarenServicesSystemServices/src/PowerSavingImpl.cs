@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Threading;
 using UtilityService;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
@@ -9,6 +11,7 @@ using Alsaren.Infrastructure.Times;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Parameters;
+using Alsaren.Services.InputServices;
 using Alsaren.Services.StorageVolumeService.Utilities;
 using Alsaren.Services.StorageVolumeService.AdvantechController;
 using Infrastructure = Alsaren.Infrastructure;
@@ -18,7 +21,8 @@ namespace Alsaren.Services.SystemServices
     /// <summary>
     /// Puts the workstation into power saving on auto-freeze or lid close and restores it when the
     /// image is unfrozen or the lid opens. Entry and exit are tracked per cause through
-    /// _lastCausedBy and _powerSaved.
+    /// _lastCausedBy and _powerSaved. Auto-freeze comes when the live image has stayed idle (no key,
+    /// click or touch) for the AutoFreezeTimeOut setting's minutes.
     /// </summary>
     public class PowerSavingImpl : IPowerSaving, IPostInitialize
     {
@@ -41,6 +45,7 @@ namespace Alsaren.Services.SystemServices
         private bool _lastAFEOn = true;
         private bool _monitorPowerOff = false;
         private int _verifySignaturefailureCount = 0;
+        private DispatcherTimer _autoFreezeTimer;
 
         /// <summary>
         /// Runs PowerSave.exe with the restore argument when on is true and the saving argument
@@ -276,7 +281,43 @@ namespace Alsaren.Services.SystemServices
                 // Any unfreeze, including a manual one, ends auto-freeze power saving through
                 // OnBringToUse.
                 scanImage.LiveVisual.UnFreezing += OnBringToUse;
+                scanImage.LiveVisual.FreezedChanged += (sender, e) => RestartAutoFreezeTime();
             }
+            var keyboard = ServiceManager.Instance.GetService<IHardkeyboardService>();
+            if (keyboard != null)
+            {
+                keyboard.PreKeyCommandExecuted += (sender, e) => RestartAutoFreezeTime();
+            }
+            _autoFreezeTimer = new DispatcherTimer();
+            _autoFreezeTimer.Tick += OnAutoFreezeTimeOut;
+            RestartAutoFreezeTime();
+        }
+
+        /// <summary>
+        /// The user's input restarts the idle time of a live image: the system setting
+        /// AutoFreezeTimeOut in minutes (the product's when the settings hold none); a value that is
+        /// no positive number turns auto-freeze off.
+        /// </summary>
+        public void RestartAutoFreezeTime()
+        {
+            if (_autoFreezeTimer == null)
+                return;
+            _autoFreezeTimer.Stop();
+            var productTimeOut = ResourceManager.GetValue<string>("Product-GeneralSpecification", "AutoFreezeTimeOut", "15");
+            var timeOut = ServiceManager.Instance.GetService<ISystemSettingValues>().GetParameterValue("AutoFreezeTimeOut", productTimeOut);
+            double minutes;
+            if (!ServiceManager.Instance.GetService<IProbeManager>().ScanImage.LiveVisual.Freezed &&
+                double.TryParse(timeOut, NumberStyles.Float, CultureInfo.InvariantCulture, out minutes) && minutes > 0)
+            {
+                _autoFreezeTimer.Interval = TimeSpan.FromMinutes(minutes);
+                _autoFreezeTimer.Start();
+            }
+        }
+
+        private void OnAutoFreezeTimeOut(object sender, EventArgs e)
+        {
+            _autoFreezeTimer.Stop();
+            AutoFreeze(true);
         }
 
         private void OnLidStateChanged(object sender, EventArgs e)

@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
 
 namespace HardKeyboardAdapter
 {
     /// <summary>
     /// Stand-in for the hard keyboard's HID device link (the keyboard is a device: not rebuilt).
     /// No keyboard is attached to this stand-in, so its version is KBD_JUDGE_ERROR and it reports
-    /// no rotary or TGC events; the backlight requests are kept as the port bytes the keyboard
-    /// would be sent, after the cart keyboard's map.
+    /// no rotary, key or TGC events (but what ReportKey is given, as a keyboard would report it); the
+    /// backlight requests are kept as the port bytes the keyboard would be sent, after the cart
+    /// keyboard's map.
     /// </summary>
     internal class HardkeyboardImpl : IDisposable
     {
@@ -25,9 +27,24 @@ namespace HardKeyboardAdapter
             Version = KBD_JUDGE_ERROR;
             ButtonBackLightControl.MakeMap(Version);
             Logger.WriteLineError("Hard keyboard not found.");
+            Current = this;
         }
 
+        /// <summary>
+        /// The link opened last, the one a keyboard's reports reach.
+        /// </summary>
+        internal static HardkeyboardImpl Current { get; private set; }
+
         internal byte Version { get; private set; }
+
+        /// <summary>
+        /// A key report as the keyboard sends it (a key pressed: 1 or a spin button's step;
+        /// released: 0), handed to the callback.
+        /// </summary>
+        internal void ReportKey(ManagedParamIds key, int value)
+        {
+            _callback.Key(key, value);
+        }
 
         internal void SetButtonBacklight(AlsarenKbdBacklightNameEnum buttonId, bool highlight)
         {

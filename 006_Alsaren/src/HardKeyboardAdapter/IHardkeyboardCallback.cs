@@ -1,3 +1,5 @@
+using Alsaren.Infrastructure.Enums;
+
 namespace HardKeyboardAdapter
 {
     public interface IHardkeyboardCallback
@@ -8,5 +10,11 @@ namespace HardKeyboardAdapter
         /// tcgValues arrives as a single string.
         /// </summary>
         void TGC(string tcgValues);
+
+        /// <summary>
+        /// A key of the keyboard (or a foot switch on it) pressed, with 1 or a spin button's step, or
+        /// released, with 0.
+        /// </summary>
+        void Key(ManagedParamIds id, int value);
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 using System.Windows.Media;
 using Alsaren.Controls.Interfaces;
 using Alsaren.Infrastructure;
@@ -14,6 +16,7 @@ using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Modules.BodyPatternModule;
 using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.Dicom;
+using Alsaren.Modules.ExamInfoModule.ExtraRunExam;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.SimpleUIModule.View;
 using Alsaren.Models.Base;
@@ -70,6 +73,8 @@ namespace Alsaren.Presentation.Shell.Startup
             MainWindow = _mainWindow;
             _mainWindow.ShowStatusbar();
             _mainWindow.Show();
+            _mainWindow.CreateSoftKeyboard();
+            WatchInput();
 
             uiService.ShowUi(CreateTouchPanel());
             uiService.UserLogon += OnUserLogon;
@@ -90,6 +95,32 @@ namespace Alsaren.Presentation.Shell.Startup
         {
             ((IUiService)sender).UserLogon -= OnUserLogon;
             _mainWindow.ShowWorkstation();
+        }
+
+        /// <summary>
+        /// The user's input on the program's windows: a key, a click or a touch restarts the idle time
+        /// after which a live image freezes, and the text typed outside a text field goes to the bar
+        /// code reader's input (the reader types the code it scans, then Enter).
+        /// </summary>
+        private static void WatchInput()
+        {
+            var powerSaving = (PowerSavingImpl)ServiceManager.Instance.GetService<IPowerSaving>();
+            InputManager.Current.PreProcessInput += (sender, e) =>
+            {
+                var input = e.StagingItem.Input;
+                if (input is KeyEventArgs || input is MouseButtonEventArgs || input is TouchEventArgs)
+                {
+                    powerSaving.RestartAutoFreezeTime();
+                }
+            };
+            var barCode = new BarCodeTypedInput();
+            EventManager.RegisterClassHandler(typeof(Window), UIElement.PreviewTextInputEvent, new TextCompositionEventHandler((sender, e) =>
+            {
+                if (!(e.OriginalSource is TextBoxBase) && !(e.OriginalSource is PasswordBox))
+                {
+                    barCode.Type(e.Text);
+                }
+            }));
         }
 
         /// <summary>

@@ -10,6 +10,8 @@ using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.Common.ViewModels;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.View;
+using Alsaren.Modules.SoftKeyboardModule;
+using Alsaren.Presentation.Shell.SoftKeyboardModule;
 using Alsaren.Modules.StatusInfoModule.View.ViewModels;
 
 namespace Alsaren.Presentation.Shell.Startup
@@ -48,6 +50,18 @@ namespace Alsaren.Presentation.Shell.Startup
             MainMonitor.Visibility = Visibility.Visible;
             ExtendVideoOutputManager.Initialize(titlebar, (StatusbarViewModel)Statusbar.DataContext, new InfoWindowViewModel(scanImage),
                 ScanImage, new ResultsControlVM(ServiceManager.Instance.GetService<IMeasureService>()));
+        }
+
+        /// <summary>
+        /// The soft keyboard (015 KeyboardWindow): it slides up over this window's bottom when a text
+        /// field takes the focus (SoftKeyboard.Show), and down when it is hidden.
+        /// </summary>
+        public void CreateSoftKeyboard()
+        {
+            UpdateLayout();
+            var area = (FrameworkElement)Content;
+            var topLeft = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice.Transform(area.PointToScreen(new Point()));
+            SoftKeyboard.Instance.SoftKeyboardWindow = new KeyboardWindow(new Rect(topLeft, area.RenderSize), SoftKeyboardRoom);
         }
 
         #region IAnimationSupport

@@ -42,6 +42,28 @@ namespace Alsaren.Tests.ExamInfo
         }
 
         [Fact]
+        public void ALineTypedWhileTheReaderIsOnReachesTheRunningExam()
+        {
+            var readerOn = false;
+            _settings.Services.RegisterService(typeof(ISystemSettingValues), new InterfaceDouble<ISystemSettingValues>()
+                .Answer("GetParameterValue", args => (string)args[0] == "UseBarCodeReader" ? readerOn : args[1]).Object);
+            var reader = new ExtraRunningExamImpl();
+            _settings.Services.RegisterService(typeof(IExtraRunningExam), reader);
+            var changes = 0;
+            reader.PatientChanged += (sender, e) => changes++;
+            var typed = new BarCodeTypedInput();
+
+            typed.Type("X9\r");
+            Assert.Equal(0, changes);
+
+            readerOn = true;
+            typed.Type("A12");
+            typed.Type("34\r");
+            Assert.Equal(1, changes);
+            Assert.Equal("A1234", ((PatientParameterString)reader.GetParameter(ExtraPatientInfoKeyEnum.ReadedCode)).Value);
+        }
+
+        [Fact]
         public void TheSameCodeAfterTheIgnoreTimeIsTakenAgain()
         {
             _settings.Set("BarCodeReader", "IgnoreRepeatBarCodeTime", "0");

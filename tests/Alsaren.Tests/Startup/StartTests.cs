@@ -10,10 +10,13 @@ using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.FTP;
+using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.PrintModule.KeyAction;
 using Alsaren.Presentation.Shell.Startup;
+using Alsaren.Services.InputServices;
 using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Foundation;
+using HardKeyboardAdapter;
 using Xunit;
 
 namespace Alsaren.Tests.Startup
@@ -92,6 +95,40 @@ namespace Alsaren.Tests.Startup
             // The store keys have somewhere to store to.
             Assert.NotNull(StorerFactory.GetStorer(StoreDestinationEnum.HDD));
             Assert.NotNull(StorerFactory.GetStorer(StoreDestinationEnum.DICOMImageServer));
+        }
+
+        [Fact]
+        public void TheStoreToUsbKeyRunsTheKeyActionOfTheShippedSettings()
+        {
+            var start = new Bootstrapper(_bin);
+            start.Start(new[] { new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService)) });
+            var usb = StorerFactory.GetStorer(StoreDestinationEnum.USB);
+            var stored = new StoreRecorder();
+            StorerFactory.RegisterStorerProvider(StoreDestinationEnum.USB, stored);
+            try
+            {
+                HardkeyboardImpl.Current.ReportKey(Infrastructure.Enums.ManagedParamIds.StoretoUSB, 1);
+                HardkeyboardImpl.Current.ReportKey(Infrastructure.Enums.ManagedParamIds.StoretoUSB, 0);
+            }
+            finally
+            {
+                StorerFactory.RegisterStorerProvider(StoreDestinationEnum.USB, usb);
+            }
+
+            // The shipped "StoreImageToUSB": the image (or the clip's video) to the USB drive.
+            Assert.Equal(StoreFileFormat.AviOrImage, Assert.Single(stored.Formats));
+        }
+
+        /// <summary>
+        /// The USB drive's side of a store.
+        /// </summary>
+        private class StoreRecorder : Storer
+        {
+            public System.Collections.Generic.List<StoreFileFormat> Formats { get; } = new System.Collections.Generic.List<StoreFileFormat>();
+
+            public override void Store(StoreFileFormat format, ExtraCommand extraCommand) => Formats.Add(format);
+
+            public override StoreConfiguration DefaultConfiguration() => null;
         }
     }
 }

@@ -1,4 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Windows.Threading;
+using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Visuals;
@@ -53,6 +57,33 @@ namespace Alsaren.Tests.SystemServices
                 new PowerSavingImpl().AutoFreeze(true);
 
                 Assert.Empty(freezes);
+            }
+        }
+
+        [Fact]
+        public void ALiveImageLeftIdleForTheAutoFreezeTimeOutFreezes()
+        {
+            using (var settings = new ModelSettings())
+            {
+                var freezes = new List<bool>();
+                Show(settings, new InterfaceDouble<ILiveVisual>()
+                    .Answer("WorkingModes", new List<IMode>())
+                    .Answer("set_Freezed", args => { freezes.Add((bool)args[0]); return null; }).Object);
+                // 0.005 minutes: 0.3 s
+                settings.Services.RegisterService(typeof(ISystemSettingValues), new InterfaceDouble<ISystemSettingValues>()
+                    .Answer("GetParameterValue", args => (string)args[0] == "AutoFreezeTimeOut" ? "0.005" : args[1]).Object);
+                new PowerSavingImpl().PostInitialize();
+
+                var waited = Stopwatch.StartNew();
+                var frame = new DispatcherFrame();
+                var poll = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
+                poll.Tick += (sender, e) => frame.Continue = freezes.Count == 0 && waited.Elapsed < TimeSpan.FromSeconds(10);
+                poll.Start();
+                Dispatcher.PushFrame(frame);
+                poll.Stop();
+
+                Assert.Equal(new[] { true }, freezes);
+                Assert.True(waited.Elapsed >= TimeSpan.FromSeconds(0.25));
             }
         }
 

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Models.Base;
 using Alsaren.Modules.PrintModule.KeyAction;
 using Alsaren.Services.InputServices.CustomEventArgs;
 using Alsaren.Services.InputServices.KeyboardViewModels;
@@ -12,16 +14,14 @@ namespace Alsaren.Services.InputServices
 {
     /// <summary>
     /// Written from its callers: the hard keyboard service over the keyboard's HID link
-    /// (<see cref="Hardkeyboard"/>). The keys are those of the keyboard the link finds; the
-    /// rotaries it reports run their key's command, and their last turn is the key's state.
+    /// (<see cref="Hardkeyboard"/>). The key map is the program's (KeyboardViewModel), found
+    /// keyboard or not; the keys and rotaries the link reports run their key's command, and what
+    /// it reports last is the key's state. The Freeze key is lit while the live image is frozen.
     /// The keyboard's trackball is the screen's pointer: the service is also the cursor service
     /// (ICursorService), whose Cursor key shows or hides the cursor over the image.
     /// </summary>
-    public class HardkeyboardServiceImpl : IHardkeyboardService, ICursorService, IHardkeyboardCallback, IDisposable
+    public class HardkeyboardServiceImpl : IHardkeyboardService, ICursorService, IHardkeyboardCallback, IPostInitialize, IDisposable
     {
-        private const byte KbdNotJudged = 0x00;
-        private const byte KbdJudgeError = 0xFF;
-
         private static readonly Dictionary<SpecialKeyId, ManagedParamIds> Rotaries = new Dictionary<SpecialKeyId, ManagedParamIds>
         {
             {SpecialKeyId.ROTORY_M, ManagedParamIds.KeyboardM},
@@ -35,14 +35,13 @@ namespace Alsaren.Services.InputServices
 
         private readonly Hardkeyboard _hardkeyboard = new Hardkeyboard();
         private readonly Dictionary<ManagedParamIds, int> _keyStates = new Dictionary<ManagedParamIds, int>();
-        private readonly List<System.Windows.Window> _keyboardHandleWindows = new List<System.Windows.Window>();
+        private readonly List<System.Windows.DependencyObject> _keyboardHandleWindows = new List<System.Windows.DependencyObject>();
 
         public HardkeyboardServiceImpl()
         {
             byte version;
             _hardkeyboard.Initialize(this, out version);
-            var connected = version != KbdNotJudged && version != KbdJudgeError;
-            Keys = new KeyboardViewModel(connected, Rotaries.Values);
+            Keys = new KeyboardViewModel(Rotaries.Values);
             KeyActionSerilizeHelper.RegisterKeyActionBuilder(new FreezeActionBuilder());
             KeyActionSerilizeHelper.RegisterKeyActionBuilder(new PrintScreenShotActionBuilder());
         }
@@ -141,11 +140,33 @@ namespace Alsaren.Services.InputServices
         /// active one, while it is open; the keyboard's device layer (a stand-in here) is what
         /// would deliver to them.
         /// </summary>
-        public void AddKeyboardHandleWindow(System.Windows.Window window)
+        public void AddKeyboardHandleWindow(System.Windows.DependencyObject window)
         {
             if (window == null || _keyboardHandleWindows.Contains(window)) return;
             _keyboardHandleWindows.Add(window);
-            window.Closed += (sender, e) => _keyboardHandleWindows.Remove(window);
+            ((System.Windows.Window)window).Closed += (sender, e) => _keyboardHandleWindows.Remove(window);
+        }
+
+        public void PostInitialize()
+        {
+            var liveVisual = ServiceManager.Instance.GetService<IProbeManager>().ScanImage.LiveVisual;
+            liveVisual.FreezedChanged += (sender, e) => _hardkeyboard.SetButtonBacklight(AlsarenKbdBacklightNameEnum.KBN_FREEZE, liveVisual.Freezed);
+            _hardkeyboard.SetButtonBacklight(AlsarenKbdBacklightNameEnum.KBN_FREEZE, liveVisual.Freezed);
+        }
+
+        /// <summary>
+        /// A key pressed runs its command; a spin button's release runs it with 0 (the end of its step).
+        /// </summary>
+        public void Key(ManagedParamIds id, int value)
+        {
+            lock (_keyStates)
+            {
+                _keyStates[id] = value;
+            }
+            if (value != 0 || (id >= ManagedParamIds.Updown1 && id <= ManagedParamIds.Updown6))
+            {
+                ExecuteAction(id, value);
+            }
         }
 
         public void Rotate(SpecialKeyId id, int val)

@@ -49,9 +49,10 @@ namespace Alsaren.Services.InputServices
 
         /// <summary>
         /// A window shown over the main window that never activates (the report preview) takes
-        /// the keyboard's input too; it is dropped when it closes.
+        /// the keyboard's input too; it is dropped when it closes. (A Window, typed by its base so that
+        /// the service loads where WPF's framework does not, as under Mono.)
         /// </summary>
-        void AddKeyboardHandleWindow(System.Windows.Window window);
+        void AddKeyboardHandleWindow(System.Windows.DependencyObject window);
     }
 
     /// <summary>

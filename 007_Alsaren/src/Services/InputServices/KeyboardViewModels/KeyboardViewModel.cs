@@ -1,34 +1,36 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Commands;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Modules.MeasureModule;
+using Alsaren.Modules.PrintModule;
 
 namespace Alsaren.Services.InputServices.KeyboardViewModels
 {
     /// <summary>
-    /// Written from its callers: the keys of the hard keyboard. A connected keyboard works the
-    /// operation keys (the ids up to the second foot switch), its rotaries among them, and the
-    /// up/down keys (Updown1..Updown6); with no keyboard no key works.
+    /// Written from its callers: the program's key map, whether a keyboard is found or not (the
+    /// speech commands and the pages press keys too): the operation keys (the ids up to the second
+    /// foot switch), the rotaries among them, and the up/down keys (Updown1..Updown6). A key runs
+    /// what the program has for it: Freeze freezes or unfreezes the live image, Measure starts
+    /// measuring (as the touch panel's button does), and Print, the store keys and the foot
+    /// switches run the key action their system setting holds (IPrintService.GetPressKeyAction).
     /// </summary>
     public class KeyboardViewModel
     {
         private readonly NamedList<ManagedParamIds, HardKeyCommand> _operationKeys = new NamedList<ManagedParamIds, HardKeyCommand>();
 
-        public KeyboardViewModel(bool connected, IEnumerable<ManagedParamIds> rotateKeys)
+        public KeyboardViewModel(IEnumerable<ManagedParamIds> rotateKeys)
         {
             WorkingOperationKeys = new List<ManagedParamIds>();
             WorkingRotateKeys = new List<ManagedParamIds>();
             UpDownKeys = new NamedList<ManagedParamIds, HardKeyCommand>();
-            if (!connected)
-            {
-                return;
-            }
             for (var id = ManagedParamIds.KeyboardFirst; id <= ManagedParamIds.FootSwitch2; id++)
             {
                 WorkingOperationKeys.Add(id);
-                _operationKeys.Add(new HardKeyCommand(id));
+                _operationKeys.Add(new HardKeyCommand(id, KeyAction(id)));
             }
             WorkingRotateKeys.AddRange(rotateKeys);
             for (var id = ManagedParamIds.Updown1; id <= ManagedParamIds.Updown6; id++)
@@ -51,15 +53,35 @@ namespace Alsaren.Services.InputServices.KeyboardViewModels
         {
             return _operationKeys.TryGetItem(id);
         }
+
+        private static Action<object> KeyAction(ManagedParamIds id)
+        {
+            switch (id)
+            {
+                case ManagedParamIds.Freeze:
+                    return new FreezeAction().Action;
+                case ManagedParamIds.Measure:
+                    return parameter => ServiceManager.Instance.GetService<IMeasureService>().IsMeasureRunning = true;
+                case ManagedParamIds.Print:
+                case ManagedParamIds.StoretoHDD:
+                case ManagedParamIds.StoretoUSB:
+                case ManagedParamIds.FootSwitch:
+                case ManagedParamIds.FootSwitch1:
+                case ManagedParamIds.FootSwitch2:
+                    return parameter => ServiceManager.Instance.GetService<IPrintService>().GetPressKeyAction(id.ToString()).Action(parameter);
+            }
+            return null;
+        }
     }
 
     /// <summary>
-    /// The command of one hard key, named by the key's id.
+    /// The command of one hard key, named by the key's id; a key the program has nothing for runs
+    /// no action.
     /// </summary>
     public class HardKeyCommand : ButtonCommand, INamedObject<ManagedParamIds>
     {
-        public HardKeyCommand(ManagedParamIds id)
-            : base(id.ToString(), id.ToString())
+        public HardKeyCommand(ManagedParamIds id, Action<object> action = null)
+            : base(id.ToString(), action ?? (parameter => { }), null, id.ToString())
         {
             Id = id;
         }
