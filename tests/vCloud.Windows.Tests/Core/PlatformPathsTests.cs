@@ -30,7 +30,7 @@ namespace vCloud.Windows.Tests.Core
             platform.AccountIdFolder = Path.Combine(platform.VCloudFolder, "acc-1");
             Assert.Equal(Path.Combine(root, "Alsaren.VCloud", "acc-1", "DownloadFileCache"), platform.DownloadFileCacheFolder);
             Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DefaultReportTemplate", "Default.json"), platform.DefaultReportTemplatePath);
-            Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DiagnosticTerms", "US"), platform.TermsFolder);
+            Assert.Equal(Path.Combine(root, "Alsaren.VCloud", "DiagnosticTerms", "US"), platform.TermsFolder);
 
             platform.LockScreenBright = true;
             platform.LockScreenBright = true;

@@ -1,34 +1,44 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
+using System.IO;
+using System.Reflection;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
+using Alsaren.vCloud.XunFeiAudio;
+using WebSocket4Net;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The dictation dialog (AudioInputDiaglogWindow, opened by the report text views) and the follow-up record dialog.
+    /// The dictation dialog (AudioInputDiaglogWindow, opened by the report text views) on the client's own dictation
+    /// manager and shipped settings, and the follow-up record dialog.
     /// </summary>
     public class RemoteDiagnosisDialogsTests : IDisposable
     {
-        private readonly Dictation _dictation = new Dictation();
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "dictation-" + Guid.NewGuid().ToString("N"));
+        private readonly PlatformManager _platform;
 
         public RemoteDiagnosisDialogsTests()
         {
+            _platform = new PlatformManager(() => { }, () => { }, () => { }, _root, () => { }, () => { }, null, null, null, null, null, null, null, () => { }, null);
             AppManager.Instance.Clear();
-            AppManager.Instance.RegisterManager<IPlatformManager>(new Platform(_dictation).GetTransparentProxy() as IPlatformManager);
+            AppManager.Instance.RegisterManager<IPlatformManager>(_platform);
+            AppManager.Instance.RegisterManager<ILocalDataManager>(new LocalDataManager());
+            AppManager.Instance.RegisterManager<ISystemManager>(new SystemManager());
         }
 
         public void Dispose()
         {
             AppManager.Instance.Clear();
+            Directory.Delete(_root, true);
         }
 
         [Fact]
@@ -36,19 +46,20 @@ namespace vCloud.Windows.Tests.Views
         {
             string submitted = null;
             var dialog = new AudioInputDialogViewModel("Summary", "ab", AudioToTextMode.IAT, s => submitted = s, true);
-            Assert.Equal(AudioToTextMode.IAT, _dictation.Mode);
+            var recording = typeof(XunFei.InteligentAudioManager).GetField("_recSdk", BindingFlags.Instance | BindingFlags.NonPublic);
+            var recogniser = (IatRecSDK)recording.GetValue(_platform.InteligentAudioManager);
 
             dialog.OnAudioInputUpdate();
-            _dictation.Say("C");
+            Say(recogniser, "C");
             dialog.CaretIndex = 1;
-            _dictation.Say("x");
+            Say(recogniser, "x");
             Assert.Equal("axbC", dialog.Text);
             Assert.Equal(2, dialog.CaretIndex);
 
             dialog.SubmitCommand.Execute(null);
             Assert.Equal("axbC", submitted);
-            Assert.True(_dictation.Stopped);
-            _dictation.Say("y");
+            Assert.Null(recording.GetValue(_platform.InteligentAudioManager));
+            Say(recogniser, "y");
             Assert.Equal("axbC", dialog.Text);
         }
 
@@ -78,37 +89,14 @@ namespace vCloud.Windows.Tests.Views
             Assert.Same(records, exported);
         }
 
-        private sealed class Dictation : IInteligentAudioManager
-        {
-            public event EventHandler<string> TextMessageArrived;
-            public AudioToTextMode Mode;
-            public bool Stopped;
-            public void StartRecord(AudioToTextMode audioToTextMode = AudioToTextMode.Flat) => Mode = audioToTextMode;
-            public void StopRecord() => Stopped = true;
-            public void Say(string text) => TextMessageArrived?.Invoke(this, text);
-            public void Dispose() { }
-        }
-
         /// <summary>
-        /// The platform manager: its dictation, every other member the type's default.
+        /// The cloud recogniser's answer to what was said, as the dictation client hands it on.
         /// </summary>
-        private sealed class Platform : RealProxy
+        private static void Say(IatRecSDK recogniser, string word)
         {
-            private readonly IInteligentAudioManager _dictation;
-
-            public Platform(IInteligentAudioManager dictation) : base(typeof(IPlatformManager))
-            {
-                _dictation = dictation;
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                var type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                var result = call.MethodName == "get_InteligentAudioManager" ? _dictation
-                    : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
+            var answered = (EventHandler<MessageReceivedEventArgs>)typeof(IatRecSDK)
+                .GetField("MessageReceived", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(recogniser);
+            answered(recogniser, new MessageReceivedEventArgs("{\"code\":0,\"data\":{\"result\":{\"ws\":[{\"cw\":[{\"w\":\"" + word + "\"}]}]}}}"));
         }
     }
 }

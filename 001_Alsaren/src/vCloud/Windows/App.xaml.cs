@@ -919,6 +919,10 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<IAddGroupMemberPageViewModel>(() => { return new Views.Live.ShareWindow(); });
             uiManager.RegisterPageCreator<IDownloadStatusPageViewModel>(() => { return new Views.Lorvizo.DownloadStatusWindow(); });
             uiManager.RegisterPageCreator<IGroupInfoPageViewModel>(() => { return new Views.Community.GroupInfoView(); });
+            // The community's group list, picture picker and remark name pages.
+            uiManager.RegisterPageCreator<IGroupListPageViewModel>(() => { return new Views.Community.GroupListWindow(); });
+            uiManager.RegisterPageCreator<IGalleryPageViewModel>(() => { return new Views.Controls.GalleryWindow(); });
+            uiManager.RegisterPageCreator<ISetRemarkPageViewModel>(() => { return new Views.Community.SetRemarkWindow(); });
             uiManager.RegisterPageCreator<IDeleteGroupMemberPageViewModel>(() => { return new Views.Live.ShareWindow(); });
             uiManager.RegisterPageCreator<IChooseTerminalPageViewModel>(() => { return new Views.Live.LiveTerminalsWindow(); });
             uiManager.RegisterPageCreator<IExamRecordsPageViewModel>(() => { return new Views.Lorvizo.ExamRecordsWindow(); });

@@ -95,7 +95,10 @@ namespace vCloud.Windows
 
         public string VCloudFolder => System.IO.Path.Combine(this.RootFolderPath, "Alsaren.VCloud");
 
-        public string TermsFolder => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DiagnosticTerms", "US");
+        /// <summary>
+        /// Where the diagnosis term manager extracts the shipped term templates.
+        /// </summary>
+        public string TermsFolder => Path.Combine(VCloudFolder, "DiagnosticTerms", "US");
 
         public string UserDefinedXmlTermsFolder => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserDefined", "DiagnosticTerms", "US");
 

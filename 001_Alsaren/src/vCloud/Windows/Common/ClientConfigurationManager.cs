@@ -51,17 +51,41 @@ namespace vCloud.Windows.Common
 
         public event Action ServerStarted;
 
-        public event EventHandler<string> ServerExpired;
+        private EventHandler<string> _serverExpired;
+        private string _expiredLicenseText;
+
+        /// <summary>
+        /// Raised when the local server reports its licence run out, with the server's text; a handler added after
+        /// the report is told at once.
+        /// </summary>
+        public event EventHandler<string> ServerExpired
+        {
+            add
+            {
+                _serverExpired += value;
+                if (_expiredLicenseText != null)
+                {
+                    value(this, _expiredLicenseText);
+                }
+            }
+            remove { _serverExpired -= value; }
+        }
 
         internal void RaiseServerStarted()
         {
             ServerStarted?.Invoke();
         }
 
+        internal void RaiseServerExpired(string licenseText)
+        {
+            _expiredLicenseText = licenseText;
+            _serverExpired?.Invoke(this, licenseText);
+        }
+
         public void Dispose()
         {
             ServerStarted = null;
-            ServerExpired = null;
+            _serverExpired = null;
         }
     }
 }

@@ -13,10 +13,14 @@ namespace vCloud.Windows.Common
     /// <summary>
     /// Starts the local server an all-in-one client carries (PersonalFenritorDependencies), if it
     /// does not run yet, and tells the client configuration ServerStarted once the server runs and
-    /// the client is connected to it. Disposing stops the watch; the server keeps running.
+    /// the client is connected to it. The server started here reports on its output; a line
+    /// "LicenseExpired: text" (its licence has run out) is told as the configuration's ServerExpired
+    /// with the text. Disposing stops the watch; the server keeps running.
     /// </summary>
     internal class LocalServerManager : ClientManager, ILocalServerManager
     {
+        internal const string LicenseExpiredReport = "LicenseExpired:";
+
         private readonly CancellationTokenSource _watch = new CancellationTokenSource();
 
         public LocalServerManager(ClientConfigurationManager configuration, IvCloudClientManager clientManager, string baseDirectory)
@@ -24,13 +28,22 @@ namespace vCloud.Windows.Common
             if (!configuration.IsLocalServerStarted)
             {
                 Logger.WriteLineInfo("Starting the local server");
-                Process.Start(new ProcessStartInfo
+                var server = Process.Start(new ProcessStartInfo
                 {
                     FileName = Path.Combine(baseDirectory, ClientConfigurationManager.LocalServerFolder, ClientConfigurationManager.LocalServerName + ".exe"),
                     Arguments = "True",
-                    WindowStyle = ProcessWindowStyle.Hidden,
-                    UseShellExecute = true
+                    CreateNoWindow = true,
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true
                 });
+                server.OutputDataReceived += (s, e) =>
+                {
+                    if (!_watch.IsCancellationRequested && e.Data != null && e.Data.StartsWith(LicenseExpiredReport))
+                    {
+                        configuration.RaiseServerExpired(e.Data.Substring(LicenseExpiredReport.Length).Trim());
+                    }
+                };
+                server.BeginOutputReadLine();
             }
             var token = _watch.Token;
             Task.Run(async () =>

@@ -36,6 +36,20 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Utilities
                 new FileParameterStruct()
                 {
                     SettingFileName = "Setting.conf",
+                    SectionName = "ConnectInfo",
+                    ParameterName = "RtmpIp",
+                    ValueType = typeof(string)
+                },
+                new FileParameterStruct()
+                {
+                    SettingFileName = "Setting.conf",
+                    SectionName = "ConnectInfo",
+                    ParameterName = "VelrilorService",
+                    ValueType = typeof(string)
+                },
+                new FileParameterStruct()
+                {
+                    SettingFileName = "Setting.conf",
                     SectionName = "GeneralInfo",
                     ParameterName = "AlwaysShowGuideWindowAfterLogon",
                     ValueType = typeof(bool)
@@ -123,6 +137,41 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Utilities
                     SectionName = "GeneralInfo",
                     ParameterName = "NameFormat",
                     ValueType = typeof(SourceValue)
+                },
+                new FileParameterStruct()
+                {
+                    SettingFileName = "Setting.conf",
+                    SectionName = "GeneralInfo",
+                    ParameterName = "SystemMIC",
+                    ValueType = typeof(SourceValue)
+                },
+                new FileParameterStruct()
+                {
+                    SettingFileName = "Setting.conf",
+                    SectionName = "GeneralInfo",
+                    ParameterName = "SystemSpeaker",
+                    ValueType = typeof(SourceValue)
+                },
+                new FileParameterStruct()
+                {
+                    SettingFileName = "Setting.conf",
+                    SectionName = "GeneralInfo",
+                    ParameterName = "SystemCamera",
+                    ValueType = typeof(string)
+                },
+                new FileParameterStruct()
+                {
+                    SettingFileName = "Setting.conf",
+                    SectionName = "GeneralInfo",
+                    ParameterName = "IgnoreVideoDevices",
+                    ValueType = typeof(string)
+                },
+                new FileParameterStruct()
+                {
+                    SettingFileName = "Setting.conf",
+                    SectionName = "GeneralInfo",
+                    ParameterName = "FrameRate",
+                    ValueType = typeof(int)
                 },
                 new FileParameterStruct()
                 {

@@ -112,17 +112,18 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         public bool NeedUpgrade { get; set; }
 
         /// <summary>
-        /// True when the user asked for the check.
+        /// True when the result is shown to the user as that of a check the user asked for: a
+        /// version the upgrader's check finds is (the main window offers its download).
         /// </summary>
         public bool IsManualCheck { get; }
 
         public VersionCheckStatus VersionCheckStatus { get; }
 
         /// <summary>
-        /// A new version found by the periodic check, not downloaded yet.
+        /// A new version found by the upgrader's check, not downloaded yet: shown to the user.
         /// </summary>
         public NewVersionFoundEventArgs(PackageInfo packageInfo)
-            : this(false, VersionCheckStatus.NewVersionCanBeDownloaded, packageInfo)
+            : this(true, VersionCheckStatus.NewVersionCanBeDownloaded, packageInfo)
         {
         }
 

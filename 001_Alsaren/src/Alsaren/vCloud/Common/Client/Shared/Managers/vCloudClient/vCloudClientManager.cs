@@ -378,6 +378,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                             _heartRateKeeper.Start();
                         }
 
+                        // The version check of this connection's upgrader runs while the account is logged on.
+                        Upgrader.StartCheckNewVersion();
+
                         try
                         {
                             Lorvizo.Initialize(accountId, Leaf);
@@ -513,6 +516,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                             _heartRateKeeper = new HeartRateKeeper(_sessionId, Leaf, HeartRateTime);
                             _heartRateKeeper.Start();
                         }
+
+                        Upgrader.StartCheckNewVersion();
 
                         try
                         {

@@ -1,11 +1,9 @@
-using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page
 {
     /// <summary>
-    /// Page key the UI manager shows this page under.
+    /// Page key the UI manager shows this page under; the Live plugin's page is a main menu item.
     /// </summary>
-    public interface ITerminalsPageViewModel : IPageViewModel
+    public interface ITerminalsPageViewModel : IMainMenuItemViewModel
     {
     }
 }
