@@ -923,6 +923,15 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<IGroupListPageViewModel>(() => { return new Views.Community.GroupListWindow(); });
             uiManager.RegisterPageCreator<IGalleryPageViewModel>(() => { return new Views.Controls.GalleryWindow(); });
             uiManager.RegisterPageCreator<ISetRemarkPageViewModel>(() => { return new Views.Community.SetRemarkWindow(); });
+            // The records' filter, a new terminal's organization, the account's terminals, an image's grade, a shared
+            // record's reports and the report editor's image and term pickers.
+            uiManager.RegisterPageCreator<IFilterPageViewModel>(() => { return new Views.Lorvizo.ExamRecordFilterWindow(); });
+            uiManager.RegisterPageCreator<ISelectOrganizationPageViewModel>(() => { return new Views.Account.SelectOrganizationWindow(); });
+            uiManager.RegisterPageCreator<IMyTerminalPageViewModel>(() => { return new Views.Account.MyTerminalWindow(); });
+            uiManager.RegisterPageCreator<IImageGradePageViewModel>(() => { return new Views.Lorvizo.ImageGradeWindow(null); });
+            uiManager.RegisterPageCreator<IReportsPageViewModel>(() => { return new Views.Lorvizo.ReportsWindow(); });
+            uiManager.RegisterPageCreator<ISelectReportImagesPageViewModel>(() => { return new Views.Lorvizo.Report.SelectReportImagesWindow(); });
+            uiManager.RegisterPageCreator<ITermCarouselPageViewModel>(() => { return new Views.Lorvizo.Report.TermCarouselWindow(); });
             uiManager.RegisterPageCreator<IDeleteGroupMemberPageViewModel>(() => { return new Views.Live.ShareWindow(); });
             uiManager.RegisterPageCreator<IChooseTerminalPageViewModel>(() => { return new Views.Live.LiveTerminalsWindow(); });
             uiManager.RegisterPageCreator<IExamRecordsPageViewModel>(() => { return new Views.Lorvizo.ExamRecordsWindow(); });

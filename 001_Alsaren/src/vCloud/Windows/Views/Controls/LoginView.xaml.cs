@@ -14,6 +14,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using vCloud.Windows.CartSystem.Network;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels;
 using vCloud.Windows.Helpers;
@@ -235,6 +236,20 @@ namespace vCloud.Windows.Views.Controls
             }
         }
 
+        /// <summary>
+        /// The register and recover-password windows make their own view models; the log-on page stays as it is
+        /// under them.
+        /// </summary>
+        private async void BtnRegister_OnClick(object sender, RoutedEventArgs e)
+        {
+            await _uiManager.ShowPageAsync<IRegisterAccountViewModel>(null, false, false);
+        }
+
+        private async void RecoverPassword_OnClick(object sender, RoutedEventArgs e)
+        {
+            await _uiManager.ShowPageAsync<IRecoverPasswordPageViewModel>(null, false, false);
+        }
+
         private async void OnRecoverPasswordByQuestionClick(object sender, RoutedEventArgs e)
         {
             await _uiManager.ShowPageAsync<IRecoverPasswordByQuestionPageViewModel>(new RecoverPasswordByQuestionPageViewModel());
@@ -271,6 +286,7 @@ namespace vCloud.Windows.Views.Controls
         /// </summary>
         private void LoginView_OnLoaded(object sender, RoutedEventArgs e)
         {
+            RegisterLoginEvent();
             CmbAccountName.Focus();
             LoginPasswordBox.Focus();
             btnLogin.Focus();
@@ -424,6 +440,7 @@ namespace vCloud.Windows.Views.Controls
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            UnRegisterLoginEvent();
             if (AppManager.IsVelrilorService)
             {
                 virtualKeyboardView.OnCloseKeyboardHandler -= VirtualKeyboardViewModel_OnCloseKeyboardHandler;

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Alsaren.vCloud.Common.Client.Shared.Common.Models;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using vCloud.Windows.Views.Controls;
 
 namespace vCloud.Windows.Views.Lorvizo
@@ -15,6 +16,14 @@ namespace vCloud.Windows.Views.Lorvizo
         public ExamRecordFilterView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The records page searches again with the dates, organizations and terminals chosen here.
+        /// </summary>
+        private void OnSearchClick(object sender, RoutedEventArgs e)
+        {
+            (DataContext as FilterViewModel)?.OnExecuteSearch();
         }
     }
 }

@@ -37,13 +37,54 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
         }
 
         /// <summary>
-        /// No protocol message sets an account's password before it has logged on, so the server
-        /// can't be asked: the recovery answers UpdateFail and the password stays as it is.
+        /// Sets the account's new password on the server (ChangeUserPasswordRequest); the server takes it after this
+        /// connection's code check or from an administrator, else the recovery answers UpdateFail.
         /// </summary>
         public Task<RecoverPasswordStatus> RecoverPassword(string accountName, string password)
         {
-            Logger.WriteLineError($"RecoverPassword for {accountName}: no server request resets a password before log-on");
-            return Task.FromResult(RecoverPasswordStatus.UpdateFail);
+            if (!_vCloudClientManager.IsConnected)
+            {
+                return Task.FromResult(RecoverPasswordStatus.UpdateFail);
+            }
+
+            return Task.Run(() =>
+            {
+                try
+                {
+                    return _vCloudClientManager.ChangeUserPassword(accountName, password) ? RecoverPasswordStatus.Success : RecoverPasswordStatus.UpdateFail;
+                }
+                catch (Exception e)
+                {
+                    Logger.WriteLineError($"RecoverPassword error:{e}");
+                }
+
+                return RecoverPasswordStatus.UpdateFail;
+            });
+        }
+
+        /// <summary>
+        /// A password recovery's check of the code sent to the account's phone or e-mail (of the current category).
+        /// </summary>
+        public Task<RegistAccountStatus> CheckVerifyCodeAsync(string accountName, string verifyCode, string registInfo)
+        {
+            if (!_vCloudClientManager.IsConnected)
+            {
+                return Task.FromResult(RegistAccountStatus.ConnectFail);
+            }
+
+            return Task.Run(() =>
+            {
+                try
+                {
+                    return _vCloudClientManager.CheckVerifyCode(accountName, verifyCode, registInfo, (RegistInfoCategory)_currentRegistCategory);
+                }
+                catch (Exception e)
+                {
+                    Logger.WriteLineError($"CheckVerifyCode error:{e}");
+                }
+
+                return RegistAccountStatus.UnKnown;
+            });
         }
 
         public RegisterAccountManager()

@@ -383,7 +383,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
         }
 
         /// <summary>
-        /// Sends the share's text, then the live or exam record message, to the friend's one-to-one
+        /// Sends the share's text, then the live, exam record, image or movie message, to the friend's one-to-one
         /// chat or the group's chat. A failure is logged.
         /// </summary>
         public async void ShareMessage(IShareContext context)
@@ -419,6 +419,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
                     case ShareExamRecordMessageParameter record:
                         SendMessage(new ExamRecordMessageParameter(IdHelper.Generate<string>(), chatTable.Id, record.ExamRecordId,
                             record.PatientName, record.OrganizationName, record.TerminalName));
+                        break;
+                    // An image goes as an image message over the file already stored; a movie as its link.
+                    case ShareFileMessageParameter file when file.ShareType == ShareType.Image:
+                        var image = new ImageMessageParameter(IdHelper.Generate<string>(), chatTable.Id, string.Empty, string.Empty, string.Empty, string.Empty);
+                        image.SetImageToken(file.FileToken, file.FileToken);
+                        SendMessage(image);
+                        break;
+                    case ShareFileMessageParameter file:
+                        SendMessage(new TextMessageParameter(IdHelper.Generate<string>(), chatTable.Id, file.FileToken));
                         break;
                 }
             }
@@ -488,7 +497,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
         {
             switch (parameter)
             {
-                case ImageMessageParameter image:
+                case ImageMessageParameter image when image.ImageToken == null:
                     var imageCreator = new TcpCreator(_vCloudClientManager.MessageCenter.GetStorageUrl());
                     image.SetImageToken(Upload(image.AbsolutePreviewImage, imageCreator), Upload(image.AbsoluteImagePath, imageCreator));
                     break;

@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Carotid.DownloadArgs;
 
@@ -16,5 +18,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         string CurrentSelectedExamDataId { get; }
 
         CarotidExamData CurrentExamData { get; }
+
+        /// <summary>
+        /// Makes the exam data of the selected record the current carotid exam, shows the carotid display and hands
+        /// on its 3D files once the record's download has them.
+        /// </summary>
+        Task ShowExamDataAsync(ExamData examData);
     }
 }

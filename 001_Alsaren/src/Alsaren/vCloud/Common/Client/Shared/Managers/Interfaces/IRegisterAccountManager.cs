@@ -47,8 +47,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
         void OnRegisterSuccessful(CurrentRegisterAccount account);
 
         /// <summary>
-        /// Sets a new password for the account once its secret question was answered on this client.
+        /// Sets a new password for the account once its secret question was answered on this client or its verify
+        /// code was checked (CheckVerifyCodeAsync).
         /// </summary>
         Task<RecoverPasswordStatus> RecoverPassword(string accountName, string password);
+
+        /// <summary>
+        /// A password recovery's check of the code sent to the account's phone or e-mail; an available code lets
+        /// RecoverPassword set the account's password.
+        /// </summary>
+        Task<RegistAccountStatus> CheckVerifyCodeAsync(string accountName, string verifyCode, string registInfo);
     }
 }

@@ -153,6 +153,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
             string userName, string password, RegistInfoCategory category);
 
         /// <summary>
+        /// A password recovery's check of the code sent to the account's phone or e-mail.
+        /// </summary>
+        RegistAccountStatus CheckVerifyCode(string userName, string verifyCode, string registInfo, RegistInfoCategory category);
+
+        /// <summary>
+        /// Sets the account's password (a recovery's last step); true when the server took it.
+        /// </summary>
+        bool ChangeUserPassword(string account, string password);
+
+        /// <summary>
         /// 启动vCloudClientManager的守护线程
         /// </summary>
         /// <exception cref="InvalidOperationException">ID!=none的客户端无法启动守护线程</exception>

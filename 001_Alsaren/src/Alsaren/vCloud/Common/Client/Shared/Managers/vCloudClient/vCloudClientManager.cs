@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Network.Leaf;
 using Alsaren.IUS.Common.Network.Tcp;
+using Alsaren.IUS.Common.Transfer;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
@@ -445,6 +446,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             }
 
             return RegistAccountStatus.RegistFail;
+        }
+
+        public RegistAccountStatus CheckVerifyCode(string userName, string verifyCode, string registInfo, RegistInfoCategory category)
+        {
+            var reply = Leaf.Send(new CheckVerifyCodeRequest(userName, verifyCode, registInfo, category), 10 * 1000);
+            var r = reply == null ? null : CheckVerifyCodeResult.Convert(reply);
+            return r?.RegistAccountStatus ?? RegistAccountStatus.RegistFail;
+        }
+
+        public bool ChangeUserPassword(string account, string password)
+        {
+            var reply = Leaf.Send(new Alsaren.vCloud.Protocol.Messages.Admin.ChangeUserPasswordRequest(account, password), 10 * 1000);
+            return reply != null && ResultMessage.Convert(reply) == CCR.OK;
         }
 
         public async Task<LogoffStatus> LogoutAsync(bool keepConnection = false)

@@ -58,4 +58,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
             TerminalName = terminalName;
         }
     }
+
+    /// <summary>
+    /// An exam image or movie of the display (ShareType Image or Movie), shared by its stored file's token.
+    /// </summary>
+    public class ShareFileMessageParameter : ShareMessageParameter
+    {
+        public string FileToken { get; }
+
+        public ShareFileMessageParameter(string textMessage, ShareType shareType, string fileToken) : base(textMessage, shareType)
+        {
+            FileToken = fileToken;
+        }
+    }
 }

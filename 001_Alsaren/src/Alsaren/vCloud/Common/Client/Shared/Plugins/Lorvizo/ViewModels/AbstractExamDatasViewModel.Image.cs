@@ -85,8 +85,13 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         {
             try
             {
+                // The carotid build's exams are carotid 3D scans: they open in the carotid display.
+                if (AppManager.Instance.GetManager<IPlatformManager>().IsCarotidOem)
+                {
+                    await AppManager.Instance.GetManager<ICarotidManager>().ShowExamDataAsync(examData);
+                }
                 // Only these four data types open the viewer; any other type is silently ignored.
-                if (examData.DataType == VidType.AlsarenVidMovie || examData.DataType == VidType.AlsarenVidSingle ||
+                else if (examData.DataType == VidType.AlsarenVidMovie || examData.DataType == VidType.AlsarenVidSingle ||
                     examData.DataType == VidType.ThirdVidMovie || examData.DataType == VidType.ThirdVidSingle)
                 {
                     var viewModel = new ExamDatasViewModel();

@@ -94,7 +94,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             {
                 var uiManager = AppManager.Instance.GetManager<IUIManager>();
 
-                if (_examData.DataType == VidType.AlsarenVidMovie ||
+                // The carotid build's exams are carotid 3D scans: they open in the carotid display.
+                if (_platformManager.IsCarotidOem)
+                {
+                    await AppManager.Instance.GetManager<ICarotidManager>().ShowExamDataAsync(_examData);
+                }
+                else if (_examData.DataType == VidType.AlsarenVidMovie ||
                     _examData.DataType == VidType.AlsarenVidSingle ||
                     _examData.DataType == VidType.ThirdVidMovie ||
                     _examData.DataType == VidType.ThirdVidSingle)

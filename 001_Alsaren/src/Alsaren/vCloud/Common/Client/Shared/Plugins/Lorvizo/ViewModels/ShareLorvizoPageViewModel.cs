@@ -1,16 +1,19 @@
-using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
 {
     /// <summary>
-    /// The share window of an exam record: shows the share link, which a click copies.
+    /// The share window of an exam image or movie of the display: shows the share link, which a click copies, and
+    /// sends the share to each checked friend or group as a share message.
     /// </summary>
-    public class ShareLorvizoPageViewModel : BasePageViewModel, IShareLorvizoPageViewModel
+    public class ShareLorvizoPageViewModel : ShareBasePageViewModel, IShareLorvizoPageViewModel
     {
         public ShareLorvizoPageViewModel(string shareUrl)
         {
@@ -18,7 +21,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         }
 
         /// <summary>
-        /// The share of one exam image or movie of the display: what is copied is the file's (encoded) token.
+        /// The share of one exam image or movie of the display: the link is the file's (URL-encoded) token.
         /// </summary>
         public ShareLorvizoPageViewModel(ShareType shareType, string fileId) : this(fileId)
         {
@@ -32,6 +35,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         public Task ShowSharePopupAsync()
         {
             return AppManager.Instance.GetManager<IUIManager>().ShowPageAsync<IShareLorvizoPageViewModel>(this, false, false);
+        }
+
+        protected override void OnExecuteSend(object o)
+        {
+            var manager = AppManager.Instance.GetManager<IMessageManager>();
+            foreach (var address in CheckedAddresses.ToList())
+            {
+                manager.ShareMessage(new ShareContext(address.GetAddress(), new ShareFileMessageParameter(LeaveMessage, ShareType, WebUtility.UrlDecode(ShareUrl))));
+            }
+
+            OnClosedRequest();
         }
     }
 }
