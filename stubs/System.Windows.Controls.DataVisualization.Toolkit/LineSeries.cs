@@ -1,9 +1,11 @@
 // Stand-in for the WPF Toolkit's LineSeries (System.Windows.Controls.DataVisualization.Toolkit): a series whose
-// points come from ItemsSource (each item's IndependentValuePath and DependentValuePath properties), drawn as one
+// points come from ItemsSource (each item's IndependentValuePath and DependentValuePath properties; read again when an
+// observable source changes), drawn as one
 // polyline in its Background brush, scaled by the axes of the chart that holds it (X: independent, Y: dependent).
 // Derived series may keep their own points (ActiveDataPoints) and build the line themselves (UpdateShape).
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Media;
 
@@ -13,7 +15,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
     {
         public static readonly DependencyProperty ItemsSourceProperty =
             DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(LineSeries),
-                new PropertyMetadata(null, (d, e) => ((LineSeries)d).OnItemsSourceChanged()));
+                new PropertyMetadata(null, (d, e) => ((LineSeries)d).OnItemsSourceChanged(e.OldValue as INotifyCollectionChanged)));
 
         private readonly List<DataPoint> _activeDataPoints = new List<DataPoint>();
         private IList<DataPoint> _dataPoints = new DataPoint[] { };
@@ -116,7 +118,29 @@ namespace System.Windows.Controls.DataVisualization.Charting
             drawingContext.DrawGeometry(null, new Pen(Background ?? Foreground, 1), geometry);
         }
 
-        private void OnItemsSourceChanged()
+        /// <summary>
+        /// A new source is read at once, and again whenever it reports a change of its items.
+        /// </summary>
+        private void OnItemsSourceChanged(INotifyCollectionChanged oldSource)
+        {
+            if (oldSource != null)
+            {
+                oldSource.CollectionChanged -= OnItemsSourceCollectionChanged;
+            }
+            var newSource = ItemsSource as INotifyCollectionChanged;
+            if (newSource != null)
+            {
+                newSource.CollectionChanged += OnItemsSourceCollectionChanged;
+            }
+            ReadItemsSource();
+        }
+
+        private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            ReadItemsSource();
+        }
+
+        private void ReadItemsSource()
         {
             var newDataPoints = new List<DataPoint>();
             if (ItemsSource != null)

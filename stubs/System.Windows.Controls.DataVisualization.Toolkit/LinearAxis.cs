@@ -22,8 +22,14 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
     public class LinearAxis : Control
     {
+        /// <summary>
+        /// The maximum as a dependency property, so a view can bind it (the OB growth curve's value axis).
+        /// </summary>
+        public static readonly DependencyProperty MaximumProperty =
+            DependencyProperty.Register("Maximum", typeof(double?), typeof(LinearAxis),
+                new PropertyMetadata(null, (d, e) => ((LinearAxis)d).OnUpdated()));
+
         private double? _minimum;
-        private double? _maximum;
         private double? _interval;
 
         public event EventHandler Updated;
@@ -38,8 +44,8 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
         public double? Maximum
         {
-            get { return _maximum; }
-            set { _maximum = value; OnUpdated(); }
+            get { return (double?)GetValue(MaximumProperty); }
+            set { SetValue(MaximumProperty, value); }
         }
 
         public double? Interval
@@ -55,7 +61,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
         public double? ActualMaximum
         {
-            get { return _maximum; }
+            get { return Maximum; }
         }
 
         public double ActualInterval
@@ -65,7 +71,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
         public AxisRange Range
         {
-            get { return new AxisRange(_maximum); }
+            get { return new AxisRange(Maximum); }
         }
 
         /// <summary>
@@ -74,14 +80,15 @@ namespace System.Windows.Controls.DataVisualization.Charting
         /// </summary>
         public double? GetPlotAreaCoordinate(object value)
         {
-            if (value == null || !_minimum.HasValue || !_maximum.HasValue || _maximum.Value == _minimum.Value)
+            var maximum = Maximum;
+            if (value == null || !_minimum.HasValue || !maximum.HasValue || maximum.Value == _minimum.Value)
             {
                 return double.NaN;
             }
 
             var length = Orientation == AxisOrientation.X ? ActualWidth : ActualHeight;
             var number = Convert.ToDouble(value, Globalization.CultureInfo.InvariantCulture);
-            return (number - _minimum.Value) / (_maximum.Value - _minimum.Value) * length;
+            return (number - _minimum.Value) / (maximum.Value - _minimum.Value) * length;
         }
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
