@@ -1,10 +1,13 @@
 // Stand-in for the NT Smart SDK's native calls (SmartPlayerSDK, SmartPublisherSDK, SmartLog). The player and publisher are a native
-// streaming engine that is not rebuilt here: the SDK key is refused, no player or publisher opens
-// (the handle stays zero) and every call answers NT_ERC_FAILED, so the client's code runs and sees
-// the SDK unavailable. Callbacks the client hands in are never called.
+// streaming engine that is not rebuilt here: the SDK key is refused and no publisher opens (the
+// handle stays zero). A player opens with no engine behind it: its options, stop and close are
+// taken, but it pulls, plays and records nothing (url, start and recorder calls answer
+// NT_ERC_FAILED), so the client's SmartPlayer is made and plays through the player program. Every
+// other call answers NT_ERC_FAILED. Callbacks the client hands in are never called.
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 
 namespace NT
 {
@@ -14,31 +17,33 @@ namespace NT
 
         public const uint NT_ERC_FAILED = 1;
 
-        public static uint NT_SP_Init(uint flag, IntPtr reserve) => NT_ERC_FAILED;
+        private static long _players;
+
+        public static uint NT_SP_Init(uint flag, IntPtr reserve) => NT_ERC_OK;
 
         public static uint NT_SP_SetSDKClientKey(string clientId, string clientKey, uint reserve1, IntPtr reserve2) => NT_ERC_FAILED;
 
         public static uint NT_SP_Open(out IntPtr handle, IntPtr hwnd, uint reserve1, IntPtr reserve2)
         {
-            handle = IntPtr.Zero;
-            return NT_ERC_FAILED;
+            handle = new IntPtr(Interlocked.Increment(ref _players));
+            return NT_ERC_OK;
         }
 
-        public static uint NT_SP_Close(IntPtr handle) => NT_ERC_FAILED;
+        public static uint NT_SP_Close(IntPtr handle) => NT_ERC_OK;
 
-        public static uint NT_SP_SetEventCallBack(IntPtr handle, IntPtr userData, Delegate callback) => NT_ERC_FAILED;
+        public static uint NT_SP_SetEventCallBack(IntPtr handle, IntPtr userData, Delegate callback) => NT_ERC_OK;
 
-        public static uint NT_SP_SetVideoFrameCallBack(IntPtr handle, int imageFormat, IntPtr userData, Delegate callback) => NT_ERC_FAILED;
+        public static uint NT_SP_SetVideoFrameCallBack(IntPtr handle, int imageFormat, IntPtr userData, Delegate callback) => NT_ERC_OK;
 
-        public static uint NT_SP_SetBuffer(IntPtr handle, int bufferMilliseconds) => NT_ERC_FAILED;
+        public static uint NT_SP_SetBuffer(IntPtr handle, int bufferMilliseconds) => NT_ERC_OK;
 
-        public static uint NT_SP_SetFastStartup(IntPtr handle, int isFastStartup) => NT_ERC_FAILED;
+        public static uint NT_SP_SetFastStartup(IntPtr handle, int isFastStartup) => NT_ERC_OK;
 
-        public static uint NT_SP_SetLowLatencyMode(IntPtr handle, int mode) => NT_ERC_FAILED;
+        public static uint NT_SP_SetLowLatencyMode(IntPtr handle, int mode) => NT_ERC_OK;
 
-        public static uint NT_SP_SetMute(IntPtr handle, int isMute) => NT_ERC_FAILED;
+        public static uint NT_SP_SetMute(IntPtr handle, int isMute) => NT_ERC_OK;
 
-        public static uint NT_SP_SetReportDownloadSpeed(IntPtr handle, int isReport, int reportInterval) => NT_ERC_FAILED;
+        public static uint NT_SP_SetReportDownloadSpeed(IntPtr handle, int isReport, int reportInterval) => NT_ERC_OK;
 
         public static uint NT_SP_SetRecorderDirectory(IntPtr handle, string directory) => NT_ERC_FAILED;
 
@@ -52,9 +57,9 @@ namespace NT
 
         public static uint NT_SP_StartPlay(IntPtr handle) => NT_ERC_FAILED;
 
-        public static uint NT_SP_StopPlay(IntPtr handle) => NT_ERC_FAILED;
+        public static uint NT_SP_StopPlay(IntPtr handle) => NT_ERC_OK;
 
-        public static uint NT_SP_StopPullStream(IntPtr handle) => NT_ERC_FAILED;
+        public static uint NT_SP_StopPullStream(IntPtr handle) => NT_ERC_OK;
 
         public static uint NT_SP_StartRecorder(IntPtr handle) => NT_ERC_FAILED;
 
@@ -189,31 +194,33 @@ namespace NT
 
         public const uint NT_ERC_FAILED = 1;
 
-        public static uint NT_SP_Init(uint flag, IntPtr reserve) => NT_ERC_FAILED;
+        private static long _players;
+
+        public static uint NT_SP_Init(uint flag, IntPtr reserve) => NT_ERC_OK;
 
         public static uint NT_SP_SetSDKClientKey(string clientId, string clientKey, uint reserve1, IntPtr reserve2) => NT_ERC_FAILED;
 
         public static uint NT_SP_Open(out IntPtr handle, IntPtr hwnd, uint reserve1, IntPtr reserve2)
         {
-            handle = IntPtr.Zero;
-            return NT_ERC_FAILED;
+            handle = new IntPtr(Interlocked.Increment(ref _players));
+            return NT_ERC_OK;
         }
 
-        public static uint NT_SP_Close(IntPtr handle) => NT_ERC_FAILED;
+        public static uint NT_SP_Close(IntPtr handle) => NT_ERC_OK;
 
-        public static uint NT_SP_SetEventCallBack(IntPtr handle, IntPtr userData, Delegate callback) => NT_ERC_FAILED;
+        public static uint NT_SP_SetEventCallBack(IntPtr handle, IntPtr userData, Delegate callback) => NT_ERC_OK;
 
-        public static uint NT_SP_SetVideoFrameCallBack(IntPtr handle, int imageFormat, IntPtr userData, Delegate callback) => NT_ERC_FAILED;
+        public static uint NT_SP_SetVideoFrameCallBack(IntPtr handle, int imageFormat, IntPtr userData, Delegate callback) => NT_ERC_OK;
 
-        public static uint NT_SP_SetBuffer(IntPtr handle, int bufferMilliseconds) => NT_ERC_FAILED;
+        public static uint NT_SP_SetBuffer(IntPtr handle, int bufferMilliseconds) => NT_ERC_OK;
 
-        public static uint NT_SP_SetFastStartup(IntPtr handle, int isFastStartup) => NT_ERC_FAILED;
+        public static uint NT_SP_SetFastStartup(IntPtr handle, int isFastStartup) => NT_ERC_OK;
 
-        public static uint NT_SP_SetLowLatencyMode(IntPtr handle, int mode) => NT_ERC_FAILED;
+        public static uint NT_SP_SetLowLatencyMode(IntPtr handle, int mode) => NT_ERC_OK;
 
-        public static uint NT_SP_SetMute(IntPtr handle, int isMute) => NT_ERC_FAILED;
+        public static uint NT_SP_SetMute(IntPtr handle, int isMute) => NT_ERC_OK;
 
-        public static uint NT_SP_SetReportDownloadSpeed(IntPtr handle, int isReport, int reportInterval) => NT_ERC_FAILED;
+        public static uint NT_SP_SetReportDownloadSpeed(IntPtr handle, int isReport, int reportInterval) => NT_ERC_OK;
 
         public static uint NT_SP_SetRecorderDirectory(IntPtr handle, string directory) => NT_ERC_FAILED;
 
@@ -227,9 +234,9 @@ namespace NT
 
         public static uint NT_SP_StartPlay(IntPtr handle) => NT_ERC_FAILED;
 
-        public static uint NT_SP_StopPlay(IntPtr handle) => NT_ERC_FAILED;
+        public static uint NT_SP_StopPlay(IntPtr handle) => NT_ERC_OK;
 
-        public static uint NT_SP_StopPullStream(IntPtr handle) => NT_ERC_FAILED;
+        public static uint NT_SP_StopPullStream(IntPtr handle) => NT_ERC_OK;
 
         public static uint NT_SP_StartRecorder(IntPtr handle) => NT_ERC_FAILED;
 

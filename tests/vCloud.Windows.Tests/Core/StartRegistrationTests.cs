@@ -1,18 +1,21 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Parameter;
-using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Core
 {
     /// <summary>
     /// The start's AppManager.Initialize, on the settings the client ships, registers the common managers the client's
-    /// pages ask for (App's own registrations run in App.OnStartup, a WPF Application, and cannot load here).
+    /// pages ask for, and the client's PlatformManager hands each start step on to App: the page creators once the UI
+    /// manager is there (App's RegistPageCreators asks for it first), the plugin creators after the last manager. App's
+    /// own steps (App.OnStartup's methods, in a WPF Application, making WPF windows) cannot load here, so each step
+    /// only notes when it runs.
     /// </summary>
     public class StartRegistrationTests : IDisposable
     {
@@ -26,16 +29,21 @@ namespace vCloud.Windows.Tests.Core
         }
 
         [Fact]
-        public void InitializeRegistersEveryCommonManagerTheClientAsksFor()
+        public void InitializeRegistersEveryCommonManagerAndHandsTheStartStepsOnInOrder()
         {
             Directory.CreateDirectory(_folder);
-            var platform = new InterfaceDouble<IPlatformManager>().Answer("VCloudFolder", _folder).Answer("TermsFolder", _folder)
-                .Answer("RootFolderPath", _folder).Answer("SettingHelper", new global::vCloud.Windows.Helpers.SettingFileHelper()).Object;
+            var steps = new List<string>();
+            Action step(string name) => () => steps.Add(name);
+            var platform = new PlatformManager(step("common"), step("splash"), step("themes"), _folder,
+                () => { AppManager.Instance.GetManager<IDrawManager>(); steps.Add("plugins"); },
+                () => { AppManager.Instance.GetManager<IUIManager>(); steps.Add("pages"); },
+                null, null, null, null, null, null, null, step("restart"), null);
 
             AppManager.Instance.Start();
             AppManager.Instance.Initialize(platform);
 
             var app = AppManager.Instance;
+            Assert.Equal(new[] { "common", "themes", "splash", "pages", "plugins" }, steps);
             Assert.Same(platform, app.GetManager<IPlatformManager>());
             Assert.NotNull(app.GetManager<ILoginManager>());
             Assert.NotNull(app.GetManager<ILocalDataManager>());

@@ -7,6 +7,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using vCloud.Windows.Common;
 using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
@@ -30,8 +31,7 @@ namespace vCloud.Windows.Tests.Views
             EventHandler<IEnumerable<UrlNotification>> liveUrlActived = null;
             AppManager.Instance.Clear();
             var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
-            var livePlayManager = new InterfaceDouble<ILivePlayManager>().Answer("ApplyPlayer", new InterfaceDouble<ILiveVideoPlayer>().Object).Object;
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("MainDispatcher", dispatcher).Answer("LivePlayManager", livePlayManager).Object);
+            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("MainDispatcher", dispatcher).Answer("LivePlayManager", new LivePlayerManager()).Object);
             AppManager.Instance.RegisterManager<IvCloudClientManager>(new InterfaceDouble<IvCloudClientManager>().Object);
             AppManager.Instance.RegisterManager<IScreenStatusManager>(new InterfaceDouble<IScreenStatusManager>().Object);
             AppManager.Instance.RegisterManager<ILiveUSManager>(new InterfaceDouble<ILiveUSManager>()

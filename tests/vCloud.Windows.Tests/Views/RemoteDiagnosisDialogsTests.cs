@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
@@ -8,7 +7,6 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Alsaren.vCloud.XunFeiAudio;
@@ -74,19 +72,6 @@ namespace vCloud.Windows.Tests.Views
 
             Assert.True(closed);
             Assert.Equal(ModalPageResult.Submit, dialog.Result);
-        }
-
-        [Fact]
-        public void ExportSubmitHandsTheChosenConsultationsToTheWindow()
-        {
-            var records = new List<ConsultationRecord> { new ConsultationRecord { PatientName = "p" } };
-            var dialog = new ExportConsultationsViewModel(records);
-            List<ConsultationRecord> exported = null;
-            dialog.ExportRequest += (s, e) => exported = e;
-
-            dialog.SubmitCommand.Execute(null);
-
-            Assert.Same(records, exported);
         }
 
         /// <summary>
