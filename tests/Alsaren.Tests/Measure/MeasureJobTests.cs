@@ -9,7 +9,9 @@ using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Tests.Models;
 using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
 using PatientInfo = Alsaren.Modules.ExamInfoModule.PatientInfo;
+using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.MeasureModule;
+using Alsaren.Modules.MeasureModule.Calculators;
 using Alsaren.Modules.MeasureModule.Config;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
@@ -95,12 +97,19 @@ namespace Alsaren.Tests.Measure
         }
     
         [Fact]
-        public void TheGestationalAgeOfABpdIsReadFromItsTable()
+        public void TheGestationalAgeOfABpdIsReadFromTheTableItsSettingNames()
         {
-            // Hadlock's BPD table shipped under etc/OBTables: 50 mm is 21+1 weeks (148 days), 51 mm 21+3 (150).
-            var bpd = new FloatValue("BPD") { Value = 5.05f, Unit = Unit.cm };
+            // The BPD's GA processor takes the table the BPD setting names (GATableForSpecificItem):
+            // Hadlock's BPD table shipped under etc/OBTables, where 50 mm is 21+1 weeks (148 days), 51 mm 21+3 (150).
+            var bpd = (MultiMethodItem)((TopItem)_setup.Item(_setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager)), "Tissue", "BPD", "Manual")).AssociatedItem;
+            var processor = (GAEDDProcessorByGATable)((MeasureItem)((IMultiMethodItem)bpd).WorkingMethod).Calculator.Processors[GAEDDProcessorByGATable.ID];
+            var table = ((StringParameter)_setup.Service.Settings.Parameters["BPD"]).Value;
+            Assert.True(processor.IsEnable);
+            Assert.Equal("Hadlock", bpd.DescriptionPostfix);
+
+            var value = new FloatValue("BPD") { Value = 5.05f, Unit = Unit.cm };
             var exam = new DateTime(2026, 6, 1);
-            var index = new FetalGrowthIndex(OBTableCategory.GA, bpd, "BPD", "Hadlock", "Hadlock", exam, null);
+            var index = new FetalGrowthIndex(OBTableCategory.GA, value, "BPD", table, table, exam, null);
             Assert.Equal(149f, index.GrowthAge.Days, 3);
             Assert.Equal(exam.AddDays(280 - 149), index.EstimateDueDate);
         }

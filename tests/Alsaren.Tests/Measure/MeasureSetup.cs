@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Alsaren.DataTypes;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
@@ -18,6 +19,7 @@ using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Models;
+using Alsaren.Tests.SystemServices;
 using UtilityService;
 
 namespace Alsaren.Tests.Measure
@@ -35,16 +37,10 @@ namespace Alsaren.Tests.Measure
             Settings.Set("PathManager", "MeasureFolder", "measure");
             Settings.Set("PathManager", "UserdefinedFolder", "userdefined");
             Settings.Set("PathManager", "OBTableFolder", Path.Combine(ShippedEtc, "OBTables"));
-            Directory.CreateDirectory(Path.Combine(Settings.Root, "measure"));
-            // The system settings the measure module reads: the fetal weight table (Hadlock), GA and EDD
-            // shown after an OB measure.
-            var parameters = new NamedList<ParameterBase> { new StringParameter(new StringMeta("EFW_Table")) { Name = "EFW_Table", Value = "Hadlock" } };
-            foreach (var flag in new[] { "ShowGaAfterMeasure", "ShowEDDAfterMeasure", "ShowPercentileAfterMeasure", "AutoEFWCalculator", "AddOneWeekToEddCalc", "ShowBriefAnnotation" })
-            {
-                parameters.Add(new BoolParameter(new BoolMeta(flag)) { Name = flag, Value = flag.StartsWith("Show", StringComparison.Ordinal) && flag != "ShowBriefAnnotation" });
-            }
-            var systemSettings = new InterfaceDouble<ISystemSettingManager>().Answer("Parameters", parameters).Object;
-            Settings.Services.RegisterService(typeof(ISystemSettingManager), systemSettings);
+            // The system settings the measure module reads, as shipped (the fetal weight and GA tables:
+            // Hadlock; GA and EDD shown after an OB measure).
+            SystemSettings = new ShippedSettings(Settings);
+            Directory.CreateDirectory(Path.Combine(ServiceManager.RootPath, "measure"));
             Settings.Services.RegisterService(typeof(ITaskManagerFactory), TaskManagerFactory.Instance);
             Settings.Services.RegisterService(typeof(IPathManager), new InterfaceDouble<IPathManager>().Answer("FactoryDefaultPath", Path.Combine(Settings.Root, "Factory")).Object);
             Settings.Services.RegisterService(typeof(IRenderService), new RenderServiceImpl(null));
@@ -97,6 +93,12 @@ namespace Alsaren.Tests.Measure
             return new PointInfo(Area, action, action == PointAction.MouseDown, new DPoint(x, y), new DPoint(x, y), new DRect(0, 0, 20, 20), unit, unit, null, null);
         }
 
-        public void Dispose() => Settings.Dispose();
+        public ShippedSettings SystemSettings { get; }
+
+        public void Dispose()
+        {
+            SystemSettings.Dispose();
+            Settings.Dispose();
+        }
     }
 }

@@ -1,9 +1,11 @@
+using System.Linq;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Pages;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
 using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Models;
+using Alsaren.Tests.SystemServices;
 using Xunit;
 
 namespace Alsaren.Tests.ViewModels
@@ -35,6 +37,24 @@ namespace Alsaren.Tests.ViewModels
                 Assert.True(page.Save());
                 Assert.True(useBarCodeReader.Value);
                 Assert.False(page.CheckValueIfChanged());
+            }
+        }
+
+        [Fact]
+        public void EveryControlOfTheMeasurePageHasItsShippedSettingAndSavesIt()
+        {
+            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedSettings(settings))
+            {
+                var page = new MeasurementSettingsViewModel("Measure", null);
+                // Each setting control is enabled only when its setting is there (the OB tables entry opens a window).
+                var disabled = page.GroupViewModels.SelectMany(x => x.Parameters)
+                    .Where(x => !x.IsEnabled && !(x is UserDefinedOBTableNavigateViewModel)).Select(x => x.Name);
+                Assert.Equal(new string[0], disabled);
+
+                page.ResultWindowPosition.Index = page.ResultWindowPosition.Values.IndexOf("RB");
+                Assert.True(page.Save());
+                Assert.Equal("RB", shipped.Manager.Parameters["Location"].GetAsString());
             }
         }
     }

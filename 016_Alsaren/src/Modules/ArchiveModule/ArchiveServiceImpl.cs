@@ -10,9 +10,12 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Modules.ArchiveModule.CustomEventArgs;
 using Alsaren.Modules.ArchiveModule.Exporters;
 using Alsaren.Modules.ArchiveModule.Exporters.V2;
+using Alsaren.Modules.ClipboardModule;
+using Alsaren.Modules.ClipboardModule.CustomEventArgs;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.Enums;
@@ -134,12 +137,41 @@ namespace Alsaren.Modules.ArchiveModule
         }
 
         /// <summary>
-        /// The images of the group in the chosen formats (VRD, DICOM, images or AVI).
+        /// The files of the group's images in the chosen formats (VRD, DICOM, images or AVI), each
+        /// with its image. A VRD image to be converted to DICOM or AVI gives the files of that form,
+        /// which the acquisition engine writes beside it (its .dcm; its .avi, else its snapshot
+        /// image); an image without that form is left out.
         /// </summary>
-        public static IEnumerable<ClipImage> ImagesOfFormats(SaveItemGroup group, IEnumerable<ExportImageFormat> formats)
+        public static IEnumerable<KeyValuePair<ClipImage, string>> FilesOfFormats(SaveItemGroup group, IEnumerable<ExportImageFormat> formats)
         {
-            var chosen = formats.Select(x => x.Format).ToList();
-            return group.Images.Where(x => chosen.Contains(FormatOf(x)));
+            foreach (var format in formats)
+            {
+                foreach (var image in group.Images.Where(x => FormatOf(x) == format.Format))
+                {
+                    var files = ImageFilesOf(image).ToList();
+                    if (format.Format == ExportImageFormatEnum.VRD && (format.ConvertVrdToDicom || format.ConvertVrdToAvi))
+                    {
+                        var snapshot = Path.GetFileName(image.GetSnapshotFilePath());
+                        var avi = files.Where(x => HasExtension(x, ".avi")).ToList();
+                        files = files.Where(x => format.ConvertVrdToDicom && HasExtension(x, ".dcm"))
+                            .Concat(!format.ConvertVrdToAvi ? new List<string>() : avi.Count > 0 ? avi : files.Where(x => Path.GetFileName(x) == snapshot).ToList())
+                            .ToList();
+                        if (files.Count == 0)
+                        {
+                            Logger.WriteLineInfo("Archive: image {0} has no converted form to export.", image.ImageId);
+                        }
+                    }
+                    foreach (var file in files)
+                    {
+                        yield return new KeyValuePair<ClipImage, string>(image, file);
+                    }
+                }
+            }
+        }
+
+        private static bool HasExtension(string file, string extension)
+        {
+            return string.Equals(Path.GetExtension(file), extension, StringComparison.OrdinalIgnoreCase);
         }
 
         private static ExportImageFormatEnum FormatOf(ClipImage image)
@@ -176,11 +208,19 @@ namespace Alsaren.Modules.ArchiveModule
             {
                 throw new IOException("ExportMediaNotReady");
             }
-            var images = ImagesOfFormats(group, formats).ToList();
-            if (media == ExportMedia.DcmServer)
+            var files = FilesOfFormats(group, formats).ToList();
+            switch (media)
             {
-                ExportToDicomServer(status, images);
-                return;
+                case ExportMedia.DcmServer:
+                    ExportToDicomServer(status, files.Select(x => x.Value).Where(x => HasExtension(x, ".dcm")).ToList());
+                    return;
+                case ExportMedia.FtpServer:
+                    ExportToUploadQueue(status, files, StoreDestinationEnum.Ftp);
+                    return;
+                case ExportMedia.vCloud:
+                    // The remote diagnosis queue takes DICOM files, as the DICOM server does.
+                    ExportToUploadQueue(status, files.Where(x => HasExtension(x.Value, ".dcm")).ToList(), StoreDestinationEnum.RemoteDiagnosis);
+                    return;
             }
             var root = ExportRoot(media, mediaMetadata);
             if (string.IsNullOrEmpty(root))
@@ -190,14 +230,11 @@ namespace Alsaren.Modules.ArchiveModule
             var target = Path.Combine(root, FolderExporter.ExportFolderName);
             Directory.CreateDirectory(target);
             var done = 0;
-            foreach (var image in images)
+            foreach (var file in files)
             {
                 status.ThrowIfCancelled();
-                foreach (var file in ImageFilesOf(image))
-                {
-                    File.Copy(file, Path.Combine(target, Path.GetFileName(file)), true);
-                }
-                status.ReportProgress(100.0 * ++done / (images.Count + 1));
+                File.Copy(file.Value, Path.Combine(target, Path.GetFileName(file.Value)), true);
+                status.ReportProgress(100.0 * ++done / (files.Count + 1));
             }
             if (withDatabase)
             {
@@ -206,11 +243,11 @@ namespace Alsaren.Modules.ArchiveModule
             status.ReportProgress(100);
         }
 
-        private void ExportToDicomServer(ExportStatus status, IList<ClipImage> images)
+        private void ExportToDicomServer(ExportStatus status, IList<string> files)
         {
             var handler = StoreFilesToDicomServer;
             var done = 0;
-            foreach (var file in images.SelectMany(ImageFilesOf).Where(x => x.EndsWith(".dcm", StringComparison.OrdinalIgnoreCase)))
+            foreach (var file in files)
             {
                 status.ThrowIfCancelled();
                 var args = new StoreFilesToDicomServerEventArgs(file);
@@ -219,7 +256,23 @@ namespace Alsaren.Modules.ArchiveModule
                 {
                     throw new IOException("StoreToDicomServerFailed");
                 }
-                status.ReportProgress(100.0 * ++done / images.Count);
+                status.ReportProgress(100.0 * ++done / files.Count);
+            }
+        }
+
+        /// <summary>
+        /// The FTP and remote diagnosis upload queues take the files as the clipboard hands them a
+        /// stored image (IClipboardService.TransferVisualDataFile); the archive keeps its own files.
+        /// </summary>
+        private static void ExportToUploadQueue(ExportStatus status, IList<KeyValuePair<ClipImage, string>> files, StoreDestinationEnum destination)
+        {
+            var clipboardService = ServiceManager.Instance.GetService<IClipboardService>();
+            var done = 0;
+            foreach (var file in files)
+            {
+                status.ThrowIfCancelled();
+                clipboardService.TransferVisualDataFile(new ImageFilesCreatedEventArgs(destination, true, false, file.Value, file.Key, file.Key.ImageType));
+                status.ReportProgress(100.0 * ++done / files.Count);
             }
         }
 
@@ -300,8 +353,9 @@ namespace Alsaren.Modules.ArchiveModule
             {
                 var database = new SqlConnectionStringBuilder(db.Database.Connection.ConnectionString);
                 db.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction,
-                    "BACKUP DATABASE [" + DatabaseName(db, database) + "] TO DISK = @path WITH INIT",
-                    new SqlParameter("@path", filePath));
+                    "DECLARE @sql nvarchar(max) = N'BACKUP DATABASE ' + QUOTENAME(@name) + N' TO DISK = @path WITH INIT'; " +
+                    "EXEC sp_executesql @sql, N'@path nvarchar(4000)', @path",
+                    new SqlParameter("@name", DatabaseName(db, database)), new SqlParameter("@path", filePath));
             }
         }
 
@@ -312,9 +366,10 @@ namespace Alsaren.Modules.ArchiveModule
                 var database = new SqlConnectionStringBuilder(db.Database.Connection.ConnectionString);
                 var name = DatabaseName(db, database);
                 db.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction,
-                    "USE [master]; ALTER DATABASE [" + name + "] SET SINGLE_USER WITH ROLLBACK IMMEDIATE; " +
-                    "RESTORE DATABASE [" + name + "] FROM DISK = @path WITH REPLACE; ALTER DATABASE [" + name + "] SET MULTI_USER",
-                    new SqlParameter("@path", filePath));
+                    "DECLARE @sql nvarchar(max) = N'USE [master]; ALTER DATABASE ' + QUOTENAME(@name) + N' SET SINGLE_USER WITH ROLLBACK IMMEDIATE; " +
+                    "RESTORE DATABASE ' + QUOTENAME(@name) + N' FROM DISK = @path WITH REPLACE; ALTER DATABASE ' + QUOTENAME(@name) + N' SET MULTI_USER'; " +
+                    "EXEC sp_executesql @sql, N'@path nvarchar(4000)', @path",
+                    new SqlParameter("@name", name), new SqlParameter("@path", filePath));
             }
             _primaryDatabaseWriteTime = DateTime.MinValue;
         }

@@ -123,18 +123,29 @@ namespace Alsaren.Models.Base.Persistence
         }
 
         /// <summary>
-        /// Saves data (XmlSerializer) in a file whose root carries the format version.
+        /// Saves data (XmlSerializer) in a file whose root carries the format version; the file's
+        /// folder is made when missing.
         /// </summary>
         public static void XmlSerialize<T>(T data, string filePath, Version version)
         {
+            var folder = Path.GetDirectoryName(filePath);
+            if (!string.IsNullOrEmpty(folder))
+            {
+                Directory.CreateDirectory(folder);
+            }
+            // The serializer writes a whole document, which is then put under the root.
+            var serialized = new XmlDocument();
+            using (var stream = new MemoryStream())
+            {
+                new XmlSerializer(typeof(T)).Serialize(stream, data);
+                stream.Position = 0;
+                serialized.Load(stream);
+            }
             var doc = new XmlDocument();
             var root = doc.CreateElement("Data");
             root.SetAttribute(VersionKey, version.ToString());
+            root.AppendChild(doc.ImportNode(serialized.DocumentElement, true));
             doc.AppendChild(root);
-            using (var writer = root.CreateNavigator().AppendChild())
-            {
-                new XmlSerializer(typeof(T)).Serialize(writer, data);
-            }
             doc.Save(filePath);
         }
 
