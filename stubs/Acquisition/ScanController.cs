@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Alsaren.Acq;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Enums;
+using Alsaren.Infrastructure;
 
 namespace Alsaren.Models.Base.DataAcq
 {
@@ -11,15 +13,25 @@ namespace Alsaren.Models.Base.DataAcq
     /// scanners of each scan type), which is not in the sources. No hardware is driven: the
     /// parameters the modes download are kept and read back per object, live scanning is a
     /// state that stoppers hold off while they last, and no frame and no hardware error ever
-    /// comes. It is compiled into the workstation (it implements its IScanController, and the
-    /// about page casts the probe manager's controller to it).
+    /// comes. The machine has one probe plugged into its first port, the one the setting
+    /// Acquisition/Probe names (none when unset); the probe types it knows and the modes each
+    /// scans are the section Acquisition-ProbeModes (probe name = mode names), a probe's code
+    /// being its place there, from 1. It is compiled into the workstation (it implements its
+    /// IScanController, and the about page casts the probe manager's controller to it).
     /// </summary>
     public class ScanController : IScanController
     {
         private readonly object _locker = new object();
         private readonly Dictionary<KeyValuePair<RecordParams, object>, object> _parameters = new Dictionary<KeyValuePair<RecordParams, object>, object>();
+        private readonly IList<KeyValuePair<string, string>> _probeModes = ResourceManager.AppSetting("Acquisition-ProbeModes");
+        private readonly string _probe = ResourceManager.AppSettings("Acquisition", "Probe", string.Empty);
         private int _stoppers;
         private bool _start;
+
+        /// <summary>
+        /// A probe plugged into a port or pulled out of it (its port and code).
+        /// </summary>
+        public event EventHandler<ProbeSlotEventData> ProbeSlotChanged;
 
         /// <summary>
         /// Raised by the hardware on an acquisition error; this stand-in has none.
@@ -110,12 +122,39 @@ namespace Alsaren.Models.Base.DataAcq
         }
 
         /// <summary>
-        /// Every mode the workstation defines is scanned by the (absent) hardware alike.
+        /// Whether the plugged-in probe scans the mode; defined when some probe type scans it.
         /// </summary>
         public bool SupportMode(string modeName, out bool defined)
         {
-            defined = !string.IsNullOrEmpty(modeName);
-            return defined;
+            defined = _probeModes.Any(x => Modes(x.Value).Contains(modeName));
+            return _probeModes.Any(x => x.Key == _probe && Modes(x.Value).Contains(modeName));
+        }
+
+        /// <summary>
+        /// The first polling of the probe ports: the probe plugged in is reported, with its code.
+        /// </summary>
+        public void PollProbes()
+        {
+            var handler = ProbeSlotChanged;
+            if (!string.IsNullOrEmpty(_probe) && handler != null)
+            {
+                var code = _probeModes.Select(x => x.Key).ToList().IndexOf(_probe) + 1;
+                handler(this, new ProbeSlotEventData(ProbeSlotStateEnum.ProbeInserted, 0, new PhysicalProbeId(code)));
+            }
+        }
+
+        /// <summary>
+        /// The probe type a probe's code names; none for a code it does not know.
+        /// </summary>
+        public bool TryGetProbeName(int code, out string name)
+        {
+            name = code > 0 && code <= _probeModes.Count ? _probeModes[code - 1].Key : null;
+            return name != null;
+        }
+
+        private static string[] Modes(string modes)
+        {
+            return modes.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         public bool RequestGc(bool fullGc, bool freezeOnly = true)

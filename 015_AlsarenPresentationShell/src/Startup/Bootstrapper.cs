@@ -5,6 +5,8 @@ using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Models.Base.Modes;
+using Alsaren.Models.SpecificImpl.Modes;
 using Alsaren.Infrastructure.Services;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.BodyPatternModule;
@@ -84,6 +86,7 @@ namespace Alsaren.Presentation.Shell.Startup
             ImageStorageFactory.RegisterImageStorage(VrdImageType.Instance, ImageStorage);
             ImageTypes.AddType(ReportDocumentImageType.Instance);
             RegisterStorers();
+            ModeMeta.CreateModeHandle = ModeFactory.Create;
 
             Register(wpfServices);
             Register(Services());

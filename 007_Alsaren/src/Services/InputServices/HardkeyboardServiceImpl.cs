@@ -161,9 +161,17 @@ namespace Alsaren.Services.InputServices
             }
         }
 
+        /// <summary>
+        /// The TGC sliders moved: their gains become the live visual's TGC.
+        /// </summary>
         public void TGC(string tcgValues)
         {
             Logger.WriteLineInfo("Hard keyboard TGC {0}", tcgValues);
+            var probeManager = ServiceManager.Instance.GetService<Alsaren.Models.Base.IProbeManager>();
+            if (probeManager != null)
+            {
+                probeManager.ScanImage.LiveVisual.TGC.SetFromString(tcgValues);
+            }
         }
 
         public void Dispose()

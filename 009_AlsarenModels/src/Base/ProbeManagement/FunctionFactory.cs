@@ -59,7 +59,7 @@ namespace Alsaren.Models.Base
                 new TViewFunction(visual),
                 new ZoomFunction(),
                 new OutputLevelFunction(),
-                new TgcBarFunction(),
+                new TgcBarFunction(visual),
                 new PreDopplerFunction(visual),
                 new MdLineLayer()
             };

@@ -5,6 +5,7 @@ using System.Linq;
 using Alsaren.Acq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
+using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base.DataAcq;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.Modes.ParamCategories;
@@ -18,11 +19,13 @@ namespace Alsaren.Models.Base
     /// (slots), the probes and applications the product supports (the probe and application
     /// configuration), the parameter metas of the modes, the scan image with its live visual, and
     /// the acquisition's controller. A port gets a probe when the acquisition reports one plugged
-    /// in (<see cref="ProbeSlot.OnProbeConnected"/>); the acquisition stand-in reports none.
+    /// in (<see cref="ProbeSlot.OnProbeConnected"/>), which it does once the services are started
+    /// (PostInitialize).
     /// </summary>
-    public class ProbeManager : IProbeManager
+    public class ProbeManager : IProbeManager, IPostInitialize
     {
         private readonly string _paramMetasRootPath;
+        private readonly ScanController _scanController = new ScanController();
         private readonly NotificationList<IProbeSlot> _probeSlots = new NotificationList<IProbeSlot>();
         private readonly Dictionary<int, string> _physicalNames = new Dictionary<int, string>();
         private IParameterMetasManager _paramMetasManager;
@@ -33,7 +36,7 @@ namespace Alsaren.Models.Base
         public ProbeManager(string paramMetasRootPath)
         {
             _paramMetasRootPath = paramMetasRootPath;
-            ScannController = new ScanController();
+            ScannController = _scanController;
             SupportedProbes = new NotificationList<ProbeTypeInfo>();
             PreDefinedApplications = new NotificationList<ApplicationCategoryInfo>();
             PreApplicationCategoryInfos = new List<ApplicationCategoryInfo>();
@@ -102,7 +105,9 @@ namespace Alsaren.Models.Base
             {
                 if (_paramCategoryContainerManager == null)
                 {
-                    _paramCategoryContainerManager = new ParamCategoryConfigurationManager(SupportedProbes);
+                    var manager = new ParamCategoryConfigurationManager(SupportedProbes);
+                    manager.GetParamCategoryConfiguration().LoadContainers();
+                    _paramCategoryContainerManager = manager;
                 }
                 return _paramCategoryContainerManager;
             }
@@ -127,8 +132,9 @@ namespace Alsaren.Models.Base
         public event EventHandler ActiveProbeSlotRemoved;
 
         /// <summary>
-        /// Reads the probes and applications the product supports and makes the scan image; a
-        /// product with no probe configured supports none.
+        /// Reads the probes and applications the product supports, its modes (section ModeMetas:
+        /// the names of each meta mode's modes) and makes the scan image; a product with no probe
+        /// configured supports none.
         /// </summary>
         public void Initialize()
         {
@@ -152,6 +158,13 @@ namespace Alsaren.Models.Base
             {
                 Logger.WriteLineError("Probe manager: {0}", e.Message);
             }
+            var modes = new NotificationList<IModeMeta>();
+            foreach (var metaModes in ResourceManager.AppSetting("ModeMetas"))
+            {
+                var metaMode = (MetaModeEnum)Enum.Parse(typeof(MetaModeEnum), metaModes.Key);
+                modes.AddRange(metaModes.Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(x => new ModeMeta(x, metaMode)));
+            }
+            SupportedModes = modes;
             _scanImage = new ScanImage(this);
             _scanImage.Initialize();
             InitializeProbeSlots();
@@ -187,6 +200,15 @@ namespace Alsaren.Models.Base
             }
         }
 
+        /// <summary>
+        /// The acquisition polls its probe ports once the services it reports to are there.
+        /// </summary>
+        public void PostInitialize()
+        {
+            _scanController.ProbeSlotChanged += OnProbeSlotChanged;
+            _scanController.PollProbes();
+        }
+
         public IProbe CreateProbe(ProbeTypeInfo probeTypeInfo, PhysicalProbeId ttCode)
         {
             var handler = CreateProbeHandler;
@@ -211,6 +233,35 @@ namespace Alsaren.Models.Base
         public void ResetWlanProbeState()
         {
             IsWlanProbeOccupied = false;
+        }
+
+        /// <summary>
+        /// A probe of a type the product supports, plugged into a port, is connected to its slot;
+        /// one pulled out leaves it.
+        /// </summary>
+        private void OnProbeSlotChanged(object sender, ProbeSlotEventData e)
+        {
+            var slot = _probeSlots.OfType<ProbeSlot>().FirstOrDefault(x => x.ConnectionId == e.Connector);
+            string name;
+            if (slot == null)
+            {
+                return;
+            }
+            if (e.EventId == ProbeSlotStateEnum.ProbeRemoved)
+            {
+                slot.OnProbeDisconnected();
+            }
+            else if (e.EventId == ProbeSlotStateEnum.ProbeInserted && _scanController.TryGetProbeName(e.TTCode.PhysicalId, out name))
+            {
+                var typeInfo = SupportedProbes.FirstOrDefault(x => x.Name == name);
+                if (typeInfo == null)
+                {
+                    Logger.WriteLineError("Probe {0} in port {1} is not supported.", name, e.Connector);
+                    return;
+                }
+                _physicalNames[e.TTCode.PhysicalId] = name;
+                slot.OnProbeConnected(typeInfo, e.TTCode);
+            }
         }
 
         /// <summary>

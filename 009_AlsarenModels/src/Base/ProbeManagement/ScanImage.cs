@@ -19,8 +19,9 @@ namespace Alsaren.Models.Base
     /// <summary>
     /// Written from its callers: the scan image, the image area of the main screen. It holds the
     /// visuals of its areas for the layout (one, two or four images), the active area, the live
-    /// visual and the adorners. The image replay and processing engine (replay visuals, process
-    /// managers) is not in the sources: asking for it throws NotSupportedException.
+    /// visual and the adorners. A stored clip replays in replay visuals, one per area; the image
+    /// processing engine (process managers, replay of in-memory record data) is not in the
+    /// sources: asking for it throws NotSupportedException.
     /// </summary>
     public class ScanImage : IScanImage
     {
@@ -183,16 +184,45 @@ namespace Alsaren.Models.Base
             throw new NotSupportedException("The image replay engine is not part of this build.");
         }
 
+        /// <summary>
+        /// The live image freezes and the clip replays in its layout, each file in a replay visual
+        /// of its area; the clip's active area is the active one, and is returned.
+        /// </summary>
         public ReferenceAreaEnum ReplayClipImages(IExamInfo exam, string imageId, IEnumerable<ReplayFileInfo> replayFiles,
             MultiDisplayFormatEnum replayDisplayFormat, ReferenceAreaEnum replayActiveImageAera,
             bool forceChangeDisplayFormat = false, bool forceUseReplayActiveArea = false)
         {
-            throw new NotSupportedException("The image replay engine is not part of this build.");
+            FreezeAllVisual();
+            UpdateMultiDisplayFormat(replayDisplayFormat, replayActiveImageAera);
+            Replay(exam, imageId, replayFiles.Select(x => new KeyValuePair<ReferenceAreaEnum, string>(x.ReplayImageArea, x.FilePath)));
+            return ActiveImageArea;
         }
 
+        /// <summary>
+        /// The clip's files replay in the current layout, from the area given on.
+        /// </summary>
         public void CopyClipImagesToMultiDisplay(IExamInfo exam, string imageId, IEnumerable<ReplayFileInfo> replayFiles, ReferenceAreaEnum replayActiveImageArea)
         {
-            throw new NotSupportedException("The image replay engine is not part of this build.");
+            FreezeAllVisual();
+            var areas = AreaCount(DisplayFormat);
+            Replay(exam, imageId, replayFiles.Select((x, i) => new KeyValuePair<ReferenceAreaEnum, string>((ReferenceAreaEnum)(((int)replayActiveImageArea + i) % areas), x.FilePath)));
+            ActiveImageArea = replayActiveImageArea;
+        }
+
+        private void Replay(IExamInfo exam, string imageId, IEnumerable<KeyValuePair<ReferenceAreaEnum, string>> files)
+        {
+            var added = new List<ReferenceAreaEnum>();
+            foreach (var file in files)
+            {
+                var visual = CreateReplayVisual();
+                if (visual.SetRecord(imageId, file.Value, exam))
+                {
+                    visual.AreaIndicator = file.Key;
+                    CurrentVisuals[file.Key] = visual;
+                    added.Add(file.Key);
+                }
+            }
+            RaiseScanImageContentChanged(new List<ReferenceAreaEnum>(), added);
         }
 
         /// <summary>
@@ -235,7 +265,7 @@ namespace Alsaren.Models.Base
 
         public IReplayVisual CreateReplayVisual()
         {
-            throw new NotSupportedException("The image replay engine is not part of this build.");
+            return new ReplayVisual(_probeManager);
         }
 
         [Obsolete]

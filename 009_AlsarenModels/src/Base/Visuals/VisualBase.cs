@@ -582,13 +582,13 @@ namespace Alsaren.Models.Base.Visuals
 
                 if (!isMamVisual)
                 {
-                    foreach (var area in VisualAreas.Where(area => area.VisualAreaType == VisualAreaTypeEnum.TimeMotion || area.VisualAreaType == VisualAreaTypeEnum.Doppler || area.VisualAreaType == VisualAreaTypeEnum.TissueTimeMotion))
+                    foreach (var area in VisualAreas.Where(area => area.VisualAreaType == VisualAreaTypeEnum.TimeMotion || area.VisualAreaType == VisualAreaTypeEnum.DopplerTimeMotion || area.VisualAreaType == VisualAreaTypeEnum.TissueTimeMotion))
                     {
                         area.AssociateMode(timeMotion);
                     }
                 }
 
-                foreach (var area in VisualAreas.Where(area => area.VisualAreaType == VisualAreaTypeEnum.Flow))
+                foreach (var area in VisualAreas.Where(area => area.VisualAreaType == VisualAreaTypeEnum.Flow || area.VisualAreaType == VisualAreaTypeEnum.Doppler))
                 {
                     IFlow3D threeDFlow = flow as IFlow3D;
 

@@ -57,7 +57,7 @@ namespace Alsaren.Models.SpecificImpl.Modes
     /// <summary>
     /// The spectral Doppler mode (PW, CW, TD).
     /// </summary>
-    public class DopplerMode : ModeBase
+    public class DopplerMode : ModeBase, ITimeMotion, IDopplerTimeMotion
     {
         public DopplerMode(string name, IVisual visual, IModeMeta meta)
             : base(name, visual, meta)
@@ -73,7 +73,7 @@ namespace Alsaren.Models.SpecificImpl.Modes
     /// <summary>
     /// The M (time-motion) mode.
     /// </summary>
-    public class MMode : ModeBase
+    public class MMode : ModeBase, ITimeMotion, ITissueTimeMotion
     {
         public MMode(string name, IVisual visual, IModeMeta meta)
             : base(name, visual, meta)

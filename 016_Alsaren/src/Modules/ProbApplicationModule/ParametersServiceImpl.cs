@@ -6,6 +6,9 @@ using System.Xml.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Models.Base;
+using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Modes.ParamCategories;
+using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.ProbeAndApplications;
 
 namespace Alsaren.Modules.ProbApplicationModule
@@ -14,7 +17,8 @@ namespace Alsaren.Modules.ProbApplicationModule
     /// Written from its callers: the user presets of the probes' applications. A preset is the
     /// parameter values of every mode of the live visual, saved for one application of the live
     /// probe in &lt;UserDefined&gt;\ModeParametersV3\&lt;probe&gt;\&lt;category&gt;_&lt;application&gt;.xml,
-    /// with the application's ids and its boot-up scan mode.
+    /// with the application's ids and its boot-up scan mode. It loads a mode's values for its
+    /// category (CategoryParamValueLoader): the factory's, under the saved preset's.
     /// </summary>
     public class ParametersServiceImpl : IParametersService
     {
@@ -25,6 +29,7 @@ namespace Alsaren.Modules.ProbApplicationModule
         public ParametersServiceImpl(IProbeManager probeManager)
         {
             _probeManager = probeManager;
+            CategoryParamValueLoader.RegisterLoadMethod(LoadCategoryParamValues);
         }
 
         public string PresetVersion
@@ -152,6 +157,43 @@ namespace Alsaren.Modules.ProbApplicationModule
                 result[ResourceDefPriorityEnum.UserDefined] = Path.Combine(PresetFolder, fileName);
             }
             return result;
+        }
+
+        /// <summary>
+        /// The default values of the mode's parameters: the factory's (its meta mode's and the
+        /// common definitions, by probe and application), each with the value of the
+        /// application's saved preset above it.
+        /// </summary>
+        private IEnumerable<DefaultValueToken> LoadCategoryParamValues(IMode mode, ParamCategory category)
+        {
+            var metas = _probeManager.ParamMetasManager;
+            var values = ParameterMetas.MergeDefaultValues((ParameterMetas)metas[MetaModeEnum.Common], (ParameterMetas)metas[mode.Meta.MetaMode],
+                mode.Probe, mode.Meta.ModeSections);
+            string file;
+            if (mode.Probe.Application != null
+                && GetPresetFileList(new ParameterContext(mode.Probe, mode.Probe.Application, mode)).TryGetValue(ResourceDefPriorityEnum.UserDefined, out file))
+            {
+                var saved = Load(Path.Combine(ServiceManager.UserDefinedPath, file)).Elements("Mode").FirstOrDefault(x => (string)x.Attribute("Name") == mode.Name);
+                foreach (var element in saved != null ? saved.Elements("Parameter") : Enumerable.Empty<XElement>())
+                {
+                    var parameter = mode.Parameters.FirstOrDefault(x => x.Name == (string)element.Attribute("Name"));
+                    if (parameter == null)
+                    {
+                        continue;
+                    }
+                    DefaultValueToken token;
+                    var value = (string)element.Attribute("Value");
+                    if (values.TryGetValue(parameter.Meta.Name, out token))
+                    {
+                        token.AddPriorityValue(ParameterMetaPriorities.UserDefined, value);
+                    }
+                    else
+                    {
+                        values[parameter.Meta.Name] = new DefaultValueToken(parameter.Meta.Name, value, string.Empty, ParameterMetaPriorities.UserDefined);
+                    }
+                }
+            }
+            return values.Values;
         }
 
         private string PresetPath(IProbe probe, string categoryName, string applicationId)

@@ -91,6 +91,8 @@ namespace Alsaren.Models.Base.Modes.ParamCategories
             if (Mode != null)
             {
                 LoadCategoryParamValues();
+                // Reselected even when it is the one already active, so the mode takes its values.
+                _activeCategory = null;
                 InitActiveCategory();
             }
         }

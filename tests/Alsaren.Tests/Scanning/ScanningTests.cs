@@ -1,0 +1,190 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Mode.Interfaces.ProbeAndApplications;
+using Alsaren.Models.Adorners.CenterLines;
+using Alsaren.Models.Adorners.Rois;
+using Alsaren.Models.Adorners.ScaleBars;
+using Alsaren.Models.Adorners.TgcBars;
+using Alsaren.Models.Base;
+using Alsaren.Models.Base.Adorners;
+using Alsaren.Models.Base.ImageStorage;
+using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.ProbeAndApplications;
+using Alsaren.Models.Base.VisualAreas;
+using Alsaren.Models.Base.Visuals;
+using Alsaren.Modules.ProbApplicationModule;
+using Alsaren.Modules.TouchPanelModule.ModeViewModels;
+using Alsaren.Presentation.Shell.Startup;
+using Alsaren.Tests.Foundation;
+using Alsaren.Tests.Models;
+using Xunit;
+
+namespace Alsaren.Tests.Scanning
+{
+    /// <summary>
+    /// Scanning from the workstation's start with the shipped settings (bin\ with etc\ beside it,
+    /// the user folder beside them): the acquisition stand-in polls its probe ports once the
+    /// services are started (the probe manager's PostInitialize).
+    /// </summary>
+    [Collection("Foundation statics")]
+    public class ScanningTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "alsaren-scan-" + Guid.NewGuid().ToString("N"));
+        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+        private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
+        private readonly Bootstrapper _start;
+        private readonly IProbeManager _manager;
+
+        public ScanningTests()
+        {
+            FoundationSetup.Run();
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            var etc = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "etc");
+            foreach (var file in Directory.GetFiles(etc, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(_root, "etc", file.Substring(etc.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            var settings = Path.Combine(_root, "etc", "Setup", "AppSetting.ini");
+            File.WriteAllText(settings, File.ReadAllText(settings).Replace("[PathManager]", "[PathManager]\nUserdefinedFolder = ..\\Userdefined"));
+            Directory.CreateDirectory(Path.Combine(_root, "bin"));
+            // The probes and applications are read once a process: this test's.
+            ProbeApplicationConfigurationManager.RegisterProbeApplicationConfigurationProvider(new DefaultProbeApplicationConfigurationProvider());
+            _start = new Bootstrapper(Path.Combine(_root, "bin"));
+            _start.Start(Enumerable.Empty<ServiceRegistration>());
+            _manager = ServiceManager.Instance.GetService<IProbeManager>();
+            ((IPostInitialize)_manager).PostInitialize();
+        }
+
+        public void Dispose()
+        {
+            Thread.CurrentThread.CurrentCulture = _culture;
+            Thread.CurrentThread.CurrentUICulture = _uiCulture;
+            Directory.Delete(_root, true);
+        }
+
+        private ILiveVisual Live => _manager.ScanImage.LiveVisual;
+
+        private IMode Mode(string name) => Live.AvailableModes.Single(x => x.Name == name);
+
+        private float Depth() => Live.Tissue.GetParameterValue(Alsaren.DataManager.Infrastructure.RecordParams.Depth, -1f);
+
+        [Fact]
+        public void TheStandInsProbeIsInTheFirstSlotAndItsModesAreWhatTheAcquisitionScans()
+        {
+            var slot = _manager.ProbeSlots[0];
+            Assert.Equal("C5-2", slot.ProbeName);
+            Assert.Equal(ProbeStates.Active, slot.ProbeState);
+            Assert.Same(slot.ConnectedProbe, Live.Probe);
+
+            bool defined;
+            Assert.True(_manager.ScannController.SupportMode("PWD", out defined));
+            Assert.False(_manager.ScannController.SupportMode("EI", out defined));
+            Assert.True(defined);
+            Assert.False(_manager.ScannController.SupportMode("CWD", out defined));
+            Assert.False(defined);
+        }
+
+        [Fact]
+        public void TheVisualsModesAreTheProbesForItsApplicationWithBWorking()
+        {
+            // The product's modes the probe scans (C5-2 has no elasto), made for its application.
+            Assert.Equal(new[] { "B", "TM", "CFI", "PDI", "PWD" }, Live.AvailableModes.Select(x => x.Name));
+            Assert.Equal("Abd", Live.Probe.Application.Id);
+            Assert.Equal(new[] { "B" }, Live.WorkingModes.Select(x => x.Name));
+            Assert.Same(Live.Tissue, Live.ActiveMode);
+            Assert.Equal(8f, Depth());
+        }
+
+        [Fact]
+        public void AChosenApplicationGivesTheVisualModesMadeForIt()
+        {
+            var slot = _manager.ProbeSlots[0];
+            slot.Application = slot.CategoryInfos.Single().Applications.Single(x => x.Id == "Kidney");
+            slot.ForceActive();
+
+            Assert.Equal("Kidney", Live.Probe.Application.Id);
+            Assert.Equal(new[] { "B" }, Live.WorkingModes.Select(x => x.Name));
+            // the Kidney application's factory depth
+            Assert.Equal(12f, Depth());
+        }
+
+        [Fact]
+        public void AModeSwitchedToShowsItsPageAndTakesThePlaceOfTheModeOfItsKind()
+        {
+            var panel = new ModesContainer();
+            panel.Initialize(_manager);
+            panel.IsActive = true;
+            Assert.True(panel.Items.Single(x => x.GetType() == typeof(TissueViewModel)).IsActive);
+
+            Mode("CFI").Visible = true;
+            var flow = panel.Items.Single(x => x.GetType() == typeof(FlowViewModel));
+            Assert.Same(Mode("CFI"), flow.Mode);
+            Assert.True(flow.IsActive);
+
+            Mode("PDI").Visible = true;
+            Assert.Equal(new[] { "B", "PDI" }, Live.WorkingModes.Select(x => x.Name));
+            Assert.Same(Mode("PDI"), flow.Mode);
+            Assert.Same(Mode("PDI"), Live.ActiveMode);
+        }
+
+        [Fact]
+        public void APresetSavedIsReadBackWhenTheApplicationsPresetIsReset()
+        {
+            Live.Tissue.Parameters.TryGetItem(Alsaren.DataManager.Infrastructure.RecordParams.Depth).SetFromString("14");
+            ServiceManager.Instance.GetService<IParametersService>()
+                .SaveApplicationParameters(new ParamsApplicationContext("Abd", "Abd", SystemBootupScanModes.Har));
+            Live.Tissue.Parameters.TryGetItem(Alsaren.DataManager.Infrastructure.RecordParams.Depth).SetFromString("4");
+
+            ServiceManager.Instance.GetService<IProbeService>().ResetApplicationPreset();
+
+            Assert.Equal(14f, Depth());
+            Assert.Equal(SystemBootupScanModes.Har, Live.BootupScanMode);
+        }
+
+        [Fact]
+        public void TheVisualsAreasCarryTheirOverlays()
+        {
+            var live = Live.PrimaryTissueArea;
+            var tissue = ((IVisualArea)live).Accessories;
+            Assert.Single(tissue.OfType<TissueScaleBar>());
+            // the TGC bar shows the gains of the live visual's TGC (which the keyboard's sliders set)
+            Live.TGC.SetFromString("40,50,60");
+            Assert.Equal(new[] { 40.0, 50.0, 60.0 }, tissue.OfType<TgcBar>().Single().ValuesCollection);
+            var centerLine = tissue.OfType<CenterLine>().Single();
+            Assert.Single(((IVisualArea)live.FlowArea).Accessories.OfType<ConvexRoi>());
+            Assert.Single(((IVisualArea)live.TimeMotionArea).Accessories.OfType<TimeMotionTimeScaleBar>());
+
+            Assert.False(centerLine.IsVisible);
+            ((CenterLineFunction)Live.SupportedFunctions["CenterLine"]).Visible = true;
+            Assert.True(centerLine.IsVisible);
+        }
+
+        [Fact]
+        public void AStoredImageReplaysInAReplayVisual()
+        {
+            var file = Path.Combine(_root, "A.vrd");
+            _start.ImageStorage.CaptureSource = new InterfaceDouble<ISnapshotSource>()
+                .Answer("TakeSnapshot", new InterfaceDouble<IBitmapSource>().Answer("SaveBitmapToFile", args => { File.WriteAllText((string)args[0], "pixels"); return null; }).Object)
+                .Answer("StartCaptureSession", new StringReader(string.Empty)).Object;
+            Live.StoreImage(file, VisualStates.FreezedSingle, new ExtraCommand());
+
+            var active = _manager.ScanImage.ReplayClipImages(null, "image", new[] { new ReplayFileInfo(ReferenceAreaEnum.A, file) },
+                MultiDisplayFormatEnum.Single, ReferenceAreaEnum.A);
+
+            var replay = Assert.IsAssignableFrom<IReplayVisual>(_manager.ScanImage.CurrentVisuals[active]);
+            Assert.Same(replay, _manager.ScanImage.ActiveVisual);
+            Assert.Equal(file, replay.ImageFilePath);
+            Assert.True(Live.Freezed);
+            _manager.ScanImage.ResetToLive();
+            Assert.Same(Live, _manager.ScanImage.ActiveVisual);
+        }
+    }
+}
