@@ -155,6 +155,17 @@ namespace Alsaren.Presentation.Shell.ArchiveModule
             }
         }
 
+        /// <summary>
+        /// The provider list hands its selection to the host's provider command, which takes the
+        /// selection change itself.
+        /// </summary>
+        private void OnProvidersSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var viewModel = DataContext as ArchiveWindowHost;
+            if (viewModel != null)
+                viewModel.ProviderSelectionChanged.Execute(e);
+        }
+
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
             // Clearing the patient selection makes the next showing start with none selected.
