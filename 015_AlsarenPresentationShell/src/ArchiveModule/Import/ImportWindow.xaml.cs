@@ -54,6 +54,16 @@ namespace Alsaren.Presentation.Shell.ArchiveModule.Import
             slideContainer.RearrangeContent();
         }
 
+        /// <summary>
+        /// A slide to the other page switches the view model between importing patients and exams.
+        /// </summary>
+        private void OnSlideContainerContentChanged(object sender, System.EventArgs e)
+        {
+            var vm = DataContext as ImportWindowViewModel;
+            if (vm != null)
+                vm.ImportContentChanged.Execute(null);
+        }
+
         private void OnSearchCmdExecuted(object sender, System.EventArgs e)
         {
             var obj = sender as FrameworkElement;
