@@ -3,79 +3,89 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
-using Alsaren.IUS.Common.Network;
-using Alsaren.IUS.Common.Network.Leaf;
-using Alsaren.IUS.Common.Network.Tcp;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
+using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient;
 using Alsaren.vCloud.Protocol.Infrastructures;
-using Alsaren.vCloud.Protocol.Messages.Client.Chat;
-using Alsaren.vCloud.Protocol.Messages.Client.Login;
-using Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.TerminialReords;
-using Alsaren.vCloud.Protocol.Messages.Login;
+using Alsaren.vCloud.Protocol.Messages.RegisterAccount;
+using Newtonsoft.Json;
+using vCloud.Server;
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Tests.Displayers;
 using Xunit;
 using ClientManager = Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.vCloudClientManager;
+using Account = vCloud.Server.Account;
+using ExamRecord = Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.ExamRecord;
+using Record = vCloud.Server.Record;
 
 namespace vCloud.Windows.Tests.Common
 {
     /// <summary>
-    /// The client's log-on, exam records and chat as AppManager joins them: the platform with the client's SQLite helper,
-    /// the local store, the cloud client on a loopback server, then the exam record manager the Lorvizo tab uses.
+    /// The client's log-on, registration, exam records and chat as AppManager joins them: the platform with the
+    /// client's SQLite helper, the local store, the cloud client on the cloud server stand-in, then the exam record
+    /// manager the Lorvizo tab uses. The server holds doctor/secret (acc-1, three terminals) and nurse/pass (acc-2);
+    /// 25 exam records, r1 an hour old … r25 25 hours old, odd ones at org-a, even ones at org-b, all on terminals
+    /// described term-2 but r4 on term-1.
     /// </summary>
     public class CloudClientTests : IDisposable
     {
-        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-        private readonly ConcurrentQueue<string> _asked = new ConcurrentQueue<string>();
-        private readonly ConcurrentDictionary<string, ServerLeaf> _leaves = new ConcurrentDictionary<string, ServerLeaf>();
+        private readonly CloudServerRun _server;
         private readonly List<string> _hints = new List<string>();
-        private readonly Thread _acceptor;
+        private readonly List<ClientManager> _clients = new List<ClientManager>();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-" + Guid.NewGuid().ToString("N"));
         private readonly LocalDataManager _local;
         private readonly ClientManager _client;
 
         public CloudClientTests()
         {
-            _listener.Start();
-            _acceptor = new Thread(Accept) { IsBackground = true };
-            _acceptor.Start();
+            var terminals = new[]
+            {
+                new Terminal { Id = "t-a", Name = "A", Description = "term-2", OrganizationId = "o-a", OrganizationDescription = "org-a" },
+                new Terminal { Id = "t-b", Name = "B", Description = "term-2", OrganizationId = "o-b", OrganizationDescription = "org-b" },
+                new Terminal { Id = "t-1", Name = "One", Description = "term-1", OrganizationId = "o-b", OrganizationDescription = "org-b" }
+            };
+            _server = new CloudServerRun(new[]
+                {
+                    new Account { Id = "acc-1", Name = "doctor", Password = "secret", Terminals = { "t-a", "t-b", "t-1" } },
+                    new Account { Id = "acc-2", Name = "nurse", Password = "pass" }
+                }, terminals,
+                Enumerable.Range(1, 25).Select(i => new Record
+                {
+                    Id = "r" + i, CreateTime = DateTime.UtcNow.AddHours(-i), TerminalId = i == 4 ? "t-1" : i % 2 == 1 ? "t-a" : "t-b",
+                    PatientId = "p" + i, FirstName = "r" + i, LastName = "Lee", ExamId = "e" + i, AccessionNumber = "n" + i
+                }));
             AppManager.Instance.Clear();
             string accountFolder = null;
             AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>()
                 .Answer("VCloudFolder", _folder).Answer("DbHelper", new DbHelper())
                 .Answer("AccountIdFolder", args => accountFolder).Answer("set_AccountIdFolder", args => { accountFolder = (string)args[0]; return null; }).Object);
             AppManager.Instance.RegisterManager<ISystemManager>(new InterfaceDouble<ISystemManager>()
-                .Answer("ServerAddress", "127.0.0.1").Answer("Port", ((IPEndPoint)_listener.LocalEndpoint).Port)
-                .Answer("GetParameter", args => (string)args[0] == "SearchInterval" ? new EnumStringParameter() : null).Object);
+                .Answer("ServerAddress", "127.0.0.1").Answer("Port", _server.Server.Port)
+                .Answer("GetParameter", args => (string)args[0] == "SearchInterval" ? new EnumStringParameter { Value = "OneWeek" } : null).Object);
             AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>()
                 .Answer("ShowHintMessage", args => { _hints.Add((string)args[0]); return null; }).Object);
-            AppManager.Instance.RegisterManager<IAccountManager>(new InterfaceDouble<IAccountManager>().Object);
+            AppManager.Instance.RegisterManager<IAccountManager>(new InterfaceDouble<IAccountManager>()
+                .Answer("Organizations", new List<OrganizationInfo>()).Answer("Terminals", new List<TerminalInfo>()).Object);
             _local = new LocalDataManager();
             AppManager.Instance.RegisterManager<ILocalDataManager>(_local);
-            _client = new ClientManager();
+            _client = Client();
             AppManager.Instance.RegisterManager<IvCloudClientManager>(_client);
         }
 
         /// <summary>
-        /// The client goes as the program's exit lets it go (its manager's Dispose stops the connection keeper and
-        /// closes the leaf); the server stops listening and closes its leaves.
+        /// The clients go as the program's exit lets them go (their manager's Dispose stops the connection keeper and
+        /// closes the leaf); then the server stops.
         /// </summary>
         public void Dispose()
         {
-            _client.Dispose();
-            _listener.Stop();
-            _acceptor.Join();
-            foreach (var leaf in _leaves.Values) leaf.Close();
+            foreach (var client in _clients) client.Dispose();
+            _server.Dispose();
             _local.ClearCache();
             AppManager.Instance.Clear();
             Directory.Delete(_folder, true);
@@ -85,8 +95,9 @@ namespace vCloud.Windows.Tests.Common
         public void LoginGivesTheServersAnswerAndRefusesAWrongPassword()
         {
             Assert.Equal(LoginStatus.WrongPassword, _client.Login("doctor", "wrong", LoginSource.PersonalComputer));
+            Assert.Equal(LoginStatus.WrongAccount, _client.Login("nobody", "secret", LoginSource.PersonalComputer));
             Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
-            Assert.Equal(new[] { "login doctor wrong", "login doctor secret" }, _asked.Where(a => a.StartsWith("login")));
+            Assert.Equal("acc-1", _client.Account.AccountId);
 
             // Dropped by the server (password changed, log-on elsewhere): no log-on until a new connection.
             _client.SetLeafNull();
@@ -94,7 +105,19 @@ namespace vCloud.Windows.Tests.Common
         }
 
         [Fact]
-        public async Task ExamRecordsArePagedFromTheServerAndKeptInTheAccountsDatabase()
+        public void ARegisteredAccountLogsOnWithTheCodeSentToItsPhone()
+        {
+            Assert.Equal(RegistAccountStatus.SendVerifyCodeSuccess, _client.SendVerifyCode("13800000001", RegistInfoCategory.FromPhone, "English"));
+            var code = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(_server.Folder, "verifycodes.json")))["13800000001"];
+
+            Assert.Equal(RegistAccountStatus.VerifyCodeIsInvalid, _client.RegistAccount("13800000001", "x" + code, "intern", "pw", RegistInfoCategory.FromPhone));
+            Assert.Equal(RegistAccountStatus.DuplicateAccount, _client.RegistAccount("13800000001", code, "nurse", "pw", RegistInfoCategory.FromPhone));
+            Assert.Equal(RegistAccountStatus.RegistSuccessful, _client.RegistAccount("13800000001", code, "intern", "pw", RegistInfoCategory.FromPhone));
+            Assert.Equal(LoginStatus.Success, _client.Login("intern", "pw", LoginSource.PersonalComputer));
+        }
+
+        [Fact]
+        public async Task ExamRecordsArePagedFromTheServerByTheFilterAndKeptInTheAccountsDatabase()
         {
             var records = LoggedOnRecordManager();
 
@@ -102,10 +125,14 @@ namespace vCloud.Windows.Tests.Common
             await records.GetMoreExamReocordsAsync(records.ExamRecords.Count);
 
             Assert.Equal(Enumerable.Range(1, 25).Select(i => "r" + i), records.ExamRecords.Select(r => r.Id));
-            Assert.Equal(new[] { "records acc-1 0 20", "records acc-1 1 20" }, _asked.Where(a => a.StartsWith("records")));
             Assert.True(File.Exists(Path.Combine(_folder, "acc-1", "acc-1_V1.04.db")));
             Assert.Equal(25, _local.GetAll<ExamRecord>().Count());
             Assert.Equal("p7", _local.Get<ExamRecord>("r7").PatientId);
+            Assert.Equal("term-1", _local.Get<ExamRecord>("r4").TerminalDescription);
+
+            records.ExamRecordFilter.Keyword = "p2";
+            await records.GetLatestExamRecordsAsync();
+            Assert.Equal(new[] { "r2", "r20", "r21", "r22", "r23", "r24", "r25" }, records.ExamRecords.Select(r => r.Id));
             Assert.Empty(_hints);
         }
 
@@ -125,21 +152,45 @@ namespace vCloud.Windows.Tests.Common
         }
 
         [Fact]
-        public void ATextMessageISentComesBackFromTheServerAsIWroteIt()
+        public async Task ATextMessageReachesTheOtherMemberAndMyOtherLogOnAsWritten()
         {
             Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
-            var arrived = new BlockingCollection<IChatMessage>();
-            _client.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) arrived.Add(m); };
+            var nurse = Arrivals(Client(), "nurse", "pass");
+            var doctorElsewhere = Arrivals(Client(), "doctor", "secret");
 
-            _leaves.Values.Single().Push(new PushData("m-1",
-                new ReceiveMessageNotification("table-1", "m-1", "acc-1", "acc-1", DateTime.UtcNow, "TEXT:see TEXT: here")));
+            var chat = await _client.MessageCenter.CreateOneToOneChatAsync(new[]
+            {
+                new LocalUserAddress { Id = "acc-1", Name = "doctor" }, new LocalUserAddress { Id = "acc-2", Name = "nurse" }
+            });
+            _client.MessageCenter.SendMessage(new TextMessageParameter("m-1", chat.ChatTable.Id, "see TEXT: here"));
 
-            Assert.True(arrived.TryTake(out var message, 10000));
-            var text = Assert.IsType<TextMessage>(message);
-            Assert.True(text.IsFromSelf);
-            Assert.Equal("see TEXT: here", text.Text);
+            Assert.True(nurse.TryTake(out var received, 10000));
+            Assert.True(doctorElsewhere.TryTake(out var mine, 10000));
+            Assert.False(Assert.IsType<TextMessage>(received).IsFromSelf);
+            Assert.True(Assert.IsType<TextMessage>(mine).IsFromSelf);
+            Assert.Equal(new[] { "see TEXT: here", "see TEXT: here" }, new[] { ((TextMessage)received).Text, ((TextMessage)mine).Text });
+            Assert.Equal(chat.ChatTable.Id, received.TableId);
         }
 
+        private ClientManager Client()
+        {
+            var client = new ClientManager();
+            _clients.Add(client);
+            return client;
+        }
+
+        private static BlockingCollection<IChatMessage> Arrivals(ClientManager client, string name, string password)
+        {
+            Assert.Equal(LoginStatus.Success, client.Login(name, password, LoginSource.PersonalComputer));
+            var arrived = new BlockingCollection<IChatMessage>();
+            client.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) arrived.Add(m); };
+            return arrived;
+        }
+
+        /// <summary>
+        /// Logged on, with the record manager's filter reset as the records view's filter does it: the last week, the
+        /// account's terminals.
+        /// </summary>
         private ExamRecordManager LoggedOnRecordManager()
         {
             var config = _local.AccountProfileConfig;
@@ -147,7 +198,9 @@ namespace vCloud.Windows.Tests.Common
             _local.Store(config);
             _local.LoadDataBeforeShowMainPage();
             Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
-            return new ExamRecordManager();
+            var records = new ExamRecordManager();
+            records.ExamRecordFilter.Reset();
+            return records;
         }
 
         /// <summary>
@@ -160,62 +213,6 @@ namespace vCloud.Windows.Tests.Common
                 .Answer("StartTime", DateTime.Now.AddHours(-6.5)).Answer("EndTime", DateTime.Now.AddHours(1))
                 .Answer("OrganizationDescriptions", new[] { "org-a" })
                 .Answer("TerminalDescriptions", keyword == null ? new[] { "term-1" } : new[] { "term-2" }).Object;
-        }
-
-        private void Accept()
-        {
-            try
-            {
-                while (true)
-                {
-                    var context = ChannelContext.Accept(new TcpConnection(_listener.AcceptTcpClient()));
-                    if (_leaves.TryGetValue(context.LeafId, out var leaf))
-                    {
-                        if (context is InputChannelContext input) leaf.AddInputChannel(input);
-                        else leaf.UpdateOutputChannel((OutputChannelContext)context);
-                        continue;
-                    }
-                    _leaves[context.LeafId] = new CloudServerLeaf(context, _asked);
-                }
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        /// <summary>
-        /// The server: doctor/secret logs on as acc-1; 25 exam records, odd ones of org-a, even ones of org-b, all on
-        /// terminal term-2 but r4 on term-1.
-        /// </summary>
-        private class CloudServerLeaf : ServerLeaf
-        {
-            private readonly ConcurrentQueue<string> _asked;
-
-            public CloudServerLeaf(ChannelContext context, ConcurrentQueue<string> asked) : base(context.LeafId, context.Mode, context)
-            {
-                _asked = asked;
-            }
-
-            protected override void OnMessageArrived(MessageArrivedEventArgs e)
-            {
-                var login = LoginRequest.Convert(e.Message);
-                var records = GetRecordsRequest.Convert(e.Message);
-                if (login != null)
-                {
-                    _asked.Enqueue($"login {login.Name} {login.Password}");
-                    e.Reply(login.Password == "secret" ? new ClientLoginResult(LoginStatus.Success, "acc-1", "session-1")
-                        : new ClientLoginResult(LoginStatus.WrongPassword, "", ""));
-                }
-                else if (records != null)
-                {
-                    _asked.Enqueue($"records {records.UserId} {records.PageIndex} {records.PageSize}");
-                    var page = Enumerable.Range(1, 25).Skip(records.PageIndex * records.PageSize).Take(records.PageSize)
-                        .Select(i => new ExamRecordMessage("r" + i, DateTime.UtcNow.AddHours(-i), i == 4 ? "term-1" : "term-2",
-                            i % 2 == 1 ? "org-a" : "org-b", "p" + i, "r" + i, "Lee", "e" + i, "n" + i));
-                    e.Reply(new GetRecordsSuccess(25, page, DateTime.UtcNow));
-                }
-                else base.OnMessageArrived(e);
-            }
         }
     }
 }

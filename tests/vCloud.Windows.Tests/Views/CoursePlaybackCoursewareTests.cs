@@ -1,6 +1,8 @@
-using System.Net;
-using System.Net.Sockets;
+using System.IO;
+using Alsaren.IUS.Common.Network.Tcp;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
+using vCloud.Windows.Tests.Common;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
@@ -13,20 +15,24 @@ namespace vCloud.Windows.Tests.Views
     public class CoursePlaybackCoursewareTests
     {
         [Fact]
-        public void CoursewareFromAnUnreachableStorageServerRaisesNoPdf()
+        public void TheCoursewareTheStorageServerHoldsIsRaisedAndAnotherIsNot()
         {
-            // A port just freed on this machine: nothing listens there.
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var page = new VideoPlayerPageGuiPeiViewModel { FileToken = $"127.0.0.1:{port}/courseware" };
-            string pdf = null;
-            page.OnPDFFileReady += path => pdf = path;
+            using (var server = new CloudServerRun())
+            {
+                var token = StorageFileHelper.Upload(new byte[] { 37, 80, 68, 70 }, new TcpCreator("127.0.0.1", server.Server.Port));
+                var page = new VideoPlayerPageGuiPeiViewModel { FileToken = token };
+                var missing = new VideoPlayerPageGuiPeiViewModel { FileToken = $"127.0.0.1:{server.Server.Port}/courseware" };
+                string pdf = null, none = null;
+                page.OnPDFFileReady += path => pdf = path;
+                missing.OnPDFFileReady += path => none = path;
 
-            page.Init(page.FileToken).Wait();
+                page.Init(page.FileToken).Wait();
+                missing.Init(missing.FileToken).Wait();
 
-            Assert.Null(pdf);
+                Assert.Equal(new byte[] { 37, 80, 68, 70 }, File.ReadAllBytes(pdf));
+                Assert.Null(none);
+                File.Delete(pdf);
+            }
         }
     }
 }

@@ -1,0 +1,183 @@
+// Stand-in for the cloud server's store (the server is not in the sources): what vCloud.Server answers from, kept in
+// a data folder as plain JSON lists it reads at start and writes back on each change.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Alsaren.vCloud.Protocol.Infrastructures;
+using Alsaren.vCloud.Protocol.Messages.Upgrade;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace vCloud.Server
+{
+    /// <summary>
+    /// The data folder: accounts.json, terminals.json, records.json, chats.json, verifycodes.json (the codes "sent"
+    /// to a phone or e-mail, by that phone or e-mail), files/ (stored files by id) and upgrade/&lt;platform&gt;/&lt;type&gt;/
+    /// (packages named by their version, e.g. 2.1.0.0.exe, a description beside each as 2.1.0.0.txt).
+    /// </summary>
+    public class CloudData
+    {
+        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+        {
+            Formatting = Formatting.Indented,
+            DateTimeZoneHandling = DateTimeZoneHandling.Utc,
+            Converters = { new StringEnumConverter() }
+        };
+
+        private readonly string _folder;
+
+        public List<Account> Accounts { get; }
+        public List<Terminal> Terminals { get; }
+        public List<Record> Records { get; }
+        public List<ChatTable> ChatTables { get; }
+        public Dictionary<string, string> VerifyCodes { get; }
+
+        public CloudData(string folder)
+        {
+            _folder = folder;
+            Directory.CreateDirectory(Path.Combine(folder, "files"));
+            Accounts = Load<List<Account>>("accounts.json");
+            Terminals = Load<List<Terminal>>("terminals.json");
+            Records = Load<List<Record>>("records.json");
+            ChatTables = Load<List<ChatTable>>("chats.json");
+            VerifyCodes = Load<Dictionary<string, string>>("verifycodes.json");
+        }
+
+        public void SaveAccounts() => Save("accounts.json", Accounts);
+
+        public void SaveChatTables() => Save("chats.json", ChatTables);
+
+        public void SaveVerifyCodes() => Save("verifycodes.json", VerifyCodes);
+
+        /// <summary>
+        /// Keeps a file under a new id and gives the id.
+        /// </summary>
+        public string StoreFile(byte[] data)
+        {
+            var id = Guid.NewGuid().ToString("N");
+            File.WriteAllBytes(FilePath(id), data);
+            return id;
+        }
+
+        /// <summary>
+        /// The file kept under the id, or null.
+        /// </summary>
+        public byte[] ReadFile(string id)
+        {
+            var path = FilePath(id);
+            return id.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && File.Exists(path) ? File.ReadAllBytes(path) : null;
+        }
+
+        /// <summary>
+        /// The newest package of a platform and program type: its path and version, or null.
+        /// </summary>
+        public Tuple<string, Version> FindPackage(UpgradePlatform platform, UpgradeType type)
+        {
+            Tuple<string, Version> newest = null;
+            var folder = Path.Combine(_folder, "upgrade", platform.ToString(), type.ToString());
+            foreach (var file in Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0])
+            {
+                if (Path.GetExtension(file) != ".txt" && Version.TryParse(Path.GetFileNameWithoutExtension(file), out var version)
+                    && (newest == null || version > newest.Item2))
+                {
+                    newest = Tuple.Create(file, version);
+                }
+            }
+            return newest;
+        }
+
+        /// <summary>
+        /// The description written beside a package, or an empty one.
+        /// </summary>
+        public string ReadDescription(UpgradePlatform platform, UpgradeType type, Version version)
+        {
+            var path = Path.Combine(_folder, "upgrade", platform.ToString(), type.ToString(), version + ".txt");
+            return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
+        }
+
+        private string FilePath(string id) => Path.Combine(_folder, "files", id);
+
+        private T Load<T>(string name) where T : new()
+        {
+            var path = Path.Combine(_folder, name);
+            return File.Exists(path) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(path), Settings) ?? new T() : new T();
+        }
+
+        private void Save(string name, object value)
+        {
+            File.WriteAllText(Path.Combine(_folder, name), JsonConvert.SerializeObject(value, Settings));
+        }
+    }
+
+    /// <summary>
+    /// A user. Terminals are the terminals assigned to it (their records are its exam records); AdminId is the
+    /// administrator it belongs to; an AdminType makes it an administrator (agent) itself.
+    /// </summary>
+    public class Account
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Password { get; set; }
+        public string NickName { get; set; } = string.Empty;
+        public string FirstName { get; set; } = string.Empty;
+        public string LastName { get; set; } = string.Empty;
+        public string Phone { get; set; } = string.Empty;
+        public string Email { get; set; } = string.Empty;
+        public UserPermissions Permission { get; set; } = UserPermissions.Low;
+        public string AdminId { get; set; } = string.Empty;
+        public AdminType? AdminType { get; set; }
+        public DateTime CreateTime { get; set; }
+        public List<string> Terminals { get; set; } = new List<string>();
+        public List<string> Features { get; set; } = new List<string>();
+    }
+
+    /// <summary>
+    /// An ultrasound terminal of an organization; AdminId administers it, SalesUserId looks after it.
+    /// </summary>
+    public class Terminal
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; } = string.Empty;
+        public string SerialNumber { get; set; } = string.Empty;
+        public string Model { get; set; } = string.Empty;
+        public string SoftwareVersion { get; set; } = string.Empty;
+        public string OrganizationId { get; set; } = string.Empty;
+        public string OrganizationName { get; set; } = string.Empty;
+        public string OrganizationDescription { get; set; } = string.Empty;
+        public string AdminId { get; set; } = string.Empty;
+        public string SalesUserId { get; set; } = string.Empty;
+        public bool Online { get; set; }
+        public bool SupportLive { get; set; }
+        public DateTime CreateTime { get; set; }
+    }
+
+    /// <summary>
+    /// An exam record made on a terminal; ExpertId is the account it is assigned to.
+    /// </summary>
+    public class Record
+    {
+        public string Id { get; set; }
+        public DateTime CreateTime { get; set; }
+        public string TerminalId { get; set; }
+        public string PatientId { get; set; } = string.Empty;
+        public string FirstName { get; set; } = string.Empty;
+        public string LastName { get; set; } = string.Empty;
+        public string ExamId { get; set; } = string.Empty;
+        public string AccessionNumber { get; set; } = string.Empty;
+        public string ExpertId { get; set; } = string.Empty;
+        public bool Finished { get; set; }
+    }
+
+    /// <summary>
+    /// A chat between its members: one to one, or a group.
+    /// </summary>
+    public class ChatTable
+    {
+        public string Id { get; set; }
+        public string Name { get; set; } = string.Empty;
+        public string MasterId { get; set; }
+        public bool IsGroup { get; set; }
+        public List<string> Members { get; set; } = new List<string>();
+    }
+}
