@@ -10,6 +10,7 @@ using Alsaren.Modules.ClipboardModule;
 using Alsaren.Modules.Common.ViewModels;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.View;
+using Alsaren.Modules.RenderModule.View.Containers.Common;
 using Alsaren.Modules.StatusInfoModule.View.ViewModels;
 
 namespace Alsaren.Presentation.Shell.Startup
@@ -37,12 +38,17 @@ namespace Alsaren.Presentation.Shell.Startup
         }
 
         /// <summary>
-        /// After logon: the main monitor, its title bar over the scan image, and the extended video
+        /// After logon: the main monitor, its image area and title bar over the scan image, and the extended video
         /// output, which mirrors the bars, the scan image's info groups and the measure results.
         /// </summary>
         public void ShowWorkstation()
         {
-            var scanImage = ServiceManager.Instance.GetService<IProbeManager>().ScanImage;
+            var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
+            var scanImage = probeManager.ScanImage;
+            var scanImageViewModel = new ScanImageViewModel(true);
+            scanImageViewModel.Initialize(probeManager);
+            scanImageViewModel.IsActive = true;
+            ScanImage.DataContext = scanImageViewModel;
             var titlebar = new TitlebarViewModel(scanImage);
             Titlebar.DataContext = titlebar;
             MainMonitor.Visibility = Visibility.Visible;

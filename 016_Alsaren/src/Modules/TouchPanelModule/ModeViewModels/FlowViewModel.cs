@@ -102,7 +102,7 @@ namespace Alsaren.Modules.TouchPanelModule.ModeViewModels
 
         public BoolViewModel TView
         {
-            get { return (BoolViewModel) Parent.Funtions["TView"]; }
+            get { return (BoolViewModel) Parent.Funtions["FlowTView"]; }
         }
 
         public BoolViewModel SyncDisplay
