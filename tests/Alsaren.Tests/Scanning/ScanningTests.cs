@@ -21,8 +21,10 @@ using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Presentation.Shell.Startup;
+using Alsaren.Services.InputServices;
 using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
+using HardKeyboardAdapter;
 using Xunit;
 
 namespace Alsaren.Tests.Scanning
@@ -133,6 +135,17 @@ namespace Alsaren.Tests.Scanning
             Assert.Equal(new[] { "B", "PDI" }, Live.WorkingModes.Select(x => x.Name));
             Assert.Same(Mode("PDI"), flow.Mode);
             Assert.Same(Mode("PDI"), Live.ActiveMode);
+        }
+
+        [Fact]
+        public void AModeKeyPressedOnTheKeyboardSwitchesTheWorkingMode()
+        {
+            new HardkeyboardServiceImpl();
+
+            HardkeyboardImpl.Current.ReportKey(ManagedParamIds.KeyboardCF, 1);
+            Assert.Equal(new[] { "B", "CFI" }, Live.WorkingModes.Select(x => x.Name));
+            HardkeyboardImpl.Current.ReportKey(ManagedParamIds.KeyboardB, 1);
+            Assert.Equal(new[] { "B" }, Live.WorkingModes.Select(x => x.Name));
         }
 
         [Fact]

@@ -155,7 +155,8 @@ namespace Alsaren.Services.InputServices
         }
 
         /// <summary>
-        /// A key pressed runs its command; a spin button's release runs it with 0 (the end of its step).
+        /// A key pressed runs its command with 0, as the program's own presses do (a value not 0 is
+        /// a rotary's turn); a spin button runs it with its step, and with 0 when released.
         /// </summary>
         public void Key(ManagedParamIds id, int value)
         {
@@ -163,9 +164,10 @@ namespace Alsaren.Services.InputServices
             {
                 _keyStates[id] = value;
             }
-            if (value != 0 || (id >= ManagedParamIds.Updown1 && id <= ManagedParamIds.Updown6))
+            var spin = id >= ManagedParamIds.Updown1 && id <= ManagedParamIds.Updown6;
+            if (value != 0 || spin)
             {
-                ExecuteAction(id, value);
+                ExecuteAction(id, spin ? value : 0);
             }
         }
 

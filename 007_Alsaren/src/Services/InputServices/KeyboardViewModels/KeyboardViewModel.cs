@@ -16,7 +16,8 @@ namespace Alsaren.Services.InputServices.KeyboardViewModels
     /// foot switch), the rotaries among them, and the up/down keys (Updown1..Updown6). A key runs
     /// what the program has for it: Freeze freezes or unfreezes the live image, Measure starts
     /// measuring (as the touch panel's button does), and Print, the store keys and the foot
-    /// switches run the key action their system setting holds (IPrintService.GetPressKeyAction).
+    /// switches run the key action their system setting holds (IPrintService.GetPressKeyAction);
+    /// the mode keys and knobs, Depth and Zoom act on the live visual (ModeKeys).
     /// </summary>
     public class KeyboardViewModel
     {
@@ -69,6 +70,19 @@ namespace Alsaren.Services.InputServices.KeyboardViewModels
                 case ManagedParamIds.FootSwitch1:
                 case ManagedParamIds.FootSwitch2:
                     return parameter => ServiceManager.Instance.GetService<IPrintService>().GetPressKeyAction(id.ToString()).Action(parameter);
+                case ManagedParamIds.KeyboardB:
+                case ManagedParamIds.KeyboardHarmonic:
+                case ManagedParamIds.KeyboardM:
+                case ManagedParamIds.KeyboardCF:
+                case ManagedParamIds.KeyboardPDI:
+                case ManagedParamIds.KeyboardTVI:
+                case ManagedParamIds.KeyboardPW:
+                case ManagedParamIds.KeyboardCW:
+                case ManagedParamIds.KeyboardTDI:
+                case ManagedParamIds.KeyboardD4:
+                case ManagedParamIds.KeyboardDepth:
+                case ManagedParamIds.KeyboardZoom:
+                    return parameter => ModeKeys.Run(id, Convert.ToInt32(parameter));
             }
             return null;
         }
