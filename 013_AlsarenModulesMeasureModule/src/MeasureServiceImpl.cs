@@ -1760,9 +1760,10 @@ namespace Alsaren.Modules.MeasureModule
         }
 
         /// <summary>
-        /// Depth items ignore the 3D render view. Hover in a mode the item cannot measure activates
-        /// that mode and its visual instead of measuring. Drag, pull and precise-move always
-        /// execute.
+        /// Depth items ignore the 3D render view. Hover or a click (the items' LeftClick, Confirm and
+        /// double click, which the area view model sends as MouseDown and MouseDoubleClick) in a
+        /// mode the item cannot measure activates that mode and its visual instead of measuring.
+        /// Drag, pull and precise-move always execute.
         /// </summary>
         void OnMousePositionChanged(object sender, VisualAreaEventArgs e)
         {
@@ -1804,9 +1805,8 @@ namespace Alsaren.Modules.MeasureModule
                     var measureItem = topItem.SelectedItem;
                     var pi = e.PointInfo;
                     var mode = pi.VisualArea.Mode;
-                    //VisualSelected will handle mouse click.
 
-                    if (pi.Action == PointAction.Hover)
+                    if (pi.Action == PointAction.Hover || pi.Action == PointAction.MouseDown || pi.Action == PointAction.MouseDoubleClick)
                     {
                         if (!measureItem.BaseType.SupportedModes.Contains(mode.ModeType))
                         {

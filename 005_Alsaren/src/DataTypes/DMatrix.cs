@@ -8,6 +8,7 @@ namespace Alsaren.DataTypes
     /// Points are row vectors: (x, y) becomes (x*M11 + y*M21 + OffsetX, x*M12 + y*M22 + OffsetY).
     /// </summary>
     [Serializable]
+    [System.ComponentModel.TypeConverter(typeof(MatrixConverter))]
     public struct DMatrix
     {
         // Stored as the difference from the identity, so that the zeroed default is the identity.
@@ -138,6 +139,23 @@ namespace Alsaren.DataTypes
                 Dx = (float)(point.Dx * M11 + point.Dy * M21),
                 Dy = (float)(point.Dx * M12 + point.Dy * M22)
             };
+        }
+
+        /// <summary>
+        /// Written for the image views: they bind a coordinate transform's matrix (CoordinateTransform) to the WPF Matrix
+        /// their area controls hold, which a binding converts through this converter.
+        /// </summary>
+        public class MatrixConverter : System.ComponentModel.TypeConverter
+        {
+            public override bool CanConvertTo(System.ComponentModel.ITypeDescriptorContext context, Type destinationType)
+            {
+                return destinationType == typeof(System.Windows.Media.Matrix) || base.CanConvertTo(context, destinationType);
+            }
+
+            public override object ConvertTo(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
+            {
+                return destinationType == typeof(System.Windows.Media.Matrix) ? (System.Windows.Media.Matrix)(DMatrix)value : base.ConvertTo(context, culture, value, destinationType);
+            }
         }
     }
 }

@@ -40,8 +40,8 @@ namespace Alsaren.Presentation.Shell.Startup
         }
 
         /// <summary>
-        /// After logon: the main monitor, its image area and title bar over the scan image, and the extended video
-        /// output, which mirrors the bars, the scan image's info groups and the measure results.
+        /// After logon: the main monitor, its image area and title bar over the scan image, the measure results over the
+        /// image, and the extended video output, which mirrors the bars, the scan image's info groups and the results.
         /// </summary>
         public void ShowWorkstation()
         {
@@ -53,9 +53,11 @@ namespace Alsaren.Presentation.Shell.Startup
             ScanImage.DataContext = scanImageViewModel;
             var titlebar = new TitlebarViewModel(scanImage);
             Titlebar.DataContext = titlebar;
+            var results = new ResultWindowVM(ServiceManager.Instance.GetService<IMeasureService>());
+            Results.DataContext = results;
             MainMonitor.Visibility = Visibility.Visible;
             ExtendVideoOutputManager.Initialize(titlebar, (StatusbarViewModel)Statusbar.DataContext, new InfoWindowViewModel(scanImage),
-                ScanImage, new ResultsControlVM(ServiceManager.Instance.GetService<IMeasureService>()));
+                ScanImage, results.Results);
         }
 
         /// <summary>

@@ -2,7 +2,7 @@
 // does the same for itself in its own AdornerConfiguration). Registers, for each overlay model, the creator of the
 // workstation's view model and the key of the DataTemplate that draws it (Themes/AdornerTemplates.xaml). An
 // overlay drawn over a view port (the creator takes the view port, or nothing) is a visual area's, the colour bars
-// are the visual's, the auxiliary lines the scan image's. The start calls it once the render service is registered.
+// and the body mark are the visual's, the auxiliary lines the scan image's. The start calls it once the render service is registered.
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.ViewModels;
 using Alsaren.Models.Adorners.Biopsy;
@@ -19,6 +19,7 @@ using Alsaren.Models.Base.ViewPorts;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.SpecificImpl.Adorner;
 using Alsaren.Models.Zoom.Rois;
+using Alsaren.Modules.BodyPatternModule.View;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.ECG.Adorners;
 using Alsaren.Modules.MeasureModule;
@@ -96,6 +97,7 @@ namespace Alsaren.Modules.RenderModule
             adornerFactory.RegisterVisualAdornerViewModelCreator(typeof(TissueColorBar), (adorner, visual) => new TissueColorBarViewModel((TissueColorBar) adorner), adorner => "TissueColorBarTemplate");
             adornerFactory.RegisterVisualAdornerViewModelCreator(typeof(FlowColorBar), (adorner, visual) => new FlowColorBarViewModel((FlowColorBar) adorner), adorner => "FlowColorBarTemplate");
             adornerFactory.RegisterVisualAdornerViewModelCreator(typeof(EIStrengthColorBar), (adorner, visual) => new EIStrengthColorBarViewModel((EIStrengthColorBar) adorner), adorner => "EIStrengthColorBarTemplate");
+            adornerFactory.RegisterVisualAdornerViewModelCreator(typeof(BodyPattern), (adorner, visual) => new BodyPatternViewModel((BodyPattern) adorner, visual), adorner => "BodyPatternTemplate");
         }
 
         private static NotificationObject CreateLocationFeatureViewModel(IAdorner adorner, IVisual visual, IViewPort viewPort)

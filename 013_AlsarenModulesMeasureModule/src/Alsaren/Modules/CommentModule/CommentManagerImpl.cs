@@ -124,6 +124,15 @@ namespace Alsaren.Modules.CommentModule
             _sequenceManager = ServiceManager.Instance.GetService<ISequenceManager>();
             _sequenceManager.DeleteLastEntryRequest += SequenceManagerOnDeleteLastEntryRequest;
             _sequenceManager.ClearEntries += SequenceManagerOnClearEntries;
+
+            // The cursor over the image (the trackball's, its Cursor key): while it is shown, touches on the comment
+            // window's image place and move comments.
+            var cursorService = ServiceManager.Instance.GetService<Alsaren.Services.InputServices.ICursorService>();
+            if (cursorService != null)
+            {
+                IsCursorShow = cursorService.ShowCursor;
+                cursorService.CursorStateChanged += (sender, e) => IsCursorShow = cursorService.ShowCursor;
+            }
         }
 
         public bool Rotate(int value)

@@ -1,6 +1,7 @@
 // Written for the build: the handlers the partial VisualAreaViewModel (ProbeViewModel.cs) wires to its press, tap,
 // hold and touch commands and does not hold. Presses, taps and holds go through its HandleMouseDown to the render
-// service as the point action of their kind; a touch leaving the area is sent as its move and up handlers send theirs.
+// service as the point action of their kind (a touch landing as TouchDown, which its readers take); a touch leaving
+// the area is sent as its move and up handlers send theirs.
 namespace Alsaren.Modules.RenderModule.View.Containers.Common
 {
     public partial class VisualAreaViewModel
@@ -27,7 +28,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
 
         private void OnPreviewTouchDownCommandExecute(object e)
         {
-            HandleMouseDown(e, PointAction.PreviewTouchDown, _renderService.SetPosition);
+            HandleMouseDown(e, PointAction.TouchDown, _renderService.SetPosition);
         }
 
         private void OnTouchLeaveCommandExecute(object e)
