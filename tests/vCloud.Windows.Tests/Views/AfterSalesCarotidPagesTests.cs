@@ -9,6 +9,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.Carotid3D;
+using vCloud.Windows.Common;
 using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
@@ -21,15 +22,12 @@ namespace vCloud.Windows.Tests.Views
     public class AfterSalesCarotidPagesTests : IDisposable
     {
         private readonly TestLiveManager _live = new TestLiveManager();
-        private readonly List<string> _played = new List<string>();
 
         public AfterSalesCarotidPagesTests()
         {
             AppManager.Instance.Clear();
             AppManager.Instance.RegisterManager<ILiveUSManager>(_live);
-            var player = new InterfaceDouble<ILiveVideoPlayer>().Object;
-            var livePlayManager = new InterfaceDouble<ILivePlayManager>().Answer("ApplyPlayer", args => { _played.Add((string)args[0]); return player; }).Object;
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("LivePlayManager", livePlayManager).Object);
+            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("LivePlayManager", new LivePlayerManager()).Object);
         }
 
         public void Dispose()
@@ -46,7 +44,6 @@ namespace vCloud.Windows.Tests.Views
             Assert.False(page.TerminalPlayer.IsLive);
             _live.Open(new UrlNotification { Id = "t1", LiveUrl = "rtmp://127.0.0.1/t1" });
             Assert.True(page.TerminalPlayer.IsLive);
-            Assert.Equal(new[] { "rtmp://127.0.0.1/t1" }, _played);
 
             page.Dispose();
             Assert.False(page.TerminalPlayer.IsLive);

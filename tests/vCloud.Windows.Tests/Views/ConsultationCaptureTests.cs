@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
@@ -45,13 +46,14 @@ namespace vCloud.Windows.Tests.Views
                 store.AddImage(1, 1, new byte[4]);
                 store.AddImage(2, 1, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
                 store.StopRecord(true);
-                var kept = store.RecordFile;
+                // Each recording is checked as it ends: files are named by the millisecond they start at, and the
+                // test (unlike a user's clicks) may start the next one within the same millisecond.
+                Assert.Equal(12 + 8, new FileInfo(Directory.GetFiles(Path.Combine(_folder, "RemoteDiagnosisRecords")).Single()).Length);
                 store.StartRecord(2, 1);
                 store.StopRecord(false);
 
+                Assert.False(File.Exists(store.RecordFile));
                 Assert.Equal(new[] { true, false, true, false }, changes);
-                Assert.Equal(new[] { kept }, Directory.GetFiles(Path.Combine(_folder, "RemoteDiagnosisRecords")));
-                Assert.Equal(12 + 8, new FileInfo(kept).Length);
             }
             finally
             {
