@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.RemoteDiagnosis;
+using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
@@ -21,7 +20,7 @@ namespace vCloud.Windows.Tests.Views
         public ConsultationCaptureTests()
         {
             AppManager.Instance.Clear();
-            AppManager.Instance.RegisterManager<IPlatformManager>(new Platform(_folder).GetTransparentProxy() as IPlatformManager);
+            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("AccountIdFolder", _folder).Object);
         }
 
         public void Dispose()
@@ -58,25 +57,6 @@ namespace vCloud.Windows.Tests.Views
             finally
             {
                 store.IsRecordingChanged -= onChanged;
-            }
-        }
-
-        private sealed class Platform : RealProxy
-        {
-            private readonly string _folder;
-
-            public Platform(string folder) : base(typeof(IPlatformManager))
-            {
-                _folder = folder;
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                var type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                var result = call.MethodName == "get_AccountIdFolder" ? _folder
-                    : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
         }
     }

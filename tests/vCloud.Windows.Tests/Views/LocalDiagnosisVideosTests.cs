@@ -1,13 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using vCloud.Windows.Common;
+using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
@@ -22,7 +21,7 @@ namespace vCloud.Windows.Tests.Views
         public LocalDiagnosisVideosTests()
         {
             AppManager.Instance.Clear();
-            AppManager.Instance.RegisterManager<IPlatformManager>(new Platform(_folder).GetTransparentProxy() as IPlatformManager);
+            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("AccountIdFolder", _folder).Object);
             AppManager.Instance.RegisterManager<IRemoteDiagnosisManager>(new RemoteDiagnosisManager());
         }
 
@@ -52,25 +51,6 @@ namespace vCloud.Windows.Tests.Views
             tab.SelectVideo = tab.Videos[0];
             Assert.Equal(Path.Combine(videos, "v1.fvid"), tab.Url);
             Assert.Empty(new LocalDiagnosisVideosViewModel("c3").Videos);
-        }
-
-        private sealed class Platform : RealProxy
-        {
-            private readonly string _folder;
-
-            public Platform(string folder) : base(typeof(IPlatformManager))
-            {
-                _folder = folder;
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                var type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                var result = call.MethodName == "get_AccountIdFolder" ? _folder
-                    : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
         }
     }
 }
