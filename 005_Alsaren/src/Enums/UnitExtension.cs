@@ -74,7 +74,8 @@ namespace Alsaren.Infrastructure.Enums
 
         /// <summary>
         /// The value's text and the unit's text (translated when asked); weeks and days are shown
-        /// as "20w3d", a missing value as an empty text.
+        /// as "20w3d", a date kept as DateTime ticks (an EDD) as the date in the current culture's short
+        /// date pattern (the system setting's date format), a missing value as an empty text.
         /// </summary>
         public static string[] FormatedValue(this Unit unit, float value, bool needTranslate = false)
         {
@@ -88,6 +89,13 @@ namespace Alsaren.Infrastructure.Enums
             {
                 var days = (int)Math.Round(value * 7, MidpointRounding.AwayFromZero);
                 valueText = string.Format(CultureInfo.InvariantCulture, "{0}w{1}d", days / 7, days % 7);
+                unitText = string.Empty;
+            }
+            else if (unit == Unit.Tick)
+            {
+                valueText = value >= DateTime.MinValue.Ticks && value < DateTime.MaxValue.Ticks
+                    ? new DateTime((long)value).ToString("d", CultureInfo.CurrentCulture)
+                    : string.Empty;
                 unitText = string.Empty;
             }
             else

@@ -35,12 +35,12 @@ namespace Alsaren.Tests.Input
         public void TheFreezeKeyFreezesTheLiveImageAndUnfreezesIt()
         {
             _settings.Write("etc/probe&apps/predefinedApplications.xml",
-                "<?xml version=\"1.0\"?>\n<ArrayOfApplicationCategoryInfo>\n  <ApplicationCategoryInfo id=\"abd\" name=\"Abdomen\">\n" +
-                "    <Applications>\n      <App id=\"Abd\" name=\"Abdomen\" category=\"abd\" />\n    </Applications>\n" +
+                "<?xml version=\"1.0\"?>\n<ArrayOfApplicationCategoryInfo>\n  <ApplicationCategoryInfo id=\"ABD\" name=\"Abdomen\">\n" +
+                "    <Applications>\n      <App id=\"Abd\" name=\"Abdomen\" category=\"ABD\" />\n    </Applications>\n" +
                 "  </ApplicationCategoryInfo>\n</ArrayOfApplicationCategoryInfo>\n");
             Directory.CreateDirectory(Path.Combine(_settings.Root, "Userdefined"));
             _settings.Set("PathManager", "ProbeAppFolder", "etc/probe&apps").Set("PathManager", "UserdefinedFolder", "Userdefined")
-                .Set("Probes", "AllAvailableProbes", "C5-2").Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:abd");
+                .Set("Probes", "AllAvailableProbes", "C5-2").Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:ABD");
             ProbeApplicationConfigurationManager.RegisterProbeApplicationConfigurationProvider(new DefaultProbeApplicationConfigurationProvider());
             var manager = new ProbeManager(Path.Combine(_settings.Root, "params"));
             _settings.Services.RegisterService(typeof(IProbeManager), manager);

@@ -107,7 +107,7 @@ namespace Alsaren.Tests.Models
                 Id = "C52",
                 Name = "C5-2",
                 Application = "Abd",
-                ApplicationInfos = new Dictionary<string, ApplicationInfo> { { "Abd", ApplicationInfo.Create("Abd", "Abdomen", "abd") } }
+                ApplicationInfos = new Dictionary<string, ApplicationInfo> { { "Abd", ApplicationInfo.Create("Abd", "Abdomen", "ABD") } }
             })
             {
             }

@@ -20,8 +20,8 @@ namespace Alsaren.Tests.Models
         public PresetModeTests()
         {
             _settings.Write("etc/probe&apps/predefinedApplications.xml",
-                "<?xml version=\"1.0\"?>\n<ArrayOfApplicationCategoryInfo>\n  <ApplicationCategoryInfo id=\"abd\" name=\"Abdomen\">\n" +
-                "    <Applications>\n      <App id=\"Abd\" name=\"Abdomen\" category=\"abd\" />\n      <App id=\"Kidney\" name=\"Kidney\" category=\"abd\" />\n" +
+                "<?xml version=\"1.0\"?>\n<ArrayOfApplicationCategoryInfo>\n  <ApplicationCategoryInfo id=\"ABD\" name=\"Abdomen\">\n" +
+                "    <Applications>\n      <App id=\"Abd\" name=\"Abdomen\" category=\"ABD\" />\n      <App id=\"Kidney\" name=\"Kidney\" category=\"ABD\" />\n" +
                 "    </Applications>\n  </ApplicationCategoryInfo>\n</ArrayOfApplicationCategoryInfo>\n");
             Directory.CreateDirectory(Path.Combine(_settings.Root, "Userdefined"));
             Directory.CreateDirectory(Path.Combine(_settings.Root, "Package", "Probe&Apps"));
@@ -29,7 +29,7 @@ namespace Alsaren.Tests.Models
                 .Set("PathManager", "UserdefinedFolder", "Userdefined")
                 .Set("PathManager", "PackageDefault", "Package")
                 .Set("Probes", "AllAvailableProbes", "C5-2")
-                .Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:abd");
+                .Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:ABD");
         }
 
         public void Dispose() => _settings.Dispose();

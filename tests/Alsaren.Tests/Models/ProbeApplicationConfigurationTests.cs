@@ -12,8 +12,8 @@ namespace Alsaren.Tests.Models
     {
         private const string Predefined =
             "<?xml version=\"1.0\"?>\n<ArrayOfApplicationCategoryInfo>\n" +
-            "  <ApplicationCategoryInfo id=\"abd\" name=\"Abdomen\">\n    <Applications>\n" +
-            "      <App id=\"Abd\" name=\"Abdomen\" category=\"abd\" />\n      <App id=\"Kidney\" name=\"Kidney\" category=\"abd\" />\n" +
+            "  <ApplicationCategoryInfo id=\"ABD\" name=\"Abdomen\">\n    <Applications>\n" +
+            "      <App id=\"Abd\" name=\"Abdomen\" category=\"ABD\" />\n      <App id=\"Kidney\" name=\"Kidney\" category=\"ABD\" />\n" +
             "    </Applications>\n  </ApplicationCategoryInfo>\n" +
             "  <ApplicationCategoryInfo id=\"ob\" name=\"OB\">\n    <Applications>\n      <App id=\"OB1\" name=\"OB 1\" category=\"ob\" />\n" +
             "    </Applications>\n  </ApplicationCategoryInfo>\n</ArrayOfApplicationCategoryInfo>\n";
@@ -27,7 +27,7 @@ namespace Alsaren.Tests.Models
             _settings.Set("PathManager", "ProbeAppFolder", "etc/probe&apps")
                 .Set("PathManager", "UserdefinedFolder", "Userdefined")
                 .Set("Probes", "AllAvailableProbes", "C5-2 L12-4")
-                .Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:abd")
+                .Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:ABD")
                 .Set("ProbeDefinition", "L12-4", "id:L124,app:OB1,categories:ob");
         }
 

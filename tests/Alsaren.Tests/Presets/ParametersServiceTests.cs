@@ -33,7 +33,7 @@ namespace Alsaren.Tests.Presets
             var tissue = new InterfaceDouble<IMode>().Answer("Name", "B")
                 .Answer("Parameters", new RecordNamedList<ParameterBase>(new ParameterBase[] { gain })).Object;
             var probe = new InterfaceDouble<IProbe>().Answer("Name", "C5-2")
-                .Answer("Application", new ApplicationInfo { CategoryName = "Abdomen", Id = "Abd" }).Object;
+                .Answer("Application", new ApplicationInfo { CategoryName = "ABD", Id = "Abd" }).Object;
             var live = new InterfaceDouble<ILiveVisual>().Answer("Probe", probe)
                 .Answer("AvailableModes", new NotificationList<IMode> { tissue })
                 .Answer("BootupScanMode", SystemBootupScanModes.B).Object;
@@ -43,12 +43,12 @@ namespace Alsaren.Tests.Presets
 
             service.SaveApplicationParameters(new ParamsApplicationContext("Abd_others1", "Abd"));
 
-            var file = Path.Combine(ServiceManager.UserDefinedPath, "ModeParametersV3", service.GetPresetFileName(probe, "Abdomen", "Abd_others1", true));
+            var file = Path.Combine(ServiceManager.UserDefinedPath, "ModeParametersV3", service.GetPresetFileName(probe, "ABD", "Abd_others1", true));
             var preset = XElement.Load(file);
             Assert.Equal("Abd", (string)preset.Attribute("OriginalId"));
             Assert.Equal("70", preset.Elements("Mode").Single(x => (string)x.Attribute("Name") == "B")
                 .Elements("Parameter").Single(x => (string)x.Attribute("Name") == "Gain").Attribute("Value").Value);
-            Assert.Equal(SystemBootupScanModes.B.ModeName, service.GetPresetBootupScanMode(probe, new ApplicationInfo { CategoryName = "Abdomen", Id = "Abd_others1" }));
+            Assert.Equal(SystemBootupScanModes.B.ModeName, service.GetPresetBootupScanMode(probe, new ApplicationInfo { CategoryName = "ABD", Id = "Abd_others1" }));
         }
     }
 }

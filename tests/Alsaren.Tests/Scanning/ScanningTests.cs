@@ -109,7 +109,7 @@ namespace Alsaren.Tests.Scanning
         public void AChosenApplicationGivesTheVisualModesMadeForIt()
         {
             var slot = _manager.ProbeSlots[0];
-            slot.Application = slot.CategoryInfos.Single().Applications.Single(x => x.Id == "Kidney");
+            slot.Application = slot.CategoryInfos.Single(x => x.Id == "ABD").Applications.Single(x => x.Id == "Kidney");
             slot.ForceActive();
 
             Assert.Equal("Kidney", Live.Probe.Application.Id);

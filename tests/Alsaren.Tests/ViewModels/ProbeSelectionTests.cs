@@ -20,8 +20,8 @@ namespace Alsaren.Tests.ViewModels
     {
         private const string Predefined =
             "<?xml version=\"1.0\"?>\n<ArrayOfApplicationCategoryInfo>\n" +
-            "  <ApplicationCategoryInfo id=\"abd\" name=\"Abdomen\">\n    <Applications>\n" +
-            "      <App id=\"Abd\" name=\"Abdomen\" category=\"abd\" />\n      <App id=\"Kidney\" name=\"Kidney\" category=\"abd\" />\n" +
+            "  <ApplicationCategoryInfo id=\"ABD\" name=\"Abdomen\">\n    <Applications>\n" +
+            "      <App id=\"Abd\" name=\"Abdomen\" category=\"ABD\" />\n      <App id=\"Kidney\" name=\"Kidney\" category=\"ABD\" />\n" +
             "    </Applications>\n  </ApplicationCategoryInfo>\n</ArrayOfApplicationCategoryInfo>\n";
 
         private readonly ModelSettings _settings = new ModelSettings();
@@ -34,7 +34,7 @@ namespace Alsaren.Tests.ViewModels
                 .Set("PathManager", "UserdefinedFolder", "Userdefined")
                 .Set("Probes", "AllAvailableProbes", "C5-2")
                 .Set("Probes", "SlotCount", "2")
-                .Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:abd");
+                .Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:ABD");
             ProbeApplicationConfigurationManager.RegisterProbeApplicationConfigurationProvider(new DefaultProbeApplicationConfigurationProvider());
         }
 

@@ -555,8 +555,8 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
         private void Initialize()
         {
             // GA/EDD recalculation is paused for all of Initialize, so that setting the scan node,
-            // OB info, origins and fetus index does not recompute with half-loaded state. Nothing
-            // in this block recomputes it once the pause ends.
+            // OB info, origins and fetus index does not recompute with half-loaded state; it is
+            // computed once the pause ends.
             using (_gaUpdateBreaker.PauseProcessing())
             {
                 _scanNodes.Clear();
@@ -600,6 +600,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 var measureService = ServiceManager.Instance.GetService<IMeasureService>();
                 SelectedFetusIndex = measureService.ObstetricDataProvider.SelectedFetusIndex;
             }
+            UpdateGAEDD();
         }
 
         /// <summary>
@@ -642,7 +643,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
             }
 
             // GA recalculation is paused while writing, because each assignment raises
-            // PatientOBInfo change notifications.
+            // PatientOBInfo change notifications; it runs once the writing is done.
             using (_gaUpdateBreaker.PauseProcessing())
             {
 
@@ -671,6 +672,7 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                     }
                 }
             }
+            UpdateGAEDD();
         }
 
         private void OnObInfoPropertyChanged(object sender, PropertyChangedEventArgs e)
