@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
@@ -160,6 +161,42 @@ namespace Alsaren.Tests.Scanning
 
             Assert.Equal(14f, Depth());
             Assert.Equal(SystemBootupScanModes.Har, Live.BootupScanMode);
+        }
+
+        [Fact]
+        public void TheModePagesControlsAreEnabledAndStepTheirModesParametersWhichAPresetKeeps()
+        {
+            var panel = new ModesContainer();
+            panel.Initialize(_manager);
+            panel.IsActive = true;
+            var keyboard = new HardkeyboardServiceImpl();
+            float Value(string mode, RecordParams id) => Mode(mode).GetParameterValue(id, -1f);
+            void Page(Type page, string mode, string control, RecordParams id, float stepped)
+            {
+                Mode(mode).Visible = true;
+                var model = panel.Items.Single(x => x.GetType() == page);
+                Assert.Same(Mode(mode), model.Mode);
+                // the M page always disables its Angle; the audio volume sets the Windows mixer, which Mono has not
+                Assert.Empty(model.Paras.Where(x => !x.IsEnabled && x.Name != "Angle" && x.Name != "AudioVolume").Select(x => x.Name));
+                model.Paras[control].Index += 1;
+                Assert.Equal(stepped, Value(mode, id));
+            }
+
+            Page(typeof(TissueViewModel), "B", "VFusion", RecordParams.VFusion, 1f);
+            Page(typeof(FlowViewModel), "CFI", "PRF", RecordParams.PRF, 5f);
+            Page(typeof(DopplerViewModel), "PWD", "SampleVolume", RecordParams.SampleVolume, 3f);
+            var gains = new[] { Value("CFI", RecordParams.Gain), Value("PWD", RecordParams.Gain) };
+            keyboard.Rotate(SpecialKeyId.ROTORY_CFM, 1);
+            keyboard.Rotate(SpecialKeyId.ROTORY_PW, 1);
+            Assert.Equal(new[] { gains[0] + 1, gains[1] + 1 }, new[] { Value("CFI", RecordParams.Gain), Value("PWD", RecordParams.Gain) });
+            Page(typeof(MModeViewModel), "TM", "SweepSpeed", RecordParams.PNL_SWEEPSPEED, 4f);
+
+            ServiceManager.Instance.GetService<IParametersService>().SaveApplicationParameters(new ParamsApplicationContext("Abd", "Abd", null));
+            ServiceManager.Instance.GetService<IProbeService>().ResetApplicationPreset();
+            // a mode makes its parameters when first shown
+            Mode("CFI").Visible = Mode("PWD").Visible = Mode("TM").Visible = true;
+            Assert.Equal(new[] { 1f, 5f, 3f, 4f }, new[] { Value("B", RecordParams.VFusion), Value("CFI", RecordParams.PRF),
+                Value("PWD", RecordParams.SampleVolume), Value("TM", RecordParams.PNL_SWEEPSPEED) });
         }
 
         [Fact]

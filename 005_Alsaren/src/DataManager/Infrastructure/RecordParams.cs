@@ -172,6 +172,30 @@ namespace Alsaren.DataManager.Infrastructure
         D3_ROTATE_X,
         D3_ROTATE_Y,
         D3_ROTATE_Z,
+        // the touch panel's B, M, colour and PW pages' parameters that have no other name here
+        // (their controls' names); the factory tables name them by their numbers
+        VSharpen,
+        FocusPosition,
+        AcousticPower,
+        GrayFilter,
+        Smooth,
+        Suppression,
+        NearFieldFocus,
+        EdgeEnhance,
+        VTissue,
+        MultipleAngle,
+        AMMSampleLines,
+        BaseLine,
+        FlashReduction,
+        PacketSize,
+        ColorLevel,
+        Sensitivity,
+        Transparent,
+        WallFilter,
+        TraceSensitive,
+        SpectrumOptimize,
+        AutoTrace,
+        HeartCycle,
     }
 
     public static class RecordParamsExtensions

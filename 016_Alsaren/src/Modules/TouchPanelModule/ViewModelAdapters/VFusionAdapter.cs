@@ -77,7 +77,8 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
         {
             RecordParams paramId = VName.ToEnum(UIParamMeta.ParamId);
             // With VFusion active (index above 0), each frequency control is redirected to its
-            // harmony-ratio parameter. Any other ParamId throws. At index 0 the original parameter
+            // harmony-ratio parameter; the other controls the B page gives this adapter (focus, focus
+            // width, persistence, line density) keep their own. At index 0 the original parameter
             // is used.
             if (_vfusionParam.Index > 0)
             {
@@ -96,7 +97,7 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
                         paramId = RecordParams.FHEHarmonyRatio;
                         break;
                     default:
-                        throw new NotSupportedException(string.Format("Parameter {0} not supported for VFusion", UIParamMeta.ParamId));
+                        break;
                 }
             }
 
