@@ -9,6 +9,7 @@ using Alsaren.Models.Adorners.Rois;
 using Alsaren.Models.Adorners.ScaleBars;
 using Alsaren.Models.Adorners.TgcBars;
 using Alsaren.Models.Base.Adorners;
+using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.Parameters;
@@ -25,9 +26,10 @@ namespace Alsaren.Models.Base
     /// a stand-in here, so it has no frame. Its modes are the product's the acquisition scans with
     /// the probe, made for the probe's application, and it switches them (a mode shown takes the
     /// place of the working one of its kind). Its areas carry their overlays (scale bars, TGC bar,
-    /// centre line, ROI). Its functions come from the function factory.
+    /// centre line, ROI). Its functions come from the function factory. It scans for the exam it is
+    /// given (IExamExecutor): StartScan as it goes live, ScanBlocked when going live is refused.
     /// </summary>
-    public class LiveVisual : VisualBase, ILiveVisual, IModeVisibleTransition
+    public class LiveVisual : VisualBase, ILiveVisual, IModeVisibleTransition, IExamExecutor
     {
         private bool _freezed = true;
         private BaseState _lockLevel;
@@ -65,6 +67,8 @@ namespace Alsaren.Models.Base
         public event EventHandler<NotifyEventArgs<BaseState>> PreStateChanging;
         public event EventHandler<NotifyEventArgs<BaseState>> StateChanging;
         public event EventHandler FEControllerStateChanged;
+        public event EventHandler StartScan;
+        public event EventHandler<ScanBlockedEventArgs> ScanBlocked;
 
         public bool IQbfEnable { get; set; }
 
@@ -101,14 +105,34 @@ namespace Alsaren.Models.Base
                     if (unfreezingHandler != null) unfreezingHandler(this, unfreezing);
                     if (unfreezing.Cancel || Probe == null)
                     {
+                        OnScanBlocked();
                         return;
                     }
                 }
                 _freezed = value;
                 ForceChangeState(value ? VisualStates.FreezedCine : VisualStates.Live);
+                if (!value)
+                {
+                    var startScan = StartScan;
+                    if (startScan != null) startScan(this, EventArgs.Empty);
+                }
                 var handler = FreezedChanged;
                 if (handler != null) handler(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// The exam the visual scans for.
+        /// </summary>
+        public void SetCurrentExam(IExamInfo exam)
+        {
+            ExamInfo = exam;
+        }
+
+        private void OnScanBlocked()
+        {
+            var handler = ScanBlocked;
+            if (handler != null) handler(this, new ScanBlockedEventArgs());
         }
 
         /// <summary>
