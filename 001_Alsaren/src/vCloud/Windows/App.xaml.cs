@@ -830,8 +830,7 @@ namespace vCloud.Windows
         {
             AppDomain.CurrentDomain.UnhandledException += OnDomainUnhandledException;
             Current.DispatcherUnhandledException += OnCurrentDispatcherUnhandledException;
-            // Read first of all managers: the splash window asks it which build this is.
-            AppManager.Instance.RegisterManager<IClientConfigurationManager>(new ClientConfigurationManager());
+            AppRegistrations.RegisterClientConfiguration();
         }
 
         /// <summary>
@@ -846,32 +845,11 @@ namespace vCloud.Windows
         }
 
         /// <summary>
-        /// These are factories that run only when a plugin is created. The Training factory reads
-        /// _platformManager.LoginSource at that moment, not at registration time.
+        /// The plugin creators, in AppRegistrations (below) with the start's platform manager.
         /// </summary>
         private void RegisterPluginCreators()
         {
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Lorvizo, () => { return new LorvizoPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Community, () => { return new CommunityPlugin(); });             
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Live, () => { return new LiveTerminalPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.WorkOrderStystem, () => { return new WorkOrderPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.DiagnosisTerm, () => { return new DiagnosisTermPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Training, () => { return new TrainingPlugin(_platformManager.LoginSource); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.ReportTemplate, () => { return new ReportTemplatePlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.AfterSales, () => { return new AfterSalesPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.DeviceManagement, () => { return new DeviceManagementPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.UserManagement, () => { return new UserManagementPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.CoursesReplay, () => { return new CoursesReplayPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.PatchManagement, () => { return new PatchManagerPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Teaching, () => { return new TeachingPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.DataStatistics, () => { return new DataStatisticsPlugin(); });         
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.RemoteDiagnosis, () => { return new RemoteDiagnosisPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.AIDiagnosis, () => { return new AIDiagnosisPlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.FrontPage, () => { return new FrontPagePlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.AgentFunction, () => { return new AgentManagementPlugins(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.CasePlugin, () => { return new BastCasePlugin(); });
-            ClientPluginContainer.RegisterClientPluginCreator(PluginType.CRM, () => { return new ApplicationFeedbackPlugin(); });
-
+            AppRegistrations.RegisterPluginCreators(_platformManager);
         }
 
         private void RegistPageCreators()
@@ -1209,6 +1187,50 @@ namespace vCloud.Windows
             RegeditVersion(newVersion);
 
             AutoStartupHelper.RegisterKey(AppKey);
+        }
+    }
+
+    /// <summary>
+    /// App's start registrations that make no window, apart from App (a WPF Application, which loads nowhere without
+    /// WPF), so that they can be made where WPF can't load, as App's start makes them.
+    /// </summary>
+    internal static class AppRegistrations
+    {
+        /// <summary>
+        /// Read first of all managers: the splash window asks it which build this is.
+        /// </summary>
+        internal static void RegisterClientConfiguration()
+        {
+            AppManager.Instance.RegisterManager<IClientConfigurationManager>(new ClientConfigurationManager());
+        }
+
+        /// <summary>
+        /// These are factories that run only when a plugin is created. The Training factory reads
+        /// platformManager.LoginSource at that moment, not at registration time.
+        /// </summary>
+        internal static void RegisterPluginCreators(IPlatformManager platformManager)
+        {
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Lorvizo, () => { return new LorvizoPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Community, () => { return new CommunityPlugin(); });             
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Live, () => { return new LiveTerminalPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.WorkOrderStystem, () => { return new WorkOrderPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.DiagnosisTerm, () => { return new DiagnosisTermPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Training, () => { return new TrainingPlugin(platformManager.LoginSource); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.ReportTemplate, () => { return new ReportTemplatePlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.AfterSales, () => { return new AfterSalesPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.DeviceManagement, () => { return new DeviceManagementPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.UserManagement, () => { return new UserManagementPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.CoursesReplay, () => { return new CoursesReplayPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.PatchManagement, () => { return new PatchManagerPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.Teaching, () => { return new TeachingPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.DataStatistics, () => { return new DataStatisticsPlugin(); });         
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.RemoteDiagnosis, () => { return new RemoteDiagnosisPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.AIDiagnosis, () => { return new AIDiagnosisPlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.FrontPage, () => { return new FrontPagePlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.AgentFunction, () => { return new AgentManagementPlugins(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.CasePlugin, () => { return new BastCasePlugin(); });
+            ClientPluginContainer.RegisterClientPluginCreator(PluginType.CRM, () => { return new ApplicationFeedbackPlugin(); });
+
         }
     }
 }

@@ -29,8 +29,17 @@ namespace vCloud.Windows
             set { SetValue(DisplayCloseButtonProperty, value); }
         }
 
+        /// <summary>
+        /// A modal window's show ends when it closes (ShowDialog), so an awaited ShowPageAsync returns then, with the
+        /// page's result (the log-on, a dialog's Submit); a closed window is left to the base, which only logs.
+        /// </summary>
         protected override void DoShow()
         {
+            if (sw)
+            {
+                base.DoShow();
+                return;
+            }
             if (Owner == null && Application.Current != null && Application.Current.MainWindow != this)
             {
                 var activeWindow = Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive && w != this);
@@ -39,7 +48,8 @@ namespace vCloud.Windows
                     Owner = activeWindow;
                 }
             }
-            base.DoShow();
+            MaximizeToSecondaryMonitor(this);
+            ShowDialog();
         }
     }
 }

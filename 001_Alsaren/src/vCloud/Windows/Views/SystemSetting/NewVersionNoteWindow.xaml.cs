@@ -63,6 +63,7 @@ namespace vCloud.Windows.Views.SystemSetting
                         BtnDownload.Visibility = Visibility.Collapsed;
                         TextDesc.Text = TranslateHelper.Translate("CurrentIsLatestVersion");
                         break;
+                    case VersionCheckStatus.NewVersionCanBeDownloaded:
                     case VersionCheckStatus.NewVersionFoundAndOptional:
                         ExclamatoryFlag.Visibility = Visibility.Visible;
                         TextDesc.Text = StringBuilder(e);

@@ -50,6 +50,10 @@ namespace vCloud.Windows.Views.Lorvizo.Report
 
         protected override void DoShow()
         {
+            // OnClosing cleared this, so every show has to set it back; set before the show, which, owned by the
+            // main window, lasts until the editor is hidden (ModalWindow).
+            ShowInTaskbar = true;
+            WindowState = WindowState.Maximized;
             if (Visibility == Visibility.Visible)
             {
                 Focus();
@@ -70,9 +74,6 @@ namespace vCloud.Windows.Views.Lorvizo.Report
                     base.DoShow();
                 }
             }
-            // OnClosing cleared this, so every show has to set it back.
-            ShowInTaskbar = true;
-            WindowState = WindowState.Maximized;
         }
 
         private void OnPrint(object sender, RoutedEventArgs e)

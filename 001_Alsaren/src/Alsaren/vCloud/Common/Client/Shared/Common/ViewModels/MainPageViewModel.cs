@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
@@ -98,7 +99,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
         /// <summary>
         /// 工具按钮集合
         /// </summary>
-        public List<ImageCommand> ToolCommands { get; private set; }
+        public ObservableCollection<ImageCommand> ToolCommands { get; private set; }
 
         private string _connectionStatusDescription;
 
@@ -126,7 +127,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
             // The clear-cache button always exists; other tool buttons are added and removed as
             // plugins appear, so ToolCommands must stay a mutable list.
             ToolCommands =
-                new List<ImageCommand>
+                new ObservableCollection<ImageCommand>
                 {
                     new ImageCommand("ClearCache", OnExecuteClearCache, "ClearCache")
                 };
@@ -499,7 +500,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
         /// <summary>
         /// 登陆后页面初始化
         /// </summary>
-        private void AfterOnLogin()
+        private async void AfterOnLogin()
         {
             if (_platformManager.LoginSource == LoginSource.PersonalComputer)
             {
@@ -519,8 +520,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
                         // OnAccountRelogin loads it once the connection comes back.
                         if (_vCloudClientManager.IsConnected)
                         {
-                            LoadDataAfterShowMainPage();
+                            await LoadDataAfterShowMainPage();
                         }
+
+                        // The menu now holds the account's features: its first entry's page is shown.
+                        ShowHomePage(true);
 
                         Logger.WriteLineInfo("End MainPageViewModel OnLogin ");
                     }
@@ -549,7 +553,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
         /// <summary>
         /// 显示完主页后加载用户数据
         /// </summary>
-        public async void LoadDataAfterShowMainPage()
+        public async Task LoadDataAfterShowMainPage()
         {
             try
             {
