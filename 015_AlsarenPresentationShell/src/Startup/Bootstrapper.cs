@@ -67,7 +67,7 @@ namespace Alsaren.Presentation.Shell.Startup
         }
 
         /// <summary>
-        /// The storage of the raw-data images (the acquisition engine's stand-in); the main window
+        /// The storage of the raw-data, DICOM and picture images (the acquisition engine's stand-in); the main window
         /// gives it the source it captures from.
         /// </summary>
         public SnapshotImageStorage ImageStorage { get; private set; }
@@ -87,6 +87,12 @@ namespace Alsaren.Presentation.Shell.Startup
             ImageStorageFactory.RegisterImageStorage(VrdImageType.Instance, ImageStorage);
             ImageTypes.AddType(DicomImageType.Instance);
             ImageStorageFactory.RegisterImageStorage(DicomImageType.Instance, ImageStorage);
+            foreach (var picture in new[] { PictureImageType.Png, PictureImageType.Jpeg, PictureImageType.Bmp })
+            {
+                ImageTypes.AddType(picture);
+                ImageStorageFactory.RegisterImageStorage(picture, ImageStorage);
+            }
+            ImageTypes.AddType(AviImageType.Instance);
             ImageTypes.AddType(ReportDocumentImageType.Instance);
             RegisterStorers();
             ModeMeta.CreateModeHandle = ModeFactory.Create;

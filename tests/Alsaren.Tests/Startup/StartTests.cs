@@ -1,14 +1,19 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Parameters;
+using Alsaren.Models.Base.Visuals;
+using Alsaren.Modules.ClipboardModule.Models;
 using Alsaren.Modules.FTP;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.PrintModule.KeyAction;
@@ -16,6 +21,7 @@ using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Services.InputServices;
 using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Foundation;
+using Alsaren.Tests.Models;
 using HardKeyboardAdapter;
 using Xunit;
 
@@ -117,6 +123,51 @@ namespace Alsaren.Tests.Startup
 
             // The shipped "StoreImageToUSB": the image (or the clip's video) to the USB drive.
             Assert.Equal(StoreFileFormat.AviOrImage, Assert.Single(stored.Formats));
+        }
+
+        [Fact]
+        public void AFrozenImageStoredAsTheStoreKeysPictureIsAPngTheClipFindsAndReplays()
+        {
+            var start = new Bootstrapper(_bin);
+            start.Start(Enumerable.Empty<ServiceRegistration>());
+            // The main monitor's picture (WPF's, here two pixels).
+            var screen = new InterfaceDouble<IBitmapSource>().Answer("PixelWidth", 2).Answer("PixelHeight", 1)
+                .Answer("ToBytes", new byte[] { 0, 0, 255, 255, 255, 0, 0, 255 });
+            start.ImageStorage.CaptureSource = new InterfaceDouble<ISnapshotSource>().Answer("TakeSnapshot", screen.Object).Object;
+            StoredEventArgs stored = null;
+            start.ImageStorage.Stored += (sender, e) => stored = e;
+            var scanImage = ServiceManager.Instance.GetService<IProbeManager>().ScanImage;
+            var clip = new DefaultClipImage();
+            var folder = Directory.CreateDirectory(Path.GetDirectoryName(clip.GetImageFilePathPattern())).FullName;
+            try
+            {
+                // As the clipboard stores a frozen image for the shipped store key (its PNG: image type "IMAGE").
+                using (ImageTypes.CreateCurrentImageTypeSetter("IMAGE"))
+                {
+                    clip.ImageType = ImageTypes.CurrentType.Id;
+                    clip.StorePrimaryImageData(scanImage, new Dictionary<ReferenceAreaEnum, BaseState> { { ReferenceAreaEnum.A, VisualStates.FreezedSingle } },
+                        new ExtraCommand());
+                }
+
+                Assert.Null(stored.Exception);
+                // The clipboard finds the clip of a Stored event by its data file's path.
+                var file = clip.GetVisualDataFilePath(stored.Area, ImageTypes.GetType(clip.ImageType).FileExtension);
+                Assert.Equal(file, stored.FilePath);
+                using (var picture = System.Drawing.Image.FromFile(file))
+                {
+                    Assert.Equal(ImageFormat.Png, picture.RawFormat);
+                    Assert.Equal(2, picture.Width);
+                }
+                scanImage.ReplayClipImages(null, clip.ImageId, new[] { new ReplayFileInfo(stored.Area, file) }, MultiDisplayFormatEnum.Single, stored.Area, true);
+                Assert.Equal(file, ((IReplayVisual)scanImage.ActiveVisual).ImageFilePath);
+            }
+            finally
+            {
+                foreach (var file in Directory.GetFiles(folder, clip.ImageId + "*"))
+                {
+                    File.Delete(file);
+                }
+            }
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Models.Dicom.Storage;
@@ -10,7 +12,8 @@ namespace Alsaren.Models.Base.ImageStorage
     /// sources: it stores the image the capture source shows for the visual at the target path
     /// and raises Stored, with the exception when storing failed. The start registers it for
     /// the image types it serves (ImageStorageFactory.RegisterImageStorage) and sets
-    /// CaptureSource. A DICOM image is the picture written as DICOM with the exam's patient.
+    /// CaptureSource. A DICOM image is the picture written as DICOM with the exam's patient, a
+    /// picture type's (PictureImageType) the picture in its format.
     /// </summary>
     public class SnapshotImageStorage : IImageStorage
     {
@@ -38,6 +41,10 @@ namespace Alsaren.Models.Base.ImageStorage
                         "PatientID=" + (patient == null ? null : patient.PatientId),
                         "AccessionNumber=" + (visual.ExamInfo == null ? null : visual.ExamInfo.AccessionNumber));
                 }
+                else if (ImageTypes.CurrentType is PictureImageType)
+                {
+                    SavePicture(snapshot, filePath, ((PictureImageType)ImageTypes.CurrentType).Format);
+                }
                 else
                 {
                     snapshot.SaveBitmapToFile(filePath);
@@ -60,6 +67,26 @@ namespace Alsaren.Models.Base.ImageStorage
                 {
                     ExtraCommand = extraCommand
                 });
+            }
+        }
+
+        /// <summary>
+        /// The snapshot's pixels (32 bits a pixel, premultiplied) written in the format given.
+        /// </summary>
+        private static void SavePicture(IBitmapSource snapshot, string filePath, ImageFormat format)
+        {
+            var pixels = GCHandle.Alloc(snapshot.ToBytes(), GCHandleType.Pinned);
+            try
+            {
+                using (var bitmap = new System.Drawing.Bitmap(snapshot.PixelWidth, snapshot.PixelHeight, snapshot.PixelWidth * 4,
+                    PixelFormat.Format32bppPArgb, pixels.AddrOfPinnedObject()))
+                {
+                    bitmap.Save(filePath, format);
+                }
+            }
+            finally
+            {
+                pixels.Free();
             }
         }
 
