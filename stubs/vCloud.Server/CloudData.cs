@@ -15,7 +15,7 @@ namespace vCloud.Server
     /// to a phone or e-mail, by that phone or e-mail), files/ (stored files by id) and upgrade/&lt;platform&gt;/&lt;type&gt;/
     /// (packages named by their version, e.g. 2.1.0.0.exe, a description beside each as 2.1.0.0.txt).
     /// </summary>
-    public class CloudData
+    public partial class CloudData
     {
         private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
         {
@@ -155,7 +155,7 @@ namespace vCloud.Server
     /// <summary>
     /// An exam record made on a terminal; ExpertId is the account it is assigned to.
     /// </summary>
-    public class Record
+    public partial class Record
     {
         public string Id { get; set; }
         public DateTime CreateTime { get; set; }

@@ -40,7 +40,7 @@ namespace vCloud.Server
     /// client's newest version; everything else needs a logged-on account. A request not served here, and one that
     /// fails, gets the protocol's failure answer (an error result).
     /// </summary>
-    internal class CloudServerLeaf : ServerLeaf
+    internal partial class CloudServerLeaf : ServerLeaf
     {
         private const int PartSize = 4 * 1024 * 1024;
         private static readonly Random Codes = new Random();
@@ -96,6 +96,7 @@ namespace vCloud.Server
                 var file = Data.ReadFile(get.FileToken.Split('/').Last());
                 return file == null ? One(new ErrorResult(1, "File not found.")) : InParts(file, part => new GetFileSuccess(part));
             }
+            if (AnswerStorageAndDisplay(m) is IEnumerable<Message> stored) return stored;
             if (GetUpgradeVersionRequest.Convert(m) is GetUpgradeVersionRequest version)
             {
                 var package = Data.FindPackage(version.Platform, version.Type);
@@ -120,6 +121,7 @@ namespace vCloud.Server
             if (GetRecordsRequest.Convert(m) is GetRecordsRequest records) return One(Records(records));
             if (GetExamRecordRequest.Convert(m) is GetExamRecordRequest record) return One(Record(record.ExamRecordId));
             if (GetStorageServerRequest.Convert(m) != null) return One(new GetStorageServerResult(Address));
+            if (AnswerRecordsAndReports(m) is Message recordsAndReports) return One(recordsAndReports);
             if (CreateChatTableRequest.Convert(m) is CreateChatTableRequest create) return One(CreateChatTable(create.MemberIds));
             if (GetChatTableRequest.Convert(m) is GetChatTableRequest table)
             {

@@ -1,6 +1,8 @@
 // Written from its callers (ReportSummartyTextView, TermViewSelector): the view model of a template text element that
-// diagnosis terms are inserted into, at the caret of its text box.
+// diagnosis terms are inserted into, at the caret of its text box. Over a report editor's text section (the report
+// editor's summary) its value is the section's text.
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels;
 using Alsaren.vCloud.Report.Interfaces;
 using Alsaren.vCloud.Report.Models;
 
@@ -8,12 +10,22 @@ namespace Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels
 {
     public class TermTextViewModel : Common.Client.Shared.Common.ViewModels.ViewModel
     {
+        private readonly TermSectionViewModelBase _section;
         private string _value;
         private int _selectionStart;
 
         public TermTextViewModel(Element element)
         {
             Element = element;
+        }
+
+        public TermTextViewModel(Element element, TermSectionViewModelBase section) : this(element)
+        {
+            _section = section;
+            _section.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(TermSectionViewModelBase.Text)) OnPropertyChanged(nameof(Value));
+            };
         }
 
         public Element Element { get; }
@@ -24,11 +36,12 @@ namespace Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels
 
         public string Value
         {
-            get => _value;
+            get => _section == null ? _value : _section.Text;
             set
             {
-                if (_value == value) return;
-                _value = value;
+                if (Value == value) return;
+                if (_section == null) _value = value;
+                else _section.Text = value;
                 OnPropertyChanged(nameof(Value));
             }
         }

@@ -70,6 +70,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
         public ReportTemplateSectionViewModel ReportTemplateSection { get; private set; }
         public DescriptionSectionViewModel DescriptionSection { get; private set; }
         public SummarySectionViewModel SummarySection { get; private set; }
+        /// <summary>
+        /// The summary as the report summary view (with its dictation) takes it: its value is SummarySection's text.
+        /// </summary>
+        public Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels.TermTextViewModel SummaryText { get; private set; }
         public ReportImageTabControlViewModel ImagesSection { get; private set; }
         #region Private members
         private bool _isNew;
@@ -189,6 +193,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
             PatientInfoSection = new PatientInfoSectionViewModel(_reportEditor.ReportData, ReportTemplateSection.HasUserDefinedGestationalAge);
             DescriptionSection = new DescriptionSectionViewModel(_reportEditor.ReportData);
             SummarySection = new SummarySectionViewModel(_reportEditor.ReportData);
+            SummaryText = new Alsaren.vCloud.ReportTemplate.ViewModel.ViewModels.TermTextViewModel(
+                new Alsaren.vCloud.Report.Models.Element { Tag = Alsaren.vCloud.Report.Interfaces.ElementTag.ReportSummary }, SummarySection);
             ImagesSection = new ReportImageTabControlViewModel(_reportEditor.ReportData);
             TermDiagnose = new TermsViewViewModel();
             PatientInfoViewModel = new ReportPatientInfoViewModel(_reportInfo);
@@ -200,6 +206,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
             this.OnPropertyChanged(() => PatientInfoSection);
             this.OnPropertyChanged(() => DescriptionSection);
             this.OnPropertyChanged(() => SummarySection);
+            this.OnPropertyChanged(() => SummaryText);
             this.OnPropertyChanged(() => ImagesSection);
             this.OnPropertyChanged(() => TermDiagnose);
             // Handlers are attached only after the sections exist; with needInitialize false they
