@@ -11,8 +11,8 @@ using Newtonsoft.Json.Converters;
 namespace vCloud.Server
 {
     /// <summary>
-    /// The data folder: accounts.json, terminals.json, records.json, chats.json, verifycodes.json (the codes "sent"
-    /// to a phone or e-mail, by that phone or e-mail), files/ (stored files by id) and upgrade/&lt;platform&gt;/&lt;type&gt;/
+    /// The data folder: accounts.json, terminals.json, records.json, chats.json, courses.json, verifycodes.json (the
+    /// codes "sent" to a phone or e-mail, by that phone or e-mail), files/ (stored files by id) and upgrade/&lt;platform&gt;/&lt;type&gt;/
     /// (packages named by their version, e.g. 2.1.0.0.exe, a description beside each as 2.1.0.0.txt).
     /// </summary>
     public class CloudData
@@ -30,6 +30,7 @@ namespace vCloud.Server
         public List<Terminal> Terminals { get; }
         public List<Record> Records { get; }
         public List<ChatTable> ChatTables { get; }
+        public List<Course> Courses { get; }
         public Dictionary<string, string> VerifyCodes { get; }
 
         public CloudData(string folder)
@@ -40,6 +41,7 @@ namespace vCloud.Server
             Terminals = Load<List<Terminal>>("terminals.json");
             Records = Load<List<Record>>("records.json");
             ChatTables = Load<List<ChatTable>>("chats.json");
+            Courses = Load<List<Course>>("courses.json");
             VerifyCodes = Load<Dictionary<string, string>>("verifycodes.json");
         }
 
@@ -48,6 +50,8 @@ namespace vCloud.Server
         public void SaveChatTables() => Save("chats.json", ChatTables);
 
         public void SaveVerifyCodes() => Save("verifycodes.json", VerifyCodes);
+
+        public void SaveCourses() => Save("courses.json", Courses);
 
         /// <summary>
         /// Keeps a file under a new id and gives the id.
@@ -111,7 +115,9 @@ namespace vCloud.Server
 
     /// <summary>
     /// A user. Terminals are the terminals assigned to it (their records are its exam records); AdminId is the
-    /// administrator it belongs to; an AdminType makes it an administrator (agent) itself.
+    /// administrator it belongs to; an AdminType makes it an administrator (agent) itself. UserType Expert makes it a
+    /// teacher of courses. Friends are the ids of its friends; FriendApplies the friend requests made to it and not yet
+    /// answered.
     /// </summary>
     public class Account
     {
@@ -129,10 +135,24 @@ namespace vCloud.Server
         public DateTime CreateTime { get; set; }
         public List<string> Terminals { get; set; } = new List<string>();
         public List<string> Features { get; set; } = new List<string>();
+        public UserTypes UserType { get; set; } = UserTypes.Normal;
+        public List<string> Friends { get; set; } = new List<string>();
+        public List<FriendApply> FriendApplies { get; set; } = new List<FriendApply>();
     }
 
     /// <summary>
-    /// An ultrasound terminal of an organization; AdminId administers it, SalesUserId looks after it.
+    /// A friend request: who asked, with which words.
+    /// </summary>
+    public class FriendApply
+    {
+        public string Id { get; set; }
+        public string SenderId { get; set; }
+        public string Message { get; set; } = string.Empty;
+    }
+
+    /// <summary>
+    /// An ultrasound terminal of an organization; AdminId administers it, SalesUserId looks after it. LiveUrl is the
+    /// address its live picture is pushed to (what a viewer plays).
     /// </summary>
     public class Terminal
     {
@@ -150,6 +170,7 @@ namespace vCloud.Server
         public bool Online { get; set; }
         public bool SupportLive { get; set; }
         public DateTime CreateTime { get; set; }
+        public string LiveUrl { get; set; } = string.Empty;
     }
 
     /// <summary>
@@ -179,5 +200,27 @@ namespace vCloud.Server
         public string MasterId { get; set; }
         public bool IsGroup { get; set; }
         public List<string> Members { get; set; } = new List<string>();
+    }
+
+    /// <summary>
+    /// A live course taught by TeacherId (times in UTC, Duration in minutes); Students signed up for it; ChatTableId its
+    /// group chat; LiveUrl the address the teacher's picture is pushed to and the students play.
+    /// </summary>
+    public class Course
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public string Information { get; set; } = string.Empty;
+        public float Price { get; set; }
+        public string TeacherId { get; set; }
+        public DateTime StartTime { get; set; }
+        public int Duration { get; set; }
+        public DateTime Deadline { get; set; }
+        public CourseState State { get; set; } = CourseState.NotStarted;
+        public ApplyState ApplyState { get; set; } = ApplyState.Passed;
+        public string ChatTableId { get; set; } = string.Empty;
+        public string Poster { get; set; } = string.Empty;
+        public string LiveUrl { get; set; } = string.Empty;
+        public List<string> Students { get; set; } = new List<string>();
     }
 }

@@ -40,7 +40,7 @@ namespace vCloud.Server
     /// client's newest version; everything else needs a logged-on account. A request not served here, and one that
     /// fails, gets the protocol's failure answer (an error result).
     /// </summary>
-    internal class CloudServerLeaf : ServerLeaf
+    internal partial class CloudServerLeaf : ServerLeaf
     {
         private const int PartSize = 4 * 1024 * 1024;
         private static readonly Random Codes = new Random();
@@ -115,7 +115,7 @@ namespace vCloud.Server
             if (AccountId == null) return One(TCR.SessionUnauthenticated);
             if (HeartRateRequest.Convert(m) is HeartRateRequest beat) return One(beat.AccountSessionId == _sessionId ? CCR.OK : (Message)TCR.SessionUnauthenticated);
             if (LogoffRequest.Convert(m) is LogoffRequest logoff) return One(LogOff(logoff));
-            if (GetAccountInfoRequest.Convert(m) != null) return One(AccountInfo());
+            if (GetAccountInfoRequest.Convert(m) is GetAccountInfoRequest info) return One(AccountInfo(info.AccountId));
             if (FindTerminalsRequest.Convert(m) is FindTerminalsRequest terminals) return One(AssignedTerminals(terminals.FindString));
             if (GetRecordsRequest.Convert(m) is GetRecordsRequest records) return One(Records(records));
             if (GetExamRecordRequest.Convert(m) is GetExamRecordRequest record) return One(Record(record.ExamRecordId));
@@ -137,6 +137,9 @@ namespace vCloud.Server
             if (FindTerminalsByAdminRequest.Convert(m) is FindTerminalsByAdminRequest administered) return One(AdministeredTerminals(administered));
             if (FindAdminsRequest.Convert(m) is FindAdminsRequest admins) return One(Admins(admins));
             if (SalesRequest.Convert(m) != null) return One(SalesTerminals());
+            if (AnswerContacts(m) is Message contacts) return One(contacts);
+            if (AnswerLive(m) is Message live) return One(live);
+            if (AnswerCourses(m) is Message course) return One(course);
             return One(new ErrorResult(1, $"{m.Tag} is not served."));
         }
 
@@ -250,11 +253,11 @@ namespace vCloud.Server
             return CCR.OK;
         }
 
-        private Message AccountInfo()
+        private Message AccountInfo(string accountId)
         {
-            var me = Me;
+            var me = Data.Accounts.FirstOrDefault(a => a.Id == accountId) ?? Me;
             var terminals = me.Terminals.Select(Terminal).ToList();
-            return new GetAccountInfoSuccess(me.Id, me.Name, me.Password, me.NickName, me.LastName, me.FirstName, UserTypes.Normal,
+            return new GetAccountInfoSuccess(me.Id, me.Name, me.Password, me.NickName, me.LastName, me.FirstName, me.UserType,
                 me.Permission, me.Phone, me.Email, null, string.Empty, GenderType.Unassigned, string.Empty, string.Empty, string.Empty,
                 terminals.GroupBy(t => t.OrganizationId).Select(g => new OrganBaseInfoMessage(g.Key, g.First().OrganizationName, g.First().OrganizationDescription)),
                 terminals.Select(t => new TerminalBaseInfoMessage(t.Id, t.Name, t.Description, t.OrganizationId)),

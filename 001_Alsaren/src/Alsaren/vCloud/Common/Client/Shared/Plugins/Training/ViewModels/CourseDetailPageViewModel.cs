@@ -93,9 +93,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
                 if (value != _startTimeString)
                 {
                     _startTimeString = value;
-                    // The property is raised through a lambda over the backing field, not the
-                    // string "StartTimeString".
-                    OnPropertyChanged(() => _startTimeString);
+                    OnPropertyChanged(() => StartTimeString);
                 }
             }
         }

@@ -15,7 +15,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
     /// <summary>
     /// The training menu and page: the courses not started yet and the courses signed up for, kept
     /// in step with the training manager, each list a tab of the page; a click on the menu shows
-    /// the page and reloads both from the server.
+    /// the page and reloads both from the server. The menu entry lives as long as its plugin: a page shown over it
+    /// (a course's detail) disposes it, and it keeps following the manager's lists.
     /// </summary>
     internal class TrainingPageViewModel : MainMenuItemViewModel, ITrainingPageViewModel
     {
@@ -98,13 +99,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
                 await _trainingManager.ShowMoreNotStartedCoursesAsync();
             }
             IsBusy = false;
-        }
-
-        public override void Dispose()
-        {
-            _trainingManager.NotStartedCourseCollectionChanged -= OnNotStartedCourseCollectionChanged;
-            _trainingManager.SignedUpCourseCollectionChanged -= OnSignedUpCourseCollectionChanged;
-            base.Dispose();
         }
 
         private void OnNotStartedCourseCollectionChanged(object sender, CollectionChangedArgs<LocalCourse> e)

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messages.My;
+using Alsaren.vCloud.Protocol.Infrastructures;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
+using Xunit;
+using ClientManager = Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.vCloudClientManager;
+
+namespace vCloud.Windows.Tests.Views
+{
+    /// <summary>
+    /// The chat page's contacts and chats (ContactsView, AddFriendView, ContactView, ChatTableView) on the cloud server
+    /// stand-in: alice finds bob and asks to be his friend, bob accepts on his own client, bob then stands in alice's
+    /// contacts, his profile offers Send, and the text alice sends from the chat it opens reaches bob and stands in her
+    /// own message list.
+    /// </summary>
+    public class ChatContactsTests : IDisposable
+    {
+        private readonly CloudServerRun _server = new CloudServerRun(new[]
+        {
+            new Account { Id = "acc-a", Name = "alice", Password = "a-pass" },
+            new Account { Id = "acc-b", Name = "bob", Password = "b-pass" }
+        });
+        private readonly CloudClientRun _alice;
+        private readonly ClientManager _bob;
+
+        public ChatContactsTests()
+        {
+            _alice = new CloudClientRun(_server, "alice", "a-pass");
+            _bob = new ClientManager();
+            Assert.Equal(LoginStatus.Success, _bob.Login("bob", "b-pass", LoginSource.PersonalComputer));
+        }
+
+        public void Dispose()
+        {
+            _bob.Dispose();
+            _alice.Dispose();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void AFriendFoundAndAcceptedIsAContactWhoseChatShowsTheSentText()
+        {
+            var requests = new BlockingCollection<ApplyBeFriendEventArgs>();
+            _bob.Community.ApplyBeFriendReceived += (s, e) => requests.Add(e);
+            var texts = new BlockingCollection<IChatMessage>();
+            _bob.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) texts.Add(m); };
+            var chatPage = new ChatPageViewModel();
+
+            chatPage.ContactsTab.AddFriendCommand.Execute(null);
+            var addFriend = _alice.WaitShown<IAddFriendsPageViewModel, AddFriendsPageViewModel>();
+            addFriend.SearchViewModel.SearchBarText = "bob";
+            addFriend.SearchViewModel.SearchCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => addFriend.SearchResult.Count == 1, 10000));
+            addFriend.SelectedAddress = addFriend.SearchResult.Single();
+            addFriend.AddFriendCommand.Execute(null);
+            Assert.True(requests.TryTake(out var request, 10000));
+            Assert.True(_bob.Community.AcceptBeFriendAsync(request.AppllyId).Result);
+
+            Assert.True(SpinWait.SpinUntil(() => chatPage.ContactsTab.Addresses.Any(a => a.Id == "acc-b"), 10000));
+            chatPage.ContactsTab.Addresses.Single(a => a.Id == "acc-b").TouchCommand.Execute(null);
+            var profile = _alice.WaitShown<IContactProfilePageViewModel, ContactProfilePageViewModel>();
+            Assert.True(profile.SendMessageCommand.IsVisible);
+            profile.SendMessageCommand.Execute(null);
+            var chat = _alice.WaitShown<IChatTablePageViewModel, ChatTablePageViewModel>();
+            chat.EditingText = "hello bob";
+            chat.SendTextMessageCommand.Execute();
+
+            Assert.True(texts.TryTake(out var text, 10000));
+            Assert.Contains("hello bob", text.Content);
+            var mine = Assert.IsType<MyTextMessageViewModel>(Assert.Single(chat.Messages));
+            Assert.Equal("hello bob", mine.Text);
+        }
+    }
+}
