@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.DataTypes;
@@ -9,6 +10,7 @@ using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Parameters;
+using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.FTP;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.PrintModule.KeyAction;
@@ -117,6 +119,42 @@ namespace Alsaren.Tests.Startup
 
             // The shipped "StoreImageToUSB": the image (or the clip's video) to the USB drive.
             Assert.Equal(StoreFileFormat.AviOrImage, Assert.Single(stored.Formats));
+        }
+
+        [Fact]
+        public void ANewExamOfTheRunningExamReachesTheLiveVisualAndTheNextOneOnceItIsClosed()
+        {
+            new Bootstrapper(_bin).Start(Enumerable.Empty<ServiceRegistration>());
+            var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
+            // The probe ports are polled: the acquisition stand-in's probe is plugged in, so the live visual can scan.
+            ((IPostInitialize)probeManager).PostInitialize();
+            var runningExam = (RunningExamImpl)ServiceManager.Instance.GetService<IRunningExam>();
+            // The running exam's PostInitialize takes the scan image from the probe manager, but it first subscribes
+            // to the clipboard service, whose interface Mono cannot load (WPF types in its members).
+            typeof(RunningExamImpl).GetField("_scanImage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(runningExam, probeManager.ScanImage);
+            var liveVisual = probeManager.ScanImage.LiveVisual;
+            liveVisual.Freezed = false;
+            var patient = new PatientInfo(Guid.NewGuid()) { PatientId = "P-17", FamilyName = "Lind" };
+            var examChanges = 0;
+            runningExam.CurrentExamChanged += (sender, e) => examChanges++;
+            runningExam.CurrentPatient = patient;
+
+            Assert.True(runningExam.EnsureCurrentExamAvailable());
+            var first = runningExam.CurrentExam;
+            Assert.Same(patient, first.Patient);
+            Assert.Equal(new[] { first }, patient.ExamInfos);
+            Assert.Same(first, liveVisual.ExamInfo);
+            Assert.False(runningExam.EnsureCurrentExamAvailable());
+
+            first.IsClosed = true;
+
+            Assert.True(runningExam.EnsureCurrentExamAvailable());
+            var second = runningExam.CurrentExam;
+            Assert.NotEqual(first.ExamId, second.ExamId);
+            Assert.Equal(2, patient.ExamInfos.Count);
+            // The scanning live visual moves on to the new exam.
+            Assert.Same(second, liveVisual.ExamInfo);
+            Assert.Equal(2, examChanges);
         }
 
         /// <summary>
