@@ -70,7 +70,7 @@ namespace Alsaren.Presentation.Shell.ExtendVideoOutput
         /// the configured GA unit. A value that is not an int, or a failed unit conversion, gives
         /// an empty string.
         /// </summary>
-        private class ObInfoToDisplayConverter : IValueConverter
+        internal class ObInfoToDisplayConverter : IValueConverter
         {
             public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
             {

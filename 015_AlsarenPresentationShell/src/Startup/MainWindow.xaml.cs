@@ -1,17 +1,20 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using Alsaren.Controls.Interfaces;
 using Alsaren.ExtendVideoOutput;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Modules.ClipboardModule;
+using Alsaren.Modules.ClipboardModule.View;
 using Alsaren.Modules.Common.ViewModels;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Modules.MeasureModule.View;
 using Alsaren.Modules.RenderModule.View.Containers.Common;
 using Alsaren.Modules.SoftKeyboardModule;
+using Alsaren.Presentation.Shell.ExtendVideoOutput;
 using Alsaren.Presentation.Shell.SoftKeyboardModule;
 using Alsaren.Modules.StatusInfoModule.View.ViewModels;
 
@@ -31,17 +34,24 @@ namespace Alsaren.Presentation.Shell.Startup
 
         /// <summary>
         /// Before logon: the status bar over the scan image's layout (it takes the operator's name
-        /// from the logon), with the clipboard's asynchronous store when there is one.
+        /// from the logon, the patient and exam from the running exam), with the clipboard's
+        /// asynchronous store when there is one, and the status line.
         /// </summary>
         public void ShowStatusbar()
         {
             Statusbar.DataContext = new StatusbarViewModel(ServiceManager.Instance.GetService<IProbeManager>().ScanImage.LayoutSchema,
                 ClipImageFileOperator.ReplayController);
+            GestationalAge.SetBinding(TextBlock.TextProperty, new Binding("CurrentExam.OBInfo.GestationalAge")
+            {
+                Converter = new RelayoutControl.ObInfoToDisplayConverter(),
+                FallbackValue = string.Empty
+            });
+            StatusText.DataContext = ServiceManager.Instance.GetService<IStatusInfoDisplay>();
         }
 
         /// <summary>
         /// After logon: the main monitor, its image area and title bar over the scan image, the measure results over the
-        /// image, and the extended video output, which mirrors the bars, the scan image's info groups and the results.
+        /// image, the clipboard's images beside it, and the extended video output, which mirrors the bars, the scan image's info groups and the results.
         /// </summary>
         public void ShowWorkstation()
         {
@@ -55,6 +65,7 @@ namespace Alsaren.Presentation.Shell.Startup
             Titlebar.DataContext = titlebar;
             var results = new ResultWindowVM(ServiceManager.Instance.GetService<IMeasureService>());
             Results.DataContext = results;
+            ClipboardList.DataContext = new ClipboardViewModel();
             MainMonitor.Visibility = Visibility.Visible;
             ExtendVideoOutputManager.Initialize(titlebar, (StatusbarViewModel)Statusbar.DataContext, new InfoWindowViewModel(scanImage),
                 ScanImage, results.Results);

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.CustomEventArgs;
+using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Models.Adorners.CenterLines;
 using Alsaren.Models.Adorners.Rois;
@@ -295,9 +296,18 @@ namespace Alsaren.Models.Base
             }
         }
 
+        /// <summary>
+        /// The TGC bar takes the new gains, and is shown while the system setting
+        /// TgcBarShownOnLiveVisualTemporally is on (its function decides for the layout).
+        /// </summary>
         private void UpdateTgcBar()
         {
             _tgcBar.SetValues(TokenHelper.FromString(TGC.Value, new[] { ",", " " }).Select(x => double.Parse(x, CultureInfo.InvariantCulture)));
+            var settings = ServiceManager.Instance.GetService<ISystemSettingValues>();
+            if (settings != null && settings.GetParameterValue("TgcBarShownOnLiveVisualTemporally", false))
+            {
+                ((TgcBarFunction)SupportedFunctions["TgcBarFunction"]).DecideTgcBarVisibility(true);
+            }
         }
 
         private sealed class Suppression : IDisposable
