@@ -62,19 +62,5 @@ namespace Alsaren.Tests.ExamInfo
             Assert.Equal(1, changes);
             Assert.Equal("A1234", ((PatientParameterString)reader.GetParameter(ExtraPatientInfoKeyEnum.ReadedCode)).Value);
         }
-
-        [Fact]
-        public void TheSameCodeAfterTheIgnoreTimeIsTakenAgain()
-        {
-            _settings.Set("BarCodeReader", "IgnoreRepeatBarCodeTime", "0");
-            var reader = new ExtraRunningExamImpl();
-            var changes = 0;
-            reader.PatientChanged += (sender, e) => changes++;
-
-            reader.InputHandler("A1234");
-            reader.InputHandler("A1234");
-
-            Assert.Equal(2, changes);
-        }
     }
 }

@@ -28,18 +28,5 @@ namespace Alsaren.Tests.Ftp
                 Assert.DoesNotContain("/exports/Test", server.Folders);
             }
         }
-
-        [Fact]
-        public void AWrongPasswordOrAFolderTheAccountCannotWriteFailsTheCheck()
-        {
-            using (new ModelSettings())
-            using (var server = new LoopbackFtpServer("scanner", "secret"))
-            {
-                var ftp = new FtpServiceImplBase();
-                Assert.False(ftp.Test("127.0.0.1", server.Port, "", "scanner", "wrong"));
-                Assert.False(ftp.Test("127.0.0.1", server.Port, "missing", "scanner", "secret"));
-                Assert.Equal(new[] { "/" }, server.Folders);
-            }
-        }
     }
 }

@@ -1,13 +1,10 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using Alsaren.Acq;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.MeasureModule;
 using Alsaren.Services.InputServices;
+using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using HardKeyboardAdapter;
 using Xunit;
@@ -19,12 +16,8 @@ namespace Alsaren.Tests.Input
     /// keyboard; the program's key map stands all the same).
     /// </summary>
     [Collection("Foundation statics")]
-    public class HardKeysTests : IDisposable
+    public class HardKeysTests
     {
-        private readonly ModelSettings _settings = new ModelSettings();
-
-        public void Dispose() => _settings.Dispose();
-
         private static void Press(ManagedParamIds key)
         {
             HardkeyboardImpl.Current.ReportKey(key, 1);
@@ -34,38 +27,42 @@ namespace Alsaren.Tests.Input
         [Fact]
         public void TheFreezeKeyFreezesTheLiveImageAndUnfreezesIt()
         {
-            _settings.Write("etc/probe&apps/predefinedApplications.xml",
-                "<?xml version=\"1.0\"?>\n<ArrayOfApplicationCategoryInfo>\n  <ApplicationCategoryInfo id=\"abd\" name=\"Abdomen\">\n" +
-                "    <Applications>\n      <App id=\"Abd\" name=\"Abdomen\" category=\"abd\" />\n    </Applications>\n" +
-                "  </ApplicationCategoryInfo>\n</ArrayOfApplicationCategoryInfo>\n");
-            Directory.CreateDirectory(Path.Combine(_settings.Root, "Userdefined"));
-            _settings.Set("PathManager", "ProbeAppFolder", "etc/probe&apps").Set("PathManager", "UserdefinedFolder", "Userdefined")
-                .Set("Probes", "AllAvailableProbes", "C5-2").Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:abd");
-            ProbeApplicationConfigurationManager.RegisterProbeApplicationConfigurationProvider(new DefaultProbeApplicationConfigurationProvider());
-            var manager = new ProbeManager(Path.Combine(_settings.Root, "params"));
-            _settings.Services.RegisterService(typeof(IProbeManager), manager);
-            manager.Initialize();
-            ((ProbeSlot)manager.ProbeSlots[0]).OnProbeConnected(manager.SupportedProbes.Single(), new PhysicalProbeId(7));
-            new HardkeyboardServiceImpl();
-            var liveVisual = manager.ScanImage.LiveVisual;
-            liveVisual.Freezed = false;
+            using (var shipped = new ShippedStart())
+            {
+                // The start's settings and the probe manager as the start makes it, over the product's factory folder;
+                // its second step plugs the acquisition stand-in's probe into the first port. (Not the whole start: under
+                // Mono it leaves a measure feature that holds WPF types unloadable, which fails the measure tests that
+                // run after this class.)
+                shipped.Settings();
+                var manager = new ProbeManager(ServiceManager.FactoryDefaultPath);
+                manager.Initialize();
+                ServiceManager.Instance.RegisterService(typeof(IProbeManager), manager);
+                manager.PostInitialize();
+                // As App registers it.
+                new HardkeyboardServiceImpl();
+                var liveVisual = manager.ScanImage.LiveVisual;
+                liveVisual.Freezed = false;
 
-            Press(ManagedParamIds.Freeze);
-            Assert.True(liveVisual.Freezed);
+                Press(ManagedParamIds.Freeze);
+                Assert.True(liveVisual.Freezed);
 
-            Press(ManagedParamIds.Freeze);
-            Assert.False(liveVisual.Freezed);
+                Press(ManagedParamIds.Freeze);
+                Assert.False(liveVisual.Freezed);
+            }
         }
 
         [Fact]
         public void TheMeasureKeyStartsMeasuring()
         {
             var measuring = new List<bool>();
-            _settings.Services.RegisterService(typeof(IMeasureService), new InterfaceDouble<IMeasureService>()
-                .Answer("set_IsMeasureRunning", args => { measuring.Add((bool)args[0]); return null; }).Object);
-            new HardkeyboardServiceImpl();
+            using (var settings = new ModelSettings())
+            {
+                settings.Services.RegisterService(typeof(IMeasureService), new InterfaceDouble<IMeasureService>()
+                    .Answer("set_IsMeasureRunning", args => { measuring.Add((bool)args[0]); return null; }).Object);
+                new HardkeyboardServiceImpl();
 
-            Press(ManagedParamIds.Measure);
+                Press(ManagedParamIds.Measure);
+            }
 
             Assert.Equal(new[] { true }, measuring);
         }

@@ -17,6 +17,7 @@ using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.OBGraphs;
 using Alsaren.Modules.MeasureModule.Results;
+using Alsaren.Modules.MeasureModule.View.Results;
 using Alsaren.Modules.RenderModule;
 using Xunit;
 
@@ -37,7 +38,7 @@ namespace Alsaren.Tests.Measure
         }
 
         [Fact]
-        public void ADistanceIsMeasuredBetweenTwoPoints()
+        public void ADistanceIsMeasuredBetweenTwoPointsShownInTheResultsAndKeptInTheExamsWorksheet()
         {
             var metas = new MeasureAppMetas(_setup.Service, _setup.ProbeManager);
             var app = _setup.LoadApplication(metas);
@@ -46,21 +47,16 @@ namespace Alsaren.Tests.Measure
             distance.Execute(_setup.Point(PointAction.MouseMove, 4, 5));
             distance.Execute(_setup.Point(PointAction.MouseDown, 4, 5));
             Assert.Equal(5f, ValueOf(distance, "Distance"), 3);
-        }
-    
-        [Fact]
-        public void AMeasureIsKeptInTheExamsWorksheet()
-        {
-            var app = _setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager));
-            var distance = _setup.Item(app, "Tissue", "Distance");
-            distance.Execute(_setup.Point(PointAction.MouseDown, 0, 0));
-            distance.Execute(_setup.Point(PointAction.MouseMove, 3, 4));
-            distance.Execute(_setup.Point(PointAction.MouseDown, 3, 4));
-            // Filed as the service files it (MeasuredResults.AddItemFeature), saved with the exam and read back.
+
+            // Filed as the service files it (MeasuredResults.AddItemFeature): the results window's tree (fetus,
+            // folder, feature, value) shows it in the length unit the measure settings give (mm), and the exam saves
+            // it with its worksheet and reads it back.
             _setup.Settings.Services.RegisterService(typeof(IRunningExam), new InterfaceDouble<IRunningExam>().Answer("GenerateUid", "1.2").Object);
             var exam = new Exam(new PatientInfo(Guid.NewGuid()));
             var scan = new ScanNode(exam, new ApplicationInfo { Id = "ABD", Name = "ABD", CategoryName = "ABD" });
             scan.AddMeasuredFeature(0, "ABD", "ABD", "B", "General", (MeasuredFeature)distance.Feature);
+            var shown = new FetusNodeVM(scan.Single()) { IsActive = true }.Folders.Single().Features.Single().Values.Single(x => x.Name == "Distance");
+            Assert.Equal(new[] { "50", "mm" }, shown.Items.Skip(2).Take(2).Select(x => x.Description));
             exam.AddScanNode(scan);
             var reopened = new Exam(new PatientInfo(Guid.NewGuid())) { WorkSheetsXml = exam.WorkSheetsXml };
             var feature = ((ScanNode)reopened.ScanNodes.Single()).Single().Single().Single();

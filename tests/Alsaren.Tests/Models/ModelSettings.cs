@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.CustomEventArgs;
-using Alsaren.Infrastructure.Services;
+using Alsaren.Services.ServiceManagerImpl;
 using Alsaren.Tests.Foundation;
 
 namespace Alsaren.Tests.Models
@@ -27,7 +26,10 @@ namespace Alsaren.Tests.Models
             ServiceManager.SetServiceManager(Services);
         }
 
-        public Registry Services { get; } = new Registry();
+        /// <summary>
+        /// The service registry the start installs.
+        /// </summary>
+        public ServiceManagerImpl Services { get; } = new ServiceManagerImpl();
 
         public string Root { get; }
 
@@ -73,31 +75,5 @@ namespace Alsaren.Tests.Models
         }
 
         public void UpdateDefaultValue(string section, string key, string value) => Set(section, key, value);
-
-        /// <summary>
-        /// The service registry the start installs (ServiceManagerImpl is another part's).
-        /// </summary>
-        internal sealed class Registry : IServiceManager
-        {
-            private readonly Dictionary<Type, object> _services = new Dictionary<Type, object>();
-
-            public event EventHandler<ServiceAddEventArgs> ServiceAdded;
-
-            public TService GetService<TService>() where TService : class => TryGetService(typeof(TService)) as TService;
-
-            public void RegisterService(Type serviceId, object service) => _services[serviceId] = service;
-
-            public object TryGetService(Type serviceId)
-            {
-                object service;
-                return _services.TryGetValue(serviceId, out service) ? service : null;
-            }
-
-            public object[] GetServices() => _services.Values.ToArray();
-
-            public void UnregisterService<T>(object service) => _services.Remove(typeof(T));
-
-            public bool HasRegisted(Type serviceId) => _services.ContainsKey(serviceId);
-        }
     }
 }

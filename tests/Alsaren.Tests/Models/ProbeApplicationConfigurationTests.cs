@@ -1,76 +1,74 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Alsaren.Infrastructure;
 using Alsaren.Models.Base.ProbeAndApplications;
+using Alsaren.Tests.Foundation;
 using Xunit;
 
 namespace Alsaren.Tests.Models
 {
+    /// <summary>
+    /// The probes and applications the workstation's start reads from the shipped settings (AppSetting.ini's probes,
+    /// etc\probe&amp;apps\predefinedApplications.xml), and the user's application presets.
+    /// </summary>
     [Collection("Foundation statics")]
     public class ProbeApplicationConfigurationTests : IDisposable
     {
-        private const string Predefined =
-            "<?xml version=\"1.0\"?>\n<ArrayOfApplicationCategoryInfo>\n" +
-            "  <ApplicationCategoryInfo id=\"abd\" name=\"Abdomen\">\n    <Applications>\n" +
-            "      <App id=\"Abd\" name=\"Abdomen\" category=\"abd\" />\n      <App id=\"Kidney\" name=\"Kidney\" category=\"abd\" />\n" +
-            "    </Applications>\n  </ApplicationCategoryInfo>\n" +
-            "  <ApplicationCategoryInfo id=\"ob\" name=\"OB\">\n    <Applications>\n      <App id=\"OB1\" name=\"OB 1\" category=\"ob\" />\n" +
-            "    </Applications>\n  </ApplicationCategoryInfo>\n</ArrayOfApplicationCategoryInfo>\n";
-
-        private readonly ModelSettings _settings = new ModelSettings();
+        private readonly ShippedStart _shipped = new ShippedStart();
 
         public ProbeApplicationConfigurationTests()
         {
-            _settings.Write("etc/probe&apps/predefinedApplications.xml", Predefined);
-            Directory.CreateDirectory(Path.Combine(_settings.Root, "Userdefined"));
-            _settings.Set("PathManager", "ProbeAppFolder", "etc/probe&apps")
-                .Set("PathManager", "UserdefinedFolder", "Userdefined")
-                .Set("Probes", "AllAvailableProbes", "C5-2 L12-4")
-                .Set("ProbeDefinition", "C5-2", "id:C52,app:Abd,categories:abd")
-                .Set("ProbeDefinition", "L12-4", "id:L124,app:OB1,categories:ob");
+            _shipped.Start();
         }
 
-        public void Dispose() => _settings.Dispose();
+        public void Dispose() => _shipped.Dispose();
 
         [Fact]
         public void ApplicationPresetsLoadPerProbeAndASavedPresetIsWhatTheNextLoadReads()
         {
             var configuration = ProbeApplicationConfigurationManager.NewInstance;
 
-            Assert.Equal(new[] { "C5-2", "L12-4" }, configuration.AvailableProbeTypeInfos.Select(x => x.Name).OrderBy(x => x));
-            var abdomen = configuration.ProbeAppCategories["C5-2"].Single();
-            Assert.Equal(new[] { "Abd", "Kidney" }, abdomen.Applications.Select(x => x.Id));
-            Assert.Equal("OB1", configuration.ProbeAppCategories["L12-4"].Single().Applications.Single().Id);
+            Assert.Equal(new[] { "C5-2", "L12-5" }, configuration.AvailableProbeTypeInfos.Select(x => x.Name).OrderBy(x => x));
+            var categories = configuration.ProbeAppCategories["C5-2"];
+            var probe = configuration.ProbeTypeInfos.Single(x => x.Name == "C5-2");
+            Assert.Contains(categories.SelectMany(x => x.Applications), x => x.Id == probe.Application);
+            var chosen = categories.SelectMany(x => x.Applications).Last(x => x.Id != probe.Application);
 
-            abdomen.Applications.Single(x => x.Id == "Kidney").IsPreferred = true;
-            configuration.SaveApplications("C5-2", new List<ApplicationCategoryInfo> { abdomen });
+            chosen.IsPreferred = true;
+            configuration.SaveApplications("C5-2", categories.ToList());
 
-            Assert.True(File.Exists(Path.Combine(_settings.Root, "Userdefined", "Probe&Apps5", "C5-2.xml")));
-            var reloaded = ProbeApplicationConfigurationManager.NewInstance.ProbeAppCategories["C5-2"].Single();
-            Assert.True(reloaded.Applications.Single(x => x.Id == "Kidney").IsPreferred);
-            Assert.Equal("Kidney", configuration.ProbeTypeInfos.Single(x => x.Name == "C5-2").PreferredApplication);
+            Assert.True(File.Exists(Path.Combine(_shipped.Root, "Userdefined", "Probe&Apps5", "C5-2.xml")));
+            Assert.True(Application(ProbeApplicationConfigurationManager.NewInstance, chosen.Id).IsPreferred);
+            Assert.Equal(chosen.Id, probe.PreferredApplication);
 
             configuration.DeleteApplications("C5-2");
-            Assert.False(ProbeApplicationConfigurationManager.NewInstance.ProbeAppCategories["C5-2"].Single().Applications.Single(x => x.Id == "Kidney").IsPreferred);
+            Assert.False(Application(ProbeApplicationConfigurationManager.NewInstance, chosen.Id).IsPreferred);
         }
 
         [Fact]
         public void TheProductsProbeListIsUsedUnlessAcquisitionParametersAreUnderTest()
         {
-            _settings.Set("Product-ProbeSpecification", "C5-2", "1");
+            // As a product's settings file read after the licence check gives them.
+            ResourceManager.UpdateDefaultValue("Product-ProbeSpecification", "C5-2", "1");
             Assert.Equal("C5-2", ProbeApplicationConfigurationManager.NewInstance.AvailableProbeTypeInfos.Single().Name);
 
-            _settings.Set("Product-GeneralSpecification", "AllowSpecifiedSettings", "true")
-                .Set("FactoryDebug", "ReadDongle", "0").Set("FactoryDebug", "AcqParamsTest", "1");
+            ResourceManager.UpdateDefaultValue("Product-GeneralSpecification", "AllowSpecifiedSettings", "true");
+            ResourceManager.UpdateDefaultValue("FactoryDebug", "ReadDongle", "0");
+            ResourceManager.UpdateDefaultValue("FactoryDebug", "AcqParamsTest", "1");
             Assert.Equal(2, ProbeApplicationConfigurationManager.NewInstance.AvailableProbeTypeInfos.Count);
         }
 
         [Fact]
         public void NoSupportedProbeStopsTheLoad()
         {
-            _settings.Set("Product-GeneralSpecification", "NotSupportProbes", "C5-2 L12-4");
+            ResourceManager.UpdateDefaultValue("Product-GeneralSpecification", "NotSupportProbes", "C5-2 L12-5");
             Assert.Throws<NotSupportedException>(() => ProbeApplicationConfigurationManager.NewInstance);
+        }
+
+        private static ApplicationInfo Application(ProbeApplicationConfiguration configuration, string id)
+        {
+            return configuration.ProbeAppCategories["C5-2"].SelectMany(x => x.Applications).Single(x => x.Id == id);
         }
     }
 }

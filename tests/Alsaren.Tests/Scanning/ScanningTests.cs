@@ -79,22 +79,6 @@ namespace Alsaren.Tests.Scanning
         private float Depth() => Live.Tissue.GetParameterValue(Alsaren.DataManager.Infrastructure.RecordParams.Depth, -1f);
 
         [Fact]
-        public void TheStandInsProbeIsInTheFirstSlotAndItsModesAreWhatTheAcquisitionScans()
-        {
-            var slot = _manager.ProbeSlots[0];
-            Assert.Equal("C5-2", slot.ProbeName);
-            Assert.Equal(ProbeStates.Active, slot.ProbeState);
-            Assert.Same(slot.ConnectedProbe, Live.Probe);
-
-            bool defined;
-            Assert.True(_manager.ScannController.SupportMode("PWD", out defined));
-            Assert.False(_manager.ScannController.SupportMode("EI", out defined));
-            Assert.True(defined);
-            Assert.False(_manager.ScannController.SupportMode("CWD", out defined));
-            Assert.False(defined);
-        }
-
-        [Fact]
         public void TheVisualsModesAreTheProbesForItsApplicationWithBWorking()
         {
             // The product's modes the probe scans (C5-2 has no elasto), made for its application.

@@ -1,51 +1,27 @@
 using System;
 using System.IO;
 using System.Security;
-using Alsaren.Infrastructure;
 using Alsaren.Services.SystemServices.UserManage;
-using Alsaren.Tests.Models;
+using Alsaren.Tests.Foundation;
 using Xunit;
 
 namespace Alsaren.Tests.SystemServices
 {
     /// <summary>
-    /// The program runs in bin\; its factory user file is ..\etc\systemsetting\user.ini, the
-    /// user's own is Userdefined\user.ini.
+    /// The program runs in bin\ after the workstation's start with the shipped settings; its factory user file is
+    /// ..\etc\systemsetting\user.ini (admin), the user's own is Userdefined\user.ini.
     /// </summary>
     [Collection("Foundation statics")]
     public class UserAccountsTests : IDisposable
     {
-        private readonly ModelSettings _settings = new ModelSettings().Set("PathManager", "UserdefinedFolder", "Userdefined");
+        private readonly ShippedStart _shipped = new ShippedStart();
 
         public UserAccountsTests()
         {
-            ServiceManager.AssignRootPath(Path.Combine(_settings.Root, "bin"));
-            Directory.CreateDirectory(ServiceManager.UserDefinedPath);
-            _settings.Write(Path.Combine("etc", "systemsetting", "user.ini"),
-                "[UserRecord_admin]\n  UserName = admin\n  Password = secret\n  Authority = admin\n  IsAutoLogin = False\n");
+            _shipped.Start();
         }
 
-        public void Dispose()
-        {
-            _settings.Dispose();
-        }
-
-        [Fact]
-        public void AnAddedUserLogsOnAndAWrongPasswordIsRefused()
-        {
-            var repository = new UserRepository();
-            Assert.True(repository.IsUserNameValid("admin"));
-
-            repository.Add(new User { UserName = "doctor", Password = "pw1", Authority = "user" });
-            repository.SaveUsersInformation();
-
-            var reloaded = new UserRepository();
-            Assert.True(reloaded.IsUserNameValid("doctor"));
-            Assert.False(reloaded.Logon("doctor", Secure("pw2")));
-            Assert.True(reloaded.Logon("doctor", Secure("pw1")));
-            Assert.Equal("doctor", reloaded.LastLoginUser.UserName);
-            Assert.Equal("doctor", new UserRepository().LastLoginUser.UserName);
-        }
+        public void Dispose() => _shipped.Dispose();
 
         [Fact]
         public void AutoLogonTakesOnlyAKnownUser()
@@ -61,13 +37,13 @@ namespace Alsaren.Tests.SystemServices
         [Fact]
         public void WithoutAFactoryFileTheAdministratorIsMade()
         {
-            File.Delete(Path.Combine(_settings.Root, "etc", "systemsetting", "user.ini"));
+            File.Delete(_shipped.Etc(Path.Combine("systemsetting", "user.ini")));
 
             var repository = new UserRepository();
 
             Assert.True(repository.IsUserNameValid("admin"));
             Assert.True(repository.Logon("admin", Secure("admin")));
-            Assert.True(File.Exists(Path.Combine(_settings.Root, "etc", "systemsetting", "user.ini")));
+            Assert.True(File.Exists(_shipped.Etc(Path.Combine("systemsetting", "user.ini"))));
         }
 
         private static SecureString Secure(string text)

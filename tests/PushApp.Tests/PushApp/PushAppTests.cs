@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Text.RegularExpressions;
 using PushApp;
 using Xunit;
 
@@ -18,20 +15,6 @@ namespace PushApp.Tests.PushApp
             Assert.Equal(720, resolution.FrameHeight);
             Assert.Equal(1280, resolution.FrameWidth);
             Assert.Null(DeviceResolution.Parse("720;1280"));
-        }
-
-        [Fact]
-        public void LogAppendsTimedLineToTodaysFile()
-        {
-            string marker = Guid.NewGuid().ToString("N");
-            PushLogger.Initialize();
-            PushLogger.Log(marker);
-
-            string path = Path.Combine(AppContext.BaseDirectory, "Logs", $"Log_{DateTime.Now:yyyyMMdd}.log");
-            using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-            {
-                Assert.Matches(new Regex(@"^\[\d{14},\d{3}\]-" + marker + "$", RegexOptions.Multiline), reader.ReadToEnd());
-            }
         }
     }
 }

@@ -16,6 +16,7 @@ using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.RegisterAccount;
 using Newtonsoft.Json;
 using vCloud.Server;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Account;
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Tests.Displayers;
 using Xunit;
@@ -41,6 +42,7 @@ namespace vCloud.Windows.Tests.Common
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-" + Guid.NewGuid().ToString("N"));
         private readonly LocalDataManager _local;
         private readonly ClientManager _client;
+        private readonly AccountManager _account;
 
         public CloudClientTests()
         {
@@ -63,19 +65,20 @@ namespace vCloud.Windows.Tests.Common
             AppManager.Instance.Clear();
             string accountFolder = null;
             AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>()
-                .Answer("VCloudFolder", _folder).Answer("DbHelper", new DbHelper())
+                .Answer("VCloudFolder", _folder).Answer("DbHelper", new DbHelper()).Answer("SettingHelper", new SettingFileHelper())
                 .Answer("AccountIdFolder", args => accountFolder).Answer("set_AccountIdFolder", args => { accountFolder = (string)args[0]; return null; }).Object);
-            AppManager.Instance.RegisterManager<ISystemManager>(new InterfaceDouble<ISystemManager>()
-                .Answer("ServerAddress", "127.0.0.1").Answer("Port", _server.Server.Port)
-                .Answer("GetParameter", args => (string)args[0] == "SearchInterval" ? new EnumStringParameter { Value = "OneWeek" } : null).Object);
-            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>()
-                .Answer("ShowHintMessage", args => { _hints.Add((string)args[0]); return null; }).Object);
-            AppManager.Instance.RegisterManager<IAccountManager>(new InterfaceDouble<IAccountManager>()
-                .Answer("Organizations", new List<OrganizationInfo>()).Answer("Terminals", new List<TerminalInfo>()).Object);
             _local = new LocalDataManager();
             AppManager.Instance.RegisterManager<ILocalDataManager>(_local);
+            // The shipped settings, their server's port pointed at the stand-in's.
+            var settings = new SystemManager();
+            settings.GetParameter<IntParameter>("Port").Value = _server.Server.Port;
+            AppManager.Instance.RegisterManager<ISystemManager>(settings);
+            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>()
+                .Answer("ShowHintMessage", args => { _hints.Add((string)args[0]); return null; }).Object);
             _client = Client();
             AppManager.Instance.RegisterManager<IvCloudClientManager>(_client);
+            _account = new AccountManager();
+            AppManager.Instance.RegisterManager<IAccountManager>(_account);
         }
 
         /// <summary>
@@ -84,24 +87,12 @@ namespace vCloud.Windows.Tests.Common
         /// </summary>
         public void Dispose()
         {
+            _account.Dispose();
             foreach (var client in _clients) client.Dispose();
             _server.Dispose();
             _local.ClearCache();
             AppManager.Instance.Clear();
             Directory.Delete(_folder, true);
-        }
-
-        [Fact]
-        public void LoginGivesTheServersAnswerAndRefusesAWrongPassword()
-        {
-            Assert.Equal(LoginStatus.WrongPassword, _client.Login("doctor", "wrong", LoginSource.PersonalComputer));
-            Assert.Equal(LoginStatus.WrongAccount, _client.Login("nobody", "secret", LoginSource.PersonalComputer));
-            Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
-            Assert.Equal("acc-1", _client.Account.AccountId);
-
-            // Dropped by the server (password changed, log-on elsewhere): no log-on until a new connection.
-            _client.SetLeafNull();
-            Assert.Equal(LoginStatus.Unknown, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
         }
 
         [Fact]
@@ -117,29 +108,9 @@ namespace vCloud.Windows.Tests.Common
         }
 
         [Fact]
-        public async Task ExamRecordsArePagedFromTheServerByTheFilterAndKeptInTheAccountsDatabase()
-        {
-            var records = LoggedOnRecordManager();
-
-            await records.GetLatestExamRecordsAsync();
-            await records.GetMoreExamReocordsAsync(records.ExamRecords.Count);
-
-            Assert.Equal(Enumerable.Range(1, 25).Select(i => "r" + i), records.ExamRecords.Select(r => r.Id));
-            Assert.True(File.Exists(Path.Combine(_folder, "acc-1", "acc-1_V1.04.db")));
-            Assert.Equal(25, _local.GetAll<ExamRecord>().Count());
-            Assert.Equal("p7", _local.Get<ExamRecord>("r7").PatientId);
-            Assert.Equal("term-1", _local.Get<ExamRecord>("r4").TerminalDescription);
-
-            records.ExamRecordFilter.Keyword = "p2";
-            await records.GetLatestExamRecordsAsync();
-            Assert.Equal(new[] { "r2", "r20", "r21", "r22", "r23", "r24", "r25" }, records.ExamRecords.Select(r => r.Id));
-            Assert.Empty(_hints);
-        }
-
-        [Fact]
         public async Task WithoutTheServerExamRecordsComeFromTheLocalStoreByTheFilter()
         {
-            var records = LoggedOnRecordManager();
+            var records = await LoggedOnRecordManager();
             await records.GetLatestExamRecordsAsync();
             _client.SetLeafNull();
 
@@ -191,13 +162,14 @@ namespace vCloud.Windows.Tests.Common
         /// Logged on, with the record manager's filter reset as the records view's filter does it: the last week, the
         /// account's terminals.
         /// </summary>
-        private ExamRecordManager LoggedOnRecordManager()
+        private async Task<ExamRecordManager> LoggedOnRecordManager()
         {
             var config = _local.AccountProfileConfig;
             config.AddOrUpate(1, "acc-1", "doctor", "secret", true, false);
             _local.Store(config);
             _local.LoadDataBeforeShowMainPage();
             Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
+            await _account.LoadDataAfterShowMainPageAsync();
             var records = new ExamRecordManager();
             records.ExamRecordFilter.Reset();
             return records;

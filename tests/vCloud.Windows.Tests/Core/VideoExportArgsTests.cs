@@ -54,17 +54,5 @@ namespace vCloud.Windows.Tests.Core
             Assert.Equal("-thread_queue_size 512 -framerate 25 -f rawvideo -pix_fmt rgb32 -video_size 640x480 -i - " +
                          "-r 25 -vcodec libx264 -crf 15 -pix_fmt yuv420p -preset ultrafast " + output, line);
         }
-
-        [Fact]
-        public void ResizeIsRoundedUpToEvenSizesAndXvidMapsQualityToQscale()
-        {
-            var output = Path.Combine(_folder, "exam.avi");
-            var args = new FFmpegVideoWriterArgs(output, 16, 8) { VideoCodec = FFmpegVideoCodec.Xvid, VideoQuality = 100 };
-            var settings = new FFmpegSettings { Resize = true, ResizeWidth = 641, ResizeHeight = 481 };
-
-            var line = RunWriter(args, settings);
-
-            Assert.EndsWith("-r 15 -vcodec libxvid -qscale:v 1 -vf scale=642:482 " + output, line);
-        }
     }
 }

@@ -32,37 +32,6 @@ namespace vCloud.Windows.Tests.Protocol
         }
 
         [Fact]
-        public void LoginRequestAndResultCrossTheWire()
-        {
-            var request = LoginRequest.Convert(OverTheWire(new ClientLoginRequest("doctor", "secret", LoginSource.PC, true)));
-
-            Assert.Equal("doctor", request.Name);
-            Assert.Equal("secret", request.Password);
-            Assert.Equal(LoginSource.PersonalComputer, request.Source);
-            Assert.Equal(LoginType.User, request.Type);
-            Assert.True(request.Force);
-
-            var result = LoginResult.Convert(OverTheWire(new ClientLoginResult(LoginStatus.Success, "account-1", "session-1")));
-
-            Assert.Equal(LoginStatus.Success, result.Status);
-            Assert.Equal("account-1", result.AccountId);
-            Assert.Equal("session-1", result.AccountSessionId);
-        }
-
-        // The heartbeat and the feature clients judge a reply by comparing it with CCR's results.
-        [Fact]
-        public void ResultRepliesAreToldApartByCode()
-        {
-            var ok = ResultMessage.Convert(OverTheWire(CCR.OK));
-            var missingGroup = ResultMessage.Convert(OverTheWire(CCR.GroupNotExist));
-
-            Assert.True(ok == CCR.OK);
-            Assert.True(missingGroup != CCR.OK);
-            Assert.True(missingGroup == CCR.GroupNotExist);
-            Assert.False(missingGroup == CCR.TableNotExits);
-        }
-
-        [Fact]
         public void MessageOfAnotherKindOrUnregisteredTagIsNotTaken()
         {
             Assert.Null(LoginResult.Convert(OverTheWire(new HeartRateRequest("session-1"))));

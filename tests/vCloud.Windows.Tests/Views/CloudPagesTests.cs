@@ -44,6 +44,7 @@ namespace vCloud.Windows.Tests.Views
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-" + Guid.NewGuid().ToString("N"));
         private readonly LocalDataManager _local;
         private readonly ClientManager _client;
+        private readonly AccountManager _account;
 
         public CloudPagesTests()
         {
@@ -69,23 +70,24 @@ namespace vCloud.Windows.Tests.Views
             var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
             AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>()
                 .Answer("VCloudFolder", _folder).Answer("DbHelper", new DbHelper()).Answer("MainDispatcher", dispatcher)
-                .Answer("LoginSource", LoginSource.PersonalComputer).Answer("ImageResourceFolder", "Resources.Images")
+                .Answer("LoginSource", LoginSource.PersonalComputer).Answer("ImageResourceFolder", "Resources.Images").Answer("SettingHelper", new SettingFileHelper())
                 .Answer("AccountIdFolder", args => accountFolder).Answer("set_AccountIdFolder", args => { accountFolder = (string)args[0]; return null; }).Object);
-            AppManager.Instance.RegisterManager<ISystemManager>(new InterfaceDouble<ISystemManager>()
-                .Answer("ServerAddress", "127.0.0.1").Answer("Port", _server.Server.Port)
-                .Answer("GetParameter", args => (string)args[0] == "SearchInterval" ? new EnumStringParameter { Value = "OneWeek" } : null).Object);
-            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Object);
-            AppManager.Instance.RegisterManager<IAccountManager>(new InterfaceDouble<IAccountManager>()
-                .Answer("Organizations", new List<OrganizationInfo> { new OrganizationInfo { Id = "o-a", Description = "org-a" }, new OrganizationInfo { Id = "o-b", Description = "org-b" } })
-                .Answer("Terminals", new List<TerminalInfo> { new TerminalInfo { Id = "t-a", OrganizationId = "o-a", Description = "term-a" }, new TerminalInfo { Id = "t-b", OrganizationId = "o-b", Description = "term-b" } }).Object);
             _local = new LocalDataManager();
             AppManager.Instance.RegisterManager<ILocalDataManager>(_local);
+            // The shipped settings, their server's port pointed at the stand-in's.
+            var settings = new SystemManager();
+            settings.GetParameter<IntParameter>("Port").Value = _server.Server.Port;
+            AppManager.Instance.RegisterManager<ISystemManager>(settings);
+            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Object);
             _client = Client();
             AppManager.Instance.RegisterManager<IvCloudClientManager>(_client);
+            _account = new AccountManager();
+            AppManager.Instance.RegisterManager<IAccountManager>(_account);
         }
 
         public void Dispose()
         {
+            _account.Dispose();
             foreach (var client in _clients) client.Dispose();
             _server.Dispose();
             _local.ClearCache();
@@ -135,9 +137,9 @@ namespace vCloud.Windows.Tests.Views
         }
 
         [Fact]
-        public void AnImageSharedWithAFriendReachesHimAsAnImageMessageOfItsFile()
+        public async Task AnImageSharedWithAFriendReachesHimAsAnImageMessageOfItsFile()
         {
-            LoggedOn();
+            await LoggedOn();
             var nurse = Client();
             Assert.Equal(LoginStatus.Success, nurse.Login("nurse", "pass", LoginSource.PersonalComputer));
             var arrived = new BlockingCollection<IChatMessage>();
@@ -161,7 +163,7 @@ namespace vCloud.Windows.Tests.Views
         [Fact]
         public async Task TheRecordsFiltersDatesAndOrganizationsReachTheServersSearch()
         {
-            var records = LoggedOn();
+            var records = await LoggedOn();
             var filter = new FilterViewModel(records.ExamRecordFilter);
             await records.GetLatestExamRecordsAsync();
             Assert.Equal(new[] { "r1", "r2", "r3" }, records.ExamRecords.Select(r => r.Id).OrderBy(id => id));
@@ -189,13 +191,17 @@ namespace vCloud.Windows.Tests.Views
             for (var i = 0; page.IsBusy && i < 1000; i++) await Task.Delay(10);
         }
 
-        private ExamRecordManager LoggedOn()
+        /// <summary>
+        /// Logged on as doctor, with what the main page loads once shown: the account's details from the server.
+        /// </summary>
+        private async Task<ExamRecordManager> LoggedOn()
         {
             var config = _local.AccountProfileConfig;
             config.AddOrUpate(1, "acc-1", "doctor", "secret", true, false);
             _local.Store(config);
             _local.LoadDataBeforeShowMainPage();
             Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
+            await _account.LoadDataAfterShowMainPageAsync();
             return new ExamRecordManager();
         }
 

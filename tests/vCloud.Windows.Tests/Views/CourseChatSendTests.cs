@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -12,6 +9,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
@@ -27,16 +25,16 @@ namespace vCloud.Windows.Tests.Views
         public CourseChatSendTests()
         {
             AppManager.Instance.Clear();
-            AppManager.Instance.RegisterManager<IPlatformManager>(Double<IPlatformManager>.Of(("LoginSource", a => LoginSource.MobileDevice)));
-            AppManager.Instance.RegisterManager<IMessageManager>(Double<IMessageManager>.Of(
-                ("GetLastMessages", a => new List<LocalMessage>()),
-                ("SetMessageToReadStatusAsync", a => System.Threading.Tasks.Task.CompletedTask),
-                ("SendMessage", a => { _sent.Add((IMessageContentParameter)a[0]); return null; })));
-            AppManager.Instance.RegisterManager<IContactsManager>(Double<IContactsManager>.Of());
-            AppManager.Instance.RegisterManager<ILiveUSManager>(Double<ILiveUSManager>.Of());
-            AppManager.Instance.RegisterManager<IvCloudClientManager>(Double<IvCloudClientManager>.Of());
-            AppManager.Instance.RegisterManager<IUIManager>(Double<IUIManager>.Of());
-            AppManager.Instance.RegisterManager<IScreenStatusManager>(Double<IScreenStatusManager>.Of());
+            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("LoginSource", a => LoginSource.MobileDevice).Object);
+            AppManager.Instance.RegisterManager<IMessageManager>(new InterfaceDouble<IMessageManager>()
+                .Answer("GetLastMessages", a => new List<LocalMessage>())
+                .Answer("SetMessageToReadStatusAsync", a => System.Threading.Tasks.Task.CompletedTask)
+                .Answer("SendMessage", a => { _sent.Add((IMessageContentParameter)a[0]); return null; }).Object);
+            AppManager.Instance.RegisterManager<IContactsManager>(new InterfaceDouble<IContactsManager>().Object);
+            AppManager.Instance.RegisterManager<ILiveUSManager>(new InterfaceDouble<ILiveUSManager>().Object);
+            AppManager.Instance.RegisterManager<IvCloudClientManager>(new InterfaceDouble<IvCloudClientManager>().Object);
+            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Object);
+            AppManager.Instance.RegisterManager<IScreenStatusManager>(new InterfaceDouble<IScreenStatusManager>().Object);
         }
 
         public void Dispose()
@@ -62,34 +60,6 @@ namespace vCloud.Windows.Tests.Views
             Assert.Contains("hello", text.Content);
             Assert.Equal(string.Empty, chat.EditingText);
             Assert.Equal(SendMessageState.Sent, Assert.Single(states));
-        }
-
-        /// <summary>
-        /// A manager of another part: the members the test names answer, the rest the type's default.
-        /// </summary>
-        private sealed class Double<T> : RealProxy where T : class
-        {
-            private readonly Dictionary<string, Func<object[], object>> _answers;
-
-            private Double(Dictionary<string, Func<object[], object>> answers) : base(typeof(T))
-            {
-                _answers = answers;
-            }
-
-            public static T Of(params (string Member, Func<object[], object> Answer)[] answers)
-            {
-                return (T)new Double<T>(answers.ToDictionary(a => a.Member, a => a.Answer)).GetTransparentProxy();
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                var method = (MethodInfo)call.MethodBase;
-                var name = method.Name.StartsWith("get_") ? method.Name.Substring(4) : method.Name;
-                object result = _answers.TryGetValue(name, out var answer) ? answer(call.Args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
         }
     }
 }

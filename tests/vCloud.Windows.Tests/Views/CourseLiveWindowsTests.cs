@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Training;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
+using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
@@ -28,20 +26,20 @@ namespace vCloud.Windows.Tests.Views
         public CourseLiveWindowsTests()
         {
             AppManager.Instance.Clear();
-            var dispatcher = Double<IMainDispatcher>.Of(("Invoke", a => { ((Action)a[0])(); return null; }));
-            var livePlay = Double<ILivePlayManager>.Of(("CreateRtcRoom", a => _room));
-            AppManager.Instance.RegisterManager<IPlatformManager>(Double<IPlatformManager>.Of(
-                ("PushHelper", a => _push), ("MainDispatcher", a => dispatcher), ("LivePlayManager", a => livePlay)));
-            AppManager.Instance.RegisterManager<ITrainingManager>(Double<ITrainingManager>.Of(
-                ("EnterClassAsync", a => Task.FromResult(new CourseInfo(CourseResult.Fail))),
-                ("TeacherLeaveCourseAsync", a => { _teacherLeft++; return Task.CompletedTask; })));
+            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", a => { ((Action)a[0])(); return null; }).Object;
+            var livePlay = new InterfaceDouble<ILivePlayManager>().Answer("CreateRtcRoom", a => _room).Object;
+            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>()
+                .Answer("PushHelper", a => _push).Answer("MainDispatcher", a => dispatcher).Answer("LivePlayManager", a => livePlay).Object);
+            AppManager.Instance.RegisterManager<ITrainingManager>(new InterfaceDouble<ITrainingManager>()
+                .Answer("EnterClassAsync", a => Task.FromResult(new CourseInfo(CourseResult.Fail)))
+                .Answer("TeacherLeaveCourseAsync", a => { _teacherLeft++; return Task.CompletedTask; }).Object);
             AppManager.Instance.RegisterManager<IChatLiveManager>(new vCloud.Windows.Common.ChatLiveManager());
-            AppManager.Instance.RegisterManager<ISmallClassTrainingManager>(Double<ISmallClassTrainingManager>.Of());
-            AppManager.Instance.RegisterManager<IUIManager>(Double<IUIManager>.Of());
-            AppManager.Instance.RegisterManager<ILocalDataManager>(Double<ILocalDataManager>.Of());
-            AppManager.Instance.RegisterManager<IvCloudClientManager>(Double<IvCloudClientManager>.Of());
-            AppManager.Instance.RegisterManager<IScreenStatusManager>(Double<IScreenStatusManager>.Of());
-            AppManager.Instance.RegisterManager<IContactsManager>(Double<IContactsManager>.Of());
+            AppManager.Instance.RegisterManager<ISmallClassTrainingManager>(new InterfaceDouble<ISmallClassTrainingManager>().Object);
+            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Object);
+            AppManager.Instance.RegisterManager<ILocalDataManager>(new InterfaceDouble<ILocalDataManager>().Object);
+            AppManager.Instance.RegisterManager<IvCloudClientManager>(new InterfaceDouble<IvCloudClientManager>().Object);
+            AppManager.Instance.RegisterManager<IScreenStatusManager>(new InterfaceDouble<IScreenStatusManager>().Object);
+            AppManager.Instance.RegisterManager<IContactsManager>(new InterfaceDouble<IContactsManager>().Object);
         }
 
         public void Dispose()
@@ -156,34 +154,6 @@ namespace vCloud.Windows.Tests.Views
             public void Screen(RemoteVideoFrameData frame) => RemoteVideoScreenFrameArrived?.Invoke(this, frame);
 
             public void Leave(string userId) => RemoteUserLeaveRoomArrived?.Invoke(userId, 0);
-        }
-
-        /// <summary>
-        /// A manager of another part: the members the test names answer, the rest the type's default.
-        /// </summary>
-        private sealed class Double<T> : RealProxy where T : class
-        {
-            private readonly Dictionary<string, Func<object[], object>> _answers;
-
-            private Double(Dictionary<string, Func<object[], object>> answers) : base(typeof(T))
-            {
-                _answers = answers;
-            }
-
-            public static T Of(params (string Member, Func<object[], object> Answer)[] answers)
-            {
-                return (T)new Double<T>(answers.ToDictionary(a => a.Member, a => a.Answer)).GetTransparentProxy();
-            }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                var method = (MethodInfo)call.MethodBase;
-                var name = method.Name.StartsWith("get_") ? method.Name.Substring(4) : method.Name;
-                object result = _answers.TryGetValue(name, out var answer) ? answer(call.Args)
-                    : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
         }
     }
 }

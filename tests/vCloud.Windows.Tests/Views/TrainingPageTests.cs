@@ -13,6 +13,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Training;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
@@ -32,7 +33,8 @@ namespace vCloud.Windows.Tests.Views
             AppManager.Instance.Clear();
             AppManager.Instance.RegisterManager<ITrainingManager>(_training);
             AppManager.Instance.RegisterManager<IUIManager>(_ui);
-            AppManager.Instance.RegisterManager<IPlatformManager>(new TestPlatform());
+            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
+            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("MainDispatcher", dispatcher).Object);
         }
 
         public void Dispose()
@@ -121,52 +123,6 @@ namespace vCloud.Windows.Tests.Views
             public MessageBoxResult ShowMessageBox(string title, string message, MessageBoxButtonEnum messageBoxButtonEnum = MessageBoxButtonEnum.Ok, IPage owner = null) => throw new NotImplementedException();
             public Task<MessageBoxResult> ShowMessageBoxAsync(string title, string message, MessageBoxButtonEnum messageBoxButtonEnum = MessageBoxButtonEnum.Ok, IPage owner = null, string negativeText = "", string positiveText = "") => throw new NotImplementedException();
             public T GetPage<T>() where T : IPageViewModel => throw new NotImplementedException();
-            public void Dispose() { }
-        }
-
-        private class TestPlatform : IPlatformManager, IMainDispatcher
-        {
-            public IInteligentAudioManager InteligentAudioManager => null;
-            public Action<Action> UIInvoke { get; set; }
-            public void Invoke(Action action) => action();
-            public void BeginInvoke(Action action) => action();
-            public void DoModalAction(Action action, string description = null) => action();
-            public IMainDispatcher MainDispatcher => this;
-            public ISettingHelper SettingHelper => null;
-            public OSType OSType => OSType.Windows;
-            public LoginSource LoginSource => LoginSource.PC;
-            public string VCloudFolder => null;
-            public string AccountIdFolder { get; set; }
-            public string ImageResourceFolder => null;
-            public string RootFolderPath => null;
-            public string TermsFolder => null;
-            public string FontFolder => null;
-            public string UserDefinedXmlTermsFolder => null;
-            public string DefaultReportTemplatePath { get; set; }
-            public string DefaultReportTemplateFolder { get; set; }
-            public bool LockScreenBright { set { } }
-            public float Scale => 1;
-            public IDbHelper DbHelper => null;
-            public IImageHelper ImageHelper => null;
-            public IUserSettingHelper UserCommonSettingHelper => null;
-            public IContactsHelper ContactsHelper => null;
-            public IDialogHelper DialogHelper => null;
-            public IKeyboardHelper KeyboardHelper => null;
-            public IQrCodeImageCreator QrCodeImageCreator => null;
-            public IPushHelper PushHelper => null;
-            public ILivePlayManager LivePlayManager => null;
-            public void InitializeCommon() { }
-            public void ShowSplashWindow() { }
-            public void LoadThemesResources() { }
-            public void RegisterPluginCreators() { }
-            public void RegisterPageCreators() { }
-            public byte[] GetSystemIcon(SystemIcon systemIcon) => null;
-            public IEnumerable<string> GetStorageDisk() => new string[0];
-            public void ApplicationShutdown() { }
-            public void ApplicationMoveToBackground() { }
-            public void ApplicationRestart() { }
-            public global::vCloud.Windows.Utilities.IDeviceManager DeviceManager => null;
-            public bool IsCarotidOem => false;
             public void Dispose() { }
         }
     }
