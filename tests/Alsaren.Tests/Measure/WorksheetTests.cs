@@ -27,7 +27,7 @@ namespace Alsaren.Tests.Measure
             imt.Execute(_setup.Point(PointAction.MouseDown, 1, 1));
             // The measure service files the feature in the exam's worksheet at the click that makes it
             // (MeasuredResults.AddItemFeature); the calculator then clears and remakes its values.
-            _setup.Settings.Services.RegisterService(typeof(IRunningExam), new InterfaceDouble<IRunningExam>().Answer("GenerateUid", "1.2").Object);
+            _setup.Settings.Services.RegisterService(typeof(IRunningExam), new RunningExamImpl());
             var scan = new ScanNode(new Exam(new PatientInfo(Guid.NewGuid())), new ApplicationInfo { Id = "ABD", Name = "ABD", CategoryName = "ABD" });
             scan.AddMeasuredFeature(0, "ABD", "ABD", "B", "General", (MeasuredFeature)imt.Feature);
             imt.Execute(_setup.Point(PointAction.MouseMove, 1, 1.07));

@@ -47,6 +47,7 @@ namespace vCloud.Windows.Tests.Views
             training.CourseRefresh += (s, e) => Interlocked.Increment(ref loads);
 
             training.ClickCommand.Execute(null);
+            Assert.Same(training, _sue.WaitShown<ITrainingPageViewModel, TrainingPageViewModel>());
             Assert.True(SpinWait.SpinUntil(() => loads == 1, 10000));
             Assert.Empty(training.SignedUpCourses);
             training.NotStartedCourses.Single(c => c.Course.Id == "c-1").TapCommand.Execute(null);
