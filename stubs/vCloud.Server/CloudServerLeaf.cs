@@ -259,7 +259,7 @@ namespace vCloud.Server
         {
             var me = Data.Accounts.FirstOrDefault(a => a.Id == accountId) ?? Me;
             var terminals = me.Terminals.Select(Terminal).ToList();
-            return new GetAccountInfoSuccess(me.Id, me.Name, me.Password, me.NickName, me.LastName, me.FirstName, me.UserType,
+            return new GetAccountInfoSuccess(me.Id, me.Name, me == Me ? me.Password : string.Empty, me.NickName, me.LastName, me.FirstName, me.UserType,
                 me.Permission, me.Phone, me.Email, null, string.Empty, GenderType.Unassigned, string.Empty, string.Empty, string.Empty,
                 terminals.GroupBy(t => t.OrganizationId).Select(g => new OrganBaseInfoMessage(g.Key, g.First().OrganizationName, g.First().OrganizationDescription)),
                 terminals.Select(t => new TerminalBaseInfoMessage(t.Id, t.Name, t.Description, t.OrganizationId)),

@@ -36,6 +36,7 @@ namespace vCloud.Windows.Tests.Views
             AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Answer("ShowHintMessage", args => { hints.Add((string)args[0]); return null; }).Object);
             var viewModel = new LocalExamImagesViewModel();
             var chosen = new LocalExamImage("b", new byte[] { 2, 3 }, "r");
+            viewModel.Images.Add(new LocalExamImage("a", new byte[] { 1 }, "r"));
             viewModel.Images.Add(chosen);
 
             Assert.False(viewModel.ValidateData());
@@ -44,8 +45,10 @@ namespace vCloud.Windows.Tests.Views
             chosen.IsSelected = true;
             Assert.True(viewModel.ValidateData());
             Directory.CreateDirectory(_folder);
-            DatToMpeg4Converter.WriteByteToJpeg(new List<LocalExamImage> { chosen }, _folder);
+            // As the view's export writes them.
+            DatToMpeg4Converter.WriteByteToJpeg(viewModel.SelectedImages, _folder);
 
+            Assert.Equal(new[] { Path.Combine(_folder, "b.jpeg") }, Directory.GetFiles(_folder));
             Assert.Equal(new byte[] { 2, 3 }, File.ReadAllBytes(Path.Combine(_folder, "b.jpeg")));
         }
     }

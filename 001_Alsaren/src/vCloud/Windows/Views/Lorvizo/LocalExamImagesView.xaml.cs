@@ -65,7 +65,7 @@ namespace vCloud.Windows.Views.Lorvizo
                         // Only selected images are written. The selection is cleared right after
                         // writing, before zipping, so a later failure still leaves images
                         // unselected.
-                        DatToMpeg4Converter.WriteByteToJpeg(viewModel.Images.Where(c => c.IsSelected).ToList(), exportFolder);
+                        DatToMpeg4Converter.WriteByteToJpeg(viewModel.SelectedImages, exportFolder);
                         foreach (var image in viewModel?.Images)
                         {
                             image.IsSelected = false;

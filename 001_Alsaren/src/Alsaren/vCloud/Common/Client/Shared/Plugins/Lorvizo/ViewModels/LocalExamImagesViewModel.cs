@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
@@ -23,6 +24,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         readonly IPlatformManager _platformManager;
 
         public ObservableCollection<LocalExamImage> Images { get; }
+
+        /// <summary>
+        /// The images the export writes (LocalExamImagesView): those the user selected.
+        /// </summary>
+        public List<LocalExamImage> SelectedImages => Images.Where(x => x.IsSelected).ToList();
 
         public ICommand DoubleClickImageCommand { get; }
 
