@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Alsaren.Infrastructure;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 namespace Alsaren.Tests.Foundation
 {
@@ -52,5 +55,29 @@ namespace Alsaren.Tests.Foundation
     [CollectionDefinition("Foundation statics", DisableParallelization = true)]
     public class FoundationStaticsCollection
     {
+    }
+
+    /// <summary>
+    /// Tests that build measure items (a measure folder's items include the LV Simpson ones, GeoItem&lt;SimpsonPathFeature&gt;).
+    /// They run before every other collection (MeasureItemsFirst): under Mono, the workstation's start (Bootstrapper.Start,
+    /// AdornerConfiguration's typeof(SimpsonPathFeature)) makes Mono lay out SimpsonPathFeature, whose PresentationCore
+    /// fields (PathGeometry, PointCollection) Mono can't load; Mono then keeps that type failed for the whole test run, and
+    /// a measure item made after it fails with a TypeLoadException. A class that runs the start must not join this collection.
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class MeasureItemsCollection
+    {
+        public const string Name = "Measure items, before any start";
+    }
+
+    /// <summary>
+    /// The default order of the test collections, the measure items' collection first.
+    /// </summary>
+    public class MeasureItemsFirst : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return new DefaultTestCollectionOrderer().OrderTestCollections(testCollections).OrderBy(x => x.DisplayName != MeasureItemsCollection.Name);
+        }
     }
 }

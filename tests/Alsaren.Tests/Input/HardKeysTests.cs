@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Modules.MeasureModule;
+using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Services.InputServices;
 using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
@@ -29,17 +31,11 @@ namespace Alsaren.Tests.Input
         {
             using (var shipped = new ShippedStart())
             {
-                // The start's settings and the probe manager as the start makes it, over the product's factory folder;
-                // its second step plugs the acquisition stand-in's probe into the first port. (Not the whole start: under
-                // Mono it leaves a measure feature that holds WPF types unloadable, which fails the measure tests that
-                // run after this class.)
-                shipped.Settings();
-                var manager = new ProbeManager(ServiceManager.FactoryDefaultPath);
-                manager.Initialize();
-                ServiceManager.Instance.RegisterService(typeof(IProbeManager), manager);
-                manager.PostInitialize();
-                // As App registers it.
-                new HardkeyboardServiceImpl();
+                // The start, with the keyboard service as App registers it; the probe manager's second step plugs the
+                // acquisition stand-in's probe into the first port.
+                shipped.Start(new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService)));
+                var manager = ServiceManager.Instance.GetService<IProbeManager>();
+                ((IPostInitialize)manager).PostInitialize();
                 var liveVisual = manager.ScanImage.LiveVisual;
                 liveVisual.Freezed = false;
 

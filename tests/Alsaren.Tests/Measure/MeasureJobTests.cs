@@ -6,6 +6,7 @@ using Alsaren.Models.Base.Functions;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.ExamInfoModule;
+using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
 using PatientInfo = Alsaren.Modules.ExamInfoModule.PatientInfo;
@@ -23,7 +24,7 @@ using Xunit;
 
 namespace Alsaren.Tests.Measure
 {
-    [Collection("Foundation statics")]
+    [Collection(MeasureItemsCollection.Name)]
     public class MeasureJobTests : IDisposable
     {
         private readonly MeasureSetup _setup = new MeasureSetup();

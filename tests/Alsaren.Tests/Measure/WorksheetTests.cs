@@ -6,6 +6,7 @@ using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.MeasureModule.WorkSheets;
+using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
 using PatientInfo = Alsaren.Modules.ExamInfoModule.PatientInfo;
@@ -13,7 +14,7 @@ using Xunit;
 
 namespace Alsaren.Tests.Measure
 {
-    [Collection("Foundation statics")]
+    [Collection(MeasureItemsCollection.Name)]
     public class WorksheetTests : IDisposable
     {
         private readonly MeasureSetup _setup = new MeasureSetup();
