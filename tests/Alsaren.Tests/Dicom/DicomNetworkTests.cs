@@ -10,7 +10,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Collections;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Parameters;
@@ -28,11 +27,14 @@ namespace Alsaren.Tests.Dicom
 {
     /// <summary>
     /// The DICOM service against dcmtk's own SCPs on loopback ports: echo, a stored picture sent
-    /// to storescp, a worklist query to wlmscpfs. The service is made as in DicomServiceTests
-    /// (its constructor stops at the upload queue under Mono); the settings its PostInitialize
-    /// would fetch are handed to it. Its worklist request runs the query on the stand-in's SCU and
-    /// hands each answer to the main dispatcher with Dispatcher.Invoke(Action), which Mono's
-    /// WindowsBase lacks: the query goes to the SCU and the service turns its answer into a patient.
+    /// to storescp, a worklist query to wlmscpfs, over the shipped settings and the services the
+    /// start makes (not the whole start: under Mono it leaves a measure feature unloadable, which
+    /// fails the measure tests that run after this class). The service is made as in
+    /// DicomServiceTests (its constructor stops at the upload queue under Mono, and App, not the
+    /// start, registers it); the settings its PostInitialize would fetch are handed to it. Its
+    /// worklist request runs the query on the stand-in's SCU and hands each answer to the main
+    /// dispatcher with Dispatcher.Invoke(Action), which Mono's WindowsBase lacks: the query goes to
+    /// the SCU and the service turns its answer into a patient.
     /// </summary>
     [Collection("Foundation statics")]
     public class DicomNetworkTests : IDisposable
@@ -44,7 +46,7 @@ namespace Alsaren.Tests.Dicom
         {
             Assert.Throws<TargetInvocationException>(() => typeof(DicomServiceImpl).GetConstructor(Type.EmptyTypes).Invoke(_service, null));
             Use("_localTitleParameter", "WORKSTATION");
-            _settings.Services.RegisterService(typeof(IRunningExam), new InterfaceDouble<IRunningExam>().Answer("GenerateUid", "1.2").Object);
+            _settings.Services.RegisterService(typeof(IRunningExam), new RunningExamImpl());
         }
 
         public void Dispose() => _settings.Dispose();
@@ -54,14 +56,14 @@ namespace Alsaren.Tests.Dicom
         {
             using (var scp = new Scp("storescp", "-od", _settings.Root))
             {
-                var parameters = new NamedList<ParameterBase>
-                {
-                    RuntimeParameters.CreateStringParameter("DICOMLocalTitle", "WORKSTATION"),
-                    RuntimeParameters.CreateStringParameter("DICOMStorageSCPTitle", "PACS"),
-                    RuntimeParameters.CreateStringParameter("DICOMStorageSCPAddress", "127.0.0.1"),
-                    RuntimeParameters.CreateStringParameter("DICOMStorageSCPPort", scp.Port.ToString()),
-                };
-                _settings.Services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>().Answer("Parameters", parameters).Object);
+                // As typed in the settings' DICOM page.
+                var settings = new SystemSettingManagerImpl();
+                _settings.Services.RegisterService(typeof(ISystemSettingManager), settings);
+                var parameters = settings.Parameters;
+                ((StringParameter)parameters["DICOMLocalTitle"]).Value = "WORKSTATION";
+                ((StringParameter)parameters["DICOMStorageSCPTitle"]).Value = "PACS";
+                ((StringParameter)parameters["DICOMStorageSCPAddress"]).Value = "127.0.0.1";
+                ((StringParameter)parameters["DICOMStorageSCPPort"]).Value = scp.Port.ToString();
 
                 Assert.True(_service.TestStorageScp(true));
 
@@ -76,11 +78,16 @@ namespace Alsaren.Tests.Dicom
             var received = Path.Combine(_settings.Root, "received");
             Directory.CreateDirectory(received);
             var picture = Path.Combine(_settings.Root, "image.dcm");
+            // The main monitor's picture (WPF's, here two pixels).
             var storage = new SnapshotImageStorage();
             storage.CaptureSource = new InterfaceDouble<ISnapshotSource>().Answer("TakeSnapshot", new InterfaceDouble<IBitmapSource>()
                 .Answer("PixelWidth", 2).Answer("PixelHeight", 2).Answer("ToBytes", new byte[16]).Object).Object;
             var patient = new PatientInfo(Guid.NewGuid()) { PatientId = "P001", FamilyName = "Doe", FirstName = "John" };
-            var visual = new InterfaceDouble<IVisual>().Answer("ExamInfo", new Modules.ExamInfoModule.ExamInfo(patient, "Abdomen")).Object;
+            // The live visual of the probe manager as the start makes it scans for the running exam's exam.
+            var probes = new ProbeManager(ServiceManager.FactoryDefaultPath);
+            probes.Initialize();
+            var visual = probes.ScanImage.LiveVisual;
+            ((IExamExecutor)visual).SetCurrentExam(new Modules.ExamInfoModule.ExamInfo(patient, "Abdomen"));
             ImageTypes.AddType(DicomImageType.Instance);
             using (ImageTypes.CreateCurrentImageTypeSetter("DICOM"))
             {

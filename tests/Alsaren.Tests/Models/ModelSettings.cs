@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Services.ServiceManagerImpl;
 using Alsaren.Tests.Foundation;
@@ -9,20 +7,18 @@ using Alsaren.Tests.Foundation;
 namespace Alsaren.Tests.Models
 {
     /// <summary>
-    /// A fresh root folder and ini settings (section/key values) for one test, set the way the
-    /// host sets them at start.
+    /// The workstation as installed (ShippedStart) for one test, its settings read the way the start reads them: the
+    /// program's folder Root beside the copy of etc\, the shipped etc\Setup read by the program's ResourceManagerImpl,
+    /// the service registry the start installs. Set changes one setting as a product file's value does.
     /// </summary>
-    internal sealed class ModelSettings : IResourceManager, IDisposable
+    internal sealed class ModelSettings : IDisposable
     {
-        private readonly Dictionary<string, Dictionary<string, string>> _sections = new Dictionary<string, Dictionary<string, string>>();
+        private readonly ShippedStart _shipped = new ShippedStart();
 
         public ModelSettings()
         {
-            FoundationSetup.Run();
-            Root = Path.Combine(Path.GetTempPath(), "alsaren-models-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Root);
             ServiceManager.AssignRootPath(Root);
-            ResourceManager.Initialize(this);
+            ResourceManager.Initialize(new ResourceManagerImpl(Root));
             ServiceManager.SetServiceManager(Services);
         }
 
@@ -31,7 +27,7 @@ namespace Alsaren.Tests.Models
         /// </summary>
         public ServiceManagerImpl Services { get; } = new ServiceManagerImpl();
 
-        public string Root { get; }
+        public string Root => _shipped.Bin;
 
         public string Write(string relativePath, string text)
         {
@@ -43,37 +39,13 @@ namespace Alsaren.Tests.Models
 
         public ModelSettings Set(string section, string key, string value)
         {
-            if (!_sections.ContainsKey(section)) _sections[section] = new Dictionary<string, string>();
-            _sections[section][key] = value;
+            ResourceManager.UpdateDefaultValue(section, key, value);
             return this;
         }
 
         public void Dispose()
         {
-            Directory.Delete(Root, true);
+            _shipped.Dispose();
         }
-
-        public string AppSettings(string key, string defaultValue) => defaultValue;
-
-        public string AppSettings(string section, string key, string defaultValue) => GetValue(section, key, defaultValue);
-
-        public T GetValueAfterHardwareDetected<T>(string section, string key, T defaultValue) => GetValue(section, key, defaultValue);
-
-        public T GetValue<T>(string section, string key, T defaultValue)
-        {
-            Dictionary<string, string> values;
-            string value;
-            if (_sections.TryGetValue(section, out values) && values.TryGetValue(key, out value))
-                return (T)Convert.ChangeType(value, typeof(T));
-            return defaultValue;
-        }
-
-        public IList<KeyValuePair<string, string>> AppSetting(string section)
-        {
-            Dictionary<string, string> values;
-            return _sections.TryGetValue(section, out values) ? values.ToList() : new List<KeyValuePair<string, string>>();
-        }
-
-        public void UpdateDefaultValue(string section, string key, string value) => Set(section, key, value);
     }
 }

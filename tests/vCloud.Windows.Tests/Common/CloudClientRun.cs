@@ -97,6 +97,7 @@ namespace vCloud.Windows.Tests.Common
             Page<ITrainingPageViewModel>(null);
             Page<ICourseDetailPageViewModel>(null);
             Page<ITeachingPageViewModel>(null);
+            Page<IChooseTerminalPageViewModel>(null);
         }
 
         private void Page<T>(Func<IPageViewModel, Task> show) where T : IPageViewModel

@@ -114,11 +114,15 @@ namespace vCloud.Windows.Tests.Common
             await records.GetLatestExamRecordsAsync();
             _client.SetLeafNull();
 
-            var found = await records.GetExamRecordsAsync(Filter(null));
-            var byKeyword = await records.GetExamRecordsAsync(Filter("p1"));
+            // What the records view's filter holds: the last six and a half hours, then also a patient's id.
+            var filter = records.ExamRecordFilter;
+            filter.StartTime = DateTime.Now.AddHours(-6.5);
+            var found = await records.GetExamRecordsAsync(filter);
+            filter.Keyword = "p1";
+            var byKeyword = await records.GetExamRecordsAsync(filter);
 
             Assert.Equal(new[] { "FailedToGetExamRecordFromServer", "FailedToGetExamRecordFromServer" }, _hints);
-            Assert.Equal(new[] { "r1", "r3", "r4", "r5" }, found.Select(r => r.Id).OrderBy(id => id));
+            Assert.Equal(new[] { "r1", "r2", "r3", "r4", "r5", "r6" }, found.Select(r => r.Id).OrderBy(id => id));
             Assert.Equal(new[] { "r1" }, byKeyword.Select(r => r.Id));
         }
 
@@ -173,18 +177,6 @@ namespace vCloud.Windows.Tests.Common
             var records = new ExamRecordManager();
             records.ExamRecordFilter.Reset();
             return records;
-        }
-
-        /// <summary>
-        /// What the records view's filter holds: the last six and a half hours, organization org-a, terminals term-1
-        /// and term-2.
-        /// </summary>
-        private static IExamRecordFilter Filter(string keyword)
-        {
-            return new InterfaceDouble<IExamRecordFilter>().Answer("Keyword", keyword).Answer("Count", 20)
-                .Answer("StartTime", DateTime.Now.AddHours(-6.5)).Answer("EndTime", DateTime.Now.AddHours(1))
-                .Answer("OrganizationDescriptions", new[] { "org-a" })
-                .Answer("TerminalDescriptions", keyword == null ? new[] { "term-1" } : new[] { "term-2" }).Object;
         }
     }
 }

@@ -1,86 +1,66 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
-using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
-using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using System.Threading;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
-using Alsaren.vCloud.Protocol.Infrastructures;
-using vCloud.Windows.Tests.Displayers;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The live terminals window (LiveTerminalsWindow) over its page view model: opening it lists the
-    /// manager's terminals, online ones first; once closed, the manager's changes no longer reach it.
+    /// The live terminals window (LiveTerminalsWindow) a chat's Live button opens, on the cloud server stand-in: open,
+    /// it lists the account's terminals, online ones first; once closed, the live manager's changes no longer reach it,
+    /// and opened again it lists them anew.
     /// </summary>
     public class LiveTerminalsListTests : IDisposable
     {
-        private readonly TestLiveManager _live = new TestLiveManager();
+        private readonly CloudServerRun _server = new CloudServerRun(
+            new[] { new Account { Id = "acc-1", Name = "doctor", Password = "secret", Terminals = { "off", "on" } } },
+            new[] { Terminal("off", false, 3), Terminal("on", true, 1), Terminal("new", true, 2) });
+        private readonly CloudClientRun _doctor;
 
         public LiveTerminalsListTests()
         {
-            AppManager.Instance.Clear();
-            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("MainDispatcher", dispatcher).Object);
-            AppManager.Instance.RegisterManager<ILiveUSManager>(_live);
+            _doctor = new CloudClientRun(_server, "doctor", "secret");
         }
 
         public void Dispose()
         {
-            AppManager.Instance.Clear();
+            _doctor.Dispose();
+            _server.Dispose();
         }
 
         [Fact]
-        public void OpenWindowListsOnlineTerminalsFirstAndStopsFollowingWhenClosed()
+        public void TheOpenWindowListsOnlineTerminalsFirstAndStopsFollowingWhenClosed()
         {
-            var page = new ChooseTerminalPageViewModel();
-            _live.Set(Terminal("off", false), Terminal("on", true));
+            // The account's terminals reach the live manager once the main page has loaded the account's details.
+            var live = AppManager.Instance.GetManager<ILiveUSManager>();
+            Assert.True(SpinWait.SpinUntil(() => live.Terminals?.Count == 2, 10000));
+            new ChatMoreFeatureViewModel("chat-1").LiveCommand.Execute(null);
+            var page = _doctor.WaitShown<IChooseTerminalPageViewModel, ChooseTerminalPageViewModel>();
 
+            // The window is loaded (LiveTerminalsWindow.OnLoaded).
             page.InitTerminals();
             Assert.Equal(new[] { "on", "off" }, page.Terminals.Select(t => t.Id));
 
+            // Closed (OnClosed); then the account is given a third terminal, and the live manager takes it in.
             page.UnInitTerminals();
-            _live.Set(Terminal("new", true));
+            _server.Server.Data.Accounts.Single().Terminals.Add("new");
+            Assert.True(live.RefreshTerminalsAsync(string.Empty).Result);
             Assert.Equal(new[] { "on", "off" }, page.Terminals.Select(t => t.Id));
 
+            // Opened again.
             page.InitTerminals();
-            Assert.Equal(new[] { "new" }, page.Terminals.Select(t => t.Id));
+            Assert.Equal(new[] { "new", "on", "off" }, page.Terminals.Select(t => t.Id));
         }
 
-        private static TerminalInfo Terminal(string id, bool online)
+        private static Terminal Terminal(string id, bool online, int day)
         {
-            return new TerminalInfo(id, id, online, id, "model", "org", "org", "token", "org", "user", true);
-        }
-
-        private class TestLiveManager : ILiveUSManager
-        {
-            public event EventHandler TerminalsChanged;
-            public event EventHandler<IEnumerable<UrlNotification>> LiveUrlActived;
-            public event Action<string, string> EndRecordingAtTheEndOfLiveEventHandler;
-            public IReadOnlyList<TerminalInfo> Terminals { get; private set; } = new TerminalInfo[0];
-            public string ExportFilePath { get; set; }
-            public string PlayingTerminalId => null;
-
-            public void Set(params TerminalInfo[] terminals)
-            {
-                Terminals = terminals;
-                TerminalsChanged?.Invoke(this, EventArgs.Empty);
-            }
-
-            public void EndRecordingAtTheEndOfLive(string recordFolderCachePath, string startRecordTime) { }
-            public Task<bool> RefreshTerminalsAsync(string searchWord, bool changed = false) => Task.FromResult(true);
-            public void ShareTerminalVideo(ISharedTarget sharedTarget, string text, string terminalId, string terminalDisplayName) { }
-            public Task<byte[]> GetCoverImage(string fileToken, bool isThumb) => Task.FromResult<byte[]>(null);
-            public Task<bool> PlayTerminalVideoAsync(string terminalId, Action timeoutAction) => Task.FromResult(false);
-            public Task CloseTerminalVideoAsync() => Task.CompletedTask;
-            public Task<bool> Retry(Action timeoutAction) => Task.FromResult(false);
-            public IEnumerable<string> GetUrlFromRequest(string userId, string terminalId) => new string[0];
-            public void Dispose() { }
+            return new Terminal { Id = id, Name = id, Online = online, SupportLive = true, CreateTime = new DateTime(2024, 1, day) };
         }
     }
 }
