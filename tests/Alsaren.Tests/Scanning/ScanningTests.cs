@@ -38,39 +38,20 @@ namespace Alsaren.Tests.Scanning
     [Collection("Foundation statics")]
     public class ScanningTests : IDisposable
     {
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "alsaren-scan-" + Guid.NewGuid().ToString("N"));
-        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
-        private readonly CultureInfo _uiCulture = Thread.CurrentThread.CurrentUICulture;
+        private readonly ShippedStart _shipped = new ShippedStart();
         private readonly Bootstrapper _start;
         private readonly IProbeManager _manager;
 
         public ScanningTests()
         {
-            FoundationSetup.Run();
-            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
-            var etc = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "etc");
-            foreach (var file in Directory.GetFiles(etc, "*", SearchOption.AllDirectories))
-            {
-                var target = Path.Combine(_root, "etc", file.Substring(etc.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
-            var settings = Path.Combine(_root, "etc", "Setup", "AppSetting.ini");
-            File.WriteAllText(settings, File.ReadAllText(settings).Replace("[PathManager]", "[PathManager]\nUserdefinedFolder = ..\\Userdefined"));
-            Directory.CreateDirectory(Path.Combine(_root, "bin"));
-            // The probes and applications are read once a process: this test's.
-            ProbeApplicationConfigurationManager.RegisterProbeApplicationConfigurationProvider(new DefaultProbeApplicationConfigurationProvider());
-            _start = new Bootstrapper(Path.Combine(_root, "bin"));
-            _start.Start(Enumerable.Empty<ServiceRegistration>());
+            _start = _shipped.Start();
             _manager = ServiceManager.Instance.GetService<IProbeManager>();
             ((IPostInitialize)_manager).PostInitialize();
         }
 
         public void Dispose()
         {
-            Thread.CurrentThread.CurrentCulture = _culture;
-            Thread.CurrentThread.CurrentUICulture = _uiCulture;
-            Directory.Delete(_root, true);
+            _shipped.Dispose();
         }
 
         private ILiveVisual Live => _manager.ScanImage.LiveVisual;
@@ -204,7 +185,7 @@ namespace Alsaren.Tests.Scanning
         [Fact]
         public void AStoredImageReplaysInAReplayVisual()
         {
-            var file = Path.Combine(_root, "A.vrd");
+            var file = Path.Combine(_shipped.Root, "A.vrd");
             _start.ImageStorage.CaptureSource = new InterfaceDouble<ISnapshotSource>()
                 .Answer("TakeSnapshot", new InterfaceDouble<IBitmapSource>().Answer("SaveBitmapToFile", args => { File.WriteAllText((string)args[0], "pixels"); return null; }).Object)
                 .Answer("StartCaptureSession", new StringReader(string.Empty)).Object;
