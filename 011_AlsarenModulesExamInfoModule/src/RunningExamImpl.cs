@@ -234,7 +234,8 @@ namespace Alsaren.Modules.ExamInfoModule
 
         /// <summary>
         /// Subscribes to application lookups, clipboard display, and the scan image's visual and
-        /// live scan events, then syncs once with the current active visual.
+        /// live scan events, makes the clipboard's stored images clips of its exam, then syncs once
+        /// with the current active visual.
         /// </summary>
         void IPostInitialize.PostInitialize()
         {// handle CurrentApplicationRetrieve event
@@ -243,6 +244,11 @@ namespace Alsaren.Modules.ExamInfoModule
             var clipboardService = ServiceManager.Instance.GetService<IClipboardService>();
             clipboardService.ClipImageStartDisplay +=
                 OnClipImageStartDisplay;
+            clipboardService.RegisterClipImageContainerCreator((saveOnLocal, source) =>
+            {
+                EnsureCurrentExamAvailable(true);
+                return CurrentExam.GetClipImage();
+            });
 
             _scanImage = ServiceManager.Instance.GetService<IProbeManager>().ScanImage;
 

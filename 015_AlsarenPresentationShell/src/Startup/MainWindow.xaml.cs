@@ -5,6 +5,7 @@ using System.Windows.Data;
 using Alsaren.Controls.Interfaces;
 using Alsaren.ExtendVideoOutput;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.DataTypes;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Modules.ClipboardModule;
@@ -51,7 +52,8 @@ namespace Alsaren.Presentation.Shell.Startup
 
         /// <summary>
         /// After logon: the main monitor, its image area and title bar over the scan image, the measure results over the
-        /// image, the clipboard's images beside it, and the extended video output, which mirrors the bars, the scan image's info groups and the results.
+        /// image, the clipboard's images beside it, the extended video output, which mirrors the bars, the scan image's info groups and the results,
+        /// and the clipboard's snapshot templates.
         /// </summary>
         public void ShowWorkstation()
         {
@@ -67,8 +69,21 @@ namespace Alsaren.Presentation.Shell.Startup
             Results.DataContext = results;
             ClipboardList.DataContext = new ClipboardViewModel();
             MainMonitor.Visibility = Visibility.Visible;
-            ExtendVideoOutputManager.Initialize(titlebar, (StatusbarViewModel)Statusbar.DataContext, new InfoWindowViewModel(scanImage),
-                ScanImage, results.Results);
+            var statusbar = (StatusbarViewModel)Statusbar.DataContext;
+            var infoDisplay = new InfoWindowViewModel(scanImage);
+            ExtendVideoOutputManager.Initialize(titlebar, statusbar, infoDisplay, ScanImage, results.Results);
+            // The clipboard's snapshots, once the main monitor is laid out (their bitmaps take its sizes): the print
+            // template (the main monitor's size), the full-size image template (the scan image's size at each
+            // snapshot), both over the bars, info and results shown here, and the image itself.
+            UpdateLayout();
+            Func<Int32Size, RelayoutControl> template = size =>
+            {
+                var relayout = new RelayoutControl(probeManager, size, int.MaxValue, int.MaxValue);
+                relayout.Initialize(titlebar, statusbar, infoDisplay, results.Results);
+                return relayout;
+            };
+            ServiceManager.Instance.GetService<IClipboardService>().RegisterImageProviderElement(
+                template(new Int32Size((int)MainMonitor.ActualWidth, (int)MainMonitor.ActualHeight)), template(Int32Size.Empty), ScanImage, null);
         }
 
         /// <summary>
