@@ -88,6 +88,8 @@ namespace vCloud.Windows.Tests.Views
             await records.GetLatestExamRecordsAsync();
             records.SelectedExamRecord = Assert.Single(records.ExamRecords);
             await app.GetManager<IExamDataManager>().GetSelectedExamDatasAsync();
+            // Opened again, its exam data is read back from the account's folder, where the first open stored it.
+            await app.GetManager<IExamDataManager>().GetSelectedExamDatasAsync();
             var uploads = new BlockingCollection<UploadState>();
             reports.ReportUploader.UploadStateChanged += (s, e) => uploads.Add(e.UploadInfo.UploadState);
 

@@ -197,7 +197,7 @@ namespace vCloud.Windows
         public async Task ShowPageAsync()
         {
             // The pool thread blocks in Dispatcher.Invoke, so the task completes after the window
-            // is shown (a ModalWindow: after it closes).
+            // is shown (a ModalWindow shown as a dialog: after it closes).
             await Task.Run(() => { ShowPage(); });
         }
 

@@ -30,6 +30,11 @@ namespace vCloud.Windows
         }
 
         /// <summary>
+        /// False for a page whose caller goes on once it is shown (ReportsWindow), which then shows modelessly.
+        /// </summary>
+        protected virtual bool ShowsAsDialog => true;
+
+        /// <summary>
         /// A modal window's show ends when it closes (ShowDialog), so an awaited ShowPageAsync returns then, with the
         /// page's result (the log-on, a dialog's Submit); a closed window is left to the base, which only logs.
         /// </summary>
@@ -49,7 +54,14 @@ namespace vCloud.Windows
                 }
             }
             MaximizeToSecondaryMonitor(this);
-            ShowDialog();
+            if (ShowsAsDialog)
+            {
+                ShowDialog();
+            }
+            else
+            {
+                Show();
+            }
         }
     }
 }

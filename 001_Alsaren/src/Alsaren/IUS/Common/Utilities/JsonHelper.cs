@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -10,7 +11,8 @@ namespace Alsaren.IUS.Common.Utilities
     /// Json text of the client's local files (Newtonsoft.Json). A [DataContract] model is read the
     /// way the data contract serializer reads it: its [DataMember]s, private ones too, are filled
     /// from the text and no constructor runs when it has no parameterless one (a constructor taking
-    /// the members would otherwise run again over values it already transformed).
+    /// the members would otherwise run again over values it already transformed). As there, a property
+    /// that can't be set (a get-only value computed from others) is neither written nor read.
     /// </summary>
     public static class JsonHelper
     {
@@ -44,6 +46,13 @@ namespace Alsaren.IUS.Common.Utilities
                     contract.DefaultCreator = () => FormatterServices.GetUninitializedObject(objectType);
                 }
                 return contract;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var property = base.CreateProperty(member, memberSerialization);
+                property.Ignored |= !property.Writable;
+                return property;
             }
         }
     }

@@ -10,5 +10,10 @@ namespace vCloud.Windows.Views.Lorvizo
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// The chat's review (ShareExamRecordPageViewModel) selects the record once the show returns, which fills the list.
+        /// </summary>
+        protected override bool ShowsAsDialog => false;
     }
 }

@@ -104,7 +104,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
            var examRecord = await _recordManager.GetExamRecordByIdAsync(_examRecordId);
            var parameters = new ReportsTabItemViewModel { IsHideAddCommand = true, ExamViewModel = new ExamRecordViewModel(examRecord) };
            await _uiManager.ShowPageAsync<IReportsPageViewModel>(parameters, false, true);
-           // Set only after the reports page call returns.
+           // Set once the reports window is shown (modelessly): the record's reports then fill its list.
            _recordManager.SelectedExamRecord = examRecord;
         }
 
