@@ -142,6 +142,7 @@ namespace vCloud.Server
             if (AnswerContacts(m) is Message contacts) return One(contacts);
             if (AnswerLive(m) is Message live) return One(live);
             if (AnswerCourses(m) is Message course) return One(course);
+            if (AnswerWorkOrders(m) is Message workOrder) return One(workOrder);
             return One(new ErrorResult(1, $"{m.Tag} is not served."));
         }
 

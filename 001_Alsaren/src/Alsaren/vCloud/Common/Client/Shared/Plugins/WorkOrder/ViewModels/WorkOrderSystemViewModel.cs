@@ -108,7 +108,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
                 {
                     // Only a Yes result deletes; any other button leaves the order and the list
                     // untouched.
-                    if (_uiManager.ShowMessageBox("Warning", "DeleteWorkOrderConfirm", MessageBoxButtonEnum.Ok) ==
+                    if (_uiManager.ShowMessageBox("Warning", "DeleteWorkOrderConfirm", MessageBoxButtonEnum.YesNo) ==
                         MessageBoxResult.Yes)
                     {
                         // The row is removed only after the server delete returns, so a failed
