@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,8 +12,10 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.Interfaces;
 using Alsaren.vCloud.Protocol.Infrastructures;
+using Alsaren.vCloud.ReportGenerator;
+using vCloud.Windows.Common;
 using vCloud.Windows.Helpers;
 using vCloud.Windows.Utilities;
 using vCloud.Windows.Tests.Displayers;
@@ -20,26 +23,33 @@ using vCloud.Windows.Tests.Displayers;
 namespace vCloud.Windows.Tests.Common
 {
     /// <summary>
-    /// The cloud client as App starts it (AppManager.Initialize on the client's PlatformManager, its shipped settings,
-    /// over a new data folder), its server setting pointed at the server stand-in as the server setting does, and its
-    /// main page logged on through the log-on page as the account given. No window opens here: a page shown is kept
-    /// under its page key (Shown); the log-on page's show types the account and logs on and ends as the page closes.
+    /// The cloud client as App starts it (AppManager.Initialize on the client's PlatformManager with App's registrations
+    /// and helpers, its shipped settings, over a new data folder), its server setting pointed at the server stand-in as
+    /// the server setting does, and its main page logged on through the log-on page as the account given. No window
+    /// opens here: a page shown is kept under its page key (Shown); the log-on page's show types the account and logs on
+    /// and ends as the page closes. What runs on the UI thread there runs here under one lock (Ui).
     /// </summary>
     internal sealed class CloudClientRun : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-client-" + Guid.NewGuid().ToString("N"));
+        private readonly object _ui = new object();
+        private readonly SynchronizationContext _context;
 
         public Dictionary<Type, IPageViewModel> Shown { get; } = new Dictionary<Type, IPageViewModel>();
 
-        public MainPageViewModel MainPage { get; }
+        public MainPageViewModel MainPage { get; private set; }
 
         public CloudClientRun(CloudServerRun server, string account, string password)
         {
             Directory.CreateDirectory(_folder);
-            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
+            _context = new UiContext(this);
+            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { Ui((Action)args[0]); return null; }).Object;
+            PlatformManager platform = null;
+            platform = new PlatformManager(AppRegistrations.RegisterClientConfiguration, () => { }, () => { }, _folder,
+                () => AppRegistrations.RegisterPluginCreators(platform), RegisterPages, dispatcher, new DbHelper(), new ImageHelper(),
+                new QrCodeImageCreator(), new PushHelper(), new MediaPlayer(), new LivePlayerManager(), () => { }, new ReportPreviewImagesGenerater());
             AppManager.Instance.Start();
-            AppManager.Instance.Initialize(new PlatformManager(() => { }, () => { }, () => { }, _folder, () => { }, RegisterPages, dispatcher,
-                new DbHelper(), new ImageHelper(), new QrCodeImageCreator(), null, null, null, () => { }, null));
+            AppManager.Instance.Initialize(platform);
             var serverConfig = new ServerConfig(AppManager.Instance.GetManager<ISystemManager>());
             serverConfig.AddServerAddress("127.0.0.1:" + server.Server.Port);
             serverConfig.DedaultServerUrl = serverConfig.ServerUrls.Last();
@@ -55,7 +65,7 @@ namespace vCloud.Windows.Tests.Common
                 login.LoginCommand.Execute(null);
                 await Task.WhenAny(closed.Task, Task.Delay(10000));
             });
-            MainPage = new MainPageViewModel(LoginSource.PersonalComputer);
+            Ui(() => MainPage = new MainPageViewModel(LoginSource.PersonalComputer));
             var accounts = AppManager.Instance.GetManager<IAccountManager>();
             if (!SpinWait.SpinUntil(() => accounts.CurrentAccountDetail?.Name == account, 10000))
             {
@@ -64,18 +74,54 @@ namespace vCloud.Windows.Tests.Common
         }
 
         /// <summary>
+        /// Runs the action as the client's one UI thread would (what the client hands its main dispatcher runs so too):
+        /// under one lock, with a context that runs under it again what the action awaits.
+        /// </summary>
+        public void Ui(Action action)
+        {
+            var context = SynchronizationContext.Current;
+            lock (_ui)
+            {
+                SynchronizationContext.SetSynchronizationContext(_context);
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(context);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the condition, read as on the UI thread, holds within 10 s.
+        /// </summary>
+        public bool Until(Func<bool> condition)
+        {
+            var holds = false;
+            return SpinWait.SpinUntil(() => { Ui(() => holds = condition()); return holds; }, 10000);
+        }
+
+        /// <summary>
         /// The page shown under the key T once it is (within 10 s), or null.
         /// </summary>
         public TPage WaitShown<T, TPage>() where T : IPageViewModel where TPage : class
         {
             TPage page = null;
-            SpinWait.SpinUntil(() => { lock (Shown) return (page = Shown.TryGetValue(typeof(T), out var p) ? p as TPage : null) != null; }, 10000);
+            Until(() => (page = Shown.TryGetValue(typeof(T), out var p) ? p as TPage : null) != null);
             return page;
         }
 
+        /// <summary>
+        /// The client goes as App lets it go (its managers, then the plugins); the plugins made go with it.
+        /// </summary>
         public void Dispose()
         {
+            MainPage.Dispose();
+            ClientPluginContainer.ClearCache();
             AppManager.Instance.DisposeAllManagers();
+            ClientPluginContainer.Dispose();
             AppManager.Instance.Start();
             try
             {
@@ -94,19 +140,44 @@ namespace vCloud.Windows.Tests.Common
             Page<IContactProfilePageViewModel>(null);
             Page<IChatTablePageViewModel>(null);
             Page<IAddFriendsPageViewModel>(null);
-            Page<ITrainingPageViewModel>(null);
-            Page<ICourseDetailPageViewModel>(null);
             Page<ITeachingPageViewModel>(null);
             Page<IChooseTerminalPageViewModel>(null);
+            Page<ITerminalsPageViewModel>(null);
+            Page<ITerminalVideoPageViewModel>(null);
         }
 
         private void Page<T>(Func<IPageViewModel, Task> show) where T : IPageViewModel
         {
             AppManager.Instance.GetManager<IUIManager>().RegisterPageCreator<T>(() => new ShownPage(page =>
             {
-                lock (Shown) Shown[typeof(T)] = page;
+                Ui(() => Shown[typeof(T)] = page);
                 return show?.Invoke(page) ?? Task.CompletedTask;
             }));
+        }
+
+        /// <summary>
+        /// The UI thread's context: what is awaited there goes on under the UI lock.
+        /// </summary>
+        private sealed class UiContext : SynchronizationContext
+        {
+            private readonly CloudClientRun _run;
+            private readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
+
+            public UiContext(CloudClientRun run)
+            {
+                _run = run;
+            }
+
+            /// <summary>
+            /// In the order posted, as the UI thread's queue runs them.
+            /// </summary>
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                _posted.Enqueue(() => d(state));
+                ThreadPool.QueueUserWorkItem(_ => _run.Ui(() => { if (_posted.TryDequeue(out var next)) next(); }));
+            }
+
+            public override void Send(SendOrPostCallback d, object state) => _run.Ui(() => d(state));
         }
 
         private sealed class ShownPage : IPage

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -11,7 +10,6 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
-using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.RegisterAccount;
 using Newtonsoft.Json;
@@ -28,7 +26,7 @@ using Record = vCloud.Server.Record;
 namespace vCloud.Windows.Tests.Common
 {
     /// <summary>
-    /// The client's log-on, registration, exam records and chat as AppManager joins them: the platform with the
+    /// The client's log-on, registration and exam records as AppManager joins them: the platform with the
     /// client's SQLite helper, the local store, the cloud client on the cloud server stand-in, then the exam record
     /// manager the Lorvizo tab uses. The server holds doctor/secret (acc-1, three terminals) and nurse/pass (acc-2);
     /// 25 exam records, r1 an hour old … r25 25 hours old, odd ones at org-a, even ones at org-b, all on terminals
@@ -38,7 +36,6 @@ namespace vCloud.Windows.Tests.Common
     {
         private readonly CloudServerRun _server;
         private readonly List<string> _hints = new List<string>();
-        private readonly List<ClientManager> _clients = new List<ClientManager>();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-" + Guid.NewGuid().ToString("N"));
         private readonly LocalDataManager _local;
         private readonly ClientManager _client;
@@ -75,20 +72,20 @@ namespace vCloud.Windows.Tests.Common
             AppManager.Instance.RegisterManager<ISystemManager>(settings);
             AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>()
                 .Answer("ShowHintMessage", args => { _hints.Add((string)args[0]); return null; }).Object);
-            _client = Client();
+            _client = new ClientManager();
             AppManager.Instance.RegisterManager<IvCloudClientManager>(_client);
             _account = new AccountManager();
             AppManager.Instance.RegisterManager<IAccountManager>(_account);
         }
 
         /// <summary>
-        /// The clients go as the program's exit lets them go (their manager's Dispose stops the connection keeper and
+        /// The client goes as the program's exit lets it go (its manager's Dispose stops the connection keeper and
         /// closes the leaf); then the server stops.
         /// </summary>
         public void Dispose()
         {
             _account.Dispose();
-            foreach (var client in _clients) client.Dispose();
+            _client.Dispose();
             _server.Dispose();
             _local.ClearCache();
             AppManager.Instance.Clear();
@@ -124,42 +121,6 @@ namespace vCloud.Windows.Tests.Common
             Assert.Equal(new[] { "FailedToGetExamRecordFromServer", "FailedToGetExamRecordFromServer" }, _hints);
             Assert.Equal(new[] { "r1", "r2", "r3", "r4", "r5", "r6" }, found.Select(r => r.Id).OrderBy(id => id));
             Assert.Equal(new[] { "r1" }, byKeyword.Select(r => r.Id));
-        }
-
-        [Fact]
-        public async Task ATextMessageReachesTheOtherMemberAndMyOtherLogOnAsWritten()
-        {
-            Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
-            var nurse = Arrivals(Client(), "nurse", "pass");
-            var doctorElsewhere = Arrivals(Client(), "doctor", "secret");
-
-            var chat = await _client.MessageCenter.CreateOneToOneChatAsync(new[]
-            {
-                new LocalUserAddress { Id = "acc-1", Name = "doctor" }, new LocalUserAddress { Id = "acc-2", Name = "nurse" }
-            });
-            _client.MessageCenter.SendMessage(new TextMessageParameter("m-1", chat.ChatTable.Id, "see TEXT: here"));
-
-            Assert.True(nurse.TryTake(out var received, 10000));
-            Assert.True(doctorElsewhere.TryTake(out var mine, 10000));
-            Assert.False(Assert.IsType<TextMessage>(received).IsFromSelf);
-            Assert.True(Assert.IsType<TextMessage>(mine).IsFromSelf);
-            Assert.Equal(new[] { "see TEXT: here", "see TEXT: here" }, new[] { ((TextMessage)received).Text, ((TextMessage)mine).Text });
-            Assert.Equal(chat.ChatTable.Id, received.TableId);
-        }
-
-        private ClientManager Client()
-        {
-            var client = new ClientManager();
-            _clients.Add(client);
-            return client;
-        }
-
-        private static BlockingCollection<IChatMessage> Arrivals(ClientManager client, string name, string password)
-        {
-            Assert.Equal(LoginStatus.Success, client.Login(name, password, LoginSource.PersonalComputer));
-            var arrived = new BlockingCollection<IChatMessage>();
-            client.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) arrived.Add(m); };
-            return arrived;
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Threading;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
@@ -16,16 +15,16 @@ using ClientManager = Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The chat page's contacts and chats (ContactsView, AddFriendView, ContactView, ChatTableView) on the cloud server
-    /// stand-in: alice finds bob and asks to be his friend, bob accepts on his own client, bob then stands in alice's
-    /// contacts, his profile offers Send, and the text alice sends from the chat it opens reaches bob and stands in her
-    /// own message list.
+    /// The chat page's contacts and chats (ContactsView, AddFriendView, ContactView, ChatTableView), the chat pane of an
+    /// account with the Community feature, on the cloud server stand-in: alice finds bob and asks to be his friend, bob
+    /// accepts on his own client, bob then stands in alice's contacts, his profile offers Send, and the text alice sends
+    /// from the chat it opens reaches bob and stands in her own message list.
     /// </summary>
     public class ChatContactsTests : IDisposable
     {
         private readonly CloudServerRun _server = new CloudServerRun(new[]
         {
-            new Account { Id = "acc-a", Name = "alice", Password = "a-pass" },
+            new Account { Id = "acc-a", Name = "alice", Password = "a-pass", Features = { "Community" } },
             new Account { Id = "acc-b", Name = "bob", Password = "b-pass" }
         });
         private readonly CloudClientRun _alice;
@@ -52,31 +51,40 @@ namespace vCloud.Windows.Tests.Views
             _bob.Community.ApplyBeFriendReceived += (s, e) => requests.Add(e);
             var texts = new BlockingCollection<IChatMessage>();
             _bob.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) texts.Add(m); };
-            var chatPage = new ChatPageViewModel();
+            ChatPageViewModel chatPage = null;
+            Assert.True(_alice.Until(() => (chatPage = _alice.MainPage.ChatPage) != null));
 
-            chatPage.ContactsTab.AddFriendCommand.Execute(null);
+            _alice.Ui(() => chatPage.ContactsTab.AddFriendCommand.Execute(null));
             var addFriend = _alice.WaitShown<IAddFriendsPageViewModel, AddFriendsPageViewModel>();
-            addFriend.SearchViewModel.SearchBarText = "bob";
-            addFriend.SearchViewModel.SearchCommand.Execute(null);
-            Assert.True(SpinWait.SpinUntil(() => addFriend.SearchResult.Count == 1, 10000));
-            addFriend.SelectedAddress = addFriend.SearchResult.Single();
-            addFriend.AddFriendCommand.Execute(null);
+            _alice.Ui(() =>
+            {
+                addFriend.SearchViewModel.SearchBarText = "bob";
+                addFriend.SearchViewModel.SearchCommand.Execute(null);
+            });
+            Assert.True(_alice.Until(() => addFriend.SearchResult.Count == 1));
+            _alice.Ui(() =>
+            {
+                addFriend.SelectedAddress = addFriend.SearchResult.Single();
+                addFriend.AddFriendCommand.Execute(null);
+            });
             Assert.True(requests.TryTake(out var request, 10000));
             Assert.True(_bob.Community.AcceptBeFriendAsync(request.AppllyId).Result);
 
-            Assert.True(SpinWait.SpinUntil(() => chatPage.ContactsTab.Addresses.Any(a => a.Id == "acc-b"), 10000));
-            chatPage.ContactsTab.Addresses.Single(a => a.Id == "acc-b").TouchCommand.Execute(null);
+            Assert.True(_alice.Until(() => chatPage.ContactsTab.Addresses.Any(a => a.Id == "acc-b")));
+            _alice.Ui(() => chatPage.ContactsTab.Addresses.Single(a => a.Id == "acc-b").TouchCommand.Execute(null));
             var profile = _alice.WaitShown<IContactProfilePageViewModel, ContactProfilePageViewModel>();
             Assert.True(profile.SendMessageCommand.IsVisible);
-            profile.SendMessageCommand.Execute(null);
+            _alice.Ui(() => profile.SendMessageCommand.Execute(null));
             var chat = _alice.WaitShown<IChatTablePageViewModel, ChatTablePageViewModel>();
-            chat.EditingText = "hello bob";
-            chat.SendTextMessageCommand.Execute();
+            _alice.Ui(() =>
+            {
+                chat.EditingText = "hello bob";
+                chat.SendTextMessageCommand.Execute();
+            });
 
             Assert.True(texts.TryTake(out var text, 10000));
             Assert.Contains("hello bob", text.Content);
-            var mine = Assert.IsType<MyTextMessageViewModel>(Assert.Single(chat.Messages));
-            Assert.Equal("hello bob", mine.Text);
+            Assert.True(_alice.Until(() => chat.Messages.SingleOrDefault() is MyTextMessageViewModel mine && mine.Text == "hello bob"));
         }
     }
 }

@@ -11,7 +11,6 @@ using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RecoverPassword;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Account;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Community;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
@@ -35,7 +34,7 @@ namespace vCloud.Windows.Tests.Views
     /// <summary>
     /// The log-on, recover-password, share and records-filter pages as their bound views drive them, on the cloud
     /// server stand-in. It holds doctor/secret (acc-1, terminals t-a at org-a and t-b at org-b) and nurse/pass
-    /// (acc-2, nurse@example.org); records r1 (yesterday, t-a), r2 (yesterday, t-b) and r3 (three days ago, t-a).
+    /// (acc-2, nurse@example.org), friends; records r1 (yesterday, t-a), r2 (yesterday, t-b) and r3 (three days ago, t-a).
     /// </summary>
     public class CloudPagesTests : IDisposable
     {
@@ -51,8 +50,8 @@ namespace vCloud.Windows.Tests.Views
             var yesterday = DateTime.Today.AddDays(-1).AddHours(12).ToUniversalTime();
             _server = new CloudServerRun(new[]
                 {
-                    new Account { Id = "acc-1", Name = "doctor", Password = "secret", Terminals = { "t-a", "t-b" } },
-                    new Account { Id = "acc-2", Name = "nurse", Password = "pass", Email = "nurse@example.org" }
+                    new Account { Id = "acc-1", Name = "doctor", Password = "secret", Terminals = { "t-a", "t-b" }, Friends = { "acc-2" } },
+                    new Account { Id = "acc-2", Name = "nurse", Password = "pass", Email = "nurse@example.org", Friends = { "acc-1" } }
                 },
                 new[]
                 {
@@ -137,27 +136,30 @@ namespace vCloud.Windows.Tests.Views
         }
 
         [Fact]
-        public async Task AnImageSharedWithAFriendReachesHimAsAnImageMessageOfItsFile()
+        public void AnImageSharedWithAFriendReachesHimAsAnImageMessageOfItsFile()
         {
-            await LoggedOn();
-            var nurse = Client();
-            Assert.Equal(LoginStatus.Success, nurse.Login("nurse", "pass", LoginSource.PersonalComputer));
-            var arrived = new BlockingCollection<IChatMessage>();
-            nurse.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) arrived.Add(m); };
-            AppManager.Instance.RegisterManager<IMessageManager>(new MessageManager());
-            AppManager.Instance.RegisterManager<IGroupManager>(new InterfaceDouble<IGroupManager>().Answer("Groups", new List<LocalGroupAddress>()).Object);
-            AppManager.Instance.RegisterManager<IContactsManager>(new InterfaceDouble<IContactsManager>()
-                .Answer("ContactsAddresses", new List<LocalUserAddress> { new LocalUserAddress { Id = "acc-2", Name = "nurse" } }).Object);
-            var token = "127.0.0.1:" + _server.Server.Port + "/f-1";
-            var page = new ShareLorvizoPageViewModel(ShareType.Image, System.Net.WebUtility.UrlEncode(token));
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var nurse = Client();
+                Assert.Equal(LoginStatus.Success, nurse.Login("nurse", "pass", LoginSource.PersonalComputer));
+                var arrived = new BlockingCollection<IChatMessage>();
+                nurse.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) arrived.Add(m); };
+                var token = "127.0.0.1:" + _server.Server.Port + "/f-1";
+                ShareLorvizoPageViewModel page = null;
+                Assert.True(doctor.Until(() => AppManager.Instance.GetManager<IContactsManager>().ContactsAddresses.Any()));
 
-            ((UserAddressViewModel)page.Addresses.Single()).Checked = true;
-            page.SendShareCommand.Execute(null);
+                doctor.Ui(() =>
+                {
+                    page = new ShareLorvizoPageViewModel(ShareType.Image, System.Net.WebUtility.UrlEncode(token));
+                    ((UserAddressViewModel)page.Addresses.Single()).Checked = true;
+                    page.SendShareCommand.Execute(null);
+                });
 
-            Assert.True(arrived.TryTake(out var message, 10000));
-            var image = Assert.IsType<ImageMessage>(message);
-            Assert.Equal(token, image.ImageToken);
-            Assert.Equal(token, image.PreviewImageToken);
+                Assert.True(arrived.TryTake(out var message, 10000));
+                var image = Assert.IsType<ImageMessage>(message);
+                Assert.Equal(token, image.ImageToken);
+                Assert.Equal(token, image.PreviewImageToken);
+            }
         }
 
         [Fact]

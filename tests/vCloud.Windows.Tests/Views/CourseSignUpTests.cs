@@ -1,8 +1,7 @@
 using System;
 using System.Linq;
-using System.Threading;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using vCloud.Server;
 using vCloud.Windows.Tests.Common;
@@ -11,16 +10,16 @@ using Xunit;
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The training page (TrainingView) and a course's detail window (CourseDetailWindow) on the cloud server stand-in:
-    /// a student opens the training menu, finds the expert's course among those not started, signs up in its detail
-    /// window, and the course is then listed as signed up for, also when the page loads its lists anew.
+    /// The teaching page (TeachingView, the PC's Training menu page) on the cloud server stand-in: a student finds the
+    /// expert's course under Other courses, signs up with its SignUp button, and the course is then listed signed up
+    /// under My courses.
     /// </summary>
     public class CourseSignUpTests : IDisposable
     {
         private readonly CloudServerRun _server = new CloudServerRun(new[]
         {
             new Account { Id = "acc-t", Name = "tom", Password = "t-pass", UserType = UserTypes.Expert },
-            new Account { Id = "acc-s", Name = "sue", Password = "s-pass" }
+            new Account { Id = "acc-s", Name = "sue", Password = "s-pass", Features = { "Training" } }
         });
         private readonly CloudClientRun _sue;
 
@@ -40,26 +39,26 @@ namespace vCloud.Windows.Tests.Views
         }
 
         [Fact]
-        public void AStudentSignsUpForTheExpertsCourseAndSeesItListed()
+        public void AStudentSignsUpForTheExpertsCourseAndSeesItAmongHerCourses()
         {
-            var training = new TrainingPageViewModel();
-            var loads = 0;
-            training.CourseRefresh += (s, e) => Interlocked.Increment(ref loads);
+            var page = _sue.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>();
+            OtherCourseViewModel course = null, mine = null;
 
-            training.ClickCommand.Execute(null);
-            Assert.Same(training, _sue.WaitShown<ITrainingPageViewModel, TrainingPageViewModel>());
-            Assert.True(SpinWait.SpinUntil(() => loads == 1, 10000));
-            Assert.Empty(training.SignedUpCourses);
-            training.NotStartedCourses.Single(c => c.Course.Id == "c-1").TapCommand.Execute(null);
-            var detail = _sue.WaitShown<ICourseDetailPageViewModel, CourseDetailPageViewModel>();
-            Assert.Equal("tom", detail.TeacherName);
-            detail.SignedUpCommand.Execute(null);
+            _sue.Ui(() => page.FilterOtherCourseState = true);
+            Assert.True(_sue.Until(() => (course = Course(page)) != null));
+            Assert.Equal("Liver scan", course.Name);
+            _sue.Ui(() => course.SignUpCommand.Execute(null));
+            Assert.True(_sue.Until(() => course.IsSignedUp && !course.SignUpCommand.IsVisible));
+            _sue.Ui(() => page.FilterMyCourseState = true);
 
-            Assert.True(SpinWait.SpinUntil(() => training.SignedUpCourses.Any(c => c.Course.Id == "c-1"), 10000));
-            training.ClickCommand.Execute(null);
-            Assert.True(SpinWait.SpinUntil(() => loads == 2, 10000));
-            Assert.Equal("Liver scan", Assert.Single(training.SignedUpCourses).CourseName);
-            Assert.DoesNotContain(training.NotStartedCourses, c => c.Course.Id == "c-1");
+            Assert.True(_sue.Until(() => (mine = Course(page)) != null && mine != course));
+            Assert.True(mine.IsSignedUp);
+            Assert.True(mine.CancelSignUpCommand.IsVisible);
+        }
+
+        private static OtherCourseViewModel Course(TeachingPageViewModel page)
+        {
+            return page.Groups.SelectMany(g => g.Courses).OfType<OtherCourseViewModel>().SingleOrDefault(c => c.Id == "c-1");
         }
     }
 }

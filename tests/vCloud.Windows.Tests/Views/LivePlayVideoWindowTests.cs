@@ -1,56 +1,52 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Threading.Tasks;
-using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
-using Alsaren.vCloud.Protocol.Infrastructures;
-using vCloud.Windows.Common;
-using vCloud.Windows.Tests.Displayers;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The terminal's live window (Live/PlayVideoWindow over the LivePageViewModel a terminal opens): its first
-    /// player is the opened terminal's, live (F1 exports its links) once the manager raises that terminal's
-    /// addresses; closing the page lets the manager go.
+    /// The terminal's live window (Live/PlayVideoWindow over the LivePageViewModel a terminal of the Live page opens),
+    /// on the cloud server stand-in: its first player is the opened terminal's, live (F1 exports its links) once the
+    /// server gives that terminal's address; closing the page lets the player and the live manager go.
     /// </summary>
     public class LivePlayVideoWindowTests : IDisposable
     {
+        private readonly CloudServerRun _server = new CloudServerRun(
+            new[] { new Account { Id = "acc-1", Name = "doctor", Password = "secret", Features = { "Live" }, Terminals = { "t1" } } },
+            new[] { new Terminal { Id = "t1", Name = "Terminal 1", Online = true, SupportLive = true, LiveUrl = "rtmp://t1" } });
+
         public void Dispose()
         {
-            AppManager.Instance.Clear();
+            _server.Dispose();
         }
 
         [Fact]
         public void OpenedTerminalsPlayerGoesLiveWithItsAddressesAndIsLetGoOnClose()
         {
-            EventHandler<IEnumerable<UrlNotification>> liveUrlActived = null;
-            AppManager.Instance.Clear();
-            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("MainDispatcher", dispatcher).Answer("LivePlayManager", new LivePlayerManager()).Object);
-            AppManager.Instance.RegisterManager<IvCloudClientManager>(new InterfaceDouble<IvCloudClientManager>().Object);
-            AppManager.Instance.RegisterManager<IScreenStatusManager>(new InterfaceDouble<IScreenStatusManager>().Object);
-            AppManager.Instance.RegisterManager<ILiveUSManager>(new InterfaceDouble<ILiveUSManager>()
-                .Answer("add_LiveUrlActived", args => { liveUrlActived += (EventHandler<IEnumerable<UrlNotification>>)args[0]; return null; })
-                .Answer("remove_LiveUrlActived", args => { liveUrlActived -= (EventHandler<IEnumerable<UrlNotification>>)args[0]; return null; })
-                .Answer("CloseTerminalVideoAsync", Task.CompletedTask).Object);
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var terminals = doctor.WaitShown<ITerminalsPageViewModel, TerminalsPageViewModel>();
+                TerminalViewModel terminal = null;
+                Assert.True(doctor.Until(() => (terminal = terminals.Terminals.SingleOrDefault()) != null));
+                doctor.Ui(() => terminal.PlayVideoCommand.Execute(null));
+                var page = doctor.WaitShown<ITerminalVideoPageViewModel, LivePageViewModel>();
+                var player = page.LiveArea.LivePlayers.Single();
+                var live = AppManager.Instance.GetManager<ILiveUSManager>();
 
-            var page = new LivePageViewModel("t1", "Terminal 1");
-            var player = page.LiveArea.LivePlayers.Single();
-            Assert.Equal("t1", player.Terminal.Id);
+                Assert.Equal("t1", player.Terminal.Id);
+                Assert.True(doctor.Until(() => player.IsLive));
+                Assert.Equal(new[] { "rtmp://t1" }, live.GetUrlFromRequest(string.Empty, "t1"));
 
-            liveUrlActived(this, new[] { new UrlNotification { Id = "t2", LiveUrl = "rtmp://t2", Description = ChannelDescription.CameraChannel } });
-            Assert.False(player.IsLive);
-            liveUrlActived(this, new[] { new UrlNotification { Id = "t1", LiveUrl = "rtmp://t1", Description = ChannelDescription.CameraChannel } });
-            Assert.True(player.IsLive);
-
-            page.Dispose();
-            Assert.Null(liveUrlActived);
-            Assert.False(player.IsLive);
+                doctor.Ui(() => page.Dispose());
+                Assert.True(doctor.Until(() => !player.IsLive && string.IsNullOrEmpty(live.PlayingTerminalId)));
+            }
         }
     }
 }

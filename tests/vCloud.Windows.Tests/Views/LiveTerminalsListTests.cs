@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
@@ -39,23 +38,30 @@ namespace vCloud.Windows.Tests.Views
         {
             // The account's terminals reach the live manager once the main page has loaded the account's details.
             var live = AppManager.Instance.GetManager<ILiveUSManager>();
-            Assert.True(SpinWait.SpinUntil(() => live.Terminals?.Count == 2, 10000));
-            new ChatMoreFeatureViewModel("chat-1").LiveCommand.Execute(null);
+            Assert.True(_doctor.Until(() => live.Terminals?.Count == 2));
+            _doctor.Ui(() => new ChatMoreFeatureViewModel("chat-1").LiveCommand.Execute(null));
             var page = _doctor.WaitShown<IChooseTerminalPageViewModel, ChooseTerminalPageViewModel>();
 
             // The window is loaded (LiveTerminalsWindow.OnLoaded).
-            page.InitTerminals();
-            Assert.Equal(new[] { "on", "off" }, page.Terminals.Select(t => t.Id));
+            _doctor.Ui(page.InitTerminals);
+            Assert.Equal(new[] { "on", "off" }, Ids(page));
 
             // Closed (OnClosed); then the account is given a third terminal, and the live manager takes it in.
-            page.UnInitTerminals();
+            _doctor.Ui(page.UnInitTerminals);
             _server.Server.Data.Accounts.Single().Terminals.Add("new");
             Assert.True(live.RefreshTerminalsAsync(string.Empty).Result);
-            Assert.Equal(new[] { "on", "off" }, page.Terminals.Select(t => t.Id));
+            Assert.Equal(new[] { "on", "off" }, Ids(page));
 
             // Opened again.
-            page.InitTerminals();
-            Assert.Equal(new[] { "new", "on", "off" }, page.Terminals.Select(t => t.Id));
+            _doctor.Ui(page.InitTerminals);
+            Assert.Equal(new[] { "new", "on", "off" }, Ids(page));
+        }
+
+        private string[] Ids(ChooseTerminalPageViewModel page)
+        {
+            string[] ids = null;
+            _doctor.Ui(() => ids = page.Terminals.Select(t => t.Id).ToArray());
+            return ids;
         }
 
         private static Terminal Terminal(string id, bool online, int day)

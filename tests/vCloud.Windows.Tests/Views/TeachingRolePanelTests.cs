@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
@@ -11,16 +10,16 @@ using Xunit;
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The teaching page (TeachingView) shows the role panel of its view model's CurrentRoleViewModel: a click on the
-    /// teaching menu chooses it from the account logged on, on the cloud server stand-in (an expert teaches and finds
-    /// the courses he gives; any other account is a student).
+    /// The teaching page (TeachingView, the Training menu's page on the PC) shows the role panel of its view model's
+    /// CurrentRoleViewModel: shown as the account's first menu entry, it chooses it from the account logged on, on the
+    /// cloud server stand-in (an expert teaches and finds the courses he gives; any other account is a student).
     /// </summary>
     public class TeachingRolePanelTests : IDisposable
     {
         private readonly CloudServerRun _server = new CloudServerRun(new[]
         {
-            new Account { Id = "acc-t", Name = "tom", Password = "t-pass", UserType = UserTypes.Expert },
-            new Account { Id = "acc-s", Name = "sue", Password = "s-pass" }
+            new Account { Id = "acc-t", Name = "tom", Password = "t-pass", UserType = UserTypes.Expert, Features = { "Training" } },
+            new Account { Id = "acc-s", Name = "sue", Password = "s-pass", Features = { "Training" } }
         });
 
         public TeachingRolePanelTests()
@@ -41,19 +40,13 @@ namespace vCloud.Windows.Tests.Views
         {
             using (var tom = new CloudClientRun(_server, "tom", "t-pass"))
             {
-                var page = new TeachingPageViewModel();
-                page.ClickCommand.Execute(null);
-                Assert.Same(page, tom.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>());
+                var page = tom.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>();
                 Assert.IsType<ExpertViewModel>(page.CurrentRoleViewModel);
-                Assert.True(SpinWait.SpinUntil(() => page.Groups.SelectMany(g => g.Courses).Any(), 10000));
-                Assert.IsType<UsCourseViewModel>(page.Groups.SelectMany(g => g.Courses).Single());
+                Assert.True(tom.Until(() => page.Groups.SelectMany(g => g.Courses).SingleOrDefault() is UsCourseViewModel));
             }
             using (var sue = new CloudClientRun(_server, "sue", "s-pass"))
             {
-                var page = new TeachingPageViewModel();
-                page.ClickCommand.Execute(null);
-                Assert.Same(page, sue.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>());
-                Assert.IsType<StudentViewModel>(page.CurrentRoleViewModel);
+                Assert.IsType<StudentViewModel>(sue.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>().CurrentRoleViewModel);
             }
         }
     }
