@@ -96,8 +96,10 @@ namespace Alsaren.Tests.Startup
                     "DREnhanceSector", "License", "Copyright", "DemoMode", "ServerPath", "IsAuthentication", "ServerUser", "ServerPwd" });
             Assert.All(keys, key => Assert.NotNull(settings.Parameters.TryGetItem(key)));
             Assert.IsType<FloatParameter>(settings.Parameters.TryGetItem("BodyPatternSize"));
-            // The probe manager holds the machine's probe ports, the first active.
+            // The probe manager holds the machine's probe ports, the first active, and its scan image
+            // takes the image area of the 1920 x 1080 main monitor (MainWindowLayout unset).
             Assert.True(ServiceManager.Instance.GetService<IProbeManager>().ProbeSlots[0].IsActive);
+            Assert.Equal(new IntSize(1728, 972), ServiceManager.Instance.GetService<IProbeManager>().ScanImage.Size);
             // No dongle here: the licence is refused.
             Assert.False(start.LicenceValid);
             // The store keys have somewhere to store to.

@@ -14,8 +14,10 @@ namespace Alsaren.Models.Base
 {
     /// <summary>
     /// Written from its callers: the layout of the scan image's screen (the main monitor, the
-    /// columns beside the image, the full-screen switch, the rotation). The sizes of the visuals
-    /// are the renderer's; none here, so a visual keeps the size it is given.
+    /// columns beside the image, the full-screen switch, the rotation). The scan image takes the
+    /// image area between the columns (MaxImageWidth x MaxImageHeight, which a dual layout halves
+    /// by DualImageWidth); the sizes of the visuals are the renderer's, so a visual keeps the size
+    /// it is given.
     /// </summary>
     public class LayoutSchema : ILayoutSchema
     {
@@ -152,6 +154,7 @@ namespace Alsaren.Models.Base
         public void Initialize(IScanImage scanImage)
         {
             _scanImage = scanImage;
+            _scanImage.Size = new IntSize(MaxImageWidth, MaxImageHeight);
         }
 
         public Func<IVisualArea, DRect[], DRect[]> GetCustomizeVisualAreaRegions(IVisual visual)
