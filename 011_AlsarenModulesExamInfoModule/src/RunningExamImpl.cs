@@ -234,7 +234,7 @@ namespace Alsaren.Modules.ExamInfoModule
 
         /// <summary>
         /// Subscribes to application lookups, clipboard display, and the scan image's visual and
-        /// live scan events, makes the clipboard's stored images clips of its exam, then syncs once
+        /// live scan events, makes the clipboard's locally stored images clips of its exam, then syncs once
         /// with the current active visual.
         /// </summary>
         void IPostInitialize.PostInitialize()
@@ -246,6 +246,10 @@ namespace Alsaren.Modules.ExamInfoModule
                 OnClipImageStartDisplay;
             clipboardService.RegisterClipImageContainerCreator((saveOnLocal, source) =>
             {
+                if (!saveOnLocal)
+                {
+                    return new DefaultClipImage();
+                }
                 EnsureCurrentExamAvailable(true);
                 return CurrentExam.GetClipImage();
             });

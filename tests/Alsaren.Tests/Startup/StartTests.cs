@@ -175,6 +175,42 @@ namespace Alsaren.Tests.Startup
         }
 
         [Fact]
+        public void APictureStoredInADualLayoutReplaysInAreaAAsTheActiveVisual()
+        {
+            var start = new Bootstrapper(_bin);
+            start.Start(Enumerable.Empty<ServiceRegistration>());
+            var screen = new InterfaceDouble<IBitmapSource>().Answer("PixelWidth", 1).Answer("PixelHeight", 1).Answer("ToBytes", new byte[4]);
+            start.ImageStorage.CaptureSource = new InterfaceDouble<ISnapshotSource>().Answer("TakeSnapshot", screen.Object).Object;
+            var scanImage = ServiceManager.Instance.GetService<IProbeManager>().ScanImage;
+            scanImage.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.Dual);
+            var clip = new DefaultClipImage { MultiDisplayFormat = (int)MultiDisplayFormatEnum.Dual };
+            var folder = Directory.CreateDirectory(Path.GetDirectoryName(clip.GetImageFilePathPattern())).FullName;
+            try
+            {
+                using (ImageTypes.CreateCurrentImageTypeSetter("IMAGE"))
+                {
+                    clip.ImageType = ImageTypes.CurrentType.Id;
+                    clip.StorePrimaryImageData(scanImage, new Dictionary<ReferenceAreaEnum, BaseState> { { ReferenceAreaEnum.A, VisualStates.FreezedSingle } },
+                        new ExtraCommand());
+                }
+                // The clipboard replays a clip of active area -1 as DisplayClipImageImpl does: its whole-screen file, single layout, area A.
+                var file = Assert.Single(clip.GetAllVisualDataFilePaths(".png"));
+                scanImage.ReplayClipImages(null, clip.ImageId, new[] { new ReplayFileInfo(file.Key, file.Value) }, MultiDisplayFormatEnum.Single, ReferenceAreaEnum.A, true);
+
+                var replay = Assert.IsAssignableFrom<IReplayVisual>(scanImage.CurrentVisuals[ReferenceAreaEnum.A]);
+                Assert.Same(replay, scanImage.ActiveVisual);
+                Assert.Equal(file.Value, replay.ImageFilePath);
+            }
+            finally
+            {
+                foreach (var file in Directory.GetFiles(folder, clip.ImageId + "*"))
+                {
+                    File.Delete(file);
+                }
+            }
+        }
+
+        [Fact]
         public void ANewExamOfTheRunningExamReachesTheLiveVisualAndTheNextOneOnceItIsClosed()
         {
             new Bootstrapper(_bin).Start(Enumerable.Empty<ServiceRegistration>());

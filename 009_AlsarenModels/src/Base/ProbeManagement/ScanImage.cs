@@ -186,7 +186,9 @@ namespace Alsaren.Models.Base
 
         /// <summary>
         /// The live image freezes and the clip replays in its layout, each file in a replay visual
-        /// of its area; the clip's active area is the active one, and is returned.
+        /// of its area (a file of no area of the layout, such as a split layout's whole-screen
+        /// picture of area -1, in the active area given); the clip's active area is the active one,
+        /// and is returned.
         /// </summary>
         public ReferenceAreaEnum ReplayClipImages(IExamInfo exam, string imageId, IEnumerable<ReplayFileInfo> replayFiles,
             MultiDisplayFormatEnum replayDisplayFormat, ReferenceAreaEnum replayActiveImageAera,
@@ -194,7 +196,9 @@ namespace Alsaren.Models.Base
         {
             FreezeAllVisual();
             UpdateMultiDisplayFormat(replayDisplayFormat, replayActiveImageAera);
-            Replay(exam, imageId, replayFiles.Select(x => new KeyValuePair<ReferenceAreaEnum, string>(x.ReplayImageArea, x.FilePath)));
+            var areas = AreaCount(DisplayFormat);
+            Replay(exam, imageId, replayFiles.Select(x => new KeyValuePair<ReferenceAreaEnum, string>(
+                x.ReplayImageArea >= ReferenceAreaEnum.A && (int)x.ReplayImageArea < areas ? x.ReplayImageArea : replayActiveImageAera, x.FilePath)));
             return ActiveImageArea;
         }
 
