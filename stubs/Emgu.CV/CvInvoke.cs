@@ -429,8 +429,6 @@ namespace Emgu.CV.Util
 
         public void Push(VectorOfPoint value) => _vectors.Add(value);
 
-        public Point[][] ToArrayOfArray() => _vectors.Select(v => v.ToArray()).ToArray();
-
         public void Dispose()
         {
         }

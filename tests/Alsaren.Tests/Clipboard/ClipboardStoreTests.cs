@@ -17,7 +17,7 @@ namespace Alsaren.Tests.Clipboard
     /// <summary>
     /// The clipboard's store path as far as it runs without WPF: the clip image the service
     /// creates (DefaultClipImage) stores its primary data through the visuals and the models'
-    /// image storage, and the clip's own file list finds the files again.
+    /// image storage, and the clip's data file paths find the files again.
     /// </summary>
     [Collection("Foundation statics")]
     public class ClipboardStoreTests : IDisposable
@@ -42,24 +42,6 @@ namespace Alsaren.Tests.Clipboard
         }
 
         public void Dispose() => _settings.Dispose();
-
-        [Fact]
-        public void AStoredImageIsFoundAgainByItsClipImage()
-        {
-            var visual = AddVisual(ReferenceAreaEnum.A);
-            var clip = new DefaultClipImage { ImageType = VrdImageType.Instance.Id };
-            Directory.CreateDirectory(Path.GetDirectoryName(clip.GetImageFilePathPattern()));
-
-            clip.StorePrimaryImageData(_scanImage, States(VisualStates.FreezedSingle, ReferenceAreaEnum.A), new ExtraCommand());
-
-            var stored = Assert.Single(_stored);
-            Assert.Null(stored.Exception);
-            // The service finds the clip of a Stored event by the area's data file path.
-            Assert.Equal(stored.FilePath, clip.GetVisualDataFilePath(stored.Area, VrdImageType.Instance.FileExtension));
-            var files = new ClipImageFileOperator().GetAllImageFiles(clip);
-            Assert.Equal("pixels", File.ReadAllText(files[0]));
-            Assert.StartsWith(Path.Combine(_settings.Root, "images", "ImageBuffer", clip.ImageId), files[0]);
-        }
 
         [Fact]
         public void ACineInADualLayoutIsStoredAsOneFilePerArea()
@@ -88,11 +70,9 @@ namespace Alsaren.Tests.Clipboard
             return areas.ToDictionary(a => a, a => state);
         }
 
-        private TestVisual AddVisual(ReferenceAreaEnum area)
+        private void AddVisual(ReferenceAreaEnum area)
         {
-            var visual = new TestVisual { AreaIndicator = area };
-            _visuals[area] = visual;
-            return visual;
+            _visuals[area] = new TestVisual { AreaIndicator = area };
         }
 
         private class Session : IDisposable

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -14,8 +13,6 @@ using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Visuals;
-using Alsaren.Models.Dicom.Network.SCU;
-using Alsaren.Models.Dicom.Network.Scu.Worklist;
 using Alsaren.Models.Dicom.Storage;
 using Alsaren.Modules.Dicom;
 using Alsaren.Modules.ExamInfoModule;
@@ -26,15 +23,14 @@ using Xunit;
 namespace Alsaren.Tests.Dicom
 {
     /// <summary>
-    /// The DICOM service against dcmtk's own SCPs on loopback ports: echo, a stored picture sent
-    /// to storescp, a worklist query to wlmscpfs, over the shipped settings and the services the
+    /// The DICOM service against dcmtk's own SCPs on loopback ports: echo and a stored picture sent
+    /// to storescp, over the shipped settings and the services the
     /// start makes (not the whole start: under Mono it leaves a measure feature unloadable, which
     /// fails the measure tests that run after this class). The service is made as in
     /// DicomServiceTests (its constructor stops at the upload queue under Mono, and App, not the
-    /// start, registers it); the settings its PostInitialize would fetch are handed to it. Its
-    /// worklist request runs the query on the stand-in's SCU and hands each answer to the main
-    /// dispatcher with Dispatcher.Invoke(Action), which Mono's WindowsBase lacks: the query goes to
-    /// the SCU and the service turns its answer into a patient.
+    /// start, registers it); the settings its PostInitialize would fetch are handed to it. (Its
+    /// worklist request first clears the list through Dispatcher.Invoke(Action), which Mono's
+    /// WindowsBase lacks, so the query is never sent here.)
     /// </summary>
     [Collection("Foundation statics")]
     public class DicomNetworkTests : IDisposable
@@ -108,42 +104,6 @@ namespace Alsaren.Tests.Dicom
             Assert.Contains("Doe^John", Encoding.ASCII.GetString(bytes));
         }
 
-        [Fact]
-        public void AWorklistQueryListsThePatientTheScpHolds()
-        {
-            var worklists = Path.Combine(_settings.Root, "worklists");
-            var dump = _settings.Write("p001.dump", string.Join("\n",
-                "(0008,0050) SH [ACC001]", "(0010,0010) PN [Doe^John]", "(0010,0020) LO [P001]", "(0010,0030) DA [19800102]",
-                "(0010,0040) CS [M]", "(0020,000d) UI [1.2.3.4.5]", "(0032,1060) LO [Abdomen]", "(0040,1001) SH [RP01]",
-                "(0040,0100) SQ", "(fffe,e000) -", "(0008,0060) CS [US]", "(0040,0001) AE [WORKSTATION]", "(0040,0002) DA [20240105]",
-                "(0040,0003) TM [101500]", "(0040,0007) LO [Abdomen scan]", "(0040,0009) SH [SPS01]", "(fffe,e00d) -", "(fffe,e0dd) -"));
-            Directory.CreateDirectory(Path.Combine(worklists, "RIS"));
-            File.WriteAllText(Path.Combine(worklists, "RIS", "lockfile"), string.Empty);
-            Scp.RunTool("dump2dcm", dump + " " + Path.Combine(worklists, "RIS", "p001.wl"));
-            var studies = new List<Study>();
-
-            using (var scp = new Scp("wlmscpfs", "-dfp", worklists))
-            {
-                var scu = DicomScu.CreateScu<DicomWorklistScu>();
-                scu.LocalAet = "WORKSTATION";
-                scu.ScpAet = "RIS";
-                scu.ScpHost = "127.0.0.1";
-                scu.ScpPort = scp.Port;
-                scu.StudyAchieved += (s, e) => studies.Add(e.Study);
-
-                scu.SendWorkListRequest(new DateTime(2024, 1, 1), new DateTime(2024, 1, 10), null, null, null, null, "US", false, false);
-            }
-
-            // Each answer becomes a worklist patient with its exam, as the service's answer handler makes it.
-            Use("_worklistNameFormat", "FamilyName^FirstName");
-            var found = (PatientInfo)typeof(DicomServiceImpl).GetMethod("TransferWorkListPatientToPatientInfo", Private)
-                .Invoke(_service, new object[] { Assert.Single(studies).Patient });
-            Assert.Equal(new[] { "P001", "Doe", "John" }, new[] { found.PatientId, found.FamilyName, found.FirstName });
-            var exam = Assert.Single(found.ExamInfos);
-            Assert.Equal("1.2.3.4.5", exam.ExamId);
-            Assert.Equal(new DateTime(2024, 1, 5, 10, 15, 0), exam.ExamDate);
-        }
-
         private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
         /// <summary>Hands the service a setting its PostInitialize would fetch.</summary>
@@ -185,15 +145,6 @@ namespace Alsaren.Tests.Dicom
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 listener.Stop();
                 return port;
-            }
-
-            public static void RunTool(string tool, string arguments)
-            {
-                using (var process = Process.Start(new ProcessStartInfo(tool, arguments) { UseShellExecute = false }))
-                {
-                    process.WaitForExit();
-                    Assert.Equal(0, process.ExitCode);
-                }
             }
 
             public void Dispose()

@@ -5,7 +5,6 @@ using System.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Presentation.Shell.Startup;
-using Alsaren.Services.ServiceManagerImpl;
 
 namespace Alsaren.Tests.Foundation
 {
@@ -45,16 +44,6 @@ namespace Alsaren.Tests.Foundation
         /// A shipped file's copy, by its path under etc\.
         /// </summary>
         public string Etc(string relativePath) => Path.Combine(Root, "etc", relativePath);
-
-        /// <summary>
-        /// The start's first step only: the settings of etc\Setup and the service registry.
-        /// </summary>
-        public void Settings()
-        {
-            ServiceManager.AssignRootPath(Bin);
-            ResourceManager.Initialize(new ResourceManagerImpl(Bin));
-            ServiceManager.SetServiceManager(new ServiceManagerImpl());
-        }
 
         /// <summary>
         /// The workstation's start; of the services App hands in (their classes hold WPF types) only those given.

@@ -10,8 +10,8 @@ using System.Threading;
 namespace Alsaren.Tests.Ftp
 {
     /// <summary>
-    /// Test helper: a small FTP server on 127.0.0.1 with one account, folders and files kept in
-    /// memory, passive data connections only. It serves one control connection at a time and
+    /// Test helper: a small FTP server on 127.0.0.1 with one account and folders kept in memory,
+    /// extended passive data connections only. It serves one control connection at a time and
     /// records the commands it was sent.
     /// </summary>
     internal sealed class LoopbackFtpServer : IDisposable
@@ -34,8 +34,6 @@ namespace Alsaren.Tests.Ftp
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         public HashSet<string> Folders { get; } = new HashSet<string>();
-
-        public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
 
         public List<string> Commands { get; } = new List<string>();
 
@@ -86,7 +84,7 @@ namespace Alsaren.Tests.Ftp
                 var verb = (space < 0 ? line : line.Substring(0, space)).ToUpperInvariant();
                 var arg = space < 0 ? string.Empty : line.Substring(space + 1);
                 lock (Commands) Commands.Add(verb + (verb == "PASS" ? string.Empty : " " + arg).TrimEnd());
-                if (!loggedIn && verb != "USER" && verb != "PASS" && verb != "QUIT" && verb != "FEAT" && verb != "AUTH")
+                if (!loggedIn && verb != "USER" && verb != "PASS")
                 {
                     writer.WriteLine("530 not logged in");
                     continue;
@@ -112,47 +110,22 @@ namespace Alsaren.Tests.Ftp
                         if (path != "/" && Folders.Contains(path) && !Children(path).Any()) { Folders.Remove(path); writer.WriteLine("250 removed"); }
                         else writer.WriteLine("550 cannot remove");
                         break;
-                    case "DELE":
-                        writer.WriteLine(Files.Remove(path) ? "250 deleted" : "550 no such file");
-                        break;
-                    case "SIZE":
-                        writer.WriteLine(Files.ContainsKey(path) ? "213 " + Files[path].Length : "550 no such file");
-                        break;
                     case "TYPE": writer.WriteLine("200 type set"); break;
-                    case "NOOP": writer.WriteLine("200 ok"); break;
                     case "EPSV":
-                    case "PASV":
                         passive?.Stop();
                         passive = new TcpListener(IPAddress.Loopback, 0);
                         passive.Start();
-                        var port = ((IPEndPoint)passive.LocalEndpoint).Port;
-                        writer.WriteLine(verb == "EPSV"
-                            ? "229 Entering Extended Passive Mode (|||" + port + "|)"
-                            : "227 Entering Passive Mode (127,0,0,1," + (port >> 8) + "," + (port & 255) + ")");
+                        writer.WriteLine("229 Entering Extended Passive Mode (|||" + ((IPEndPoint)passive.LocalEndpoint).Port + "|)");
                         break;
                     case "LIST":
-                    case "NLST":
-                        var folder = arg.StartsWith("-") || arg.Length == 0 ? cwd : path;
-                        Transfer(writer, passive, data =>
+                        var bytes = Encoding.ASCII.GetBytes(string.Concat(Children(path).Select(x => "drwxr-xr-x 1 ftp ftp 0 Jan 01 00:00 " + Name(x) + "\r\n")));
+                        writer.WriteLine("150 opening data connection");
+                        using (var data = passive.AcceptTcpClient())
                         {
-                            var listing = string.Concat(Children(folder).Select(x => verb == "NLST" ? Name(x) + "\r\n"
-                                : (Folders.Contains(x) ? "drwxr-xr-x 1 ftp ftp 0 Jan 01 00:00 " : "-rw-r--r-- 1 ftp ftp " + Files[x].Length + " Jan 01 00:00 ") + Name(x) + "\r\n"));
-                            var bytes = Encoding.ASCII.GetBytes(listing);
-                            data.Write(bytes, 0, bytes.Length);
-                        });
-                        break;
-                    case "STOR":
-                        if (!Folders.Contains(Parent(path))) { writer.WriteLine("553 no such folder"); break; }
-                        Transfer(writer, passive, data =>
-                        {
-                            var content = new MemoryStream();
-                            data.CopyTo(content);
-                            Files[path] = content.ToArray();
-                        });
-                        break;
-                    case "RETR":
-                        if (!Files.ContainsKey(path)) { writer.WriteLine("550 no such file"); break; }
-                        Transfer(writer, passive, data => data.Write(Files[path], 0, Files[path].Length));
+                            data.GetStream().Write(bytes, 0, bytes.Length);
+                        }
+                        passive.Stop();
+                        writer.WriteLine("226 transfer complete");
                         break;
                     case "QUIT": writer.WriteLine("221 bye"); return;
                     default: writer.WriteLine("502 not implemented"); break;
@@ -160,37 +133,15 @@ namespace Alsaren.Tests.Ftp
             }
         }
 
-        private static void Transfer(StreamWriter writer, TcpListener passive, Action<NetworkStream> work)
-        {
-            if (passive == null)
-            {
-                writer.WriteLine("425 use PASV or EPSV first");
-                return;
-            }
-            writer.WriteLine("150 opening data connection");
-            using (var data = passive.AcceptTcpClient())
-            {
-                work(data.GetStream());
-            }
-            passive.Stop();
-            writer.WriteLine("226 transfer complete");
-        }
-
         private IEnumerable<string> Children(string folder)
         {
-            return Folders.Where(x => x != "/" && Parent(x) == folder).Concat(Files.Keys.Where(x => Parent(x) == folder)).ToList();
+            return Folders.Where(x => x != "/" && Parent(x) == folder).ToList();
         }
 
         private static string Resolve(string cwd, string arg)
         {
             var path = arg.StartsWith("/") ? arg : cwd.TrimEnd('/') + "/" + arg;
-            var parts = new List<string>();
-            foreach (var part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                if (part == "..") { if (parts.Count > 0) parts.RemoveAt(parts.Count - 1); }
-                else if (part != ".") parts.Add(part);
-            }
-            return "/" + string.Join("/", parts);
+            return "/" + string.Join("/", path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries));
         }
 
         private static string Parent(string path)

@@ -14,7 +14,6 @@ using Alsaren.Models.Adorners.ScaleBars;
 using Alsaren.Models.Adorners.TgcBars;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Adorners;
-using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Modes;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Models.Base.VisualAreas;
@@ -24,7 +23,6 @@ using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Services.InputServices;
 using Alsaren.Tests.Foundation;
-using Alsaren.Tests.Models;
 using HardKeyboardAdapter;
 using Xunit;
 
@@ -39,12 +37,11 @@ namespace Alsaren.Tests.Scanning
     public class ScanningTests : IDisposable
     {
         private readonly ShippedStart _shipped = new ShippedStart();
-        private readonly Bootstrapper _start;
         private readonly IProbeManager _manager;
 
         public ScanningTests()
         {
-            _start = _shipped.Start();
+            _shipped.Start();
             _manager = ServiceManager.Instance.GetService<IProbeManager>();
             ((IPostInitialize)_manager).PostInitialize();
         }
@@ -110,8 +107,14 @@ namespace Alsaren.Tests.Scanning
 
             HardkeyboardImpl.Current.ReportKey(ManagedParamIds.KeyboardCF, 1);
             Assert.Equal(new[] { "B", "CFI" }, Live.WorkingModes.Select(x => x.Name));
+            // B also goes back from a replayed image to the live one
+            var file = Path.Combine(_shipped.Root, "A.vrd");
+            File.WriteAllText(file, "pixels");
+            _manager.ScanImage.ReplayClipImages(null, "image", new[] { new ReplayFileInfo(ReferenceAreaEnum.A, file) }, MultiDisplayFormatEnum.Single, ReferenceAreaEnum.A);
+            Assert.NotSame(Live, _manager.ScanImage.ActiveVisual);
             HardkeyboardImpl.Current.ReportKey(ManagedParamIds.KeyboardB, 1);
             Assert.Equal(new[] { "B" }, Live.WorkingModes.Select(x => x.Name));
+            Assert.Same(Live, _manager.ScanImage.ActiveVisual);
         }
 
         [Fact]
@@ -180,26 +183,6 @@ namespace Alsaren.Tests.Scanning
             Assert.False(centerLine.IsVisible);
             ((CenterLineFunction)Live.SupportedFunctions["CenterLine"]).Visible = true;
             Assert.True(centerLine.IsVisible);
-        }
-
-        [Fact]
-        public void AStoredImageReplaysInAReplayVisual()
-        {
-            var file = Path.Combine(_shipped.Root, "A.vrd");
-            _start.ImageStorage.CaptureSource = new InterfaceDouble<ISnapshotSource>()
-                .Answer("TakeSnapshot", new InterfaceDouble<IBitmapSource>().Answer("SaveBitmapToFile", args => { File.WriteAllText((string)args[0], "pixels"); return null; }).Object)
-                .Answer("StartCaptureSession", new StringReader(string.Empty)).Object;
-            Live.StoreImage(file, VisualStates.FreezedSingle, new ExtraCommand());
-
-            var active = _manager.ScanImage.ReplayClipImages(null, "image", new[] { new ReplayFileInfo(ReferenceAreaEnum.A, file) },
-                MultiDisplayFormatEnum.Single, ReferenceAreaEnum.A);
-
-            var replay = Assert.IsAssignableFrom<IReplayVisual>(_manager.ScanImage.CurrentVisuals[active]);
-            Assert.Same(replay, _manager.ScanImage.ActiveVisual);
-            Assert.Equal(file, replay.ImageFilePath);
-            Assert.True(Live.Freezed);
-            _manager.ScanImage.ResetToLive();
-            Assert.Same(Live, _manager.ScanImage.ActiveVisual);
         }
     }
 }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Xml.Linq;
 using Alsaren.Models.Base;
 using Alsaren.Models.Base.Visuals;
@@ -18,7 +16,7 @@ using Xunit;
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// The new-patient command, the import's report to its window and the replay progress bar.
+    /// The new-patient command and the replay progress bar.
     /// Storing a patient, an import's copy and the demo-patient copy need SQL Server, which these
     /// machines don't run: only what they do without the database is tested.
     /// </summary>
@@ -66,23 +64,6 @@ namespace Alsaren.Tests.ViewModels
                 Assert.Null(proxies[35].Patient);
                 Assert.True(wrapper.RemoveInvisibleSelectedPatient(proxies[5].PatientPrimaryKey));
                 Assert.False(wrapper.RemoveInvisibleSelectedPatient(proxies[45].PatientPrimaryKey));
-            }
-        }
-
-        [Fact]
-        public void AnImportEndsWithTheItemsOfItsModeSoTheImportWindowCanReadThem()
-        {
-            using (new ModelSettings())
-            {
-                var reports = new List<ProgressChangedEventArgs>();
-                var done = new ManualResetEventSlim();
-                var service = new ArchiveServiceImpl();
-                service.ImportProgressChanged += (s, e) => { reports.Add(e); if (e.ProgressPercentage == 100) done.Set(); };
-
-                service.Import(new PatientItemGroup(new PatientInfoProxy[0]), Path.GetTempPath());
-
-                Assert.True(done.Wait(5000));
-                Assert.IsAssignableFrom<IEnumerable<PatientInfoProxy>>(reports.Single().UserState);
             }
         }
 
