@@ -71,17 +71,6 @@ namespace vCloud.Windows.Extensions
                     return frameworkElement.FindResource("MyLiveMessageTemplate") as DataTemplate;
                 }
 
-                if (item is MyLiveTalkingMessageViewModel)
-                {
-                    return frameworkElement.FindResource("MyLiveTalkingMessageTemplate") as DataTemplate;
-                }
-
-                // RTC live-talk messages share the ordinary live-talk template on the sender side.
-                if (item is MyRTCLiveTalkingMessageViewModel)
-                {
-                    return frameworkElement.FindResource("MyLiveTalkingMessageTemplate") as DataTemplate;
-                }
-
                 if (item is OtherTextMessageViewModel)
                 {
                     return frameworkElement.FindResource("OtherTextMessageTemplate") as DataTemplate;
@@ -110,32 +99,6 @@ namespace vCloud.Windows.Extensions
                 if (item is OtherLiveMessageViewModel)
                 {
                     return frameworkElement.FindResource("OtherLiveMessageTemplate") as DataTemplate;
-                }
-
-                if (item is OtherLiveTalkingMessageViewModel)
-                {
-                    return frameworkElement.FindResource("OtherLiveTalkingMessageTemplate") as DataTemplate;
-                }
-
-                // RTC live-talk messages share the ordinary live-talk template on the receiving
-                // side.
-                if (item is OtherRTCLiveTalkingMessageViewModel)
-                {
-                    return frameworkElement.FindResource("OtherLiveTalkingMessageTemplate") as DataTemplate;
-                }
-
-                // All four training text and emoticon types, sent or received, use one shared
-                // template.
-                if (item is MyTrainingTextMessageViewModel || item is OtherTrainingTextMessageViewModel ||
-                    item is MyTrainingEmoticonMessageViewModel || item is OtherTrainingEmoticonMessageViewModel)
-                {
-                    return frameworkElement.FindResource("TextOrEmoticonMessageTemplate") as DataTemplate;
-                }
-
-                // Self video messages reuse the sender-side video template.
-                if (item is MyVideoMessageViewModel || item is SelfVideoMessageViewModel)
-                {
-                    return frameworkElement.FindResource("MyVideoMessageTemplate") as DataTemplate;
                 }
 
                 // Any unmatched type, including null, throws rather than showing an empty item, so
