@@ -78,11 +78,6 @@ namespace CefSharp
             }
             _objects[name] = objectToBind;
         }
-
-        public bool IsBound(string name)
-        {
-            return _objects.ContainsKey(name);
-        }
     }
 
     public class JavascriptResponse

@@ -8,8 +8,6 @@ namespace CefSharp
         public string BrowserSubprocessPath { get; set; }
 
         public string CachePath { get; set; }
-
-        public string Locale { get; set; }
     }
 
     public static class Cef

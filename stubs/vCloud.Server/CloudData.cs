@@ -115,9 +115,8 @@ namespace vCloud.Server
 
     /// <summary>
     /// A user. Terminals are the terminals assigned to it (their records are its exam records); AdminId is the
-    /// administrator it belongs to; an AdminType makes it an administrator (agent) itself. UserType Expert makes it a
-    /// teacher of courses. Friends are the ids of its friends; FriendApplies the friend requests made to it and not yet
-    /// answered.
+    /// administrator it belongs to. UserType Expert makes it a teacher of courses. Friends are the ids of its friends;
+    /// FriendApplies the friend requests made to it and not yet answered.
     /// </summary>
     public class Account
     {
@@ -131,8 +130,6 @@ namespace vCloud.Server
         public string Email { get; set; } = string.Empty;
         public UserPermissions Permission { get; set; } = UserPermissions.Low;
         public string AdminId { get; set; } = string.Empty;
-        public AdminType? AdminType { get; set; }
-        public DateTime CreateTime { get; set; }
         public List<string> Terminals { get; set; } = new List<string>();
         public List<string> Features { get; set; } = new List<string>();
         public UserTypes UserType { get; set; } = UserTypes.Normal;
@@ -151,7 +148,7 @@ namespace vCloud.Server
     }
 
     /// <summary>
-    /// An ultrasound terminal of an organization; AdminId administers it, SalesUserId looks after it. LiveUrl is the
+    /// An ultrasound terminal of an organization; AdminId administers it. LiveUrl is the
     /// address its live picture is pushed to (what a viewer plays).
     /// </summary>
     public class Terminal
@@ -159,14 +156,11 @@ namespace vCloud.Server
         public string Id { get; set; }
         public string Name { get; set; }
         public string Description { get; set; } = string.Empty;
-        public string SerialNumber { get; set; } = string.Empty;
         public string Model { get; set; } = string.Empty;
-        public string SoftwareVersion { get; set; } = string.Empty;
         public string OrganizationId { get; set; } = string.Empty;
         public string OrganizationName { get; set; } = string.Empty;
         public string OrganizationDescription { get; set; } = string.Empty;
         public string AdminId { get; set; } = string.Empty;
-        public string SalesUserId { get; set; } = string.Empty;
         public bool Online { get; set; }
         public bool SupportLive { get; set; }
         public DateTime CreateTime { get; set; }

@@ -23,15 +23,11 @@ using Alsaren.vCloud.Protocol.Messages.Login;
 using Alsaren.vCloud.Protocol.Messages.RegisterAccount;
 using Alsaren.vCloud.Protocol.Messages.Terminal;
 using Alsaren.vCloud.Protocol.Messages.Upgrade;
-using AdminTerminal = Alsaren.vCloud.Protocol.Messages.Admin.TerminalMessage;
 using ApplicationInfoMessage = Alsaren.vCloud.Protocol.Messages.Client.Account.ApplicationInfoMessage;
 using GetExamRecordRequest = Alsaren.vCloud.Protocol.Messages.Terminal.Lorvizo.TerminialReords.GetExamRecordRequest;
 using GetExamRecordResult = Alsaren.vCloud.Protocol.Messages.Terminal.Lorvizo.TerminialReords.GetExamRecordResult;
 using GetStorageServerRequest = Alsaren.vCloud.Protocol.Messages.Client.Chat.GetStorageServerRequest;
 using GetStorageServerResult = Alsaren.vCloud.Protocol.Messages.Client.Chat.GetStorageServerResult;
-using SalesRequest = Alsaren.vCloud.Protocol.Messages.Client.AfterSales.FindTerminalsBySalesUserRequest;
-using SalesResult = Alsaren.vCloud.Protocol.Messages.Client.AfterSales.FindTerminalsBySalesUserResult;
-using SalesTerminal = Alsaren.vCloud.Protocol.Messages.Client.AfterSales.TerminalMessage;
 
 namespace vCloud.Server
 {
@@ -135,14 +131,9 @@ namespace vCloud.Server
                     .Select(t => new ChatTableMessage(t.Id, t.Name, t.MasterId, t.IsGroup, t.Members.Select(ChatMember), false))));
             }
             if (SendMessageRequest.Convert(m) is SendMessageRequest message) return One(Relay(message));
-            if (FindUserInfoesRequest.Convert(m) is FindUserInfoesRequest users) return One(Users(users));
-            if (FindTerminalsByAdminRequest.Convert(m) is FindTerminalsByAdminRequest administered) return One(AdministeredTerminals(administered));
-            if (FindAdminsRequest.Convert(m) is FindAdminsRequest admins) return One(Admins(admins));
-            if (SalesRequest.Convert(m) != null) return One(SalesTerminals());
             if (AnswerContacts(m) is Message contacts) return One(contacts);
             if (AnswerLive(m) is Message live) return One(live);
             if (AnswerCourses(m) is Message course) return One(course);
-            if (AnswerWorkOrders(m) is Message workOrder) return One(workOrder);
             return One(new ErrorResult(1, $"{m.Tag} is not served."));
         }
 
@@ -214,7 +205,7 @@ namespace vCloud.Server
                 return new RegistAccountResult(byEmail ? RegistAccountStatus.DuplicateEmailAddress : RegistAccountStatus.DuplicatePhoneNumber);
             Data.Accounts.Add(new Account
             {
-                Id = Guid.NewGuid().ToString("N"), Name = regist.AccountName, Password = regist.Password, CreateTime = DateTime.UtcNow,
+                Id = Guid.NewGuid().ToString("N"), Name = regist.AccountName, Password = regist.Password,
                 Phone = byEmail ? string.Empty : regist.RegistInfo, Email = byEmail ? regist.RegistInfo : string.Empty
             });
             Data.VerifyCodes.Remove(regist.RegistInfo);
@@ -390,54 +381,6 @@ namespace vCloud.Server
                 }
             }
             return new SendMessageResult(id, time);
-        }
-
-        #endregion
-
-        #region Administration
-
-        private Message Users(FindUserInfoesRequest request)
-        {
-            var users = Data.Accounts.Where(a => a.AdminId == AccountId && Matches(request.Keyword, a.Name)).ToList();
-            var result = new FindUserInfoesResult(users.Count);
-            foreach (var a in Page(users, request.PageIndex - 1, request.PageSize))
-            {
-                result.Add(new UserInfoMessage(a.Name, a.LastName, a.FirstName, a.Phone, a.Email, a.Id, a.CreateTime, a.AdminId, a.Permission));
-            }
-            return result;
-        }
-
-        private Message AdministeredTerminals(FindTerminalsByAdminRequest request)
-        {
-            var terminals = Data.Terminals.Where(t => t.AdminId == AccountId && Matches(request.Keyword, t.Name)).ToList();
-            var result = new FindTerminalsByAdminResult(terminals.Count);
-            foreach (var t in Page(terminals, request.PageIndex - 1, request.PageSize))
-            {
-                result.Add(new AdminTerminal(t.Id, t.Description, t.CreateTime, t.Name, t.SerialNumber, t.Model, t.OrganizationId, t.OrganizationName, t.SupportLive));
-            }
-            return result;
-        }
-
-        private Message Admins(FindAdminsRequest request)
-        {
-            var admins = Data.Accounts.Where(a => a.AdminType != null && Matches(request.Keyword, a.Name)).ToList();
-            var result = new FindAdminsResult(admins.Count);
-            foreach (var a in Page(admins, request.PageIndex - 1, request.PageSize))
-            {
-                result.Add(new AdminInfoMessage(a.AdminType.Value, a.Name, string.Empty, a.LastName, a.FirstName, a.Phone, a.Email, a.Id, a.CreateTime));
-            }
-            return result;
-        }
-
-        private Message SalesTerminals()
-        {
-            var result = new SalesResult();
-            foreach (var t in Data.Terminals.Where(t => t.SalesUserId == AccountId))
-            {
-                result.Add(new SalesTerminal(t.Id, t.Name, t.Description, t.OrganizationDescription,
-                    t.Online ? TerminalAfterSalesState.Online : TerminalAfterSalesState.Offline, t.SoftwareVersion, t.Model, string.Empty));
-            }
-            return result;
         }
 
         #endregion

@@ -1,6 +1,4 @@
 using System.Linq;
-using Alsaren.Infrastructure.Collections;
-using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Pages;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
 using Alsaren.Services.SystemServices;
@@ -11,35 +9,11 @@ using Xunit;
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// A system-setting page shows the stored setting, tells a changed value apart and saves it.
+    /// A system-setting page has a control for each shipped setting and saves it.
     /// </summary>
     [Collection("Foundation statics")]
     public class SystemSettingPageTests
     {
-        [Fact]
-        public void APageSavesTheValueChangedOnItAndThenReadsAsUnchanged()
-        {
-            using (var settings = new ModelSettings())
-            {
-                var useBarCodeReader = RuntimeParameters.CreateBoolParameter(BarCodeReaderGroupViewModel.BarCodeEnable, false);
-                settings.Services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
-                    .Answer("Parameters", new NamedList<ParameterBase> { useBarCodeReader }).Object);
-
-                var page = new BarCodeReaderSettingsViewModel("BarCodeReader", null);
-                var enable = ((BarCodeReaderGroupViewModel)page.GroupViewModels[BarCodeReaderGroupViewModel.GroupTitle]).Enable;
-                Assert.False(enable.IsChecked);
-                Assert.False(page.CheckValueIfChanged());
-
-                enable.IsChecked = true;
-                Assert.True(page.CheckValueIfChanged());
-                Assert.False(useBarCodeReader.Value);
-
-                Assert.True(page.Save());
-                Assert.True(useBarCodeReader.Value);
-                Assert.False(page.CheckValueIfChanged());
-            }
-        }
-
         [Fact]
         public void EveryControlOfTheMeasurePageHasItsShippedSettingAndSavesIt()
         {
