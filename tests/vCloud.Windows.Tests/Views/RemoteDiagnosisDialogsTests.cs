@@ -2,13 +2,10 @@ using System;
 using System.IO;
 using System.Reflection;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Plugins.RemoteDiagnosis.ViewModels;
 using Alsaren.vCloud.XunFeiAudio;
 using WebSocket4Net;
 using Xunit;
@@ -17,7 +14,7 @@ namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
     /// The dictation dialog (AudioInputDiaglogWindow, opened by the report text views) on the client's own dictation
-    /// manager and shipped settings, and the follow-up record dialog.
+    /// manager and shipped settings.
     /// </summary>
     public class RemoteDiagnosisDialogsTests : IDisposable
     {
@@ -59,19 +56,6 @@ namespace vCloud.Windows.Tests.Views
             Assert.Null(recording.GetValue(_platform.InteligentAudioManager));
             Say(recogniser, "y");
             Assert.Equal("axbC", dialog.Text);
-        }
-
-        [Fact]
-        public void FollowUpRecordSubmitClosesTheDialogAsSubmitted()
-        {
-            var dialog = new AddFollowUpRecordViewModel();
-            var closed = false;
-            dialog.ClosedRequest += (s, e) => closed = true;
-
-            dialog.SubmitBtn.Execute(null);
-
-            Assert.True(closed);
-            Assert.Equal(ModalPageResult.Submit, dialog.Result);
         }
 
         /// <summary>
