@@ -5,6 +5,9 @@ using Alsaren.Acq;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Enums;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Collections;
+using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Parameters;
 
 namespace Alsaren.Models.Base.DataAcq
 {
@@ -16,7 +19,9 @@ namespace Alsaren.Models.Base.DataAcq
     /// comes. The machine has one probe plugged into its first port, the one the setting
     /// Acquisition/Probe names (none when unset); the probe types it knows and the modes each
     /// scans are the section Acquisition-ProbeModes (probe name = mode names), a probe's code
-    /// being its place there, from 1. It is compiled into the workstation (it implements its
+    /// being its place there, from 1. It scans the probe manager's live visual: for each tissue
+    /// mode working there it reports where the scan ends (Combine_DepthEnd, in metres: the mode's
+    /// Depth, in cm) as the engine does. It is compiled into the workstation (it implements its
     /// IScanController, and the about page casts the probe manager's controller to it).
     /// </summary>
     public class ScanController : IScanController
@@ -25,6 +30,7 @@ namespace Alsaren.Models.Base.DataAcq
         private readonly Dictionary<KeyValuePair<RecordParams, object>, object> _parameters = new Dictionary<KeyValuePair<RecordParams, object>, object>();
         private readonly IList<KeyValuePair<string, string>> _probeModes = ResourceManager.AppSetting("Acquisition-ProbeModes");
         private readonly string _probe = ResourceManager.AppSettings("Acquisition", "Probe", string.Empty);
+        private readonly Dictionary<IMode, EventHandler> _scanned = new Dictionary<IMode, EventHandler>();
         private int _stoppers;
         private bool _start;
 
@@ -135,11 +141,37 @@ namespace Alsaren.Models.Base.DataAcq
         /// </summary>
         public void PollProbes()
         {
+            ServiceManager.Instance.GetService<IProbeManager>().ScanImage.LiveVisual.PreWorkingModesChanged += OnWorkingModesChanged;
             var handler = ProbeSlotChanged;
             if (!string.IsNullOrEmpty(_probe) && handler != null)
             {
                 var code = _probeModes.Select(x => x.Key).ToList().IndexOf(_probe) + 1;
                 handler(this, new ProbeSlotEventData(ProbeSlotStateEnum.ProbeInserted, 0, new PhysicalProbeId(code)));
+            }
+        }
+
+        /// <summary>
+        /// A tissue mode starting to work is scanned to its depth: where its scan ends is reported
+        /// then and whenever its depth changes, until it stops working.
+        /// </summary>
+        private void OnWorkingModesChanged(object sender, CollectionChangedArgs<IMode> e)
+        {
+            foreach (var mode in e.RemovedItems.Where(_scanned.ContainsKey).ToList())
+            {
+                mode.Parameters.TryGetItem(RecordParams.Depth).ValueChanged -= _scanned[mode];
+                _scanned.Remove(mode);
+            }
+            foreach (var mode in e.AddedItems.Where(x => x is ITissue && !_scanned.ContainsKey(x)))
+            {
+                var depth = mode.Parameters.TryGetItem(RecordParams.Depth) as FloatParameter;
+                var end = mode.Parameters.TryGetItem(RecordParams.Combine_DepthEnd) as FloatParameter;
+                if (depth != null && end != null)
+                {
+                    EventHandler report = (s, a) => end.Value = depth.Value / 100;
+                    depth.ValueChanged += report;
+                    _scanned[mode] = report;
+                    report(this, EventArgs.Empty);
+                }
             }
         }
 
