@@ -1,6 +1,6 @@
 // Stand-in for the cloud server's exam data, storage, display and report services (the server is not in the sources):
-// the record's data and its files, the storage and display servers (this server itself), the display channel over an
-// image data file, finishing a record, and the reports written on records, all from the data folder.
+// the record's data and its files, the storage, display and report servers (this server itself), the display channel
+// over an image data file, finishing a record, and the reports written on records, all from the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -164,10 +164,14 @@ namespace vCloud.Server
             return stored == null ? (Message)new ErrorResult(1, "Report not found.") : new GetReportSuccess(ReportOf(stored));
         }
 
+        /// <summary>
+        /// Each server asked for is this server: the report images' storage and the reports' address (ReportUrl, which
+        /// the client's report QR codes name with the report's id after it).
+        /// </summary>
         private Message ReportServers(GetReportServersRequest request)
         {
             var result = new GetReportServersResult();
-            foreach (var type in request.ServerTypes.Where(t => t == ReportServerType.DefaultStorageServer))
+            foreach (var type in request.ServerTypes)
             {
                 result.Add(new ServerInfoMessage(type, Address));
             }

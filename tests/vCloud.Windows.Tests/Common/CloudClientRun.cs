@@ -13,6 +13,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.ReportGenerator;
 using vCloud.Windows.Common;
@@ -144,6 +145,12 @@ namespace vCloud.Windows.Tests.Common
             Page<IChooseTerminalPageViewModel>(null);
             Page<ITerminalsPageViewModel>(null);
             Page<ITerminalVideoPageViewModel>(null);
+            Page<IAlsarenDisplayPageViewModel>(null);
+            Page<ILorvizoPageViewModel>(null);
+            Page<IReportEditorPageViewModel>(null);
+            Page<IShareExamRecordToFriendsPageViewModel>(null);
+            Page<IShareExamRecordPageViewModel>(null);
+            Page<IReportsListViewModel>(null);
         }
 
         private void Page<T>(Func<IPageViewModel, Task> show) where T : IPageViewModel

@@ -1,60 +1,67 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.Report;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.AudioInput;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messages.My;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
 using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using vCloud.Server;
-using vCloud.Windows.Helpers;
 using vCloud.Windows.Tests.Common;
-using vCloud.Windows.Tests.Displayers;
 using Xunit;
 using Record = vCloud.Server.Record;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The report editor (ReportEditorWindow, opened by a record row's Report) on the client's own start and shipped
-    /// settings and report template, on the cloud server stand-in: doctor/secret's record r1 holds one exam data, an
-    /// image data file of one frame. A report given that image, the shipped liver term and a dictated summary is
-    /// committed; the server then holds it, its image stored by the client, and gives it back.
+    /// A report written on the records page (LorvizoView, its row's Report opening ReportEditorWindow), as the client
+    /// runs it (Common/CloudClientRun) with its shipped settings and report template, on the cloud server stand-in:
+    /// doctor/secret's record r1 holds one exam data, an image data file of one frame. Selected, the record shows its
+    /// data; a report given that image, the shipped liver term and a dictated summary is committed, reaches success and
+    /// stands in the page's reports tab; the server then holds it, its image stored by the client, and gives it back.
+    /// Shared with nurse and clicked in the chat, the record (ExamRecordWindow) shows its data, and once finished its
+    /// review (ReportsListWindow) lists the report.
     /// </summary>
     public class ReportCommitTests : IDisposable
     {
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "report-" + Guid.NewGuid().ToString("N"));
         private readonly CloudServerRun _server = new CloudServerRun(
-            new[] { new Account { Id = "acc-1", Name = "doctor", Password = "secret", Terminals = { "t-a" } } },
+            new[]
+            {
+                new Account { Id = "acc-1", Name = "doctor", Password = "secret", Features = { "Lorvizo", "Community" }, Terminals = { "t-a" }, Friends = { "acc-2" } },
+                new Account { Id = "acc-2", Name = "nurse", Password = "pass", Friends = { "acc-1" } }
+            },
             new[] { new Terminal { Id = "t-a", Name = "A", OrganizationId = "o-a", OrganizationDescription = "org-a" } },
             new[]
             {
                 new Record
                 {
                     Id = "r1", CreateTime = DateTime.UtcNow.AddHours(-1), TerminalId = "t-a", PatientId = "p-7",
-                    Datas = { new RecordData { Id = "d1", DataType = VidType.AlsarenVidSingle, Preview = "preview-1", Files = { new RecordFile { Name = "vid-1", Quality = ImageQuality.High } } } }
+                    Datas = { new RecordData { Id = "d1", DataType = VidType.AlsarenVidSingle, Application = "Abdomen", Preview = "preview-1", Files = { new RecordFile { Name = "vid-1", Quality = ImageQuality.High } } } }
                 }
             });
 
         public void Dispose()
         {
-            AppManager.Instance.DisposeAllManagers();
-            AppManager.Instance.Start();
             _server.Dispose();
-            Directory.Delete(_root, true);
         }
 
         [Fact]
-        public async Task AReportWithAnImageAndATermIsCommittedToTheServerAndReadBack()
+        public async Task AReportWithAnImageAndATermIsCommittedFromTheRecordsPageListedThereAndReviewed()
         {
             var frame = new byte[] { 0xFF, 0xD8, 1, 2, 3 };
             File.WriteAllBytes(Path.Combine(_server.Folder, "files", "preview-1"), new byte[] { 9 });
@@ -66,57 +73,84 @@ namespace vCloud.Windows.Tests.Views
             // The client keeps the display server's address for the process (Lorvizo's static, from the first log-on);
             // other tests' servers came first in this one.
             typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            AppManager.Instance.Start();
-            // No UI thread here: what the views hand to the main dispatcher runs at once.
-            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
-            AppManager.Instance.Initialize(new PlatformManager(() => { }, () => { }, () => { }, _root, () => { }, () => { }, dispatcher, new DbHelper(), null, null, null, null, null, () => { }, null));
-            var app = AppManager.Instance;
-            // The server setting points the client at the stand-in, which it then connects to.
-            app.GetManager<ISystemManager>().GetParameter<IntParameter>("Port").Value = _server.Server.Port;
-            // The auto-finish choice (a page of its own) was made once and is not asked again.
-            app.GetManager<ISystemManager>().GetParameter<BoolParameter>("NoLongerShownSettingPage").Value = true;
-            var client = app.GetManager<IvCloudClientManager>();
-            client.ResetClientLeafWithLock();
-            Assert.True(SpinWait.SpinUntil(() => client.IsConnected, 10000));
-            await app.GetManager<ILoginManager>().LoginAsync(Process.GetCurrentProcess().Id, "doctor", "secret", LoginSource.PersonalComputer);
-            app.GetManager<ILocalDataManager>().LoadDataBeforeShowMainPage();
-            var reports = app.GetManager<IReportManager>();
-            reports.LoadDataBeforeShowMainPage();
-            // The records page resets its filter (the last week), lists the record, and selecting it loads its exam data.
-            var records = app.GetManager<IExamRecordManager>();
-            records.ExamRecordFilter.Reset();
-            await records.GetLatestExamRecordsAsync();
-            records.SelectedExamRecord = Assert.Single(records.ExamRecords);
-            await app.GetManager<IExamDataManager>().GetSelectedExamDatasAsync();
-            // Opened again, its exam data is read back from the account's folder, where the first open stored it.
-            await app.GetManager<IExamDataManager>().GetSelectedExamDatasAsync();
-            var uploads = new BlockingCollection<UploadState>();
-            reports.ReportUploader.UploadStateChanged += (s, e) => uploads.Add(e.UploadInfo.UploadState);
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                // The auto-finish choice (a page of its own) was made once and is not asked again.
+                AppManager.Instance.GetManager<ISystemManager>().GetParameter<BoolParameter>("NoLongerShownSettingPage").Value = true;
+                // The records page, the menu's first entry, lists the record; selected, it shows its exam data.
+                var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
+                ExamRecordViewModel row = null;
+                Assert.True(doctor.Until(() => (row = records.ExamRecords.SingleOrDefault()) != null));
+                var datas = records.ExamRecordDetail.ExamDatasViewModel;
+                doctor.Ui(() => records.SelectedExamRecord = row);
+                Assert.True(doctor.Until(() => datas.Groups.SelectMany(g => g.ExamDatas).Any()));
+                // Opened again, its exam data is read back from the account's folder, where the first open stored it.
+                doctor.Ui(() => records.SelectedExamRecord = null);
+                Assert.True(doctor.Until(() => !datas.Groups.SelectMany(g => g.ExamDatas).Any()));
+                doctor.Ui(() => records.SelectedExamRecord = row);
+                Assert.True(doctor.Until(() => datas.Groups.SelectMany(g => g.ExamDatas).Select(d => d.Id + ":" + d.Application).SingleOrDefault() == "d1:Abdomen"));
 
-            var editor = new ReportEditorPageViewModel(records.SelectedExamRecord, null, false);
-            await editor.InitializeAsync();
-            Assert.Single(editor.ImagesSection.RemoteImages.Groups.SelectMany(g => g.ExamDatas)).IsSelected = true;
-            var liver = editor.TermDiagnose.TermTemplate.Categories.Single().Applications.Single();
-            liver.ShowItems.Single().IsSelected = true;
-            liver.FinishCommand.Execute(null);
-            // The summary view's dictation (its dialog, as ReportSummartyTextView opens it) adds to the summary.
-            var summary = editor.SummaryText;
-            var dictation = new AudioInputDialogViewModel(summary.Element.Tag.Name, summary.Value ?? string.Empty, AudioToTextMode.FULL, s => summary.Value = s, true);
-            dictation.Text += " Dictated.";
-            dictation.SubmitCommand.Execute(null);
-            editor.CommitCommand.Execute(null);
+                doctor.Ui(() => row.ReportCommand.Execute(null));
+                var editor = doctor.WaitShown<IReportEditorPageViewModel, ReportEditorPageViewModel>();
+                Assert.True(doctor.Until(() => !editor.IsBusy && editor.ImagesSection?.RemoteImages.Groups.SelectMany(g => g.ExamDatas).Count() == 1));
+                TermApplicationViewModel liver = null;
+                doctor.Ui(() =>
+                {
+                    liver = editor.TermDiagnose.TermTemplate.Categories.Single().Applications.Single();
+                    editor.ImagesSection.RemoteImages.Groups.SelectMany(g => g.ExamDatas).Single().IsSelected = true;
+                    liver.ShowItems.Single().IsSelected = true;
+                    liver.FinishCommand.Execute(null);
+                    // The summary view's dictation (its dialog, as ReportSummartyTextView opens it) adds to the summary.
+                    var summary = editor.SummaryText;
+                    var dictation = new AudioInputDialogViewModel(summary.Element.Tag.Name, summary.Value ?? string.Empty, AudioToTextMode.FULL, s => summary.Value = s, true);
+                    dictation.Text += " Dictated.";
+                    dictation.SubmitCommand.Execute(null);
+                    editor.CommitCommand.Execute(null);
+                });
 
-            Assert.True(uploads.TryTake(out var state, 10000) && state == UploadState.ReportUploading);
-            Assert.True(uploads.TryTake(out state, 10000));
-            Assert.Equal(UploadState.ReportUploadSuccess, state);
-            var stored = Assert.Single(await client.Report.GetReportsAsync("r1"));
-            Assert.Equal("acc-1", stored.CreateUserId);
-            Assert.Equal("p-7", stored.PatientInfo.PatientId);
-            Assert.Equal(liver.ShowItems.Single().ItemDescription, stored.Descriptions);
-            Assert.Equal(liver.ShowItems.Single().ItemSummary + " Dictated.", stored.Summaries);
-            var image = Assert.Single((await client.Report.DownloadReportByIdAsync(stored.Id)).Images);
-            Assert.Equal("d1", image.ExamDataId);
-            Assert.Equal(frame, image.ImageBuffer.GetBytes());
+                var reports = records.ExamRecordDetail.ReportsTabItemViewModel;
+                Assert.True(doctor.Until(() => row.ReportUploadState == UploadState.ReportUploadSuccess));
+                Assert.True(doctor.Until(() => reports.Reports.SingleOrDefault()?.IsSubmited == true));
+                var client = AppManager.Instance.GetManager<IvCloudClientManager>();
+                var stored = Assert.Single(await client.Report.GetReportsAsync("r1"));
+                Assert.Equal("acc-1", stored.CreateUserId);
+                Assert.Equal("p-7", stored.PatientInfo.PatientId);
+                Assert.Equal(liver.ShowItems.Single().ItemDescription, stored.Descriptions);
+                Assert.Equal(liver.ShowItems.Single().ItemSummary + " Dictated.", stored.Summaries);
+                var image = Assert.Single((await client.Report.DownloadReportByIdAsync(stored.Id)).Images);
+                Assert.Equal("d1", image.ExamDataId);
+                Assert.Equal(frame, image.ImageBuffer.GetBytes());
+
+                // The row's Share sends the record to nurse; clicked in the doctor's chat with nurse, it opens with its data.
+                var sent = new BlockingCollection<MessageStatus>();
+                AppManager.Instance.GetManager<IMessageManager>().MessageSended += (s, e) => sent.Add(e.Status);
+                doctor.Ui(() => row.ShareCommand.Execute(null));
+                var share = doctor.WaitShown<IShareExamRecordToFriendsPageViewModel, ShareExamRecordToFriendsPageViewModel>();
+                Assert.True(doctor.Until(() => share.Addresses.Any()));
+                doctor.Ui(() =>
+                {
+                    ((UserAddressViewModel)share.Addresses.Single()).Checked = true;
+                    share.SendShareCommand.Execute(null);
+                });
+                Assert.True(sent.TryTake(out var status, 10000) && status == MessageStatus.SendSuccess);
+                ContactsTabViewModel contacts = null;
+                Assert.True(doctor.Until(() => (contacts = doctor.MainPage.ChatPage?.ContactsTab)?.Addresses.Any(a => a.Id == "acc-2") == true));
+                doctor.Ui(() => contacts.Addresses.Single(a => a.Id == "acc-2").TouchCommand.Execute(null));
+                var profile = doctor.WaitShown<IContactProfilePageViewModel, ContactProfilePageViewModel>();
+                doctor.Ui(() => profile.SendMessageCommand.Execute(null));
+                var chat = doctor.WaitShown<IChatTablePageViewModel, ChatTablePageViewModel>();
+                MyExamRecordMessageViewModel shared = null;
+                Assert.True(doctor.Until(() => (shared = chat.Messages?.OfType<MyExamRecordMessageViewModel>().SingleOrDefault()) != null));
+                doctor.Ui(() => shared.TouchCommand.Execute(null));
+                var info = doctor.WaitShown<IShareExamRecordPageViewModel, ExamRecordInfoViewModel>();
+                Assert.True(doctor.Until(() => !info.ReviewReportCommand.IsVisible && info.Groups.SelectMany(g => g.ExamDatas).SingleOrDefault()?.Id == "d1"));
+                // Finished, the record's review lists its report.
+                doctor.Ui(() => info.FinishCommand.Execute(null));
+                Assert.True(doctor.Until(() => info.ReviewReportCommand.IsVisible));
+                doctor.Ui(() => info.ReviewReportCommand.Execute(null));
+                var review = doctor.WaitShown<IReportsListViewModel, ReportsListViewModel>();
+                Assert.True(doctor.Until(() => review.Reports.SingleOrDefault()?.Id == stored.Id));
+            }
         }
     }
 }
