@@ -44,7 +44,7 @@ namespace vCloud.Windows.Tests.Views
                 Assert.True(doctor.Until(() => player.IsLive));
                 Assert.Equal(new[] { "rtmp://t1" }, live.GetUrlFromRequest(string.Empty, "t1"));
 
-                doctor.Ui(() => page.Dispose());
+                doctor.Ui(() => page.CloseCommand.Execute(null));
                 Assert.True(doctor.Until(() => !player.IsLive && string.IsNullOrEmpty(live.PlayingTerminalId)));
             }
         }

@@ -148,8 +148,8 @@ namespace vCloud.Windows.Views.Live
         private void StartRecord_Click(object sender, RoutedEventArgs e)
         {
             // The button label doubles as the recording state, cycling through StartRecord, Pause
-            // and Continue.
-            if (StartRecord.Content == TranslateHelper.Translate("StartRecord"))
+            // and Continue. Compared as text: the markup's caption is another string instance.
+            if (StartRecord.Content as string == TranslateHelper.Translate("StartRecord"))
             {
                 Record();
             }
