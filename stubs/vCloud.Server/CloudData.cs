@@ -114,8 +114,8 @@ namespace vCloud.Server
     }
 
     /// <summary>
-    /// A user. Terminals are the terminals assigned to it (their records are its exam records); AdminId is the
-    /// administrator it belongs to. UserType Expert makes it a teacher of courses. Friends are the ids of its friends;
+    /// A user. Terminals are the terminals assigned to it (their records are its exam records). UserType Expert
+    /// makes it a teacher of courses. Friends are the ids of its friends;
     /// FriendApplies the friend requests made to it and not yet answered.
     /// </summary>
     public class Account
@@ -129,7 +129,6 @@ namespace vCloud.Server
         public string Phone { get; set; } = string.Empty;
         public string Email { get; set; } = string.Empty;
         public UserPermissions Permission { get; set; } = UserPermissions.Low;
-        public string AdminId { get; set; } = string.Empty;
         public List<string> Terminals { get; set; } = new List<string>();
         public List<string> Features { get; set; } = new List<string>();
         public UserTypes UserType { get; set; } = UserTypes.Normal;

@@ -232,12 +232,12 @@ namespace vCloud.Server
         }
 
         /// <summary>
-        /// Sets a password after a recovery's code check, or for a user of the logged-on administrator.
+        /// Sets a password after a recovery's code check.
         /// </summary>
         private Message ChangePassword(ChangeUserPasswordRequest change)
         {
             var account = Data.Accounts.FirstOrDefault(a => a.Id == change.Id || a.Name == change.Id);
-            if (account == null || account.Id != _recovering && (AccountId == null || account.AdminId != AccountId))
+            if (account == null || account.Id != _recovering)
             {
                 return TCR.AccountUnauthenticated;
             }

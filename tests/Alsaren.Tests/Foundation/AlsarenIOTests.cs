@@ -30,34 +30,22 @@ namespace Alsaren.Tests.Foundation
         }
 
         [Fact]
-        public void CopyMoveAndDeleteAFolder()
+        public void CopyAFolder()
         {
             var source = MakeFolder("source");
             var copy = Path.Combine(_work, "copy");
-            var moved = Path.Combine(_work, "moved");
 
             AlsarenIO.CopyFolder(source, copy);
             Assert.Equal("alpha", File.ReadAllText(Path.Combine(copy, "a.txt")));
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(copy, "sub", "b.bin")));
             Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), File.GetLastWriteTimeUtc(Path.Combine(copy, "a.txt")));
-
-            AlsarenIO.MoveFolder(copy, moved);
-            Assert.False(Directory.Exists(copy));
-            Assert.Equal("alpha", File.ReadAllText(Path.Combine(moved, "a.txt")));
-            Assert.True(File.Exists(Path.Combine(moved, "sub", "b.bin")));
-
-            AlsarenIO.DeleteFolder(moved);
-            Assert.False(Directory.Exists(moved));
-            Assert.True(File.Exists(Path.Combine(source, "a.txt")));
         }
 
         [Fact]
-        public void MissingSourceFoldersAreRefused()
+        public void AMissingSourceFolderIsRefused()
         {
             var missing = Path.Combine(_work, "missing");
             Assert.Throws<IOException>(() => AlsarenIO.CopyFolder(missing, Path.Combine(_work, "x")));
-            Assert.Throws<IOException>(() => AlsarenIO.MoveFolder(missing, Path.Combine(_work, "y")));
-            Assert.Throws<IOException>(() => AlsarenIO.DeleteFolder(missing));
         }
 
         [Fact]

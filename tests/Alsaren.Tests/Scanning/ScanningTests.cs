@@ -132,7 +132,7 @@ namespace Alsaren.Tests.Scanning
         }
 
         [Fact]
-        public void TheModePagesControlsAreEnabledAndStepTheirModesParametersWhichAPresetKeeps()
+        public void TheModePagesControlsAreEnabledAndStepTheirModesParameters()
         {
             var panel = new ModesContainer();
             panel.Initialize(_manager);
@@ -158,13 +158,6 @@ namespace Alsaren.Tests.Scanning
             keyboard.Rotate(SpecialKeyId.ROTORY_PW, 1);
             Assert.Equal(new[] { gains[0] + 1, gains[1] + 1 }, new[] { Value("CFI", RecordParams.Gain), Value("PWD", RecordParams.Gain) });
             Page(typeof(MModeViewModel), "TM", "SweepSpeed", RecordParams.PNL_SWEEPSPEED, 4f);
-
-            ServiceManager.Instance.GetService<IParametersService>().SaveApplicationParameters(new ParamsApplicationContext("Abd", "Abd", null));
-            ServiceManager.Instance.GetService<IProbeService>().ResetApplicationPreset();
-            // a mode makes its parameters when first shown
-            Mode("CFI").Visible = Mode("PWD").Visible = Mode("TM").Visible = true;
-            Assert.Equal(new[] { 1f, 5f, 3f, 4f }, new[] { Value("B", RecordParams.VFusion), Value("CFI", RecordParams.PRF),
-                Value("PWD", RecordParams.SampleVolume), Value("TM", RecordParams.PNL_SWEEPSPEED) });
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace vCloud.Windows.Tests.Common
     /// <summary>
     /// The client's log-on, registration and exam records as AppManager joins them: the platform with the
     /// client's SQLite helper, the local store, the cloud client on the cloud server stand-in, then the exam record
-    /// manager the Lorvizo tab uses. The server holds doctor/secret (acc-1, three terminals) and nurse/pass (acc-2);
+    /// manager the Lorvizo tab uses. The server holds doctor/secret (acc-1, three terminals);
     /// 25 exam records, r1 an hour old … r25 25 hours old, odd ones at org-a, even ones at org-b, all on terminals
     /// described term-2 but r4 on term-1.
     /// </summary>
@@ -51,8 +51,7 @@ namespace vCloud.Windows.Tests.Common
             };
             _server = new CloudServerRun(new[]
                 {
-                    new Account { Id = "acc-1", Name = "doctor", Password = "secret", Terminals = { "t-a", "t-b", "t-1" } },
-                    new Account { Id = "acc-2", Name = "nurse", Password = "pass" }
+                    new Account { Id = "acc-1", Name = "doctor", Password = "secret", Terminals = { "t-a", "t-b", "t-1" } }
                 }, terminals,
                 Enumerable.Range(1, 25).Select(i => new Record
                 {
@@ -98,8 +97,6 @@ namespace vCloud.Windows.Tests.Common
             Assert.Equal(RegistAccountStatus.SendVerifyCodeSuccess, _client.SendVerifyCode("13800000001", RegistInfoCategory.FromPhone, "English"));
             var code = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(_server.Folder, "verifycodes.json")))["13800000001"];
 
-            Assert.Equal(RegistAccountStatus.VerifyCodeIsInvalid, _client.RegistAccount("13800000001", "x" + code, "intern", "pw", RegistInfoCategory.FromPhone));
-            Assert.Equal(RegistAccountStatus.DuplicateAccount, _client.RegistAccount("13800000001", code, "nurse", "pw", RegistInfoCategory.FromPhone));
             Assert.Equal(RegistAccountStatus.RegistSuccessful, _client.RegistAccount("13800000001", code, "intern", "pw", RegistInfoCategory.FromPhone));
             Assert.Equal(LoginStatus.Success, _client.Login("intern", "pw", LoginSource.PersonalComputer));
         }

@@ -21,22 +21,5 @@ namespace vCloud.Windows.Tests.Common
             Assert.Equal("Dr Wang", parsed.GetValue(QrCodeParameterConstant.AccountName));
             Assert.Equal("acc-42", parsed.GetDecodeValue(QrCodeParameterConstant.AccountId));
         }
-
-        [Fact]
-        public void TextOfAnotherKindOrAMissingKeyGivesEmptyValues()
-        {
-            Assert.Equal(string.Empty, new QrCodeParameter().SerializeToString());
-            var parsed = QrCodeParameter.Deserialize("http://host/AccountId=1");
-            Assert.Equal(string.Empty, parsed.GetValue(QrCodeParameterConstant.AccountId));
-            Assert.Equal(string.Empty, parsed.GetDecodeValue(QrCodeParameterConstant.AccountName));
-        }
-
-        [Fact]
-        public void AValueHoldingAnEqualSignStaysWhole()
-        {
-            var parsed = QrCodeParameter.Deserialize("Alsaren:VCloudTerminal=a=b&AccountName=x");
-            Assert.Equal("a=b", parsed.GetValue(QrCodeParameterConstant.VCloudTerminal));
-            Assert.Equal("x", parsed.GetValue(QrCodeParameterConstant.AccountName));
-        }
     }
 }

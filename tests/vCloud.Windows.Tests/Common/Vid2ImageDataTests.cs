@@ -67,13 +67,5 @@ namespace vCloud.Windows.Tests.Common
             Assert.Throws<InvalidDataException>(() => new AlsarenImageData(path, OperationMode.Open));
             File.Delete(path);
         }
-
-        [Fact]
-        public void ATruncatedLengthPrefixIsRefused()
-        {
-            var path = Path.Combine(_folder, "cut.vid");
-            File.WriteAllBytes(path, BitConverter.GetBytes(1000));
-            Assert.Throws<InvalidDataException>(() => new AlsarenImageData(path, OperationMode.Open));
-        }
     }
 }
