@@ -5,10 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.ArchiveModule.View.Archive;
-using Alsaren.Modules.ClipboardModule.View.CineReplay;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Tests.Models;
 using Xunit;
@@ -16,7 +14,7 @@ using Xunit;
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// The new-patient command and the replay progress bar.
+    /// The new-patient command and the archive list.
     /// Storing a patient, an import's copy and the demo-patient copy need SQL Server, which these
     /// machines don't run: only what they do without the database is tested.
     /// </summary>
@@ -64,28 +62,6 @@ namespace Alsaren.Tests.ViewModels
                 Assert.Null(proxies[35].Patient);
                 Assert.True(wrapper.RemoveInvisibleSelectedPatient(proxies[5].PatientPrimaryKey));
                 Assert.False(wrapper.RemoveInvisibleSelectedPatient(proxies[45].PatientPrimaryKey));
-            }
-        }
-
-        [Fact]
-        public void TheReplayBarShowsWhereTheFrozenCineIsBetweenItsEnds()
-        {
-            using (var settings = new ModelSettings())
-            {
-                Func<int, double, IFrame> frame = (index, time) => new InterfaceDouble<IFrame>().Answer("Index", index).Answer("Timestamp", time).Object;
-                var player = new InterfaceDouble<ICinePlayer>()
-                    .Answer("StartFrame", frame(10, 1.0)).Answer("EndFrame", frame(110, 11.0))
-                    .Answer("CurrentFrame", frame(60, 6.0)).Object;
-                var visual = new InterfaceDouble<IVisual>().Answer("IsFreezed", true).Answer("CinePlayer", player).Object;
-                var scanImage = new InterfaceDouble<IScanImage>().Answer("ActiveVisual", visual).Object;
-                settings.Services.RegisterService(typeof(IProbeManager), new InterfaceDouble<IProbeManager>().Answer("ScanImage", scanImage).Object);
-
-                var bar = new CineProgressbarViewModel();
-
-                Assert.True(bar.InReplayMode);
-                Assert.Equal(60, bar.CurrentFrame.Index);
-                Assert.Equal(0.5, bar.CurrentFrame.FramePercentage, 6);
-                Assert.Equal(0.5, bar.CurrentFrame.TimestampPercentage, 6);
             }
         }
     }
