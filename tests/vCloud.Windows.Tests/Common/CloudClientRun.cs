@@ -142,6 +142,7 @@ namespace vCloud.Windows.Tests.Common
             Page<IChatTablePageViewModel>(null);
             Page<IAddFriendsPageViewModel>(null);
             Page<ITeachingPageViewModel>(null);
+            Page<IUsCoursePageViewModel>(null);
             Page<IChooseTerminalPageViewModel>(null);
             Page<ITerminalsPageViewModel>(null);
             Page<ITerminalVideoPageViewModel>(null);

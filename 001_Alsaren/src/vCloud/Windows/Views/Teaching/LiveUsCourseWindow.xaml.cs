@@ -279,7 +279,7 @@ namespace vCloud.Windows.Views.Teaching
 
         private void OnDataChatAreaTabItemContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (this.DataContext is ChatViewModel vm)
+            if (e.NewValue is ChatViewModel vm)
             {
                 vm.MessagesScrollToEnd += OnMessagesScrollToEnd;
             }
