@@ -150,6 +150,8 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
                    new LorvizoSystemSettingManager(language));
                 ServiceManager.Instance.RegisterService(typeof(IRunningExam), new LorvizoRunningExam());
                 ServiceManager.Instance.RegisterService(typeof(ISequenceManager), new SequenceManagerImpl());
+                // The render service's cursor layer takes its task manager from this factory.
+                ServiceManager.Instance.RegisterService(typeof(UtilityService.ITaskManagerFactory), UtilityService.TaskManagerFactory.Instance);
                 ServiceManager.Instance.RegisterService(typeof(IRenderService), new RdRenderServiceImpl());
                 ServiceManager.Instance.RegisterService(typeof(IClipboardService), new LorvizoClipboardService());
                 ServiceManager.Instance.RegisterService(typeof(IPathManager), new PathManager());
@@ -247,8 +249,8 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
         }
 
         /// <summary>
-        /// The layout is a 3x3 grid. Full screen stretches the display area over all three rows and
-        /// columns.
+        /// The layout is a 3x3 grid, the QC column beside it. Full screen stretches the display area
+        /// over all three rows and columns.
         /// </summary>
         private void EnterFullScreen()
         {
