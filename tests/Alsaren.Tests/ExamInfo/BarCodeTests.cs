@@ -1,66 +1,69 @@
 using System;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.ExamInfoModule.ExtraRunExam;
-using Alsaren.Tests.Models;
+using Alsaren.Services.SystemServices;
+using Alsaren.Tests.Foundation;
 using Xunit;
 
 namespace Alsaren.Tests.ExamInfo
 {
+    /// <summary>
+    /// The bar code reader over the workstation's start with the shipped settings (the start's running exam's
+    /// extra input, status line and system settings).
+    /// </summary>
     [Collection("Foundation statics")]
     public class BarCodeTests : IDisposable
     {
-        private readonly ModelSettings _settings = new ModelSettings();
-        private string _status;
+        private readonly ShippedStart _shipped = new ShippedStart();
 
-        public BarCodeTests()
-        {
-            var statusBar = new InterfaceDouble<IStatusInfoDisplay>().Answer("set_StatusText", args => { _status = (string)args[0]; return null; });
-            _settings.Services.RegisterService(typeof(IStatusInfoDisplay), statusBar.Object);
-        }
+        public BarCodeTests() => _shipped.Start();
 
-        public void Dispose() => _settings.Dispose();
+        public void Dispose() => _shipped.Dispose();
+
+        private static IExtraRunningExam Reader => ServiceManager.Instance.GetService<IExtraRunningExam>();
+
+        private static string ReadCode() => ((PatientParameterString)Reader.GetParameter(ExtraPatientInfoKeyEnum.ReadedCode)).Value;
 
         [Fact]
         public void AScannedCodeIsPublishedAndTheSameCodeWithinTheIgnoreTimeIsDropped()
         {
-            var reader = new ExtraRunningExamImpl();
             var changes = 0;
-            reader.PatientChanged += (sender, e) => changes++;
+            Reader.PatientChanged += (sender, e) => changes++;
 
-            reader.InputHandler("A1234");
-            reader.InputHandler("A1234");
+            Reader.InputHandler("A1234");
+            Reader.InputHandler("A1234");
 
             Assert.Equal(1, changes);
-            Assert.Equal("A1234", ((PatientParameterString)reader.GetParameter(ExtraPatientInfoKeyEnum.ReadedCode)).Value);
-            Assert.Null(reader.GetParameter(ExtraPatientInfoKeyEnum.PatientName));
-            Assert.Equal("IgnoreRepeatBarCode", _status);
+            Assert.Equal("A1234", ReadCode());
+            Assert.Null(Reader.GetParameter(ExtraPatientInfoKeyEnum.PatientName));
+            Assert.Equal("IgnoreRepeatBarCode", ServiceManager.Instance.GetService<IStatusInfoDisplay>().StatusText);
 
-            reader.InputHandler("B5678");
+            Reader.InputHandler("B5678");
             Assert.Equal(2, changes);
-            Assert.Equal("B5678", ((PatientParameterString)reader.GetParameter(ExtraPatientInfoKeyEnum.ReadedCode)).Value);
+            Assert.Equal("B5678", ReadCode());
         }
 
         [Fact]
         public void ALineTypedWhileTheReaderIsOnReachesTheRunningExam()
         {
-            var readerOn = false;
-            _settings.Services.RegisterService(typeof(ISystemSettingValues), new InterfaceDouble<ISystemSettingValues>()
-                .Answer("GetParameterValue", args => (string)args[0] == "UseBarCodeReader" ? readerOn : args[1]).Object);
-            var reader = new ExtraRunningExamImpl();
-            _settings.Services.RegisterService(typeof(IExtraRunningExam), reader);
+            // The settings page's check box for the reader (shipped on).
+            var readerOn = ServiceManager.Instance.GetService<ISystemSettingManager>().Parameters.GetItem<BoolParameter>("UseBarCodeReader");
             var changes = 0;
-            reader.PatientChanged += (sender, e) => changes++;
+            Reader.PatientChanged += (sender, e) => changes++;
             var typed = new BarCodeTypedInput();
 
+            readerOn.Value = false;
             typed.Type("X9\r");
             Assert.Equal(0, changes);
 
-            readerOn = true;
+            readerOn.Value = true;
             typed.Type("A12");
             typed.Type("34\r");
             Assert.Equal(1, changes);
-            Assert.Equal("A1234", ((PatientParameterString)reader.GetParameter(ExtraPatientInfoKeyEnum.ReadedCode)).Value);
+            Assert.Equal("A1234", ReadCode());
         }
     }
 }
