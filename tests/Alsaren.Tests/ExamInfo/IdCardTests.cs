@@ -5,8 +5,10 @@ using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.ExamInfoModule.ExtraRunExam;
 using Alsaren.Modules.ExamInfoModule.ExtraRunExam.ReadId;
+using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Services.MessageService;
 using Alsaren.Services.StorageVolumeService;
+using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using Xunit;
 
@@ -14,7 +16,10 @@ namespace Alsaren.Tests.ExamInfo
 {
     /// <summary>
     /// An ID card read by the card reader: the device manager reports it and the new patient takes
-    /// the card's id, name, birthday and sex, unless a dialog (here the wizard) is open.
+    /// the card's id, name, birthday and sex, unless a dialog (here the wizard) is open. The start's
+    /// card reader service and status line with the shipped settings.
+    /// IDeviceManager is doubled: its implementation needs WPF's printing (System.Printing's PageOrientation).
+    /// IWizardManager is doubled: its implementation needs WPF's PresentationFramework (Window).
     /// </summary>
     [Collection("Foundation statics")]
     public class IdCardTests
@@ -22,19 +27,15 @@ namespace Alsaren.Tests.ExamInfo
         [Fact]
         public void ACardReadFillsThePatientAndOneReadWhileADialogIsOpenIsIgnored()
         {
-            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedStart())
             {
                 EventHandler<CardInfoEventArgs> cardRead = null;
                 var devices = new InterfaceDouble<IDeviceManager>()
                     .Answer("add_CardInfoChanged", args => { cardRead += (EventHandler<CardInfoEventArgs>)args[0]; return null; });
                 var dialogOpen = false;
-                string status = null;
-                settings.Services.RegisterService(typeof(IDeviceManager), devices.Object);
-                // (The UI and message box services carry WPF types; the wizard is the dialog here.)
-                settings.Services.RegisterService(typeof(IWizardManager), new InterfaceDouble<IWizardManager>().Answer("IsOpen", args => dialogOpen).Object);
-                settings.Services.RegisterService(typeof(IStatusInfoDisplay), new InterfaceDouble<IStatusInfoDisplay>()
-                    .Answer("set_StatusText", args => { status = (string)args[0]; return null; }).Object);
-                var reader = new ReadIdExtraRunningExamImp();
+                shipped.Start(new ServiceRegistration(() => devices.Object, typeof(IDeviceManager)),
+                    new ServiceRegistration(() => new InterfaceDouble<IWizardManager>().Answer("IsOpen", args => dialogOpen).Object, typeof(IWizardManager)));
+                var reader = (ReadIdExtraRunningExamImp)ServiceManager.Instance.GetService<IReadIdExtraRunningExam>();
                 reader.PostInitialize();
                 var changes = 0;
                 reader.PatientChanged += (s, e) => changes++;
@@ -52,7 +53,7 @@ namespace Alsaren.Tests.ExamInfo
 
                 Assert.Equal(1, changes);
                 Assert.Equal("110101", ((PatientParameterString)reader.GetParameter(ExtraPatientInfoKeyEnum.PatientId)).Value);
-                Assert.Equal("Ignore", status);
+                Assert.Equal("Ignore", ServiceManager.Instance.GetService<IStatusInfoDisplay>().StatusText);
             }
         }
     }
