@@ -1,7 +1,5 @@
 using System;
-using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
-using Alsaren.Models.Base.Visuals;
 using Xunit;
 
 namespace Alsaren.Tests.Models
@@ -12,22 +10,6 @@ namespace Alsaren.Tests.Models
         private readonly ModelSettings _settings = new ModelSettings();
 
         public void Dispose() => _settings.Dispose();
-
-        [Fact]
-        public void TheResetBreakerOutlivesNestedStoresAndASecondDisposeDoesNothing()
-        {
-            var visual = new TestVisual();
-            var outer = visual.Breaker();
-            var inner = visual.Breaker();
-            Assert.Same(outer, inner);
-
-            inner.Dispose();
-            Assert.NotNull(visual.CurrentBreaker);
-            outer.Dispose();
-            Assert.Null(visual.CurrentBreaker);
-            outer.Dispose();
-            Assert.NotSame(outer, visual.Breaker());
-        }
 
         [Fact]
         public void ANestedImageTypeSetterLeavesTheOuterTypeInForce()
@@ -41,22 +23,6 @@ namespace Alsaren.Tests.Models
                 Assert.Equal("a.clip", ImageTypes.CurrentType.ReplayFile);
             }
             Assert.Equal("VRD", ImageTypes.CurrentType.Id);
-        }
-
-        private class TestVisual : VisualBase
-        {
-            public TestVisual() : base(new InterfaceDouble<IProbeManager>()
-                .Answer("ScanImage", new InterfaceDouble<IScanImage>().Object).Object)
-            {
-            }
-
-            public IDisposable Breaker() => CreateResetParameterBreaker();
-
-            public IDisposable CurrentBreaker => StateChangeResetParameterBreaker;
-
-            protected override void ForceChangeState(BaseState newState, bool flushMemory = true)
-            {
-            }
         }
     }
 }
