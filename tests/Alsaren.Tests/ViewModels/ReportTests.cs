@@ -1,19 +1,17 @@
-using System.Linq;
-using Alsaren.Infrastructure.Collections;
-using Alsaren.Models.Base.ParamMetas;
+using Alsaren.Infrastructure;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.Dicom.View.ViewModels.Reports;
 using Alsaren.Modules.PrintModule;
 using Alsaren.Services.SystemServices;
-using Alsaren.Tests.Models;
+using Alsaren.Tests.Foundation;
 using Xunit;
 
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// The report's DICOM print template: it offers the print module's image grids and takes the
-    /// format and copies of the stored report setting; a setting with no format (as a new report
-    /// configuration stores it) falls back to the first grid.
+    /// The report's DICOM print template over the start's system settings: it offers the print module's
+    /// image grids and takes the format and copies of the stored report setting; the shipped setting
+    /// (no format yet) falls back to the first grid.
     /// </summary>
     [Collection("Foundation statics")]
     public class ReportTests
@@ -21,16 +19,14 @@ namespace Alsaren.Tests.ViewModels
         [Fact]
         public void TheDicomTemplateTakesTheStoredFormatOfItsImageGrids()
         {
-            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedStart())
             {
-                var reportConfig = new StringParameter(new StringMeta("ReportConfig")) { Name = "ReportConfig" };
-                settings.Services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
-                    .Answer("Parameters", new NamedList<ParameterBase> { reportConfig }).Object);
-
-                reportConfig.Value = "TemplateName:General;PrintFormat:7;NumberOfDicomCopies:2";
-                var stored = new DicomTemplateSection();
-                reportConfig.Value = "TemplateName:General;PrintFormat:-1;NumberOfDicomCopies:1";
+                shipped.Start();
                 var noFormat = new DicomTemplateSection();
+                // As the report window stores its DICOM template's format and copies when it prints.
+                ServiceManager.Instance.GetService<ISystemSettingManager>().Parameters.GetItem<StringParameter>("ReportConfig").Value =
+                    "TemplateName:General;PrintFormat:7;NumberOfDicomCopies:2";
+                var stored = new DicomTemplateSection();
 
                 Assert.Equal(11, stored.FormatList.Count);
                 Assert.All(stored.FormatList, x => Assert.StartsWith("Images", x.Format.ToString()));
