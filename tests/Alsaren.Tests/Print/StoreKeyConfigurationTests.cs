@@ -1,37 +1,24 @@
 using System.Linq;
-using Alsaren.Infrastructure.Collections;
 using Alsaren.Models.Base.ImageStorage;
-using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.PrintModule;
-using Alsaren.Services.SystemServices;
-using Alsaren.Tests.Models;
+using Alsaren.Tests.Foundation;
 using Xunit;
 
 namespace Alsaren.Tests.Print
 {
     /// <summary>
-    /// The store key's configuration as the system settings keep it: written as text and read back.
+    /// The store key's configuration as the system settings keep it: written as text and read back
+    /// (the start's system settings, as shipped).
     /// </summary>
     [Collection("Foundation statics")]
     public class StoreKeyConfigurationTests
     {
-        private static void RegisterSettings(ModelSettings settings)
-        {
-            var parameters = new NamedList<ParameterBase>
-            {
-                RuntimeParameters.CreateBoolParameter("IncludingPatientInfoOnSnapshot", false),
-                RuntimeParameters.CreateBoolParameter("AlwaysStoreSingleFrameImage", false),
-            };
-            settings.Services.RegisterService(typeof(ISystemSettingManager),
-                new InterfaceDouble<ISystemSettingManager>().Answer("Parameters", parameters).Object);
-        }
-
         [Fact]
         public void AStoreKeySettingIsReadBackAsItWasWritten()
         {
-            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedStart())
             {
-                RegisterSettings(settings);
+                shipped.Start();
                 var written = new StoreConfiguration
                 {
                     StoreDestination = StoreDestinationEnum.Usb,
@@ -57,9 +44,9 @@ namespace Alsaren.Tests.Print
         [Fact]
         public void TheDicomServerTakesDicomOnlyAndAnOldFourthFormatReadsAsVideo()
         {
-            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedStart())
             {
-                RegisterSettings(settings);
+                shipped.Start();
                 var toServer = new StoreConfiguration { FileFormat = StoreFileFormat.Mpg, StoreDestination = StoreDestinationEnum.DicomServer };
                 Assert.Equal(StoreFileFormat.DICOM, toServer.FileFormat);
                 Assert.Equal(new[] { StoreFileFormat.DICOM }, toServer.SupportStoreFileFormats.ToArray());
