@@ -1,22 +1,26 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Alsaren.Infrastructure;
 using Alsaren.Models.Base;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.ArchiveModule.View.Archive;
 using Alsaren.Modules.ExamInfoModule;
+using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using Xunit;
 
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// The new-patient command and the archive list.
+    /// The new-patient command and the archive list over the workstation's start.
     /// Storing a patient, an import's copy and the demo-patient copy need SQL Server, which these
     /// machines don't run: only what they do without the database is tested.
+    /// IArchiveService is doubled: its ShowView opens the window through the UI service, which needs
+    /// PresentationFramework (Mono aborts making even a proxy of it).
+    /// IPatientManager is doubled: its LoadPatientInfoes needs the SQL Server and PresentationCore (ClipImage's thumbnail).
     /// </summary>
     [Collection("Foundation statics")]
     public class PatientJobsTests
@@ -24,15 +28,16 @@ namespace Alsaren.Tests.ViewModels
         [Fact]
         public void NewPatientOpensTheWindowTheTableMapsToTheNewPatientForm()
         {
-            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedStart())
             {
+                shipped.Start();
                 var shown = new List<string>();
-                settings.Services.RegisterService(typeof(IArchiveService), new InterfaceDouble<IArchiveService>()
+                ServiceManager.Instance.RegisterService(typeof(IArchiveService), new InterfaceDouble<IArchiveService>()
                     .Answer("ShowView", args => { shown.Add((string)args[0]); return null; }).Object);
 
-                new PatientManagerImpl().ShowNewPatientUi();
+                ServiceManager.Instance.GetService<IPatientManager>().ShowNewPatientUi();
 
-                var table = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..\\etc\\themes\\WindowTypeConfiguration.xml"));
+                var table = XDocument.Load(shipped.Etc("themes\\WindowTypeConfiguration.xml"));
                 var item = table.Root.Elements("WindowTypeMapItem").Single(x => (string)x.Attribute("TypeKey") == shown.Single());
                 Assert.Equal("Alsaren.Presentation.Shell.ArchiveModule.Patient.NewPatientForm", (string)item.Attribute("TypeName"));
             }
@@ -41,10 +46,11 @@ namespace Alsaren.Tests.ViewModels
         [Fact]
         public void TheArchiveListLoadsTheRecordsOfThePatientsScrolledIntoView()
         {
-            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedStart())
             {
+                shipped.Start();
                 var asked = new List<Guid>();
-                settings.Services.RegisterService(typeof(IPatientManager), new InterfaceDouble<IPatientManager>()
+                ServiceManager.Instance.RegisterService(typeof(IPatientManager), new InterfaceDouble<IPatientManager>()
                     .Answer("LoadPatientInfoes", args =>
                     {
                         var keys = ((IEnumerable<Guid>)args[0]).ToList();
