@@ -4,13 +4,13 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Input;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.ArchiveModule;
+using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Presentation.ViewModels.Archive.Archive;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.StorageVolumeService.CustomEventArgs;
 using Alsaren.Services.StorageVolumeService.Enums;
-using Alsaren.Services.SystemServices;
+using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using Xunit;
 
@@ -18,7 +18,8 @@ namespace Alsaren.Tests.Devices
 {
     /// <summary>
     /// A USB stick put in or pulled out while the archive's export panel is open: the device
-    /// manager reports the USB volumes changed and the panel's USB buttons follow.
+    /// manager reports the USB volumes changed and the panel's USB buttons follow (over the workstation's start).
+    /// IDeviceManager is doubled: its implementation needs WPF's printing (System.Printing's PageOrientation).
     /// </summary>
     [Collection("Foundation statics")]
     public class UsbVolumeTests
@@ -26,18 +27,14 @@ namespace Alsaren.Tests.Devices
         [Fact]
         public void TheExportPanelOffersUsbWhileAStickIsInAndShowsItsFreeSpace()
         {
-            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedStart())
             {
                 var volumes = new NotificationList<DriveInfo>();
                 EventHandler<StorageVolumeEventArgs> volumesChanged = null;
                 var devices = new InterfaceDouble<IDeviceManager>()
                     .Answer("RetrieveStorageVolumes", args => (StorageVolumeType)args[0] == StorageVolumeType.USB ? volumes : new NotificationList<DriveInfo>())
                     .Answer("add_StorageVolumeChanged", args => { volumesChanged += (EventHandler<StorageVolumeEventArgs>)args[0]; return null; });
-                settings.Services.RegisterService(typeof(IDeviceManager), devices.Object);
-                settings.Services.RegisterService(typeof(IArchiveService), new InterfaceDouble<IArchiveService>().Object);
-                settings.Services.RegisterService(typeof(IPatientManager), new InterfaceDouble<IPatientManager>().Object);
-                settings.Services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
-                    .Answer("Parameters", new NamedList<ParameterBase>()).Object);
+                shipped.Start(new ServiceRegistration(() => devices.Object, typeof(IDeviceManager)));
                 var selected = new ObservableCollection<PatientInfoProxy> { new PatientInfoProxy(Guid.NewGuid(), 2048) };
                 var panel = new ExportDataPanelViewModel(new ReadOnlyObservableCollection<PatientInfoProxy>(selected));
                 panel.OnActive();

@@ -2,46 +2,46 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
-using Alsaren.Models.Base.Parameters;
 using Alsaren.Modules.ArchiveModule;
-using Alsaren.Services.StorageVolumeService;
-using Alsaren.Services.SystemServices;
+using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Presentation.ViewModels.Archive.Archive;
+using Alsaren.Services.StorageVolumeService;
+using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using Xunit;
 
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// The archive's export panel: a medium's button opens the data transfer window of that medium
-    /// for the patients selected in the archive, once the medium is ready (here a disc in the
-    /// recorder and a file server folder; no USB drive, no DICOM server enabled).
+    /// The archive's export panel over the workstation's start: a medium's button opens the data transfer window of
+    /// that medium for the patients selected in the archive, once the medium is ready (here a disc in the recorder
+    /// and a file server folder; no USB drive; the shipped settings enable no DICOM server).
+    /// IDeviceManager is doubled: its implementation needs WPF's printing (System.Printing's PageOrientation).
+    /// IArchiveService is doubled: its ShowView opens the window through the UI service, which needs
+    /// PresentationFramework (Mono aborts making even a proxy of it).
     /// </summary>
     [Collection("Foundation statics")]
     public class ArchiveExportTests : IDisposable
     {
-        private readonly ModelSettings _settings = new ModelSettings();
+        private readonly ShippedStart _shipped = new ShippedStart();
         private readonly List<Tuple<string, object>> _shown = new List<Tuple<string, object>>();
         private readonly ExportDataPanelViewModel _panel;
 
         public ArchiveExportTests()
         {
-            var archive = new InterfaceDouble<IArchiveService>()
-                .Answer("ShowView", args => { _shown.Add(Tuple.Create((string)args[0], args[1])); return null; });
-            _settings.Services.RegisterService(typeof(IArchiveService), archive.Object);
-            _settings.Services.RegisterService(typeof(IPatientManager), new InterfaceDouble<IPatientManager>().Object);
-            _settings.Services.RegisterService(typeof(IDeviceManager), new InterfaceDouble<IDeviceManager>()
+            _shipped.Start(new ServiceRegistration(() => new InterfaceDouble<IDeviceManager>()
                 .Answer("IsDvdRecorderReady", true).Answer("ServerPath", Path.GetTempPath())
-                .Answer("RetrieveStorageVolumes", new NotificationList<DriveInfo>()).Object);
-            _settings.Services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
-                .Answer("Parameters", new NamedList<ParameterBase>()).Object);
+                .Answer("RetrieveStorageVolumes", new NotificationList<DriveInfo>()).Object, typeof(IDeviceManager)));
+            ServiceManager.Instance.RegisterService(typeof(IArchiveService), new InterfaceDouble<IArchiveService>()
+                .Answer("ShowView", args => { _shown.Add(Tuple.Create((string)args[0], args[1])); return null; }).Object);
             var selected = new ObservableCollection<PatientInfoProxy> { new PatientInfoProxy(Guid.NewGuid(), 2048) };
             _panel = new ExportDataPanelViewModel(new ReadOnlyObservableCollection<PatientInfoProxy>(selected));
             _panel.OnActive();
         }
 
-        public void Dispose() => _settings.Dispose();
+        public void Dispose() => _shipped.Dispose();
 
         [Fact]
         public void OnlyAReadyMediumOpensItsOwnTransferWindow()
