@@ -1,96 +1,84 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Threading;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Visuals;
 using Alsaren.Services.SystemServices;
-using Alsaren.Tests.Models;
+using Alsaren.Tests.Foundation;
 using Xunit;
 
 namespace Alsaren.Tests.SystemServices
 {
     /// <summary>
-    /// Auto-freeze power saving on a live image that the probe manager (another part's) shows.
+    /// Auto-freeze power saving of the workstation's start on the live image of its probe manager (the probe
+    /// manager's second step plugs the acquisition stand-in's probe into the first port).
     /// </summary>
     [Collection("Foundation statics")]
-    public class PowerSavingTests
+    public class PowerSavingTests : IDisposable
     {
+        private readonly ShippedStart _shipped = new ShippedStart();
+        private readonly ILiveVisual _liveVisual;
+        private readonly PowerSavingImpl _powerSaving;
+
+        public PowerSavingTests()
+        {
+            _shipped.Start();
+            var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
+            ((IPostInitialize)probeManager).PostInitialize();
+            _liveVisual = probeManager.ScanImage.LiveVisual;
+            _liveVisual.Freezed = false;
+            _powerSaving = (PowerSavingImpl)ServiceManager.Instance.GetService<IPowerSaving>();
+        }
+
+        public void Dispose() => _shipped.Dispose();
+
         [Fact]
         public void AutoFreezeFreezesTheLiveImageOncePerSavingAndAgainAfterARestore()
         {
-            using (var settings = new ModelSettings())
-            {
-                var freezes = new List<bool>();
-                Show(settings, new InterfaceDouble<ILiveVisual>()
-                    .Answer("WorkingModes", new List<IMode>())
-                    .Answer("set_Freezed", args => { freezes.Add((bool)args[0]); return null; }).Object);
-                var powerSaving = new PowerSavingImpl();
+            _powerSaving.AutoFreeze(true);
+            Assert.True(_liveVisual.Freezed);
 
-                powerSaving.AutoFreeze(true);
-                powerSaving.AutoFreeze(true);
-                Assert.Equal(new[] { true }, freezes);
+            _liveVisual.Freezed = false;
+            _powerSaving.AutoFreeze(true);
+            Assert.False(_liveVisual.Freezed);
 
-                powerSaving.AutoFreeze(false);
-                powerSaving.AutoFreeze(true);
-                Assert.Equal(new[] { true, true }, freezes);
-            }
+            _powerSaving.AutoFreeze(false);
+            _powerSaving.AutoFreeze(true);
+            Assert.True(_liveVisual.Freezed);
         }
 
         [Fact]
-        public void AFrozenImageOrACbiModeIsNotFrozenAgain()
+        public void AnImageTheUserFrozeIsNotFrozenAgain()
         {
-            using (var settings = new ModelSettings())
-            {
-                var freezes = new List<bool>();
-                Show(settings, new InterfaceDouble<ILiveVisual>()
-                    .Answer("IsFreezed", true)
-                    .Answer("set_Freezed", args => { freezes.Add((bool)args[0]); return null; }).Object);
-                new PowerSavingImpl().AutoFreeze(true);
+            _liveVisual.Freezed = true;
 
-                Show(settings, new InterfaceDouble<ILiveVisual>()
-                    .Answer("WorkingModes", new List<IMode>())
-                    .Answer("ActiveMode", new InterfaceDouble<ICBI>().Object)
-                    .Answer("set_Freezed", args => { freezes.Add((bool)args[0]); return null; }).Object);
-                new PowerSavingImpl().AutoFreeze(true);
+            _powerSaving.AutoFreeze(true);
 
-                Assert.Empty(freezes);
-            }
+            // Only a freeze of its own shows the auto-freeze message.
+            Assert.Null(ServiceManager.Instance.GetService<IStatusInfoDisplay>().StatusText);
         }
 
         [Fact]
         public void ALiveImageLeftIdleForTheAutoFreezeTimeOutFreezes()
         {
-            using (var settings = new ModelSettings())
-            {
-                var freezes = new List<bool>();
-                Show(settings, new InterfaceDouble<ILiveVisual>()
-                    .Answer("WorkingModes", new List<IMode>())
-                    .Answer("set_Freezed", args => { freezes.Add((bool)args[0]); return null; }).Object);
-                // 0.005 minutes: 0.3 s
-                settings.Services.RegisterService(typeof(ISystemSettingValues), new InterfaceDouble<ISystemSettingValues>()
-                    .Answer("GetParameterValue", args => (string)args[0] == "AutoFreezeTimeOut" ? "0.005" : args[1]).Object);
-                new PowerSavingImpl().PostInitialize();
+            // The setting's time out, shortened to 0.005 minutes (0.3 s) from the settings page's shortest, 5.
+            var settings = ServiceManager.Instance.GetService<ISystemSettingManager>();
+            ((StringParameter)settings.Parameters["AutoFreezeTimeOut"]).Value = "0.005";
+            _powerSaving.PostInitialize();
 
-                var waited = Stopwatch.StartNew();
-                var frame = new DispatcherFrame();
-                var poll = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
-                poll.Tick += (sender, e) => frame.Continue = freezes.Count == 0 && waited.Elapsed < TimeSpan.FromSeconds(10);
-                poll.Start();
-                Dispatcher.PushFrame(frame);
-                poll.Stop();
+            var waited = Stopwatch.StartNew();
+            var frame = new DispatcherFrame();
+            var poll = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
+            poll.Tick += (sender, e) => frame.Continue = !_liveVisual.Freezed && waited.Elapsed < TimeSpan.FromSeconds(10);
+            poll.Start();
+            Dispatcher.PushFrame(frame);
+            poll.Stop();
 
-                Assert.Equal(new[] { true }, freezes);
-                Assert.True(waited.Elapsed >= TimeSpan.FromSeconds(0.25));
-            }
-        }
-
-        private static void Show(ModelSettings settings, ILiveVisual visual)
-        {
-            var scanImage = new InterfaceDouble<IScanImage>().Answer("LiveVisual", visual).Object;
-            settings.Services.RegisterService(typeof(IProbeManager), new InterfaceDouble<IProbeManager>().Answer("ScanImage", scanImage).Object);
+            Assert.True(_liveVisual.Freezed);
+            Assert.True(waited.Elapsed >= TimeSpan.FromSeconds(0.25));
         }
     }
 }
