@@ -1,10 +1,9 @@
+using System.IO;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
-using Alsaren.Models.Base;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.CommentModule;
-using Alsaren.Modules.SequenceModule;
-using Alsaren.Tests.Models;
-using Alsaren.Tests.SystemServices;
+using Alsaren.Tests.Foundation;
 using Xunit;
 
 namespace Alsaren.Tests.Measure
@@ -19,17 +18,16 @@ namespace Alsaren.Tests.Measure
         [Fact]
         public void PresetCommentsAreSavedAndReadBackAtTheNextStart()
         {
-            using (var settings = new ModelSettings().Set("PathManager", "UserdefinedFolder", "Userdefined"))
-            using (new ShippedSettings(settings))
+            using (var shipped = new ShippedStart())
             {
-                settings.Services.RegisterService(typeof(IProbeManager), new InterfaceDouble<IProbeManager>()
-                    .Answer("ScanImage", new InterfaceDouble<IScanImage>().Object).Object);
-                settings.Services.RegisterService(typeof(ISequenceManager), new InterfaceDouble<ISequenceManager>().Object);
+                shipped.Start();
                 var application = new ApplicationInfo { Id = "ABD", Name = "ABD", CategoryName = "ABD" };
-                new CommentManagerImpl().UpdateComments(application, new[] { "Liver", "Kidney" });
+                ServiceManager.Instance.GetService<ICommentManager>().UpdateComments(application, new[] { "Liver", "Kidney" });
+                Assert.True(File.Exists(Path.Combine(shipped.Root, "Userdefined", "Comments", "English")));
 
-                // A manager started anew reads the lists of the language from the file.
-                var comments = new CommentManagerImpl();
+                // The comment manager of the next start reads the lists of the language from the file.
+                shipped.Start();
+                var comments = ServiceManager.Instance.GetService<ICommentManager>();
                 ((IPostInitialize)comments).PostInitialize();
                 Assert.Equal(new[] { "Liver", "Kidney" }, comments.GetComments(application));
             }

@@ -1,65 +1,66 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using Alsaren.Infrastructure;
 using Alsaren.Models.Base.Visuals;
+using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.SequenceModule;
-using Alsaren.Tests.Models;
+using Alsaren.Tests.Foundation;
 using Xunit;
 
 namespace Alsaren.Tests.Measure
 {
     /// <summary>
-    /// The sequence of measures and comments the Undo key takes back, last made or last edited
-    /// first.
+    /// The sequence of measures and comments of the workstation's start that the Undo key takes back, last made
+    /// or last edited first; its entries here are the comment module's text comments.
     /// </summary>
     [Collection("Foundation statics")]
-    public class SequenceTests
+    public class SequenceTests : IDisposable
     {
-        private sealed class Entry : IAdornerEntry
+        private readonly ShippedStart _shipped = new ShippedStart();
+        private readonly ISequenceManager _sequence;
+
+        public SequenceTests()
         {
-            public bool IsReplayed { get; set; }
+            _shipped.Start();
+            _sequence = ServiceManager.Instance.GetService<ISequenceManager>();
         }
+
+        public void Dispose() => _shipped.Dispose();
 
         [Fact]
         public void UndoTakesBackTheLastEditedEntryUnlessItsOwnerKeepsIt()
         {
-            using (new ModelSettings())
-            {
-                var sequence = new SequenceManagerImpl();
-                Entry a = new Entry(), b = new Entry(), c = new Entry();
-                sequence.AddEntry(a);
-                sequence.AddEntry(b);
-                sequence.AddEntry(c);
+            TextAnnotation a = new TextAnnotation(), b = new TextAnnotation(), c = new TextAnnotation();
+            _sequence.AddEntry(a);
+            _sequence.AddEntry(b);
+            _sequence.AddEntry(c);
 
-                sequence.EditEntry(a);
-                Assert.Equal(new IAdornerEntry[] { b, c, a }, sequence.Entries.ToList());
-                sequence.DelelteLastEntry();
-                Assert.Equal(new IAdornerEntry[] { b, c }, sequence.Entries.ToList());
+            _sequence.EditEntry(a);
+            Assert.Equal(new IAdornerEntry[] { b, c, a }, _sequence.Entries.ToList());
+            _sequence.DelelteLastEntry();
+            Assert.Equal(new IAdornerEntry[] { b, c }, _sequence.Entries.ToList());
 
-                sequence.DeleteLastEntryRequest += (s, e) => e.Cancel = e.Instance == c;
-                sequence.DelelteLastEntry();
-                Assert.Equal(new IAdornerEntry[] { b, c }, sequence.Entries.ToList());
-            }
+            _sequence.DeleteLastEntryRequest += (s, e) => e.Cancel = e.Instance == c;
+            _sequence.DelelteLastEntry();
+            Assert.Equal(new IAdornerEntry[] { b, c }, _sequence.Entries.ToList());
         }
 
         [Fact]
         public void ClearingLetsTheOwnersSeeTheEntriesFirstAndUndoOrEditOfWhatIsNotThereDoesNothing()
         {
-            using (new ModelSettings())
-            {
-                var sequence = new SequenceManagerImpl();
-                var entry = new Entry();
-                sequence.AddEntry(entry);
-                var seen = new List<IAdornerEntry>();
-                sequence.ClearEntries += (s, e) => seen.AddRange(sequence.Entries);
+            var entry = new TextAnnotation();
+            _sequence.AddEntry(entry);
+            var seen = new List<IAdornerEntry>();
+            _sequence.ClearEntries += (s, e) => seen.AddRange(_sequence.Entries);
 
-                sequence.Clear();
+            _sequence.Clear();
 
-                Assert.Equal(new IAdornerEntry[] { entry }, seen);
-                Assert.Empty(sequence.Entries);
-                sequence.DelelteLastEntry();
-                sequence.EditEntry(entry);
-                Assert.Empty(sequence.Entries);
-            }
+            Assert.Equal(new IAdornerEntry[] { entry }, seen);
+            Assert.Empty(_sequence.Entries);
+            _sequence.DelelteLastEntry();
+            _sequence.EditEntry(entry);
+            Assert.Empty(_sequence.Entries);
         }
     }
 }
