@@ -1,50 +1,50 @@
 using System;
 using System.Collections.Generic;
+using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
-using Alsaren.Models.Base.Visuals;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Modules.TouchPanelModule;
 using Alsaren.Services.InputServices.CustomEventArgs;
 using Alsaren.Services.SystemServices;
+using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using Xunit;
 
 namespace Alsaren.Tests.TouchPanel
 {
     /// <summary>
-    /// The touch panel's command buttons and its spin buttons, as the workstation starts them.
+    /// The touch panel's command buttons over the services of the workstation's start, and its spin buttons.
+    /// The probe service, the system settings and the comment manager are doubled where their buttons open a
+    /// window: they open it through IUiService, whose interface Mono can't load (PresentationFramework's Window).
     /// </summary>
     [Collection("Foundation statics")]
     public class TouchPanelCommandsTests : IDisposable
     {
-        private readonly ModelSettings _settings = new ModelSettings();
-        private readonly List<string> _calls = new List<string>();
+        private readonly ShippedStart _shipped = new ShippedStart();
 
-        public void Dispose() => _settings.Dispose();
-
-        private UniversalCommands CreateCommands()
-        {
-            var liveVisual = new InterfaceDouble<ILiveVisual>()
-                .Answer("set_Freezed", args => { _calls.Add("Freeze " + args[0]); return null; }).Object;
-            var scanImage = new InterfaceDouble<IScanImage>().Answer("LiveVisual", liveVisual).Object;
-            var services = _settings.Services;
-            services.RegisterService(typeof(IProbeManager), new InterfaceDouble<IProbeManager>().Answer("ScanImage", scanImage).Object);
-            services.RegisterService(typeof(IProbeService), new InterfaceDouble<IProbeService>()
-                .Answer("ShowProbeApplication", true)
-                .Answer("ChooseProbeAndApp", args => { _calls.Add("ProbeAndApp"); return null; }).Object);
-            services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
-                .Answer("ShowSystemSettingWindow", args => { _calls.Add("SystemSettingWindow"); return null; }).Object);
-            services.RegisterService(typeof(ICommentManager), new InterfaceDouble<ICommentManager>()
-                .Answer("DoComment", args => { _calls.Add("Comment"); return null; }).Object);
-            return new UniversalCommands();
-        }
+        public void Dispose() => _shipped.Dispose();
 
         [Fact]
         public void WithoutTheDatabaseOnlyThePatientButtonsAreOffAndTheOthersOpenTheirJobs()
         {
-            var commands = CreateCommands();
+            _shipped.Start();
+            var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
+            ((IPostInitialize)probeManager).PostInitialize();
+            var liveVisual = probeManager.ScanImage.LiveVisual;
+            liveVisual.Freezed = false;
+            var calls = new List<string>();
+            var services = ServiceManager.Instance;
+            services.RegisterService(typeof(IProbeService), new InterfaceDouble<IProbeService>()
+                .Answer("ShowProbeApplication", true)
+                .Answer("ChooseProbeAndApp", args => { calls.Add("ProbeAndApp"); return null; }).Object);
+            services.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
+                .Answer("ShowSystemSettingWindow", args => { calls.Add("SystemSettingWindow " + liveVisual.Freezed); return null; }).Object);
+            services.RegisterService(typeof(ICommentManager), new InterfaceDouble<ICommentManager>()
+                .Answer("DoComment", args => { calls.Add("Comment"); return null; }).Object);
+            var commands = new UniversalCommands();
 
             // no SQL server here: the buttons that make, store or end patient records are off
             Assert.False(commands.NewPatient.IsEnabled);
@@ -59,7 +59,8 @@ namespace Alsaren.Tests.TouchPanel
             commands.ProbAndApp.Execute(null);
             commands.Comments.Execute(null);
 
-            Assert.Equal(new[] { "Freeze True", "SystemSettingWindow", "ProbeAndApp", "Comment" }, _calls);
+            // The settings window opens on a frozen image.
+            Assert.Equal(new[] { "SystemSettingWindow True", "ProbeAndApp", "Comment" }, calls);
         }
 
         [Fact]
