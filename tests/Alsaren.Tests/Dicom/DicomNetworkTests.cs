@@ -30,7 +30,8 @@ namespace Alsaren.Tests.Dicom
     /// DicomServiceTests (its constructor stops at the upload queue under Mono, and App, not the
     /// start, registers it); the settings its PostInitialize would fetch are handed to it. (Its
     /// worklist request first clears the list through Dispatcher.Invoke(Action), which Mono's
-    /// WindowsBase lacks, so the query is never sent here.)
+    /// WindowsBase lacks, so the query is never sent here.) The main monitor's snapshot is doubled: MainMonitorSnapshot
+    /// renders the WPF main monitor (PresentationFramework).
     /// </summary>
     [Collection("Foundation statics")]
     public class DicomNetworkTests : IDisposable

@@ -15,7 +15,9 @@ namespace Alsaren.Tests.Input
 {
     /// <summary>
     /// Keys of the hard keyboard as its HID link reports them (the link is a stand-in that finds no
-    /// keyboard; the program's key map stands all the same).
+    /// keyboard; the program's key map stands all the same). The measure service is doubled: MeasureServiceImpl
+    /// measures only after its PostInitialize, which takes the clipboard service (ClipboardServiceImpl needs
+    /// PresentationFramework).
     /// </summary>
     [Collection("Foundation statics")]
     public class HardKeysTests
@@ -50,17 +52,17 @@ namespace Alsaren.Tests.Input
         [Fact]
         public void TheMeasureKeyStartsMeasuring()
         {
-            var measuring = new List<bool>();
-            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedStart())
             {
-                settings.Services.RegisterService(typeof(IMeasureService), new InterfaceDouble<IMeasureService>()
+                shipped.Start(new ServiceRegistration(() => new HardkeyboardServiceImpl(), typeof(IHardkeyboardService)));
+                var measuring = new List<bool>();
+                ServiceManager.Instance.RegisterService(typeof(IMeasureService), new InterfaceDouble<IMeasureService>()
                     .Answer("set_IsMeasureRunning", args => { measuring.Add((bool)args[0]); return null; }).Object);
-                new HardkeyboardServiceImpl();
 
                 Press(ManagedParamIds.Measure);
-            }
 
-            Assert.Equal(new[] { true }, measuring);
+                Assert.Equal(new[] { true }, measuring);
+            }
         }
     }
 }

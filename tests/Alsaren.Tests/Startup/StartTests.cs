@@ -31,7 +31,9 @@ namespace Alsaren.Tests.Startup
 {
     /// <summary>
     /// The workstation's start without its WPF services: the program in bin\, the data it ships
-    /// (etc\Setup, etc\systemsetting, etc\themes) copied beside it.
+    /// (etc\Setup, etc\systemsetting, etc\themes) copied beside it. The main monitor's snapshot is doubled:
+    /// MainMonitorSnapshot renders the WPF main monitor (PresentationFramework). The USB storer is doubled: ToUsbStorer
+    /// hands the store on to the clipboard service, whose ClipboardServiceImpl needs PresentationFramework.
     /// </summary>
     [Collection("Foundation statics")]
     public class StartTests : IDisposable

@@ -16,6 +16,7 @@ namespace Alsaren.Tests.SystemServices
     /// <summary>
     /// The first start after an update, with the shipped settings: the user's old settings file (Userdefined\
     /// systemsetting\systemsetting.ini) becomes systemsetting2.ini and its key actions are written in the new form.
+    /// IDeviceManager is doubled: DeviceManagerImpl needs System.Printing, which Mono lacks.
     /// </summary>
     [Collection("Foundation statics")]
     public class KeyConfigUpgradeTests

@@ -15,7 +15,7 @@ namespace Alsaren.Tests.SystemServices
     /// The workstation's shipped system settings (etc/systemsetting) loaded by SystemSettingManagerImpl
     /// and registered as the start does: the program's folder is &lt;root&gt;/bin beside a copy of the
     /// shipped files, in a named culture (the settings set its date format). Dispose gives the thread
-    /// its cultures back.
+    /// its cultures back. IDeviceManager is doubled: DeviceManagerImpl needs System.Printing, which Mono lacks.
     /// </summary>
     internal sealed class ShippedSettings : IDisposable
     {
