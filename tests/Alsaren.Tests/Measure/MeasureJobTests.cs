@@ -7,7 +7,6 @@ using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Tests.Foundation;
-using Alsaren.Tests.Models;
 using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
 using PatientInfo = Alsaren.Modules.ExamInfoModule.PatientInfo;
 using Alsaren.Models.Base.Parameters;
@@ -52,7 +51,7 @@ namespace Alsaren.Tests.Measure
             // Filed as the service files it (MeasuredResults.AddItemFeature): the results window's tree (fetus,
             // folder, feature, value) shows it in the length unit the measure settings give (mm), and the exam saves
             // it with its worksheet and reads it back.
-            _setup.Settings.Services.RegisterService(typeof(IRunningExam), new InterfaceDouble<IRunningExam>().Answer("GenerateUid", "1.2").Object);
+            _setup.Settings.Services.RegisterService(typeof(IRunningExam), new RunningExamImpl());
             var exam = new Exam(new PatientInfo(Guid.NewGuid()));
             var scan = new ScanNode(exam, new ApplicationInfo { Id = "ABD", Name = "ABD", CategoryName = "ABD" });
             scan.AddMeasuredFeature(0, "ABD", "ABD", "B", "General", (MeasuredFeature)distance.Feature);

@@ -1,9 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using Alsaren.DataTypes;
 using Alsaren.Infrastructure;
-using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Mode.Interfaces.ProbeAndApplications;
 using Alsaren.Models.Base;
@@ -17,7 +15,9 @@ using Alsaren.Modules.MeasureModule.Applications;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.RenderModule;
+using Alsaren.Services.ServiceManagerImpl;
 using Alsaren.Services.SystemServices;
+using Alsaren.Services.SystemServices.Licensing;
 using Alsaren.Tests.Models;
 using Alsaren.Tests.SystemServices;
 using UtilityService;
@@ -25,36 +25,27 @@ using UtilityService;
 namespace Alsaren.Tests.Measure
 {
     /// <summary>
-    /// The measure service as the start makes it (system settings, render service), its measure
-    /// configuration folder and OB tables under the test's root, and an image area the points are
-    /// placed on (in cm).
+    /// The measure service as the start makes it (system settings, the licence manager as the path manager, the probe
+    /// manager, render service) over the shipped settings, and an image area of the probe manager's live visual the
+    /// points are placed on (in cm). Not the whole start: see MeasureItemsCollection.
     /// </summary>
     internal sealed class MeasureSetup : IDisposable
     {
         public MeasureSetup()
         {
             Settings = new ModelSettings();
-            Settings.Set("PathManager", "MeasureFolder", "measure");
-            Settings.Set("PathManager", "UserdefinedFolder", "userdefined");
-            Settings.Set("PathManager", "OBTableFolder", Path.Combine(ShippedEtc, "OBTables"));
-            // The system settings the measure module reads, as shipped (the fetal weight and GA tables:
-            // Hadlock; GA and EDD shown after an OB measure).
             SystemSettings = new ShippedSettings(Settings);
-            Directory.CreateDirectory(Path.Combine(ServiceManager.RootPath, "measure"));
             Settings.Services.RegisterService(typeof(ITaskManagerFactory), TaskManagerFactory.Instance);
-            Settings.Services.RegisterService(typeof(IPathManager), new InterfaceDouble<IPathManager>().Answer("FactoryDefaultPath", Path.Combine(Settings.Root, "Factory")).Object);
+            Settings.Services.RegisterService(typeof(IPathManager), new ProductManagerImpl((ResourceManagerImpl)ResourceManager.Manager, ServiceManager.RootPath));
             Settings.Services.RegisterService(typeof(IRenderService), new RenderServiceImpl(null));
-            ProbeManager = new InterfaceDouble<IProbeManager>().Answer("PreDefinedApplications", new NotificationList<ApplicationCategoryInfo>()).Object;
+            var probeManager = new ProbeManager(ServiceManager.FactoryDefaultPath);
+            probeManager.Initialize();
+            ProbeManager = probeManager;
             Settings.Services.RegisterService(typeof(IProbeManager), ProbeManager);
             Service = new MeasureServiceImpl();
             Settings.Services.RegisterService(typeof(IMeasureService), Service);
-            Area = new InterfaceDouble<IVisualArea>().Answer("Adorners", new NotificationList<IAdorner>()).Object;
+            Area = ProbeManager.ScanImage.LiveVisual.VisualAreas.First();
         }
-
-        /// <summary>
-        /// The etc folder shipped beside the workstation (copied beside the test's output).
-        /// </summary>
-        public static string ShippedEtc => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "etc");
 
         public ModelSettings Settings { get; }
 
