@@ -40,7 +40,8 @@ namespace vCloud.Windows.Tests.Common
 
         public MainPageViewModel MainPage { get; private set; }
 
-        public CloudClientRun(CloudServerRun server, string account, string password)
+        /// <param name="typing">What the user does on the log-on page before its Login, if anything.</param>
+        public CloudClientRun(CloudServerRun server, string account, string password, Action<LoginPageViewModel> typing = null)
         {
             Directory.CreateDirectory(_folder);
             _context = new UiContext(this);
@@ -63,6 +64,7 @@ namespace vCloud.Windows.Tests.Common
                 login.ClosedRequest += (s, e) => closed.TrySetResult(true);
                 login.AccountName = account;
                 login.Password = password;
+                typing?.Invoke(login);
                 login.LoginCommand.Execute(null);
                 await Task.WhenAny(closed.Task, Task.Delay(10000));
             });
