@@ -1,67 +1,58 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
-using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
+using System.Reflection;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate.Sections;
-using Alsaren.vCloud.Protocol.Infrastructures;
-using Newtonsoft.Json;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
 using Xunit;
+using Record = vCloud.Server.Record;
 
 namespace vCloud.Windows.Tests.Displayers
 {
     /// <summary>
-    /// Report templates as the report and template editors keep them: JSON files whose sections are
-    /// read back as their own section types.
+    /// Report templates as the report editor reads them, in the client Common/CloudClientRun starts on the cloud
+    /// server stand-in: a report begun on the records page (its row's Report) opens the editor, whose template section
+    /// lists the template the client ships (DefaultReportTemplate/Default.json), its sections read back as their own
+    /// section types. (The template editor, the one page that stores templates, is a plugin no feature switches on.)
     /// </summary>
     public class ReportTemplateJsonTests : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-" + Guid.NewGuid().ToString("N"));
-
-        public ReportTemplateJsonTests()
-        {
-            AppManager.Instance.Clear();
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>()
-                .Answer("AccountIdFolder", Path.Combine(_folder, "acc-1")).Answer("DefaultReportTemplateFolder", Path.Combine(_folder, "DefaultTemplates")).Object);
-        }
+        private readonly CloudServerRun _server = new CloudServerRun(
+            new[] { new Account { Id = "acc-1", Name = "doctor", Password = "secret", Features = { "Lorvizo" }, Terminals = { "t-a" } } },
+            new[] { new Terminal { Id = "t-a", Name = "A" } },
+            new[] { new Record { Id = "r1", CreateTime = DateTime.UtcNow.AddHours(-1), TerminalId = "t-a", PatientId = "p-7" } });
 
         public void Dispose()
         {
-            AppManager.Instance.Clear();
-            Directory.Delete(_folder, true);
+            _server.Dispose();
         }
 
         [Fact]
-        public void ATemplateIsStoredAndReadBackByName()
+        public void TheShippedTemplateIsReadBackWithItsSectionTypes()
         {
-            var storage = new ReportTemplateStorage();
-            storage.Initialize("acc-1");
-            var template = new ReportTemplateInfo
+            // The client keeps the display server's address for the process (Lorvizo's static, from the first log-on).
+            typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
             {
-                Name = "Carotid",
-                ShowSeparator = true,
-                MainBodyStyles = new List<StyleItem> { new StyleItem { Key = StyleTyle.FontSize, Value = "12" } },
-                Sections =
-                {
-                    new ReportTitleSection { Name = "Title", Index = 0 },
-                    new ReportSection { Name = "Summary", Index = 1, SectionType = ReportSectionType.Summary },
-                    new DigitalSignatureSection { Name = "Sign", Index = 2 }
-                }
-            };
+                var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
+                ExamRecordViewModel row = null;
+                Assert.True(doctor.Until(() => (row = records.ExamRecords.SingleOrDefault()) != null));
 
-            storage.Store(template);
-            var read = storage.Get<ReportTemplateInfo>("Carotid");
+                doctor.Ui(() => row.ReportCommand.Execute(null));
 
-            Assert.True(read.ShowSeparator);
-            Assert.Equal("12", read.MainBodyStyles.Single().Value);
-            Assert.IsType<ReportTitleSection>(read.Sections[0]);
-            Assert.Equal(ReportSectionType.Summary, read.Sections[1].SectionType);
-            Assert.IsType<DigitalSignatureSection>(read.Sections[2]);
-            Assert.Null(storage.Get<ReportTemplateInfo>("Other"));
+                var editor = doctor.WaitShown<IReportEditorPageViewModel, ReportEditorPageViewModel>();
+                ReportTemplateInfo template = null;
+                Assert.True(doctor.Until(() => (template = editor.ReportTemplateSection?.SelectedTemplate) != null));
+                Assert.Equal("Default", template.Name);
+                Assert.True(template.ShowSeparator);
+                Assert.Equal(new[] { typeof(ReportTitleSection), typeof(PatientInfoSection), typeof(ReportSection), typeof(ReportSection), typeof(ReportSection) },
+                    template.Sections.Select(s => s.GetType()));
+                Assert.Equal(ReportSectionType.Summary, template.Sections.Last().SectionType);
+            }
         }
     }
 }
