@@ -1,81 +1,121 @@
 using System;
-using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
-using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using System.Reflection;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Vid2;
+using Alsaren.vCloud.Protocol.Infrastructures;
+using vCloud.Server;
 using vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels;
+using vCloud.Windows.Tests.Common;
 using Xunit;
+using Record = vCloud.Server.Record;
 
 namespace vCloud.Windows.Tests.Displayers
 {
     /// <summary>
-    /// The display's image quality review page: a submitted review of five item scores is kept for the
-    /// image, listed with its total, and the account's input area closes; a second new review of the
-    /// same image by the same account is refused.
+    /// The display's image quality review column, in the client Common/CloudClientRun starts on the cloud server
+    /// stand-in: doctor/secret's exam data d1 (record r1) opened from the records page gives the display its channel,
+    /// and the review page the display panel's view model makes is shown on it as its QC button does
+    /// (MultiDisplayPanelViewModel.OnClickQCScore: Initialize on the channel, refreshQCList). A submitted review of five
+    /// item scores is kept for the image, listed with its total, and the account's input area closes; a review with a
+    /// score over 10 before it, and a second new review by the same account after it, are refused. The panel's view
+    /// model itself can't be made under Mono (the display's probe manager, LorvizoScanImage, needs
+    /// PresentationFramework).
     /// </summary>
     public class QualityReviewTests : IDisposable
     {
-        private readonly List<string> _hints = new List<string>();
-
-        public QualityReviewTests()
-        {
-            AppManager.Instance.Clear();
-            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("MainDispatcher", dispatcher).Object);
-            AppManager.Instance.RegisterManager<IvCloudClientManager>(new InterfaceDouble<IvCloudClientManager>().Answer("Lorvizo", new Lorvizo()).Object);
-            AppManager.Instance.RegisterManager<ILocalDataManager>(new InterfaceDouble<ILocalDataManager>().Answer("AccountId", "account1").Object);
-            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Answer("ShowHintMessage", args => { _hints.Add((string)args[0]); return null; }).Object);
-            AppManager.Instance.RegisterManager<IExamDataManager>(new InterfaceDouble<IExamDataManager>()
-                .Answer("GetSelectedExamDatasAsync", Task.CompletedTask).Answer("ExamDataManager_OnSubmitQCHandler", Task.CompletedTask).Object);
-        }
+        private readonly CloudServerRun _server = new CloudServerRun(
+            new[] { new Account { Id = "acc-1", Name = "doctor", Password = "secret", Features = { "Lorvizo" }, Terminals = { "t-a" } } },
+            new[] { new Terminal { Id = "t-a", Name = "A" } },
+            new[]
+            {
+                new Record
+                {
+                    Id = "r1", CreateTime = DateTime.UtcNow.AddHours(-1), TerminalId = "t-a", PatientId = "p-7",
+                    Datas = { new RecordData { Id = "d1", DataType = VidType.AlsarenVidSingle, Application = "Abdomen", Preview = "preview-1", Files = { new RecordFile { Name = "vid-1", Quality = ImageQuality.High } } } }
+                }
+            });
 
         public void Dispose()
         {
-            AppManager.Instance.Clear();
+            _server.Dispose();
         }
 
         [Fact]
         public void ASubmittedReviewIsListedWithItsTotalAndASecondNewOneIsRefused()
         {
-            var examData = new ExamData { Id = "image1" };
-            var page = new QCScrorePageViewModel();
-            page.Initialize(new InterfaceDouble<IDisplayChannel>().Answer("ExamData", examData).Object);
-            page.refreshQCList();
-            Assert.Empty(page.QCRecords);
-            Assert.Equal("Visible", page.IfShowTextBox);
+            File.WriteAllBytes(Path.Combine(_server.Folder, "files", "preview-1"), new byte[] { 9 });
+            using (var vid = new AlsarenImageData(Path.Combine(_server.Folder, "files", "vid-1"), OperationMode.Create))
+            {
+                vid.AddProbe(new AlsarenProbe("C5-2", AlsarenProbeType.Convex, new AlsarenApplication("abd", "abd0", "Abdomen", "General", false), 25));
+                vid.AddImage(new AlsarenImage(0, 2, 2, new byte[] { 0xFF, 0xD8, 1 }));
+            }
+            // The client keeps the display server's address for the process (Lorvizo's static, from the first log-on).
+            typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
+                ExamRecordViewModel row = null;
+                Assert.True(doctor.Until(() => (row = records.ExamRecords.SingleOrDefault()) != null));
+                doctor.Ui(() => records.SelectedExamRecord = row);
+                ExamDataViewModel data = null;
+                Assert.True(doctor.Until(() => (data = records.ExamRecordDetail.ExamDatasViewModel.Groups.SelectMany(g => g.ExamDatas).SingleOrDefault()) != null));
+                doctor.Ui(() => data.OpenCommand.Execute(null));
+                var channels = AppManager.Instance.GetManager<IDisplayChannelManager>();
+                Assert.True(doctor.Until(() => channels.CurrentDisplayChannel?.ExamData.Id == "d1"));
+                var examData = channels.CurrentDisplayChannel.ExamData;
+                QCScrorePageViewModel page = null;
+                doctor.Ui(() =>
+                {
+                    page = new QCScrorePageViewModel();
+                    page.Initialize(channels.CurrentDisplayChannel);
+                    page.refreshQCList();
+                });
+                Assert.True(doctor.Until(() => !page.QCRecords.Any() && page.IfShowTextBox == "Visible"));
 
-            Submit(page, "8", "7.5", "9", "10", "6");
+                Submit(doctor, page, "1", "1", "1", "1", "11");
+                Submit(doctor, page, "8", "7.5", "9", "10", "6");
 
-            var record = page.QCRecords.Single();
-            Assert.Equal("account1", record.Id);
-            Assert.Equal(40.5, record.QCScore);
-            Assert.Equal(7.5, record.ImageMarkerScore);
-            Assert.Equal("fine", record.QCOpinions);
-            Assert.True(examData.IfShowQCLogo);
-            Assert.Equal(40.5, examData.CurrentQCScore);
-            Assert.Equal("Collapsed", page.IfShowTextBox);
+                Assert.True(doctor.Until(() => page.QCRecords.Count == 1 && page.IfShowTextBox == "Collapsed"));
+                doctor.Ui(() =>
+                {
+                    var record = page.QCRecords.Single();
+                    Assert.Equal("acc-1", record.Id);
+                    Assert.Equal(40.5, record.QCScore);
+                    Assert.Equal(7.5, record.ImageMarkerScore);
+                    Assert.Equal("fine", record.QCOpinions);
+                    Assert.True(examData.IfShowQCLogo);
+                    Assert.Equal(40.5, examData.CurrentQCScore);
+                });
 
-            _hints.Clear();
-            Submit(page, "1", "1", "1", "1", "11");
-            Assert.Equal(new[] { "OutOfRange" }, _hints);
-            Submit(page, "1", "1", "1", "1", "1");
-            Assert.Equal(new[] { "OutOfRange", "QCFailed" }, _hints);
-            Assert.Equal(40.5, page.QCRecords.Single().QCScore);
+                Submit(doctor, page, "1", "1", "1", "1", "1");
+                doctor.Ui(() => page.refreshQCList());
+                Assert.True(doctor.Until(() => page.QCRecords.Count == 1));
+                doctor.Ui(() =>
+                {
+                    Assert.Equal(40.5, page.QCRecords.Single().QCScore);
+                    Assert.Equal(40.5, examData.CurrentQCScore);
+                });
+            }
         }
 
-        private static void Submit(QCScrorePageViewModel page, params string[] scores)
+        private static void Submit(CloudClientRun doctor, QCScrorePageViewModel page, params string[] scores)
         {
-            page.ImageSharpnessScore = scores[0];
-            page.ImageMarkerScore = scores[1];
-            page.ImageBodyMarkScore = scores[2];
-            page.CenterImageScore = scores[3];
-            page.PositiveLesionMeasurementScore = scores[4];
-            page.QCOpinion = "fine";
-            page.SubmitCommand.Execute(null);
+            doctor.Ui(() =>
+            {
+                page.ImageSharpnessScore = scores[0];
+                page.ImageMarkerScore = scores[1];
+                page.ImageBodyMarkScore = scores[2];
+                page.CenterImageScore = scores[3];
+                page.PositiveLesionMeasurementScore = scores[4];
+                page.QCOpinion = "fine";
+                page.SubmitCommand.Execute(null);
+            });
         }
     }
 }
