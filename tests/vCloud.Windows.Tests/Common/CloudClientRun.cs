@@ -154,6 +154,7 @@ namespace vCloud.Windows.Tests.Common
             Page<IShareExamRecordToFriendsPageViewModel>(null);
             Page<IShareExamRecordPageViewModel>(null);
             Page<IReportsListViewModel>(null);
+            Page<ICarotidDisplayPageViewModel>(null);
         }
 
         private void Page<T>(Func<IPageViewModel, Task> show) where T : IPageViewModel
