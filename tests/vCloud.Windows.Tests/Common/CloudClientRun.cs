@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Alsaren.IUS.Common;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
@@ -25,14 +26,14 @@ namespace vCloud.Windows.Tests.Common
 {
     /// <summary>
     /// The cloud client as App starts it (AppManager.Initialize on the client's PlatformManager with App's registrations
-    /// and helpers, its shipped settings, over a new data folder), its server setting pointed at the server stand-in as
+    /// and helpers, its shipped settings, over a new data folder, its log there), its server setting pointed at the server stand-in as
     /// the server setting does, and its main page logged on through the log-on page as the account given. No window
     /// opens here: a page shown is kept under its page key (Shown); the log-on page's show types the account and logs on
     /// and ends as the page closes. What runs on the UI thread there runs here under one lock (Ui).
     /// </summary>
     internal sealed class CloudClientRun : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-client-" + Guid.NewGuid().ToString("N"));
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-run-" + Guid.NewGuid().ToString("N"));
         private readonly object _ui = new object();
         private readonly SynchronizationContext _context;
 
@@ -43,6 +44,8 @@ namespace vCloud.Windows.Tests.Common
         public CloudClientRun(CloudServerRun server, string account, string password)
         {
             Directory.CreateDirectory(_folder);
+            // App's constructor: the common folder and a log engine, which writes the client's logs there.
+            CommonInitializer.Initialize(Path.Combine(_folder, AppManager.FlyinsonoFolderName));
             _context = new UiContext(this);
             var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { Ui((Action)args[0]); return null; }).Object;
             PlatformManager platform = null;

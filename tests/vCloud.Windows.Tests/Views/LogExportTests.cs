@@ -4,57 +4,49 @@ using System.IO.Compression;
 using System.Linq;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using vCloud.Windows.Tests.Displayers;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
 using vCloud.Windows.Views;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The log export window (LogExportView) packs the client's logs of the chosen period and its settings into a
-    /// zip in the folder the user picked.
+    /// The log export window (LogExportView, its Submit's helper) packs the logs of the chosen period and the settings
+    /// of the running client (Common/CloudClientRun, on the cloud server stand-in) into a zip in the folder picked;
+    /// a log from ten days ago stays out of a week's export, and so do the account's data.
     /// </summary>
     public class LogExportTests : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "logexport-" + Guid.NewGuid().ToString("N"));
+        private readonly CloudServerRun _server = new CloudServerRun(new[] { new Account { Id = "acc-1", Name = "doctor", Password = "secret" } });
+        private readonly string _output = Path.Combine(Path.GetTempPath(), "logexport-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
-            AppManager.Instance.Clear();
-            Directory.Delete(_folder, true);
+            _server.Dispose();
+            Directory.Delete(_output, true);
         }
 
         [Fact]
         public void ExportZipsTheLogsOfThePeriodAndTheSettings()
         {
-            var vCloud = Path.Combine(_folder, "vCloud");
-            var logs = Path.Combine(vCloud, "Logs");
-            var output = Path.Combine(_folder, "out");
-            Directory.CreateDirectory(logs);
-            Directory.CreateDirectory(output);
-            File.WriteAllText(Path.Combine(logs, "today.log"), "today");
-            var old = Path.Combine(logs, "old.log");
-            File.WriteAllText(old, "old");
-            File.SetLastWriteTime(old, DateTime.Now.AddDays(-10));
-            File.WriteAllText(Path.Combine(vCloud, "Setting.conf"), "Host=127.0.0.1");
-            File.WriteAllText(Path.Combine(vCloud, "other.txt"), "no");
-            AppManager.Instance.Clear();
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Answer("VCloudFolder", vCloud).Object);
-            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Object);
-
-            Assert.True(ClientLogExportHelper.CopyClientLogs(output, 7).Result);
-
-            var zip = Directory.GetFiles(output, "*.zip").Single();
-            using (var archive = ZipFile.OpenRead(zip))
+            Directory.CreateDirectory(_output);
+            using (new CloudClientRun(_server, "doctor", "secret"))
             {
-                var names = archive.Entries.Select(e => e.FullName).ToList();
-                Assert.Contains("Logs/today.log", names);
-                Assert.Contains("Setting.conf", names);
-                Assert.DoesNotContain("Logs/old.log", names);
-                Assert.DoesNotContain("other.txt", names);
+                var vCloud = AppManager.Instance.GetManager<IPlatformManager>().VCloudFolder;
+                var log = Path.GetFileName(Directory.GetFiles(Path.Combine(vCloud, "Logs")).Single());
+                var old = Path.Combine(vCloud, "Logs", "Log_old.log");
+                File.WriteAllText(old, "old");
+                File.SetLastWriteTime(old, DateTime.Now.AddDays(-10));
+
+                Assert.True(ClientLogExportHelper.CopyClientLogs(_output, 7).Result);
+
+                using (var archive = ZipFile.OpenRead(Directory.GetFiles(_output, "*.zip").Single()))
+                {
+                    Assert.Equal(new[] { "LoginProfile.prof", "Logs/" + log }, archive.Entries.Select(e => e.FullName).OrderBy(n => n, StringComparer.Ordinal));
+                }
+                Assert.DoesNotContain(Directory.GetDirectories(vCloud), d => Path.GetFileName(d).StartsWith("FlyinsonoLog_"));
             }
-            Assert.Empty(Directory.GetDirectories(vCloud).Where(d => Path.GetFileName(d).StartsWith("FlyinsonoLog_")));
         }
     }
 }
