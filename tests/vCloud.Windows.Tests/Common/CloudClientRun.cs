@@ -33,7 +33,8 @@ namespace vCloud.Windows.Tests.Common
     /// </summary>
     internal sealed class CloudClientRun : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-run-" + Guid.NewGuid().ToString("N"));
+        private readonly string _folder;
+        private readonly bool _keepFolder;
         private readonly object _ui = new object();
         private readonly SynchronizationContext _context;
 
@@ -41,8 +42,12 @@ namespace vCloud.Windows.Tests.Common
 
         public MainPageViewModel MainPage { get; private set; }
 
-        public CloudClientRun(CloudServerRun server, string account, string password)
+        /// <param name="folder">The client's data folder as a client started before left it (kept then), or null
+        /// for a new one, deleted as the client goes.</param>
+        public CloudClientRun(CloudServerRun server, string account, string password, string folder = null)
         {
+            _folder = folder ?? Path.Combine(Path.GetTempPath(), "vcloud-run-" + Guid.NewGuid().ToString("N"));
+            _keepFolder = folder != null;
             Directory.CreateDirectory(_folder);
             // App's constructor: the common folder and a log engine, which writes the client's logs there.
             CommonInitializer.Initialize(Path.Combine(_folder, AppManager.FlyinsonoFolderName));
@@ -129,7 +134,7 @@ namespace vCloud.Windows.Tests.Common
             AppManager.Instance.Start();
             try
             {
-                Directory.Delete(_folder, true);
+                if (!_keepFolder) Directory.Delete(_folder, true);
             }
             catch (IOException)
             {

@@ -1,53 +1,49 @@
 using System;
+using System.IO;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Account;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
-using Alsaren.vCloud.Protocol.Infrastructures;
-using vCloud.Windows.Common;
-using vCloud.Windows.Tests.Displayers;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
     /// The log-on view asks the client configuration whether the log-on was the account's first on this client
-    /// (a carotid system or all-in-one then has the password changed): only an account with no stored profile is.
+    /// (a carotid system or all-in-one then has the password changed): the client started again on its data folder
+    /// (Common/CloudClientRun, on the cloud server stand-in), only an account with no stored profile there is.
     /// </summary>
     public class FirstLoginTests : IDisposable
     {
+        private readonly CloudServerRun _server = new CloudServerRun(new[]
+        {
+            new Account { Id = "acc-1", Name = "doctor", Password = "secret" },
+            new Account { Id = "acc-2", Name = "nurse", Password = "pass" }
+        });
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-first-" + Guid.NewGuid().ToString("N"));
+
         public void Dispose()
         {
-            AppManager.Instance.Clear();
+            _server.Dispose();
+            Directory.Delete(_folder, true);
         }
 
         [Fact]
         public void OnlyTheFirstLogOnOfAnAccountIsTheFirstLogin()
         {
-            AppManager.Instance.Clear();
-            var profiles = new AccountProfileConfig();
-            var accountId = "a1";
-            var account = new InterfaceDouble<IAccount>().Answer("AccountId", args => accountId).Object;
-            AppManager.Instance.RegisterManager<IvCloudClientManager>(new InterfaceDouble<IvCloudClientManager>()
-                .Answer("Login", LoginStatus.Success).Answer("Account", account).Object);
-            AppManager.Instance.RegisterManager<ILocalDataManager>(new InterfaceDouble<ILocalDataManager>()
-                .Answer("AccountProfileConfig", profiles).Object);
-            AppManager.Instance.RegisterManager<ISystemManager>(new InterfaceDouble<ISystemManager>()
-                .Answer("ServerAddress", "127.0.0.1").Object);
-            AppManager.Instance.RegisterManager<IAccountManager>(new InterfaceDouble<IAccountManager>().Object);
-            var login = new LoginManager();
-            AppManager.Instance.RegisterManager<ILoginManager>(login);
-            var configuration = new ClientConfigurationManager(AppDomain.CurrentDomain.BaseDirectory);
+            Assert.True(FirstLogin("doctor", "secret"));
+            Assert.False(FirstLogin("doctor", "secret"));
+            Assert.True(FirstLogin("nurse", "pass"));
+        }
 
-            login.LoginAsync(1, "doctor", "secret1", LoginSource.PersonalComputer).Wait();
-            Assert.True(configuration.IsFirstLogin);
-
-            login.LoginAsync(1, "doctor", "secret1", LoginSource.PersonalComputer).Wait();
-            Assert.False(configuration.IsFirstLogin);
-
-            accountId = "a2";
-            login.LoginAsync(1, "nurse", "secret2", LoginSource.PersonalComputer).Wait();
-            Assert.True(configuration.IsFirstLogin);
+        private bool FirstLogin(string account, string password)
+        {
+            using (var client = new CloudClientRun(_server, account, password, _folder))
+            {
+                var first = false;
+                client.Ui(() => first = AppManager.Instance.GetManager<IClientConfigurationManager>().IsFirstLogin);
+                return first;
+            }
         }
     }
 }
