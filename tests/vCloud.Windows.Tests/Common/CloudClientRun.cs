@@ -42,6 +42,11 @@ namespace vCloud.Windows.Tests.Common
 
         public MainPageViewModel MainPage { get; private set; }
 
+        /// <summary>
+        /// The hint messages shown, in order.
+        /// </summary>
+        public ConcurrentQueue<string> Hints { get; } = new ConcurrentQueue<string>();
+
         /// <param name="folder">The client's data folder as a client started before left it (kept then), or null
         /// for a new one, deleted as the client goes.</param>
         public CloudClientRun(CloudServerRun server, string account, string password, string folder = null)
@@ -145,7 +150,7 @@ namespace vCloud.Windows.Tests.Common
         private void RegisterPages()
         {
             var ui = AppManager.Instance.GetManager<IUIManager>();
-            ui.RegisterHintMessageIndicatorCreator(() => new InterfaceDouble<IHintMessageIndicator>().Object);
+            ui.RegisterHintMessageIndicatorCreator(() => new InterfaceDouble<IHintMessageIndicator>().Answer("Show", args => { Hints.Enqueue((string)args[0]); return null; }).Object);
             Page<IContactProfilePageViewModel>(null);
             Page<IChatTablePageViewModel>(null);
             Page<IAddFriendsPageViewModel>(null);

@@ -1,55 +1,70 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using System.Linq;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
-using vCloud.Windows.Tests.Displayers;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
 using vCloud.Windows.Utilities;
 using Xunit;
+using Record = vCloud.Server.Record;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The local images tab's export (LocalExamImagesView): with no image chosen it asks for one; otherwise the
-    /// chosen images are written as "Id.jpeg" into the export folder.
+    /// The local images tab's export (LocalExamImagesView) on the records page of the running client
+    /// (Common/CloudClientRun, on the cloud server stand-in): the images the display saves (through the local exam image
+    /// manager; the display's snapshot needs WPF) while the record is selected are listed in its tab; with none chosen
+    /// the export asks for one, otherwise the chosen ones are written as "Id.jpeg" into the export folder.
     /// </summary>
     public class LocalImagesExportTests : IDisposable
     {
+        private readonly CloudServerRun _server = new CloudServerRun(
+            new[] { new Account { Id = "acc-1", Name = "doctor", Password = "secret", Features = { "Lorvizo" }, Terminals = { "t-a" } } },
+            new[] { new Terminal { Id = "t-a", Name = "A", OrganizationId = "o-a", OrganizationDescription = "org-a" } },
+            new[] { new Record { Id = "r1", CreateTime = DateTime.UtcNow.AddHours(-1), TerminalId = "t-a" } });
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "localexport-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
-            AppManager.Instance.Clear();
+            _server.Dispose();
             Directory.Delete(_folder, true);
         }
 
         [Fact]
         public void ExportAsksForAnImageThenWritesTheChosenOnesByTheirIds()
         {
-            var hints = new List<string>();
-            AppManager.Instance.Clear();
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>().Object);
-            AppManager.Instance.RegisterManager<ILocalExamImageManager>(new InterfaceDouble<ILocalExamImageManager>().Object);
-            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Answer("ShowHintMessage", args => { hints.Add((string)args[0]); return null; }).Object);
-            var viewModel = new LocalExamImagesViewModel();
-            var chosen = new LocalExamImage("b", new byte[] { 2, 3 }, "r");
-            viewModel.Images.Add(new LocalExamImage("a", new byte[] { 1 }, "r"));
-            viewModel.Images.Add(chosen);
-
-            Assert.False(viewModel.ValidateData());
-            Assert.Equal(new[] { "SelectOneExamData" }, hints);
-
-            chosen.IsSelected = true;
-            Assert.True(viewModel.ValidateData());
             Directory.CreateDirectory(_folder);
-            // As the view's export writes them.
-            DatToMpeg4Converter.WriteByteToJpeg(viewModel.SelectedImages, _folder);
+            var chosen = new LocalExamImage(new byte[] { 2, 3 }, "r1", "d2", string.Empty);
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
+                ExamRecordViewModel row = null;
+                Assert.True(doctor.Until(() => (row = records.ExamRecords.SingleOrDefault()) != null));
+                doctor.Ui(() => records.SelectedExamRecord = row);
+                var tab = records.ExamRecordDetail.TabItems.OfType<LocalExamImagesViewModel>().Single();
+                var images = AppManager.Instance.GetManager<ILocalExamImageManager>();
+                images.Store(new LocalExamImage(new byte[] { 1 }, "r1", "d1", string.Empty));
+                images.Store(chosen);
+                Assert.True(doctor.Until(() => tab.Images.Count == 2));
 
-            Assert.Equal(new[] { Path.Combine(_folder, "b.jpeg") }, Directory.GetFiles(_folder));
-            Assert.Equal(new byte[] { 2, 3 }, File.ReadAllBytes(Path.Combine(_folder, "b.jpeg")));
+                doctor.Ui(() => Assert.False(tab.ValidateData()));
+                Assert.Equal(new[] { "SelectOneExamData" }, doctor.Hints);
+
+                doctor.Ui(() =>
+                {
+                    tab.Images.Single(i => i.Id == chosen.Id).IsSelected = true;
+                    Assert.True(tab.ValidateData());
+                    // As the view's export writes them.
+                    DatToMpeg4Converter.WriteByteToJpeg(tab.SelectedImages, _folder);
+                });
+            }
+
+            Assert.Equal(new[] { Path.Combine(_folder, chosen.Id + ".jpeg") }, Directory.GetFiles(_folder));
+            Assert.Equal(new byte[] { 2, 3 }, File.ReadAllBytes(Path.Combine(_folder, chosen.Id + ".jpeg")));
         }
     }
 }
