@@ -2,83 +2,97 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Display;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
+using Alsaren.vCloud.Common.Vid2;
 using Alsaren.vCloud.Protocol.Infrastructures;
-using vCloud.Windows.Tests.Displayers;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
 using Xunit;
+using Record = vCloud.Server.Record;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The remote images tab's export (ExamDatasView): its save command fetches only the chosen exam data
-    /// through a display channel into their download folders and reports those folders, which the view
-    /// then converts and zips.
+    /// The remote images tab's export (ExamDatasView) on the records page of the running client
+    /// (Common/CloudClientRun, on the cloud server stand-in): its save command fetches only the chosen exam data through
+    /// a display channel into their download folders and reports those folders, which the view then converts and zips.
+    /// Record r1 holds d1 (a high quality file) and d2 (a low quality file), each an image data file of one frame.
     /// </summary>
     public class ExamDatasExportTests : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "examexport-" + Guid.NewGuid().ToString("N"));
+        private readonly CloudServerRun _server = new CloudServerRun(
+            new[] { new Account { Id = "acc-1", Name = "doctor", Password = "secret", Features = { "Lorvizo" }, Terminals = { "t-a" } } },
+            new[] { new Terminal { Id = "t-a", Name = "A", OrganizationId = "o-a", OrganizationDescription = "org-a" } },
+            new[]
+            {
+                new Record
+                {
+                    Id = "r1", CreateTime = DateTime.UtcNow.AddHours(-1), TerminalId = "t-a",
+                    Datas =
+                    {
+                        new RecordData { Id = "d1", DataType = VidType.AlsarenVidSingle, Application = "Abdomen", Preview = "preview", Files = { new RecordFile { Name = "vid-1", Quality = ImageQuality.High } } },
+                        new RecordData { Id = "d2", DataType = VidType.AlsarenVidSingle, Application = "Abdomen", Preview = "preview", Files = { new RecordFile { Name = "vid-2", Quality = ImageQuality.Low } } }
+                    }
+                }
+            });
 
         public void Dispose()
         {
-            AppManager.Instance.Clear();
-            if (Directory.Exists(_folder))
-            {
-                Directory.Delete(_folder, true);
-            }
+            _server.Dispose();
         }
 
         [Fact]
         public async Task SaveFetchesOnlyTheChosenExamDataAndReportsTheirFolders()
         {
-            AppManager.Instance.Clear();
-            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>()
-                .Answer("MainDispatcher", dispatcher).Answer("AccountIdFolder", _folder).Object);
-            new ExamRecordStorage().Initialize("account1");
-            var datas = new List<ExamData>
+            File.WriteAllBytes(Path.Combine(_server.Folder, "files", "preview"), new byte[] { 9 });
+            foreach (var name in new[] { "vid-1", "vid-2" })
             {
-                new ExamData { Id = "d1", ExamRecordId = "r1", PreviewImageBytes = new byte[0], Files = new List<ExamDataFileInfo> { new ExamDataFileInfo() } },
-                new ExamData { Id = "d2", ExamRecordId = "r1", PreviewImageBytes = new byte[0], Files = new List<ExamDataFileInfo> { new ExamDataFileInfo { ImageQuality = ImageQuality.Low } } },
-            };
-            var fetched = new List<string>();
-            var lorvizo = new InterfaceDouble<ILorvizo>()
-                .Answer("GetExamDatasAsync", Task.FromResult<IEnumerable<ExamData>>(new ExamData[0]))
-                .Answer("CreateDisplayChannel", args => new InterfaceDouble<IDisplayChannel>().Answer("DownloadImageDatas", _ =>
+                using (var vid = new AlsarenImageData(Path.Combine(_server.Folder, "files", name), OperationMode.Create))
                 {
-                    fetched.Add(((ExamData)args[0]).Id + ":" + args[1]);
-                    File.WriteAllBytes(Path.Combine((string)args[2], "1.cache"), new byte[] { 7 });
-                    return null;
-                }).Object).Object;
-            AppManager.Instance.RegisterManager<IvCloudClientManager>(new InterfaceDouble<IvCloudClientManager>().Answer("Lorvizo", lorvizo).Object);
-            AppManager.Instance.RegisterManager<ILocalDataManager>(new InterfaceDouble<ILocalDataManager>().Answer("GetMany", datas).Object);
-            AppManager.Instance.RegisterManager<IExamRecordManager>(new InterfaceDouble<IExamRecordManager>().Answer("SelectedExamRecord", new ExamRecord { Id = "r1" }).Object);
-            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Object);
-            AppManager.Instance.RegisterManager<ISystemManager>(new InterfaceDouble<ISystemManager>().Object);
-            var manager = new ExamDataManager();
-            AppManager.Instance.RegisterManager<IExamDataManager>(manager);
-            await manager.GetSelectedExamDatasAsync();
-            var viewModel = new ExamDatasViewModel();
-            viewModel.InitializeDatas();
-            viewModel.Groups.SelectMany(g => g.ExamDatas).Single(d => d.Id == "d2").IsSelected = true;
-            var downloaded = new TaskCompletionSource<IEnumerable<string>>();
-            manager.ExamDataDownLoaded += (s, folders) => downloaded.TrySetResult(folders);
+                    vid.AddProbe(new AlsarenProbe("C5-2", AlsarenProbeType.Convex, new AlsarenApplication("abd", "abd0", "Abdomen", "General", false), 25));
+                    vid.AddImage(new AlsarenImage(0, 2, 2, new byte[] { 0xFF, 0xD8, 1 }));
+                }
+            }
+            // The client keeps the display server's address for the process (Lorvizo's static, from the first log-on);
+            // other tests' servers came first in this one.
+            typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
+                ExamRecordViewModel row = null;
+                Assert.True(doctor.Until(() => (row = records.ExamRecords.SingleOrDefault()) != null));
+                var datas = records.ExamRecordDetail.ExamDatasViewModel;
+                doctor.Ui(() => records.SelectedExamRecord = row);
+                Assert.True(doctor.Until(() => datas.Groups.SelectMany(g => g.ExamDatas).Count() == 2));
+                var downloaded = new TaskCompletionSource<IEnumerable<string>>();
+                AppManager.Instance.GetManager<IExamDataManager>().ExamDataDownLoaded += (s, folders) => downloaded.TrySetResult(folders);
 
-            viewModel.SaveCommand.Execute(null);
+                doctor.Ui(() =>
+                {
+                    datas.Groups.SelectMany(g => g.ExamDatas).Single(d => d.Id == "d2").IsSelected = true;
+                    datas.SaveCommand.Execute(null);
+                });
 
-            Assert.True(await Task.WhenAny(downloaded.Task, Task.Delay(5000)) == downloaded.Task);
-            var folder = Path.Combine(_folder, "ExamRecords", "r1", "ExamDataFiles", "d2");
-            Assert.Equal(new[] { folder }, await downloaded.Task);
-            Assert.Equal(new[] { "d2:Low" }, fetched);
-            Assert.Equal(new[] { "1.cache" }, Directory.GetFiles(folder).Select(Path.GetFileName));
-            Assert.Equal(DownloadState.Downloaded, datas[1].DownloadState);
-            Assert.NotEqual(DownloadState.Downloaded, datas[0].DownloadState);
+                Assert.True(await Task.WhenAny(downloaded.Task, Task.Delay(10000)) == downloaded.Task);
+                var account = AppManager.Instance.GetManager<IPlatformManager>().AccountIdFolder;
+                var folder = Path.Combine(account, "ExamRecords", "r1", "ExamDataFiles");
+                Assert.Equal(new[] { Path.Combine(folder, "d2") }, await downloaded.Task);
+                // d2's one file, its low quality one, is cached there with its frame; d1 is not fetched.
+                var fetched = Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Single();
+                Assert.Equal(Path.Combine(folder, "d2", "vid-2"), fetched);
+                using (var cache = ImageCache.OpenCache(fetched))
+                using (var vid = new AlsarenImageData(Path.Combine(_server.Folder, "files", "vid-2")))
+                {
+                    Assert.Equal(vid.GetImage(0).ToBytes(), cache.GetImageData(0));
+                }
+            }
         }
     }
 }
