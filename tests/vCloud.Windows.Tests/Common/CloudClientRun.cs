@@ -49,7 +49,8 @@ namespace vCloud.Windows.Tests.Common
 
         /// <param name="folder">The client's data folder as a client started before left it (kept then), or null
         /// for a new one, deleted as the client goes.</param>
-        public CloudClientRun(CloudServerRun server, string account, string password, string folder = null)
+        /// <param name="onLogOnPage">What the user does on the log-on page before the account given logs on, or null.</param>
+        public CloudClientRun(CloudServerRun server, string account, string password, string folder = null, Func<LoginPageViewModel, Task> onLogOnPage = null)
         {
             _folder = folder ?? Path.Combine(Path.GetTempPath(), "vcloud-run-" + Guid.NewGuid().ToString("N"));
             _keepFolder = folder != null;
@@ -72,6 +73,7 @@ namespace vCloud.Windows.Tests.Common
             Page<ILoginPageViewModel>(async page =>
             {
                 var login = (LoginPageViewModel)page;
+                if (onLogOnPage != null) await onLogOnPage(login);
                 var closed = new TaskCompletionSource<bool>();
                 login.ClosedRequest += (s, e) => closed.TrySetResult(true);
                 login.AccountName = account;

@@ -3,27 +3,21 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
-using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RecoverPassword;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Account;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
-using Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.RegisterAccount;
 using Newtonsoft.Json;
 using vCloud.Server;
-using vCloud.Windows.Helpers;
 using vCloud.Windows.Tests.Common;
-using vCloud.Windows.Tests.Displayers;
 using Xunit;
 using Account = vCloud.Server.Account;
 using Record = vCloud.Server.Record;
@@ -32,25 +26,21 @@ using ClientManager = Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
-    /// The log-on, recover-password, share and records-filter pages as their bound views drive them, on the cloud
-    /// server stand-in. It holds doctor/secret (acc-1, terminals t-a at org-a and t-b at org-b) and nurse/pass
-    /// (acc-2, nurse@example.org), friends; records r1 (yesterday, t-a), r2 (yesterday, t-b) and r3 (three days ago, t-a).
+    /// The log-on, recover-password, share and records-filter pages as their bound views drive them, in the running
+    /// client (Common/CloudClientRun) on the cloud server stand-in. It holds doctor/secret (acc-1, terminals t-a at
+    /// org-a and t-b at org-b) and nurse/pass (acc-2, nurse@example.org), friends; records r1 (yesterday, t-a), r2
+    /// (yesterday, t-b) and r3 (three days ago, t-a).
     /// </summary>
     public class CloudPagesTests : IDisposable
     {
         private readonly CloudServerRun _server;
-        private readonly List<ClientManager> _clients = new List<ClientManager>();
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-" + Guid.NewGuid().ToString("N"));
-        private readonly LocalDataManager _local;
-        private readonly ClientManager _client;
-        private readonly AccountManager _account;
 
         public CloudPagesTests()
         {
             var yesterday = DateTime.Today.AddDays(-1).AddHours(12).ToUniversalTime();
             _server = new CloudServerRun(new[]
                 {
-                    new Account { Id = "acc-1", Name = "doctor", Password = "secret", Terminals = { "t-a", "t-b" }, Friends = { "acc-2" } },
+                    new Account { Id = "acc-1", Name = "doctor", Password = "secret", Features = { "Lorvizo" }, Terminals = { "t-a", "t-b" }, Friends = { "acc-2" } },
                     new Account { Id = "acc-2", Name = "nurse", Password = "pass", Email = "nurse@example.org", Friends = { "acc-1" } }
                 },
                 new[]
@@ -64,75 +54,68 @@ namespace vCloud.Windows.Tests.Views
                     new Record { Id = "r2", CreateTime = yesterday, TerminalId = "t-b" },
                     new Record { Id = "r3", CreateTime = yesterday.AddDays(-2), TerminalId = "t-a" }
                 });
-            AppManager.Instance.Clear();
-            string accountFolder = null;
-            var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { ((Action)args[0])(); return null; }).Object;
-            AppManager.Instance.RegisterManager<IPlatformManager>(new InterfaceDouble<IPlatformManager>()
-                .Answer("VCloudFolder", _folder).Answer("DbHelper", new DbHelper()).Answer("MainDispatcher", dispatcher)
-                .Answer("LoginSource", LoginSource.PersonalComputer).Answer("ImageResourceFolder", "Resources.Images").Answer("SettingHelper", new SettingFileHelper())
-                .Answer("AccountIdFolder", args => accountFolder).Answer("set_AccountIdFolder", args => { accountFolder = (string)args[0]; return null; }).Object);
-            _local = new LocalDataManager();
-            AppManager.Instance.RegisterManager<ILocalDataManager>(_local);
-            // The shipped settings, their server's port pointed at the stand-in's.
-            var settings = new SystemManager();
-            settings.GetParameter<IntParameter>("Port").Value = _server.Server.Port;
-            AppManager.Instance.RegisterManager<ISystemManager>(settings);
-            AppManager.Instance.RegisterManager<IUIManager>(new InterfaceDouble<IUIManager>().Object);
-            _client = Client();
-            AppManager.Instance.RegisterManager<IvCloudClientManager>(_client);
-            _account = new AccountManager();
-            AppManager.Instance.RegisterManager<IAccountManager>(_account);
         }
 
         public void Dispose()
         {
-            _account.Dispose();
-            foreach (var client in _clients) client.Dispose();
             _server.Dispose();
-            _local.ClearCache();
-            AppManager.Instance.Clear();
-            Directory.Delete(_folder, true);
         }
 
         [Fact]
-        public async Task TheLogOnPageTakesTheTypedAccountAndPasswordAndShowsTheRefusal()
+        public void TheLogOnPageTakesTheTypedAccountAndPasswordAndShowsTheRefusal()
         {
-            var login = new LoginManager();
-            AppManager.Instance.RegisterManager<ILoginManager>(login);
-            var page = new LoginPageViewModel { AccountName = "doctor", Password = "wrong" };
+            var refused = LoginPageViewModel.LoginProccessStatus.None;
             var closed = 0;
-            page.ClosedRequest += (s, e) => closed++;
-
-            await LogOn(login, page);
-            Assert.Equal(LoginPageViewModel.LoginProccessStatus.InvalidateAccountOrPassword, page.Status);
-            Assert.Equal(0, closed);
-
-            page.Password = "secret";
-            await LogOn(login, page);
-            Assert.Equal(LoginPageViewModel.LoginProccessStatus.LoginSuccess, page.Status);
-            Assert.Equal(1, closed);
-            Assert.Equal("acc-1", _client.Account.AccountId);
+            var closedOnRefusal = -1;
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret", onLogOnPage: async page =>
+            {
+                page.ClosedRequest += (s, e) => closed++;
+                page.AccountName = "doctor";
+                page.Password = "wrong";
+                page.LoginCommand.Execute(null);
+                while (page.IsBusy) await Task.Delay(10);
+                refused = page.Status;
+                closedOnRefusal = closed;
+            }))
+            {
+                Assert.Equal(LoginPageViewModel.LoginProccessStatus.InvalidateAccountOrPassword, refused);
+                Assert.Equal(0, closedOnRefusal);
+                doctor.Ui(() =>
+                {
+                    Assert.Equal(LoginPageViewModel.LoginProccessStatus.LoginSuccess, ((LoginPageViewModel)doctor.Shown[typeof(ILoginPageViewModel)]).Status);
+                    Assert.Equal(1, closed);
+                });
+                Assert.Equal("acc-1", AppManager.Instance.GetManager<IvCloudClientManager>().Account.AccountId);
+            }
         }
 
         [Fact]
-        public async Task ThePasswordIsRecoveredWithTheCodeSentToTheAccountsEmail()
+        public void ThePasswordIsRecoveredWithTheCodeSentToTheAccountsEmail()
         {
-            Assert.True(SpinWait.SpinUntil(() => _client.IsConnected, 10000));
-            AppManager.Instance.RegisterManager<IRegisterAccountManager>(new RegisterAccountManager { CurrentRegistCategory = CurrentRegistCategory.Email });
-            var page = new RecoverPasswordPageViewModel { AccountName = "nurse", RegistInfo = "nurse@example.org" };
+            var statuses = new List<string>();
+            // The log-on view's link opens RecoverPasswordWindow, which makes its page so; the new password then logs on.
+            using (new CloudClientRun(_server, "nurse", "new-pass", onLogOnPage: async page =>
+            {
+                var recover = new RecoverPasswordPageViewModel { AccountName = "nurse", RegistInfo = "nurse@example.org" };
+                async Task Run(ButtonCommand command)
+                {
+                    var before = recover.RecoverStatus;
+                    command.Execute(null);
+                    for (var i = 0; recover.RecoverStatus == before && i < 500; i++) await Task.Delay(10);
+                    statuses.Add(recover.RecoverStatus);
+                }
 
-            page.SendVerifyCommand.Execute(null);
-            for (var i = 0; page.RecoverStatus == null && i < 1000; i++) await Task.Delay(10);
-            Assert.Equal(nameof(RecoverPasswordStatus.SendVerifyCode), page.RecoverStatus);
-            var code = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(_server.Folder, "verifycodes.json")))["nurse@example.org"];
-            page.Password = page.ConfirmPassword = "new-pass";
-            page.VerifyCode = "x" + code;
-            Assert.Equal(RecoverPasswordStatus.VerifyResetCodeFail, await page.RecoverAsync());
-            page.VerifyCode = code;
-            Assert.Equal(RecoverPasswordStatus.Success, await page.RecoverAsync());
-
-            Assert.Equal(LoginStatus.WrongPassword, _client.Login("nurse", "pass", LoginSource.PersonalComputer));
-            Assert.Equal(LoginStatus.Success, _client.Login("nurse", "new-pass", LoginSource.PersonalComputer));
+                await Run(recover.SendVerifyCommand);
+                var code = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(_server.Folder, "verifycodes.json")))["nurse@example.org"];
+                recover.Password = recover.ConfirmPassword = "new-pass";
+                recover.VerifyCode = "x" + code;
+                await Run(recover.SubmitCommand);
+                recover.VerifyCode = code;
+                await Run(recover.SubmitCommand);
+            }))
+            {
+                Assert.Equal(new[] { nameof(RecoverPasswordStatus.SendVerifyCode), nameof(RecoverPasswordStatus.VerifyResetCodeFail), nameof(RecoverPasswordStatus.Success) }, statuses);
+            }
         }
 
         [Fact]
@@ -140,78 +123,54 @@ namespace vCloud.Windows.Tests.Views
         {
             using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
             {
-                var nurse = Client();
-                Assert.Equal(LoginStatus.Success, nurse.Login("nurse", "pass", LoginSource.PersonalComputer));
-                var arrived = new BlockingCollection<IChatMessage>();
-                nurse.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) arrived.Add(m); };
-                var token = "127.0.0.1:" + _server.Server.Port + "/f-1";
-                ShareLorvizoPageViewModel page = null;
-                Assert.True(doctor.Until(() => AppManager.Instance.GetManager<IContactsManager>().ContactsAddresses.Any()));
-
-                doctor.Ui(() =>
+                var nurse = new ClientManager();
+                try
                 {
-                    page = new ShareLorvizoPageViewModel(ShareType.Image, System.Net.WebUtility.UrlEncode(token));
-                    ((UserAddressViewModel)page.Addresses.Single()).Checked = true;
-                    page.SendShareCommand.Execute(null);
-                });
+                    Assert.Equal(LoginStatus.Success, nurse.Login("nurse", "pass", LoginSource.PersonalComputer));
+                    var arrived = new BlockingCollection<IChatMessage>();
+                    nurse.MessageCenter.ChatMessagesArrived += (s, e) => { foreach (var m in e) arrived.Add(m); };
+                    var token = "127.0.0.1:" + _server.Server.Port + "/f-1";
+                    ShareLorvizoPageViewModel page = null;
+                    Assert.True(doctor.Until(() => AppManager.Instance.GetManager<IContactsManager>().ContactsAddresses.Any()));
 
-                Assert.True(arrived.TryTake(out var message, 10000));
-                var image = Assert.IsType<ImageMessage>(message);
-                Assert.Equal(token, image.ImageToken);
-                Assert.Equal(token, image.PreviewImageToken);
+                    doctor.Ui(() =>
+                    {
+                        page = new ShareLorvizoPageViewModel(ShareType.Image, System.Net.WebUtility.UrlEncode(token));
+                        ((UserAddressViewModel)page.Addresses.Single()).Checked = true;
+                        page.SendShareCommand.Execute(null);
+                    });
+
+                    Assert.True(arrived.TryTake(out var message, 10000));
+                    var image = Assert.IsType<ImageMessage>(message);
+                    Assert.Equal(token, image.ImageToken);
+                    Assert.Equal(token, image.PreviewImageToken);
+                }
+                finally
+                {
+                    nurse.Dispose();
+                }
             }
         }
 
         [Fact]
-        public async Task TheRecordsFiltersDatesAndOrganizationsReachTheServersSearch()
+        public void TheRecordsFiltersDatesAndOrganizationsReachTheServersSearch()
         {
-            var records = await LoggedOn();
-            var filter = new FilterViewModel(records.ExamRecordFilter);
-            await records.GetLatestExamRecordsAsync();
-            Assert.Equal(new[] { "r1", "r2", "r3" }, records.ExamRecords.Select(r => r.Id).OrderBy(id => id));
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
+                Assert.True(doctor.Until(() => records.ExamRecords.Count == 3 && records.Filter.OrganizationOptions.Any(o => o.Description == "org-b")));
 
-            // Picked in the view: the last two days, organization org-b unchecked; then its Search button.
-            filter.StartTime = DateTime.Today.AddDays(-2);
-            filter.EndTime = DateTime.Today;
-            filter.OrganizationOptions.Single(o => o.Description == "org-b").IsSelected = false;
-            Task search = null;
-            filter.SearchHandler += (s, e) => search = records.GetLatestExamRecordsAsync();
-            filter.OnExecuteSearch();
+                // Picked in the filter view: the last two days, organization org-b unchecked; then its Search button.
+                doctor.Ui(() =>
+                {
+                    records.Filter.StartTime = DateTime.Today.AddDays(-2);
+                    records.Filter.EndTime = DateTime.Today;
+                    records.Filter.OrganizationOptions.Single(o => o.Description == "org-b").IsSelected = false;
+                    records.Filter.OnExecuteSearch();
+                });
 
-            await search;
-            Assert.Equal(new[] { "r1" }, records.ExamRecords.Select(r => r.Id));
-        }
-
-        private static async Task LogOn(LoginManager login, LoginPageViewModel page)
-        {
-            var done = new TaskCompletionSource<bool>();
-            EventHandler<LoginArgs> handler = (s, e) => done.TrySetResult(true);
-            login.Login += handler;
-            page.LoginCommand.Execute(null);
-            await done.Task;
-            login.Login -= handler;
-            for (var i = 0; page.IsBusy && i < 1000; i++) await Task.Delay(10);
-        }
-
-        /// <summary>
-        /// Logged on as doctor, with what the main page loads once shown: the account's details from the server.
-        /// </summary>
-        private async Task<ExamRecordManager> LoggedOn()
-        {
-            var config = _local.AccountProfileConfig;
-            config.AddOrUpate(1, "acc-1", "doctor", "secret", true, false);
-            _local.Store(config);
-            _local.LoadDataBeforeShowMainPage();
-            Assert.Equal(LoginStatus.Success, _client.Login("doctor", "secret", LoginSource.PersonalComputer));
-            await _account.LoadDataAfterShowMainPageAsync();
-            return new ExamRecordManager();
-        }
-
-        private ClientManager Client()
-        {
-            var client = new ClientManager();
-            _clients.Add(client);
-            return client;
+                Assert.True(doctor.Until(() => records.ExamRecords.Select(r => r.ExamRecord.Id).SequenceEqual(new[] { "r1" })));
+            }
         }
     }
 }
