@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Alsaren.IUS.Common;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
@@ -25,14 +26,15 @@ namespace vCloud.Windows.Tests.Common
 {
     /// <summary>
     /// The cloud client as App starts it (AppManager.Initialize on the client's PlatformManager with App's registrations
-    /// and helpers, its shipped settings, over a new data folder), its server setting pointed at the server stand-in as
+    /// and helpers, its shipped settings, over a new data folder, its log there), its server setting pointed at the server stand-in as
     /// the server setting does, and its main page logged on through the log-on page as the account given. No window
     /// opens here: a page shown is kept under its page key (Shown); the log-on page's show types the account and logs on
     /// and ends as the page closes. What runs on the UI thread there runs here under one lock (Ui).
     /// </summary>
     internal sealed class CloudClientRun : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-client-" + Guid.NewGuid().ToString("N"));
+        private readonly string _folder;
+        private readonly bool _keepFolder;
         private readonly object _ui = new object();
         private readonly SynchronizationContext _context;
 
@@ -40,10 +42,21 @@ namespace vCloud.Windows.Tests.Common
 
         public MainPageViewModel MainPage { get; private set; }
 
-        /// <param name="typing">What the user does on the log-on page before its Login, if anything.</param>
-        public CloudClientRun(CloudServerRun server, string account, string password, Action<LoginPageViewModel> typing = null)
+        /// <summary>
+        /// The hint messages shown, in order.
+        /// </summary>
+        public ConcurrentQueue<string> Hints { get; } = new ConcurrentQueue<string>();
+
+        /// <param name="folder">The client's data folder as a client started before left it (kept then), or null
+        /// for a new one, deleted as the client goes.</param>
+        /// <param name="onLogOnPage">What the user does on the log-on page before the account given logs on, or null.</param>
+        public CloudClientRun(CloudServerRun server, string account, string password, string folder = null, Func<LoginPageViewModel, Task> onLogOnPage = null)
         {
+            _folder = folder ?? Path.Combine(Path.GetTempPath(), "vcloud-run-" + Guid.NewGuid().ToString("N"));
+            _keepFolder = folder != null;
             Directory.CreateDirectory(_folder);
+            // App's constructor: the common folder and a log engine, which writes the client's logs there.
+            CommonInitializer.Initialize(Path.Combine(_folder, AppManager.FlyinsonoFolderName));
             _context = new UiContext(this);
             var dispatcher = new InterfaceDouble<IMainDispatcher>().Answer("Invoke", args => { Ui((Action)args[0]); return null; }).Object;
             PlatformManager platform = null;
@@ -60,11 +73,11 @@ namespace vCloud.Windows.Tests.Common
             Page<ILoginPageViewModel>(async page =>
             {
                 var login = (LoginPageViewModel)page;
+                if (onLogOnPage != null) await onLogOnPage(login);
                 var closed = new TaskCompletionSource<bool>();
                 login.ClosedRequest += (s, e) => closed.TrySetResult(true);
                 login.AccountName = account;
                 login.Password = password;
-                typing?.Invoke(login);
                 login.LoginCommand.Execute(null);
                 await Task.WhenAny(closed.Task, Task.Delay(10000));
             });
@@ -128,7 +141,7 @@ namespace vCloud.Windows.Tests.Common
             AppManager.Instance.Start();
             try
             {
-                Directory.Delete(_folder, true);
+                if (!_keepFolder) Directory.Delete(_folder, true);
             }
             catch (IOException)
             {
@@ -139,7 +152,7 @@ namespace vCloud.Windows.Tests.Common
         private void RegisterPages()
         {
             var ui = AppManager.Instance.GetManager<IUIManager>();
-            ui.RegisterHintMessageIndicatorCreator(() => new InterfaceDouble<IHintMessageIndicator>().Object);
+            ui.RegisterHintMessageIndicatorCreator(() => new InterfaceDouble<IHintMessageIndicator>().Answer("Show", args => { Hints.Enqueue((string)args[0]); return null; }).Object);
             Page<IContactProfilePageViewModel>(null);
             Page<IChatTablePageViewModel>(null);
             Page<IAddFriendsPageViewModel>(null);

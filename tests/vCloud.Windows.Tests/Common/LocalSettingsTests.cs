@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using vCloud.Server;
 using Xunit;
@@ -23,7 +24,11 @@ namespace vCloud.Windows.Tests.Common
         [Fact]
         public void LoginProfileIsStoredAndReadBackByTheNextStart()
         {
-            using (new CloudClientRun(_server, "doctor", "pa55:word", login => login.IsRememberPassword = true))
+            using (new CloudClientRun(_server, "doctor", "pa55:word", onLogOnPage: login =>
+            {
+                login.IsRememberPassword = true;
+                return Task.CompletedTask;
+            }))
             {
                 var profile = new LocalDataManager().ProfileOfLastLogin;
                 Assert.Equal("acc-1", profile.AccountId);

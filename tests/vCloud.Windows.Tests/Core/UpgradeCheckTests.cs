@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using vCloud.Server;
@@ -37,7 +38,11 @@ namespace vCloud.Windows.Tests.Core
                 found.Add(e);
             };
 
-            using (new CloudClientRun(_server, "doctor", "secret", login => AppManager.Instance.GetManager<IvCloudClientManager>().Upgrader.NewVersionFound += window))
+            using (new CloudClientRun(_server, "doctor", "secret", onLogOnPage: login =>
+            {
+                AppManager.Instance.GetManager<IvCloudClientManager>().Upgrader.NewVersionFound += window;
+                return Task.CompletedTask;
+            }))
             {
                 Assert.True(found.TryTake(out var args, 10000));
                 Assert.Equal(VersionCheckStatus.NewVersionCanBeDownloaded, args.VersionCheckStatus);

@@ -7,9 +7,8 @@ using System.Runtime.Remoting.Proxies;
 namespace vCloud.Windows.Tests.Displayers
 {
     /// <summary>
-    /// Stands in for an interface whose implementation needs files or parts a test does not have (the display's
-    /// setting manager, the client's system manager): members answer what the test set, everything else the
-    /// type's default.
+    /// Stands in for an interface whose implementation can't run under Mono (WPF's main dispatcher, the client's
+    /// hint window): members answer what the test set, everything else the type's default.
     /// </summary>
     internal sealed class InterfaceDouble<T> : RealProxy where T : class
     {
