@@ -69,7 +69,7 @@ namespace vCloud.Windows.Views.Account
             {
                 if (this.DataContext is AddNewTerminalViewModel addNewTerminalViewModel)
                 {
-                    await AppManager.Instance.GetManager<IUIManager>().ShowPageAsync<IAddOrganizationPageViewModel>(new AddOrganizationPageViewModel(addNewTerminalViewModel));
+                    await AppManager.Instance.GetManager<IUIManager>().ShowPageAsync<IAddOrganizationPageViewModel>(new AddOrganizationPageViewModel(addNewTerminalViewModel), false, false);
                 }
             }
             catch (Exception ex)

@@ -335,7 +335,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
                 // The cast gives null when the My plugin is absent, and that null is passed to
                 // ShowPageAsync; any resulting exception is only logged.
                 var myPageViewModel = ClientPluginContainer.AvailablePlugins.FirstOrDefault(x => x.Type == PluginType.My)?.ViewModel as MyPageViewModel;
-                await _uiManager.ShowPageAsync<IMyPageViewModel>(myPageViewModel);
+                // Cached, as the records page is: the My plugin keeps this one view model, which the next page shown
+                // would otherwise dispose (unhooking its account details and terminals for good).
+                await _uiManager.ShowPageAsync<IMyPageViewModel>(myPageViewModel, true);
             }
             catch (Exception e)
             {
