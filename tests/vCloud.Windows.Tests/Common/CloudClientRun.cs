@@ -12,6 +12,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.Interfaces;
@@ -168,6 +169,8 @@ namespace vCloud.Windows.Tests.Common
             Page<IShareExamRecordPageViewModel>(null);
             Page<IReportsListViewModel>(null);
             Page<ICarotidDisplayPageViewModel>(null);
+            Page<ITermsViewViewModel>(null);
+            Page<ITermItemEditorWindowViewModel>(null);
         }
 
         private void Page<T>(Func<IPageViewModel, Task> show) where T : IPageViewModel

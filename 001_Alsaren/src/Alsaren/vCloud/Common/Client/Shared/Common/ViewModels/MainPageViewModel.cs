@@ -249,7 +249,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels
             {
                 if (ClientPluginContainer.AvailablePlugins.FirstOrDefault(x => x.Type == PluginType.DiagnosisTerm)?.ViewModel is TermsViewViewModel termsSettingVM)
                 {
-                    await _uiManager.ShowPageAsync<ITermsViewViewModel>(termsSettingVM, false, true);
+                    // Cached: the plugin keeps this one view model, which the next page shown (the item editor
+                    // included) would otherwise dispose, unhooking it from the term manager's changes for good.
+                    await _uiManager.ShowPageAsync<ITermsViewViewModel>(termsSettingVM, true, true);
                 }
             }
             catch (Exception e)

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
+using Xunit;
+
+namespace vCloud.Windows.Tests.Views
+{
+    /// <summary>
+    /// The terms page (DiagnosisTermView over the DiagnosisTerm plugin's TermsViewViewModel, opened by the main tool
+    /// bar's EntryEditor) on a second visit: an item added to the shipped template's application shows in its list,
+    /// its Edit opens TermItemEditorWindow, whose Confirm changes it; leaving the page stores it, and the client
+    /// started again on its data folder shows it so on the page.
+    /// </summary>
+    public class DiagnosisTermEditTests : IDisposable
+    {
+        private readonly CloudServerRun _server = new CloudServerRun(new[]
+        {
+            new Account { Id = "acc-t", Name = "tom", Password = "t-pass", Features = { "Training", "DiagnosisTerm" } }
+        });
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "vcloud-terms-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void AnItemAddedAndEditedOnTheTermsPageIsKeptForTheNextStart()
+        {
+            using (var tom = new CloudClientRun(_server, "tom", "t-pass", _folder))
+            {
+                var teaching = tom.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>();
+                var terms = OpenTerms(tom);
+                tom.Ui(() => teaching.ClickCommand.Execute(null));
+                Assert.Same(terms, OpenTerms(tom));
+
+                TermApplicationViewModel application = null;
+                tom.Ui(() =>
+                {
+                    application = terms.TermTemplate.Categories.First().Applications.First();
+                    application.NewDescription = "Small cyst";
+                    application.NewSummary = "Cyst";
+                    application.CreateItem.Execute(null);
+                });
+                TermItemViewModel item = null;
+                Assert.True(tom.Until(() => (item = application.ShowItems.FirstOrDefault(i => i.ItemDescription == "Small cyst")) != null));
+                Assert.True(item.EditItem.IsVisible && item.DeleteItem.IsVisible);
+
+                tom.Ui(() => item.EditItem.Execute(null));
+                var editor = tom.WaitShown<ITermItemEditorWindowViewModel, TermItemEditorWindowViewModel>();
+                tom.Ui(() =>
+                {
+                    editor.TermDescription = "Small cyst, 4 mm";
+                    editor.TermSummary = "Simple cyst";
+                    editor.ConfirCommand.Execute(null);
+                });
+                Assert.Equal(("Small cyst, 4 mm", "Simple cyst"), (item.ItemDescription, item.ItemSummary));
+                tom.Ui(() => teaching.ClickCommand.Execute(null));
+            }
+
+            using (var again = new CloudClientRun(_server, "tom", "t-pass", _folder))
+            {
+                var terms = OpenTerms(again);
+                TermItemViewModel kept = null;
+                again.Ui(() => kept = terms.TermTemplate.Categories.First().Applications.First().ShowItems.FirstOrDefault(i => i.ItemDescription == "Small cyst, 4 mm"));
+                Assert.Equal("Simple cyst", kept?.ItemSummary);
+                Assert.True(kept.IsUserdefined);
+            }
+        }
+
+        private static TermsViewViewModel OpenTerms(CloudClientRun client)
+        {
+            client.Ui(() => client.MainPage.ToolCommands.Single(c => c.Description == "EntryEditor").Execute(null));
+            return client.WaitShown<ITermsViewViewModel, TermsViewViewModel>();
+        }
+    }
+}
