@@ -28,7 +28,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
     /// <summary>
     /// The model of lorvizo replay visual.
     /// </summary>
-    public class LorvizoReplayVisual : VisualBase, ILorvizoReplayVisual
+    public class LorvizoReplayVisual : VisualBase, ILorvizoReplayVisual, IReplayImageContainer
     {
         #region fields
         private BitmapSource _currentImage;
