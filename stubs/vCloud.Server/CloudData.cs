@@ -184,7 +184,7 @@ namespace vCloud.Server
     }
 
     /// <summary>
-    /// A chat between its members: one to one, or a group.
+    /// A chat between its members: one to one, or a group (a course's chat, or one of the address book's groups, MasterId its creator).
     /// </summary>
     public class ChatTable
     {

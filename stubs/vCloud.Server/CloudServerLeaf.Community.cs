@@ -1,5 +1,5 @@
 // Stand-in for the cloud server's side of one client connection (the server is not in the sources): the address book
-// (friends and friend requests), the terminals' live pictures and the live courses, answered from the data folder.
+// (friends, friend requests and groups), the terminals' live pictures and the live courses, answered from the data folder.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,6 +7,7 @@ using Alsaren.IUS.Common.Network.Leaf;
 using Alsaren.IUS.Common.Transfer;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.Client;
+using Alsaren.vCloud.Protocol.Messages.Client.Account;
 using Alsaren.vCloud.Protocol.Messages.Client.AddressBook;
 using Alsaren.vCloud.Protocol.Messages.Client.Live;
 using Alsaren.vCloud.Protocol.Messages.Client.Training;
@@ -32,7 +33,7 @@ namespace vCloud.Server
         #region Address book
 
         /// <summary>
-        /// Friends, friend requests and the accounts' address details; null for any other request.
+        /// Friends, friend requests, groups and the accounts' and groups' address details; null for any other request.
         /// </summary>
         private Message AnswerContacts(Message m)
         {
@@ -40,8 +41,11 @@ namespace vCloud.Server
             {
                 var result = new GetAddressesResult();
                 foreach (var friend in Me.Friends.Select(FindAccount).Where(a => a != null)) result.AddAddress(UserAddress(friend));
+                foreach (var g in Groups().Where(t => t.Members.Contains(AccountId))) result.AddAddress(new GroupAddressMessage(g.Id, g.Name));
                 return result;
             }
+            if (CreateGroupRequest.Convert(m) is CreateGroupRequest create) return CreateGroup(create);
+            if (GetGroupAddressDetailRequest.Convert(m) is GetGroupAddressDetailRequest group) return GroupDetail(group.AddressId);
             if (FindUserAddressesRequest.Convert(m) is FindUserAddressesRequest find)
             {
                 var result = new FindUserAddressesResult();
@@ -86,6 +90,39 @@ namespace vCloud.Server
         }
 
         private Account FindAccount(string id) => Data.Accounts.FirstOrDefault(a => a.Id == id);
+
+        /// <summary>
+        /// The groups: the group chats that are no course's chat.
+        /// </summary>
+        private IEnumerable<ChatTable> Groups() => Data.ChatTables.Where(t => t.IsGroup && Data.Courses.All(c => c.ChatTableId != t.Id));
+
+        /// <summary>
+        /// A named group chat of the account, its creator and master, and the members named.
+        /// </summary>
+        private Message CreateGroup(CreateGroupRequest create)
+        {
+            var members = new[] { AccountId }.Concat(create.MemberIds).Distinct().ToList();
+            var unknown = members.Where(id => FindAccount(id) == null).ToList();
+            if (unknown.Any()) return new AccountsIsNotExsitingResult(unknown);
+            var table = new ChatTable { Id = Guid.NewGuid().ToString("N"), Name = create.Name, MasterId = AccountId, IsGroup = true, Members = members };
+            Data.ChatTables.Add(table);
+            Data.SaveChatTables();
+            return new CreateGroupResult(table.Id);
+        }
+
+        /// <summary>
+        /// A group's name, creator (its master too) and members.
+        /// </summary>
+        private Message GroupDetail(string groupId)
+        {
+            var group = Groups().FirstOrDefault(t => t.Id == groupId);
+            var master = group == null ? null : FindAccount(group.MasterId);
+            if (master == null) return CCR.GroupNotExist;
+            var result = new GetGroupAddressDetailResult(group.Name, new GroupCreatorMessage(master.Id, master.Name, new byte[0], master.NickName),
+                new GroupMasterMessage(master.Id, master.Name, new byte[0], master.NickName));
+            foreach (var member in group.Members.Select(FindAccount).Where(a => a != null)) result.Add(UserAddress(member));
+            return result;
+        }
 
         private static UserAddressMessage UserAddress(Account a) => new UserAddressMessage(a.Id, a.Name, new byte[0], a.NickName, string.Empty, string.Empty, a.Phone);
 

@@ -157,6 +157,8 @@ namespace vCloud.Windows.Tests.Common
             Page<IContactProfilePageViewModel>(null);
             Page<IChatTablePageViewModel>(null);
             Page<IAddFriendsPageViewModel>(null);
+            Page<IAddGroupMemberPageViewModel>(null);
+            Page<IGroupInfoPageViewModel>(null);
             Page<ITeachingPageViewModel>(null);
             Page<IUsCoursePageViewModel>(null);
             Page<IChooseTerminalPageViewModel>(null);
