@@ -130,6 +130,10 @@ namespace vCloud.Server
         public string Email { get; set; } = string.Empty;
         public UserPermissions Permission { get; set; } = UserPermissions.Low;
         public List<string> Terminals { get; set; } = new List<string>();
+        /// <summary>
+        /// The terminals whose live was shared to it (in a chat), which it may open as its own.
+        /// </summary>
+        public List<string> SharedTerminals { get; set; } = new List<string>();
         public List<string> Features { get; set; } = new List<string>();
         public UserTypes UserType { get; set; } = UserTypes.Normal;
         public List<string> Friends { get; set; } = new List<string>();

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Alsaren.IUS.Common.Network.Leaf;
 using Alsaren.IUS.Common.Transfer;
+using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using Alsaren.vCloud.Protocol.Messages.Client;
 using Alsaren.vCloud.Protocol.Messages.Client.AddressBook;
@@ -156,8 +157,9 @@ namespace vCloud.Server
         #region Live
 
         /// <summary>
-        /// A terminal's online state and its live picture: an opened picture is announced with the terminal's live
-        /// address (none when the data gives it no address, so the client's wait for it ends in its time-out).
+        /// A terminal's online state and its live picture: an opened picture (of a terminal assigned to the account or
+        /// shared to it) is announced with the terminal's live address (none when the data gives it no address, so the
+        /// client's wait for it ends in its time-out).
         /// </summary>
         private Message AnswerLive(Message m)
         {
@@ -168,7 +170,7 @@ namespace vCloud.Server
             if (OpenVideoRequest.Convert(m) is OpenVideoRequest open)
             {
                 var terminal = Data.Terminals.FirstOrDefault(t => t.Id == open.TerminalId);
-                if (terminal == null || !Me.Terminals.Contains(terminal.Id)) return new ErrorResult(1, "Terminal not found.");
+                if (terminal == null || !MayOpen(terminal.Id)) return new ErrorResult(1, "Terminal not found.");
                 var notification = new VideoInfoNotification(terminal.Id);
                 notification.AddVideoStatusMessage(string.IsNullOrEmpty(terminal.LiveUrl) || !terminal.Online
                     ? new VideoStatusMessage(OpenVideoStatus.FailPushStream)
@@ -179,6 +181,24 @@ namespace vCloud.Server
             }
             if (CloseVideoRequest.Convert(m) != null) return CCR.OK;
             return null;
+        }
+
+        private bool MayOpen(string terminalId) => Me.Terminals.Contains(terminalId) || Me.SharedTerminals.Contains(terminalId);
+
+        /// <summary>
+        /// A live message sent into a chat ("LIVEVIDEO:terminal id:name", as a terminal's live is shared) shares that
+        /// terminal's live with the chat's other members, when the sender may open it.
+        /// </summary>
+        private void ShareLive(ChatTable table, string content)
+        {
+            if (!LiveMessageParameter.TryParseContent(content, out var live)) return;
+            var terminalId = live.Split(':')[0];
+            if (!MayOpen(terminalId)) return;
+            foreach (var member in table.Members.Where(id => id != AccountId).Select(FindAccount).Where(a => a != null && !a.SharedTerminals.Contains(terminalId)))
+            {
+                member.SharedTerminals.Add(terminalId);
+            }
+            Data.SaveAccounts();
         }
 
         #endregion
@@ -299,7 +319,7 @@ namespace vCloud.Server
 
         private Course MyCourse(string id) => Data.Courses.FirstOrDefault(c => c.Id == id && c.TeacherId == AccountId);
 
-        private static ChannelMessage Channel(Course c) => new ChannelMessage(c.Id, c.LiveUrl, ChannelDescription.CameraChannel);
+        private static ChannelMessage Channel(Course c) => new ChannelMessage(c.Id, c.LiveUrl, ChannelDescription.DeskChannel);
 
         private void SetState(Course c, CourseState state)
         {

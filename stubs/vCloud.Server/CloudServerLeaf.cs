@@ -123,7 +123,7 @@ namespace vCloud.Server
             {
                 var found = MyChatTables(new[] { table.TableId }).FirstOrDefault();
                 return One(found == null ? (Message)CCR.TableNotExits
-                    : new GetChatTableResult(found.Id, found.Name, found.MasterId, found.IsGroup, found.Members.Select(ChatMember), false));
+                    : new GetChatTableResult(found.Id, found.Name, found.MasterId, found.IsGroup, found.Members.Select(ChatMember), Data.Courses.Any(c => c.ChatTableId == found.Id)));
             }
             if (GetChatTableByIdsRequest.Convert(m) is GetChatTableByIdsRequest tables)
             {
@@ -371,6 +371,7 @@ namespace vCloud.Server
         {
             var table = MyChatTables(new[] { request.TableId }).FirstOrDefault();
             if (table == null) return CCR.TableNotExits;
+            ShareLive(table, request.Content);
             var id = Guid.NewGuid().ToString("N");
             var time = DateTime.UtcNow;
             foreach (var member in table.Members)

@@ -162,6 +162,9 @@ namespace vCloud.Windows.Tests.Common
             Page<IChooseTerminalPageViewModel>(null);
             Page<ITerminalsPageViewModel>(null);
             Page<ITerminalVideoPageViewModel>(null);
+            Page<IShareTerminalsPageViewModel>(null);
+            Page<ILiveUsCoursePageViewModel>(null);
+            Page<IStudentLiveCoursePageViewModel>(null);
             Page<IAlsarenDisplayPageViewModel>(null);
             Page<ILorvizoPageViewModel>(null);
             Page<IReportEditorPageViewModel>(null);

@@ -531,7 +531,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
                     }
 
                     var chatTable = GetLocalChatTable(chatMessage.TableId);
-                    if (chatTable == null)
+                    // A course's table is stored without its members: it is fetched with them while the sender is not among them.
+                    if (chatTable == null || chatTable.IsCourse && chatTable.TableMembers.All(m => m.MemberId != chatMessage.SenderId))
                     {
                         chatTable = _vCloudClientManager.MessageCenter.GetChatTable(chatMessage.TableId);
                         AddChatTable(chatTable, true);

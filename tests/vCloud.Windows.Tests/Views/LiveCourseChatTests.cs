@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messages.Other;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Protocol.Infrastructures;
+using vCloud.Server;
+using vCloud.Windows.Tests.Common;
+using Xunit;
+using Account = vCloud.Server.Account;
+using ClientManager = Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.vCloudClientManager;
+
+namespace vCloud.Windows.Tests.Views
+{
+    /// <summary>
+    /// A started live course entered from the teaching page's My courses, on the cloud server stand-in: the student's
+    /// course page (StudentLiveCourseWindow) gets the course's channels (its desk player plays the main one) and shows
+    /// in its chat what the teacher writes; the teacher's (LiveUsCourseWindow) shows what the student writes.
+    /// </summary>
+    public class LiveCourseChatTests : IDisposable
+    {
+        private readonly CloudServerRun _server = new CloudServerRun(new[]
+        {
+            new Account { Id = "acc-t", Name = "tom", Password = "t-pass", UserType = UserTypes.Expert, Features = { "Training" } },
+            new Account { Id = "acc-s", Name = "sue", Password = "s-pass", Features = { "Training" } }
+        });
+
+        public LiveCourseChatTests()
+        {
+            _server.Server.Data.ChatTables.Add(new ChatTable { Id = "chat-1", Name = "Liver scan", MasterId = "acc-t", IsGroup = true, Members = { "acc-t", "acc-s" } });
+            _server.Server.Data.Courses.Add(new Course
+            {
+                Id = "c-1", Name = "Liver scan", TeacherId = "acc-t", StartTime = DateTime.UtcNow.AddMinutes(-10), Deadline = DateTime.UtcNow.AddDays(-1), Duration = 60,
+                State = CourseState.Started, ChatTableId = "chat-1", LiveUrl = "rtmp://c1", Students = { "acc-s" }
+            });
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void TheStudentGetsTheChannelsAndTheTeachersTextAndTheTeacherTheStudents()
+        {
+            using (var sue = new CloudClientRun(_server, "sue", "s-pass"))
+            {
+                var page = Enter<IStudentLiveCoursePageViewModel, StudentLiveCoursePageViewModel>(sue);
+                Assert.True(sue.Until(() => page.DeskLive.LiveUrl == "rtmp://c1"));
+                Say("tom", "t-pass", "Welcome");
+                Assert.True(sue.Until(() => Shows(page, "acc-t", "Welcome")));
+            }
+            using (var tom = new CloudClientRun(_server, "tom", "t-pass"))
+            {
+                var page = Enter<ILiveUsCoursePageViewModel, LiveUsCoursePageViewModel>(tom);
+                Say("sue", "s-pass", "Thanks");
+                Assert.True(tom.Until(() => Shows(page, "acc-s", "Thanks")));
+            }
+        }
+
+        /// <summary>
+        /// The course's Enter on the teaching page, and the course page it shows once its chat is there.
+        /// </summary>
+        private static TPage Enter<T, TPage>(CloudClientRun run) where T : IPageViewModel where TPage : AbstractCourseLivePageViewModel
+        {
+            var teaching = run.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>();
+            AbstractCourseViewModel course = null;
+            Assert.True(run.Until(() => (course = teaching.Groups.SelectMany(g => g.Courses).SingleOrDefault()) != null));
+            run.Ui(() => course.EnterCourseCommand.Execute(null));
+            var page = run.WaitShown<T, TPage>();
+            Assert.True(run.Until(() => page?.ChatArea != null));
+            return page;
+        }
+
+        /// <summary>
+        /// The other member writes into the course's chat from a plain client.
+        /// </summary>
+        private static void Say(string name, string password, string text)
+        {
+            using (var member = new ClientManager())
+            {
+                Assert.Equal(LoginStatus.Success, member.Login(name, password, LoginSource.PersonalComputer));
+                member.MessageCenter.SendMessage(new TextMessageParameter(Guid.NewGuid().ToString("N"), "chat-1", text));
+            }
+        }
+
+        private static bool Shows(AbstractCourseLivePageViewModel page, string senderId, string text)
+        {
+            return page.ChatArea.Messages.OfType<OtherTextMessageViewModel>().Any(m => m.UserId == senderId && m.Text == text);
+        }
+    }
+}
