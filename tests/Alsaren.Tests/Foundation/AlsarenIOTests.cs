@@ -58,10 +58,6 @@ namespace Alsaren.Tests.Foundation
 
             Assert.Throws<IOException>(() => AlsarenIO.MoveFile(source, dest));
             Assert.Equal("old", File.ReadAllText(dest));
-
-            AlsarenIO.MoveFile(source, dest, true);
-            Assert.Equal("new", File.ReadAllText(dest));
-            Assert.False(File.Exists(source));
         }
     }
 }

@@ -58,9 +58,9 @@ namespace Alsaren.Tests.Measure
         /// <summary>
         /// The application's configuration as the service loads it (factory defaults, then what is saved).
         /// </summary>
-        public MeasureApplication LoadApplication(MeasureAppMetas metas, string id = "ABD")
+        public MeasureApplication LoadApplication(MeasureAppMetas metas)
         {
-            var app = new MeasureApplication(id, id, id, DefinitionPriorityEnum.Notset, "C5-2", null, null);
+            var app = new MeasureApplication("ABD", "ABD", "ABD", DefinitionPriorityEnum.Notset, "C5-2", null, null);
             metas.LoadApplicationMeta(app, "C5-2");
             return app;
         }
@@ -79,9 +79,9 @@ namespace Alsaren.Tests.Measure
             return item;
         }
 
-        public PointInfo Point(PointAction action, double x, double y, Unit unit = Unit.cm)
+        public PointInfo Point(PointAction action, double x, double y)
         {
-            return new PointInfo(Area, action, action == PointAction.MouseDown, new DPoint(x, y), new DPoint(x, y), new DRect(0, 0, 20, 20), unit, unit, null, null);
+            return new PointInfo(Area, action, action == PointAction.MouseDown, new DPoint(x, y), new DPoint(x, y), new DRect(0, 0, 20, 20), Unit.cm, Unit.cm, null, null);
         }
 
         public ShippedSettings SystemSettings { get; }

@@ -159,7 +159,6 @@ namespace vCloud.Windows.Tests.Common
             Page<IAddFriendsPageViewModel>(null);
             Page<ITeachingPageViewModel>(null);
             Page<IUsCoursePageViewModel>(null);
-            Page<IChooseTerminalPageViewModel>(null);
             Page<ITerminalsPageViewModel>(null);
             Page<ITerminalVideoPageViewModel>(null);
             Page<IAlsarenDisplayPageViewModel>(null);
@@ -171,6 +170,14 @@ namespace vCloud.Windows.Tests.Common
             Page<ICarotidDisplayPageViewModel>(null);
             Page<ITermsViewViewModel>(null);
             Page<ITermItemEditorWindowViewModel>(null);
+            Page<IReportQrCodePageViewModel>(null);
+            // A modal window (as AutoFinishRecordSettingWindow): its show returns as the page closes.
+            Page<IAutoFinishRecordSettingViewModel>(page =>
+            {
+                var closed = new TaskCompletionSource<bool>();
+                ((BasePageViewModel)page).ClosedRequest += (s, e) => closed.TrySetResult(true);
+                return closed.Task;
+            });
         }
 
         private void Page<T>(Func<IPageViewModel, Task> show) where T : IPageViewModel

@@ -26,8 +26,6 @@ namespace vCloud.Windows.Tests.Displayers
             return this;
         }
 
-        public InterfaceDouble<T> Answer(string member, object value) => Answer(member, args => value);
-
         public override IMessage Invoke(IMessage msg)
         {
             var call = (IMethodCallMessage)msg;

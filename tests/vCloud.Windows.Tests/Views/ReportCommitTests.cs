@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -32,10 +31,12 @@ namespace vCloud.Windows.Tests.Views
     /// A report written on the records page (LorvizoView, its row's Report opening ReportEditorWindow), as the client
     /// runs it (Common/CloudClientRun) with its shipped settings and report template, on the cloud server stand-in:
     /// doctor/secret's record r1 holds one exam data, an image data file of one frame. Selected, the record shows its
-    /// data; a report given that image, the shipped liver term and a dictated summary is committed, reaches success and
-    /// stands in the page's reports tab; the server then holds it, its image stored by the client, and gives it back.
-    /// Shared with nurse and clicked in the chat, the record (ExamRecordWindow) shows its data, and once finished its
-    /// review (ReportsListWindow) lists the report.
+    /// data; shared with nurse and clicked in the chat, the record (ExamRecordWindow) shows its data, not finished. A
+    /// report given that image, the shipped liver term and a dictated summary is committed through the auto-finish page
+    /// (AutoFinishRecordSettingWindow) answered Yes: it reaches success, its record is finished and leaves the page's
+    /// list, the page's reports tab lists it, and the server holds it, its image stored by the client, and gives it back.
+    /// Clicked again in the chat, the finished record's review (ReportsListWindow) lists the report, whose QR code
+    /// (ReportQrCodeWindow) carries the report's address.
     /// </summary>
     public class ReportCommitTests : IDisposable
     {
@@ -75,8 +76,6 @@ namespace vCloud.Windows.Tests.Views
             typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
             {
-                // The auto-finish choice (a page of its own) was made once and is not asked again.
-                AppManager.Instance.GetManager<ISystemManager>().GetParameter<BoolParameter>("NoLongerShownSettingPage").Value = true;
                 // The records page, the menu's first entry, lists the record; selected, it shows its exam data.
                 var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
                 ExamRecordViewModel row = null;
@@ -89,37 +88,6 @@ namespace vCloud.Windows.Tests.Views
                 Assert.True(doctor.Until(() => !datas.Groups.SelectMany(g => g.ExamDatas).Any()));
                 doctor.Ui(() => records.SelectedExamRecord = row);
                 Assert.True(doctor.Until(() => datas.Groups.SelectMany(g => g.ExamDatas).Select(d => d.Id + ":" + d.Application).SingleOrDefault() == "d1:Abdomen"));
-
-                doctor.Ui(() => row.ReportCommand.Execute(null));
-                var editor = doctor.WaitShown<IReportEditorPageViewModel, ReportEditorPageViewModel>();
-                Assert.True(doctor.Until(() => !editor.IsBusy && editor.ImagesSection?.RemoteImages.Groups.SelectMany(g => g.ExamDatas).Count() == 1));
-                TermApplicationViewModel liver = null;
-                doctor.Ui(() =>
-                {
-                    liver = editor.TermDiagnose.TermTemplate.Categories.Single().Applications.Single();
-                    editor.ImagesSection.RemoteImages.Groups.SelectMany(g => g.ExamDatas).Single().IsSelected = true;
-                    liver.ShowItems.Single().IsSelected = true;
-                    liver.FinishCommand.Execute(null);
-                    // The summary view's dictation (its dialog, as ReportSummartyTextView opens it) adds to the summary.
-                    var summary = editor.SummaryText;
-                    var dictation = new AudioInputDialogViewModel(summary.Element.Tag.Name, summary.Value ?? string.Empty, AudioToTextMode.FULL, s => summary.Value = s, true);
-                    dictation.Text += " Dictated.";
-                    dictation.SubmitCommand.Execute(null);
-                    editor.CommitCommand.Execute(null);
-                });
-
-                var reports = records.ExamRecordDetail.ReportsTabItemViewModel;
-                Assert.True(doctor.Until(() => row.ReportUploadState == UploadState.ReportUploadSuccess));
-                Assert.True(doctor.Until(() => reports.Reports.SingleOrDefault()?.IsSubmited == true));
-                var client = AppManager.Instance.GetManager<IvCloudClientManager>();
-                var stored = Assert.Single(await client.Report.GetReportsAsync("r1"));
-                Assert.Equal("acc-1", stored.CreateUserId);
-                Assert.Equal("p-7", stored.PatientInfo.PatientId);
-                Assert.Equal(liver.ShowItems.Single().ItemDescription, stored.Descriptions);
-                Assert.Equal(liver.ShowItems.Single().ItemSummary + " Dictated.", stored.Summaries);
-                var image = Assert.Single((await client.Report.DownloadReportByIdAsync(stored.Id)).Images);
-                Assert.Equal("d1", image.ExamDataId);
-                Assert.Equal(frame, image.ImageBuffer.GetBytes());
 
                 // The row's Share sends the record to nurse; clicked in the doctor's chat with nurse, it opens with its data.
                 var sent = new BlockingCollection<MessageStatus>();
@@ -144,12 +112,52 @@ namespace vCloud.Windows.Tests.Views
                 doctor.Ui(() => shared.TouchCommand.Execute(null));
                 var info = doctor.WaitShown<IShareExamRecordPageViewModel, ExamRecordInfoViewModel>();
                 Assert.True(doctor.Until(() => !info.ReviewReportCommand.IsVisible && info.Groups.SelectMany(g => g.ExamDatas).SingleOrDefault()?.Id == "d1"));
-                // Finished, the record's review lists its report.
-                doctor.Ui(() => info.FinishCommand.Execute(null));
+                doctor.Ui(() => info.CloseCommand.Execute(null));
+
+                doctor.Ui(() => row.ReportCommand.Execute(null));
+                var editor = doctor.WaitShown<IReportEditorPageViewModel, ReportEditorPageViewModel>();
+                Assert.True(doctor.Until(() => !editor.IsBusy && editor.ImagesSection?.RemoteImages.Groups.SelectMany(g => g.ExamDatas).Count() == 1));
+                TermApplicationViewModel liver = null;
+                doctor.Ui(() =>
+                {
+                    liver = editor.TermDiagnose.TermTemplate.Categories.Single().Applications.Single();
+                    editor.ImagesSection.RemoteImages.Groups.SelectMany(g => g.ExamDatas).Single().IsSelected = true;
+                    liver.ShowItems.Single().IsSelected = true;
+                    liver.FinishCommand.Execute(null);
+                    // The summary view's dictation (its dialog, as ReportSummartyTextView opens it) adds to the summary.
+                    var summary = editor.SummaryText;
+                    var dictation = new AudioInputDialogViewModel(summary.Element.Tag.Name, summary.Value ?? string.Empty, AudioToTextMode.FULL, s => summary.Value = s, true);
+                    dictation.Text += " Dictated.";
+                    dictation.SubmitCommand.Execute(null);
+                    editor.CommitCommand.Execute(null);
+                });
+                // Before the upload the PC asks whether a reported record is to be finished: Yes. Uploaded, the record is
+                // finished and leaves the records page's list.
+                var autoFinish = doctor.WaitShown<IAutoFinishRecordSettingViewModel, AutoFinishRecordSettingViewModel>();
+                doctor.Ui(() => autoFinish.YesCommand.Execute(null));
+                Assert.True(doctor.Until(() => row.ReportUploadState == UploadState.ReportUploadSuccess && !records.ExamRecords.Any()));
+                Assert.True(doctor.Until(() => records.ExamRecordDetail.ReportsTabItemViewModel.Reports.SingleOrDefault()?.IsSubmited == true));
+                var client = AppManager.Instance.GetManager<IvCloudClientManager>();
+                var stored = Assert.Single(await client.Report.GetReportsAsync("r1"));
+                Assert.Equal("acc-1", stored.CreateUserId);
+                Assert.Equal("p-7", stored.PatientInfo.PatientId);
+                Assert.Equal(liver.ShowItems.Single().ItemDescription, stored.Descriptions);
+                Assert.Equal(liver.ShowItems.Single().ItemSummary + " Dictated.", stored.Summaries);
+                var image = Assert.Single((await client.Report.DownloadReportByIdAsync(stored.Id)).Images);
+                Assert.Equal("d1", image.ExamDataId);
+                Assert.Equal(frame, image.ImageBuffer.GetBytes());
+
+                // Clicked again in the chat, the finished record's review lists the report; its QR code (Copy) carries
+                // the report's address: the report server's, then its id.
+                doctor.Ui(() => { doctor.Shown.Remove(typeof(IShareExamRecordPageViewModel)); shared.TouchCommand.Execute(null); });
+                info = doctor.WaitShown<IShareExamRecordPageViewModel, ExamRecordInfoViewModel>();
                 Assert.True(doctor.Until(() => info.ReviewReportCommand.IsVisible));
                 doctor.Ui(() => info.ReviewReportCommand.Execute(null));
                 var review = doctor.WaitShown<IReportsListViewModel, ReportsListViewModel>();
                 Assert.True(doctor.Until(() => review.Reports.SingleOrDefault()?.Id == stored.Id));
+                doctor.Ui(() => review.Reports.Single().CopyCommand.Execute(null));
+                var qr = doctor.WaitShown<IReportQrCodePageViewModel, ReportQrCodePageViewModel>();
+                Assert.Equal(vCloud.Windows.Helpers.ImageHelper.CreateQrCodePng($"127.0.0.1:{_server.Server.Port}/{stored.Id}", 300), qr.QrCodeData);
             }
         }
     }
