@@ -138,16 +138,41 @@ namespace vCloud.Server
         public UserTypes UserType { get; set; } = UserTypes.Normal;
         public List<string> Friends { get; set; } = new List<string>();
         public List<FriendApply> FriendApplies { get; set; } = new List<FriendApply>();
+        /// <summary>
+        /// The remarks it gave other accounts, by their ids.
+        /// </summary>
+        public Dictionary<string, string> Remarks { get; set; } = new Dictionary<string, string>();
+        /// <summary>
+        /// The requests to join its groups not yet answered.
+        /// </summary>
+        public List<FriendApply> GroupApplies { get; set; } = new List<FriendApply>();
+        /// <summary>
+        /// The chat messages sent to it while it had no connection, until its client has fetched them.
+        /// </summary>
+        public List<UndeliveredMessage> FailedMessages { get; set; } = new List<UndeliveredMessage>();
     }
 
     /// <summary>
-    /// A friend request: who asked, with which words.
+    /// A friend request: who asked, with which words; GroupId the group asked to join, for a request to join one.
     /// </summary>
     public class FriendApply
     {
         public string Id { get; set; }
         public string SenderId { get; set; }
         public string Message { get; set; } = string.Empty;
+        public string GroupId { get; set; } = string.Empty;
+    }
+
+    /// <summary>
+    /// A chat message as it was sent (Time in UTC).
+    /// </summary>
+    public class UndeliveredMessage
+    {
+        public string Id { get; set; }
+        public string TableId { get; set; }
+        public string SenderId { get; set; }
+        public string Content { get; set; }
+        public DateTime Time { get; set; }
     }
 
     /// <summary>

@@ -80,6 +80,7 @@ namespace vCloud.Server
                 {
                     result.Add(new SystemMessage(a.Id, $"{a.Id};{a.SenderId};{a.Message}", SystemMessageType.ApplyFriend));
                 }
+                foreach (var a in Me.GroupApplies) result.Add(new SystemMessage(a.Id, $"{a.Id};{a.SenderId};{a.GroupId};{a.Message}", SystemMessageType.ApplyJoinGroup));
                 return result;
             }
             if (GetSystemMessagesReply.Convert(m) != null) return CCR.OK;
@@ -125,7 +126,7 @@ namespace vCloud.Server
             return result;
         }
 
-        private static UserAddressMessage UserAddress(Account a) => new UserAddressMessage(a.Id, a.Name, new byte[0], a.NickName, string.Empty, string.Empty, a.Phone);
+        private UserAddressMessage UserAddress(Account a) => new UserAddressMessage(a.Id, a.Name, new byte[0], a.NickName, Me.Remarks.TryGetValue(a.Id, out var remark) ? remark : string.Empty, string.Empty, a.Phone);
 
         /// <summary>
         /// The request is kept with the account asked and sent to its connections; one the other side already made is

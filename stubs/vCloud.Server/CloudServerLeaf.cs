@@ -132,6 +132,7 @@ namespace vCloud.Server
             }
             if (SendMessageRequest.Convert(m) is SendMessageRequest message) return One(Relay(message));
             if (AnswerContacts(m) is Message contacts) return One(contacts);
+            if (AnswerGroups(m) is Message groups) return One(groups);
             if (AnswerLive(m) is Message live) return One(live);
             if (AnswerCourses(m) is Message course) return One(course);
             return One(new ErrorResult(1, $"{m.Tag} is not served."));
@@ -365,7 +366,8 @@ namespace vCloud.Server
         }
 
         /// <summary>
-        /// A message goes to every other connection of the chat's members, this account's included.
+        /// A message goes to every other connection of the chat's members, this account's included; it is kept for
+        /// another member with no connection.
         /// </summary>
         private Message Relay(SendMessageRequest request)
         {
@@ -380,6 +382,7 @@ namespace vCloud.Server
                 {
                     leaf.Push(new PushData(id, new ReceiveMessageNotification(table.Id, id, AccountId, member, time, request.Content)));
                 }
+                if (member != AccountId && !_server.LeavesOf(member, this).Any()) Keep(member, id, table.Id, time, request.Content);
             }
             return new SendMessageResult(id, time);
         }

@@ -158,6 +158,7 @@ namespace vCloud.Windows.Tests.Common
             Page<IChatTablePageViewModel>(null);
             Page<IAddFriendsPageViewModel>(null);
             Page<IAddGroupMemberPageViewModel>(null);
+            Page<IDeleteGroupMemberPageViewModel>(null);
             Page<IGroupInfoPageViewModel>(null);
             Page<ITeachingPageViewModel>(null);
             Page<IUsCoursePageViewModel>(null);
