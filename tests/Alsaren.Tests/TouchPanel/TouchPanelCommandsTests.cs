@@ -4,6 +4,7 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
+using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Modules.TouchPanelModule;
@@ -31,6 +32,7 @@ namespace Alsaren.Tests.TouchPanel
         public void WithoutTheDatabaseOnlyThePatientButtonsAreOffAndTheOthersOpenTheirJobs()
         {
             _shipped.Start();
+            ((IPostInitialize)ServiceManager.Instance.GetService<IArchiveService>()).PostInitialize();
             var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
             ((IPostInitialize)probeManager).PostInitialize();
             var liveVisual = probeManager.ScanImage.LiveVisual;
@@ -46,7 +48,7 @@ namespace Alsaren.Tests.TouchPanel
                 .Answer("DoComment", args => { calls.Add("Comment"); return null; }).Object);
             var commands = new UniversalCommands();
 
-            // no SQL server here: the buttons that make, store or end patient records are off
+            // the archive finds no SQL server here: the buttons that make, store or end patient records are off
             Assert.False(commands.NewPatient.IsEnabled);
             Assert.False(commands.Archieve.IsEnabled);
             Assert.False(commands.EndExam.IsEnabled);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Xml.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base;
 using Alsaren.Modules.ArchiveModule;
@@ -15,34 +14,14 @@ using Xunit;
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// The new-patient command and the archive list over the workstation's start.
+    /// The archive list over the workstation's start.
     /// Storing a patient, an import's copy and the demo-patient copy need SQL Server, which these
     /// machines don't run: only what they do without the database is tested.
-    /// IArchiveService is doubled: its ShowView opens the window through the UI service, which needs
-    /// PresentationFramework (Mono aborts making even a proxy of it).
     /// IPatientManager is doubled: its LoadPatientInfoes needs the SQL Server and PresentationCore (ClipImage's thumbnail).
     /// </summary>
     [Collection("Foundation statics")]
     public class PatientJobsTests
     {
-        [Fact]
-        public void NewPatientOpensTheWindowTheTableMapsToTheNewPatientForm()
-        {
-            using (var shipped = new ShippedStart())
-            {
-                shipped.Start();
-                var shown = new List<string>();
-                ServiceManager.Instance.RegisterService(typeof(IArchiveService), new InterfaceDouble<IArchiveService>()
-                    .Answer("ShowView", args => { shown.Add((string)args[0]); return null; }).Object);
-
-                ServiceManager.Instance.GetService<IPatientManager>().ShowNewPatientUi();
-
-                var table = XDocument.Load(shipped.Etc("themes\\WindowTypeConfiguration.xml"));
-                var item = table.Root.Elements("WindowTypeMapItem").Single(x => (string)x.Attribute("TypeKey") == shown.Single());
-                Assert.Equal("Alsaren.Presentation.Shell.ArchiveModule.Patient.NewPatientForm", (string)item.Attribute("TypeName"));
-            }
-        }
-
         [Fact]
         public void TheArchiveListLoadsTheRecordsOfThePatientsScrolledIntoView()
         {

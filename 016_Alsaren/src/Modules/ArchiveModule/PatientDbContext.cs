@@ -75,7 +75,9 @@ namespace Alsaren.Modules.ArchiveModule
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             // The keys the records carry, and the collections Entity Framework fills (the
-            // read-only views of the same lists are not mapped).
+            // read-only views of the same lists are not mapped); a clip's addition shares its
+            // clip's key, the GYN/OB info are columns of their exam, a scan's application is
+            // stored as its ApplicationInfoXml.
             var patients = modelBuilder.Entity<PatientInfo>();
             patients.HasKey(x => x.Pkey).Ignore(x => x.ExamInfos);
             patients.HasMany(x => x.ExamEntities).WithRequired(x => x.Patient).WillCascadeOnDelete(true);
@@ -85,10 +87,13 @@ namespace Alsaren.Modules.ArchiveModule
             exams.HasMany(x => x.ScanEntities).WithRequired(x => x.Exam).WillCascadeOnDelete(true);
 
             var scans = modelBuilder.Entity<ScanInfo>();
-            scans.HasKey(x => x.ScanId).Ignore(x => x.ClipboardImages);
+            scans.HasKey(x => x.ScanId).Ignore(x => x.ClipboardImages).Ignore(x => x.ApplicationInfo);
             scans.HasMany(x => x.ImageEntities).WithRequired(x => x.Scan).WillCascadeOnDelete(true);
 
-            modelBuilder.Entity<ClipImage>().HasKey(x => x.ImageId);
+            modelBuilder.Entity<ClipImage>().HasKey(x => x.ImageId).HasOptional(x => x.ClipImageAddition).WithRequired(x => x.ClipImage);
+            modelBuilder.Entity<ClipImageAddition>().HasKey(x => x.ImageId);
+            modelBuilder.ComplexType<PatientGYNInfo>();
+            modelBuilder.ComplexType<PatientOBInfo>().Ignore(x => x.ExamInfo).Ignore(x => x.GestationalAgeOrigin);
         }
     }
 }

@@ -132,7 +132,7 @@ namespace Alsaren.Modules.ArchiveModule
                     }
                     if (!exam.ScanInfos.Any(x => x.ScanId == scan.ScanId))
                     {
-                        exam.ScanEntities.Add(scan);
+                        scan.Exam = exam;
                     }
                 }
             }
