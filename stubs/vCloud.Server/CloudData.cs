@@ -201,7 +201,8 @@ namespace vCloud.Server
 
     /// <summary>
     /// A live course taught by TeacherId (times in UTC, Duration in minutes); Students signed up for it; ChatTableId its
-    /// group chat; LiveUrl the address the teacher's picture is pushed to and the students play.
+    /// group chat; LiveUrl the address the teacher's picture is pushed to and the students play; LiveMode the live mode
+    /// it was started in (its main channel: the desk's or the terminal's); TerminalId the terminal the teacher switched it to.
     /// </summary>
     public class Course
     {
@@ -218,6 +219,8 @@ namespace vCloud.Server
         public string ChatTableId { get; set; } = string.Empty;
         public string Poster { get; set; } = string.Empty;
         public string LiveUrl { get; set; } = string.Empty;
+        public ChannelDescription LiveMode { get; set; }
+        public string TerminalId { get; set; } = string.Empty;
         public List<string> Students { get; set; } = new List<string>();
     }
 }

@@ -208,16 +208,21 @@ namespace vCloud.Server
             {
                 var terminal = Data.Terminals.FirstOrDefault(t => t.Id == open.TerminalId);
                 if (terminal == null || !MayOpen(terminal.Id)) return new ErrorResult(1, "Terminal not found.");
-                var notification = new VideoInfoNotification(terminal.Id);
-                notification.AddVideoStatusMessage(string.IsNullOrEmpty(terminal.LiveUrl) || !terminal.Online
-                    ? new VideoStatusMessage(OpenVideoStatus.FailPushStream)
-                    : new VideoStatusMessage(OpenVideoStatus.Success, LoginSource.UltrasoundMachine,
-                        new ChannelInfoMessage(terminal.Id, terminal.LiveUrl, ChannelDescription.TerminalChannel)));
-                Notify(AccountId, notification);
+                Notify(AccountId, VideoInfo(terminal));
                 return CCR.OK;
             }
             if (CloseVideoRequest.Convert(m) != null) return CCR.OK;
             return null;
+        }
+
+        private static VideoInfoNotification VideoInfo(Terminal terminal)
+        {
+            var notification = new VideoInfoNotification(terminal.Id);
+            notification.AddVideoStatusMessage(string.IsNullOrEmpty(terminal.LiveUrl) || !terminal.Online
+                ? new VideoStatusMessage(OpenVideoStatus.FailPushStream)
+                : new VideoStatusMessage(OpenVideoStatus.Success, LoginSource.UltrasoundMachine,
+                    new ChannelInfoMessage(terminal.Id, terminal.LiveUrl, ChannelDescription.TerminalChannel)));
+            return notification;
         }
 
         private bool MayOpen(string terminalId) => Me.Terminals.Contains(terminalId) || Me.SharedTerminals.Contains(terminalId);
@@ -244,8 +249,8 @@ namespace vCloud.Server
 
         /// <summary>
         /// The live courses: a student's lists (not started, signed up), signing up and cancelling, a teacher's
-        /// courses by the teaching page's filters, a course applied for, changed, started, finished or deleted, the
-        /// class a member enters, its members and channels.
+        /// courses by the teaching page's filters, a course applied for, changed, started, switched to a terminal,
+        /// finished or deleted, the class a member enters or its teacher leaves, its members and channels.
         /// </summary>
         private Message AnswerCourses(Message m)
         {
@@ -313,12 +318,36 @@ namespace vCloud.Server
                 var running = Data.Courses.FirstOrDefault(o => o != c && o.TeacherId == me.Id && o.State == CourseState.Started);
                 if (running != null) return new StartCourseResult(running.Id);
                 if (c.ApplyState != ApplyState.Passed) return CCR.CourseApplyNotPassed;
+                c.LiveMode = start.CourseLiveMode;
                 SetState(c, CourseState.Started);
                 foreach (var student in c.Students)
                 {
                     Notify(student, new CourseStartedNotification(c.Id, Channel(c), start.CourseLiveMode));
                 }
                 return new StartCourseResult(c.Id, c.Id, c.LiveUrl, c.LiveUrl);
+            }
+            if (ChangeTerminalRequest.Convert(m) is ChangeTerminalRequest terminalChange)
+            {
+                var c = MyCourse(terminalChange.CourseId);
+                if (c == null) return new ErrorResult(1, "Course not found.");
+                if (c.State != CourseState.Started) return CCR.CourseNotStart;
+                var terminal = Data.Terminals.FirstOrDefault(t => t.Id == terminalChange.TerminalId);
+                if (terminal == null || !MayOpen(terminal.Id) || !terminal.Online || string.IsNullOrEmpty(terminal.LiveUrl)) return new ErrorResult(1, "Terminal not found.");
+                c.TerminalId = terminal.Id;
+                Data.SaveCourses();
+                Notify(AccountId, VideoInfo(terminal));
+                foreach (var student in c.Students)
+                {
+                    Notify(student, new CourseTerminalChangeNotification(c.Id, new ChannelMessage(terminal.Id, terminal.LiveUrl, ChannelDescription.TerminalChannel), c.LiveMode));
+                }
+                return CCR.OK;
+            }
+            if (LeaveClassRequest.Convert(m) is LeaveClassRequest leave)
+            {
+                var c = MyCourse(leave.CourseId);
+                if (c == null) return new ErrorResult(1, "Course not found.");
+                foreach (var student in c.Students) Notify(student, new TeacherHasLeftNotification(c.Id));
+                return CCR.OK;
             }
             if (FinishCourseRequest.Convert(m) is FinishCourseRequest finish)
             {
@@ -348,7 +377,12 @@ namespace vCloud.Server
             {
                 var c = Data.Courses.FirstOrDefault(x => x.Id == channels.CourseId);
                 if (c == null || c.State != CourseState.Started) return CCR.CourseNotStart;
-                return new FindCourseChannelsResult(c.Id, Channel(c), new ChannelMessage(string.Empty, string.Empty, ChannelDescription.TerminalChannel), ChannelDescription.CameraChannel);
+                // The started mode's channel is the main one (described as DeskChannel, as CourseChannelMessage reads
+                // the main one), the other the deputy (as TerminalChannel).
+                var terminal = Terminal(c.TerminalId);
+                var byTerminal = c.LiveMode == ChannelDescription.TerminalChannel;
+                return new FindCourseChannelsResult(c.Id, new ChannelMessage(byTerminal ? terminal.Id : c.Id, byTerminal ? terminal.LiveUrl : c.LiveUrl, ChannelDescription.DeskChannel),
+                    new ChannelMessage(byTerminal ? c.Id : terminal.Id, byTerminal ? c.LiveUrl : terminal.LiveUrl, ChannelDescription.TerminalChannel), c.LiveMode);
             }
             if (GetCourseStorageServerRequest.Convert(m) != null) return new GetCourseStorageServerResult(Address);
             return null;

@@ -63,7 +63,7 @@ namespace vCloud.Windows.Tests.Views
         /// <summary>
         /// The course's Enter on the teaching page, and the course page it shows once its chat is there.
         /// </summary>
-        private static TPage Enter<T, TPage>(CloudClientRun run) where T : IPageViewModel where TPage : AbstractCourseLivePageViewModel
+        internal static TPage Enter<T, TPage>(CloudClientRun run) where T : IPageViewModel where TPage : AbstractCourseLivePageViewModel
         {
             var teaching = run.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>();
             AbstractCourseViewModel course = null;

@@ -1,7 +1,8 @@
 using Alsaren.IUS.Common.Log;
 using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
-using Alsaren.vCloud.Push.Configuration;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using vCloud.Windows.Views.Controls;
 using System;
 using System.Runtime.InteropServices;
@@ -16,7 +17,7 @@ namespace vCloud.Windows.Views.Live
     public partial class PlayVideoView
     {
         /// <summary>
-        /// The hint and full screen stay off until Connected arrives or a frame is drawn.
+        /// The hint and full screen stay off until Success arrives or a frame is drawn.
         /// </summary>
         public PlayVideoView()
         {
@@ -63,8 +64,7 @@ namespace vCloud.Windows.Views.Live
             if (_viewModel != null)
             {
                 _viewModel.VideoStatusChanged -= OnVideoStatusChanged;
-                _viewModel.PreviewImageReceived -= OnPreviewImageReceived;
-                _viewModel.VideoClosed -= OnVideoClosed;
+                (_viewModel as LiveVideoViewModelBase)?.UnRegisterVideoDataReceiveCallback();
             }
 
             _viewModel = DataContext as ILiveVideoViewModel;
@@ -72,83 +72,41 @@ namespace vCloud.Windows.Views.Live
             if (_viewModel != null)
             {
                 _viewModel.VideoStatusChanged += OnVideoStatusChanged;
-                _viewModel.PreviewImageReceived += OnPreviewImageReceived;
-                _viewModel.VideoClosed += OnVideoClosed;
+                _viewModel.RegisterVideoDataReceiveCallback(OnFrameReceived);
             }
-        }
-
-        private void OnPreviewImageReceived(object sender, VideoFrameData e)
-        {
-            OnFrameReceived(e);
-        }
-
-        private void OnVideoClosed(object sender, EventArgs e)
-        {
-            SetPlayerCanvasSoureToNull();
         }
 
         /// <summary>
         /// Status events may come from any thread, and each helper marshals to the UI with a
-        /// blocking Invoke. Only Connected hides the hint and enables full screen. The listed
-        /// failure and buffering states show text, and other states leave the view unchanged.
+        /// blocking Invoke. Only Success hides the hint and enables full screen. Loading and Fail
+        /// show text, and Closed clears the picture.
         /// </summary>
-        private void OnVideoStatusChanged(object sender, LiveStatus e)
+        private void OnVideoStatusChanged(object sender, ActivatorStatus e)
         {
             switch (e)
             {
-                case LiveStatus.Connecting:
+                case ActivatorStatus.Loading:
+                case ActivatorStatus.Fail:
                     SetLoadingViewText(e);
                     ShowLoadingView();
                     break;
-                case LiveStatus.ConnectedFailed:
-                    SetLoadingViewText(e);
-                    ShowLoadingView();
-                    break;
-                case LiveStatus.NoMediaDataRecieved:
-                    SetLoadingViewText(e);
-                    ShowLoadingView();
-                    break;
-                case LiveStatus.Connected:
+                case ActivatorStatus.Success:
                     HideLoadingView();
                     break;
-                case LiveStatus.Buffering:
-                case LiveStatus.NoAmfInfoRecieved:
-                case LiveStatus.BufferEmpty:
-                    SetLoadingViewText(e);
-                    ShowLoadingView();
-                    break;
-                default:
+                case ActivatorStatus.Closed:
+                    SetPlayerCanvasSoureToNull();
                     break;
             }
         }
 
         /// <summary>
-        /// Statuses not matched below keep the previous text, but the color is still reset.
+        /// The color is reset with the text.
         /// </summary>
-        private void SetLoadingViewText(LiveStatus liveStatus)
+        private void SetLoadingViewText(ActivatorStatus status)
         {
             Dispatcher.Invoke(() =>
                               {
-                                  switch (liveStatus)
-                                  {
-                                      case LiveStatus.ConnectedFailed:
-                                          Loading.Text = TranslateHelper.Translate("ConnectingFailed");
-                                          break;
-                                      case LiveStatus.NoMediaDataRecieved:
-                                          Loading.Text = TranslateHelper.Translate("NoMediaDataRecieved");
-                                          break;
-                                      case LiveStatus.Connecting:
-                                          Loading.Text = TranslateHelper.Translate("Connecting");
-                                          break;
-                                      case LiveStatus.Buffering:
-                                      case LiveStatus.NoAmfInfoRecieved:
-                                      case LiveStatus.BufferEmpty:
-                                          Loading.Text = TranslateHelper.Translate("Buffering");
-                                          break;
-                                      case LiveStatus.DisConnected:
-                                          Loading.Text = TranslateHelper.Translate("DisConnected");
-                                          break;
-                                  }
+                                  Loading.Text = TranslateHelper.Translate(status == ActivatorStatus.Fail ? "ConnectingFailed" : "Connecting");
                                   Loading.TextColor = "White";
                               });
         }
