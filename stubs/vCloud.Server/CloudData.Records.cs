@@ -1,5 +1,6 @@
 // Stand-in for the cloud server's store of exam data and reports (the server is not in the sources): each record of
 // records.json lists its data, whose files are kept in files/; reports.json keeps the reports written on records.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Alsaren.vCloud.Protocol.Infrastructures;
@@ -31,8 +32,9 @@ namespace vCloud.Server
     }
 
     /// <summary>
-    /// One exam data of a record: its kind, its application, the id in files/ of its preview picture and its files
-    /// (an image data file as the terminal stores it, e.g. a VID file, or a carotid exam's surface and model files).
+    /// One exam data of a record: its kind, its application, the id in files/ of its preview picture, its files
+    /// (an image data file as the terminal stores it, e.g. a VID file, or a carotid exam's surface and model files)
+    /// and the grades and comments the accounts gave it.
     /// </summary>
     public class RecordData
     {
@@ -41,6 +43,20 @@ namespace vCloud.Server
         public string Application { get; set; } = string.Empty;
         public string Preview { get; set; }
         public List<RecordFile> Files { get; set; } = new List<RecordFile>();
+        public List<DataComment> Comments { get; set; } = new List<DataComment>();
+    }
+
+    /// <summary>
+    /// An account's grade and comment on an exam data (times in UTC).
+    /// </summary>
+    public class DataComment
+    {
+        public string Id { get; set; }
+        public string CreatorId { get; set; }
+        public double Score { get; set; }
+        public string Description { get; set; } = string.Empty;
+        public DateTime CreateTime { get; set; }
+        public DateTime ModifyTime { get; set; }
     }
 
     /// <summary>

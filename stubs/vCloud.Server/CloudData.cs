@@ -120,6 +120,11 @@ namespace vCloud.Server
     /// </summary>
     public class Account
     {
+        /// <summary>
+        /// Its avatar: the small picture and the token of the full one in the storage.
+        /// </summary>
+        public byte[] SmallAvatar { get; set; } = new byte[0];
+        public string Avatar { get; set; } = string.Empty;
         public string Id { get; set; }
         public string Name { get; set; }
         public string Password { get; set; }
@@ -152,12 +157,13 @@ namespace vCloud.Server
 
     /// <summary>
     /// An ultrasound terminal of an organization; AdminId administers it. LiveUrl is the
-    /// address its live picture is pushed to (what a viewer plays).
+    /// address its live picture is pushed to (what a viewer plays). Password lets an account assign it to itself by name.
     /// </summary>
     public class Terminal
     {
         public string Id { get; set; }
         public string Name { get; set; }
+        public string Password { get; set; } = string.Empty;
         public string Description { get; set; } = string.Empty;
         public string Model { get; set; } = string.Empty;
         public string OrganizationId { get; set; } = string.Empty;

@@ -125,7 +125,7 @@ namespace vCloud.Server
             return result;
         }
 
-        private static UserAddressMessage UserAddress(Account a) => new UserAddressMessage(a.Id, a.Name, new byte[0], a.NickName, string.Empty, string.Empty, a.Phone);
+        private static UserAddressMessage UserAddress(Account a) => new UserAddressMessage(a.Id, a.Name, a.SmallAvatar, a.NickName, string.Empty, string.Empty, a.Phone);
 
         /// <summary>
         /// The request is kept with the account asked and sent to its connections; one the other side already made is

@@ -85,7 +85,7 @@ namespace vCloud.Server
                 new ReportPatientOBInfoMessage(null, null, null, null, null, null, null, null, null, null),
                 new ReportPatientGYNInfoMessage(null, null, null, null, null), new ReportPatientURInfoMessage(null, null));
             return new GetRecordDatasSuccess(r.Datas.Select(d => new ImageDataMessage(d.Id, d.DataType, d.Application, $"{Address}/{d.Preview}", patient,
-                d.Files.Select(f => new ImageFileMessage(f.Name, $"{Address}/{f.Name}", f.Quality, r.CreateTime)), new ImageCommentMessage[0])), !r.Finished);
+                d.Files.Select(f => new ImageFileMessage(f.Name, $"{Address}/{f.Name}", f.Quality, r.CreateTime)), d.Comments.Select(CommentOf))), !r.Finished);
         }
 
         private Message CreateDisplayChannel(CreateDisplayChannelRequest request)

@@ -109,6 +109,7 @@ namespace vCloud.Server
                 return package == null ? One(new ErrorResult(1, "No package.")) : InParts(File.ReadAllBytes(package.Item1), part => new GetUpgradeFileDataResult(part));
             }
 
+            if (AnswerUpgradeFiles(m) is Message upgradeFiles) return One(upgradeFiles);
             if (AccountId == null) return One(TCR.SessionUnauthenticated);
             if (HeartRateRequest.Convert(m) is HeartRateRequest beat) return One(beat.AccountSessionId == _sessionId ? CCR.OK : (Message)TCR.SessionUnauthenticated);
             if (LogoffRequest.Convert(m) is LogoffRequest logoff) return One(LogOff(logoff));
@@ -134,6 +135,7 @@ namespace vCloud.Server
             if (AnswerContacts(m) is Message contacts) return One(contacts);
             if (AnswerLive(m) is Message live) return One(live);
             if (AnswerCourses(m) is Message course) return One(course);
+            if (AnswerAccount(m) is Message account) return One(account);
             return One(new ErrorResult(1, $"{m.Tag} is not served."));
         }
 
@@ -252,7 +254,7 @@ namespace vCloud.Server
             var me = Data.Accounts.FirstOrDefault(a => a.Id == accountId) ?? Me;
             var terminals = me.Terminals.Select(Terminal).ToList();
             return new GetAccountInfoSuccess(me.Id, me.Name, me == Me ? me.Password : string.Empty, me.NickName, me.LastName, me.FirstName, me.UserType,
-                me.Permission, me.Phone, me.Email, null, string.Empty, GenderType.Unassigned, string.Empty, string.Empty, string.Empty,
+                me.Permission, me.Phone, me.Email, me.SmallAvatar, me.Avatar, GenderType.Unassigned, string.Empty, string.Empty, string.Empty,
                 terminals.GroupBy(t => t.OrganizationId).Select(g => new OrganBaseInfoMessage(g.Key, g.First().OrganizationName, g.First().OrganizationDescription)),
                 terminals.Select(t => new TerminalBaseInfoMessage(t.Id, t.Name, t.Description, t.OrganizationId)),
                 me.Features.Select(f => new ApplicationInfoMessage(f, f)));

@@ -11,6 +11,7 @@ using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
@@ -176,6 +177,7 @@ namespace vCloud.Windows.Tests.Common
             Page<ITermsViewViewModel>(null);
             Page<ITermItemEditorWindowViewModel>(null);
             Page<IReportQrCodePageViewModel>(null);
+            Page<IAlterPasswordPageViewModel>(null);
             // A modal window (as AutoFinishRecordSettingWindow): its show returns as the page closes.
             Page<IAutoFinishRecordSettingViewModel>(page =>
             {
