@@ -11,9 +11,10 @@ using Newtonsoft.Json.Converters;
 namespace vCloud.Server
 {
     /// <summary>
-    /// The data folder: accounts.json, terminals.json, records.json, chats.json, courses.json, verifycodes.json (the
+    /// The data folder: accounts.json, terminals.json, records.json, chats.json, courses.json, organizations.json, verifycodes.json (the
     /// codes "sent" to a phone or e-mail, by that phone or e-mail), files/ (stored files by id) and upgrade/&lt;platform&gt;/&lt;type&gt;/
-    /// (packages named by their version, e.g. 2.1.0.0.exe, a description beside each as 2.1.0.0.txt).
+    /// (packages named by their version, e.g. 2.1.0.0.exe, a description beside each as 2.1.0.0.txt, its files as installed
+    /// in the folder 2.1.0.0/).
     /// </summary>
     public partial class CloudData
     {
@@ -120,6 +121,11 @@ namespace vCloud.Server
     /// </summary>
     public class Account
     {
+        /// <summary>
+        /// Its avatar: the small picture and the token of the full one in the storage.
+        /// </summary>
+        public byte[] SmallAvatar { get; set; } = new byte[0];
+        public string Avatar { get; set; } = string.Empty;
         public string Id { get; set; }
         public string Name { get; set; }
         public string Password { get; set; }
@@ -177,12 +183,13 @@ namespace vCloud.Server
 
     /// <summary>
     /// An ultrasound terminal of an organization; AdminId administers it. LiveUrl is the
-    /// address its live picture is pushed to (what a viewer plays).
+    /// address its live picture is pushed to (what a viewer plays). Password lets an account assign it to itself by name.
     /// </summary>
     public class Terminal
     {
         public string Id { get; set; }
         public string Name { get; set; }
+        public string Password { get; set; } = string.Empty;
         public string Description { get; set; } = string.Empty;
         public string Model { get; set; } = string.Empty;
         public string OrganizationId { get; set; } = string.Empty;

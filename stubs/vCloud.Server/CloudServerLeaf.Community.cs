@@ -126,7 +126,7 @@ namespace vCloud.Server
             return result;
         }
 
-        private UserAddressMessage UserAddress(Account a) => new UserAddressMessage(a.Id, a.Name, new byte[0], a.NickName, Me.Remarks.TryGetValue(a.Id, out var remark) ? remark : string.Empty, string.Empty, a.Phone);
+        private UserAddressMessage UserAddress(Account a) => new UserAddressMessage(a.Id, a.Name, a.SmallAvatar, a.NickName, Me.Remarks.TryGetValue(a.Id, out var remark) ? remark : string.Empty, string.Empty, a.Phone);
 
         /// <summary>
         /// The request is kept with the account asked and sent to its connections; one the other side already made is
