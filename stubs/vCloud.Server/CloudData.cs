@@ -200,6 +200,7 @@ namespace vCloud.Server
         public bool SupportLive { get; set; }
         public DateTime CreateTime { get; set; }
         public string LiveUrl { get; set; } = string.Empty;
+        public string FileToken { get; set; } = string.Empty;
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ namespace vCloud.Server
             {
                 var t = Data.Terminals.FirstOrDefault(x => x.Name == find.TerminalName);
                 return t == null ? (Message)new ErrorResult(1, "Terminal not found.") : new FindTerminalByNameResult(new TerminalMessage(t.Id, t.Description,
-                    t.CreateTime, t.Name, string.Empty, t.Model, t.OrganizationId, t.OrganizationName, t.OrganizationDescription, t.SupportLive, string.Empty, t.AdminId));
+                    t.CreateTime, t.Name, string.Empty, t.Model, t.OrganizationId, t.OrganizationName, t.OrganizationDescription, t.SupportLive, t.FileToken, t.AdminId));
             }
             if (AssignUserTerminalByNameRequest.Convert(m) is AssignUserTerminalByNameRequest assign)
             {
@@ -83,12 +83,12 @@ namespace vCloud.Server
             {
                 var organization = Data.Organizations.FirstOrDefault(o => o.Id == add.OrganizationId);
                 return organization == null ? new ErrorResult(1, "Organization not found.")
-                    : AddTerminal(add.TerminalName, add.TerminalModel, add.TerminalPassword, add.Description, add.IsLive, organization);
+                    : AddTerminal(add.TerminalName, add.TerminalModel, add.TerminalPassword, add.Description, add.IsLive, add.FileToken, organization);
             }
             if (AddTerminalWithNewOrganizationRequest.Convert(m) is AddTerminalWithNewOrganizationRequest addNew)
             {
                 if (Data.Organizations.Any(o => o.Name == addNew.OrganizationName)) return new DuplicatedOrganizationNameResult();
-                return AddTerminal(addNew.TerminalName, addNew.TerminalModel, addNew.TerminalPassword, addNew.Description, addNew.IsLive, new Organization
+                return AddTerminal(addNew.TerminalName, addNew.TerminalModel, addNew.TerminalPassword, addNew.Description, addNew.IsLive, addNew.FileToken, new Organization
                 {
                     Id = Guid.NewGuid().ToString("N"), Name = addNew.OrganizationName, Description = addNew.OrganizationDescription,
                     Country = addNew.CountryName, Province = addNew.ProvinceName, City = addNew.CityName
@@ -118,9 +118,9 @@ namespace vCloud.Server
         }
 
         /// <summary>
-        /// A new terminal, of the account that adds it, in the organisation given (kept, if new); a name taken is refused.
+        /// A new terminal, of the account that adds it, with its cover's file token, in the organisation given (kept, if new); a name taken is refused.
         /// </summary>
-        private Message AddTerminal(string name, string model, string password, string description, bool live, Organization organization)
+        private Message AddTerminal(string name, string model, string password, string description, bool live, string fileToken, Organization organization)
         {
             if (Data.Terminals.Any(t => t.Name == name)) return CCR.TerminalExist;
             if (!Data.Organizations.Contains(organization))
@@ -132,7 +132,7 @@ namespace vCloud.Server
             {
                 Id = Guid.NewGuid().ToString("N"), Name = name, Model = model, Password = password, Description = description, SupportLive = live,
                 OrganizationId = organization.Id, OrganizationName = organization.Name, OrganizationDescription = organization.Description,
-                AdminId = AccountId, CreateTime = DateTime.UtcNow
+                AdminId = AccountId, CreateTime = DateTime.UtcNow, FileToken = fileToken ?? string.Empty
             };
             Data.Terminals.Add(terminal);
             Me.Terminals.Add(terminal.Id);

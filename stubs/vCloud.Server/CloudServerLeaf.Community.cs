@@ -47,6 +47,11 @@ namespace vCloud.Server
             }
             if (CreateGroupRequest.Convert(m) is CreateGroupRequest create) return CreateGroup(create);
             if (GetGroupAddressDetailRequest.Convert(m) is GetGroupAddressDetailRequest group) return GroupDetail(group.AddressId);
+            if (GetGroupAddressRequest.Convert(m) is GetGroupAddressRequest groupAddress)
+            {
+                var g = Groups().FirstOrDefault(t => t.Id == groupAddress.AddressId);
+                return g == null ? (Message)CCR.GroupNotExist : new GetGroupAddressResult(new GroupAddressMessage(g.Id, g.Name));
+            }
             if (FindUserAddressesRequest.Convert(m) is FindUserAddressesRequest find)
             {
                 var result = new FindUserAddressesResult();
@@ -99,7 +104,7 @@ namespace vCloud.Server
         private IEnumerable<ChatTable> Groups() => Data.ChatTables.Where(t => t.IsGroup && Data.Courses.All(c => c.ChatTableId != t.Id));
 
         /// <summary>
-        /// A named group chat of the account, its creator and master, and the members named.
+        /// A named group chat of the account, its creator and master, and the members named, who are told.
         /// </summary>
         private Message CreateGroup(CreateGroupRequest create)
         {
@@ -109,6 +114,7 @@ namespace vCloud.Server
             var table = new ChatTable { Id = Guid.NewGuid().ToString("N"), Name = create.Name, MasterId = AccountId, IsGroup = true, Members = members };
             Data.ChatTables.Add(table);
             Data.SaveChatTables();
+            foreach (var member in members.Where(id => id != AccountId)) Notify(member, new GroupCreatedNotification(table.Id));
             return new CreateGroupResult(table.Id);
         }
 

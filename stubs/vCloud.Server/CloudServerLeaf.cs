@@ -267,7 +267,7 @@ namespace vCloud.Server
             foreach (var t in Me.Terminals.Select(Terminal).Where(t => Matches(findString, t.Name, t.Description)))
             {
                 result.Add(new TerminalInfoMessage(t.Id, t.Description, t.CreateTime, false, t.Online, t.OrganizationDescription, t.Model,
-                    t.OrganizationId, t.Name, string.Empty, t.OrganizationName, t.AdminId, t.SupportLive));
+                    t.OrganizationId, t.Name, t.FileToken, t.OrganizationName, t.AdminId, t.SupportLive));
             }
             return result;
         }

@@ -1,17 +1,21 @@
 using System;
 using System.Linq;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels;
+using Alsaren.vCloud.Protocol.Infrastructures;
 using vCloud.Server;
 using vCloud.Windows.Tests.Common;
 using Xunit;
+using ClientManager = Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.vCloudClientManager;
 
 namespace vCloud.Windows.Tests.Views
 {
     /// <summary>
     /// Creating a group (the chat list's CreateGroupChat, ShareWindow over AddGroupMemberPageViewModel) on the cloud
     /// server stand-in: alice picks her two friends and names the group; the group then stands in the contacts of a
-    /// member logging on afresh, and its group info (GroupInfoView) lists its members.
+    /// member logging on afresh, and its group info (GroupInfoView) lists its members. A group alice makes while he is
+    /// online comes to his contacts at once.
     /// </summary>
     public class GroupCreateTests : IDisposable
     {
@@ -28,7 +32,7 @@ namespace vCloud.Windows.Tests.Views
         }
 
         [Fact]
-        public void AGroupNamedWithTwoFriendsStandsInAMembersContactsWithItsMembers()
+        public void AGroupNamedWithTwoFriendsStandsInAMembersContactsWithItsMembersAndReachesAnOnlineMemberAtOnce()
         {
             using (var alice = new CloudClientRun(_server, "alice", "a-pass"))
             {
@@ -49,9 +53,13 @@ namespace vCloud.Windows.Tests.Views
                 Assert.True(alice.Until(() => alice.MainPage.ChatPage.ContactsTab.ChatGroups.Any(g => g.DisplayName == "team")));
             }
             using (var bob = new CloudClientRun(_server, "bob", "b-pass"))
+            using (var alice = new ClientManager())
             {
                 GroupAddressViewModel team = null;
                 Assert.True(bob.Until(() => (team = bob.MainPage.ChatPage?.ContactsTab.ChatGroups.SingleOrDefault(g => g.DisplayName == "team")) != null));
+                Assert.Equal(LoginStatus.Success, alice.Login("alice", "a-pass", LoginSource.PersonalComputer));
+                Assert.Equal(CreateGroupStatus.Success, alice.Community.CreateGroupAsync("crew", new[] { "acc-b" }).Result.CreateGroupStatus);
+                Assert.True(bob.Until(() => bob.MainPage.ChatPage.ContactsTab.ChatGroups.Any(g => g.DisplayName == "crew")));
                 bob.Ui(() => team.TouchCommand.Execute(null));
                 var info = bob.WaitShown<IGroupInfoPageViewModel, GroupInfoPageViewModel>();
                 Assert.True(bob.Until(() => info.GroupMemberListViewModel.GroupMembers.Select(m => m.MemberId).OrderBy(id => id)
