@@ -79,6 +79,14 @@ namespace vCloud.Server
                 Data.SaveAccounts();
                 return CCR.OK;
             }
+            if (ChangeTerminalCoverRequest.Convert(m) is ChangeTerminalCoverRequest cover)
+            {
+                var t = Data.Terminals.FirstOrDefault(x => x.Id == cover.TerminalId && me.Terminals.Contains(x.Id));
+                if (t == null) return new ErrorResult(1, "Terminal not found.");
+                t.FileToken = cover.FileToken ?? string.Empty;
+                Data.SaveTerminals();
+                return CCR.OK;
+            }
             if (AddTerminalWithOrganizationIdRequest.Convert(m) is AddTerminalWithOrganizationIdRequest add)
             {
                 var organization = Data.Organizations.FirstOrDefault(o => o.Id == add.OrganizationId);
