@@ -29,8 +29,9 @@ namespace vCloud.Windows.Views.Live
         private void OnRetry(object sender, RoutedEventArgs e)
         {
             // Hidden first, and stays hidden even when the DataContext is not a
-            // LiveVideoViewModelBase and no retry starts.
-            Visibility = Visibility.Collapsed;
+            // LiveVideoViewModelBase and no retry starts, until the placement's Visibility binding
+            // (the player's ErrorText) changes again.
+            SetCurrentValue(VisibilityProperty, Visibility.Collapsed);
 
             if (DataContext is LiveVideoViewModelBase viewModel)
                 viewModel.RetryPlay();
