@@ -1,6 +1,6 @@
 // Stand-in for the WPF Toolkit's LineSeries (System.Windows.Controls.DataVisualization.Toolkit): a series whose
-// points come from ItemsSource (each item's IndependentValuePath and DependentValuePath properties; read again when an
-// observable source changes), drawn as one
+// points come from ItemsSource (each item's IndependentValuePath and DependentValuePath properties, a dotted path read
+// through each property in turn; read again when an observable source changes), drawn as one
 // polyline in its Background brush, scaled by the axes of the chart that holds it (X: independent, Y: dependent).
 // Derived series may keep their own points (ActiveDataPoints) and build the line themselves (UpdateShape).
 using System.Collections;
@@ -162,8 +162,13 @@ namespace System.Windows.Controls.DataVisualization.Charting
             {
                 return item;
             }
-            var property = item.GetType().GetProperty(path);
-            return property == null ? null : property.GetValue(item, null);
+            // A dotted path (e.g. "Item1.Value") reads through each property in turn.
+            foreach (var name in path.Split('.'))
+            {
+                var property = item == null ? null : item.GetType().GetProperty(name);
+                item = property == null ? null : property.GetValue(item, null);
+            }
+            return item;
         }
     }
 }

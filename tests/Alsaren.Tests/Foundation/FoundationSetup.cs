@@ -71,13 +71,25 @@ namespace Alsaren.Tests.Foundation
     }
 
     /// <summary>
-    /// The default order of the test collections, the measure items' collection first.
+    /// Tests that make the OB graph's view model. Its printer selector makes a PrintConfiguration, whose ReachFramework
+    /// field Mono can't load; Mono then keeps that type failed for the whole run, and a print key action made after it
+    /// fails with a TypeLoadException. They run after every other collection (MeasureItemsFirst).
+    /// </summary>
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public class ObGraphCollection
+    {
+        public const string Name = "OB graph, after every other";
+    }
+
+    /// <summary>
+    /// The default order of the test collections, the measure items' collection first, the OB graph's last.
     /// </summary>
     public class MeasureItemsFirst : ITestCollectionOrderer
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {
-            return new DefaultTestCollectionOrderer().OrderTestCollections(testCollections).OrderBy(x => x.DisplayName != MeasureItemsCollection.Name);
+            return new DefaultTestCollectionOrderer().OrderTestCollections(testCollections).OrderBy(x => x.DisplayName != MeasureItemsCollection.Name)
+                .ThenBy(x => x.DisplayName == ObGraphCollection.Name);
         }
     }
 }
