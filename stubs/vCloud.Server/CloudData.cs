@@ -255,5 +255,10 @@ namespace vCloud.Server
         public ChannelDescription LiveMode { get; set; }
         public string TerminalId { get; set; } = string.Empty;
         public List<string> Students { get; set; } = new List<string>();
+        /// <summary>
+        /// The students muted in it, and those its teacher made its assistants.
+        /// </summary>
+        public List<string> NoSpeaking { get; set; } = new List<string>();
+        public List<string> Assistants { get; set; } = new List<string>();
     }
 }

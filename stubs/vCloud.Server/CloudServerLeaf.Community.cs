@@ -257,7 +257,8 @@ namespace vCloud.Server
         /// <summary>
         /// The live courses: a student's lists (not started, signed up), signing up and cancelling, a teacher's
         /// courses by the teaching page's filters, a course applied for, changed, started, switched to a terminal,
-        /// finished or deleted, the class a member enters or its teacher leaves, its members and channels.
+        /// finished or deleted, the class a member enters or its teacher leaves, its members (muted, assistants) and
+        /// channels, its students muted and its assistants appointed.
         /// </summary>
         private Message AnswerCourses(Message m)
         {
@@ -392,8 +393,46 @@ namespace vCloud.Server
                     new ChannelMessage(byTerminal ? c.Id : terminal.Id, byTerminal ? c.LiveUrl : terminal.LiveUrl, ChannelDescription.TerminalChannel), c.LiveMode);
             }
             if (GetCourseStorageServerRequest.Convert(m) != null) return new GetCourseStorageServerResult(Address);
+            if (SetStudentSpeakingStateRequest.Convert(m) is SetStudentSpeakingStateRequest speaking) return SetSpeaking(speaking);
+            if (AppointOrCancelAssistantRequest.Convert(m) is AppointOrCancelAssistantRequest appoint)
+            {
+                var c = MyCourse(appoint.CourseId);
+                if (c == null || !c.Students.Contains(appoint.AssistantId)) return new ErrorResult(1, "Course not found.");
+                c.Assistants.Remove(appoint.AssistantId);
+                if (appoint.IsAppoint) c.Assistants.Add(appoint.AssistantId);
+                Data.SaveCourses();
+                foreach (var member in Members(c)) Notify(member, new AssistantChangedNotification(c.Id, appoint.AssistantId, appoint.IsAppoint));
+                return CCR.OK;
+            }
             return null;
         }
+
+        /// <summary>
+        /// The course's teacher or one of its assistants mutes or lets speak some of its students; its members are told
+        /// each student's state, or the whole class's at once (each student then his own state as well).
+        /// </summary>
+        private Message SetSpeaking(SetStudentSpeakingStateRequest speaking)
+        {
+            var c = Data.Courses.FirstOrDefault(x => x.Id == speaking.CourseId && (x.TeacherId == AccountId || x.Assistants.Contains(AccountId)));
+            if (c == null) return new ErrorResult(1, "Course not found.");
+            var students = speaking.StudentIds.Where(c.Students.Contains).Distinct().ToList();
+            c.NoSpeaking.RemoveAll(students.Contains);
+            if (speaking.StudentState == StudentState.NoSpeaking) c.NoSpeaking.AddRange(students);
+            Data.SaveCourses();
+            var all = new AllIsNoSpeakingNotification(c.Id);
+            foreach (var id in students) all.AddStudentSpeakingStateMessage(id, speaking.StudentState);
+            foreach (var member in Members(c))
+            {
+                if (speaking.IsAllNoSpeaking) Notify(member, all);
+                foreach (var id in students.Where(id => !speaking.IsAllNoSpeaking || id == member))
+                {
+                    Notify(member, new SpeakingStateChangeNotification(c.Id, id, speaking.StudentState));
+                }
+            }
+            return CCR.OK;
+        }
+
+        private static IEnumerable<string> Members(Course c) => new[] { c.TeacherId }.Concat(c.Students);
 
         private Course MyCourse(string id) => Data.Courses.FirstOrDefault(c => c.Id == id && c.TeacherId == AccountId);
 
@@ -421,7 +460,7 @@ namespace vCloud.Server
 
         private List<StudentMessage> Students(Course c)
         {
-            return c.Students.Select(FindAccount).Where(a => a != null).Select(a => new StudentMessage(a.Id, a.Name, false, false, new byte[0])).ToList();
+            return c.Students.Select(FindAccount).Where(a => a != null).Select(a => new StudentMessage(a.Id, a.Name, c.NoSpeaking.Contains(a.Id), c.Assistants.Contains(a.Id), new byte[0])).ToList();
         }
 
         /// <summary>

@@ -179,6 +179,9 @@ namespace vCloud.Windows.Tests.Common
             Page<ITermItemEditorWindowViewModel>(null);
             Page<IReportQrCodePageViewModel>(null);
             Page<IAlterPasswordPageViewModel>(null);
+            Page<IAlterTerminalImageViewModel>(null);
+            Page<IGalleryPageViewModel>(null);
+            Page<IPreviewTerminalCoverPageViewModel>(null);
             // A modal window (as AutoFinishRecordSettingWindow): its show returns as the page closes.
             Page<IAutoFinishRecordSettingViewModel>(page =>
             {

@@ -924,6 +924,7 @@ namespace vCloud.Windows
             uiManager.RegisterPageCreator<IAlterPasswordPageViewModel>(() => { return new Views.Account.ChangePasswordWindow(); });
             uiManager.RegisterPageCreator<IAddNewTerminalViewModel>(() => { return new Views.Account.TerminalInfoWindow(); });
             uiManager.RegisterPageCreator<IAlterTerminalImageViewModel>(() => { return new Views.Account.TerminalCoverImageWindow(); });
+            uiManager.RegisterPageCreator<IPreviewTerminalCoverPageViewModel>(() => { return new Views.Account.PreviewTerminalCoverWindow(); });
             uiManager.RegisterPageCreator<ITerminalInfoPageViewModel>(() => { return new Views.Account.ChangeTerminalInfoWindow(); });
             uiManager.RegisterPageCreator<ITrainingPageViewModel>(() => { return new Views.Training.TrainingView(); });
             uiManager.RegisterPageCreator<IEditCoursePageViewModel>(() => { return new Views.Training.EditCourseWindow(); });
