@@ -36,8 +36,12 @@ namespace Alsaren.IUS.Common.Utilities.ConfigHelper
                 builder.Append(content);
             }
             // Drops the comma after the last section; with an empty list there is no comma and
-            // LastIndexOf returns -1, so Remove throws.
-            builder.Remove(builder.ToString().LastIndexOf(','), 1);
+            // LastIndexOf returns -1, so nothing is removed.
+            var lastComma = builder.ToString().LastIndexOf(',');
+            if (lastComma >= 0)
+            {
+                builder.Remove(lastComma, 1);
+            }
             builder.AppendLine("}");
             return builder.ToString();
 
@@ -61,7 +65,11 @@ namespace Alsaren.IUS.Common.Utilities.ConfigHelper
                 }
             }
             //last , 
-            builder.Remove(builder.ToString().LastIndexOf(','), 1);
+            var lastComma = builder.ToString().LastIndexOf(',');
+            if (lastComma >= 0)
+            {
+                builder.Remove(lastComma, 1);
+            }
 
             builder.AppendLine($"{fillStr}}},");
 
@@ -150,8 +158,8 @@ namespace Alsaren.IUS.Common.Utilities.ConfigHelper
             var builder = new StringBuilder();
             foreach (var item in items)
             {
-                // Entries with no name or value are skipped; if every entry is skipped the comma
-                // removal below throws.
+                // Entries with no name or value are skipped; if every entry is skipped there is
+                // no comma and nothing is removed below.
                 if (item.Name==null||item.Value==null)
                 {
                     continue;
@@ -160,7 +168,11 @@ namespace Alsaren.IUS.Common.Utilities.ConfigHelper
                 builder.AppendLine(value);
                 
             }
-            builder.Remove(builder.ToString().LastIndexOf(','), 1);
+            var lastComma = builder.ToString().LastIndexOf(',');
+            if (lastComma >= 0)
+            {
+                builder.Remove(lastComma, 1);
+            }
             return builder.ToString();
         }
 
