@@ -25,7 +25,7 @@ namespace vCloud.Windows.Tests.Core
         {
             var configuration = new CameraPushConfiguration("usb#cam", new DeviceResolution(30, 720, 1280));
             var arguments = PushAppProcess.GetArguments(configuration, "rtmp://127.0.0.1/live/a");
-            Assert.Equal("rtmp://127.0.0.1/live/a /p:m=Camera /p:vr=30;720;1280 /p:adp= /p:pid=" + configuration.Pid
+            Assert.Equal("rtmp://127.0.0.1/live/a /p:m=Camera /p:vr=30;720;1280 /p:adp=\"\" /p:pid=" + configuration.Pid
                          + " /p:pinename=" + configuration.PineName + " /p:vdp=\"usb#cam\"", arguments);
 
             var pipe = new MemoryStream();

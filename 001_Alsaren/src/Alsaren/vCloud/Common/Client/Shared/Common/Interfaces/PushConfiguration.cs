@@ -49,10 +49,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
 
         public override string ToArguments()
         {
-            // The leading space lets the result be appended straight after other arguments. Values
-            // are not quoted, so an audio path that contains spaces is passed through as it
-            // stands.
-            return string.Format(" /p:m={0} /p:adp={1} /p:pid={2} /p:pinename={3}", GetModeString(), AudioDevicePath,
+            // The leading space lets the result be appended straight after other arguments. The
+            // audio path is quoted, so an audio path that contains spaces is passed as one
+            // argument.
+            return string.Format(" /p:m={0} /p:adp=\"{1}\" /p:pid={2} /p:pinename={3}", GetModeString(), AudioDevicePath,
                 Pid, PineName);
         }
     }
@@ -75,9 +75,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Interfaces
 
         public override string ToArguments()
         {
-            // Only the video device path is quoted. The resolution is formatted through
+            // The audio and video device paths are quoted. The resolution is formatted through
             // DeviceResolution.ToString, for example 30;720;1280.
-            return string.Format(" /p:m={0} /p:vr={1} /p:adp={2} /p:pid={3} /p:pinename={4} /p:vdp=\"{5}\"",
+            return string.Format(" /p:m={0} /p:vr={1} /p:adp=\"{2}\" /p:pid={3} /p:pinename={4} /p:vdp=\"{5}\"",
                 GetModeString(), DeviceResolution,
                 AudioDevicePath, Pid, PineName, VideoDevicePath);
         }
