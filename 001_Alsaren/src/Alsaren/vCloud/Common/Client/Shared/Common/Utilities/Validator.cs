@@ -16,7 +16,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Utilities
 
         public static bool IsMobile(string text)
         {
-            var regex = new Regex("(((1[0-9]{2}))+\\d{8})$");
+            var regex = new Regex("^(((1[0-9]{2}))\\d{8})$");
 
             return regex.IsMatch(text);
         }
