@@ -31,6 +31,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RegisterAccount
                     OnSendVerifyCodeEnableChange();
 
                     SendVerifyCommand.OnCanExecuteChanged();
+                    OnSubmitCommandIsEnable();
                 }
             }
         }
