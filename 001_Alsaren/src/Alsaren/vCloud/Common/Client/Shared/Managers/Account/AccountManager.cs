@@ -293,27 +293,35 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
             {
                 var avatar = await Task.Run(() =>
                 {
-                    var id = GetImageIdFromToken(imageToken);
-                    var localData = _localDataManager.Get<ImageData>(id);
-                    if (localData?.ImageDatas != null)
+                    try
                     {
-                        return localData.ImageDatas;
-                    }
-
-                    // The token is split as "url/id": element 0 is the storage address and element
-                    // 1 is the file id.
-                    var url = imageToken.Split('/');
-                    var avatarData = StorageHelper.GetFile(new TcpCreator(url[0]), url[1]);
-                    if (avatarData.Any())
-                    {
-                        var imageData = new ImageData
+                        var id = GetImageIdFromToken(imageToken);
+                        var localData = _localDataManager.Get<ImageData>(id);
+                        if (localData?.ImageDatas != null)
                         {
-                            Id = id,
-                            ImageDatas = avatarData
-                        };
-                        _localDataManager.Store(imageData);
+                            return localData.ImageDatas;
+                        }
+
+                        // The token is split as "url/id": element 0 is the storage address and element
+                        // 1 is the file id.
+                        var url = imageToken.Split('/');
+                        var avatarData = StorageHelper.GetFile(new TcpCreator(url[0]), url[1]);
+                        if (avatarData.Any())
+                        {
+                            var imageData = new ImageData
+                            {
+                                Id = id,
+                                ImageDatas = avatarData
+                            };
+                            _localDataManager.Store(imageData);
+                        }
+                        return avatarData;
                     }
-                    return avatarData;
+                    catch (Exception e)
+                    {
+                        Logger.WriteLineError($"Get Account Avatar Failed: {e}");
+                        return null;
+                    }
                 });
                 if (avatar != null && avatar.Any())
                 {
@@ -583,7 +591,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
             // only announced to listeners, not uploaded.
             if (!string.IsNullOrEmpty(terminalId))
             {
-                await UpdateTerminalCoverAsync(terminalId, smallCoverData, originalCoverData);
+                if (!await UpdateTerminalCoverAsync(terminalId, smallCoverData, originalCoverData))
+                {
+                    return false;
+                }
             }
 
             TermianlCoverChanged?.Invoke(this, new TerminalCoverIamgeChangedArgs(items, terminalId));
@@ -682,13 +693,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
         }
 
         /// <summary>
-        /// A failed upload yields an empty token, which is still sent to the server as the new
-        /// cover token.
+        /// A failed upload yields an empty token, which is not sent to the server; the method
+        /// then returns false.
         /// </summary>
         private async Task<bool> UpdateTerminalCoverAsync(string terminalId, byte[] smallCoverData,
             byte[] originalCoverData)
         {
             var fileToken = await GetCoverImageFileToken(smallCoverData, originalCoverData);
+            if (string.IsNullOrEmpty(fileToken))
+            {
+                return false;
+            }
             var result = await _vCloudClientManager.AssignTerminal.UpdateTermianlCoverFileTokenAsync(terminalId, fileToken);
             if (result)
             {
