@@ -41,8 +41,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
             // Success.
             if (isOffine || status == LoginStatus.Success)
             {
-                // Offline, a WrongPassword status skips saving the profile but still marks the
-                // session signed in below.
+                // Offline, a WrongPassword status skips saving the profile and leaves the
+                // session signed out.
                 if (!isOffine || status != LoginStatus.WrongPassword)
                 {
                     var localDataManager = AppManager.Instance.GetManager<ILocalDataManager>();
@@ -53,10 +53,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Account
                     IsFirstLogin = profileConfig.AccountProfileItem?.Profiles.All(p => p.AccountId != accountId) ?? true;
                     profileConfig.AddOrUpate(processId, accountId, accountName, password, rememberPassword, autoLogin);
                     localDataManager.Store(profileConfig);
-                }
 
-                Logined = true;
-                AppManager.Instance.GetManager<IAccountManager>().IsVisitor = false;
+                    Logined = true;
+                    AppManager.Instance.GetManager<IAccountManager>().IsVisitor = false;
+                }
             }
 
             // Login is raised on every attempt, success or not, so listeners must check the
