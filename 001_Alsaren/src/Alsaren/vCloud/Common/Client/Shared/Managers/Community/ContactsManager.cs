@@ -415,9 +415,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
                 contactInfoChanged.Add(new ChangedContactDisplayName(existingContact.Id, existingContact.DisplayName));
             }
 
-            // SequenceEqual throws if either avatar is null. The exception is then caught by
-            // whichever caller wraps this call, or by none in OnContactsLoaded.
-            if (!existingContact.SmallAvatar.SequenceEqual(newContact.SmallAvatar))
+            // A null avatar on one side only counts as a difference; two null avatars are equal.
+            if (existingContact.SmallAvatar != newContact.SmallAvatar &&
+                (existingContact.SmallAvatar == null || newContact.SmallAvatar == null ||
+                 !existingContact.SmallAvatar.SequenceEqual(newContact.SmallAvatar)))
             {
                 changed = true;
                 existingContact.SmallAvatar = newContact.SmallAvatar;
