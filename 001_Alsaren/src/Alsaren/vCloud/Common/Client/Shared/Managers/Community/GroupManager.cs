@@ -510,7 +510,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
         /// <summary>
         /// Replaces the cached members of a group and stores only the difference from the local
         /// store. Members that are gone are marked IsRemoved rather than deleted, new ones are
-        /// stored, and rows present in both are left untouched.
+        /// stored, and rows present in both are left untouched unless marked IsRemoved, which is cleared.
         /// </summary>
         private void UpdateGroupMembers(string groupId, List<LocalTableMember> localTableMembers)
         {
@@ -545,7 +545,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Community
                     member.IsRemoved = true;
                 }
 
+                var revivedLocalMembers = oldLocalTableMembers.Where(m =>
+                    m.IsRemoved && localTableMembers.Any(t => t.MemberId == m.MemberId)).ToList();
+                revivedLocalMembers.ForEach(m => m.IsRemoved = false);
+
                 LocalDataManager.StoreMany(removedLocalMembers);
+                LocalDataManager.StoreMany(revivedLocalMembers);
                 LocalDataManager.StoreMany(addedLocalMembers);
                 GroupMembers[groupId] = localTableMembers;
                 GroupMembersChanged?.Invoke(this, groupId);
