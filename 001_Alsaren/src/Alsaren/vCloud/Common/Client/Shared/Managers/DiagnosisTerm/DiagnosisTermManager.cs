@@ -83,10 +83,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.DiagnosisTerm
             get { return _selectedTemplate; }
             set
             {
-                // Assignments are ignored until InilizationTemplate has set a first template, and
-                // also when the same instance is assigned again. Load runs before the name is
-                // recorded, so DefaultTemplateName follows the template that was actually loaded.
-                if (_selectedTemplate != null && _selectedTemplate != value)
+                // Assignments are ignored when the same instance is assigned again. Load runs
+                // before the name is recorded, so DefaultTemplateName follows the template that
+                // was actually loaded.
+                if (_selectedTemplate != value)
                 {
                     _selectedTemplate = value;
                     Load(_selectedTemplate.Name);
@@ -422,9 +422,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.DiagnosisTerm
             try
             {
                 var categories = GetChanged();
-                // With no user changes nothing is stored, so an existing stored entry for this
-                // template and language stays as it was.
-                if (categories.Count == 0)
+                // With no user changes and no stored entry for this template and language,
+                // nothing is stored. An existing entry is overwritten with the empty list.
+                if (categories.Count == 0 && _localDataManager.Get<TemplateStorageInfo>($"{SelectedTemplate.Name}|{_language}") == null)
                 {
                     return;
                 }
