@@ -67,8 +67,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
         public DateTime? Birthday { get; set; } = DateTime.Parse("1900-1-1");
 
         /// <summary>
-        /// The copy calls Clone on all three detail objects, so each of them must be non-null here
-        /// or this throws. Strings are shared between the copies.
+        /// The copy calls Clone on each detail object that is set; a null one stays null in the
+        /// copy. Strings are shared between the copies.
         /// </summary>
         public PatientInfo Clone()
         {
@@ -83,9 +83,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
                 IsMale = this.IsMale,
                 Height = this.Height,
                 Weight = this.Weight,
-                PatientObInfo = this.PatientObInfo.Clone(),
-                PatientGynInfo = this.PatientGynInfo.Clone(),
-                PatientUrInfo = this.PatientUrInfo.Clone()
+                PatientObInfo = this.PatientObInfo?.Clone(),
+                PatientGynInfo = this.PatientGynInfo?.Clone(),
+                PatientUrInfo = this.PatientUrInfo?.Clone()
             };
         }
     }
