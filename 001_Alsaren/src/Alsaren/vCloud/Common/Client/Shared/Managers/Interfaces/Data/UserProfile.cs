@@ -38,6 +38,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data
             return Equals((UserProfile) obj);
         }
 
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                return ((UserName != null ? UserName.GetHashCode() : 0) * 397) ^ (Password != null ? Password.GetHashCode() : 0);
+            }
+        }
+
         /// <summary>
         /// Uses object.Equals so null on either side is handled before the typed comparison.
         /// </summary>
