@@ -92,12 +92,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
 
         public override IEnumerable<T> GetAll<T>()
         {
-            // Every file in the folder is read as an image, including the extension settings file,
+            // Every file in the folder except the extension settings file is read as an image,
             // and the returned models have no Path set.
             var files = GetFilesByPath(_courseFolder);
             List<CourseImageData> courseImages = new List<CourseImageData>();
             foreach (var file in files)
             {
+                if (file.Name == CourseExtension)
+                {
+                    continue;
+                }
+
                 var data = File.ReadAllBytes(file.FullName);
                 CourseImageData model = new CourseImageData
                 {
