@@ -94,6 +94,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
                 {
                     profile.AccountPassord = password;
                 }
+                else
+                {
+                    profile.AccountPassord = string.Empty;
+                }
                 profile.ProcessId = processId;
                 profile.IsRememberPassword = rememberPassword;
                 profile.AutoLogin = autoLogin;
