@@ -299,8 +299,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
         }
 
         /// <summary>
-        /// Returns once the file storage has cleared the data, so a type that is both file and
-        /// database backed never has its database rows cleared here.
+        /// Returns once the file storage has cleared the data, after also clearing the database
+        /// rows of a type that is both file and database backed.
         /// </summary>
         public void DeleteAll<T>() where T : class, IStorage
         {
@@ -312,6 +312,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
                 if (_fileStorages.ContainsKey(type))
                 {
                     _fileStorages[type].DeleteAll<T>();
+                    if (typeof (ILocalDbStorage).IsAssignableFrom(type))
+                        _dbStorage.DeleteAll<T>();
                     return;
                 }
                 else
