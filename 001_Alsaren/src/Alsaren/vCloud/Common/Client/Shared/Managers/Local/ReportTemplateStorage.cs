@@ -77,6 +77,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Local
                 {
                     filePath = Path.Combine(_userDefinedFileFolder, $"{key}{JsonExtension}");
                     reportTemplateInfo = DeserializeReportTemplateInfo(filePath);
+                    if (reportTemplateInfo != null)
+                    {
+                        reportTemplateInfo.IsCustom = true;
+                    }
                 }
 
                 return reportTemplateInfo as T;
