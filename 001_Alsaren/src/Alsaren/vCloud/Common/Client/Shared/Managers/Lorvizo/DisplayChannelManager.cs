@@ -126,9 +126,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
 					// data is synced into it before the channel reads from it.
 					var displayCacheFolder =
 						System.IO.Path.Combine(this._platformManager.VCloudFolder, localDataManager.AccountId, "DisplayCache");
-					this._examDataManager.SyncExamDataCache(examData, displayCacheFolder);
 					try
 					{
+						this._examDataManager.SyncExamDataCache(examData, displayCacheFolder);
 						displayChannel = this._vCloudClientManager.Lorvizo.CreateDisplayChannel(examData, imageQuality, displayCacheFolder);
 					}
 					catch (Exception ex)
@@ -141,11 +141,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
 
 					lock (this._channelLocker)
 					{
-						// A channel that is created but not connected is never made current. The
-						// current channel then stays null while ChannelCreated is still set.
+						// A channel that is created but not connected is never made current. It is
+						// disposed and the record is cleared so the request can be tried again.
 						if (displayChannel != null && displayChannel.IsConnected)
 						{
 							CurrentDisplayChannel = displayChannel;
+						}
+						else if (displayChannel != null)
+						{
+							displayChannel.Dispose();
+							_currentChannelArgs = null;
 						}
 					}
 
