@@ -99,6 +99,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
                 {
                     _examRecords.AddRange(content);
                 }
+                OnSearchExamRecordsDone();
             }
         }
 
