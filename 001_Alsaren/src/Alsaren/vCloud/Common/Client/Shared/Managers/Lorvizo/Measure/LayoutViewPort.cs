@@ -27,16 +27,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo.Measure
                 {
                     // Edges appear to be percentages, since RegionRect divides their span by 100.
                     case "l":
-                        Left = double.Parse(kvp.Value);
+                        Left = double.Parse(kvp.Value, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "r":
-                        Right = double.Parse(kvp.Value);
+                        Right = double.Parse(kvp.Value, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "t":
-                        Top = double.Parse(kvp.Value);
+                        Top = double.Parse(kvp.Value, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "b":
-                        Bottom = double.Parse(kvp.Value);
+                        Bottom = double.Parse(kvp.Value, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "format":
                         DisplayMode = (AlsarenDisplayMode)System.Enum.Parse(typeof (AlsarenDisplayMode), kvp.Value);
