@@ -38,10 +38,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo.Measure
 
         public override bool IsValidShape()
         {
-            // Purely horizontal or vertical lines fail this check, since both deltas must be
+            // Purely horizontal or vertical lines pass this check, since only one delta must be
             // non-zero.
-            if (EndCrossGuider != null && Math.Abs(EndCrossGuider.RealTouchX - StartCrossGuider.RealTouchX) > 0
-                && Math.Abs(EndCrossGuider.RealTouchY - StartCrossGuider.RealTouchY) > 0)
+            if (EndCrossGuider != null && (Math.Abs(EndCrossGuider.RealTouchX - StartCrossGuider.RealTouchX) > 0
+                || Math.Abs(EndCrossGuider.RealTouchY - StartCrossGuider.RealTouchY) > 0))
             {
                 return true;
             }
