@@ -60,10 +60,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Lorvizo
                             regionWidth = regionWidth/2;
                             break;
                         case AlsarenDisplayMode.SideBySide14BOther:
-                            // The requested width is scaled to two thirds, 300 becoming 200, while
-                            // the region width is scaled by 2/2 and stays whole.
+                            // The requested width is scaled to two thirds, 300 becoming 200, and
+                            // the region width is scaled to two thirds as well.
                             originalWidth = originalWidth/3*2;
-                            regionWidth = regionWidth/2*2;
+                            regionWidth = regionWidth/3*2;
                             break;
                         case AlsarenDisplayMode.FullOther:
                             // For FullOther the requested size is zeroed and the region keeps its
