@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
 using Alsaren.IUS.Common.IO;
@@ -28,6 +29,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
         private readonly ILocalDataManager _localDataManager;
 
         private readonly NotificationList<ReportInfo> _reportInfos;
+        private readonly object _reportInfosLock = new object();
+        private int _fetchVersion;
         private readonly IExamRecordManager _examRecordManager;
         private readonly IExamDataManager _examDataManager;
         private readonly ILocalExamImageManager _localExamImageManager;
@@ -135,29 +138,38 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
 
         private async Task GetReortInfosAsync()
         {
+            int version = Interlocked.Increment(ref _fetchVersion);
             ExamRecord selectedExamRecord = _examRecordManager.SelectedExamRecord;
             if (selectedExamRecord != null)
             {
-                // Change notifications are held back while the list is cleared and refilled, so
-                // subscribers see one change instead of a clear followed by partial additions.
-                using (_reportInfos.LockOnCollectionChanged())
+                IEnumerable<ReportInfo> serverReportInfos = await GetServerReports(selectedExamRecord.Id);
+                lock (_reportInfosLock)
                 {
-                    _reportInfos.Clear();
-                    IEnumerable<ReportInfo> serverReportInfos = await GetServerReports(selectedExamRecord.Id);
-                    foreach (ReportInfo reportInfo in serverReportInfos)
+                    if (version != Volatile.Read(ref _fetchVersion))
                     {
-                        // Server reports are marked remote here because the add logic above uses
-                        // this type to decide which entry a fresh upload replaces.
-                        reportInfo.ReportType = ReportType.RemoteReport;
+                        return;
                     }
-                    _reportInfos.AddRange(serverReportInfos);
-                    // GetLocalReports默认值为ReportType.LocalReport
-                    _reportInfos.AddRange(GetLocalReports(selectedExamRecord.Id));
+                    // Change notifications are held back while the list is cleared and refilled,
+                    // so subscribers see one change instead of a clear followed by partial
+                    // additions.
+                    using (_reportInfos.LockOnCollectionChanged())
+                    {
+                        _reportInfos.Clear();
+                        foreach (ReportInfo reportInfo in serverReportInfos)
+                        {
+                            // Server reports are marked remote here because the add logic above
+                            // uses this type to decide which entry a fresh upload replaces.
+                            reportInfo.ReportType = ReportType.RemoteReport;
+                        }
+                        _reportInfos.AddRange(serverReportInfos);
+                        // GetLocalReports默认值为ReportType.LocalReport
+                        _reportInfos.AddRange(GetLocalReports(selectedExamRecord.Id));
+                    }
                 }
             }
             else
             {
-                _reportInfos.Clear();
+                lock (_reportInfosLock) _reportInfos.Clear();
             }
         }
 
