@@ -42,7 +42,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate.Sections
 
 		/// <summary>
 		/// Deep copy: sections and styles are cloned item by item through the virtual Clone. It
-		/// throws if MainBodyStyles or Sections is null.
+		/// throws if Sections is null; a null MainBodyStyles stays null in the copy.
 		/// </summary>
 		public ReportTemplateInfo Clone()
 		{
@@ -52,7 +52,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.ReportTemplate.Sections
 
 				IsCustom = IsCustom,
 
-				MainBodyStyles = MainBodyStyles.Select(s => s.Clone()).ToList(),
+				MainBodyStyles = MainBodyStyles?.Select(s => s.Clone()).ToList(),
 
 				Name = Name,
 
