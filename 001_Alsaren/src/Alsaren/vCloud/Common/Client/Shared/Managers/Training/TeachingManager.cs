@@ -308,8 +308,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Training
                 var existingCourse = this._appliedCourses.FirstOrDefault(m => m.Id == localCourse.Id);
                 if (existingCourse != null)
                 {
-                    // A new poster is uploaded only when the held course already had one.
-                    if (!string.IsNullOrEmpty(existingCourse.Poster))
+                    // A poster is uploaded only when the updated course has one.
+                    if (!string.IsNullOrEmpty(localCourse.Poster))
                     {
                         var storageUrl = VCloudClientManager.Teaching.GetStorageUrl();
                         if (string.IsNullOrWhiteSpace(storageUrl))
