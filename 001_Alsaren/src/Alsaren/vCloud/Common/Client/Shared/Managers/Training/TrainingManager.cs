@@ -249,14 +249,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Training
                 var count = (_signedUpCoursesPageIndex > 0 ? _signedUpCoursesPageIndex - 1 : 0)
                             * PageSize + PageSize;
                 var result = await VCloudClientManager.Training.GetSignedUpCoursesAsync(0, count);
-                // Reset only after the request succeeds. If it throws, the index and the refresh
-                // flag keep their values.
+                // Reset only after the request returns. If it throws, the index keeps its value.
                 _signedUpCoursesPageIndex = 0;
                 return result >= 0;
             }
             catch (Exception ex)
             {
                 Logger.WriteLineError($@"Load Signed up Courses async failed : {ex}");
+            }
+            finally
+            {
+                // A failed request (-1) or a throw raises no loaded event, so the flag is cleared
+                // here and a later paging load does not prune.
+                _isRefreshSignedUpCourses = false;
             }
 
             return false;
@@ -278,6 +283,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Training
             catch (Exception ex)
             {
                 Logger.WriteLineError($@"Load Not started Courses async failed : {ex}");
+            }
+            finally
+            {
+                _isRefreshNotStartedCourses = false;
             }
             return false;
         }
