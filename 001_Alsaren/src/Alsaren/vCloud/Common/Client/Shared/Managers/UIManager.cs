@@ -27,7 +27,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
         public IPage CurrentMainContentPage { get; private set; }
         public event EventHandler<TopPageChangedEvent> TopPageChanged;
         private IHintMessageIndicator _hintMessageIndicator;
-        private readonly object _showHintMessageLocker = new object();
 
         public UIManager()
         {
@@ -160,19 +159,21 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
                 throw new System.NullReferenceException("Hint message indicator creator is null");
             }
 
-            lock (_showHintMessageLocker)
+            if (_hintMessageIndicator == null)
             {
-                if (_hintMessageIndicator == null)
+                // The indicator is built on the main dispatcher because it is a UI object, and
+                // checking there keeps two threads from each creating one.
+                AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
                 {
-                    // The indicator is built on the main dispatcher because it is a UI object, and
-                    // the lock keeps two threads from each creating one.
-                    AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
+                    if (_hintMessageIndicator == null)
                     {
                         _hintMessageIndicator = _hintMessageIndicatorCreator();
-                    });
-                }
-                _hintMessageIndicator.Show(message);
+                    }
+                });
             }
+            // No lock is held here: the indicator shows its message on the main dispatcher, which
+            // a lock held by a background thread would block.
+            _hintMessageIndicator.Show(message);
         }
 
         public MessageBoxResult ShowMessageBox(string title, string message, MessageBoxButtonEnum messageBoxButtonEnum = MessageBoxButtonEnum.Ok, IPage owner = null)
