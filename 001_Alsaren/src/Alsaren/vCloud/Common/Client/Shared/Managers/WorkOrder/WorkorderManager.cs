@@ -50,9 +50,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers
                 // The response is materialized before the cache is cleared, so a failed request
                 // leaves the current list untouched.
                 var loadedWorkOrders = (await _vCloudClientManager.WorkOrderSystem.GetWorkOrdersAsync(WorkOrderFilter)).WorkOrders.ToList();
-                // Each load replaces the cache with just the page the filter selects, not
-                // appending to it.
-                workOrders.Clear();
+                // A load from the first page replaces the cache; later pages are appended to it.
+                if (WorkOrderFilter.StartIndex == 0)
+                {
+                    workOrders.Clear();
+                }
                 workOrders.AddRange(loadedWorkOrders);
             }
             catch (Exception e)

@@ -245,8 +245,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
         }
 
         /// <summary>
-        /// Appends without clearing, so the rows added are whatever the manager holds after the
-        /// call; if that collection contains earlier pages too, rows repeat.
+        /// Appends without clearing: the manager keeps the earlier pages, so only the orders after
+        /// the rows already shown are added.
         /// </summary>
         private async void SearchMoreWorkOrders()
         {
@@ -256,7 +256,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
 
                 await _workOrderManager.GetMoreWorkOrdersAsync();
 
-                foreach (var item in _workOrderManager.WorkOrders.ToList())
+                foreach (var item in _workOrderManager.WorkOrders.Skip(WorkOrders.Count).ToList())
                 {
                     WorkOrders.Add(new WorkOrderRecordViewModel(item));
                 }
