@@ -378,11 +378,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         }
         #region IDisposable
         /// <summary>
-        /// Clears the stored account and leaf but leaves the MessageArrived subscription in place
-        /// on the leaf.
+        /// Clears the stored account and leaf and removes the MessageArrived subscription from
+        /// the leaf.
         /// </summary>
         public void Dispose()
         {
+            if (_clientLeaf != null)
+            {
+                _clientLeaf.MessageArrived -= OnMessageArrived;
+            }
             _accountId = string.Empty;
             _clientLeaf = null;
         }
