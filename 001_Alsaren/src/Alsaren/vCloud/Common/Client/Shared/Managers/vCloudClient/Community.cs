@@ -115,18 +115,21 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             {
                 e.Reply(CCR.OK);
 
-                // Unlike the other branches, the result is dereferenced without a null check, so a
-                // failed lookup throws inside this handler after OK has already been replied.
+                // As in the other branches, the event is raised only if the lookup returns an
+                // address; OK has already been replied either way.
                 var userAddressMessage = GetUserAddressMessage(acceptApplyNotification.OtherPartyId);
-                var localUserAddress = new LocalUserAddress
+                if (userAddressMessage != null)
                 {
-                    Id = userAddressMessage.Id,
-                    SmallAvatar = userAddressMessage.SmallHeadImage,
-                    NickName = userAddressMessage.NickName,
-                    RemarkName = userAddressMessage.RemarkName,
-                    Name = userAddressMessage.Name
-                };
-                OnCreateFriendshipReceived(localUserAddress);
+                    var localUserAddress = new LocalUserAddress
+                    {
+                        Id = userAddressMessage.Id,
+                        SmallAvatar = userAddressMessage.SmallHeadImage,
+                        NickName = userAddressMessage.NickName,
+                        RemarkName = userAddressMessage.RemarkName,
+                        Name = userAddressMessage.Name
+                    };
+                    OnCreateFriendshipReceived(localUserAddress);
+                }
             }
 
             var groupCreatedNotification = GroupCreatedNotification.Convert(e.Message);
