@@ -24,6 +24,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         public void Start()
         {
             _stopped = false;
+            _waitEvent.Reset();
             Task.Run(async () =>
             {
                 await Task.Delay(5000);
@@ -61,8 +62,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
 
             if (!_stopped)
             {
-                // Stop sets the event so this wait returns at once; the event is never reset, so
-                // after a Stop a later Start loops without the 10 second pause.
+                // Stop sets the event so this wait returns at once; Start resets it, so after a
+                // Stop a later Start keeps the 10 second pause.
                 _waitEvent.WaitOne(TimeSpan.FromSeconds(10));
                 if (!_stopped)
                 {
