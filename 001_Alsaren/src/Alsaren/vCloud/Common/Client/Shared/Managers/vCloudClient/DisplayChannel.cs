@@ -113,9 +113,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
 
         ~DisplayChannel()
         {
-            // The finalizer runs the same cleanup as Dispose, which includes a network close
-            // request when a channel was created.
-            DoDispose();
+            // Managed members and the server connection may already be finalized here, so only
+            // the state flags are set; Dispose performs the cleanup.
+            _disposing = true;
+            _disposed = true;
         }
 
         private void CreateCache(string cacheFile)
