@@ -33,6 +33,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         public void Start()
         {
             _stopped = false;
+            _waitEvent.Reset();
             DoHeartRate();
         }
 
@@ -74,8 +75,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                             Logger.WriteLineError(string.Format("DoHeartRate error:{0}", ex.InnerException));
                         }
                     }
-                    // Stop sets this event so the wait ends at once; because it is never reset,
-                    // restarting after Stop would loop with no delay.
+                    // Stop sets this event so the wait ends at once; Start resets it so a
+                    // restarted loop waits the normal interval again.
                     _waitEvent.WaitOne(TimeSpan.FromMinutes(_heartRate));
                 }
             });
