@@ -645,10 +645,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         public async Task DeleteExamDataCommentAsync(string examDataCommentId)
         {
             var request = new DeleteRecordDataCommentRequest(examDataCommentId);
-            var result = await _clientLeaf.SendAsync(request, 10 * 1000);
-            // Only a null reply is treated as failure. Any non-null message counts as success,
-            // whatever its result code.
-            if (null == result)
+            var result = ResultMessage.Convert(await _clientLeaf.SendAsync(request, 10 * 1000));
+            // Only CCR.OK counts as success. Any other result, including a reply that does not
+            // convert, is treated as failure.
+            if (CCR.OK != result)
             {
                 throw new InvalidOperationException("DeleteExamDataComment");
             }
