@@ -242,22 +242,29 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             try
             {
                 var storageConnector = LeafCreator(GetServerInfo(ReportServerType.DefaultStorageServer));
-                using (var imageStream = new MemoryStream(imageBytes))
+                try
                 {
-                    // The stream wraps imageBytes in full, so count equals imageBytes.Length and
-                    // buffer becomes a copy of the input. A null imageBytes throws in the
-                    // MemoryStream constructor, and the catch below turns that into a null return.
-                    var count = (int)imageStream.Length;
-                    var buffer = new byte[count];
-                    imageStream.Read(buffer, 0, count);
-                    var byteBuffer = new ByteBuffer(buffer);
-                    // A token is applied on the new storage connector and passed with the request,
-                    // which ties the reply to this request.
-                    var token = storageConnector.ApplyToken();
-                    var storeFileResult = StoreFileSuccess.Convert(storageConnector.Send(token, new StoreFileRequest(byteBuffer, 0, 1), 10000));
-                    // This returns null both when the server reply is not a StoreFileSuccess and
-                    // when an exception is caught, so callers cannot tell the two apart.
-                    return storeFileResult?.FileToken;
+                    using (var imageStream = new MemoryStream(imageBytes))
+                    {
+                        // The stream wraps imageBytes in full, so count equals imageBytes.Length and
+                        // buffer becomes a copy of the input. A null imageBytes throws in the
+                        // MemoryStream constructor, and the catch below turns that into a null return.
+                        var count = (int)imageStream.Length;
+                        var buffer = new byte[count];
+                        imageStream.Read(buffer, 0, count);
+                        var byteBuffer = new ByteBuffer(buffer);
+                        // A token is applied on the new storage connector and passed with the request,
+                        // which ties the reply to this request.
+                        var token = storageConnector.ApplyToken();
+                        var storeFileResult = StoreFileSuccess.Convert(storageConnector.Send(token, new StoreFileRequest(byteBuffer, 0, 1), 10000));
+                        // This returns null both when the server reply is not a StoreFileSuccess and
+                        // when an exception is caught, so callers cannot tell the two apart.
+                        return storeFileResult?.FileToken;
+                    }
+                }
+                finally
+                {
+                    storageConnector.Close();
                 }
             }
             catch (Exception ex)
@@ -272,17 +279,24 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             try
             {
                 var storageConnector = LeafCreator(GetServerInfo(ReportServerType.DefaultStorageServer));
-                using (var imageStream = new MemoryStream(imageBytes))
+                try
                 {
-                    var count = (int)imageStream.Length;
-                    var buffer = new byte[count];
-                    imageStream.Read(buffer, 0, count);
-                    var byteBuffer = new ByteBuffer(buffer);
-                    var token = storageConnector.ApplyToken();
-                    // Same flow as StoreFile, with the send awaited. Failures are logged and
-                    // produce null.
-                    var storeFileResult = StoreFileSuccess.Convert(await storageConnector.SendAsync(token, new StoreFileRequest(byteBuffer, 0, 1), 10000));
-                    return storeFileResult?.FileToken;
+                    using (var imageStream = new MemoryStream(imageBytes))
+                    {
+                        var count = (int)imageStream.Length;
+                        var buffer = new byte[count];
+                        imageStream.Read(buffer, 0, count);
+                        var byteBuffer = new ByteBuffer(buffer);
+                        var token = storageConnector.ApplyToken();
+                        // Same flow as StoreFile, with the send awaited. Failures are logged and
+                        // produce null.
+                        var storeFileResult = StoreFileSuccess.Convert(await storageConnector.SendAsync(token, new StoreFileRequest(byteBuffer, 0, 1), 10000));
+                        return storeFileResult?.FileToken;
+                    }
+                }
+                finally
+                {
+                    storageConnector.Close();
                 }
             }
             catch (Exception ex)
