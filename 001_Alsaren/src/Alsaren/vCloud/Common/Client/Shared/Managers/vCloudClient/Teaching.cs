@@ -531,12 +531,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         /// <returns>课程频道</returns>
         public async Task<CourseChannelData> GetCourseChannelsAsync(string courseId)
         {
-            FindCourseChannelsResult channels = FindCourseChannelsResult.Convert(await _clientLeaf.SendAsync(new FindCourseChannelsRequest(courseId, true)));
-            if (channels != null)
+            try
             {
-                ChannelMessage mainChannel = channels.MainChannel;
-                ChannelMessage deputyChannel = channels.DeputyChannel;
-                return new CourseChannelData(courseId, new ChannelData(mainChannel.Id, mainChannel.Url), new ChannelData(deputyChannel.Id, deputyChannel.Url), channels.CourseLiveMode);
+                FindCourseChannelsResult channels = FindCourseChannelsResult.Convert(await _clientLeaf.SendAsync(new FindCourseChannelsRequest(courseId, true)));
+                if (channels != null)
+                {
+                    ChannelMessage mainChannel = channels.MainChannel;
+                    ChannelMessage deputyChannel = channels.DeputyChannel;
+                    return new CourseChannelData(courseId, new ChannelData(mainChannel.Id, mainChannel.Url), new ChannelData(deputyChannel.Id, deputyChannel.Url), channels.CourseLiveMode);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLineError($"GetCourseChannelsAsync error：{ex}");
             }
             return null;
         }
@@ -550,12 +557,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         {
             // This is the same as GetCourseChannelsAsync, except the request flag is false, which
             // marks it as the student's query.
-            FindCourseChannelsResult channels = FindCourseChannelsResult.Convert(await _clientLeaf.SendAsync(new FindCourseChannelsRequest(courseId, false)));
-            if (channels != null)
+            try
             {
-                ChannelMessage mainChannel = channels.MainChannel;
-                ChannelMessage deputyChannel = channels.DeputyChannel;
-                return new CourseChannelData(courseId, new ChannelData(mainChannel.Id, mainChannel.Url), new ChannelData(deputyChannel.Id, deputyChannel.Url), channels.CourseLiveMode);
+                FindCourseChannelsResult channels = FindCourseChannelsResult.Convert(await _clientLeaf.SendAsync(new FindCourseChannelsRequest(courseId, false)));
+                if (channels != null)
+                {
+                    ChannelMessage mainChannel = channels.MainChannel;
+                    ChannelMessage deputyChannel = channels.DeputyChannel;
+                    return new CourseChannelData(courseId, new ChannelData(mainChannel.Id, mainChannel.Url), new ChannelData(deputyChannel.Id, deputyChannel.Url), channels.CourseLiveMode);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLineError($"GetCourseChannelsByStudentAsync error：{ex}");
             }
             return null;
         }
