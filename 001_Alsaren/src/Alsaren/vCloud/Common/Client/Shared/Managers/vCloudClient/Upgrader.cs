@@ -224,7 +224,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                 if (packageInfo.FileMD5.SequenceEqual(fileMD5))
                     DownloadFinished?.Invoke(this, exePath);
                 else
+                {
+                    File.Delete(exePath);
                     throw new InvalidDataException("Package is broken.");
+                }
             }
             catch (Exception ex)
             {
