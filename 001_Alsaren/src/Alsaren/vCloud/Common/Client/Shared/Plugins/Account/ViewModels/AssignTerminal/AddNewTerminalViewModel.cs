@@ -420,10 +420,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignT
                 {
                     Cities = RegionHelper.GetOtherCountryCities(_selectedCountry).ToList();
                     OnPropertyChanged(() => Cities);
-                    SelectedCity = Cities.FirstOrDefault();
                     // The field is cleared directly rather than through the SelectedProvince
                     // setter, because that setter ignores empty values and would not clear it.
                     _selectedProvince = string.Empty;
+                    SelectedCity = Cities.FirstOrDefault();
                     IsForeign = true;
                 }
             }
