@@ -257,9 +257,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignT
 
         private bool CheckAssignTerminal(string terminalName)
         {
-            // Case-insensitive match on Name, not on the display name; this throws if no device
-            // list has been loaded yet.
-            TerminalInfo terminalInfo = _terminalInfos.Find(x => x.Name.ToLower() == terminalName.ToLower());
+            // Case-insensitive match on Name, not on the display name; with no device list loaded
+            // yet nothing matches.
+            TerminalInfo terminalInfo = _terminalInfos?.Find(x => x.Name.ToLower() == terminalName.ToLower());
             if (terminalInfo != null)
             {
                 return true;
