@@ -124,8 +124,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignT
             // Reached only when at least one item arrived. It marks the cover as replaced and
             // swaps the size hint for the change prompt.
             CoverChanged = true;
-            ImageSizeNote = string.Empty;
-            ChangeImageNote = TranslateHelper.Translate("ChangeImageMessage");
+            _platformManager.MainDispatcher.Invoke(() =>
+            {
+                ImageSizeNote = string.Empty;
+                ChangeImageNote = TranslateHelper.Translate("ChangeImageMessage");
+            });
         }
 
         private async void OnChangeIamge(object o)
