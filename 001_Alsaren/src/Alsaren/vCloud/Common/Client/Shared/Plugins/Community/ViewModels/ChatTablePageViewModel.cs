@@ -322,9 +322,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         private async void Initialize()
         {
             // Messages from senders who are no longer table members come back from CreateMessage
-            // as null and are dropped. An unknown category throws, though, and that exception
-            // escapes this async void method.
-            var messages = _messageManager.GetLastMessages(_localChatTable.Id).Select(CreateMessage).Where(m => m != null);
+            // as null and are dropped. Messages with an unknown category are logged and dropped
+            // as well.
+            var lastMessages = _messageManager.GetLastMessages(_localChatTable.Id).ToList();
+            var messages = lastMessages.Select(TryCreateMessage).Where(m => m != null);
             Messages = new ObservableCollection<ChatMessageBaseViewModel>(messages);
             // The subscription is made only after Messages is built. Until then the handler's null
             // check makes early notifications be ignored rather than fail.
@@ -334,10 +335,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             // ShowChatDetailCommand stay null.
             if (_platformManager.LoginSource == LoginSource.PersonalComputer)
             {
-                // Messages that are not created are filtered out, so Count can fall below the
-                // default even when the server returned a full page. In that case the "show more"
-                // button stays hidden.
-                RefreshMessagesCommand.IsVisible = Messages.Count == _messageManager.DefaultMessageCount;
+                // The size of the returned page is compared, so messages that are filtered out
+                // do not hide the "show more" button.
+                RefreshMessagesCommand.IsVisible = lastMessages.Count == _messageManager.DefaultMessageCount;
                 ChatDetailViewModel = new ChatDetailViewModel(_localChatTable) { IsVisible = false };
                 OnPropertyChanged(() => ChatDetailViewModel);
                 ShowChatDetailCommand = new RelayCommand(
@@ -573,6 +573,19 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             var albumePageViewModel = new ImageDisplayPageViewModel(fullImages, currentViewModle);
             await AppManager.Instance.GetManager<IUIManager>().ShowPageAsync<IImageDisplayPageViewModel>(albumePageViewModel,
                 false, false).ConfigureAwait(false);
+        }
+
+        private ChatMessageBaseViewModel TryCreateMessage(LocalMessage message)
+        {
+            try
+            {
+                return CreateMessage(message);
+            }
+            catch (ArgumentException ex)
+            {
+                Logger.WriteLineError($"Create chat message failed {ex}");
+                return null;
+            }
         }
 
         private LocalTableMember GetLocalTableMember(string memberId)
