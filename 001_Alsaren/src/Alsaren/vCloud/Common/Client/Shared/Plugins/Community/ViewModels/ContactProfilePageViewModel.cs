@@ -200,9 +200,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         /// <param name="obj"></param>
         private void OnSetRemarkCommandExecute(object obj)
         {
-            // Looked up again because the list may have changed since the page opened; this
-            // command is only visible for a friend, when the lookup finds a contact.
-            _contact = _contactsManager.ContactsAddresses.FirstOrDefault(m => m.Id == _contactId);
+            // Looked up again because the list may have changed since the page opened; the
+            // cached contact is kept when the friend is no longer in the list.
+            var contact = _contactsManager.ContactsAddresses.FirstOrDefault(m => m.Id == _contactId);
+            if (contact == null)
+            {
+                _uiManager.ShowHintMessage("NotExistingInFriendsListOfOther");
+                return;
+            }
+            _contact = contact;
             _uiManager.ShowPageAsync<ISetRemarkPageViewModel>(
                 new SetRemarkPageViewModel(_contact.Id, _contact.RemarkName, GetNickOrUserName()));
         }
