@@ -118,10 +118,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
                 List<GroupMemberViewModel> viewModels =
                     newMembers.Select(c => new GroupMemberViewModel(c)).ToList();
 
-                // Button view models are found by MemberId as well; since they are built with a
-                // null member, a fill may remove them if their MemberId matches no member.
+                // Button view models are skipped here; they are built with a null member and have
+                // no MemberId to match.
                 List<GroupMemberBaseViewModel> removedMembers =
-                    _groupMemberViewModels.Where(t => !localMemberIds.Contains(t.MemberId)).ToList();
+                    _groupMemberViewModels.Where(t => t is GroupMemberViewModel && !localMemberIds.Contains(t.MemberId)).ToList();
                 List<GroupMemberViewModel> removedViewModels = new List<GroupMemberViewModel>();
 
                 if (newMembers.Any())
