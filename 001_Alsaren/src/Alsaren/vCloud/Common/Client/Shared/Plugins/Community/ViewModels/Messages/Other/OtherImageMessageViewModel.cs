@@ -48,8 +48,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
         {
             _messageManager = AppManager.Instance.GetManager<IMessageManager>();
 
-            _messageManager.ReceiveFileDataQueue.FileDataReceived += OnFileReceived;
-
             string imageToken;
             string previewImageToken;
             if (vCloudClient.ImageMessageParameter.TryParseReceiveContent(message.Content,
@@ -104,6 +102,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
             // downloaded file.
             if (_transferId == e.TransferId && e.Status == MessageStatus.ReceiveSuccess)
             {
+                _messageManager.ReceiveFileDataQueue.FileDataReceived -= OnFileReceived;
                 PreviewImage = File.ReadAllBytes(_previewImagePath);
                 _hasDownloaded = true;
             }
@@ -114,8 +113,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
             // Show the downloading placeholder before enqueueing so the bubble is never empty
             // while the transfer runs.
             PreviewImage = LoadImageHelper.LoadImageBytes("ImageDownloading", false);
+            _messageManager.ReceiveFileDataQueue.FileDataReceived += OnFileReceived;
             _transferId = _messageManager.ReceiveFileDataQueue.Enqueue(TableId, MessageId, _previewImageToken,
                                                                        DownloadDataType.Image);
+        }
+
+        public override void Dispose()
+        {
+            _messageManager.ReceiveFileDataQueue.FileDataReceived -= OnFileReceived;
+            base.Dispose();
         }
     }
 }
