@@ -153,8 +153,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 
         private void OnApplyBeFriendReceived(object sender, ApplyBeFriendEventArgs e)
         {
-            // When the recent group is empty it is shown again. AddFriends runs on an empty group
-            // here, so the new row never enters AllApplyFriends.
+            // When the recent group is empty it is shown again. The new row enters AllApplyFriends
+            // once it is in the group.
             if (!_nearlyApplyFriends.Any())
             {
                 ApplyFriends.Add(_nearlyApplyFriends);
@@ -173,6 +173,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             Logger.WriteLineInfo($"create new friend cell view model (SenderName:{e.SenderName},SenderId:{e.SenderId},AppllyId:{e.AppllyId}");
             // A friend request goes to the top, while a join request is appended at the bottom.
             _nearlyApplyFriends.Insert(0, new NewFriendCellViewModel(applyItem));
+            AddFriends(_nearlyApplyFriends);
             HasNewFriends = true;
         }
 
@@ -194,6 +195,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
                 CreateTime = DateTime.Now
             };
             _nearlyApplyFriends.Add(new NewFriendCellViewModel(joinGroupItem));
+            AddFriends(_nearlyApplyFriends);
             HasNewFriends = true;
         }
 
