@@ -210,9 +210,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels
                 return;
             }
 
-            // The duplicate check covers only the filtered ShowItems and trims existing
+            // The duplicate check covers the full TermItems and trims existing
             // descriptions but not the new one, so " X" and "X" can both exist.
-            if (ShowItems.FirstOrDefault(x => x.ItemDescription.Trim() == NewDescription) != null)
+            if (TermItems.FirstOrDefault(x => x.ItemDescription.Trim() == NewDescription) != null)
             {
                 await _uiManager.ShowMessageBoxAsync("Warning", "ExistSameName");
                 return;
