@@ -51,6 +51,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels {
                     _itemSummary = value;
 
                     OnPropertyChanged("ItemSummary");
+                    OnPropertyChanged("ItemText");
                 }
             }
         }
@@ -93,6 +94,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels {
                     _itemDescription = value;
 
                     OnPropertyChanged("ItemDescription");
+                    OnPropertyChanged("ItemText");
                 }
             }
         }
