@@ -152,6 +152,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels
                     var selectionStart = SelectionStart;
                     Text = $"{Text.Substring(0, SelectionStart)}{keyValue}{Text.Substring(selectionEnd)}";
                     SelectionStart = selectionStart + keyValue.Length;
+                    SelectionLength = 0;
                 }
                 else
                 {
