@@ -49,7 +49,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels
 
                     // The manager is expected to raise TermKeyWordChanged, which drives the
                     // refiltering in OnTermKeyWordChanged.
-                    _termManager.KeyWord = _termKeyword;
+                    if(_termManager != null)
+                        _termManager.KeyWord = _termKeyword;
                 }
             }
         }
