@@ -113,11 +113,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels
         }
 
         /// <summary>
-        /// The TopPageChanged handler is not detached here, so the UI manager keeps a reference to
-        /// this instance after Dispose.
+        /// The TopPageChanged handler is detached here as well, so the UI manager keeps no reference
+        /// to this instance after Dispose.
         /// </summary>
         public override void Dispose()
         {
+            _uiManager.TopPageChanged -= this.OnTopPageChanged;
             _termManager.TermChanged -= OnTermChanged;
             _termManager.TermTemplatesChanged -= OnTermTemplateChanged;
             base.Dispose();
@@ -266,14 +267,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels
                             _uiManager.ShowHintMessage("TemplateRemoveSuccessful");
                             //Remove template and Set selected template
                             TermTemplates.Remove(template);
-                            // The replacement also becomes the saved default, even when the
-                            // removed template was not the default.
+                            // The replacement also becomes the saved default, but only when the
+                            // removed template was the default.
                             var selectedTermTemplate =
                                 _systemManager.GetParameter<EnumStringParameter>("DiagnoseTermSource");
-                            selectedTermTemplate.Value = currentTerm.Name;
-                            _systemManager.SaveUserSetting();
-                            //Change default template name
-                            DefaultTemplateName = TranslateHelper.Translate(currentTerm.Name);
+                            if (selectedTermTemplate.Value == eventArgs.Removed.Name)
+                            {
+                                selectedTermTemplate.Value = currentTerm.Name;
+                                _systemManager.SaveUserSetting();
+                                //Change default template name
+                                DefaultTemplateName = TranslateHelper.Translate(currentTerm.Name);
+                            }
                         }
                     }
                 }
