@@ -83,6 +83,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
             catch (Exception ex)
             {
                 Logger.WriteLineError(string.Format("PlayTerminalVideo when initialized, ex:{0}", ex));
+                IsVisible = true;
+                VideoStatus = ActivatorStatus.Fail;
             }
         }
         #endregion
@@ -117,7 +119,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels
             catch (Exception ex)
             {
                 Logger.WriteLineError(string.Format("Retry Terminal Video Exception: {0}", ex));
-                // Unlike the first attempt, a failed retry also sets the Fail state.
+                // As with the first attempt, a failed retry also sets the Fail state.
                 VideoStatus = ActivatorStatus.Fail;
             }
         }
