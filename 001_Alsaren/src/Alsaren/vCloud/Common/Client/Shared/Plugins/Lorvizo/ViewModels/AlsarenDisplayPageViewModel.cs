@@ -97,8 +97,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         #region Destructor
         ~AlsarenDisplayPageViewModel()
         {
-            // The finalizer removes the handler, but the manager's subscription keeps this object
-            // reachable, so it can run only after the manager itself is gone.
+            // Closing the page removes the handler; until then the manager's subscription keeps
+            // this object reachable, so the finalizer can run only after a close.
             ChannelManager.IsLoagingStateChanged -= OnIsLoagingStateChanged;
         }
         #endregion
@@ -171,6 +171,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         {
 
             Logger.WriteLineInfo("OnExecuteClose DispalyWindow");
+            ChannelManager.IsLoagingStateChanged -= OnIsLoagingStateChanged;
             base.OnExecuteClose(o);
 
         }
