@@ -198,7 +198,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
                 patientInfoItems.Add(new PatienInfoProperty("Birthday",
                     patientInfo.Birthday.Value.ToLocalTime().ToString("yyyy/MM/dd")));
                 patientInfoItems.Add(new PatienInfoProperty("Age",
-                    (DateTime.Now.Year - patientInfo.Birthday.Value.ToLocalTime().Year).ToString(CultureInfo.InvariantCulture)));
+                    GetAge(patientInfo.Birthday.Value.ToLocalTime()).ToString(CultureInfo.InvariantCulture)));
             }
 
             if (patientInfo.Weight.HasValue)
@@ -298,6 +298,17 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
                 }
             }
             return patientInfoItems;
+        }
+
+        private static int GetAge(DateTime birthday)
+        {
+            var today = DateTime.Today;
+            var age = today.Year - birthday.Year;
+            if (birthday.Date > today.AddYears(-age))
+            {
+                age--;
+            }
+            return age;
         }
 
         /// <summary>
