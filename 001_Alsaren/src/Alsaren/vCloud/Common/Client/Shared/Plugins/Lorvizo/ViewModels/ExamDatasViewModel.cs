@@ -76,6 +76,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             if (select == null)
             {
                 UiManager.ShowHintMessage("SelectOneExamData");
+                return;
             }
             this.OnExecuteDoubleClickImage(select);
         }
