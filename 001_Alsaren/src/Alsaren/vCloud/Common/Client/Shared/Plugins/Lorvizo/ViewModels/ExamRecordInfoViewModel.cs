@@ -137,11 +137,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
         }
 
         /// <summary>
-        /// Applies the finished-state visibility for any ExamRecordFinished event; the event args
-        /// are not checked against this page's record Id.
+        /// Applies the finished-state visibility only when the finished record is this page's
+        /// record.
         /// </summary>
         private void OnExamRecordFinished(object sender, ExamRecordFinishedArgs eventArg)
         {
+            if (eventArg.ExamRecordId != _examRecordId)
+            {
+                return;
+            }
+
             WriteReportCommand.IsVisible = false;
             ShareExamRecordCommand.IsVisible = false;
             FinishCommand.IsVisible = false;
