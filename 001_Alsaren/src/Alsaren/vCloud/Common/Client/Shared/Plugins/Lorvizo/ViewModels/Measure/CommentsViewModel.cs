@@ -204,8 +204,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.Measure
                 return;
             }
 
-            // Groups are appended, not replaced, so each channel change adds rows to the existing
-            // ones.
+            // Groups are replaced, so each channel change shows only the rows of its application.
+            CommentGroups.Clear();
             CreateCommentGroups(commentList.ToList());
         }
 
