@@ -24,7 +24,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.Measure
     protected IDrawingShape Shape;
     protected IDrawManager DrawManager;
 
-    public ICommand SelectedCommand;
+    public ICommand SelectedCommand { get; set; }
 
     #endregion
 
