@@ -228,11 +228,18 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels.Measure
                     // The old task must be cancelled and finished before a new one starts, or two
                     // loops would drive PlayIndex together.
                     _source.Cancel();
-                    // Blocks the calling thread until the old loop and its dispatcher calls
-                    // finish.
-                    _palyTask.Wait();
-                    _source = new CancellationTokenSource();
-                    _palyTask = Task.Run(() => { InitVideoData(_source); }, _source.Token);
+                    // The new loop is chained after the old task without blocking the calling
+                    // thread, and starts whether the old task ended normally or with an error.
+                    var source = new CancellationTokenSource();
+                    _source = source;
+                    _palyTask = _palyTask.ContinueWith(t =>
+                    {
+                        if (t.IsFaulted)
+                        {
+                            Logger.WriteLineError(string.Format("Playing task error:{0}", t.Exception));
+                        }
+                        InitVideoData(source);
+                    }, source.Token, TaskContinuationOptions.LazyCancellation, TaskScheduler.Default);
                 }
                 else
                 {
