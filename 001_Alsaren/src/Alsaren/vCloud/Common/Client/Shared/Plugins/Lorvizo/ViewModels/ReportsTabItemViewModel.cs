@@ -85,7 +85,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
             _reportManager = AppManager.Instance.GetManager<IReportManager>();
             Description = "Report";
             Reports = new ObservableCollection<ReportItemViewModel>();
-            // The subscription is kept until Dispose, and Dispose removes it only on PC.
+            // The subscription is kept until Dispose, which removes it.
             _reportManager.ReportInfosCollectionChanged += OnReportInfosCollectionChanged;
         }
         #endregion
@@ -147,10 +147,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
 
         public override void Dispose()
         {
-            if (_platformManager.OSType == OSType.PC)
-            {
-                _reportManager.ReportInfosCollectionChanged -= OnReportInfosCollectionChanged;
-            }
+            _reportManager.ReportInfosCollectionChanged -= OnReportInfosCollectionChanged;
         }
     }
 }
