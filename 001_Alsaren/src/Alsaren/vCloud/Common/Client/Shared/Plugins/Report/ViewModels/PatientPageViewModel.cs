@@ -92,7 +92,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
                 IsNoPatientInfo = true;
                 return;
             }
-            IsVisible = false;
+            IsVisible = true;
             IsNoPatientInfo = false;
             #region 处理病人信息
             // Patient details are taken from the first exam record only.
