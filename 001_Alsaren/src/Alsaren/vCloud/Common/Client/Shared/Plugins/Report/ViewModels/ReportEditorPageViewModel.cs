@@ -231,6 +231,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
         private void Save(object args)
         {
             var reportInfo = GetReportInfo();
+            if (reportInfo == null)
+            {
+                return;
+            }
             _reportEditor.Save(reportInfo);
             _uiManager.ShowHintMessage("SaveSuccess");
             _isNew = false;
