@@ -61,8 +61,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section
         #endregion Public Constructors
 
         /// <summary>
-        /// Handles both week and day changes; when both are empty or zero the text is left
-        /// unchanged.
+        /// Handles both week and day changes; when both are empty or zero the text is
+        /// cleared.
         /// </summary>
         private void OnGestationalAgeDayPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -84,6 +84,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section
                         // E.g. 12 weeks 3 days gives "12" Week "3" Day, with no separator.
                         _gestationalAge.Value = $"{GestationalAgeWeek.Value}{TranslateHelper.Translate("Week")}{GestationalAgeDay.Value}{TranslateHelper.Translate("Day")}";
                     }
+                }
+                else
+                {
+                    _gestationalAge.Value = String.Empty;
                 }
             }
         }
