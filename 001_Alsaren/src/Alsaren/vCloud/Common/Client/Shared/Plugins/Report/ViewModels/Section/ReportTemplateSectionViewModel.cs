@@ -97,8 +97,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels.Section
         /// <param name="obj">The object.</param>
         private void SetDefaultReportTemplate(object obj)
         {
-            // This throws if no template was ever selected, since SelectedTemplate would be null.
-            _uiManager.ShowHintMessage(_reportTemplateManager.SetDefaultReportTemplate(SelectedTemplate.Name) ? "DefaultTemplateSetSuccessful" : "DefaultTemplateSetFailed");
+            // If no template was ever selected, SelectedTemplate is null and the failure message is shown.
+            _uiManager.ShowHintMessage(SelectedTemplate != null && _reportTemplateManager.SetDefaultReportTemplate(SelectedTemplate.Name) ? "DefaultTemplateSetSuccessful" : "DefaultTemplateSetFailed");
         }
 
         /// <summary>
