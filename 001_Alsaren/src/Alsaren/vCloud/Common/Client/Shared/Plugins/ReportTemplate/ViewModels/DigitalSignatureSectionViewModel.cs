@@ -1,3 +1,4 @@
+using System.IO;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
@@ -85,10 +86,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
                 return;
             }
 
-            // The extension keeps its dot, e.g. "C:\sig\a.png" gives ".png". A path with no dot
-            // makes LastIndexOf return -1 and Substring throws.
-            var index = fullPath.LastIndexOf('.');
-            var fileExtension = fullPath.Substring(index, fullPath.Length - index);
+            // The extension keeps its dot, e.g. "C:\sig\a.png" gives ".png". A file name with no
+            // extension gives an empty string.
+            var fileExtension = Path.GetExtension(fullPath);
 
             var item = new DigitalSignatureItemViewModel(new DigitalSignatureImage
             {
