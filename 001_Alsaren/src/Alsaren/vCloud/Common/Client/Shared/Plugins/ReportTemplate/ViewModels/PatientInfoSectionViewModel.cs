@@ -147,20 +147,26 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
                     IsShowName = true;
                 }
 
-                // Matching is by type only, so every UserDefined entry selects the first
-                // UserDefined item and stored custom fields are not re-created as items.
+                // Built-in fields match by type; custom fields match by type and name and are
+                // re-created as items when missing.
                 patientInfoSection.PatientInfos.ForEach(i =>
                 {
-                    var item = PatientInfos.FirstOrDefault(f=>f.PatientInfoType == i.PatientInfoType);
+                    var item = PatientInfos.FirstOrDefault(f=>f.PatientInfoType == i.PatientInfoType && (i.PatientInfoType != PatientInfoType.UserDefined || f.Name == i.Name));
+                    if (item == null && i.PatientInfoType == PatientInfoType.UserDefined)
+                    {
+                        item = new PatientInfoItemViewModel(i.Name, PatientInfoType.UserDefined);
+                        item.PropertyChanged += OnPatientInfoItemPropertyChanged;
+                        PatientInfos.Add(item);
+                    }
                     if (item != null)
                     {
                         item.IsSelected = true;
                     }
                 });
 
-                // Items whose type is absent from the stored section are cleared, so the checks
-                // mirror the template.
-                foreach (var item in PatientInfos.Where(i => patientInfoSection.PatientInfos.All(p => p.PatientInfoType != i.PatientInfoType)))
+                // Items absent from the stored section (custom fields also compared by name) are
+                // cleared, so the checks mirror the template.
+                foreach (var item in PatientInfos.Where(i => patientInfoSection.PatientInfos.All(p => p.PatientInfoType != i.PatientInfoType || (i.PatientInfoType == PatientInfoType.UserDefined && p.Name != i.Name))))
                 {
                     item.IsSelected = false;
                 }
