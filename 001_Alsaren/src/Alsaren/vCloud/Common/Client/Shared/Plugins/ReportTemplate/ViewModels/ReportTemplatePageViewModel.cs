@@ -21,7 +21,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
 {
     /// <summary>
     /// Page view model for editing report layouts. ReportTemplateInfo is the working copy being
-    /// edited; the entries in Templates keep their own instances until Commit or SaveAs.
+    /// edited; the entries in Templates hold their own copies, taken at Commit or SaveAs.
     /// </summary>
     public class ReportTemplatePageViewModel : BasePageViewModel, IReportTemplatePageViewModel
     {
@@ -29,7 +29,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
         private const string JsonExtension = ".json";
         private readonly IEnumerable<string> _imageExtensions = new List<string>
         {
-            ".bmp", ".jpg", ".png", "jpeg"
+            ".bmp", ".jpg", ".png", ".jpeg"
         };
         private readonly IReportTemplateManager _reportTemplateManager;
         private readonly IUIManager _uiManager;
@@ -48,7 +48,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
                 {
                     _selectedTemplate = value;
                     // Edits go to a clone, so changing sections or flags does not alter the listed
-                    // template until Commit stores the edited copy back on it.
+                    // template until Commit stores a copy of the edits back on it.
                     ReportTemplateInfo = _selectedTemplate?.ReportTemplateInfo.Clone();
                     OnPropertyChanged(() => SelectedTemplate);
                 }
@@ -372,9 +372,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
             }
             if (SelectedTemplate.IsCustom)
             {
-                // The working copy is handed to the list entry itself, so later edits also change
-                // that entry until another template is selected.
-                SelectedTemplate.ReportTemplateInfo = _reportTemplateInfo;
+                // The list entry gets a copy of the working copy, so later edits do not change
+                // that entry until the next Commit.
+                SelectedTemplate.ReportTemplateInfo = _reportTemplateInfo.Clone();
                 _reportTemplateManager.SaveReportTemplate(_reportTemplateInfo);
                 _uiManager.ShowHintMessage("SaveSuccess");
             }
@@ -385,8 +385,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
         }
 
         /// <summary>
-        /// The save-as dialog renames and saves the working copy itself; on Submit the same
-        /// instance is added to the list.
+        /// The save-as dialog renames and saves the working copy itself; on Submit a copy of
+        /// it is added to the list.
         /// </summary>
         private async void SaveAs(object obj)
         {
@@ -395,7 +395,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
             if (viewModel.Result == ModalPageResult.Submit)
             {
                 _uiManager.ShowHintMessage("SaveSuccess");
-                Templates.Add(new ReportTemplateViewModel(_reportTemplateInfo));
+                Templates.Add(new ReportTemplateViewModel(_reportTemplateInfo.Clone()));
             }
         }
 
@@ -406,8 +406,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
             _selectedTemplate = null;
             OnPropertyChanged(() => SelectedTemplate);
             CreateNewTemplate();
+            _showSeparator = true;
+            _showGreyBackgroud = true;
             UpdateSections();
             OnPropertyChanged(() => ReportTemplateInfo);
+            OnPropertyChanged(() => ShowSeparator);
+            OnPropertyChanged(() => ShowGreyBackgroud);
         }
 
         private void AddNewSection(object obj)
