@@ -200,12 +200,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.ReportTemplate.ViewModels
 
         private void UpdateMainBodyStyle()
         {
-            // A template with no body styles gets a new MainBody with the defaults, and the
-            // defaults are written back. The new instance has no PropertyChanged handler attached,
-            // so later edits to it will not trigger UpdateReportTemplateInfo.
+            // A template with no body styles resets MainBody to the defaults, and the
+            // defaults are written back. The same instance is kept, so its PropertyChanged
+            // handler stays attached.
             if (ReportTemplateInfo.MainBodyStyles == null)
             {
-                MainBody = new TitleItemViewModel(null, "SimSun", "11pt", "Normal", "Normal", "Black", null, null, true);
+                MainBody.UpdateProperties(null, "SimSun", "11pt", "Normal", "Normal", "Black", null, null, true);
                 UpdateFontFamilyByCulture();
                 ReportTemplateInfo.MainBodyStyles = CreateStylesForMainBody(MainBody);
             }
