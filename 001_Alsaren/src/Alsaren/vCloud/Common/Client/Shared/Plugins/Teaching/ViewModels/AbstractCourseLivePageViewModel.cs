@@ -134,10 +134,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
         {
             if (e.CourseId == CourseId)
             {
-                // Members may be the filtered list, so a student hidden by the search is not
-                // updated here, but the same object in _allMembers is shared, so the change still
-                // shows when the filter clears.
-                var source = Members.FirstOrDefault(m => m.Id == e.StudentId);
+                // Looked up in _allMembers, not the filtered Members, so a student hidden by the
+                // search is updated too and shows the change when the filter clears.
+                var source = _allMembers?.FirstOrDefault(m => m.Id == e.StudentId);
                 if (source != null)
                     source.IsAssistant = e.IsAssistant;
             }
@@ -147,7 +146,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
         {
             if (e.CourseId == CourseId)
             {
-                var source = Members.FirstOrDefault(m => m.Id == e.StudentId);
+                var source = _allMembers?.FirstOrDefault(m => m.Id == e.StudentId);
                 if (source != null)
                     source.IsNoSpeaking = e.StudentState == Protocol.Infrastructures.StudentState.NoSpeaking;
             }
@@ -162,7 +161,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
             {
                 foreach (var studentState in e.StudentSpeakingStates)
                 {
-                    var source = Members.FirstOrDefault(s => s.Id == studentState.StudentId);
+                    var source = _allMembers?.FirstOrDefault(s => s.Id == studentState.StudentId);
                     if (source != null)
                         source.IsNoSpeaking = studentState.StudentState == Protocol.Infrastructures.StudentState.NoSpeaking;
                 }
