@@ -339,11 +339,13 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
             // Sort order is online terminals first, then newest first. For example, an online
             // terminal created earlier comes before an offline one created later.
             var newTerminals = _liveUsManager.Terminals?.OrderByDescending(m => m.IsOnline).ThenByDescending(m => m.CreateTime).ToList();
-            // This early clear runs on the event's thread, not through the dispatcher as the
-            // update below does.
+            // This early clear also goes through the dispatcher, as the update below does.
             if (newTerminals == null || !newTerminals.Any())
             {
-                Terminals.Clear();
+                PlatformManager.MainDispatcher.Invoke(() =>
+                {
+                    Terminals.Clear();
+                });
                 return;
             }
 
