@@ -132,9 +132,10 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
             }
 
             var isSignedUp = e.IsSignedUp;
+            IsSignedUp = isSignedUp;
             SignUpCommand.IsVisible = !isSignedUp;
-            // Only sign-up and cancel are toggled here. EnterCourseCommand and IsSignedUp are left
-            // as they were.
+            // Only sign-up, cancel and IsSignedUp are updated here. EnterCourseCommand is left
+            // as it was.
             CancelSignUpCommand.IsVisible =  isSignedUp;
         }
 
@@ -225,10 +226,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 
         private void UpdateCommandVisibility()
         {
-            // Sign-up visibility stands for "not signed up", so only the matching set of buttons
-            // is recomputed from the new state and time. Once hidden by time, sign-up stays
-            // hidden, and this path assumes the user is signed up.
-            if (SignUpCommand.IsVisible)
+            // Only the set of buttons matching the sign-up status is recomputed from the new
+            // state and time. Once hidden by time, sign-up stays hidden.
+            if (!IsSignedUp)
             {
                 SignUpCommand.IsVisible = State == CourseState.NotStarted && DateTime.Now <= Course.Deadline;
             }
