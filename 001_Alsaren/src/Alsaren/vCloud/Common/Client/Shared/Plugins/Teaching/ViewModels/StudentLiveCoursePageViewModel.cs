@@ -93,7 +93,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 
         protected override async Task InitializeAfterGetCourseInfo()
         {
-            base.InitializeAfterGetCourseInfo();
+            await base.InitializeAfterGetCourseInfo();
 
             // Only this account's own entry sets the assistant flag and whether chat sending is
             // enabled. If the account is not listed, both keep their current values.
@@ -372,7 +372,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 
                 var data = await TeachingManager.GetCourseChannelDataByStudentAsync(CourseId);
                 string mainUrl = data?.MainChannel?.DownLoadUrl;
-                string vicUrl = data?.DeputyChannel.DownLoadUrl;
+                string vicUrl = data?.DeputyChannel?.DownLoadUrl;
 
                 DeskLive.IsVisible = true;
                 UpdateCourseStateMessage(null);
