@@ -611,7 +611,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
                 {
                     _platformManager.MainDispatcher.Invoke(() =>
                     {
-                        ChatViewModel.SendTextMessageCommand.IsEnabled = false;
+                        if (ChatViewModel != null) ChatViewModel.SendTextMessageCommand.IsEnabled = false;
                         if (_forbidNotify)
                         {
                             return;
@@ -623,7 +623,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
                 {
                     _platformManager.MainDispatcher.Invoke(() =>
                     {
-                        ChatViewModel.SendTextMessageCommand.IsEnabled = true;
+                        if (ChatViewModel != null) ChatViewModel.SendTextMessageCommand.IsEnabled = true;
                         if (_forbidNotify)
                         {
                             return;
