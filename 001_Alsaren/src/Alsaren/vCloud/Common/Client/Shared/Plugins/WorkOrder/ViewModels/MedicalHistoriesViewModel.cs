@@ -142,6 +142,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
                     SelectedMedicalHistory.Content = TempMedicalHistory;
                 }
             }
+            OnExecuteCancel(obj);
         }
 
         private void OnExecuteDelete(object obj)
@@ -160,6 +161,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
         private void OnExecuteEdit(object obj)
         {
             NewOrEditTitle = "Edit";
+            TempMedicalHistory = SelectedMedicalHistory?.Content ?? string.Empty;
             ShowTempHistoryView = true;
         }
 
