@@ -278,6 +278,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.WorkOrder.ViewModels
 
                 SelectedDoctor = Doctors.FirstOrDefault(x => x.Id == _workOrder.DoctorId) ?? Doctors.FirstOrDefault();
 
+                if (SelectedTerminal == null)
+                {
+                    _workOrder.TerminalId = null;
+                    _workOrder.TerminalDesc = null;
+                }
+                if (SelectedDoctor == null)
+                {
+                    _workOrder.DoctorId = null;
+                }
+
             }
             catch (Exception e)
             {
