@@ -10,12 +10,11 @@ namespace Alsaren.vCloud.Common.Vid2.Codec
     {
         private Bitmap AlsarenImageToImage(AlsarenImage image)
         {
-            using (var memoryStream = new MemoryStream(image.ImageData))
-            {
-                // Throws ArgumentException when ImageData is not in a format GDI+ can read.
-                var bitmap = new Bitmap(memoryStream);
-                return bitmap;
-            }
+            // The stream must stay open for the bitmap's lifetime; it holds only managed memory.
+            var memoryStream = new MemoryStream(image.ImageData);
+            // Throws ArgumentException when ImageData is not in a format GDI+ can read.
+            var bitmap = new Bitmap(memoryStream);
+            return bitmap;
         }
 
         public Bitmap Decode(AlsarenImage image)
