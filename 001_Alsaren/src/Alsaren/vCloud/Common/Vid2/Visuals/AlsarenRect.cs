@@ -59,7 +59,15 @@ namespace Alsaren.vCloud.Common.Vid2.Visuals
 
         public static bool operator ==(AlsarenRect rect1, AlsarenRect rect2)
         {
-            // Edges are compared as exact doubles. Both operands are dereferenced.
+            // Edges are compared as exact doubles. Both operands are dereferenced once neither is null.
+            if (ReferenceEquals(rect1, rect2))
+            {
+                return true;
+            }
+            if (ReferenceEquals(rect1, null) || ReferenceEquals(rect2, null))
+            {
+                return false;
+            }
             return (rect1.Left == rect2.Left &&
                     rect1.Right == rect2.Right &&
                     rect1.Bottom == rect2.Bottom &&
@@ -73,10 +81,7 @@ namespace Alsaren.vCloud.Common.Vid2.Visuals
 
         public static bool Equals(AlsarenRect rect1, AlsarenRect rect2)
         {
-            return (rect1.Left == rect2.Left &&
-                    rect1.Right == rect2.Right &&
-                    rect1.Bottom == rect2.Bottom &&
-                    rect1.Top == rect2.Top);
+            return rect1 == rect2;
         }
 
         public override bool Equals(object o)
