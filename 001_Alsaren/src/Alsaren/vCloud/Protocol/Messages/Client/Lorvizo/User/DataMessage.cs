@@ -32,8 +32,8 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.User
             LorvizoTags.TerminalData)
         {
             PatientInfo = patientInfo;
-            // Patient info is optional when building the message. The reading constructor, though,
-            // always looks it up under the Patient tag.
+            // Patient info is optional when building the message. The reading constructor leaves it
+            // null when nothing is stored under the Patient tag.
             if (patientInfo != null)
             {
                 AddMessage(patientInfo);
@@ -56,7 +56,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Lorvizo.User
         private DataMessage(Message message) : base(message)
         {
             // Comments come back in the order they were added to the list element.
-            PatientInfo = PatientDocMessage.Convert(GetMessage(LorvizoTags.Patient));
+            PatientInfo = HasTag(LorvizoTags.Patient) ? PatientDocMessage.Convert(GetMessage(LorvizoTags.Patient)) : null;
             Comments =
                 new List<DataCommentMessage>(
                     GetElement<ListElement>(LorvizoTags.TerminalDataComments).Value.Select(
