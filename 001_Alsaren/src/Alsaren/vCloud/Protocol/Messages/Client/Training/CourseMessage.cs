@@ -185,7 +185,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         {
             // Only the tag is checked here; the public constructor above does not perform that
             // check itself.
-            return (message.Tag != TrainingTags.CourseMessage ? null : new CourseMessage(message));
+            return (message == null || message.Tag != TrainingTags.CourseMessage ? null : new CourseMessage(message));
         }
     }
 }
