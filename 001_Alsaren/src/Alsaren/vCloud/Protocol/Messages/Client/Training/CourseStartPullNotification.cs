@@ -37,8 +37,8 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static new CourseStartPullNotification Convert(Message message)
         {
             // The new modifier hides any inherited Convert so that callers get the concrete type.
-            // The body only checks the tag.
-            return (message.Tag != TrainingTags.CourseStartPullNotification ? null : new CourseStartPullNotification(message));
+            // The body only checks for null and the tag.
+            return (message == null || message.Tag != TrainingTags.CourseStartPullNotification ? null : new CourseStartPullNotification(message));
         }
     }
 
