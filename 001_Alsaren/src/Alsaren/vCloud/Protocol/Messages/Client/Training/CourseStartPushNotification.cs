@@ -38,7 +38,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         {
             // The new modifier hides any inherited Convert so that callers get this concrete type.
             // The message is decoded only when the tag matches.
-            return (message.Tag != TrainingTags.CourseStartPushNotification ? null : new CourseStartPushNotification(message));
+            return (message == null || message.Tag != TrainingTags.CourseStartPushNotification ? null : new CourseStartPushNotification(message));
         }
     }
 
