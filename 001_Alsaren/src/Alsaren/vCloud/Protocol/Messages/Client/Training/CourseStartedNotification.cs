@@ -67,7 +67,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static CourseStartedNotification Convert(Message message)
         {
             // The message is decoded only when the tag matches.
-            return (message.Tag != TrainingTags.CourseStartedNotification ? null : new CourseStartedNotification(message));
+            return (message == null || message.Tag != TrainingTags.CourseStartedNotification ? null : new CourseStartedNotification(message));
         }
     }
 
