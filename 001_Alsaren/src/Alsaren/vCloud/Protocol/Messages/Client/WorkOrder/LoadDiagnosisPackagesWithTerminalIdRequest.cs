@@ -33,9 +33,9 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.WorkOrder
         public LoadDiagnosisPackagesWithTerminalIdRequest(Message message)
             : base(message)
         {
-            // Unlike the sending side, reading assumes the terminal id is always present, so a
-            // message built with an empty id would fail to read back.
-            TerminalId = GetElement<StringElement>(WorkOrderTags.TerminalId).Value;
+            // As on the sending side, a message without a terminal id field leaves TerminalId
+            // null.
+            TerminalId = HasTag(WorkOrderTags.TerminalId) ? GetElement<StringElement>(WorkOrderTags.TerminalId).Value : null;
         }
 
         /// <summary>
