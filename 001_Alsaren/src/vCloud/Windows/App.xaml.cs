@@ -1181,6 +1181,14 @@ namespace vCloud.Windows
             _logEngine = new DefaultLogEngine();
             Logger.RegisterEngine(_logEngine);
             Logger.WriteLineInfo("App constructor......");
+            mutex = new Mutex(true, "vCloud.Windows.Upgrade", out var aIsNew);
+            if (!aIsNew)
+            {
+                Logger.WriteLineInfo("VCloud client exiting since upgrade process is on.");
+                Environment.Exit(0);
+            }
+            mutex.ReleaseMutex();
+            mutex.Close();
             ClearUp();
             var newVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             // This records whether the decompression for this version succeeded.
