@@ -154,6 +154,7 @@ namespace vCloud.Windows.CartSystem
 				if (!((object)addedItem is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && addedItem.Description.ToLower().Contains("usb") && InnerNetwork == null)
 				{
 					InnerNetwork = addedItem;
+					OutSideNetwork = null;
 				}
 				else
 				{
@@ -245,12 +246,13 @@ namespace vCloud.Windows.CartSystem
 						}
 					}
 					// The fifth column is the metric, so the route with the lowest metric wins.
-					// The metrics are compared as strings, so "25" sorts before "5".
-					orderedLines = System.Linq.Enumerable.OrderBy<string, string>(routeLines, new System.Func<string, string>((string m) => {
-						return m.Split(new char[]
+					// The metrics are compared as numbers, so "5" sorts before "25".
+					orderedLines = System.Linq.Enumerable.OrderBy<string, int>(routeLines, new System.Func<string, int>((string m) => {
+						int metric;
+						return int.TryParse(m.Split(new char[]
 						{
 							' '
-						}, System.StringSplitOptions.RemoveEmptyEntries)[4];
+						}, System.StringSplitOptions.RemoveEmptyEntries)[4], out metric) ? metric : int.MaxValue;
 					}));
 					if (System.Linq.Enumerable.Any<string>(orderedLines))
 					{
