@@ -50,7 +50,7 @@ namespace vCloud.Windows.CartSystem
                     using (Process getIPprocess = new Process())
                     {
                         getIPprocess.StartInfo.FileName = "vCloud.Windows.ShareNetwork.exe";
-                        getIPprocess.StartInfo.Arguments = "enable " + shared + " " + home;
+                        getIPprocess.StartInfo.Arguments = "enable \"" + shared + "\" \"" + home + "\"";
                         getIPprocess.StartInfo.Verb = "runas";
                         getIPprocess.StartInfo.CreateNoWindow = true;
                         getIPprocess.StartInfo.UseShellExecute = false;
