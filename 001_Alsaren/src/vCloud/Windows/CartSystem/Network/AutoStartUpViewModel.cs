@@ -126,13 +126,13 @@ namespace vCloud.Windows.CartSystem.Network
             try
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo(fileName);
-                startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 startInfo.CreateNoWindow = true;
-                // Redirecting the streams requires UseShellExecute to be false, and CreateNoWindow
-                // only takes effect in that mode.
-                startInfo.UseShellExecute = false;
-                startInfo.RedirectStandardInput = true;
-                startInfo.RedirectStandardOutput = true;
+                // Shell execute lets installers such as .msi files start, and it does not allow the
+                // streams to be redirected. It hands the window style to the installer, so the style
+                // stays Normal and the installer's window shows.
+                startInfo.UseShellExecute = true;
+                startInfo.RedirectStandardInput = false;
+                startInfo.RedirectStandardOutput = false;
                 startInfo.RedirectStandardError = false;
                 string appName = string.Empty;
                 var cancelTokenSource = new CancellationTokenSource();
@@ -179,8 +179,8 @@ namespace vCloud.Windows.CartSystem.Network
                     // Raised as soon as the installer starts, so the page closes while the install
                     // is still running.
                     AutoStartUpChanged?.Invoke(this, System.EventArgs.Empty);
-                    // Blocks the calling thread until the installer exits.
-                    process.WaitForExit();
+                    // Waits on a background thread until the installer exits.
+                    await Task.Run(() => process.WaitForExit());
 
                     // Once the need to continue to monitor, cancel the task
                     cancelTokenSource.Cancel();
