@@ -192,10 +192,15 @@ namespace vCloud.Windows.CartSystem.Network.ManagedNetwork
 
         /// <summary>
         /// Rebuilds the adapter list from scratch and then re-syncs saved settings. Cleared entries
-        /// are not unsubscribed or disposed here.
+        /// are unsubscribed and disposed first.
         /// </summary>
         public void Refresh()
         {
+            foreach (var oldInfo in _networkInterfaceInfos.ToList())
+            {
+                oldInfo.ConfigInfoChanged -= NetworkInterfaceConfigInfoChanged;
+                oldInfo.Dispose();
+            }
             _networkInterfaceInfos.Clear();
             TryFindEthernetAndWirelessTcpIpInfos();
 
