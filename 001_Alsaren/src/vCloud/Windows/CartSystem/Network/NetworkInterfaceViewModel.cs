@@ -106,10 +106,10 @@ namespace vCloud.Windows.CartSystem.Network
         {
             var uiManager = AppManager.Instance.GetManager<IUIManager>();
 
-            // Address, mask and gateway must be valid even when DHCP is on; any failure falls
+            // Address, mask and gateway must be valid unless DHCP is on; any failure falls
             // through to the failure message and a reload from the adapter.
-            if (IPAddressValidator.IsAddressValid(IpAddress.Value) && IPAddressValidator.IsAddressValid(SubnetMask.Value) &&
-                IPAddressValidator.IsAddressValid(Gateway.Value))
+            if (AutoConfigIpAddress.IsChecked || (IPAddressValidator.IsAddressValid(IpAddress.Value) && IPAddressValidator.IsAddressValid(SubnetMask.Value) &&
+                IPAddressValidator.IsAddressValid(Gateway.Value)))
             {
                 // With DHCP on, the typed values are not copied, so only the DHCP flag is saved.
                 if (!AutoConfigIpAddress.IsChecked)
