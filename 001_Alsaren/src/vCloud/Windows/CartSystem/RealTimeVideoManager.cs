@@ -195,34 +195,32 @@ namespace vCloud.Windows.CartSystem
                     return false;
                 }
 
-                if (await StartRtmpPush())
+                Process process = new Process();
+                process.StartInfo = new ProcessStartInfo()
                 {
-                    Process process = new Process();
-                    process.StartInfo = new ProcessStartInfo()
-                    {
-                        FileName = rtmpServerPath,
-                        CreateNoWindow = true,
-                        UseShellExecute = false,
-                        RedirectStandardOutput = true,
-                        RedirectStandardError = false,
-                        WindowStyle = ProcessWindowStyle.Normal
-                    };
+                    FileName = rtmpServerPath,
+                    CreateNoWindow = true,
+                    UseShellExecute = false,
+                    RedirectStandardOutput = false,
+                    RedirectStandardError = false,
+                    WindowStyle = ProcessWindowStyle.Normal
+                };
 
-                    // Only one RtmpServer process is started; a running one from an earlier
-                    // session is reused.
-                    if (!IsExistRtmpApp())
-                    {
-                        var rev = process.Start();
+                // Only one RtmpServer process is started; a running one from an earlier
+                // session is reused.
+                if (!IsExistRtmpApp())
+                {
+                    var rev = process.Start();
 
-                        if (!rev)
-                        {
-                            Logger.WriteLineInfo("RealTimeVideoManager StartRtmpServer Start RtmpServer.exe fail");
-                            OnLocalMiningModeState(false);
-                            return false;
-                        }
+                    if (!rev)
+                    {
+                        Logger.WriteLineInfo("RealTimeVideoManager StartRtmpServer Start RtmpServer.exe fail");
+                        OnLocalMiningModeState(false);
+                        return false;
                     }
                 }
-                else
+
+                if (!await StartRtmpPush())
                 {
                     Logger.WriteLineError($"StartRtmpPush fail!");
                     OnLocalMiningModeState(false);
