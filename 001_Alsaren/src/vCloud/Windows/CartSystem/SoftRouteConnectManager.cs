@@ -126,9 +126,9 @@ namespace vCloud.Windows.CartSystem
                     if (osip != outside.IpAddress?.Value)
                     {
                         Logger.WriteLineInfo("Set the new adapter ip ... " + osip);
-                        // Stores the default-route IP on the switch adapter when it differs. This
-                        // assumes IpAddress is set whenever the comparison above ran.
-                        outside.IpAddress.UpdateDefaultValue(osip);
+                        // Stores the default-route IP on the switch adapter when it differs and
+                        // the adapter has IP info.
+                        outside.IpAddress?.UpdateDefaultValue(osip);
                     }
                 }
                 else
@@ -356,7 +356,7 @@ namespace vCloud.Windows.CartSystem
                         }
                     }
                     //按照跃点数进行排序，选中值最低的IP
-                    var orderWlanList = wlanlist.OrderBy(m => m.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[4]);
+                    var orderWlanList = wlanlist.OrderBy(m => int.Parse(m.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[4]));
                     if (orderWlanList.Any())
                     {
                         // Column 3 of a default-route row is the interface address, so the
@@ -446,7 +446,7 @@ namespace vCloud.Windows.CartSystem
                 var ip = item.Substring(0, sub) + ".1";
 
                 Logger.WriteLineInfo("Going to visit soft route with ip " + ip);
-                // The sysauth cookie is fetched once and cached for the lifetime of this instance.
+                // The sysauth cookie is fetched once and cached until a call fails.
                 // If the login failed and it stays empty, the next call tries again.
                 if (string.IsNullOrEmpty(SysAuth))
                 {
@@ -499,6 +499,7 @@ namespace vCloud.Windows.CartSystem
                 Logger.WriteLineError($"GetIpFromRoute Error:{ex}");
             }
 
+            SysAuth = "";
             return "";
         }
 
