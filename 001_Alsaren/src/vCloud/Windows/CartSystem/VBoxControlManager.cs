@@ -411,11 +411,13 @@ namespace vCloud.Windows.CartSystem
             {
                 return;
             }
+            VBoxIp = ip;
             VBoxUrl = "http://" + ip + ":" + a[2];
             // A non-zero DicomPort means DICOM was enabled, so the port forward is rebuilt for the
             // new address.
             if (DicomPort != 0)
             {
+                PortIsMapped = false;
                 SetPortMapped(new DicomContent() { UseDicomService = true, DicomPort = DicomPort });
             }
         }
