@@ -24,7 +24,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         {
             SynchroWithCF = false;
             // Needs a tissue area already on the visual, so the tissue mode must be built first.
-            // Without one, _visualArea stays null and Dispose will throw.
+            // Without one, _visualArea stays null and Dispose has nothing to remove.
             var visualArea = (LorvizoTissueArea)(Visual.VisualAreas.FirstOrDefault(x => x is LorvizoTissueArea));
             if (visualArea != null)
             {
@@ -43,6 +43,10 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Modes
         /// <exclude />
         public override void Dispose()
         {
+            if (_visualArea == null)
+            {
+                return;
+            }
             _visualArea.Adorners.Clear();
             ((LorvizoFlowArea)_visualArea).Dispose();
             this.Visual.VisualAreas.Remove(_visualArea);
