@@ -109,6 +109,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.ScanImages
                 _contentGuard._scanImage.LayoutSchema.Layout = _contentGuard._layout;
                 _contentGuard._scanImage.LayoutSchema.InvalidateLayout(true);
                 _contentGuard._transactions.Pop();
+                _contentGuard.OnTransactionEnd();
             }
 
             public void Dispose()
