@@ -63,8 +63,8 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
 
         public void Dispose()
         {
-            if (this.Mode != null && this.Mode.Visual != null)
-                this.Mode.Visual.WorkingModesChanged -= this.OnWorkingModesChanged;
+            if (this.LorvizoVisual != null)
+                this.LorvizoVisual.WorkingModesChanged -= this.OnWorkingModesChanged;
         }
     }
 }
