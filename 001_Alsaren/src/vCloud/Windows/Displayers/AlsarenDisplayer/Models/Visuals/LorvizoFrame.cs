@@ -23,10 +23,10 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.Visuals
 
                 if (refreshRate > 0)
                 {
-                    // Index 0 gets timestamp 0; any later index uses (Index + 1) / rate, e.g.
-                    // index 9 at 30 Hz gives 0.333 s.
+                    // Index 0 gets timestamp 0; any later index uses Index / rate, e.g.
+                    // index 9 at 30 Hz gives 0.3 s.
                     if (Index > 0)
-                        Timestamp = (Index + 1) / refreshRate;
+                        Timestamp = Index / refreshRate;
                     else // (Index == 0)
                         Timestamp = 0;
                 }
