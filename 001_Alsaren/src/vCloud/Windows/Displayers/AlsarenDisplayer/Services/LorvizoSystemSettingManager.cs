@@ -265,7 +265,8 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Services
                                     }
                                 }
                             }
-                            _parameters.Add(parameter);
+                            if (parameter != null)
+                                _parameters.Add(parameter);
                         }
 
 
