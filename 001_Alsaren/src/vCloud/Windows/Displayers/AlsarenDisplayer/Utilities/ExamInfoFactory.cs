@@ -39,11 +39,15 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Utilities
             // the same object again returns the cached result even if its fields changed.
             if (_examData != examData)
             {
-                // A null exam leaves the previous ExamInfo in place, so callers keep getting the
-                // last built info rather than null, while _examData becomes null.
+                // A null exam yields an ExamInfo with an empty patient rather than null, while
+                // _examData becomes null.
                 if (examData != null)
                 {
                     _currentExamInfo = CreateVirtualExam(examData);
+                }
+                else
+                {
+                    _currentExamInfo = CreateVirtualExam(null);
                 }
                 _examData = examData;
             }
