@@ -238,6 +238,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
                         }
                         index++;
                     }
+                    RaisePropertyChanged(() => HasVisual);
                     OnScanImageSizeChanged(null, EventArgs.Empty);
                 });
             }
