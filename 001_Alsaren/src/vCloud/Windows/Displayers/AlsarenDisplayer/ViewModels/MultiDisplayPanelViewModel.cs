@@ -1411,8 +1411,8 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
             if (IsFullScreen)
             {
                 // In full screen the displayer follows the page-to-displayer rotation. The
-                // PageCount % 6 branch applies only when there are more than six pages.
-                index = PageCount <= MaxPageSize ? PageIndex % MaxPageSize : PageCount % MaxPageSize;
+                // (PageCount - 1) % 6 branch applies only when there are more than six pages.
+                index = PageCount <= MaxPageSize ? PageIndex % MaxPageSize : (PageCount - 1) % MaxPageSize;
                 ActiveDisplayer = Displayers[index];
             }
             else
@@ -1504,11 +1504,12 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
                     }
                 }
             }
-            // With no active displayer, the save stops with a hint and the save status stays
-            // raised.
+            // With no active displayer, the save stops with a hint and the save status is
+            // cleared.
             if (ActiveDisplayer == null)
             {
                 AppManager.Instance.GetManager<IUIManager>().ShowHintMessage("SelectOneImage");
+                displayManager.SaveLocalImageStatusUpdate(false);
                 return;
             }
 
@@ -1533,9 +1534,9 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
 
                     MainDispatcherInvoke(() => ImageStorager.Instance.Store(ImageCategories.ScanImage, string.Empty, carotidType));
                 });
-
-                displayManager.SaveLocalImageStatusUpdate(false);
             }
+
+            displayManager.SaveLocalImageStatusUpdate(false);
         }
 
         /// <summary>
