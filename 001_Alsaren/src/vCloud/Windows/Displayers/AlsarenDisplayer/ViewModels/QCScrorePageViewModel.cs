@@ -519,7 +519,6 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
                     {
                         this._displayChannel.ExamData.QualityControlCount++;
                     }
-                    this._displayChannel.ExamData.QualityControlCount++;
                     this.uIManager.ShowHintMessage(TranslateHelper.Translate("QCSuccess"));
                     this._vCloudClientManager.Lorvizo.IfShowTextBox = "Collapsed";
                     // The list refresh runs before the exam data reload and the submit handler are
@@ -544,11 +543,10 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels
                     this._displayChannel.ExamData.IfShowQCLogo = true;
                     this._displayChannel.ExamData.CurrentQCScore = StringToDouble(this.ComprehensiveScoreEdit);
 
-                    if (this.QCRecords.FirstOrDefault(x => x.Id == this.AccountId) == null)
+                    if (this.GetQCDataByIdResult?.QualityControlDatas?.FirstOrDefault(x => x.ControlPersonId == this.AccountId) == null)
                     {
                         this._displayChannel.ExamData.QualityControlCount++;
                     }
-                    this._displayChannel.ExamData.QualityControlCount++;
                     this.uIManager.ShowHintMessage(TranslateHelper.Translate("QCSuccess"));
                     this._vCloudClientManager.Lorvizo.IfShowTextBox = "Collapsed";
                     this.refreshQCList();
