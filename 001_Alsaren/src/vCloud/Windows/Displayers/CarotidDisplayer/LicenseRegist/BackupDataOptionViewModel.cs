@@ -32,6 +32,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
                 var mongoDatabasePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersonalFenritorDependencies\\Database");
                 if (!Directory.Exists(mongoDatabasePath))
                 {
+                    StartServerProcess();
                     return;
                 }
                 DirectoryCopy(mongoDatabasePath, databasePath);
@@ -43,6 +44,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
                 }
                 if (!Directory.Exists(storageFolderPath))
                 {
+                    StartServerProcess();
                     return;
                 }
                 DirectoryCopy(storageFolderPath, storagePath);
@@ -63,6 +65,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
             }
             catch (Exception)
             {
+                StartServerProcess();
                 PlatformManager.MainDispatcher.Invoke(() =>
                 {
                     UIManager.ShowMessageBox("BackupData", "DataRestoreFailed");
