@@ -85,6 +85,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
             }
             catch (Exception)
             {
+                StartServerProcess();
                 PlatformManager.MainDispatcher.Invoke(() =>
                 {
                     UIManager.ShowMessageBox("RecoverData", "DataRestoreFailed");
