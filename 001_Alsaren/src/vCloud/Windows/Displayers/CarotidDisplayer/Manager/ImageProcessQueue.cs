@@ -56,31 +56,33 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Manager
 
         private void Execut()
         {
-            Action item;
-            lock (_locker)
+            while (true)
             {
-                if (_queue.Count > 0)
+                Action item;
+                lock (_locker)
                 {
-                    item = _queue.Dequeue();
+                    if (_queue.Count > 0)
+                    {
+                        item = _queue.Dequeue();
+                    }
+                    else
+                    {
+                        _isRunning = false;
+                        return;
+                    }
                 }
-                else
-                {
-                    _isRunning = false;
-                    return;
-                }
-            }
 
-            try
-            {
-                // Runs outside the lock, so Add can keep enqueuing while an item executes.
-                item();
+                try
+                {
+                    // Runs outside the lock, so Add can keep enqueuing while an item executes.
+                    item();
+                }
+                catch (Exception e)
+                {
+                    Logger.WriteLineError($"Image process exception : {e}");
+                }
+                // Loops for each item, so a very long unbroken run keeps a constant stack depth.
             }
-            catch (Exception e)
-            {
-                Logger.WriteLineError($"Image process exception : {e}");
-            }
-            // Recurses for each item, so a very long unbroken run deepens the stack.
-            Execut();
         }
 
         public void Dispose()
