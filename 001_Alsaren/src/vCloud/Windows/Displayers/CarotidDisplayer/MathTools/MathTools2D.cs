@@ -502,6 +502,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools
             {
                 return 0;
             }
+            bool onEdge = false;
             for (int i = 0; i < count; i++)
             {
                 // Edges come from GetPolygonEdgeLineEquation, whose sign convention makes the
@@ -514,13 +515,13 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools
                 {
                     return -1;
                 }
-                // A point on one edge returns 0 here without checking the remaining edges.
+                // A point on one edge is remembered, and the remaining edges are still checked.
                 if (Math.Abs(value) < MathToolsBasis.Precision)
                 {
-                    return 0;
+                    onEdge = true;
                 }
             }
-            return 1;
+            return onEdge ? 0 : 1;
         }
 
         /// <summary>
