@@ -54,10 +54,10 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                 // height here and as an offset from selectedRect.Top below. Example: a vessel rect
                 // with Top 20 and Height 40 gives a midline of 40, so the upper part is the first
                 // 40 rows of the selection.
-                Rectangle upperIntimaRect = new Rectangle(new Point(selectedRect.Left, selectedRect.Top), new Size(selectedRect.Width, medialBloodVesselLine));
-                // The lower part takes the rest of the original selection, not the clipped one, so
-                // its bottom can still reach past the image when the selection was clipped above.
-                Rectangle lowerIntimaRect = new Rectangle(new Point(selectedRect.Left, selectedRect.Top + medialBloodVesselLine), new Size(selectedRect.Width, selectedRect.Height - medialBloodVesselLine));
+                Rectangle upperIntimaRect = new Rectangle(new Point(selectedRect.Left, selectedRect.Top), new Size(newWidth, medialBloodVesselLine));
+                // The lower part takes the rest of the clipped selection, so its bottom stays
+                // inside the image.
+                Rectangle lowerIntimaRect = new Rectangle(new Point(selectedRect.Left, selectedRect.Top + medialBloodVesselLine), new Size(newWidth, newHeight - medialBloodVesselLine));
 
                 var upperIntimaIntRect = new IntimaRect(upperIntimaRect.X, upperIntimaRect.Y, upperIntimaRect.Width, upperIntimaRect.Height);
                 var lowerIntimaIntRect = new IntimaRect(lowerIntimaRect.X, lowerIntimaRect.Y, lowerIntimaRect.Width, lowerIntimaRect.Height);
