@@ -624,6 +624,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                 for (var index = 0; index < lowerWall.Count; index++)
                 {
                     var point = lowerWall[index];
+                    trimRange = Math.Max(2, MinIntimaThickPix / 2);
                     var pX = point.X;
                     var upRange = point.Y - trimRange;
                     // The window's top may not come closer than MinIntimaThickPix below the upper
@@ -663,8 +664,8 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
 
                     upRange = point.Y - trimRange;
                     var dataLength = 2 * trimRange + 1;
-                    // trimRange now holds the full window length, and the next point starts from
-                    // that larger value.
+                    // trimRange now holds the full window length, and it is reset for the next
+                    // point.
                     trimRange = dataLength;
                     var dataListIndex = new int[dataLength];
                     for (var i = 0; i < dataLength; i++)
