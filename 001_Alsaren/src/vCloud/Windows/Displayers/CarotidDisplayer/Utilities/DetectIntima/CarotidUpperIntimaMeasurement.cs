@@ -56,11 +56,14 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                 }
 
                 //执行颈动脉外膜测量
-                return MeasureUpperWall(imagePreprocessingResult.ImageRoiBinary,
+                var measureResult = MeasureUpperWall(imagePreprocessingResult.ImageRoiBinary,
                     imagePreprocessingResult.ImageRoiCanny,
                     rectRoi,
                     imagePreprocessingResult.ImageRoiBinary.ROI,
                     measureParameter.PhysicalPerPixel);
+                imagePreprocessingResult.ImageRoiBinary?.Dispose();
+                imagePreprocessingResult.ImageRoiCanny?.Dispose();
+                return measureResult;
             }
             catch (Exception ex)
             {
