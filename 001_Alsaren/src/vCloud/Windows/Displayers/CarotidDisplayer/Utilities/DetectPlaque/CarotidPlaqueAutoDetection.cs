@@ -79,9 +79,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectPlaque
                         {
                             float width = allPlaques[i].PlaquePixelWidth * physicalPerPixel;
                             float height = allPlaques[i].PlaquePixelHeight * physicalPerPixel;
-                            // The area is scaled by one factor of physicalPerPixel, not its
-                            // square. With 0.1 per pixel, a 200-pixel area becomes 20.
-                            float area = allPlaques[i].PlaqueArea * physicalPerPixel;
+                            // The area is scaled by the square of physicalPerPixel. With 0.1 per
+                            // pixel, a 200-pixel area becomes 2.
+                            float area = allPlaques[i].PlaqueArea * physicalPerPixel * physicalPerPixel;
                             // Plaque is rebuilt field by field, so a new Plaque property would be
                             // reset to its default unless it is added here.
                             allPlaques[i] = new Plaque()
