@@ -58,8 +58,12 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities
                 int T = (1 + maxGrayValue) / 2;
                 do
                 {
-                    // The sums are not reset on each pass, so later passes average over every pass
-                    // so far.
+                    // The sums are reset on each pass, so each pass averages over the current split
+                    // only.
+                    gLength1 = 0;
+                    gLength2 = 0;
+                    gValue1 = 0;
+                    gValue2 = 0;
                     for (int i = 0; i < 256; i++)
                     {
                         int count = g[i];
@@ -237,7 +241,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities
                 {
                     points.Add(new Point(left + i, top1 + i));
                 }
-                if (width > height)
+                if (width > height && height > 0)
                 {
                     // The rest runs straight on the longer axis; for (0,0) to (5,2) that is (2,2),
                     // (3,2), (4,2).
@@ -246,7 +250,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities
                         points.Add(new Point(i, top1 + middle));
                     }
                 }
-                if (width < height)
+                if (width < height && width > 0)
                 {
                     for (int i = top1 + middle; i < bottom1; i++)
                     {
@@ -260,14 +264,14 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities
                 }
                 // Mirrors the points back through p1 to match where p2 really lies: about row
                 // top1, column left, or both.
-                if (right > left && bottom < top1)
+                if (right >= left && bottom < top1)
                 {
                     for (int i = 0; i < points.Count; i++)
                     {
                         points[i] = new Point(points[i].X, 2 * top1 - points[i].Y);
                     }
                 }
-                if (right < left && bottom > top1)
+                if (right < left && bottom >= top1)
                 {
                     for (int i = 0; i < points.Count; i++)
                     {
