@@ -366,7 +366,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities
                 else
                 {
                     beginIndex = _modelSize.ModelLengthZ / 4;
-                    endIndex = 0;
+                    endIndex = _modelSize.ModelLengthZ - 1;
                 }
             }
 
@@ -380,7 +380,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities
                 else
                 {
                     beginIndex = _modelSize.ModelLengthZ / 4;
-                    endIndex = 0;
+                    endIndex = _modelSize.ModelLengthZ - 1;
                 }
             }
         }
