@@ -113,9 +113,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels
                     MeasureMenu.IsActive = false;
                     CommentMenu.IsActive = true;
                 }
-                // Hides the measure menu whenever the comment menu's active state changes outside
-                // a swap.
-                MeasureMenu.IsVisible = false;
+                // Keeps the measure menu visible alongside the comment menu so it can be
+                // reselected.
+                MeasureMenu.IsVisible = CommentMenu.IsVisible;
             }
             OnMenuActiveChanged();
             // Reset after notifying, so listeners that run during MenuActiveChanged still see the
@@ -133,9 +133,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels
                     CommentMenu.IsActive = false;
                     MeasureMenu.IsActive = true;
                 }
-                // Mirror of the comment handler: the comment menu is hidden and the measure menu
-                // takes over.
-                CommentMenu.IsVisible = false;
+                // Mirror of the comment handler: the comment menu stays visible alongside the
+                // measure menu.
+                CommentMenu.IsVisible = MeasureMenu.IsVisible;
             }
             OnMenuActiveChanged();
             _isChangingMenu = false;
