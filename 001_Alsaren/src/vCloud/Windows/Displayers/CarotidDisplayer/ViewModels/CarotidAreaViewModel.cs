@@ -228,6 +228,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels
         {
             _imageAdjusterManager.ImageParameterChanged -= OnImageParameterChanged;
             CarotidMeasureManager.ImageSizeChanged -= OnCarotidMeasureManagerImageSizeChanged;
+            AnnotationAreaViewModel.Dispose();
             base.DoDispose();
         }
     }
