@@ -72,6 +72,7 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results
                 IndexInResults = measureFeature.Annotation;
 
                 DisplayMeasureUnit = measureFeature.Unit;
+                DisplayValue = $"{measureFeature.ResultValue:F2}";
 
                 MeasureFeature.AnnotationChanged += OnFeatureAnnotationChanged;
                 MeasureFeature.ResultValueChanged += OnResultValueChanged;
