@@ -15,6 +15,8 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results
     {
         public ObservableCollection<CarotidFeatureNodeViewModel> Results { get; }
 
+        private readonly Dictionary<CarotidInnerNode, CarotidFeatureNodeViewModel> fixedValueRows = new Dictionary<CarotidInnerNode, CarotidFeatureNodeViewModel>();
+
         public CarotidIMTNodeViewModel(string briefName, AutoMeasureFeature measureFeature) : base(briefName, measureFeature)
         {
             Results = new ObservableCollection<CarotidFeatureNodeViewModel>();
@@ -24,7 +26,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results
                 // feature.
                 if (node.MeasureFeature == null)
                 {
-                    Results.Add(new CarotidFeatureNodeViewModel(node.BriefName, node.DisplayValue, node.MeasureUnit));
+                    var row = new CarotidFeatureNodeViewModel(node.BriefName, node.DisplayValue, node.MeasureUnit);
+                    fixedValueRows[node] = row;
+                    Results.Add(row);
                 }
                 else
                 {
@@ -41,10 +45,18 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results
             {
                 foreach (var innerNode in e.RemovedItems)
                 {
-                    // Rows are matched by feature, so removing an inner node without a feature
-                    // removes the first feature-less row, which may not be the row that node
-                    // created.
-                    var removeItem = Results.FirstOrDefault(r => r.MeasureFeature == innerNode.MeasureFeature);
+                    // Rows are matched by feature; an inner node without a feature is matched to
+                    // the fixed-value row it created.
+                    CarotidFeatureNodeViewModel removeItem;
+                    if (innerNode.MeasureFeature == null)
+                    {
+                        fixedValueRows.TryGetValue(innerNode, out removeItem);
+                        fixedValueRows.Remove(innerNode);
+                    }
+                    else
+                    {
+                        removeItem = Results.FirstOrDefault(r => r.MeasureFeature == innerNode.MeasureFeature);
+                    }
                     if (removeItem != null)
                     {
                         Results.Remove(removeItem);
@@ -57,7 +69,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results
                 {
                     if (add.MeasureFeature == null)
                     {
-                        Results.Add(new CarotidFeatureNodeViewModel(add.BriefName, add.DisplayValue, add.MeasureUnit));
+                        var row = new CarotidFeatureNodeViewModel(add.BriefName, add.DisplayValue, add.MeasureUnit);
+                        fixedValueRows[add] = row;
+                        Results.Add(row);
                     }
                     else
                     {
