@@ -87,6 +87,10 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Shapes
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                _points = new PointCollection(_measureFeature.InnerPoints.Select(p => new Point(p.X, p.Y)));
+            }
             // Removed points are matched by coordinates rather than by position, so when two
             // points share the same X and Y, the first match is removed.
             if (e.OldItems != null && e.Action == NotifyCollectionChangedAction.Remove)
