@@ -87,12 +87,16 @@ namespace vCloud.Windows.ExcelExporter
             {  
                 var value = info.GetValue(model, null);
                 // A null value gets typeof(object), which has no entry, so null properties and any
-                // type not in the table add no cell to the row.
+                // type not in the table get a plain text cell.
                 var type = value?.GetType() ?? typeof(object);
                 if (_createDic.ContainsKey(type)) 
                 {  
                     row.Add(_createDic[type](value));
                 } 
+                else
+                {
+                    row.Add(new StringCell(Convert.ToString(value)));
+                }
             } 
         } 
     } 
