@@ -23,7 +23,7 @@ namespace vCloud.Windows.Extensions
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (bool.TryParse(value.ToString(), out var coverRow))
+            if (bool.TryParse(value?.ToString(), out var coverRow))
             {
                 // The three-argument FromArgb sets red, green and blue at full opacity.
                 return coverRow ? Color.FromArgb(0x7A, 0xC4, 0xFE) : Color.Gray;
