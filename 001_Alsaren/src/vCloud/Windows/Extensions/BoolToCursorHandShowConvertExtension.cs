@@ -20,7 +20,7 @@ namespace vCloud.Windows.Extensions
         {
             // Parsing the text form means both bool values and "true"/"false" strings work. Text
             // that cannot be parsed keeps the arrow cursor.
-            if (bool.TryParse(value.ToString(), out var result))
+            if (bool.TryParse(value?.ToString(), out var result))
             {
                 // Cursor names are returned as strings, which the binding converts to the target
                 // Cursor.
