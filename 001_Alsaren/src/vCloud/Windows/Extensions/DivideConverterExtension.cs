@@ -20,7 +20,7 @@ namespace vCloud.Windows.Extensions
         {
             // Any value or parameter that fails to parse, or is zero or negative, gives 0. The
             // quotient is cut toward zero, so 10.5 divided by 4 gives 2.
-            if (float.TryParse(value.ToString(), out float val) && int.TryParse(parameter.ToString(), out int param) && val > 0 && param > 0)
+            if (float.TryParse(value?.ToString(), out float val) && int.TryParse(parameter?.ToString(), out int param) && val > 0 && param > 0)
             {
                 return (int)(val / param);
             }
