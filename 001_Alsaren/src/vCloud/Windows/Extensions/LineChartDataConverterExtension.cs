@@ -23,8 +23,8 @@ namespace vCloud.Windows.Extensions
         }
 
         /// <summary>
-        /// Palette indexed by series position, so at most eleven grouped labels can be coloured
-        /// before the index runs past the list.
+        /// Palette indexed by series position; colours repeat when there are more grouped labels
+        /// than entries.
         /// </summary>
         System.Collections.Generic.List<string> brushes = new System.Collections.Generic.List<string>{
             "#0CA2FF","#4574FF","#0798FF",
@@ -48,7 +48,7 @@ namespace vCloud.Windows.Extensions
             var observer = value as ObservableCollection<ChartModel>;
 
             var sereies = new ChartSeriesCollection();
-            if (observer.Count > 0)
+            if (observer != null && observer.Count > 0)
             {
                 // Points are sorted by Xdata before grouping, so each series keeps its points in X
                 // order; one series is built per ChartLabel.
@@ -84,7 +84,7 @@ namespace vCloud.Windows.Extensions
                         item.VisibilityOnLegend = Visibility.Collapsed;
                     // Colour is assigned by position before the "Other" move, so the moved series
                     // keeps its original colour.
-                    item.Interior = (Brush)brushConverter.ConvertFromString(brushes[lineList.IndexOf(item)]);
+                    item.Interior = (Brush)brushConverter.ConvertFromString(brushes[lineList.IndexOf(item) % brushes.Count]);
                     sereies.Add(item);
                 }
                 // The series whose translated label equals translated "Other" is moved last so it
