@@ -34,11 +34,11 @@ namespace vCloud.Windows.Extensions
                 return null;
             }
 
-            // Parses as double, then truncates to ticks; ToString gives "[d.]hh:mm:ss[.fffffff]",
-            // so splitting on '.' drops the fraction. A value of a day or more also loses
-            // everything after the day count, for example "1.02:03:04" becomes "1". Text that does
+            // Parses as double, then truncates to whole seconds; ToString gives "[d.]hh:mm:ss",
+            // so no fraction is shown. A value of a day or more keeps the time after the
+            // day count, for example "1.02:03:04". Text that does
             // not parse throws.
-            return TimeSpan.FromTicks((long)double.Parse(value.ToString())).ToString().Split('.')[0];
+            return TimeSpan.FromTicks((long)double.Parse(value.ToString()) / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond).ToString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
