@@ -47,14 +47,14 @@ namespace vCloud.Windows.Helpers
                         var content = string.Format(reader.ReadToEnd(), path, appName);
                         // The test looks at the script path, not its content. Paths with CJK
                         // ideographs are written in the system ANSI code page. All others are
-                        // written as UTF-8 without a byte-order mark.
+                        // written as UTF-16 with a byte-order mark.
                         if (HasChinese(filePath))
                         {
                             File.WriteAllBytes(filePath, Encoding.Default.GetBytes(content));
                         }
                         else
                         {
-                            File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(content));
+                            File.WriteAllText(filePath, content, Encoding.Unicode);
                         }
                     }
                 }
