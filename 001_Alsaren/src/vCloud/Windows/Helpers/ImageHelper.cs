@@ -93,6 +93,7 @@ namespace vCloud.Windows.Helpers
             {
                 return new byte[] { };
             }
+            using (bitmap)
             using (MemoryStream ms = new MemoryStream())
             {
                 bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
@@ -103,8 +104,10 @@ namespace vCloud.Windows.Helpers
         public void CreateImageThumbnail(string imagePath, string previewImagePath, int width, int height,
             bool keepAspectRatio)
         {
-            var bitmap = GetThumbnailImage(imagePath, width, height, keepAspectRatio);
-            bitmap?.Save(previewImagePath, System.Drawing.Imaging.ImageFormat.Png);
+            using (var bitmap = GetThumbnailImage(imagePath, width, height, keepAspectRatio))
+            {
+                bitmap?.Save(previewImagePath, System.Drawing.Imaging.ImageFormat.Png);
+            }
         }
 
         /// <summary>
@@ -238,7 +241,11 @@ namespace vCloud.Windows.Helpers
                 int newHeight = height;
                 if (keepAspectRatio)
                 {
-                    var sourceSize = Image.FromFile(imagePath).Size;
+                    Size sourceSize;
+                    using (var sourceImage = Image.FromFile(imagePath))
+                    {
+                        sourceSize = sourceImage.Size;
+                    }
                     var ratio = Math.Max(Math.Round((decimal) width / sourceSize.Width, 2),
                         Math.Round((decimal) height / sourceSize.Height, 2));
                     if (ratio > 1)
