@@ -42,9 +42,9 @@ namespace vCloud.Windows.Helpers
             obj.SetValue(PasswordLengthProperty, value);
         }
 
-        public static int GetPasswordFocus(DependencyObject obj)
+        public static bool GetPasswordFocus(DependencyObject obj)
         {
-            return (int) obj.GetValue(PasswordFocusProperty);
+            return (bool) obj.GetValue(PasswordFocusProperty);
         }
 
         public static void SetPasswordFocus(DependencyObject obj, bool value)
