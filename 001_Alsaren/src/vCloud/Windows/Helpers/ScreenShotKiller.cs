@@ -58,8 +58,10 @@ namespace vCloud.Windows.Helpers
         {
             // An empty keyword list starts no polling at all.
             if (keyword.Length == 0) { return; }
-            // Reset clears an earlier Stop signal so the new loop runs. Each call starts one more
-            // polling task.
+            // Reset clears an earlier Stop signal so the new loop runs. A call made while already
+            // started starts no further polling task.
+            if (_isStarted) { return; }
+            _isStarted = true;
             _monitorEvent.Reset();
 		
 			Task.Run(() =>
