@@ -74,6 +74,7 @@ namespace vCloud.Windows.Helpers
 
         public void ExportVideo(string path)
         {
+            _stream?.Dispose();
             var dirArchitectureTemplate = Environment.Is64BitProcess ? "x64" : "x86";
             // On Unix, ffmpeg is resolved from PATH. On Windows, the bundled ffmpeg.exe in the x64
             // or x86 folder matching the process bitness is used.
@@ -118,11 +119,9 @@ namespace vCloud.Windows.Helpers
                         // Each iteration reopens _stream for the next video before converting it,
                         // so the loop must stay sequential.
                         ExportVideo(_viewModel.GetVideoPath(consultationRecordImage.RecordImage));
-                        // Splits on every '.', keeping only the first two pieces: "exam.mp4" with
-                        // count 3 gives "exam3.mp4". A path without a dot throws here, and the
-                        // exception ends the task before the message box.
-                        var splitExportPath = exportPath.Split('.');
-                        ConvertProcess(splitExportPath[0] + count + "." + splitExportPath[1]);
+                        // Inserts count before the file extension: "exam.mp4" with count 3 gives
+                        // "exam3.mp4".
+                        ConvertProcess(Path.Combine(Path.GetDirectoryName(exportPath) ?? string.Empty, Path.GetFileNameWithoutExtension(exportPath) + count + Path.GetExtension(exportPath)));
                         count++;
                     }
                 }
@@ -187,6 +186,10 @@ namespace vCloud.Windows.Helpers
             {
                 Logger.WriteLineError($@"Convert fail!{ex}");
             }
+            finally
+            {
+                _stream?.Dispose();
+            }
         }
 
 
@@ -214,13 +217,14 @@ namespace vCloud.Windows.Helpers
 
             try
             {
-                // This read consumes the first image, which only fixes the output size. The loop
-                // below starts from the image after it.
+                // This read takes the first image to fix the output size. The stream is then
+                // rewound, so the loop below starts from the first image.
                 var bitMap = GetBitmap();
                 if (bitMap != null)
                 {
                     var w = bitMap.Width;
                     var h = bitMap.Height;
+                    _stream.Position = _basePosition;
                     // x264 with 4:2:0 output needs even dimensions, so an odd size loses one
                     // pixel, e.g. 641x481 becomes 640x480.
                     if (w % 2 != 0) w -= 1;
