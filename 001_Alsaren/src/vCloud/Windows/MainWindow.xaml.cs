@@ -212,6 +212,7 @@ namespace vCloud.Windows
             catch (Exception ex)
             {
                 Logger.WriteLineError(string.Format("PlayVideoWindow SaveRecordVideo ex:{0}", ex));
+                return;
             }
             Directory.Delete(recordFolderCachePath, true);
 
@@ -262,6 +263,7 @@ namespace vCloud.Windows
             catch (Exception ex)
             {
                 Logger.WriteLineError(string.Format("MeetingLiveTalkingView StopRecord ex:{0}", ex));
+                return;
             }
             Directory.Delete(recordFolderCachePath, true);
 
@@ -653,11 +655,6 @@ namespace vCloud.Windows
                     e.Cancel = true;
                     //关隐藏界面，但是继续运行
                     var clientConfig = AppManager.Instance.GetManager<IClientConfigurationManager>();
-                    if (clientConfig.IsAllInOneVersion)
-                    {
-                        AppManager.Instance.GetManager<ILocalServerManager>()?.Dispose();
-                        AppManager.Instance.GetManager<IClientConfigurationManager>()?.Dispose();
-                    }
 
                     if (!clientConfig.IsCartSystemVersion)
                     {
@@ -675,6 +672,11 @@ namespace vCloud.Windows
                     SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
 
                     viewModel.Dispose();
+                    if (AppManager.Instance.GetManager<IClientConfigurationManager>().IsAllInOneVersion)
+                    {
+                        AppManager.Instance.GetManager<ILocalServerManager>()?.Dispose();
+                        AppManager.Instance.GetManager<IClientConfigurationManager>()?.Dispose();
+                    }
                     ShutdownApp();
                 }
             }
@@ -1131,7 +1133,11 @@ namespace vCloud.Windows
                                 string destinationPath = item.FilePath;
                                 var sourcePath = Path.GetDirectoryName(item.FilePath.Replace(downloadTempFolder, baseTempFolder));
                                 Directory.CreateDirectory(sourcePath);
-                                DeZip(destinationPath, sourcePath);
+                                if (!DeZip(destinationPath, sourcePath))
+                                {
+                                    Logger.WriteLineError("AddFilesInStepUFileStorage extract failed:" + realFileName);
+                                    continue;
+                                }
                                 Logger.WriteLineInfo("AddFilesInStepUFileStorage realFileName:" + realFileName);
 
                                 Dispatcher.Invoke(() =>
@@ -1199,7 +1205,7 @@ namespace vCloud.Windows
             }
         }
 
-        private void DeZip(string filePath, string outPath)
+        private bool DeZip(string filePath, string outPath)
         {
             using (Process process = new Process())
             {
@@ -1211,7 +1217,8 @@ namespace vCloud.Windows
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.Verb = "runas";
                 process.Start();
-                process.WaitForExit(10000);
+                process.WaitForExit();
+                return process.ExitCode == 0;
             }
         }
 
