@@ -22,6 +22,10 @@ namespace vCloud.Windows.Player
     {
         private readonly VideoDeviceInfo _videoDeviceInfo = null;
 
+        private int _captureWidth;
+
+        private int _captureHeight;
+
         public SuperDevicePusher(string pushUrl,
             string videoDeviceId,
             int audioDeviceId,
@@ -177,6 +181,10 @@ namespace vCloud.Windows.Player
             {
                 case FrameRateMode.Low:
                     capability = GetMinFrameRateCapability();
+                    if (capability.height_ == 0)
+                    {
+                        break;
+                    }
                     OutputWidth = capability.width_;
                     OutputHeight = capability.height_;
                     OutputFrameRate = capability.max_frame_rate_;
@@ -208,6 +216,8 @@ namespace vCloud.Windows.Player
 
             // The layer is rebuilt here because the chosen capability changes OutputWidth and
             // OutputHeight.
+            _captureWidth = OutputWidth;
+            _captureHeight = OutputHeight;
             UpdateResolution();
         }
 
@@ -229,6 +239,8 @@ namespace vCloud.Windows.Player
 
             // Aspect ratio is taken before clamping; e.g. 1920x1080 at Medium gives 1280x720. A
             // zero OutputHeight from an empty capability yields an infinite or NaN scale.
+            OutputWidth = _captureWidth;
+            OutputHeight = _captureHeight;
             double scale = (double)OutputWidth / OutputHeight;
             if (OutputHeight > outputVideoHeight)
             {
@@ -281,7 +293,7 @@ namespace vCloud.Windows.Player
             cameraLayerConfig.base_.cb_size_ = (uint)MarshalRuntime.SizeOf(cameraLayerConfig);
             // The unmanaged copy is freed on both the failure and success paths.
             IntPtr rgbLayerConfigPtr = MarshalRuntime.AllocHGlobal(MarshalRuntime.SizeOf(cameraLayerConfig));
-            MarshalRuntime.StructureToPtr(cameraLayerConfig, rgbLayerConfigPtr, true);
+            MarshalRuntime.StructureToPtr(cameraLayerConfig, rgbLayerConfigPtr, false);
 
             result = Environment.Is64BitProcess
                 ? NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(PusherHandle, 0, rgbLayerConfigPtr, 2, 0, IntPtr.Zero)
