@@ -50,9 +50,9 @@ namespace vCloud.Windows.Report
                 StartInfo =
                 {
                     FileName = reportFilePath,
-                    Verb = "Print",
+                    Verb = string.IsNullOrEmpty(printerName) ? "Print" : "PrintTo",
                     UseShellExecute = true,
-                    Arguments = printerName
+                    Arguments = string.IsNullOrEmpty(printerName) ? printerName : "\"" + printerName + "\""
                 }
             };
             process.Start();
