@@ -37,9 +37,9 @@ namespace vCloud.Windows.ReportTemplate.Converters
             if (reportSection is ReportTitleSection reportTitleSection)
             {
                 var textBlocks = new List<TextBlock>();
-                // Titles are ordered by Index, and the first rowCount of them become text rows, so
-                // the loop assumes logo entries sort after every text title.
-                var titles = reportTitleSection.ReportTitels.OrderBy(t => t.Index).ToList();
+                // Text titles are ordered by Index, and each of them becomes a text row; logo
+                // entries are handled separately below.
+                var titles = reportTitleSection.ReportTitels.Where(t => t.ReportTitleType != ReportTitleType.Logo).OrderBy(t => t.Index).ToList();
                 var rowCount = titles.Count(t => t.ReportTitleType != ReportTitleType.Logo);
                 // With a single text row the row is auto-sized; with more, each row is fixed at
                 // 38, e.g. three titles give a grid 114 high.
@@ -79,8 +79,8 @@ namespace vCloud.Windows.ReportTemplate.Converters
                     this.GenerateRowDefinitions(rowCount, logoGrid);
                     logoGrid.ColumnDefinitions.Clear();
                     Grid.SetRow(logoImage, 0);
-                    // SetRowSpan is given rowCount, so a title made up only of a logo passes zero.
-                    Grid.SetRowSpan(logoImage, rowCount);
+                    // SetRowSpan is given rowCount, but at least one for a title made up only of a logo.
+                    Grid.SetRowSpan(logoImage, Math.Max(1, rowCount));
                     logoGrid.Children.Add(logoImage);
 
                     // Text blocks aligned differently from the logo go straight into the title
@@ -126,7 +126,7 @@ namespace vCloud.Windows.ReportTemplate.Converters
                     // The logo grid spans every title row, so it overlays the plain text rows
                     // rather than adding a row of its own.
                     Grid.SetRow(logoGrid, 0);
-                    Grid.SetRowSpan(logoGrid, rowCount);
+                    Grid.SetRowSpan(logoGrid, Math.Max(1, rowCount));
                     titleGrid.Children.Add(logoGrid);
                 }
                 else
