@@ -61,6 +61,8 @@ namespace vCloud.Windows.Resources.AlsarenDisplayer
             // Any DataContext change drops the previous image's overlay, so shapes never carry
             // over to another view model.
             AICanvas.Children.Clear();
+            _drawAIRectangleInfo = null;
+            _currentAIRectInfos = null;
             if (e.OldValue != null)
             {
                 _viewModel = e.OldValue as ImageDisplayerViewModel;
@@ -178,14 +180,13 @@ namespace vCloud.Windows.Resources.AlsarenDisplayer
         private void OnAIOutLineChanged(object sender, EventArgs e)
         {
             // Shapes are drawn only while IsHideAI is true; otherwise the canvas is emptied.
-            if (_viewModel.IsHideAI)
+            if (_viewModel != null && _viewModel.IsHideAI)
             {
+                // Each call rebuilds the whole overlay, so repeated events do not stack
+                // duplicate shapes, and an image without findings shows none.
+                AICanvas.Children.Clear();
                 if (_currentAIRectInfos != null && _currentAIRectInfos.Count > 0)
                 {
-
-                    // Each call rebuilds the whole overlay, so repeated events do not stack
-                    // duplicate shapes.
-                    AICanvas.Children.Clear();
                     // Numbers start at 1 and follow list order. Every finding gets a number, even
                     // one without a contour.
                     int i = 1;
