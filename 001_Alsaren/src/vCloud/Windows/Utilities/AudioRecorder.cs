@@ -112,7 +112,7 @@ namespace vCloud.Windows.Utilities
                 if (!_closed)
                 {
                     string outputPath = AudioPathHelper.GetAudioOutputPath(AudioType.wav);
-                    MyMciSendString($"save recsound {outputPath}", "", 0, 0);
+                    MyMciSendString($"save recsound \"{outputPath}\"", "", 0, 0);
                     MyMciSendString("close recsound ", "", 0, 0);
 
                     _stopwatch.Stop();
