@@ -137,6 +137,7 @@ namespace vCloud.Windows.Utilities
             private int _height = 1080;
 
             private CancellationTokenSource _tokenSource;
+            private Task _postTask;
             private Bitmap _redBitmap;
             private Bitmap _blueBitmap;
             private Rectangle _rect;
@@ -208,6 +209,14 @@ namespace vCloud.Windows.Utilities
             {
                 // The posting loop is cancelled before the handle is stopped and closed.
                 _tokenSource?.Cancel();
+                try
+                {
+                    _postTask?.Wait();
+                }
+                catch (AggregateException)
+                {
+                }
+                _postTask = null;
 
                 if (_pusherhandler != IntPtr.Zero)
                 {
@@ -390,7 +399,7 @@ namespace vCloud.Windows.Utilities
                 // count flips between 0 and 1, so red and blue frames alternate.
                 int count = 0;   // 用于红蓝色块处理
 
-                Task.Run(async () =>
+                _postTask = Task.Run(async () =>
                 {
                     while (!_tokenSource.IsCancellationRequested)
                     {
@@ -453,6 +462,12 @@ namespace vCloud.Windows.Utilities
                     Logger.WriteLineError("Free Image failed.");
                 }
                 _images = null;
+
+                if (_frameData != IntPtr.Zero)
+                {
+                    Marshal.FreeHGlobal(_frameData);
+                    _frameData = IntPtr.Zero;
+                }
             }
         }
 
