@@ -96,6 +96,7 @@ namespace vCloud.Windows.Utilities
                 if (_selectedMicDevice != null)
                 {
                     _wasapiCapture = new WasapiCapture(_selectedMicDevice);
+                    _wasapiCapture.DataAvailable += (s, a) => _bufferedWaveProvider?.AddSamples(a.Buffer, 0, a.BytesRecorded);
                 }
 
                 if (_wasapiCapture != null)
