@@ -102,7 +102,7 @@ namespace vCloud.Windows.Views.AgentSetting
         }
         private void CreateBrowser()
         {
-            _chrome = new ChromiumWebBrowser { BrowserSettings = new BrowserSettings(false) { WebSecurity = CefState.Disabled } };
+            _chrome = new ChromiumWebBrowser { BrowserSettings = new BrowserSettings(false) { WebSecurity = CefState.Enabled } };
             _chrome.MenuHandler = new MenuHandler();
             CefSharpSettings.WcfEnabled = true;
             _chrome.JavascriptObjectRepository.NameConverter = null;
