@@ -104,9 +104,14 @@ namespace vCloud.Windows.Views.BastCase
         }
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            _viewModel = this.DataContext as OverseasWonderfulCaseListViewModel;
-            // The browser is created on each DataContext change and throws if the new context is
-            // not an OverseasWonderfulCaseListViewModel.
+            var viewModel = this.DataContext as OverseasWonderfulCaseListViewModel;
+            if (viewModel == null)
+            {
+                return;
+            }
+            _viewModel = viewModel;
+            // The browser is created on each DataContext change and is skipped if the new context
+            // is not an OverseasWonderfulCaseListViewModel.
             _chromWebView = new ChromiumWebBrowser(_viewModel.WonderfulCaseListViewModel.Url)
             {
                 BrowserSettings = new BrowserSettings { WebSecurity = CefState.Enabled, }
