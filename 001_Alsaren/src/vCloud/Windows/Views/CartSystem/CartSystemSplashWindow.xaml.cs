@@ -57,6 +57,8 @@ namespace vCloud.Windows.Views.CartSystem
             //Cart图像系统才单独关闭.
             if (!AppManager.Instance.GetManager<IClientConfigurationManager>().IsCartSystemVersion)
             { return; }
+            // Wait until the splash thread has created and loaded the window.
+            _splashManualResetEvent?.WaitOne();
             lock (Mutex)
             {
                 if (_window != null)
