@@ -40,7 +40,7 @@ namespace vCloud.Windows.Views.CartSystem
             {
                 BrowserSettings = new BrowserSettings
                 {
-                    WebSecurity = CefState.Disabled
+                    WebSecurity = CefState.Enabled
                 }
             };
             var binder = BindingOptions.DefaultBinder;
