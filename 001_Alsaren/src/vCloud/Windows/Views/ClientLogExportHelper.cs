@@ -42,8 +42,8 @@ namespace vCloud.Windows.Views
                 return await Task.Run(() =>
                 {
                     CopyDirectory(vCloudFolder.FullName, tempPath);
-                    // Both sources copy into the same staging folder; File.Copy does not
-                    // overwrite, so a file name present in both throws and fails the export.
+                    // Both sources copy into the same staging folder; a file name present in
+                    // both is overwritten by the later copy.
                     CopyDirectory(executeFolder, tempPath);
                     var zipFile = outputPath + ".zip";
                     ZipHelper.Zips(tempPath, zipFile);
@@ -93,7 +93,7 @@ namespace vCloud.Windows.Views
             foreach (var fileName in Directory.GetFiles(srcPath).Where(c => IsValidFiles(c)))
             {
                 var path = IOPath.Combine(desPath, IOPath.GetFileName(fileName));
-                File.Copy(fileName, path);
+                File.Copy(fileName, path, true);
             }
 
             foreach (var dir in Directory.GetDirectories(srcPath).Where(c => IsValidDirectory(c)))
