@@ -91,8 +91,8 @@ namespace vCloud.Windows.Views.CloudDisk
                             // name.
                             fileName = GetLeafName(downloadItem.SuggestedFileName);
                         }
-                        var userName = System.IO.Path.GetFileName(System.Security.Principal.WindowsIdentity.GetCurrent().Name);
-                        callback.Continue(@"C:\Users\" + userName + @"\Downloads\" + fileName, true);
+                        var downloadsFolder = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), "Downloads");
+                        callback.Continue(System.IO.Path.Combine(downloadsFolder, fileName), true);
                     }
                 }
             }
