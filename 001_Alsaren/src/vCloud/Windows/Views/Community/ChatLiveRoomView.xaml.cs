@@ -401,6 +401,7 @@ namespace vCloud.Windows.Views.Community
         private async void SaveRecordVideo()
         {
             bool retried = false;
+            bool failed = false;
             try
             {
                 System.Windows.Forms.FolderBrowserDialog saveFileDlg = new System.Windows.Forms.FolderBrowserDialog();
@@ -463,13 +464,22 @@ namespace vCloud.Windows.Views.Community
             catch (Exception ex)
             {        
                 Logger.WriteLineError($"MeetingLiveTalkingView StopRecord ex:{ex}");
+                failed = true;
             }
 
-            // The cache folder is removed even when the dialog was cancelled or the copy threw.
-            // Only the outer call of a retry leaves it in place.
-            if (!retried)
+            // The cache folder is removed even when the dialog was cancelled, but not when saving
+            // threw: it then keeps the only copy of the recording. The outer call of a retry
+            // leaves it in place.
+            if (!retried && !failed)
             {
-                Directory.Delete(_recordFolderCachePath, true);
+                try
+                {
+                    Directory.Delete(_recordFolderCachePath, true);
+                }
+                catch (Exception ex)
+                {
+                    Logger.WriteLineError($"MeetingLiveTalkingView delete cache ex:{ex}");
+                }
             }
         }
 
