@@ -27,6 +27,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.RegisterAccount
                     OnSendVerifyCodeEnableChange();
 
                     SendVerifyCommand.OnCanExecuteChanged();
+                    OnSubmitCommandIsEnable();
                 }
             }
         }
