@@ -75,6 +75,18 @@ namespace Alsaren.IUS.Common.Tests.IUS
             Assert.Equal(30, ((IntParameter)again["ConnectionTimeout"]).Value);
         }
 
+        // A section with no parameter left still writes, and so does a file with no section.
+        [Fact]
+        public void SectionsWithoutParametersAreStillWritten()
+        {
+            var format = new FormatSerializableParameter();
+            var nl = Environment.NewLine;
+
+            var text = format.WriteSectionsFormat(new List<ISerializableParameterSection> { new SerializableParameterSection { Name = "ConnectInfo" } });
+            Assert.Equal("{" + nl + "    \"ConnectInfo\": {" + nl + "    }" + nl + "}" + nl, text);
+            Assert.Equal("{" + nl + "}" + nl, format.WriteSectionsFormat(new List<ISerializableParameterSection>()));
+        }
+
         [Fact]
         public void ValueOfTheWrongKindFailsTheSection()
         {
