@@ -1,7 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
+using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels;
@@ -9,6 +14,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using vCloud.Server;
 using vCloud.Windows.Tests.Common;
+using vCloud.Windows.Tests.Displayers;
 using Xunit;
 
 namespace vCloud.Windows.Tests.Views
@@ -69,11 +75,29 @@ namespace vCloud.Windows.Tests.Views
 
             using (var again = new CloudClientRun(_server, "tom", "t-pass", _folder))
             {
+                var teaching = again.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>();
                 var terms = OpenTerms(again);
+                TermApplicationViewModel application = null;
                 TermItemViewModel kept = null;
-                again.Ui(() => kept = terms.TermTemplate.Categories.First().Applications.First().ShowItems.FirstOrDefault(i => i.ItemDescription == "Small cyst, 4 mm"));
+                again.Ui(() => kept = (application = terms.TermTemplate.Categories.First().Applications.First()).ShowItems.FirstOrDefault(i => i.ItemDescription == "Small cyst, 4 mm"));
                 Assert.Equal("Simple cyst", kept?.ItemSummary);
                 Assert.True(kept.IsUserdefined);
+
+                // Its Delete, confirmed Yes, removes it; leaving the page stores the template without it.
+                again.Ui(() =>
+                {
+                    AppManager.Instance.GetManager<IUIManager>().RegisterMessageBoxCreator((title, message, buttons, owner, no, yes) =>
+                        new InterfaceDouble<IMessageBox>().Answer("ShowAsync", args => Task.FromResult(MessageBoxResult.Yes)).Object);
+                    kept.DeleteItem.Execute(null);
+                });
+                Assert.True(again.Until(() => application.ShowItems.All(i => i.ItemDescription != "Small cyst, 4 mm")));
+                again.Ui(() => teaching.ClickCommand.Execute(null));
+            }
+
+            using (var third = new CloudClientRun(_server, "tom", "t-pass", _folder))
+            {
+                var terms = OpenTerms(third);
+                third.Ui(() => Assert.DoesNotContain(terms.TermTemplate.Categories.First().Applications.First().ShowItems, i => i.ItemDescription == "Small cyst, 4 mm"));
             }
         }
 
