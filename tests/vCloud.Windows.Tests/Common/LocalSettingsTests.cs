@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading.Tasks;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Local;
 using vCloud.Server;
@@ -36,6 +37,38 @@ namespace vCloud.Windows.Tests.Common
                 Assert.Equal("pa55:word", profile.AccountPassord);
                 Assert.True(profile.IsRememberPassword);
                 Assert.False(profile.AutoLogin);
+            }
+        }
+
+        // On the next log-on doctor no longer wants it remembered: the stored profile drops the password.
+        [Fact]
+        public void APasswordNoLongerRememberedLeavesTheProfile()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "vcloud-profile-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (new CloudClientRun(_server, "doctor", "pa55:word", folder, onLogOnPage: login =>
+                {
+                    login.IsRememberPassword = true;
+                    return Task.CompletedTask;
+                }))
+                {
+                }
+
+                using (new CloudClientRun(_server, "doctor", "pa55:word", folder, onLogOnPage: login =>
+                {
+                    login.IsRememberPassword = false;
+                    return Task.CompletedTask;
+                }))
+                {
+                    var profile = new LocalDataManager().ProfileOfLastLogin;
+                    Assert.False(profile.IsRememberPassword);
+                    Assert.Equal(string.Empty, profile.AccountPassord);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
     }
