@@ -388,56 +388,63 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                 return fileDatas;
             }
 
-            // A separate leaf goes to the storage server for each call. The main _clientLeaf is
-            // used only once, to resolve the URL if it is still empty.
+            // A separate leaf goes to the storage server for each call and is closed when the call
+            // ends. The main _clientLeaf is used only once, to resolve the URL if it is still empty.
             var leaf = LeafCreator(StorageServerUrl());
-            var token = leaf.ApplyToken();
-            // A timeout of 0 is passed through unchanged. What zero means is decided by
-            // ClientLeaf.Send.
-            var receivedMessage = leaf.Send(token, new GetFilesRequest(fileNames), timeout);
-            var success = GetFilesSuccess.Convert(receivedMessage);
-            if (success != null)
+            try
             {
-                foreach (var fileData in success.FileDatas)
+                var token = leaf.ApplyToken();
+                // A timeout of 0 is passed through unchanged. What zero means is decided by
+                // ClientLeaf.Send.
+                var receivedMessage = leaf.Send(token, new GetFilesRequest(fileNames), timeout);
+                var success = GetFilesSuccess.Convert(receivedMessage);
+                if (success != null)
                 {
-                    // Cancellation is checked before and after each file is buffered. Files
-                    // already added are kept, so a cancelled call returns a partial list and does
-                    // not throw.
-                    if (cancelTokenSource != null && cancelTokenSource.IsCancellationRequested)
+                    foreach (var fileData in success.FileDatas)
                     {
-                        break;
-                    }
-
-                    using (var ms = new MemoryStream())
-                    {
-                        // 这里本来是按块读取，现在改为块一次性读取，失去了取消操作，因为块数据少，此处应该没有问题
-                        BufferSaver.Save(fileData, ms);
+                        // Cancellation is checked before and after each file is buffered. Files
+                        // already added are kept, so a cancelled call returns a partial list and does
+                        // not throw.
                         if (cancelTokenSource != null && cancelTokenSource.IsCancellationRequested)
                         {
                             break;
                         }
 
-                        fileDatas.Add(ms.ToArray());
+                        using (var ms = new MemoryStream())
+                        {
+                            // 这里本来是按块读取，现在改为块一次性读取，失去了取消操作，因为块数据少，此处应该没有问题
+                            BufferSaver.Save(fileData, ms);
+                            if (cancelTokenSource != null && cancelTokenSource.IsCancellationRequested)
+                            {
+                                break;
+                            }
+
+                            fileDatas.Add(ms.ToArray());
+                        }
                     }
+                }
+                else
+                {
+                    // A non-success reply is mapped to an exception, from most specific to least: the
+                    // error description, then the result code, then the message tag.
+                    var result = ResultMessage.Convert(receivedMessage);
+                    if (null != result)
+                    {
+                        var errorResult = ErrorResult.From(result);
+                        if (null != errorResult)
+                        {
+                            throw new InvalidOperationException(errorResult.Description);
+                        }
+
+                        throw new InvalidOperationException(string.Format("Get files Failed, code: {0}", result.ResultCode));
+                    }
+
+                    throw new InvalidOperationException(string.Format("Get files Failed, tag: {0}", receivedMessage.Tag));
                 }
             }
-            else
+            finally
             {
-                // A non-success reply is mapped to an exception, from most specific to least: the
-                // error description, then the result code, then the message tag.
-                var result = ResultMessage.Convert(receivedMessage);
-                if (null != result)
-                {
-                    var errorResult = ErrorResult.From(result);
-                    if (null != errorResult)
-                    {
-                        throw new InvalidOperationException(errorResult.Description);
-                    }
-
-                    throw new InvalidOperationException(string.Format("Get files Failed, code: {0}", result.ResultCode));
-                }
-
-                throw new InvalidOperationException(string.Format("Get files Failed, tag: {0}", receivedMessage.Tag));
+                leaf.Close();
             }
 
             return fileDatas;
