@@ -55,8 +55,6 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
         {
             _messageManager = AppManager.Instance.GetManager<IMessageManager>();
 
-            _messageManager.ReceiveFileDataQueue.FileDataReceived += OnFileReceived;
-
             string imageToken;
             string previewImageToken;
             if (vCloudClient.ImageMessageParameter.TryParseSelfSendContent(message.Content,
@@ -104,6 +102,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
         {
             if (_transferId == e.TransferId && e.Status == MessageStatus.ReceiveSuccess)
             {
+                _messageManager.ReceiveFileDataQueue.FileDataReceived -= OnFileReceived;
                 PreviewImage = File.ReadAllBytes(_previewImagePath);
                 _hasDownloaded = true;
             }
@@ -113,8 +112,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels.Messa
         {
             // The placeholder stays until OnFileReceived reads the finished preview file.
             PreviewImage = LoadImageHelper.LoadImageBytes("ImageDownloading", false);
+            _messageManager.ReceiveFileDataQueue.FileDataReceived += OnFileReceived;
             _transferId = _messageManager.ReceiveFileDataQueue.Enqueue(TableId, MessageId, _previewImageToken,
                                                                        DownloadDataType.Image);
+        }
+
+        public override void Dispose()
+        {
+            _messageManager.ReceiveFileDataQueue.FileDataReceived -= OnFileReceived;
+            base.Dispose();
         }
     }
 }
