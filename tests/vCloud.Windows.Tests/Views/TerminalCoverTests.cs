@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels.Albume;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
@@ -13,6 +14,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Page;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Account.ViewModels.AssignTerminal;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.LiveUS.ViewModels;
+using Newtonsoft.Json;
 using vCloud.Server;
 using vCloud.Windows.Tests.Common;
 using Xunit;
@@ -23,7 +25,8 @@ namespace vCloud.Windows.Tests.Views
     /// A terminal's cover changed from its page, on the cloud server stand-in: the terminal's page (ChangeTerminalInfoWindow,
     /// as My terminals opens it for one's terminal) opens its cover (TerminalCoverImageWindow), whose change opens the
     /// gallery; the picture picked there is previewed (PreviewTerminalCoverWindow) and confirmed. Logging on afresh, the
-    /// Live page's terminal list shows the new cover.
+    /// Live page's terminal list shows the new cover. The add terminal page (AddNewTerminalView) lists the organisations
+    /// of the place chosen.
     /// </summary>
     public class TerminalCoverTests : IDisposable
     {
@@ -78,6 +81,28 @@ namespace vCloud.Windows.Tests.Views
             {
                 var live = doctor.WaitShown<ITerminalsPageViewModel, TerminalsPageViewModel>();
                 Assert.True(doctor.Until(() => live.Terminals.SingleOrDefault()?.TerminalAvatar?.SequenceEqual(cover) == true));
+            }
+        }
+
+        [Fact]
+        public void AForeignCountryChosenOnTheAddTerminalPageListsTheOrganisationsOfItsCity()
+        {
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                // The places the client offers (its Region.json, read once the client runs).
+                var country = RegionHelper.GetCountryNames().Skip(1).First(c => RegionHelper.GetOtherCountryCities(c).Any());
+                var city = RegionHelper.GetOtherCountryCities(country).First();
+                File.WriteAllText(Path.Combine(_server.Folder, "organizations.json"), JsonConvert.SerializeObject(new[]
+                {
+                    new Organization { Id = "o-f", Name = "City clinic", Country = country, City = city }
+                }));
+                AddNewTerminalViewModel add = null;
+                doctor.Ui(() => add = new AddNewTerminalViewModel(string.Empty, false, true));
+                // The page opens on China's first province and city and loads their organisations first.
+                Assert.True(doctor.Until(() => !add.IsBusy));
+                doctor.Ui(() => add.SelectedCountry = country);
+                Assert.True(doctor.Until(() => add.OrganizationList.SingleOrDefault()?.OrganizationName == "City clinic"));
+                doctor.Ui(add.Dispose);
             }
         }
     }
