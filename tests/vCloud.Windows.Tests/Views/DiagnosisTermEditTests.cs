@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -23,7 +24,8 @@ namespace vCloud.Windows.Tests.Views
     /// The terms page (DiagnosisTermView over the DiagnosisTerm plugin's TermsViewViewModel, opened by the main tool
     /// bar's EntryEditor) on a second visit: an item added to the shipped template's application shows in its list,
     /// its Edit opens TermItemEditorWindow, whose Confirm changes it; leaving the page stores it, and the client
-    /// started again on its data folder shows it so on the page.
+    /// started again on its data folder shows it so on the page. An item's description is taken once per application,
+    /// also while the item search hides it.
     /// </summary>
     public class DiagnosisTermEditTests : IDisposable
     {
@@ -98,6 +100,43 @@ namespace vCloud.Windows.Tests.Views
             {
                 var terms = OpenTerms(third);
                 third.Ui(() => Assert.DoesNotContain(terms.TermTemplate.Categories.First().Applications.First().ShowItems, i => i.ItemDescription == "Small cyst, 4 mm"));
+            }
+        }
+
+        [Fact]
+        public void ADescriptionHiddenByTheItemSearchIsRefusedForASecondItem()
+        {
+            using (var tom = new CloudClientRun(_server, "tom", "t-pass", _folder))
+            {
+                // The message box window (MessageBoxWindow) can't open here: the warnings it shows are kept.
+                var warnings = new ConcurrentQueue<string>();
+                AppManager.Instance.GetManager<IUIManager>().RegisterMessageBoxCreator((title, message, buttons, owner, negative, positive) =>
+                    new InterfaceDouble<IMessageBox>().Answer("ShowAsync", args =>
+                    {
+                        warnings.Enqueue(message);
+                        return Task.FromResult(MessageBoxResult.Ok);
+                    }).Object);
+                tom.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>();
+                var terms = OpenTerms(tom);
+                TermApplicationViewModel application = null;
+                tom.Ui(() =>
+                {
+                    application = terms.TermTemplate.Categories.First().Applications.First();
+                    application.NewDescription = "Small cyst";
+                    application.NewSummary = "Cyst";
+                    application.CreateItem.Execute(null);
+                });
+                Assert.True(tom.Until(() => application.TermItems.Any(i => i.ItemDescription == "Small cyst")));
+
+                tom.Ui(() =>
+                {
+                    application.ItemDescriptionSearchKeyword = "polyp";
+                    application.NewDescription = "Small cyst";
+                    application.NewSummary = "Cyst";
+                    application.CreateItem.Execute(null);
+                });
+                Assert.True(tom.Until(() => warnings.Contains("ExistSameName")));
+                tom.Ui(() => Assert.Single(application.TermItems, i => i.ItemDescription == "Small cyst"));
             }
         }
 
