@@ -125,11 +125,15 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         }
 
         /// <summary>
-        /// Raised for any finished record; the handler does not compare the record id with this
-        /// page's record.
+        /// Raised for any finished record; only this page's record switches the buttons.
         /// </summary>
         private void OnExamRecordFinished(object sender, ExamRecordFinishedArgs eventArg)
         {
+            if (eventArg.ExamRecordId != _examRecordId)
+            {
+                return;
+            }
+
             WriteReportCommand.IsVisible = false;
             ShareExamRecordCommand.IsVisible = false;
             FinishCommand.IsVisible = false;
