@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Alsaren.IUS.Common.ConfigModel.Parameters;
+using Alsaren.IUS.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.Enums;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
@@ -137,6 +139,36 @@ namespace vCloud.Windows.Tests.Views
                 });
                 Assert.True(tom.Until(() => warnings.Contains("ExistSameName")));
                 tom.Ui(() => Assert.Single(application.TermItems, i => i.ItemDescription == "Small cyst"));
+            }
+        }
+
+        [Fact]
+        public void RemovingATemplateThatIsNotTheDefaultKeepsTheDefault()
+        {
+            using (var tom = new CloudClientRun(_server, "tom", "t-pass", _folder))
+            {
+                var terms = OpenTerms(tom);
+                var source = AppManager.Instance.GetManager<ISystemManager>().GetParameter<EnumStringParameter>("DiagnoseTermSource");
+                Assert.Equal("Abdomen", source.Value);
+                var defaultName = terms.DefaultTemplateName;
+
+                // The shipped template, exported, is imported twice under new names; each goes to the top of the list.
+                tom.Ui(() =>
+                {
+                    terms.ExportTemplate(_folder);
+                    foreach (var name in new[] { "First", "Second" })
+                    {
+                        var import = new ImportTemplateViewModel(Path.Combine(_folder, "Abdomen_" + TranslateHelper.CurrentLanguage + ".json")) { TemplateName = name };
+                        import.SubmitCommand.Execute(null);
+                    }
+                });
+                Assert.Equal(new[] { "Second", "First", "Abdomen" }, terms.TermTemplates.Select(t => t.Name));
+
+                // Removed (as its Remove, answered Yes, removes it), the list selects the next one; the default stays.
+                tom.Ui(() => AppManager.Instance.GetManager<IDiagnosisTermManager>().RemoveTemplate(terms.TermTemplates.First()));
+                Assert.Equal("First", terms.SelectedTermTemplate.Name);
+                Assert.Equal("Abdomen", source.Value);
+                Assert.Equal(defaultName, terms.DefaultTemplateName);
             }
         }
 
