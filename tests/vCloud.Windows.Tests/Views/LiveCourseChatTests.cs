@@ -94,6 +94,32 @@ namespace vCloud.Windows.Tests.Views
             }
         }
 
+        [Fact]
+        public void AStudentHiddenByTheMembersSearchStillGetsWhatTheTeacherGivesHim()
+        {
+            using (var sue = new CloudClientRun(_server, "sue", "s-pass"))
+            using (var tom = new ClientManager())
+            {
+                Assert.Equal(LoginStatus.Success, tom.Login("tom", "t-pass", LoginSource.PersonalComputer));
+                var page = Enter<IStudentLiveCoursePageViewModel, StudentLiveCoursePageViewModel>(sue);
+                LiveUsCourseMemberViewModel al = null;
+                Assert.True(sue.Until(() => (al = page.Members?.SingleOrDefault(m => m.Id == "acc-a")) != null));
+                sue.Ui(() => page.SearchViewModel.SearchBarText = "sue");
+                Assert.DoesNotContain(al, page.Members);
+
+                // The teacher mutes al, lets the whole class speak again, and makes al his assistant.
+                Assert.True(tom.Teaching.SetStudentSpeakingStateAsync("c-1", new[] { "acc-a" }, StudentState.NoSpeaking, false).Result);
+                Assert.True(sue.Until(() => al.IsNoSpeaking));
+                Assert.True(tom.Teaching.SetStudentSpeakingStateAsync("c-1", new[] { "acc-a", "acc-s" }, StudentState.Normal, true).Result);
+                Assert.True(sue.Until(() => !al.IsNoSpeaking));
+                Assert.True(tom.Teaching.AppointOrCancelAssistantAsync("c-1", "acc-a", true).Result);
+                Assert.True(sue.Until(() => al.IsAssistant));
+
+                sue.Ui(() => page.SearchViewModel.SearchBarText = string.Empty);
+                Assert.Contains(al, page.Members);
+            }
+        }
+
         /// <summary>
         /// The course's Enter on the teaching page, and the course page it shows once its chat is there.
         /// </summary>
