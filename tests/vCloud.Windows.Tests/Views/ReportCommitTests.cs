@@ -160,5 +160,28 @@ namespace vCloud.Windows.Tests.Views
                 Assert.Equal(vCloud.Windows.Helpers.ImageHelper.CreateQrCodePng($"127.0.0.1:{_server.Server.Port}/{stored.Id}", 300), qr.QrCodeData);
             }
         }
+
+        [Fact]
+        public void FinishingOneSharedRecordLeavesAnotherOpenRecordOpen()
+        {
+            _server.Server.Data.Records.Add(new Record { Id = "r2", CreateTime = DateTime.UtcNow.AddHours(-2), TerminalId = "t-a", PatientId = "p-8" });
+            typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                // Both records open as a click on their message in the chat opens one (ExamRecordWindow), not finished.
+                ExamRecordInfoViewModel first = null, second = null;
+                doctor.Ui(() =>
+                {
+                    first = new ExamRecordInfoViewModel(new ShareExamRecordMessageParameter(null, "r1", "", "", ""));
+                    second = new ExamRecordInfoViewModel(new ShareExamRecordMessageParameter(null, "r2", "", "", ""));
+                });
+                Assert.True(doctor.Until(() => !first.IsBusy && !second.IsBusy && !first.ReviewReportCommand.IsVisible && !second.ReviewReportCommand.IsVisible));
+
+                // The first one's Finish finishes r1: its page turns to review, r2's stays open for a report.
+                doctor.Ui(() => first.FinishCommand.Execute(null));
+                Assert.True(doctor.Until(() => first.ReviewReportCommand.IsVisible && !first.FinishCommand.IsVisible));
+                Assert.True(second.WriteReportCommand.IsVisible && second.FinishCommand.IsVisible && !second.ReviewReportCommand.IsVisible);
+            }
+        }
     }
 }
