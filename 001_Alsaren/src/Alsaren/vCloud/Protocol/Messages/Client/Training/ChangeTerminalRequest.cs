@@ -57,7 +57,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static ChangeTerminalRequest Convert(Message message)
         {
             // Only the tag is checked here; the fields are read in the constructor.
-            return (message.Tag != TrainingTags.ChangeTerminalRequest ? null : new ChangeTerminalRequest(message));
+            return (message == null || message.Tag != TrainingTags.ChangeTerminalRequest ? null : new ChangeTerminalRequest(message));
         }
     }
 }
