@@ -70,7 +70,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         {
             // Also used as the item selector when channel lists are decoded in
             // CourseChannelMessage.
-            return (message.Tag != TrainingTags.ChannelMessage ? null : new ChannelMessage(message));
+            return (message == null || message.Tag != TrainingTags.ChannelMessage ? null : new ChannelMessage(message));
         }
     }
 
