@@ -57,7 +57,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static CourseStateChangedNotification Convert(Message message)
         {
             // Only the tag is compared.
-            return (message.Tag != TrainingTags.CourseStateChangedNotification ? null : new CourseStateChangedNotification(message));
+            return (message == null || message.Tag != TrainingTags.CourseStateChangedNotification ? null : new CourseStateChangedNotification(message));
         }
     }
 
