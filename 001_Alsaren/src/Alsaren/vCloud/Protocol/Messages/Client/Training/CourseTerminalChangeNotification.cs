@@ -66,7 +66,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static CourseTerminalChangeNotification Convert(Message message)
         {
             // The message is decoded only when the tag matches.
-            return (message.Tag != TrainingTags.CourseTerminalChangeNotification ? null : new CourseTerminalChangeNotification(message));
+            return (message == null || message.Tag != TrainingTags.CourseTerminalChangeNotification ? null : new CourseTerminalChangeNotification(message));
         }
     }
 
