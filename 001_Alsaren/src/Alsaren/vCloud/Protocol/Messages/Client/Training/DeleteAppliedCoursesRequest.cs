@@ -43,7 +43,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static DeleteAppliedCoursesRequest Convert(Message message)
         {
             // Only the tag is compared; the field is read in the constructor.
-            return (message.Tag != TrainingTags.DeleteAppliedCoursesRequest ? null : new DeleteAppliedCoursesRequest(message));
+            return (message == null || message.Tag != TrainingTags.DeleteAppliedCoursesRequest ? null : new DeleteAppliedCoursesRequest(message));
         }
 
     }
