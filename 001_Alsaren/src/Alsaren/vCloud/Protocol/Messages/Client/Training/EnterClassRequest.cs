@@ -54,7 +54,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static EnterClassRequest Convert(Message message)
         {
             // Only the tag is compared.
-            return (message.Tag != TrainingTags.EnterClassRequest ? null : new EnterClassRequest(message));
+            return (message == null || message.Tag != TrainingTags.EnterClassRequest ? null : new EnterClassRequest(message));
         }
  
     }
