@@ -108,7 +108,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static EnterClassResult Convert(Message message)
         {
             // The message is decoded only when the tag matches.
-            return (message.Tag != TrainingTags.EnterClassResult ? null : new EnterClassResult(message));
+            return (message == null || message.Tag != TrainingTags.EnterClassResult ? null : new EnterClassResult(message));
         }
     }
 }
