@@ -35,7 +35,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static FindAllCoursesRequest Convert(Message message)
         {
             // The tag is the entire content of this request.
-            return (message.Tag != TrainingTags.FindAllCoursesRequest ? null : new FindAllCoursesRequest(message));
+            return (message == null || message.Tag != TrainingTags.FindAllCoursesRequest ? null : new FindAllCoursesRequest(message));
         }
     }
 }
