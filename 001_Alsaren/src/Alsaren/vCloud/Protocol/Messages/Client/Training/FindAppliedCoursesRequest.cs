@@ -63,7 +63,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static FindAppliedCoursesRequest Convert(Message message)
         {
             // Only the tag is compared.
-            return (message.Tag != TrainingTags.FindAppliedCoursesRequest ? null : new FindAppliedCoursesRequest(message));
+            return (message == null || message.Tag != TrainingTags.FindAppliedCoursesRequest ? null : new FindAppliedCoursesRequest(message));
         }
     }
 }
