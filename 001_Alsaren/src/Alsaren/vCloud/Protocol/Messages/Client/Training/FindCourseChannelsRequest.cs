@@ -55,7 +55,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static FindCourseChannelsRequest Convert(Message message)
         {
             // Only the tag is compared.
-            return (message.Tag != TrainingTags.FindCourseChannelsRequest ? null : new FindCourseChannelsRequest(message));
+            return (message == null || message.Tag != TrainingTags.FindCourseChannelsRequest ? null : new FindCourseChannelsRequest(message));
         }
     }
 
