@@ -52,7 +52,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static FindCourseChannelsResult Convert(Message message)
         {
             // The message is decoded only when the tag matches.
-            return (message.Tag != TrainingTags.FindCourseChannelsResult ? null : new FindCourseChannelsResult(message));
+            return (message == null || message.Tag != TrainingTags.FindCourseChannelsResult ? null : new FindCourseChannelsResult(message));
         }
     }
 
