@@ -43,7 +43,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.Training
         public static FindCourseMembersRequest Convert(Message message)
         {
             // Only the tag is compared.
-            return (message.Tag != TrainingTags.FindCourseMembersRequest ? null : new FindCourseMembersRequest(message));
+            return (message == null || message.Tag != TrainingTags.FindCourseMembersRequest ? null : new FindCourseMembersRequest(message));
         }
     }
 
