@@ -83,8 +83,11 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
 
         public void Dispose()
         {
-            if (this.Mode != null && this.Mode.Visual != null)
-                this.Mode.Visual.WorkingModesChanged -= this.OnWorkingModesChanged;
+            var lorvizoMode = this.Mode as LorvizoMode;
+            if (lorvizoMode != null)
+                lorvizoMode.ImageChanged -= this.OnImageChanged;
+            if (this.LorvizoVisual != null)
+                this.LorvizoVisual.WorkingModesChanged -= this.OnWorkingModesChanged;
         }
     }
 }
