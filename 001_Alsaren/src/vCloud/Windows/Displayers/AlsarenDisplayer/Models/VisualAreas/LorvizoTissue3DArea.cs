@@ -84,8 +84,11 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.Models.VisualAreas
 
         public void Dispose()
         {
-            if (this.Mode != null && this.Mode.Visual != null)
-                this.Mode.Visual.WorkingModesChanged -= this.OnWorkingModesChanged;
+            var lorvizoMode = this.Mode as LorvizoMode;
+            if (lorvizoMode != null)
+                lorvizoMode.ImageChanged -= this.OnImageChanged;
+            if (this.OriginalVisual != null)
+                this.OriginalVisual.WorkingModesChanged -= this.OnWorkingModesChanged;
         }
     }
 }
