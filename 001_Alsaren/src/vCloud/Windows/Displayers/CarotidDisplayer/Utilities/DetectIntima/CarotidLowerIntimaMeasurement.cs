@@ -82,7 +82,10 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
 
                 // The ROI of the binary image is passed as the inner rectangle, and rectRoi is
                 // passed as the offset into the full image.
-                return this.MeasureLowerWall(preprocessingResult.ImageRoiBinary, preprocessingResult.ImageRoiCanny, rectRoi, preprocessingResult.ImageRoiBinary.ROI, measureParameter.PhysicalPerPixel);
+                var measureResult = this.MeasureLowerWall(preprocessingResult.ImageRoiBinary, preprocessingResult.ImageRoiCanny, rectRoi, preprocessingResult.ImageRoiBinary.ROI, measureParameter.PhysicalPerPixel);
+                preprocessingResult.ImageRoiBinary?.Dispose();
+                preprocessingResult.ImageRoiCanny?.Dispose();
+                return measureResult;
             }
             catch (Exception e)
             {
