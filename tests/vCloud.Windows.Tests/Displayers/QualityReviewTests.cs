@@ -22,10 +22,10 @@ namespace vCloud.Windows.Tests.Displayers
     /// stand-in: doctor/secret's exam data d1 (record r1) opened from the records page gives the display its channel,
     /// and the review page the display panel's view model makes is shown on it as its QC button does
     /// (MultiDisplayPanelViewModel.OnClickQCScore: Initialize on the channel, refreshQCList). A submitted review of five
-    /// item scores is kept for the image, listed with its total, and the account's input area closes; a review with a
-    /// score over 10 before it, and a second new review by the same account after it, are refused. The panel's view
-    /// model itself can't be made under Mono (the display's probe manager, LorvizoScanImage, needs
-    /// PresentationFramework).
+    /// item scores is kept for the image, counted once on its exam data, listed with its total, and the account's input
+    /// area closes; a review with a score over 10 before it, and a second new review by the same account after it, are
+    /// refused. The panel's view model itself can't be made under Mono (the display's probe manager, LorvizoScanImage,
+    /// needs PresentationFramework).
     /// </summary>
     public class QualityReviewTests : IDisposable
     {
@@ -91,6 +91,7 @@ namespace vCloud.Windows.Tests.Displayers
                     Assert.Equal("fine", record.QCOpinions);
                     Assert.True(examData.IfShowQCLogo);
                     Assert.Equal(40.5, examData.CurrentQCScore);
+                    Assert.Equal(1, examData.QualityControlCount);
                 });
 
                 Submit(doctor, page, "1", "1", "1", "1", "1");
