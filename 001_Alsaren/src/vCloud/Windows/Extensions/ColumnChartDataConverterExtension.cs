@@ -26,11 +26,11 @@ namespace vCloud.Windows.Extensions
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Same grouping as the line chart but without a palette, so columns take the chart's
-            // default colours; a null value fails on Count.
+            // default colours; a null value gives null like an empty collection.
             var observer = value as ObservableCollection<ChartModel>;
 
             var sereies = new ChartSeriesCollection();
-            if (observer.Count > 0)
+            if (observer != null && observer.Count > 0)
             {
                 var lineList = observer.OrderBy(s => s.Xdata).GroupBy(r => r.ChartLabel).Select(r =>
                 {
