@@ -24,10 +24,10 @@ namespace vCloud.Windows.Extensions
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Expects the chart's model collection; a null or other type fails on Count. A
-            // non-empty collection hides the watermark with an empty string.
+            // Expects the chart's model collection; a null or other type shows the watermark like
+            // an empty one. A non-empty collection hides the watermark with an empty string.
             var temp = value as ObservableCollection<ChartModel> ;
-            if (temp.Count > 0)
+            if (temp != null && temp.Count > 0)
                 return "";
             return TranslateHelper.Translate("GetNoData");
         }
