@@ -25,8 +25,8 @@ namespace vCloud.Windows.Extensions
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // value.ToString() throws on null; the enum is matched by its name or numeric text.
-            if(Enum.TryParse(value.ToString(), out Quality quality))
+            // A null value gives false; the enum is matched by its name or numeric text.
+            if(Enum.TryParse(value?.ToString(), out Quality quality))
             {
 
                 // True only while the test is ready to run; any text that does not parse gives
