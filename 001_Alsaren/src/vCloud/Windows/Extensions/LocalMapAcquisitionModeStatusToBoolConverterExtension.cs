@@ -16,9 +16,9 @@ namespace vCloud.Windows.Extensions
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Only Reloading maps to true. A value that does not parse gives false, and a null
-            // value throws on ToString.
-            if (Enum.TryParse(value.ToString(), out LocalMapAcquistionModeStatus status))
+            // Only Reloading maps to true. A value that does not parse, or a null value, gives
+            // false.
+            if (Enum.TryParse(value?.ToString(), out LocalMapAcquistionModeStatus status))
             {
                 return status == LocalMapAcquistionModeStatus.Reloading;
             }
