@@ -29,8 +29,8 @@ namespace vCloud.Windows.Extensions
                         margin.Bottom * 4 / 3);
                 }
 
-                // A null value throws here, since ToString is called on it.
-                if (double.TryParse(value.ToString(), out double left))
+                // A null value does not parse and gives a zero thickness.
+                if (double.TryParse(value?.ToString(), out double left))
                 {
                     if (parameter is string strValue)
                     {
