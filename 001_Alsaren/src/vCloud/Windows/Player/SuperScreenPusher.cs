@@ -179,7 +179,7 @@ namespace vCloud.Windows.Player
             screenLayerConfig.base_.offset_ = Marshal.OffsetOf(screenLayerConfig.GetType(), "base_").ToInt32();
             screenLayerConfig.base_.cb_size_ = (uint)Marshal.SizeOf(screenLayerConfig);
             var configPtr = Marshal.AllocHGlobal(Marshal.SizeOf(screenLayerConfig));
-            Marshal.StructureToPtr(screenLayerConfig, configPtr, true);
+            Marshal.StructureToPtr(screenLayerConfig, configPtr, false);
             result = Environment.Is64BitProcess ? NT.NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(this.PusherHandle, RGBLayerIndex, configPtr, ScreenLayerIndex, 0, IntPtr.Zero)
                     : NT.NTSmartPublisherSDK_x86.NT_PB_AddLayerConfig(this.PusherHandle, RGBLayerIndex, configPtr, ScreenLayerIndex, 0, IntPtr.Zero);
             if (result != NT.NTSmartSDK.NT_ERR_SUCCESS)
