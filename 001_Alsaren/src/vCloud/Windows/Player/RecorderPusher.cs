@@ -104,7 +104,7 @@ namespace vCloud.Windows.Player
             // buffer is freed on both the success and the failure path before any exception
             // escapes.
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(_rgbLayerConfig));
-            Marshal.StructureToPtr(_rgbLayerConfig, ptr, true);
+            Marshal.StructureToPtr(_rgbLayerConfig, ptr, false);
             // The type argument (3, 1, 6) must match the type_ stored in the matching config
             // struct.
             uint ret = Environment.Is64BitProcess ? NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(PusherHandle, 0, ptr, 3, 0, IntPtr.Zero) :
@@ -120,7 +120,7 @@ namespace vCloud.Windows.Player
         void SetScreenLayer()
         {
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(_screenLayerConfig));
-            Marshal.StructureToPtr(_screenLayerConfig, ptr, true);
+            Marshal.StructureToPtr(_screenLayerConfig, ptr, false);
             uint ret = Environment.Is64BitProcess ? NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(PusherHandle, 0, ptr, 1, 0, IntPtr.Zero) :
                 NTSmartPublisherSDK_x86.NT_PB_AddLayerConfig(PusherHandle, 0, ptr, 1, 0, IntPtr.Zero);
             if (ret != 0)
@@ -134,7 +134,7 @@ namespace vCloud.Windows.Player
         void SetWindowLayer()
         {
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(_windowLayerConfig));
-            Marshal.StructureToPtr(_windowLayerConfig, ptr, true);
+            Marshal.StructureToPtr(_windowLayerConfig, ptr, false);
             uint ret = Environment.Is64BitProcess ? NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(PusherHandle, 0, ptr, 6, 0, IntPtr.Zero) :
                 NTSmartPublisherSDK_x86.NT_PB_AddLayerConfig(PusherHandle, 0, ptr, 6, 0, IntPtr.Zero);
             if (ret != 0)
