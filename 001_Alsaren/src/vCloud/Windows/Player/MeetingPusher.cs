@@ -185,7 +185,7 @@ namespace vCloud.Windows.Player
             // The struct is copied to unmanaged memory for the call and released on both the error
             // and the normal path.
             IntPtr rgbLayerConfigPtr = MarshalRuntime.AllocHGlobal(MarshalRuntime.SizeOf(_rgbLayerConfig));
-            MarshalRuntime.StructureToPtr(_rgbLayerConfig, rgbLayerConfigPtr, true);
+            MarshalRuntime.StructureToPtr(_rgbLayerConfig, rgbLayerConfigPtr, false);
 
             uint result = Environment.Is64BitProcess
                 ? NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(PusherHandle, 0, rgbLayerConfigPtr, 3, 0, IntPtr.Zero)
@@ -202,7 +202,7 @@ namespace vCloud.Windows.Player
         private void SetScreenLayer()
         {
             IntPtr screenLayerConfigPtr = MarshalRuntime.AllocHGlobal(MarshalRuntime.SizeOf(_screenLayerConfig));
-            MarshalRuntime.StructureToPtr(_screenLayerConfig, screenLayerConfigPtr, true);
+            MarshalRuntime.StructureToPtr(_screenLayerConfig, screenLayerConfigPtr, false);
 
             uint result = Environment.Is64BitProcess
                 ? NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(PusherHandle, 0, screenLayerConfigPtr, 1, 0, IntPtr.Zero)
@@ -218,7 +218,7 @@ namespace vCloud.Windows.Player
         private void SetWindowLayer()
         {
             IntPtr screenLayerConfigPtr = MarshalRuntime.AllocHGlobal(MarshalRuntime.SizeOf(_windowLayerConfig));
-            MarshalRuntime.StructureToPtr(_windowLayerConfig, screenLayerConfigPtr, true);
+            MarshalRuntime.StructureToPtr(_windowLayerConfig, screenLayerConfigPtr, false);
 
             // The type argument passed to AddLayerConfig must match type_ in the structure: 3
             // rectangle, 1 screen, 6 window.
