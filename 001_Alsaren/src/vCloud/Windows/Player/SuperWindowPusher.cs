@@ -193,7 +193,7 @@ namespace vCloud.Windows.Player
             // The unmanaged copy is freed on both the failure and success paths after
             // NT_PB_AddLayerConfig returns.
             var ptrWindowLayer = Marshal.AllocHGlobal(Marshal.SizeOf(windowLayer));
-            Marshal.StructureToPtr(windowLayer, ptrWindowLayer, true);
+            Marshal.StructureToPtr(windowLayer, ptrWindowLayer, false);
 
             // The layer type argument 6 matches type_ set in base_.
             code = Environment.Is64BitProcess ? NTSmartPublisherSDK_x64.NT_PB_AddLayerConfig(this.PusherHandle, 0, ptrWindowLayer, 6, 0, IntPtr.Zero) 
