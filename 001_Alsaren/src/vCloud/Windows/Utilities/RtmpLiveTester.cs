@@ -354,7 +354,7 @@ namespace vCloud.Windows.Utilities
                 config.base_.cb_size_ = (uint)Marshal.SizeOf(config);
 
                 IntPtr layerConfig = Marshal.AllocHGlobal(Marshal.SizeOf(config));
-                Marshal.StructureToPtr(config, layerConfig, true);
+                Marshal.StructureToPtr(config, layerConfig, false);
 
                 if (Environment.Is64BitProcess)
                 {
