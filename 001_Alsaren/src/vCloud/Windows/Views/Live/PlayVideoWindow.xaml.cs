@@ -316,10 +316,11 @@ namespace vCloud.Windows.Views.Live
             catch (Exception e)
             {
                 Logger.WriteLineError($"PlayVideoWindow SaveRecordVideo ex:{e}");
+                return;
             }
 
-            // The cache folder is deleted after every save attempt, including after a logged
-            // exception. It sits outside the try, so a failure here propagates.
+            // The cache folder is deleted after every save attempt but one that threw, which
+            // leaves the recording in it. It sits outside the try, so a failure here propagates.
             Directory.Delete(_recordFolderCachePath, true);
         }
 
