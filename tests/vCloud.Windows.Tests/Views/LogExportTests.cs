@@ -48,5 +48,32 @@ namespace vCloud.Windows.Tests.Views
                 Assert.DoesNotContain(Directory.GetDirectories(vCloud), d => Path.GetFileName(d).StartsWith("FlyinsonoLog_"));
             }
         }
+
+        [Fact]
+        public void ExportTakesALogNamedAlikeInTheProgramFolder()
+        {
+            Directory.CreateDirectory(_output);
+            using (new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var vCloud = AppManager.Instance.GetManager<IPlatformManager>().VCloudFolder;
+                var log = Path.GetFileName(Directory.GetFiles(Path.Combine(vCloud, "Logs")).Single());
+                var programLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", log);
+                Directory.CreateDirectory(Path.GetDirectoryName(programLog));
+                File.WriteAllText(programLog, "program");
+                try
+                {
+                    Assert.True(ClientLogExportHelper.CopyClientLogs(_output, 7).Result);
+
+                    using (var archive = ZipFile.OpenRead(Directory.GetFiles(_output, "*.zip").Single()))
+                    {
+                        Assert.Single(archive.Entries, e => e.FullName == "Logs/" + log);
+                    }
+                }
+                finally
+                {
+                    File.Delete(programLog);
+                }
+            }
+        }
     }
 }
