@@ -42,6 +42,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 
         protected string AccountId { get; }
 
+        /// <summary>
+        /// Every member, whatever the search shows; empty before the members load.
+        /// </summary>
+        protected IEnumerable<LiveUsCourseMemberViewModel> AllMembers => _allMembers ?? Enumerable.Empty<LiveUsCourseMemberViewModel>();
+
         public IList<LiveUsCourseMemberViewModel> Members
         {
             get { return _members; }

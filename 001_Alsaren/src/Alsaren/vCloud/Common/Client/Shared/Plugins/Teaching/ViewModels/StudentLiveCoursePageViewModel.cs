@@ -219,8 +219,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
             if (e.CourseId == CourseId)
             {
                 // Every member's assistant flag for this course is cleared before the base handler
-                // runs.
-                foreach (var m in Members)
+                // runs, those hidden by the search too.
+                foreach (var m in AllMembers)
                 {
                     m.IsAssistant = false;
                 }
