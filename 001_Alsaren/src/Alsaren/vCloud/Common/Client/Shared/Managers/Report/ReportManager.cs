@@ -403,9 +403,13 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Report
                     retReportInfo.PatientInfo = patientInfo.Clone();
                     if (patientInfo.Birthday != null)
                     {
-                        // Age counts calendar years only, e.g. born December 2000 gives 24 on any
-                        // day of 2024, and a future birth year is clamped to 0.
+                        // Age counts full years, e.g. born December 2000 gives 23 until its
+                        // birthday in December 2024, and a future birth year is clamped to 0.
                         int age = DateTime.Now.Year - patientInfo.Birthday.Value.Year;
+                        if (patientInfo.Birthday.Value.Date > DateTime.Today.AddYears(-age))
+                        {
+                            age--;
+                        }
                         retReportInfo.Age = age > 0 ? age : 0;
                     }
                 }
