@@ -282,8 +282,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             }
 
             // Compares contents rather than references, and an empty server avatar never replaces
-            // the one passed in.
-            if (!ContactAvatarViewModel.SmallAvatar.SequenceEqual(c.SmallAvatar))
+            // the one passed in; a page opened without an avatar takes the server's.
+            if (ContactAvatarViewModel.SmallAvatar == null || !ContactAvatarViewModel.SmallAvatar.SequenceEqual(c.SmallAvatar))
             {
                 if (c.SmallAvatar.Any())
                 {
