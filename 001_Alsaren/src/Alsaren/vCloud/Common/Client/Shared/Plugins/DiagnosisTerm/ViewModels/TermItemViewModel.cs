@@ -135,9 +135,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels {
                 return false;
             }
 
-            // The duplicate check trims only the existing descriptions among the currently shown
-            // items. Items hidden by the keyword filter are not checked.
-            if(_application.ShowItems.FirstOrDefault(x => x.ItemDescription.Trim() == newDescription) != null) {
+            // The duplicate check trims only the existing descriptions, and covers the full
+            // TermItems, items hidden by the keyword filter too.
+            if(_application.TermItems.FirstOrDefault(x => x.ItemDescription.Trim() == newDescription) != null) {
                 _uiManager.ShowMessageBox("Warning", "ExistSameName", MessageBoxButtonEnum.Ok);
 
                 return false;
