@@ -244,6 +244,11 @@ namespace vCloud.Windows.Views.Community
             // draft, not inserted at the caret.
             if (Clipboard.ContainsText())
             {
+                if (e != null)
+                {
+                    e.Handled = true;
+                }
+
                 if (this.ViewModel is ChatTablePageViewModel viewModel)
                 {
                     viewModel.EditingText += Clipboard.GetText();
