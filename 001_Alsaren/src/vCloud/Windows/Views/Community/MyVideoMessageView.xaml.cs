@@ -27,7 +27,7 @@ namespace vCloud.Windows.Views.Community
         {
             var uiManager = AppManager.Instance.GetManager<IUIManager>();
             // A null Source or a path not yet on disk both mean the video is not ready to play.
-            if (Video.Source != null && File.Exists(Video.Source.AbsolutePath))
+            if (Video.Source != null && Video.Source.IsAbsoluteUri && File.Exists(Video.Source.LocalPath))
             {
                 // The player gets the full URI string, not the local path that was checked.
                 ChatPlayVideoViewModel playVideoViewModel = new ChatPlayVideoViewModel(Video.Source.ToString());
