@@ -73,7 +73,7 @@ namespace vCloud.Windows.Views.Community
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            if (Video.Source != null && File.Exists(Video.Source.AbsolutePath))
+            if (Video.Source != null && File.Exists(Video.Source.LocalPath))
             {
                 ChatPlayVideoViewModel playVideoViewModel = new ChatPlayVideoViewModel(Video.Source.ToString());
                 uiManager.ShowPageAsync<IChatPlayVideoViewModel>(playVideoViewModel);
