@@ -154,12 +154,11 @@ namespace vCloud.Windows.Views.Community.Rtc
         {
 
 
-            if (_isFirst)
+            if (_isFirst && e.Width > 0 && e.Height > 0)
             {
                   // Height over width of the first camera frame; every later small-player size
-                  // keeps this ratio. Example: 640x480 gives 0.75. A frame with zero width here
-                  // makes the ratio infinite or NaN, because this runs before the empty-frame
-                  // checks in the handlers.
+                  // keeps this ratio. Example: 640x480 gives 0.75. A frame with zero width or
+                  // height is skipped here, and the ratio is taken from the next non-empty frame.
                   _actualRatio = e.Height*1.0/e.Width*1.0;
                 // Frames arrive off the UI thread, so the dependency property is set through the
                 // dispatcher. Invoke blocks this frame until the UI thread has applied the new
@@ -414,6 +413,7 @@ namespace vCloud.Windows.Views.Community.Rtc
                 ((Controls.ImageButton)sender).ToolTip = TranslateHelper.Translate("ResizeNone");
                 return;
             }
+            SmallPlayer.Stretch = Stretch.None;
             var image1 = new Uri("pack://application:,,,/Resources/Images/ResizeUniform.png", UriKind.Absolute);
             ((Controls.ImageButton)sender).ImageSource = new BitmapImage(image1);
             ((Controls.ImageButton)sender).ToolTip = TranslateHelper.Translate("ResizeUniform");
@@ -585,6 +585,7 @@ namespace vCloud.Windows.Views.Community.Rtc
             if (_viewModel != null)
             {
                 _viewModel.TerminalFrameDataReceived -= OnTerminalFrameDataReceived;
+                _viewModel.CameraFrameDataReceived -= OnTerminalFrameDataReceived;
                 _viewModel.CameraFrameDataReceived -= OnCameraFrameDataReceived;
                 _viewModel.CameraPositionChanged -= OnCameraPositionChanged;
                 _viewModel.TerminalInfoChangedWhileLiving -= OnTerminalInfoChangedWhieLiving;
@@ -722,6 +723,7 @@ namespace vCloud.Windows.Views.Community.Rtc
             if (_viewModel != null)
             {
                 _viewModel.TerminalFrameDataReceived -= OnTerminalFrameDataReceived;
+                _viewModel.CameraFrameDataReceived -= OnTerminalFrameDataReceived;
                 _viewModel.CameraFrameDataReceived -= OnCameraFrameDataReceived;
                 _viewModel.CameraPositionChanged -= OnCameraPositionChanged;
                 _viewModel.TerminalInfoChangedWhileLiving -= OnTerminalInfoChangedWhieLiving;
