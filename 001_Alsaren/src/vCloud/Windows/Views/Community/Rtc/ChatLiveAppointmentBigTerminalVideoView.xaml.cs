@@ -415,6 +415,7 @@ namespace vCloud.Windows.Views.Community.Rtc
             }
             else
             {
+                SmallPlayer.Stretch = Stretch.None;
                 var resizeNone =
                     new Uri("pack://application:,,,/Resources/Images/ResizeUniform.png", UriKind.Absolute);
                 ((Views.Controls.ImageButton)sender).ImageSource = new System.Windows.Media.Imaging.BitmapImage(resizeNone);
@@ -737,6 +738,7 @@ namespace vCloud.Windows.Views.Community.Rtc
                 _viewModel.CameraFrameDataReceived -= OnCameraFrameDataReceived;
                 _viewModel.CameraPositionChanged -= OnCameraPositionChanged;
                 _viewModel.TerminalInfoChangedWhileLiving -= OnTerminalInfoChangedWhieLiving;
+                _viewModel.CameraFrameDataReceived -= OnTerminalFrameDataReceived;
             }
             CaptureControl.UnInit();
         }
