@@ -352,6 +352,7 @@ namespace vCloud.Windows.Views.Community.Rtc
             }
             else
             {
+                SmallPlayer.Stretch = System.Windows.Media.Stretch.None;
                 var uri = new Uri("pack://application:,,,/Resources/Images/ResizeUniform.png");
                 (sender as Controls.ImageButton).ImageSource = new BitmapImage(uri);
                 (sender as Controls.ImageButton).ToolTip = TranslateHelper.Translate("ResizeUniform");
