@@ -69,7 +69,7 @@ namespace vCloud.Windows.Views.Community.Rtc
             // Releases the capture control that was bound to the current bitmap in
             // HandleBigImageData.
             CaptureControl.UnInit();
-            Close();
+            base.OnClosed(e);
         }
 
         #region 技师大画面显示-设置在第二屏幕显示
