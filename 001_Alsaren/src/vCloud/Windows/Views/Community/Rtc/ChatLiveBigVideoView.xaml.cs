@@ -17,6 +17,7 @@ namespace vCloud.Windows.Views.Community.Rtc
         private Int32Rect _rect;
         private WriteableBitmap _writeableBitmap;
         private ChatTalkingMemberViewModel _viewModel;
+        private int _contextVersion;
 
         public ChatLiveBigVideoView()
         {
@@ -33,6 +34,7 @@ namespace vCloud.Windows.Views.Community.Rtc
             }
 
             // Clears the old member's last frame so it is not shown under the new context.
+            _contextVersion++;
             ClearLiveImage();
 
             _viewModel = DataContext as ChatTalkingMemberViewModel;
@@ -66,8 +68,15 @@ namespace vCloud.Windows.Views.Community.Rtc
                 return;
             }
 
-            // Uses a cached delegate so no new one is allocated per frame.
-            this.Dispatcher?.BeginInvoke(DispatcherPriority.Normal, _refreshImage, e);
+            // Frames queued before a data context change are dropped when they run.
+            int version = _contextVersion;
+            this.Dispatcher?.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+            {
+                if (version == _contextVersion)
+                {
+                    _refreshImage(e);
+                }
+            }));
         }
 
         private void RefreshImage(VideoFrameData e)
