@@ -204,7 +204,7 @@ namespace vCloud.Windows.Views.Community.Rtc
                             }
                             BigPlayerLoading.Visibility = Visibility.Visible;
                             SmallPlayerLoading.Visibility = Visibility.Visible;
-                            SmallPlayerArea.Visibility = Visibility.Visible;
+                            SmallPlayerArea.Visibility = _viewModel.IsAppointment ? Visibility.Collapsed : Visibility.Visible;
                             ExpanderButton.IsChecked = false;
                             ShowThumb();
                         });
@@ -539,6 +539,7 @@ namespace vCloud.Windows.Views.Community.Rtc
             }
             else
             {
+                SmallPlayer.Stretch = Stretch.None;
                 var i = new Uri("pack://application:,,,/Resources/Images/ResizeUniform.png", UriKind.Absolute);
                 ((ImageButton)sender).ImageSource = new BitmapImage(i);
                 ((ImageButton)sender).ToolTip = TranslateHelper.Translate("ResizeUniform");
