@@ -288,10 +288,10 @@ namespace vCloud.Windows.Views.Community.Rtc
 
         private void OnCameraFrameDataReceived(object sender, VideoFrameData e)
         {
-            if (_isFirst)
+            if (_isFirst && e.Width > 0 && e.Height > 0)
             {
-                // The camera's aspect ratio is height over width, taken from the first camera
-                // frame only: 640x480 gives 0.75. Every later overlay size and the drag handlers
+                // The camera's aspect ratio is height over width, taken from the first non-zero-sized
+                // camera frame only: 640x480 gives 0.75. Every later overlay size and the drag handlers
                 // scale by this value.
                 _actualRatio = (e.Height * 1.0) / (e.Width * 1.0);
                 Dispatcher.Invoke(() =>
