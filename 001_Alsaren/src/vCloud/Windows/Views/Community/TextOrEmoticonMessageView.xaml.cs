@@ -17,10 +17,11 @@ namespace vCloud.Windows.Views.Community
 
         /// <summary>
         /// Builds the content once per DataContext change; a text view model wins over an emoticon
-        /// one, and any other type leaves the grid as it is. Children are added, never cleared.
+        /// one, and any other type leaves the grid empty. Previous children are cleared first.
         /// </summary>
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            myGrid.Children.Clear();
             var textMessage = DataContext as ITextMessageViewModel;
             if (textMessage != null)
             {
