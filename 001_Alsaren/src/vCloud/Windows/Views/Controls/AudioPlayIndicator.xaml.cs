@@ -102,9 +102,6 @@ namespace vCloud.Windows.Views.Controls
                 // IAudioMessageViewModel, not only the one subscribed in OnLoaded.
                 viewModel.Play -= ViewModelOnPlay;
             }
-
-            Loaded -= OnLoaded;
-            Unloaded -= OnUnloaded;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
