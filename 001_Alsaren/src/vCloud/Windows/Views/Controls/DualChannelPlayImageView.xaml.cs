@@ -261,7 +261,6 @@ namespace vCloud.Windows.Views.Controls
             //over ride the windows picture in picture situation
             if (!_isFirst)
             {
-                _isFirst = true;
                 var width = userControl.ActualWidth * _strentchRatio;
                 var _height = width * _actualRatio;
                 // Below 100 the width is raised to 100 (height 75). If the height would not fit
@@ -286,6 +285,7 @@ namespace vCloud.Windows.Views.Controls
             else
             {
                 //init the small picture
+                _isFirst = false;
                 AuxiliaryWidth = userControl.ActualWidth * _strentchRatio < 100 ? 100 : userControl.ActualWidth * _strentchRatio;
                 // The width above is 30% of the control width with a floor of 100. So a 250-wide
                 // control gets 100 x 75 rather than 75 x 56.25.
