@@ -21,7 +21,7 @@ namespace vCloud.Windows.Views.Controls
         private readonly DispatcherTimer _timer = new DispatcherTimer();
         /// <summary>
         /// Each change of Url reloads the source and starts playback at once. The default is an
-        /// empty string, and setting an empty string throws in the absolute Uri constructor.
+        /// empty string, and setting an empty string or null stops playback and clears the source.
         /// </summary>
         public static readonly DependencyProperty UrlProperty = DependencyProperty.Register("Url", typeof(string), typeof(MediaPlayer), new PropertyMetadata(string.Empty, PropertyChangedCallback));
 
@@ -159,6 +159,12 @@ namespace vCloud.Windows.Views.Controls
 
         internal void UpdateMediaSource()
         {
+            if (string.IsNullOrEmpty(Url))
+            {
+                Stop();
+                mediaElement.Source = null;
+                return;
+            }
             mediaElement.Source = new Uri(Url, UriKind.Absolute);
             mediaElement.LoadedBehavior = MediaState.Manual;
 
