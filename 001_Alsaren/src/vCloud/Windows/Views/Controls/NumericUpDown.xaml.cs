@@ -16,7 +16,7 @@ namespace vCloud.Windows.Views.Controls
         private int? _maxValue;
         private int? _minValue;
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
-            "Value", typeof(int?), typeof(NumericUpDown), new PropertyMetadata(0, OnValueChanged));
+            "Value", typeof(int?), typeof(NumericUpDown), new PropertyMetadata(null, OnValueChanged));
         public int? Value
         {
             get
