@@ -78,11 +78,12 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
                 if (_currentAIRectInfos != null && _currentAIRectInfos.Count > 0)
                 {
                     // Children are collected first and removed afterwards, because removing from
-                    // Children while enumerating it throws. TextBlocks are left in place.
+                    // Children while enumerating it throws. Number labels are removed too, since
+                    // they are drawn again below.
                     List<UIElement> uIElements = new List<UIElement>();
                     foreach (UIElement item in AICanvas.Children)
                     {
-                        if (!(item is TextBlock))
+                        if (item != null)
                         {
                             uIElements.Add(item);
                         }
@@ -132,6 +133,7 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
                             }
                         }
                         List<Point> lineLocationPoints = new List<Point>();
+                        if (item.Descriptions != null)
                         foreach (var description in item.Descriptions)
                         {
                             if (description.DescriptionType.ToString() == "LesionSize")
