@@ -286,17 +286,18 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
             }
 
             // Show measure menu
-            MeasureGrid.Visibility = Visibility.Visible;
+            MeasureGrid.Visibility = OemHelper.IsCarotid ? Visibility.Collapsed : Visibility.Visible;
             TopBarGrid.Visibility = Visibility.Visible;
             ImageAdjusterArea.Visibility = Visibility.Visible;
             PlayerArea.Visibility = Visibility.Visible;
-            // Returns the display area to the centre cell (1,1).
-            DisplayArea.SetValue(Grid.ColumnProperty, 1);
-            DisplayArea.SetValue(Grid.ColumnSpanProperty, 1);
+            // Returns the display area to the centre cell (1,1), or to columns 0 and 1 in carotid mode.
+            DisplayArea.SetValue(Grid.ColumnProperty, OemHelper.IsCarotid ? 0 : 1);
+            DisplayArea.SetValue(Grid.ColumnSpanProperty, OemHelper.IsCarotid ? 2 : 1);
             DisplayArea.SetValue(Grid.RowProperty, 1);
             DisplayArea.SetValue(Grid.RowSpanProperty, 1);
 
             ExitFullScreenButton.Visibility = Visibility.Collapsed;
+            RenderMeasureArea();
         }
 
         /// <summary>  
@@ -352,7 +353,14 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
                                  AppManager.Instance.GetManager<IExamRecordManager>().SelectedExamRecord?.ExamDatasource.ToString().ToLower() != "forward";
             AppManager.Instance.GetManager<IPlatformManager>().MainDispatcher.Invoke(() =>
             {
-                MeasureGrid.Visibility = canShowMeasure ? Visibility.Visible : Visibility.Collapsed;
+                if (ExitFullScreenButton.Visibility == Visibility.Visible)
+                {
+                    return;
+                }
+                if (!OemHelper.IsCarotid)
+                {
+                    MeasureGrid.Visibility = canShowMeasure ? Visibility.Visible : Visibility.Collapsed;
+                }
                 ImageAdjusterArea.Visibility = canShowMeasure ? Visibility.Visible : Visibility.Collapsed;
                 // 250 matches the MinWidth in the XAML. Zero lets the column collapse.
                 MainGrid.ColumnDefinitions.FirstOrDefault().MinWidth = canShowMeasure ? 250 : 0;
