@@ -32,7 +32,7 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer.Comment
         /// Throws FormatException if the setting is not a number.
         /// </summary>
         public double TextFontSize => double.Parse(Alsaren.Infrastructure.ResourceManager
-                            .AppSettings("PanelResources", "CommentFontSize", "23.333"));
+                            .AppSettings("PanelResources", "CommentFontSize", "23.333"), System.Globalization.CultureInfo.InvariantCulture);
         
         public RdTextAnnotationUC()
         {
