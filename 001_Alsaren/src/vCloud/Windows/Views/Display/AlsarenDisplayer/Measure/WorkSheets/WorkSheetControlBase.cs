@@ -121,11 +121,13 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer.Measure.WorkSheets
         }
 
         /// <summary>
-        /// Derived worksheets set up their own content; this base only declares the shared bindable
-        /// settings.
+        /// Derived worksheets set up their own content; this base declares the shared bindable
+        /// settings and gives each instance its own column collections.
         /// </summary>
         public WorkSheetControlBase()
         {
+            SetCurrentValue(OBItemsColumnsProperty, new GridViewColumnCollection());
+            SetCurrentValue(NormalItemsColumnsProperty, new GridViewColumnCollection());
         }
 
         /// <summary>
