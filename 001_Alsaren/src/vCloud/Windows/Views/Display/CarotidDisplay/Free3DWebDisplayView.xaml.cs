@@ -48,6 +48,28 @@ namespace vCloud.Windows.Views.Display.CarotidDisplay
             // Subscribed after the browser is created; a measure state change also needs
             // _viewModel, which is set only by the DataContext.
             _jsBindObject.MeasureStateChanged += OnMeasureStateChanged;
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            _parse3DModelManager.On3DModelDataRelease -= On3DModelDataRelease;
+            _parse3DModelManager.On3DModelDataRelease += On3DModelDataRelease;
+            _imageAdjusterManager.ImageParameterChanged -= On3DImageParameterChanged;
+            _imageAdjusterManager.ImageParameterChanged += On3DImageParameterChanged;
+            if (_chrome.IsDisposed)
+            {
+                CreateBrowser();
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            _parse3DModelManager.On3DModelDataRelease -= On3DModelDataRelease;
+            _imageAdjusterManager.ImageParameterChanged -= On3DImageParameterChanged;
+            _chrome.FrameLoadEnd -= OnCefLoadEndChanged;
+            _chrome.Dispose();
         }
 
         private void OnMeasureStateChanged(object sender, bool e)
@@ -198,7 +220,7 @@ namespace vCloud.Windows.Views.Display.CarotidDisplay
             // Gives the browser ten seconds to initialize; if it still has not, it is disposed and
             // rebuilt once only, since _hasRetry stays true for the rest of this view's lifetime.
             await Task.Delay(TimeSpan.FromSeconds(10));
-            if (!_chrome.IsBrowserInitialized && !_hasRetry)
+            if (!_chrome.IsDisposed && !_chrome.IsBrowserInitialized && !_hasRetry)
             {
                 Logger.WriteLineError("Initialize free 3d web browser failed.");
                 _chrome.Dispose();
