@@ -25,6 +25,10 @@ namespace vCloud.Windows.Views.Display.CarotidDisplay.Shapes
                 new Point(startPoint.X + GuiderOffSet, startPoint.Y - GuiderOffSet));
             drawingContext.DrawLine(GuiderPen, new Point(startPoint.X + GuiderOffSet, startPoint.Y + GuiderOffSet),
                 new Point(startPoint.X - GuiderOffSet, startPoint.Y - GuiderOffSet));
+            if (pointList.Count < 2)
+            {
+                return;
+            }
             var endPoint = pointList[1];
             // Rect normalises the two corners, so they may be given in any order.
             drawingContext.DrawRectangle(null, ContentPen, new Rect(startPoint, endPoint));
