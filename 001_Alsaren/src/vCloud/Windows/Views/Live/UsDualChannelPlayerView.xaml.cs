@@ -515,6 +515,8 @@ namespace vCloud.Windows.Views.Live
             }
         }
 
+        private Stretch _smallPlayerDefaultStretch;
+
         private void OnSmallPlayerUniformOrNoneClick(object sender, RoutedEventArgs e)
         {
             // Each click flips between forcing Uniform and the default, and the button icon and
@@ -522,6 +524,7 @@ namespace vCloud.Windows.Views.Live
             _forceSmallPlayerUniform = !_forceSmallPlayerUniform;
             if (_forceSmallPlayerUniform)
             {
+                _smallPlayerDefaultStretch = SmallPlayer.Stretch;
                 SmallPlayer.Stretch = Stretch.Uniform;
                 var uriSource = new Uri("pack://application:,,,/Resources/Images/ResizeNone.png", UriKind.Absolute);
                 ((ImageButton)sender).ImageSource = new BitmapImage(uriSource);
@@ -529,6 +532,7 @@ namespace vCloud.Windows.Views.Live
             }
             else
             {
+                SmallPlayer.Stretch = _smallPlayerDefaultStretch;
                 var uriSource = new Uri("pack://application:,,,/Resources/Images/ResizeUniform.png", UriKind.Absolute);
                 ((ImageButton)sender).ImageSource = new BitmapImage(uriSource);
                 ((ImageButton)sender).ToolTip = TranslateHelper.Translate("ResizeUniform");
