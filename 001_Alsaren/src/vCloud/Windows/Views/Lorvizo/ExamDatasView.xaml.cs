@@ -193,6 +193,7 @@ namespace vCloud.Windows.Views.Lorvizo
                             _exportPath = string.Empty;
                         }));
                         uiManager.ShowHintMessage(TranslateHelper.Translate("ExportRemoteImageFailed"));
+                        _examDataManager.RaiseDownloadingEvent("downloaded");
                     }
                 }
             });
