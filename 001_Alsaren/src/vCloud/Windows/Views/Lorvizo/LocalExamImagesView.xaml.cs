@@ -96,6 +96,8 @@ namespace vCloud.Windows.Views.Lorvizo
                     ImageSaveButton.Content = TranslateHelper.Translate("Export");
                     ImageSaveButton.IsEnabled = true;
                     _exportPath = string.Empty;
+                    Alsaren.IUS.Common.Log.Logger.WriteLineError($"Exception happened while exporting images{exception}");
+                    AppManager.Instance.GetManager<IUIManager>()?.ShowHintMessage(exception.Message);
                 }
             }
         }
