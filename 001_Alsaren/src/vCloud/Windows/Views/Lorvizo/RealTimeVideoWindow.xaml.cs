@@ -299,7 +299,7 @@ namespace vCloud.Windows.Views.Lorvizo
         {
             // Keyboard capture works only while IsShowImage is false; with no view model yet,
             // _viewModel is null here.
-            if (!this._viewModel.IsShowImage)
+            if (this._viewModel != null && !this._viewModel.IsShowImage)
             {
                 // Key names are compared as strings, so the settings must hold Key enum names
                 // exactly as Key.ToString() gives them.
