@@ -189,7 +189,7 @@ namespace vCloud.Windows.Views.Lorvizo.Report
 
         protected override void OnViewModelChanging()
         {
-            base.OnViewModelChanged();
+            base.OnViewModelChanging();
             // Unsubscribing from the outgoing view model stops a replaced model from reloading the
             // PDF into this window.
             if (ViewModel is ConsultationPreviewReportPageViewModel dataContext)
