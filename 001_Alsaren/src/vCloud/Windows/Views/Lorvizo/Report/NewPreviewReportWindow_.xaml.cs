@@ -69,7 +69,7 @@ namespace vCloud.Windows.Views.Lorvizo.Report
 
         protected override void OnViewModelChanging()
         {
-            base.OnViewModelChanged();
+            base.OnViewModelChanging();
 
             // Detaching from the outgoing view model keeps its completion event from reloading
             // this window after it has been replaced.
