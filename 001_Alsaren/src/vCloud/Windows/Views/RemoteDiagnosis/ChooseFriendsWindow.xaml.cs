@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
+using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data.RemoteConsultation;
@@ -21,9 +22,6 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
     /// </summary>
     public partial class ChooseFriendsWindow : ModalWindow
     {
-        /// <summary>
-        /// Never assigned here, so the record-change handler fails if it runs before these are set.
-        /// </summary>
         private readonly IPlatformManager _platformManager;
         private readonly ConsultationRecordCompare _consultationRecordCompare;
         private readonly IRemoteDiagnosisManager _remoteDiagnosisManager;
@@ -37,6 +35,8 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
         public ChooseFriendsWindow() : base(true)
         {
             InitializeComponent();
+            _platformManager = AppManager.Instance.GetManager<IPlatformManager>();
+            _consultationRecordCompare = new ConsultationRecordCompare();
             ExamRecords = new ObservableCollection<AppointmentExamRecodViewModel>();
             ConsultationRecordsChanged += OnConsultationRecordsChanged;
         }
