@@ -346,7 +346,25 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
 			catch (Exception e)
 			{
 				Logger.WriteLineInfo($"ExportConsultationRecordWindow ExportConsultationAsync error:{e}");
-				ExportZipFile();
+				IncompleteDownloadConsultationRecords.Clear();
+				try
+				{
+					if (Directory.Exists(this.ExportCachePath))
+					{
+						Directory.Delete(this.ExportCachePath, true);
+					}
+				}
+				catch (Exception ex)
+				{
+					Logger.WriteLineInfo($"ExportConsultationRecordWindow ExportConsultationAsync delete cache error:{ex}");
+				}
+				_platformManager.MainDispatcher.Invoke(() =>
+				{
+					viewModel.IsBusy = false;
+					viewModel.ExportZipEnd(false);
+					Logger.WriteLineInfo($"ExportConsultationRecordWindow Export failed");
+					Close();
+				});
 			}
 		}
 
