@@ -98,8 +98,8 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
                 {
                     // Videos are skipped here because their bytes are not image data.
                     var imgs = localDiagnosisImagesViewModel.Images.Where(c => !c.IsVideo);
-                    // When there are no stills, nothing at all is exported, videos included.
-                    if (imgs.Any())
+                    // When there are neither stills nor videos, nothing at all is exported.
+                    if (imgs.Any() || localDiagnosisImagesViewModel.Images.Any(c => c.IsVideo))
                     {
                         foreach (var img in imgs)
                         {
