@@ -158,9 +158,8 @@ namespace vCloud.Windows.Views.RemoteDiagnosis
                         return;
                     }
 
-                    // The bitmap is rebuilt only when the width changes; a height-only change
-                    // keeps the old bitmap.
-                    if (PlayerCanvas.Source == null || Math.Abs(PlayerCanvas.Source.Width - e.Width) > 0)
+                    // The bitmap is rebuilt whenever the width or the height changes.
+                    if (PlayerCanvas.Source == null || Math.Abs(PlayerCanvas.Source.Width - e.Width) > 0 || Math.Abs(PlayerCanvas.Source.Height - e.Height) > 0)
                     {
                         PlayerCanvas.Source = null;
                         var bmp = new WriteableBitmap(
