@@ -57,6 +57,10 @@ namespace vCloud.Windows.Views.ReportTemplate
                     else
                         comboBox.SelectedItem = digitalSignatureSectionViewModel.ItemsSource.FirstOrDefault();
                 }
+                else if (DataContext is DigitalSignatureSectionViewModel sectionViewModel)
+                {
+                    comboBox.SelectedItem = sectionViewModel.ItemsSource.FirstOrDefault();
+                }
             }
         }
 
