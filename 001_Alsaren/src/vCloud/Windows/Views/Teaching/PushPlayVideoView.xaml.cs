@@ -83,8 +83,9 @@ namespace vCloud.Windows.Views.Teaching
                     }
 
                     // The bitmap is reused across frames; a new one is made when none exists or
-                    // the frame width changes.
-                    if (PlayerCanvas.Source == null || Math.Abs(PlayerCanvas.Source.Width - e.Width) > 0)
+                    // the frame width or height changes.
+                    if (PlayerCanvas.Source == null || Math.Abs(PlayerCanvas.Source.Width - e.Width) > 0
+                        || Math.Abs(PlayerCanvas.Source.Height - e.Height) > 0)
                     {
                         PlayerCanvas.Source = null;
                         // Rgb24 uses 3 bytes per pixel, so a 1280x720 frame needs 1280*720*3 =
