@@ -175,8 +175,10 @@ namespace vCloud.Windows.Views.Teaching
                 var teachingImage = _alsarenImageData.GetImage(index);
                 using (MemoryStream memoryStream = new MemoryStream(teachingImage.ImageData))
                 {
-                    System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(memoryStream);
-                    DisplayImage.Source = BitmapToBitmapSource(bitmap, teachingImage.Width, teachingImage.Height);
+                    using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(memoryStream))
+                    {
+                        DisplayImage.Source = BitmapToBitmapSource(bitmap, teachingImage.Width, teachingImage.Height);
+                    }
                 }
                 PlayCamra(index);
                 _currentIndex = index;
@@ -205,9 +207,11 @@ namespace vCloud.Windows.Views.Teaching
                     var teachingImage = _alsarenCamraExtendedData.GetImage(index);
                     using (MemoryStream memoryStream = new MemoryStream(teachingImage.ImageData))
                     {
-                        System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(memoryStream);
-                        CameraImage.Source =
-                            BitmapToBitmapSource(bitmap, teachingImage.Width, teachingImage.Height);
+                        using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(memoryStream))
+                        {
+                            CameraImage.Source =
+                                BitmapToBitmapSource(bitmap, teachingImage.Width, teachingImage.Height);
+                        }
                     }
                 }
         }
