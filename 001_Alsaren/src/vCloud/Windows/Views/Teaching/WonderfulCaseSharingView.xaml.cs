@@ -34,7 +34,13 @@ namespace vCloud.Windows.Views.Teaching
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Each DataContext change builds a new browser and replaces the host's child.
-            this._viewModel = this.DataContext as TeachingWonderfulCaseSharingViewModel;
+            var viewModel = this.DataContext as TeachingWonderfulCaseSharingViewModel;
+            if (viewModel == null)
+            {
+                return;
+            }
+
+            this._viewModel = viewModel;
             // The teaching flag is appended to the stored Url itself, so every later use of the
             // Url carries it.
             this._viewModel.WonderfulCaseListViewModel.Url += "&isTeaching=1";
