@@ -188,7 +188,7 @@ namespace vCloud.Windows.Views.Training
         {
             if (IsPupMore)
             {
-                pupMore.IsOpen = true;
+                pupMore.IsOpen = false;
                 IsPupMore = true;
             }
         }
