@@ -251,13 +251,14 @@ namespace vCloud.Windows.Views.Training
             {
                 // Uses _viewModel, so a DataContext must be set before the manager raises this
                 // event.
-                _viewModel.BigPreviewImageReceived += OnCourseImageReceived;
+                _viewModel.BigPreviewImageReceived -= OnCourseImageReceived;
                 this.Visibility = Visibility.Collapsed;
                 _trainingMeetingScreenWindow.Show();
             }
             else
             {
                 _viewModel.BigPreviewImageReceived -= OnCourseImageReceived;
+                _viewModel.BigPreviewImageReceived += OnCourseImageReceived;
                 this.Visibility = Visibility.Visible;
                 _trainingMeetingScreenWindow.Hide();
             }
