@@ -60,6 +60,18 @@ namespace vCloud.Windows.Views.Training
             _smallClassTrainingManager = AppManager.Instance.GetManager<ISmallClassTrainingManager>();
             _smallClassTrainingManager.ShareScreenHandler += OnShareScreenHandler;
             _smallClassTrainingManager.OnChangeStateMeetingScreenWindow += OnChangeStateMeetingScreenWindow;
+            Loaded += (s, args) =>
+            {
+                _smallClassTrainingManager.ShareScreenHandler -= OnShareScreenHandler;
+                _smallClassTrainingManager.OnChangeStateMeetingScreenWindow -= OnChangeStateMeetingScreenWindow;
+                _smallClassTrainingManager.ShareScreenHandler += OnShareScreenHandler;
+                _smallClassTrainingManager.OnChangeStateMeetingScreenWindow += OnChangeStateMeetingScreenWindow;
+            };
+            Unloaded += (s, args) =>
+            {
+                _smallClassTrainingManager.ShareScreenHandler -= OnShareScreenHandler;
+                _smallClassTrainingManager.OnChangeStateMeetingScreenWindow -= OnChangeStateMeetingScreenWindow;
+            };
         }
         /// <summary>
         /// Only views outside the main window react; the handler is always removed first so adding
@@ -67,7 +79,7 @@ namespace vCloud.Windows.Views.Training
         /// </summary>
         private void OnChangeStateMeetingScreenWindow(object sender, bool e)
         {
-            if (!IsMainWindow)
+            if (!IsMainWindow && viewModel != null)
             {
                 viewModel.CurrentParticipantMemberVideoFrameArrived -= OnCurrentParticipantMemberVideoFrameArrived;
                 if (e)
