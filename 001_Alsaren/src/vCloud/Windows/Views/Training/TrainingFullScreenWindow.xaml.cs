@@ -26,9 +26,9 @@ namespace vCloud.Windows.Views.Training
             InitializeComponent();
             // The window spans the full screen height, and the chat grid's bottom margin equals
             // the taskbar height, e.g. 1080 - 1040 = 40, so the chat stays above the taskbar.
-            System.Drawing.Rectangle workArea = Screen.PrimaryScreen.WorkingArea; // 不包括任务栏的高度，
-            int screenHeight = Screen.PrimaryScreen.Bounds.Height; // 获取屏幕的物理高度
-            int workHeight = workArea.Height; // 获取屏幕的工作区高度
+            Rect workArea = SystemParameters.WorkArea; // 不包括任务栏的高度，
+            double screenHeight = SystemParameters.PrimaryScreenHeight; // 获取屏幕的高度
+            double workHeight = workArea.Height; // 获取屏幕的工作区高度
 
             ChatGrid.Margin = new Thickness(0, 0, 0, screenHeight - workHeight);
 
