@@ -288,7 +288,8 @@ namespace PushApp
             }
 
             RegisterStatusCallback(this._pusher, this.Callback);
-            return StartLiveStream(this._pusher, url, width, height);
+            this.IsRunning = StartLiveStream(this._pusher, url, width, height);
+            return this.IsRunning;
         }
 
         /// <summary>
@@ -301,6 +302,7 @@ namespace PushApp
             {
                 UnRegisterStatusCallback(_pusher);
                 StopLiveStream(_pusher);
+                this.IsRunning = false;
                 this.ClosePusher();
             }
         }
