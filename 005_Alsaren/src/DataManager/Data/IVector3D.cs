@@ -141,11 +141,10 @@ namespace Alsaren.DataManager.Data
         {
             unchecked
             {
-                // Hashes all raw fields while Equals ignores components beyond Dim; callers must
-                // keep unused components at zero, as SetAll with the short overloads does.
-                var hashCode = _x;
-                hashCode = (hashCode * 397) ^ _y;
-                hashCode = (hashCode * 397) ^ _z;
+                // Hashes only the components within Dim, as Equals compares them.
+                var hashCode = _dim >= 1 ? _x : 0;
+                hashCode = (hashCode * 397) ^ (_dim >= 2 ? _y : 0);
+                hashCode = (hashCode * 397) ^ (_dim >= 3 ? _z : 0);
                 hashCode = (hashCode * 397) ^ _dim;
                 return hashCode;
             }
