@@ -10,7 +10,7 @@ namespace Alsaren.DataManager.Infrastructure
         public const string
         Modes = "B TNonL CBI CBISync TM MAM PWV CFI HQFlow PDI Mpdi Npdi Mcfi Mpdi_CBI TVI EI SWEI TDI FM TVM PWD CWD " +
                     "TVD TherapyI VFlash V3D Free3D STIC RT3D MCut SRV PT B3D BSTIC BSRV BRT3D BMCut C3D CSRV CRT3D CFree3D " +
-                    "CFIV3D V3D_F CFIFree3D Free3D_F PDIV3D PDIFree3D CFISTIC STIC_F PDISTICPSWE MultiDoppler MultiTDDoppler " +
+                    "CFIV3D V3D_F CFIFree3D Free3D_F PDIV3D PDIFree3D CFISTIC STIC_F PDISTIC PSWE MultiDoppler MultiTDDoppler " +
                     "UltrafastCBI UltrafastCBISync UrmB UrmCBI UrmCBISync";
 
         public static string B = "B", CFI = "CFI";
