@@ -106,11 +106,14 @@ namespace Alsaren.DataManager.Memory {
         /// </param>
         public long GetItemSize(IntPtr address)
         {
-            // Unknown addresses, including zero, report a size of 0 rather than throwing.
-            if (_heapItems.ContainsKey(address))
-                return _heapItems[address].Size.ToInt64();
+            lock (_syncObject)
+            {
+                // Unknown addresses, including zero, report a size of 0 rather than throwing.
+                if (_heapItems.ContainsKey(address))
+                    return _heapItems[address].Size.ToInt64();
 
-            return 0;
+                return 0;
+            }
         }
         /// <summary>
         /// Gets the total <see cref="Alsaren.DataManager.Memory.TrackableHeap"/> size in bytes.
@@ -128,7 +131,10 @@ namespace Alsaren.DataManager.Memory {
         {
             get
             {
-                return _heapItems.Count;
+                lock (_syncObject)
+                {
+                    return _heapItems.Count;
+                }
             }
         }
         
