@@ -186,6 +186,7 @@ namespace Alsaren.DataManager.Render
                     Stride = pixelWidth * _bytesPerPixel;
                     var size = PixelHeight * Stride;
                     _bitmapBuffer.Resize(size);
+                    _bitmapBuffer.DirtyRect.Reset();
                     SetBackground();
                 }
                
