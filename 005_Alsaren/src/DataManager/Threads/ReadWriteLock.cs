@@ -17,9 +17,8 @@ namespace Alsaren.DataManager.Threads
         {
             _name = name;
 
-            // Named mutex: locks created with the same name share one system-wide mutex, and an
-            // empty or null name falls back to the shared default name.
-            _internalLocker = new Mutex(false, string.IsNullOrEmpty(name) ? DefaultName : name);
+            // Unnamed mutex: each lock object owns its own mutex, local to this process.
+            _internalLocker = new Mutex(false);
         }
 
         /// <summary>
