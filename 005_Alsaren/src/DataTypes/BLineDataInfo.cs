@@ -107,6 +107,12 @@ namespace Alsaren.DataTypes
             MinPeakV = other.MinPeakV;
             StdPeakV = other.StdPeakV;
             Version = other.Version;
+            Bounds = other.Bounds;
+            LateralReverse = other.LateralReverse;
+            VerticalReverse = other.VerticalReverse;
+            _normalizePoints = other._normalizePoints;
+            _blineWidth = other._blineWidth;
+            _isNormalized = other._isNormalized;
         }
 
         /// <summary>
@@ -149,7 +155,7 @@ namespace Alsaren.DataTypes
 
         public byte[] ToBytes()
         {
-            if (BLineCount == 0)
+            if (BLineCount == 0 && !_isNormalized)
             {
                 return Array.Empty<byte>();
             }
@@ -164,7 +170,7 @@ namespace Alsaren.DataTypes
                 return Array.Empty<byte>();
             }
 
-            var lineCount = Lines.Count;
+            var lineCount = _blineWidth.Length;
             var pointCount = lineCount * 6;
             // Statistics are written only when BLineWidth has entries; otherwise the area and
             // distance values are dropped, even when they are set.
