@@ -157,7 +157,7 @@ namespace Alsaren.DataTypes
         {
             // No data at all gives an empty array, while data that cannot be normalized
             // (zero-sized Bounds or no Points) gives null.
-            if (ExpandPoints.Count == 0 && Points.Count == 0)
+            if (ExpandPoints.Count == 0 && Points.Count == 0 && !_isNormalized)
             {
                 return Array.Empty<byte>();
             }
@@ -173,8 +173,8 @@ namespace Alsaren.DataTypes
             }
 
 
-            int tLen = ExpandPoints.Count;
-            int pLen = Points.Count;
+            int tLen = _normalizeThicknessPoints.GetLength(0);
+            int pLen = _normalizePoints.GetLength(0);
             var elLen = EachLineLength.Count;
             // The buffer is sized exactly: 30 header bytes, 32 per pleural point (four doubles),
             // 16 per expand point (two doubles) and 4 per line length. For 10 points, 5 expand
