@@ -638,7 +638,7 @@ namespace Alsaren.Infrastructure.Enums
 
         [EnumMember]
         [Description("dB/cm/MHz")]
-        dbcmmhz = 290,
+        dbcmmhz = 282,
 
         // Written for the build: the units the measure module (013) names that the list lacks, as new members.
         [EnumMember] [Description("px")] Pixel = 300,
