@@ -67,10 +67,17 @@ namespace Alsaren.Infrastructure.Collections
                             removed.AddRange(arg.RemovedItems);
                     }
                     // Items both added and removed within the batch cancel out. For example, add
-                    // A, then remove A, then add B reports only B as added. Except also collapses
+                    // A, then remove A, then add B reports only B as added. The results also collapse
                     // duplicates.
-                    var realAdded = added.Except(removed).ToList();
-                    var realRemoved = removed.Except(added).ToList();
+                    var realAdded = added.ToList();
+                    var realRemoved = new List<T>();
+                    foreach (var item in removed)
+                    {
+                        if (!realAdded.Remove(item))
+                            realRemoved.Add(item);
+                    }
+                    realAdded = realAdded.Distinct().ToList();
+                    realRemoved = realRemoved.Distinct().ToList();
                     // A batch whose changes all cancel out raises no callback.
                     if (realAdded.Count > 0 || realRemoved.Count > 0)
                     {
