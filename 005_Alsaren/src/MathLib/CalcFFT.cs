@@ -70,9 +70,9 @@ namespace Alsaren.MathLib
             bool ret = Size() == 1 << order;
             IppStatus stpres = IppStatus.ippStsNoErr;
             IppStatus stfft = IppStatus.ippStsNoErr;
-            // The two conditions are combined with OR, so the transform runs when either one
-            // holds.
-            ret = ret | (result.Size() == Size());
+            // The two conditions are combined with AND, so the transform runs only when both
+            // hold.
+            ret = ret & (result.Size() == Size());
             if (ret)
             {
                 FFTState stateo;
@@ -84,9 +84,8 @@ namespace Alsaren.MathLib
                 // init cost.
                 vip.FFTFree_C_64fc(stateo);
             }
-            // Because ret is already true on any path that ran the transform, this returns true
-            // regardless of the native statuses.
-            return ret || ((stpres == 0) || (stfft == IppStatus.ippStsNoErr));
+            // Returns true only when the transform ran and both native statuses report success.
+            return ret && ((stpres == 0) && (stfft == IppStatus.ippStsNoErr));
         }
 
         /// <summary>
@@ -100,7 +99,7 @@ namespace Alsaren.MathLib
             bool ret = Size() == 1 << order;
             IppStatus stpres = IppStatus.ippStsNoErr;
             IppStatus stfft = IppStatus.ippStsNoErr;
-            ret = ret | (result.Size() == Size());
+            ret = ret & (result.Size() == Size());
             if (ret)
             {
                 FFTState stateo;
@@ -110,8 +109,8 @@ namespace Alsaren.MathLib
                 stfft = vip.FFTInv_CToC_64fc(((IRawData<Ipp64fc>)_data).Items, ((IRawData<Ipp64fc>)result._data).Items, stateo);
                 vip.FFTFree_C_64fc(stateo);
             }
-            // Returns true whenever ret is true, whatever the native statuses were.
-            return ret || ((stpres == 0) && (stfft == IppStatus.ippStsNoErr));
+            // Returns true only when the transform ran and both native statuses report success.
+            return ret && ((stpres == 0) && (stfft == IppStatus.ippStsNoErr));
         }
 
         /// <summary>
@@ -126,8 +125,8 @@ namespace Alsaren.MathLib
                 fixed (void* j = ((IRawData<Ipp64fc>)_data).Items)
                 {
                     var st = vip.Magnitude_64fc((System.IntPtr)j, ((IRawData<double>)result._data).Items, Size());
-                    // ret is already true here, so OR-ing the status leaves the result unchanged.
-                    ret |= (st == 0);
+                    // A failed native call makes the method return false.
+                    ret &= (st == 0);
                 }
             }
             return ret;
