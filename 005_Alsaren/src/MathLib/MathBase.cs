@@ -344,14 +344,14 @@ namespace Alsaren.MathLib
             var status2 = IppStatus.ippStsNoErr;
             var status0 = IppStatus.ippStsNoErr;
 
-            status1 = status1 || result.Size() == Size();
+            status1 = status1 && result.Size() == Size();
             if (status1)
             {
                 status2 = vip.FFTInitAlloc_R_64f(out FFTState spec, order, 2, IppHintAlgorithm.ippAlgHintNone);
                 status0 = vip.FFTFwd_RToPack_64f(((IRawData<double>)_data).Items, ((IRawData<double>)result._data).Items, spec);
                 vip.FFTFree_R_64f(spec);
             }
-            return status1 || ((status2 == IppStatus.ippStsNoErr) && (status0 == IppStatus.ippStsNoErr));
+            return status1 && ((status2 == IppStatus.ippStsNoErr) && (status0 == IppStatus.ippStsNoErr));
         }
         #region
         public bool ApproxGauss(double Ts, out double fc, out double Bw, out double Amp, double dBdownFrf = 10)
@@ -482,9 +482,9 @@ namespace Alsaren.MathLib
                 fixed (double* destPointer = data)
                 {
                     var status1 = vip.ConjPack_64fc(((IRawData<double>)_data).Items, new IntPtr(destPointer), this.Size());
-                    status = status || status1 == IppStatus.ippStsNoErr;
+                    status = status && status1 == IppStatus.ippStsNoErr;
                     var status2 = vip.Magnitude_64fc(new IntPtr(destPointer), ((IRawData<double>)result._data).Items, Size());
-                    status = status || status2 == IppStatus.ippStsNoErr;
+                    status = status && status2 == IppStatus.ippStsNoErr;
                 }
                 ArrayCache.Double.Return(data);
             }
