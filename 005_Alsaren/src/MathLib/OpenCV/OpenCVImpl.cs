@@ -225,7 +225,7 @@ namespace Alsaren.MathLib.OpenCV
         }
 
         /// <summary>
-        /// Only val.im takes part in the arithmetic below; val.re is never read.
+        /// Divides each element by the complex value val.
         /// </summary>
         unsafe IppStatus IVip.DivC_64fc(Ipp64fc[] pSrc, Ipp64fc val,
             Ipp64fc[] pMyDst, int len)
@@ -238,8 +238,10 @@ namespace Alsaren.MathLib.OpenCV
             {
                 for (int i = 0; i < len; i++)
                 {
-                    pDst[i].re = pSrc1[i].im / val.im;
-                    pDst[i].im = -pSrc1[i].re / val.im;
+                    double d = val.re * val.re + val.im * val.im;
+                    double re = (pSrc1[i].re * val.re + pSrc1[i].im * val.im) / d;
+                    pDst[i].im = (pSrc1[i].im * val.re - pSrc1[i].re * val.im) / d;
+                    pDst[i].re = re;
                 }
             }
             return IppStatus.ippStsNoErr;
@@ -616,8 +618,8 @@ namespace Alsaren.MathLib.OpenCV
         }
 
         /// <summary>
-        /// roundMode is ignored. The (byte) cast truncates toward zero and does not saturate:
-        /// out-of-range floats do not clamp to 0 or 255.
+        /// roundMode is ignored. Values are clamped to [0, 255] and the (byte) cast then truncates
+        /// toward zero.
         /// </summary>
         unsafe IppStatus IVip.Convert_32f8u_C1R(System.IntPtr pSrc, int srcStep, System.IntPtr pDst, int dstStep, IppiSize roiSize, IppRoundMode roundMode)
         {
@@ -634,7 +636,7 @@ namespace Alsaren.MathLib.OpenCV
                 int targetIndex = y * dstStep;
                 for (x = 0; x < roiSize.width; x++)
                 {
-                    pTargetTemp[targetIndex + x] = (byte)pSourceTemp[sourceIndex + x];
+                    pTargetTemp[targetIndex + x] = (byte)Math.Min(Math.Max(pSourceTemp[sourceIndex + x], 0f), 255f);
                 }
             }
 
@@ -854,14 +856,14 @@ namespace Alsaren.MathLib.OpenCV
         }
 
         /// <summary>
-        /// Despite the Sqr name, this takes the square root of each element, not the square.
+        /// Squares each element in place.
         /// </summary>
         void IVip.Sqr_32f_I(IntPtr pSrcDst, int len)
         {
             FloatPtr dest = new FloatPtr(pSrcDst);
 
             for (int i = 0; i < len; i++)
-                dest[i] = (float)Math.Sqrt((float)dest[i]);
+                dest[i] = dest[i] * dest[i];
         }
 
         void IVip.AddC_32f_I(float val, IntPtr pSrcDst, int len)
@@ -1930,9 +1932,9 @@ namespace Alsaren.MathLib.OpenCV
             src2Stride1 /= 4;
             dstStride1 /= 4;
 
-            for (int i = 0; i < len2; i++)
+            for (int i = 0; i < len1; i++)
             {
-                for (int j = 0; j < len1; j++)
+                for (int j = 0; j < len2; j++)
                 {
                     pDest[i * dstStride1 + j] = 0;
 
@@ -1956,9 +1958,9 @@ namespace Alsaren.MathLib.OpenCV
             src2Stride1 /= 8;
             dstStride1 /= 8;
 
-            for (int i = 0; i < len2; i++)
+            for (int i = 0; i < len1; i++)
             {
-                for (int j = 0; j < len1; j++)
+                for (int j = 0; j < len2; j++)
                 {
                     pDest[i * dstStride1 + j] = 0;
 
@@ -1973,7 +1975,7 @@ namespace Alsaren.MathLib.OpenCV
         }
 
         /// <summary>
-        /// Rows of pDest are addressed with src1Height as the row length, and both sources are read
+        /// Rows of pDest are addressed with src2Width as the row length, and both sources are read
         /// as dense using their widths; the converted strides are not used for addressing.
         /// </summary>
         IppStatus IVip.Mul_mm_64f(IntPtr pSrc1, int src1Stride1, int src1Stride2, int src1Width, int src1Height, IntPtr pSrc2, int src2Stride1, int src2Stride2, int src2Width, int src2Height, IntPtr pDst, int dstStride1, int dstStride2)
@@ -1990,11 +1992,11 @@ namespace Alsaren.MathLib.OpenCV
             {
                 for (int j = 0; j < src2Width; j++)
                 {
-                    pDest[i * src1Height + j] = 0;
+                    pDest[i * src2Width + j] = 0;
 
                     for (int k = 0; k < src1Width; k++)
                     {
-                        pDest[i * src1Height + j] = pDest[i * src1Height + j] + (pbytsSrc[i * src1Width + k] * pbytsSrcDst[j + k * src2Width]);
+                        pDest[i * src2Width + j] = pDest[i * src2Width + j] + (pbytsSrc[i * src1Width + k] * pbytsSrcDst[j + k * src2Width]);
                     }
                 }
             }
@@ -2014,13 +2016,13 @@ namespace Alsaren.MathLib.OpenCV
 
             for (int i = 0; i < src1Height; i++)
             {
-                for (int j = 0; j < src2Width; j++)
+                for (int j = 0; j < src2Height; j++)
                 {
-                    pDest[i * src1Height + j] = 0;
+                    pDest[i * src2Height + j] = 0;
 
                     for (int k = 0; k < src1Width; k++)
                     {
-                        pDest[i * src1Height + j] = pDest[i * src1Height + j] + (pbytsSrc[i * src1Width + k] * pbytsSrcDst[j + k * src2Width]);
+                        pDest[i * src2Height + j] = pDest[i * src2Height + j] + (pbytsSrc[i * src1Width + k] * pbytsSrcDst[j * src2Width + k]);
                     }
                 }
             }
@@ -3889,7 +3891,7 @@ namespace Alsaren.MathLib.OpenCV
                 {
                     srcDst[j] += taps[i] * tempX[i];
                 }
-                for (i = 1; i <= dlyLen; i++)
+                for (i = 1; i < dlyLen; i++)
                 {
                     srcDst[j] -= dly[i] * tempY[i];
                 }
@@ -3903,7 +3905,7 @@ namespace Alsaren.MathLib.OpenCV
                 {
                     tempX[i] = tempX[i - 1];
                 }
-                for (i = dlyLen; i >= 1; i--)
+                for (i = dlyLen - 1; i >= 1; i--)
                 {
                     tempY[i] = tempY[i - 1];
                 }
