@@ -2890,8 +2890,8 @@ namespace Alsaren.MathLib.ipp
             ippi.ippiFilterBorderInit_16s(kernel, kernelSize, 4, IppDataType.ipp8u, 1, IppRoundMode.ippRndNear, pSpec);
             // The source starts one gathered row and one column into buf (width + 1). The
             // destination step is width * height, so each output row goes into the next slice. The
-            // first output lands at slice 1, column 1 of row 0.
-            ippi.ippiFilterBorder_8u_C1R((byte*)buf + (width + 1), width, (byte*)src_dst + (width * height + 1), width * height, maskSize, IppiBorderType.ippBorderRepl, borderValue, pSpec, pBuffer);
+            // first output lands at slice 1, column 1 of row `row`.
+            ippi.ippiFilterBorder_8u_C1R((byte*)buf + (width + 1), width, (byte*)src_dst + (width * height + row * width + 1), width * height, maskSize, IppiBorderType.ippBorderRepl, borderValue, pSpec, pBuffer);
             ipps.ippsFree(pBuffer);
             ipps.ippsFree(pSpec);
             ipps.ippsFree(kernel);
@@ -2935,8 +2935,8 @@ namespace Alsaren.MathLib.ipp
             // The divisor is 10, matching the 5-tap weights.
             ippi.ippiFilterBorderInit_16s(kernel, kernelSize, 10, IppDataType.ipp8u, 1, IppRoundMode.ippRndNear, pSpec);
             // The source starts two gathered rows and two columns in. The destination advances
-            // width * height per output row, starting at slice 2, column 2.
-            ippi.ippiFilterBorder_8u_C1R((byte*)buf + (2 * width + 2), width, (byte*)src_dst + (2 * width * height + 2), width * height, maskSize, IppiBorderType.ippBorderRepl, borderValue, pSpec, pBuffer);
+            // width * height per output row, starting at slice 2, column 2 of row `row`.
+            ippi.ippiFilterBorder_8u_C1R((byte*)buf + (2 * width + 2), width, (byte*)src_dst + (2 * width * height + row * width + 2), width * height, maskSize, IppiBorderType.ippBorderRepl, borderValue, pSpec, pBuffer);
             ipps.ippsFree(pBuffer);
             ipps.ippsFree(pSpec);
             ipps.ippsFree(kernel);
@@ -2980,8 +2980,8 @@ namespace Alsaren.MathLib.ipp
             // The divisor is 22, matching the 7-tap weights.
             ippi.ippiFilterBorderInit_16s(kernel, kernelSize, 22, IppDataType.ipp8u, 1, IppRoundMode.ippRndNear, pSpec);
             // The source starts three gathered rows and three columns in. The destination advances
-            // one slice per output row, starting at slice 3, column 3.
-            ippi.ippiFilterBorder_8u_C1R((byte*)buf + (3 * width + 3), width, (byte*)src_dst + (3 * width * height + 3), width * height, maskSize, IppiBorderType.ippBorderRepl, borderValue, pSpec, pBuffer);
+            // one slice per output row, starting at slice 3, column 3 of row `row`.
+            ippi.ippiFilterBorder_8u_C1R((byte*)buf + (3 * width + 3), width, (byte*)src_dst + (3 * width * height + row * width + 3), width * height, maskSize, IppiBorderType.ippBorderRepl, borderValue, pSpec, pBuffer);
             ipps.ippsFree(pBuffer);
             ipps.ippsFree(pSpec);
             ipps.ippsFree(kernel);
