@@ -279,7 +279,7 @@ namespace Alsaren.ScanHq.Common
 			int t = (int)(Math.Ceiling(dT - 0.01));
 
 			// to get 2nd order derivative.
-			double DiffP2 = (P[2 * n + t + 1] + P[2 * n + t - 1] - 2.0 * P[2 * n + t]) / 2.0;
+			double DiffP2 = (P[2 * n + t] + P[2 * n + t - 2] - 2.0 * P[2 * n + t - 1]) / 2.0;
 			// 1st diff.
 			double DiffP1 = P[n + n - 1] - P[n + n - 2];
 			// e, c and G11 are the projections of H onto the linear, quadratic and constant basis
