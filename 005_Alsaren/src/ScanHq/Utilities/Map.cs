@@ -63,6 +63,7 @@ namespace Alsaren.ScanHq.Utilities
             {
                 // if there are exception... Let it go.
                 _impl[key] = value;
+                RaiseNotifyChanged();
             }
         }
 
@@ -182,8 +183,8 @@ namespace Alsaren.ScanHq.Utilities
             if (other == null) return false;
             if (this.Count != other.Count) return false;
 
-            // Both maps are locked and compared by position, so equal contents in a different
-            // order compare unequal.
+            // Both maps are locked and entries are matched by key, so equal contents in a different
+            // order compare equal.
             lock (this.SyncRoot)
             {
                 lock (other.SyncRoot)
@@ -199,9 +200,10 @@ namespace Alsaren.ScanHq.Utilities
 
                         for (int idx = 0; idx < Count; idx++)
                         {
-                            // A null key or value makes Equals throw, which the catch turns into
-                            // false.
-                            if (itm0[idx].Key.Equals(itm1[idx].Key) && itm0[idx].Value.Equals(itm1[idx].Value))
+                            // Each entry is looked up by key in the other map and values are
+                            // compared with the default comparer, which accepts null.
+                            TValue otherValue;
+                            if (coll1.TryGetValue(itm0[idx].Key, out otherValue) && EqualityComparer<TValue>.Default.Equals(itm0[idx].Value, otherValue))
                                 continue;
                             return false;
                         }
@@ -292,6 +294,7 @@ namespace Alsaren.ScanHq.Utilities
 
         private void RaiseNotifyChanged()
         {
+            if (_notifyLevel > 0) return;
             NotifyChanged?.Invoke(this, EventArgs.Empty);
         }
 
