@@ -174,18 +174,20 @@ namespace System.IO
                     long preLines = 0;
                     // 当计数的字节个数小于文件字节个数，并且检测的行数小于指定的行数，则需要继续回溯
                     // 因此，只能使用 ReadLastLinesText("sample.txt",10000)，不要用超出行数的数据指定读取，这样会导致读取所有行的文件内容
-                    while (counterLength < maxLineCount && preLines < lastLineCount)
+                    while (counterLength <= stream.Length && preLines < lastLineCount)
                     {
                         // 从结束位置往前回溯指定的字节个数
                         stream.Seek(-counterLength, SeekOrigin.End);
                         // 读取回溯的字符，保存到nextLineBytes中
                         stream.Read(nextLineBytes, 0, nextLineBytes.Length);
                         // 判断nextLineBytes是不是换行符，是则计数+1，不是则不增加。直到达到进行的行数
-                        if (encoding.GetString(nextLineBytes) == newline)
+                        if (counterLength > nextLineBytes.Length && encoding.GetString(nextLineBytes) == newline)
                             preLines++;
                         // 记数曾加一个字符
                         counterLength += newLineByteCount;
                     }
+                    if (preLines < lastLineCount)
+                        stream.Seek(0, SeekOrigin.Begin);
                     // 从读取文件最后个字节开始到倒数第lastLineCount行数字符总个数
                     lastLineBytes = new byte[stream.Length - stream.Position];
                     // 读取这些字符
