@@ -335,6 +335,10 @@ namespace System.IO
             }
             else
             {
+                if (!isOverwrite && AlsarenFile.Exists(dest))
+                {
+                    throw new IOException(string.Format("Dest {0} already exists", dest));
+                }
                 CopyFile(source, dest, bufferSize, FileShare.Read);
                 if (AlsarenFile.Exists(dest))
                 {
