@@ -221,7 +221,7 @@ namespace Alsaren.Services.StorageVolumeService.Mccs
             {
                 var physicalMonitor = holder.PhysicalMonitor;
                 //-5 在mccs里面是0，0表示禁用
-                return SetGamma(physicalMonitor, (uint)value + GammaBias);
+                return SetGamma(physicalMonitor, (uint)(value + GammaBias));
             }
         }
         #region MCCS API
