@@ -54,7 +54,7 @@ namespace Alsaren.Services.StorageVolumeService
         int flags);
 
         [DllImport("mpr.dll")]
-        private static extern int WNetCancelConnection2(string name, bool force);
+        private static extern int WNetCancelConnection2(string name, int flags, bool force);
 
         [DllImport("mpr.dll")]
         private static extern int WNetRestoreConnectionW(int phWnd, string localDrive);
@@ -124,7 +124,7 @@ namespace Alsaren.Services.StorageVolumeService
                 return -1;
             }
             var driveLetter = drive.Replace(@"\", string.Empty);
-            var result = WNetCancelConnection2(driveLetter, force);
+            var result = WNetCancelConnection2(driveLetter, 0, force);
             if (result > 0)
             {
                 Logger.WriteLineError("Unmap Drive error: {0}", new Win32Exception(result));
