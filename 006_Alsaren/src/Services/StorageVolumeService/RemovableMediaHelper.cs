@@ -40,7 +40,7 @@ namespace Alsaren.Services.StorageVolumeService
         private readonly string _driveName;
         private readonly object _mutex = new object();
         /// <summary>
-        /// Opened lazily by CheckCanEject and kept open until Dispose; EjectVolume opens and closes
+        /// Opened by CheckCanEject and closed again before it returns; EjectVolume opens and closes
         /// its own handle.
         /// </summary>
         private SafeFileHandle _hVolume;
@@ -96,6 +96,14 @@ namespace Alsaren.Services.StorageVolumeService
                 catch (Exception ex)
                 {
                     Logger.WriteLineWarning("Unkown error in RomovableMediaHelper.CheckCanEject, details:{0}.", ex);
+                }
+                finally
+                {
+                    if (_hVolume != null)
+                    {
+                        _hVolume.Close();
+                        _hVolume = null;
+                    }
                 }
 
                 return result;
