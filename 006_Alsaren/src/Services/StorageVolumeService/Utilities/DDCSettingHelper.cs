@@ -136,11 +136,11 @@ namespace Alsaren.Services.StorageVolumeService.Utilities
             // CurrentSetting and PreferSetting return copies, so each is changed locally and then
             // assigned back. Setting a field on the property result directly would not compile.
             var ds = CurrentSetting;
-            ds.MonitorType = Utilities.MonitorType.MainMonitor;
+            ds.MonitorType = monitorType;
             CurrentSetting = ds;
 
             ds = PreferSetting;
-            ds.MonitorType = Utilities.MonitorType.MainMonitor;
+            ds.MonitorType = monitorType;
             PreferSetting = ds;
         }
 
