@@ -118,11 +118,11 @@ namespace Alsaren.Services.StorageVolumeService.Utilities
                                    
                                         if (valueCaps.Count() > 0 && valueCaps[0].UsagePage == 13)
                                         {
-                                            touchDeviceList.Add(TouchDeviceType.Touch, interfaceDetailData.GetDevicePath());
+                                            touchDeviceList[TouchDeviceType.Touch] = interfaceDetailData.GetDevicePath();
                                         }
                                         else
                                         {
-                                            touchDeviceList.Add(TouchDeviceType.Mouse, interfaceDetailData.GetDevicePath());
+                                            touchDeviceList[TouchDeviceType.Mouse] = interfaceDetailData.GetDevicePath();
                                         }
                                     }
                                     // Preparsed data is freed only for devices whose handle
