@@ -341,10 +341,10 @@ namespace Alsaren.Infrastructure.Collections
                         }
                     }
                     // Items both added and removed inside the lock cancel out. For example, adding
-                    // X and then removing X reports nothing. Except also drops duplicates, so a
-                    // value added twice is reported once.
-                    var realAdded = allAdded.Except(allRemoved).ToList();
-                    var realRemoved = allRemoved.Except(allAdded).ToList();
+                    // X and then removing X reports nothing. Copies are counted one by one, so a
+                    // value added twice and removed once is reported as added once.
+                    var realAdded = ExceptEach(allAdded, allRemoved);
+                    var realRemoved = ExceptEach(allRemoved, allAdded);
                     if (realAdded.Count > 0 || realRemoved.Count > 0)
                     {
                         _owner._collectionChangedCallback(_owner, new CollectionChangedArgs<T>(realRemoved, realAdded));
@@ -356,6 +356,20 @@ namespace Alsaren.Infrastructure.Collections
                 // The locker is detached so the next LockOnCollectionChanged starts a fresh one.
                 _owner._locker = null;
                 _owner = null;
+            }
+
+            private static List<T> ExceptEach(List<T> source, List<T> other)
+            {
+                var remaining = new List<T>(other);
+                var result = new List<T>();
+                foreach (var item in source)
+                {
+                    if (!remaining.Remove(item))
+                    {
+                        result.Add(item);
+                    }
+                }
+                return result;
             }
         }
 
