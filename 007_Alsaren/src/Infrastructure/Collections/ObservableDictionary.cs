@@ -132,7 +132,7 @@ namespace Alsaren.Infrastructure.Collections
             {
                 _dictionary[key] = value;
                 NotifyCollectionChangedEventArgs args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add,
-                    new KeyValuePair<TKey, TValue>(key, value), Count - 1);
+                    new KeyValuePair<TKey, TValue>(key, value), Keys.ToList().IndexOf(key));
                 RaisePropertyChanged(CountProperty);
                 RaisePropertyChanged(IndexerProperty);
                 OnCollectionChanged(args);
@@ -171,6 +171,7 @@ namespace Alsaren.Infrastructure.Collections
             // The value is read before removal so the Remove notification can carry the old pair.
             _dictionary.TryGetValue(key, out value);
 
+            var index = Keys.ToList().IndexOf(key);
             bool removed = _dictionary.Remove(key);
             if (removed)
             {
@@ -178,7 +179,7 @@ namespace Alsaren.Infrastructure.Collections
                 RaisePropertyChanged(IndexerProperty);
                 OnCollectionChanged(
                     new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove,
-                                                         new KeyValuePair<TKey, TValue>(key, value)));
+                                                         new KeyValuePair<TKey, TValue>(key, value), index));
             }
             return removed;
         }
