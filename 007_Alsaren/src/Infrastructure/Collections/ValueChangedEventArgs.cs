@@ -40,7 +40,7 @@ namespace Alsaren.Infrastructure.Collections
                 case ValueChangedAction.Added:
                     if (action == ValueChangedAction.Replaced)
                     {
-                        throw new InvalidOperationException();
+                        action = ValueChangedAction.Added;
                     }
                     else if (action == ValueChangedAction.Removed)
                     {
