@@ -27,6 +27,7 @@ namespace Alsaren.Infrastructure.DataTypes
         private readonly Func<T1, T> _generator;
 
         private readonly DelegatingWeakEventListener _innerCollectionListener;
+        private readonly List<ReadOnlyObservableCollection<T1>> _innerCollections = new List<ReadOnlyObservableCollection<T1>>();
         /// <summary>
         /// Decides whether an output item belongs to a given inner item; used for every removal.
         /// </summary>
@@ -85,6 +86,7 @@ namespace Alsaren.Infrastructure.DataTypes
                         return;
                     }
                     GenericWeakEventManager.AddListener(innerCollection, _collectionChangedEvent, _innerCollectionListener);
+                    _innerCollections.Add(innerCollection);
                     foreach (T1 t in innerCollection)
                     {
                         if (_stopSynchronize)
@@ -119,6 +121,7 @@ namespace Alsaren.Infrastructure.DataTypes
                                                            _innerCollectionListener);
                 }
             }
+            _innerCollections.Clear();
             _sourceCollection = null;
         }
 
@@ -146,6 +149,7 @@ namespace Alsaren.Infrastructure.DataTypes
                         }
                         GenericWeakEventManager.RemoveListener(innerCollection, _collectionChangedEvent,
                                                                _innerCollectionListener);
+                        _innerCollections.Remove(innerCollection);
                         // Walks backwards so RemoveAt does not shift indices still to be visited.
                         for (int i = Count - 1; i >= 0; i--)
                         {
@@ -161,6 +165,12 @@ namespace Alsaren.Infrastructure.DataTypes
                 case NotifyCollectionChangedAction.Reset:
                     // The sender is the outer collection, so the list is rebuilt from its current
                     // contents.
+                    foreach (ReadOnlyObservableCollection<T1> innerCollection in _innerCollections)
+                    {
+                        GenericWeakEventManager.RemoveListener(innerCollection, _collectionChangedEvent,
+                                                               _innerCollectionListener);
+                    }
+                    _innerCollections.Clear();
                     ClearAllItems();
                     AddOutCollection((IEnumerable<T2>) sender, false);
 
