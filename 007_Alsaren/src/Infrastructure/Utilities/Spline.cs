@@ -247,7 +247,7 @@ namespace Alsaren.Infrastructure.Utilities
 
         /// <summary>
         /// Appends cubic Hermite points between pt1 and pt2 using tangents t1*(pt2-pt0) and
-        /// t2*(pt3-pt1). It returns the chord length plus the polyline length, and segmentStart is
+        /// t2*(pt3-pt1). It returns the polyline length, or the chord length when no points are added, and segmentStart is
         /// the index of the first point added, or -1.
         /// </summary>
         private static double Segment(IList<Point> points, Point pt0, Point pt1, Point pt2, Point pt3, double t1, double t2,
@@ -278,7 +278,7 @@ namespace Alsaren.Infrastructure.Utilities
                                         dy);
                 if (i == 1)
                 {
-                    length += (point - pt1).Length;
+                    length = (point - pt1).Length;
                 }
                 else
                 {
