@@ -37,6 +37,7 @@ namespace Alsaren.Infrastructure.ViewModels.RedefineViewModels
             base.UpdateValues(displayValues);
             // Values use to display in combox / upDown.
             Values = new NotificationList<string>(displayValues);
+            RaisePropertyChanged(() => Values);
         }
 
         public override void UpdateValue(string displayValue, int index)
