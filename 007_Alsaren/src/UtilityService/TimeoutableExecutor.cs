@@ -29,6 +29,7 @@ namespace UtilityService
         public void ExecuteAction(int timeout)
         {
             _waitEvent.Reset(); 
+            _ended = false;
             _executeThread = ThreadManager.Create(_actionName, ExecuteProc);
             var result = _waitEvent.WaitOne(timeout);
             if (!result)
