@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Alsaren.DataManager.Infrastructure;
@@ -406,9 +407,9 @@ namespace Alsaren.Models.Base.ParamMetas
             var values = new float[strs.Length];
             for (int i = 0; i < strs.Length; i++)
             {
-                // float.Parse uses the current culture and throws on bad text, which AddParam
+                // float.Parse uses the invariant culture and throws on bad text, which AddParam
                 // catches.
-                values[i] = float.Parse(strs[i]);
+                values[i] = float.Parse(strs[i], CultureInfo.InvariantCulture);
             }
             var meta = new ArrayMeta(name, values);
             meta.RawValue = textToBeParsed;
@@ -466,8 +467,8 @@ namespace Alsaren.Models.Base.ParamMetas
             {
                 throw new FormatException(String.Format("Invalid data format: {0}, {1}", name, substring));
             }
-            var min = float.Parse(strs[0]);
-            var max = float.Parse(strs[1]);
+            var min = float.Parse(strs[0], CultureInfo.InvariantCulture);
+            var max = float.Parse(strs[1], CultureInfo.InvariantCulture);
             var steps = int.Parse(strs[2]);
 
             var meta = new LinearMeta(name, min, max, steps);
