@@ -173,7 +173,7 @@ namespace Alsaren.Models.Base.Parameters
             {
                 if (DefaultValuePriority is UserDefinedParameterMetaPriority)
                     return true;
-                else if (Default.DefaultValue != null && GetAsString() != Default.DefaultValue.ToString())
+                else if (Default != null && Default.DefaultValue != null && GetAsString() != Default.DefaultValue.ToString())
                 {
                     Logger.WriteLineVerbose("Jorin debug - Param:{0}, Value:{1}, DefaultValue:{2}", Name, GetAsString(), Default.DefaultValue.ToString()); 
                    return true;
