@@ -75,7 +75,9 @@ namespace Alsaren.Models.Base.ProbeAndApplications
                     OriginalId = app.OriginalId,
                     CategoryName = app.CategoryName,
                     ProbeName = app.ProbeName,
-                    IsPreferred = app.IsPreferred
+                    IsPreferred = app.IsPreferred,
+                    IsHidden = app.IsHidden,
+                    IsRenamed = app.IsRenamed
                 };
 
                 info.Applications.Add(appInfo);
