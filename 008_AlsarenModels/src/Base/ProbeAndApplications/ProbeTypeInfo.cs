@@ -67,7 +67,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
                         applicationInfo.ProbeName = Name;
                         applicationInfo.IsUserDefined = false;
                         applicationInfo.Name = Application;
-                        applicationInfo.Id = Application;
+                        applicationInfo.Id = id;
 
                         if (!string.IsNullOrEmpty(ApplicationName))
                         {
@@ -85,7 +85,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications
                     }
 
                     // Keep the application in dictionary when first time access;
-                    ApplicationInfos[applicationInfo.Id] = applicationInfo;
+                    ApplicationInfos[id] = applicationInfo;
                 }
 
                 return applicationInfo;
