@@ -312,14 +312,13 @@ namespace Alsaren.Models.Base.Visuals
                 case "ImagePath":
                     return propertyValue.ToString();
                 case "MarkAngle":
-                    // Numbers are written in the current culture, but the location uses the
-                    // invariant culture, so values read back on a machine with another decimal
-                    // separator may not match.
-                    return Convert.ToString((double)propertyValue);
+                    // Numbers are written in the invariant culture, like the location, so values
+                    // read back on a machine with another decimal separator match.
+                    return Convert.ToString((double)propertyValue, CultureInfo.InvariantCulture);
                 case "MarkX":
-                    return Convert.ToString((double)propertyValue);
+                    return Convert.ToString((double)propertyValue, CultureInfo.InvariantCulture);
                 case "MarkY":
-                    return Convert.ToString((double)propertyValue);
+                    return Convert.ToString((double)propertyValue, CultureInfo.InvariantCulture);
                 case "Name":
                     return propertyValue.ToString();
                 case "CustomizedLocation":
@@ -347,11 +346,11 @@ namespace Alsaren.Models.Base.Visuals
                 case "ImagePath":
                     return propertyValue;
                 case "MarkAngle":
-                    return Convert.ToDouble(propertyValue);
+                    return Convert.ToDouble(propertyValue, CultureInfo.InvariantCulture);
                 case "MarkX":
-                    return Convert.ToDouble(propertyValue);
+                    return Convert.ToDouble(propertyValue, CultureInfo.InvariantCulture);
                 case "MarkY":
-                    return Convert.ToDouble(propertyValue);
+                    return Convert.ToDouble(propertyValue, CultureInfo.InvariantCulture);
                 case "Name":
                     return propertyValue;
                 case "CustomizedLocation":
