@@ -284,7 +284,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
         {
             // The skew is in physical space, so converting physical to logical is the forward
             // transform, and converting logical to physical uses its inverse.
-            _logicalToPhysicalConvertBack = new SkewTransform(Steer, 0, 0, (DepthEnd - DepthStart) / 2);
+            _logicalToPhysicalConvertBack = new SkewTransform(Steer, 0, 0, (DepthStart + DepthEnd) / 2);
             _logicalToPhysicalConvert = _logicalToPhysicalConvertBack.Inverse;
         }
 
