@@ -357,7 +357,7 @@ namespace Alsaren.Modules.RenderModule
             // The extended line shows only when the active tissue is an ICBI that is calibrated,
             // or when the active mode's cursor-auxiliary-line flag is true. Otherwise it is forced
             // off. Without an active visual it is left unchanged.
-            if (this._extendedauxiliaryLineAdorner != null)
+            if (this._extendedauxiliaryLineAdorner != null && this.ScanImage != null)
             {
                 IVisual activeVisual = this.ScanImage.ActiveVisual;
                 if (activeVisual != null)
