@@ -76,9 +76,14 @@ namespace Alsaren.Models.Base.Functions
         /// <param name="heartCycles">心动周期集</param>
         public void Update(IEnumerable<HeartCycle> heartCycles)
         {
-            // Update swaps in a new list instead of clearing the existing one, so subscribers to
-            // the previous list are not told of the change, while Reset clears in place.
-            _heartCycles = new NotificationList<HeartCycle>(heartCycles);
+            // Update refills the existing list in place, like Reset, so subscribers to
+            // the list are told of the change.
+            var items = new List<HeartCycle>(heartCycles);
+            _heartCycles.Clear();
+            foreach (var heartCycle in items)
+            {
+                _heartCycles.Add(heartCycle);
+            }
         }
     }
 }
