@@ -213,9 +213,8 @@ namespace Alsaren.Models.Base.Functions
                     IsValidIndex(systolePeakIndex, traceLine.Count))
                 {
                     DPoint mdPoint = new DPoint(double.MaxValue, double.MaxValue);
-                    // Only the indices from the peak to the end of the whole trace are searched,
-                    // not the cycle's own end.
-                    int minIndex = FindMdPointIndex(systolePeakIndex, traceLine);
+                    // Only the indices from the peak to the cycle's own end are searched.
+                    int minIndex = FindMdPointIndex(systolePeakIndex, traceLine.Take(diastoleEndIndex + 1).ToList());
                     if (minIndex >= 0)
                     {
                         mdPoint = traceLine[minIndex];
