@@ -54,7 +54,7 @@ namespace Alsaren.Models.Base.Measure
                         appSection.Attributes[attribute.Name] = attribute.Value;
                     }
                     //遍历根节点所有的子节点
-                    foreach (XmlElement modeElement in rootElement.ChildNodes)
+                    foreach (XmlElement modeElement in rootElement.ChildNodes.OfType<XmlElement>())
                     {
                         string modeSectionName = modeElement.GetAttribute(IdKey);
                         var modeSection = appSection.FirstOrDefault(x => x.Name == modeSectionName);
@@ -103,7 +103,7 @@ namespace Alsaren.Models.Base.Measure
                 modeSection.Attributes[attribute.Name] = attribute.Value;
             }
             //遍历根节点的所有子节点
-            foreach (XmlElement childElement in node.ChildNodes)
+            foreach (XmlElement childElement in node.ChildNodes.OfType<XmlElement>())
             {
                 switch (childElement.Name)
                 {
@@ -210,7 +210,7 @@ namespace Alsaren.Models.Base.Measure
                 }
             }
             //递归加载Folder节点的子节点
-            foreach (XmlElement childElement in node.ChildNodes)
+            foreach (XmlElement childElement in node.ChildNodes.OfType<XmlElement>())
             {
                 string itemId = childElement.GetAttribute(IdKey);
                 var itemSection = modeSection.FirstOrDefault(x => x.Name == itemId);
@@ -248,7 +248,7 @@ namespace Alsaren.Models.Base.Measure
             }
 
             //加载子项节点或者计算器节点的后代节点
-            foreach (XmlElement childElement in node.ChildNodes)
+            foreach (XmlElement childElement in node.ChildNodes.OfType<XmlElement>())
             {
                 MeasureMetaSection section = null;
                 if (childElement.Name == "Calculator")
@@ -307,7 +307,7 @@ namespace Alsaren.Models.Base.Measure
                 calculatorSection.Attributes[attribute.Name] = attribute.Value;
             }
             //加载计算器节点的后代节点(OutPut节点、Processor节点及Formular节点)
-            foreach (XmlElement childElement in node.ChildNodes)
+            foreach (XmlElement childElement in node.ChildNodes.OfType<XmlElement>())
             {
                 var childSectionName = childElement.GetAttribute(IdKey);
                 if (string.IsNullOrEmpty(childSectionName))
