@@ -248,11 +248,12 @@ namespace Alsaren.Models.Base.Modes.ParamCategories
         /// </summary>
         public void SetDefaultValues(IEnumerable<DefaultValueToken> defaultValues)
         {
+            var newValues = defaultValues?.ToList();
             _defaultValues.Clear();
-            if (defaultValues != null)
+            if (newValues != null)
             {
                
-                foreach (var defaultValue in defaultValues.ToList())
+                foreach (var defaultValue in newValues)
                 {
                     _defaultValues.Add(defaultValue);
                 }
