@@ -328,10 +328,9 @@ namespace Alsaren.Models.Base.Modes.ParamCategories
             {
                 if(ActiveCategory==existCategory)
                 {
-                    // The fallback may still pick the category being removed when it is first in
-                    // the list.
+                    // The category being removed stays active only when no other category remains.
                     ActiveCategory = Categories.FirstOrDefault(x => x.ParamCategoryMeta.IsPreferred && x != existCategory) ??
-                                     Categories.FirstOrDefault();
+                                     Categories.FirstOrDefault(x => x != existCategory) ?? existCategory;
                 }
 
                 // Preference moves to the new active category so one remains preferred.
