@@ -84,15 +84,14 @@ namespace Alsaren.Models.Base.Persistence {
         private void CreateAdornerNode(XmlNode parentNode, AdornerPropertyOwner adornerPropertyOwner) {
             foreach (var adornerProperty in adornerPropertyOwner.Properties) {
                 if(adornerProperty.Value is IList<AdornerPropertyOwner>) {
-                    var adornerNode = _document.CreateElement(ADORNERNODENAME);
-                    var propertyNameAttribute = _document.CreateAttribute(PROPERTYNAMEATTRIBUTE);
-                    propertyNameAttribute.Value = adornerProperty.Name;
-
                     foreach (var adornerPropertyOwner2 in (IList<AdornerPropertyOwner>)adornerProperty.Value) {
+                        var adornerNode = _document.CreateElement(ADORNERNODENAME);
+                        var propertyNameAttribute = _document.CreateAttribute(PROPERTYNAMEATTRIBUTE);
+                        propertyNameAttribute.Value = adornerProperty.Name;
+                        adornerNode.Attributes.Append(propertyNameAttribute);
+
                         CreateAdornerNode(adornerNode, adornerPropertyOwner2);
-                        // The same adornerNode is appended once per nested owner;
-                        // XmlNode.AppendChild moves a node already in place, so all nested owners'
-                        // attributes end up merged on one element.
+                        // Each nested owner is written to its own Adorner element.
                         parentNode.AppendChild(adornerNode);
                     }
                 } else {
