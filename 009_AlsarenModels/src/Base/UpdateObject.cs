@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.CustomEventArgs;
 
@@ -12,11 +13,11 @@ namespace Alsaren.Models.Base
     public abstract class UpdateObjectBase : IUpdateTransaction
     {
         /// <summary>
-        /// Excluded from serialization, so a deserialized instance has no locker unless one is
-        /// built again; only the constructor creates it.
+        /// Excluded from serialization, so the constructor creates it and deserialization
+        /// builds it again.
         /// </summary>
         [NonSerialized]
-        private readonly UpdateLocker _locker;
+        private UpdateLocker _locker;
 
         public static bool DebugCoordinate = false;
 
@@ -40,6 +41,12 @@ namespace Alsaren.Models.Base
         {
             // The locker calls back with whether any update was requested while paused, so a burst
             // of changes under a lock raises Updated at most once.
+            _locker = new UpdateLocker(OnProcess);
+        }
+
+        [OnDeserialized]
+        private void OnDeserializedRebuildLocker(StreamingContext context)
+        {
             _locker = new UpdateLocker(OnProcess);
         }
 
