@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Alsaren.DataTypes;
 using Alsaren.Enums;
@@ -291,11 +292,11 @@ namespace Alsaren.Models.Base.Visuals
                     return propertyValue.ToString();
                     
                 case "MarkAngle":
-                    return Convert.ToString((double) propertyValue);
+                    return Convert.ToString((double) propertyValue, CultureInfo.InvariantCulture);
                 case "MarkX":
-                    return Convert.ToString((double) propertyValue);
+                    return Convert.ToString((double) propertyValue, CultureInfo.InvariantCulture);
                 case "MarkY":
-                    return Convert.ToString((double) propertyValue);
+                    return Convert.ToString((double) propertyValue, CultureInfo.InvariantCulture);
                 case "Name":
                     return propertyValue.ToString();
                 case "Alignment":
@@ -323,11 +324,11 @@ namespace Alsaren.Models.Base.Visuals
                     return propertyValue;
                     
                 case "MarkAngle":
-                    return Convert.ToDouble(propertyValue);
+                    return Convert.ToDouble(propertyValue, CultureInfo.InvariantCulture);
                 case "MarkX":
-                    return Convert.ToDouble(propertyValue);
+                    return Convert.ToDouble(propertyValue, CultureInfo.InvariantCulture);
                 case "MarkY":
-                    return Convert.ToDouble(propertyValue);
+                    return Convert.ToDouble(propertyValue, CultureInfo.InvariantCulture);
                 case "Name":
                     return propertyValue;
                 case "Alignment":
