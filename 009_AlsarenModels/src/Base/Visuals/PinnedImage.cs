@@ -134,7 +134,7 @@ namespace Alsaren.Models.Base.Visuals
                     disposer.Dispose();
                 }
                 _image = image;
-                RaisePropertyChanged("Image");
+                RaisePropertyChanged("ImageSource");
             }
             if (_renderTopLeft != renderOrigo)
             {
