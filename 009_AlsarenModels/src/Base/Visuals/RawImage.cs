@@ -100,6 +100,7 @@ namespace Alsaren.Models.Base.Visuals
             _renderManagers.Add(renderManager, new Dictionary<IVisualizer, PinnedImage>());
         }
         private readonly HashSet<IDisposable> _changeLocks = new HashSet<IDisposable>();
+        private readonly HashSet<IRenderManager> _stoppedManagers = new HashSet<IRenderManager>();
 
         /// <summary>
         /// Moves an existing tile only when its size still matches. A size change arrives as
@@ -125,11 +126,14 @@ namespace Alsaren.Models.Base.Visuals
 
                         if (image.RenderTopLeft != hx)
                         {
-                            lock (_changeLocks)
+                            if (!_stoppedManagers.Contains((IRenderManager)sender))
                             {
-                                // Holds the tile's update until the next render request. Then the
-                                // position change and the new pixels show together.
-                                _changeLocks.Add(image.LockOnUpdating());
+                                lock (_changeLocks)
+                                {
+                                    // Holds the tile's update until the next render request. Then the
+                                    // position change and the new pixels show together.
+                                    _changeLocks.Add(image.LockOnUpdating());
+                                }
                             }
 
                             image.RenderTopLeft = hx;
@@ -477,6 +481,7 @@ namespace Alsaren.Models.Base.Visuals
 
                 renderManager.BitmapOwnerUnregistered -= OnImageOwnerUnregistered;
                 _renderManagers.Remove(renderManager);
+                _stoppedManagers.Remove(renderManager);
 
 
                 using (_images.LockOnCollectionChanged())
@@ -519,6 +524,7 @@ namespace Alsaren.Models.Base.Visuals
 
                     renderManager.RenderRequested -= RenderManagerOnRenderRequested;
                     renderManager.RenderFinished -= RenderManagerOnRenderFinished;
+                    _stoppedManagers.Add(renderManager);
                     _canStopRender = false;
                     return true;
                 }
