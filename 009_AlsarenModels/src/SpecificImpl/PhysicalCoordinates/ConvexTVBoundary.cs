@@ -100,6 +100,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
             {
                 // These fields must stay in step with GetHashCode so equal boundaries hash alike.
                 return Angle == convexBoundary.Angle
+                       && _depthStart == convexBoundary._depthStart
                        && _depthEnd == convexBoundary._depthEnd
                        && _zeroRadius == convexBoundary._zeroRadius
                        && _originalRocx == convexBoundary._originalRocx
@@ -130,6 +131,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
         public override int GetHashCode()
         {
             return Angle.GetHashCode()
+                   ^ _depthStart.GetHashCode()
                    ^ _depthEnd.GetHashCode()
                    ^ _zeroRadius.GetHashCode()
                    ^ _originalRocx.GetHashCode()
