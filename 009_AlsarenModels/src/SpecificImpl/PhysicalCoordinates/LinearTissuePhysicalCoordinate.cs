@@ -306,7 +306,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
         {
             // The back transform skews by the steer angle about the vertical midpoint of the depth
             // span; the forward transform is its inverse.
-            _logicalToPhysicalConvertBack = new DSkewTransform( Steer, 0, 0, (DepthEnd - DepthStart) / 2 );
+            _logicalToPhysicalConvertBack = new DSkewTransform( Steer, 0, 0, (DepthEnd + DepthStart) / 2 );
             _logicalToPhysicalConvert = _logicalToPhysicalConvertBack.Inverse;
         }
 
