@@ -151,12 +151,9 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
                     StartTime = renderCoordinate.StartTime;
                     Min = renderCoordinate.Min;
                     Max = renderCoordinate.Max;
-                    // Biomechanics traces use the midpoint of Min and Max as the region's top. For
-                    // example, Min -4 and Max 6 give 1, so the region runs from 1 to 11. Other
-                    // types use Min.
-                    var top = renderCoordinate.ParamType == StrainRateParamType.Biomechanics
-                                  ? (Max + Min) / 2
-                                  : Min;
+                    // Biomechanics traces, like other types, use Min as the region's top. For
+                    // example, Min -4 and Max 6 give a region that runs from -4 to 6.
+                    var top = Min;
                 logicalCoordinate.Region = new RectRegion(hTime, top, SweepSpeed, Max - Min);
                     logicalCoordinate.IsFlipVertical = true;
                     // The Y unit comes from the scan coordinate, so it follows the parameter type.
