@@ -85,7 +85,8 @@ namespace Alsaren.Models.TView
 				return Angle == o.Angle
 					   && _depthStart == o._depthStart
 					   && _depthEnd == o._depthEnd
-					   && _zeroRadius == o._zeroRadius;
+					   && _zeroRadius == o._zeroRadius
+					   && _beamPosition == o._beamPosition;
 			}
 			return false;
 		}
