@@ -134,11 +134,19 @@ namespace Alsaren.Modules.ClipboardModule
 
         public void Freeze()
         {
-            if (!_freezed)
+            lock (_syncRoot)
             {
-                // After this call the buffer belongs to the pool, so _data must not be read again.
-                RawImagePool.Instance.Free(_data);
-                _freezed = true;
+                if (!_freezed)
+                {
+                    if (_bitmapSource == null)
+                    {
+                        _bitmapSource = BitmapSource.Create(Width, Height, _dpiX, _dpiY, PixelFormats.Pbgra32, null, _data, Stride);
+                        _bitmapSource.Freeze();
+                    }
+                    // After this call the buffer belongs to the pool, so _data must not be read again.
+                    RawImagePool.Instance.Free(_data);
+                    _freezed = true;
+                }
             }
         }
 
@@ -231,8 +239,8 @@ namespace Alsaren.Modules.ClipboardModule
 
             public void Prefetch()
             {
-                // Prefetch counts above the pool size would overrun the array.
-                for (int i = 0; i < _prefetchSize; i++)
+                // Prefetch counts above the pool size are capped at the pool size.
+                for (int i = 0; i < Math.Min(_prefetchSize, _pool.Length); i++)
                 {
                     // Prefetched buffers are stamped 0, 1, ... so they count as older than any
                     // buffer freed later.
