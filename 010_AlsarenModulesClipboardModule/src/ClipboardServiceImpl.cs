@@ -1743,7 +1743,7 @@ namespace Alsaren.Modules.ClipboardModule
                     // Trims entries from the end of the state map after the layout shrinks. This
                     // relies on the map's enumeration order matching the area order, so the
                     // highest areas are dropped first.
-                    for (int i = visualStates.Count; i > (int)oldCount - (int)newCount; i--)
+                    for (int i = visualStates.Count; i > ScanImage.AreaCount(newCount); i--)
                     {
                         visualStates.Remove(visualStates.Last().Key);
                     }

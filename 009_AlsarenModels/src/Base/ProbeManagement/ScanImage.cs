@@ -343,7 +343,7 @@ namespace Alsaren.Models.Base
             }
         }
 
-        private static int AreaCount(MultiDisplayFormatEnum format)
+        public static int AreaCount(MultiDisplayFormatEnum format)
         {
             switch (format)
             {
