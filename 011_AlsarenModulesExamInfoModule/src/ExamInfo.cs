@@ -704,6 +704,8 @@ namespace Alsaren.Modules.ExamInfoModule
             // OBInfo also points the shared OB info at the clone.
             var ret = new ExamInfo
             {
+                AutoClose = AutoClose,
+                IsDefault = IsDefault,
                 Comment = Comment,
                 ExamId = ExamId,
                 ExamDate = ExamDate,
