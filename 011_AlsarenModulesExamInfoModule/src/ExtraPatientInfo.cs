@@ -52,10 +52,9 @@ namespace Alsaren.Modules.ExamInfoModule
         public bool TryGetItem<T>(string key, out T value) where T : PatientParameterBase
         {
             PatientParameterBase valueBase;
-            if (TryGetItem(key, out valueBase))
+            if (TryGetItem(key, out valueBase) && (valueBase == null || valueBase is T))
             {
-                // Direct cast, so a key holding another parameter type throws here instead of
-                // returning false as the summary says.
+                // The type was checked above, so this cast cannot throw.
                 value = (T)valueBase;
                 return true;
             }
