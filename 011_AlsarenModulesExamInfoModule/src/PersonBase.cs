@@ -39,7 +39,7 @@ namespace Alsaren.Modules.ExamInfoModule
                     var birthDay = BirthDay.Value;
                     var nowAge = CalculateAge(birthDay, DateTime.UtcNow);
                     // E.g. born 1990 with age now 34; setting 30 shifts the birthday to 1994.
-                    BirthDay = birthDay.AddYears(nowAge - value.Value).ToUniversalTime();
+                    BirthDay = DateTime.SpecifyKind(birthDay.AddYears(nowAge - value.Value), DateTimeKind.Utc);
                 }
                 else
                 {
