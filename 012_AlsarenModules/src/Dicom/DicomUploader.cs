@@ -176,12 +176,8 @@ namespace Alsaren.Modules.Dicom
                         {
                             break;
                         }
-                        if (!_folderLockers.ContainsKey(day.FullName))
-                        {
-                            _folderLockers.Add(day.FullName, new object());
-                        }
                         FileInfo[] files;
-                        lock (_folderLockers[day.FullName])
+                        lock (GetFolderLocker(day.FullName))
                         {
                             files = day.GetFiles().OrderBy(x => x.CreationTime).ToArray();
                         }
@@ -226,7 +222,7 @@ namespace Alsaren.Modules.Dicom
                         if (now != day.Name && day.GetFiles().Length == 0)
                         {
                             day.Delete();
-                            if (_folderLockers.ContainsKey(day.FullName))
+                            lock (_folderLockers)
                             {
                                 _folderLockers.Remove(day.FullName);
                             }
@@ -266,6 +262,20 @@ namespace Alsaren.Modules.Dicom
             // The event is set even after an abort, so it is left signalled until the next Start
             // resets it.
             _stopEvent.Set();
+        }
+
+        private object GetFolderLocker(string folderPath)
+        {
+            lock (_folderLockers)
+            {
+                object locker;
+                if (!_folderLockers.TryGetValue(folderPath, out locker))
+                {
+                    locker = new object();
+                    _folderLockers.Add(folderPath, locker);
+                }
+                return locker;
+            }
         }
 
         private string GetFolderName(string filePath)
@@ -409,12 +419,8 @@ namespace Alsaren.Modules.Dicom
                 {
                     todayFolder.Create();
                 }
-                if (!_folderLockers.ContainsKey(todayFolder.FullName))
-                {
-                    _folderLockers.Add(todayFolder.FullName, new object());
-                }
             }
-            lock (_folderLockers[todayFolder.FullName])
+            lock (GetFolderLocker(todayFolder.FullName))
             {
                 var destFilePath = GetDestFilePath(todayFolder, file);
                 // The file is registered before it is copied. This lets the status view list it
@@ -435,12 +441,8 @@ namespace Alsaren.Modules.Dicom
                 {
                     todayFolder.Create();
                 }
-                if (!_folderLockers.ContainsKey(todayFolder.FullName))
-                {
-                    _folderLockers.Add(todayFolder.FullName, new object());
-                }
             }
-            lock (_folderLockers[todayFolder.FullName])
+            lock (GetFolderLocker(todayFolder.FullName))
             {
                 var destFilePath = GetDestFilePath(todayFolder, file);
                 file.CopyTo(destFilePath);
@@ -457,6 +459,7 @@ namespace Alsaren.Modules.Dicom
             var iType = ImageTypes.GetType(e.ImageType);
             if (iType == DicomImageType.Instance && e.StoreDestination == StoreDestinationEnum.ServerStorage)
             {
+                var saved = false;
                 try
                 {
                     if (e.UploadAfterEndExam)
@@ -467,12 +470,13 @@ namespace Alsaren.Modules.Dicom
                     {
                         SaveToUploadingFolder(e.FilePath);
                     }
+                    saved = true;
                 }
                 finally
                 {
-                    // This runs in the finally block, so the source file is deleted even when
-                    // copying into the queue threw, unless it is to be kept on this machine.
-                    if (!e.KeepInLocalMachine)
+                    // The source file is deleted only once it has been queued, unless it is to
+                    // be kept on this machine.
+                    if (saved && !e.KeepInLocalMachine)
                     {
                         try
                         {
@@ -510,23 +514,16 @@ namespace Alsaren.Modules.Dicom
                             uploadingSubFolder.Create();
                         }
                     }
-                    if (!_folderLockers.ContainsKey(uploadingSubFolder.FullName))
-                    {
-                        _folderLockers.Add(uploadingSubFolder.FullName, new object());
-                    }
-                    if (!_folderLockers.ContainsKey(day.FullName))
-                    {
-                        _folderLockers.Add(day.FullName, new object());
-                    }
+                    var uploadingLocker = GetFolderLocker(uploadingSubFolder.FullName);
                     FileInfo[] files;
-                    lock (_folderLockers[day.FullName])
+                    lock (GetFolderLocker(day.FullName))
                     {
                         files = day.GetFiles().OrderBy(x => x.CreationTime).ToArray();
                     }
                     foreach (var file in files)
                     {
                         var destFilePath = Path.Combine(uploadingSubFolder.FullName, file.Name);
-                        lock (_folderLockers[uploadingSubFolder.FullName])
+                        lock (uploadingLocker)
                         {
                             file.MoveTo(destFilePath);
                             File.SetCreationTime(destFilePath, DateTime.Now);
@@ -538,7 +535,7 @@ namespace Alsaren.Modules.Dicom
                     if (day.Name != now && day.GetFiles().Length == 0)
                     {
                         day.Delete();
-                        if (_folderLockers.ContainsKey(day.FullName))
+                        lock (_folderLockers)
                         {
                             _folderLockers.Remove(day.FullName);
                         }
