@@ -243,6 +243,17 @@ namespace Alsaren.Modules.FTP
             return string.Empty;
         }
 
+        private object GetFolderLocker(string path)
+        {
+            lock (_folderLockers)
+            {
+                object locker;
+                if (!_folderLockers.TryGetValue(path, out locker))
+                    _folderLockers[path] = locker = new object();
+                return locker;
+            }
+        }
+
         /// <summary>
         /// Builds "[patient]-GUID.ext"; the GUID keeps names unique when the same patient stores
         /// several files.
@@ -271,11 +282,12 @@ namespace Alsaren.Modules.FTP
                     datedFolder.Create();
                 }
 
+                lock (_folderLockers)
                 if (!_folderLockers.ContainsKey(datedFolder.FullName))
                     _folderLockers.Add(datedFolder.FullName,new object());
             }
 
-            lock(_folderLockers[datedFolder.FullName])
+            lock(GetFolderLocker(datedFolder.FullName))
             {
                 var destFile = GetDestFilePath(datedFolder, fileInfo);
                 _uploadInfoProvider.UpdateFileInfo(destFile, UploadFileStatus.Queued);
@@ -300,11 +312,12 @@ namespace Alsaren.Modules.FTP
                     datedFolder.Create();
                 }
 
+                lock (_folderLockers)
                 if (!_folderLockers.ContainsKey(datedFolder.FullName))
                     _folderLockers.Add(datedFolder.FullName, new object());
             }
 
-            lock (_folderLockers[datedFolder.FullName])
+            lock (GetFolderLocker(datedFolder.FullName))
             {
                 var destFile = GetDestFilePath(datedFolder, fileInfo);
                 fileInfo.CopyTo(destFile);
@@ -314,13 +327,14 @@ namespace Alsaren.Modules.FTP
 
         /// <summary>
         /// Only FTP-bound files are handled. The source is deleted afterwards unless it should stay
-        /// locally, even when the copy threw.
+        /// locally, and only once the copy succeeded.
         /// </summary>
         private void OnImageFilesCreated(object sender, ImageFilesCreatedEventArgs e)
         {
             var isFtpDestination = e.StoreDestination == StoreDestinationEnum.Ftp;
             if (!isFtpDestination) return;
             
+            var saved = false;
             try
             {
                 if (e.UploadAfterEndExam)
@@ -331,10 +345,11 @@ namespace Alsaren.Modules.FTP
                 {
                     SaveToUploadingFolder(e.FilePath);
                 }
+                saved = true;
             }
             finally
             {
-                if (!e.KeepInLocalMachine)
+                if (!e.KeepInLocalMachine && saved)
                 {
                     try
                     {
@@ -388,20 +403,18 @@ namespace Alsaren.Modules.FTP
                         datedFolder.Create();
                     }
                 }
-                if (!_folderLockers.ContainsKey(datedFolder.FullName))
-                    _folderLockers.Add(datedFolder.FullName, new object());
-                if (!_folderLockers.ContainsKey(folder.FullName))
-                    _folderLockers.Add(folder.FullName, new object());
+                GetFolderLocker(datedFolder.FullName);
+                GetFolderLocker(folder.FullName);
 
                 FileInfo[] files;
-                lock (_folderLockers[folder.FullName])
+                lock (GetFolderLocker(folder.FullName))
                 {
                     files = folder.GetFiles();
                 }
                 foreach (var fileInfo in files)
                 {
                     var file = Path.Combine(datedFolder.FullName, fileInfo.Name);
-                    lock (_folderLockers[datedFolder.FullName])
+                    lock (GetFolderLocker(datedFolder.FullName))
                     {
                         fileInfo.MoveTo(file);
                         // The creation time is reset so these files sort after files already
@@ -415,6 +428,7 @@ namespace Alsaren.Modules.FTP
                 if (folder.Name != today && folder.GetFiles().Length == 0)
                 {
                     folder.Delete();
+                    lock (_folderLockers)
                     if(_folderLockers.ContainsKey(folder.FullName))
                         _folderLockers.Remove(folder.FullName);
                 }
@@ -477,10 +491,9 @@ namespace Alsaren.Modules.FTP
                     foreach (var folder in folders.Where(x=> x.FullName != TempFolder))
                     {
                         if (_stop) break;
-                        if (!_folderLockers.ContainsKey(folder.FullName))
-                            _folderLockers.Add(folder.FullName, new object());
+                        GetFolderLocker(folder.FullName);
                         FileInfo[] files;
-                        lock (_folderLockers[folder.FullName])
+                        lock (GetFolderLocker(folder.FullName))
                         {
                             // Oldest files are sent first.
                             files = folder.GetFiles().OrderBy(x => x.CreationTime).ToArray();
@@ -526,6 +539,7 @@ namespace Alsaren.Modules.FTP
                         if (folder.Name != today && folder.GetFiles().Length == 0)
                         {
                             folder.Delete();
+                            lock (_folderLockers)
                             if(_folderLockers.ContainsKey(folder.FullName))
                                 _folderLockers.Remove(folder.FullName);
                         }
