@@ -76,6 +76,7 @@ namespace Alsaren.Modules.FTP
             // Stays 21 when the saved port parameter is missing; a failed int.TryParse sets it to
             // 0.
             int port = 21;
+            FtpUploader testUploader = null;
 
             // genrate one task to verify the export destination.
             var task = new UtilityService.TimeoutableExecutor("TestFTP",
@@ -128,25 +129,25 @@ namespace Alsaren.Modules.FTP
                             }
                         }
 
-                        // This replaces the shared uploader, so a test with new settings aborts
-                        // any upload running on the old connection.
-                        SetConnection(host, port, folder, account, password);
+                        // A separate uploader is used for the test, so the shared uploader and
+                        // any upload running on it are left alone.
+                        testUploader = new FtpUploader(host, port, folder, account, password);
 
-                        if (FtpUploader != null)
+                        if (testUploader != null)
                         {
                             // Clears a leftover "Test" folder from an earlier run so that the
                             // existence check after CreateFolder reflects this run only.
-                            if (FtpUploader.FolderExists("Test", ref currentFolder, ref serverVariableFolder))
+                            if (testUploader.FolderExists("Test", ref currentFolder, ref serverVariableFolder))
                             {
-                                FtpUploader.DeleteFolder("Test");
+                                testUploader.DeleteFolder("Test");
                             }
 
                             // create a test folder in current server folder, focus user account can have both the delete 
                             //and create folder priviledge.
-                            FtpUploader.CreateFolder(currentFolder, serverVariableFolder);
-                            if (FtpUploader.FolderExists("Test", ref currentFolder, ref serverVariableFolder))
+                            testUploader.CreateFolder(currentFolder, serverVariableFolder);
+                            if (testUploader.FolderExists("Test", ref currentFolder, ref serverVariableFolder))
                             {
-                                FtpUploader.DeleteFolder("Test");
+                                testUploader.DeleteFolder("Test");
                                 // Success is set only after the delete returns, so a delete that
                                 // throws leaves the result false.
                                 result = true;
@@ -162,9 +163,9 @@ namespace Alsaren.Modules.FTP
                 {
                     // Runs on timeout: aborting the uploader stops the blocked FTP call, and the
                     // result is forced to false.
-                    if (FtpUploader != null)
+                    if (testUploader != null)
                     {
-                        FtpUploader.Abort();
+                        testUploader.Abort();
                     }
 
                     result = false;
