@@ -171,8 +171,9 @@ namespace Alsaren.Modules.RemoteDiagnosis
                             _uploadStatusManager.Waiting(srcFile);
                         }
 
-                        if (_terminal == null)
+                        if (_terminal == null || !_terminal.Connected)
                         {
+                            ReleaseTerminal();
                             _terminal = CreateTerminal();
                         }
                         // With no connection, all uploaders are dropped and every pending file is
@@ -570,9 +571,10 @@ namespace Alsaren.Modules.RemoteDiagnosis
 
         private SDKTerminal CreateTerminal()
         {
+            SDKTerminal terminal = null;
             try
             {
-                var terminal = new SDKTerminal();
+                terminal = new SDKTerminal();
                 terminal.Connect(_host, _port);
                 var loginResult = terminal.Login(_account, _password);
                 if (loginResult == SDKLoginResult.Fail_MultiLogin)
@@ -592,6 +594,10 @@ namespace Alsaren.Modules.RemoteDiagnosis
             catch (Exception ex)
             {
                 Logger.WriteLineError("Create terminal error:{0}", ex);
+            }
+            if (terminal != null)
+            {
+                terminal.Dispose();
             }
             return null;
         }
@@ -1060,14 +1066,14 @@ namespace Alsaren.Modules.RemoteDiagnosis
         {
             try
             {
+                // Cleared before the call so a failure leaves it empty and callers don't reuse an
+                // older work order's id.
+                _workOrderId = null;
                 if (!InitializeSdk())
                 {
                     return;
                 }
                 UpdateStatusText("GettingOrCreatingWorkOrder");
-                // Cleared before the call so a failure leaves it empty and callers don't reuse an
-                // older work order's id.
-                _workOrderId = null;
                 if (_sdkTerminalWorkOrder == null)
                 {
                     throw new SdkNullException("_sdkTerminalWorkOrder is null");
@@ -1094,13 +1100,13 @@ namespace Alsaren.Modules.RemoteDiagnosis
 
         private void CreateWorkOrder()
         {
-            if (!InitializeSdk())
-            {
-                return;
-            }
             try
             {
                 _workOrderId = null;
+                if (!InitializeSdk())
+                {
+                    return;
+                }
                 UpdateStatusText("CreatingWorkOrder");
                 var patient = new Patient
                 {
@@ -1447,18 +1453,20 @@ namespace Alsaren.Modules.RemoteDiagnosis
         #region sdk methods
 
         /// <summary>
-        /// Disposes the helpers but leaves the fields set, so InitializeSdk on a connected terminal
-        /// won't recreate them. ReleaseSdk nulls them as well and drops the terminal.
+        /// Disposes the helpers and nulls the fields, so InitializeSdk on a connected terminal
+        /// recreates them. ReleaseSdk nulls them as well and drops the terminal.
         /// </summary>
         private void DisposeSdk()
         {
             if (_sdkTerminalWorkOrder != null)
             {
                 _sdkTerminalWorkOrder.Dispose();
+                _sdkTerminalWorkOrder = null;
             }
             if (_sdkTerminalDiagnosisPackage != null)
             {
                 _sdkTerminalDiagnosisPackage.Dispose();
+                _sdkTerminalDiagnosisPackage = null;
             }
         }
 
