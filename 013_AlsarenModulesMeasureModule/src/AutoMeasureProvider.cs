@@ -64,10 +64,11 @@ namespace Alsaren.Modules.MeasureModule
 
         public void UnInitialize()
         {
-            // A new facade is built here and then deactivated, so the facade created in Initialize
-            // is not the one being deactivated.
-            _dopplerTraceFunctionFacade = new FunctionFacade<IDopplerTraceFunction>("DopplerTraceFunction", OnRegisterDopplerTraceFunctionEvents);
-            _dopplerTraceFunctionFacade.DeActivate();
+            // The facade created in Initialize is the one being deactivated here.
+            if (_dopplerTraceFunctionFacade != null)
+            {
+                _dopplerTraceFunctionFacade.DeActivate();
+            }
             _timer.Tick -= OnTimeOut;
         }
 
