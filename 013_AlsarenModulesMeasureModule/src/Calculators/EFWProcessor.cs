@@ -37,10 +37,15 @@ namespace Alsaren.Modules.MeasureModule.Calculators
 
         public IReadableDictionary<ValueBase> Execute(IMeasuredFeature feature)
         {
-            // The folder may be null here and is passed on as is. The scan node is dereferenced,
-            // so one must exist.
+            // The folder may be null here and is passed on as is. Without a scan node there is
+            // no exam date or gestational age, so no weight is calculated and EFW, GA and EDD are
+            // written empty.
             FolderNode measureItemFolder = ValueReferenceProcessor.FindMeasureItemFolder(_measureService.Results, _measureService.ObstetricDataProvider.SelectedFetusIndex, _calculator.RefItem);
             ScanNode scanNode = _measureService.GetScanNode();
+            if (scanNode == null)
+            {
+                return EFW.RepresentationToFeatureValues(null, _measureService.Settings);
+            }
 
             EFWRepresentation repre = _measureService.ObstetricDataProvider.EFW.UpdateEFWValues(feature, measureItemFolder, scanNode.ExamDate, scanNode.GestationalAge);
             var calculatedValues = EFW.RepresentationToFeatureValues(repre, _measureService.Settings);
