@@ -10,7 +10,7 @@ namespace Alsaren.Modules.MeasureModule.Calculators
     /// </summary>
     public abstract class MultiFormulaCal<T> : Calculator<T> where T : IMeasureItem
     {
-        private NotificationList<string> _availableFormulas;
+        private NotificationList<string> _availableFormulas = new NotificationList<string>();
         private string _selectedFormula;
 
         public IReadableList<string> AvailableFormulas { get { return _availableFormulas; } }
@@ -20,11 +20,11 @@ namespace Alsaren.Modules.MeasureModule.Calculators
         public string SelectedFormula
         {
             get { return _selectedFormula; }
-            // A new value is accepted only when the current selection is non-null and present in
-            // AvailableFormulas. The new value itself is not checked.
+            // A new value is accepted only when it is non-null and present in
+            // AvailableFormulas.
             set
             {
-                if (_selectedFormula != null && AvailableFormulas.Contains(_selectedFormula))
+                if (value != null && AvailableFormulas.Contains(value))
                 {
                     _selectedFormula = value;
                     OnSelectedFormulaChanged();
