@@ -174,8 +174,8 @@ namespace Alsaren.Modules.MeasureModule.Formulas {
             if (6.0 <= bpd && 10.9 >= bpd
                 && 4.9 <= ttd && 12.1 >= ttd)
             {
-                // The result is the log10 value itself; no power of ten is applied here.
-                result = 0.515263 - 1.05775 * bpd + 0.0930707 * bpd * bpd + 0.649145 * ttd - 0.0205620 * ttd * ttd;
+                // The polynomial is the log10 value; ten is raised to it to give the weight.
+                result = Math.Pow(10, 0.515263 - 1.05775 * bpd + 0.0930707 * bpd * bpd + 0.649145 * ttd - 0.0205620 * ttd * ttd);
             }
 
             return (float)result;
@@ -193,8 +193,8 @@ namespace Alsaren.Modules.MeasureModule.Formulas {
             if (!bpd.AlmostEquals(0) && !thd.AlmostEquals(0))
             {
                 // Same polynomial as Hansmann1, but with only a zero check instead of a range
-                // check, and also returned as a log10 value.
-                result = -1.05775 * bpd + 0.0930707 * bpd * bpd + 0.649145 * thd - 0.0205620 * thd * thd + 0.515263;
+                // check, and also raised as a power of ten to give the weight.
+                result = Math.Pow(10, -1.05775 * bpd + 0.0930707 * bpd * bpd + 0.649145 * thd - 0.0205620 * thd * thd + 0.515263);
             }
 
             return (float)result;

@@ -23,7 +23,7 @@ namespace Alsaren.Tests.Measure
         [InlineData("Shepard", 2.5726)]
         [InlineData("Merz1", 2700.0)]
         [InlineData("Merz2", 2799.9677)]
-        [InlineData("Hansmann1", 2.7110)]
+        [InlineData("Hansmann1", 514.0705)]
         [InlineData("Tokyo", 2349.81)]
         [InlineData("Osaka", 2184.8575)]
         [InlineData("Campbell", 2.5018)]

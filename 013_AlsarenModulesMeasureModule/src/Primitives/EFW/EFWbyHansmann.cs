@@ -124,7 +124,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.EFW
             {
                 throw new ArgumentException(@"method");
             }
-            return this.CreateWeightValue(weight, Unit.kg);
+            return this.CreateWeightValue(weight, Unit.g);
         }
     }
 }
