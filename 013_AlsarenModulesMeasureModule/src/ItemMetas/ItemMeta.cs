@@ -1,6 +1,7 @@
 namespace Alsaren.Modules.MeasureModule.ItemMetas
 {
     using System;
+    using System.Globalization;
     using System.Linq;
 
     using Alsaren.Infrastructure.Collections;
@@ -210,9 +211,9 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                         // failure, including a null value, returns defaultValue.
                         return (T)Enum.Parse(type, value, true);
                     }
-                    // Convert.ChangeType uses the current culture, so "1.5" may fail to parse
-                    // where the decimal separator is a comma.
-                    return (T)Convert.ChangeType(value, type);
+                    // Convert.ChangeType uses the invariant culture, so "1.5" parses the same
+                    // whatever the decimal separator of the current culture.
+                    return (T)Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
                 }
                 catch
                 {

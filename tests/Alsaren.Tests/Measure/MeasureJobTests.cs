@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Alsaren.DataTypes;
 using Alsaren.Models.Base.Functions;
@@ -120,6 +121,24 @@ namespace Alsaren.Tests.Measure
             metas.SaveMeasureAppMetas(app);
             var loaded = _setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager));
             Assert.Equal("Depth", loaded.Modes["Tissue"].AvailableFolders.First().DefaultItemParam.Value);
+        }
+
+        [Fact]
+        public void AMetaArgumentIsReadWithItsDotWhateverTheCulture()
+        {
+            // The shipped metas write numbers with the invariant culture ("0.75"); a workstation set to German reads them.
+            var meta = new ItemMeta("Flow Vol", MeasureTypes.Distance, DefinitionPriorityEnum.Root);
+            meta.Args.Add(new MeasureParam(MeasureParam.CoefficientKey, "0.75", DefinitionPriorityEnum.Root));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(0.75f, meta.GetArgValue(MeasureParam.CoefficientKey, 0f));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
