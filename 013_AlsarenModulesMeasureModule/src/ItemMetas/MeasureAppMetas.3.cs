@@ -257,8 +257,8 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                 {
                     MeasureMetaSection rootSection = new MeasureMetaSection(GlobalSettingName, MeasureSectionType.Application);
 
-                    // On malformed XML the error is logged and the partly filled root is still
-                    // returned and cached. Sections parsed before the failure stay in use.
+                    // On malformed XML the error is logged and no root is returned, so a partly
+                    // filled root is never cached.
                     try
                     {
                         using (StreamReader sr = new StreamReader(fs))
@@ -274,10 +274,9 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                                 rootSection.Attributes[attribute.Name] = attribute.Value;
                             }
 
-                            // Mode and folder elements without an id attribute are skipped. A
-                            // non-element child, such as a comment, fails the XmlElement cast and
-                            // ends up in the catch.
-                            foreach (XmlElement modeNode in root.ChildNodes)
+                            // Mode and folder elements without an id attribute are skipped.
+                            // Non-element children, such as comments, are skipped too.
+                            foreach (XmlElement modeNode in root.ChildNodes.OfType<XmlElement>())
                             {
                                 MeasureMetaSection modeSection = null;
                                 string subName = modeNode.GetAttribute(MeasureParam.IdKey);
@@ -289,7 +288,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                                     modeSection.Attributes[attribute.Name] = attribute.Value;
                                 }
 
-                                foreach (XmlElement folderNode in modeNode.ChildNodes)
+                                foreach (XmlElement folderNode in modeNode.ChildNodes.OfType<XmlElement>())
                                 {
                                     string folderId = folderNode.GetAttribute(MeasureParam.IdKey);
                                     if (string.IsNullOrEmpty(folderId))
@@ -301,7 +300,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                                         folderSection.Attributes[attribute.Name] = attribute.Value;
                                     }
 
-                                    foreach (XmlElement itemNode in folderNode.ChildNodes)
+                                    foreach (XmlElement itemNode in folderNode.ChildNodes.OfType<XmlElement>())
                                     {
                                         MeasureMetaSection itemSection = null;
                                         MeasureSectionType secType = MeasureSectionType.Item;
@@ -332,6 +331,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                     catch (Exception ex)
                     {
                         Logger.WriteLineError("Failed load Global Setting Section: {0}", ex.Message);
+                        return null;
                     }
 
                     return rootSection;
