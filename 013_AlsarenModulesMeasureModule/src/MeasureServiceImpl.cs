@@ -2512,7 +2512,7 @@ namespace Alsaren.Modules.MeasureModule
                     if (_lengthTypeUnit != value)
                     {
                         _lengthTypeUnit = value;
-                        if (_measureService._measureAppMetas!=null)
+                        if (_measureService._measureAppMetas!=null && _measureService._probeManager.ActiveVisualProbe != null)
                         {
                             _measureService._measureAppMetas.ReloadByGlobalSettingsChanged(_measureService._probeManager.ActiveVisualProbe.Name);
                         }
@@ -2528,7 +2528,7 @@ namespace Alsaren.Modules.MeasureModule
                     if (_highFrequencyProbeLengthUnit != value)
                     {
                         _highFrequencyProbeLengthUnit = value;
-                        if (_measureService._measureAppMetas != null)
+                        if (_measureService._measureAppMetas != null && _measureService._probeManager.ActiveVisualProbe != null)
                         {
                             _measureService._measureAppMetas.ReloadByGlobalSettingsChanged(_measureService._probeManager.ActiveVisualProbe.Name);
                         }
