@@ -52,9 +52,10 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
         {
             try
             {
-                // Resets the accumulated rows. The min, max and SD flags are reset by
-                // ValidateFirstRow.
+                // Resets the accumulated rows and the descriptions. The min, max and SD flags are
+                // reset by ValidateFirstRow.
                 _tableData = "";
+                _descriptions = null;
                 _filePath = filePath;
                 using (var streamReader = new StreamReader(filePath, Encoding.Default))
                 {
@@ -65,6 +66,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                     // all later rows must have.
                     var index = 1;
                     var tableStartRowIndex = 0;
+                    var firstRowRead = false;
                     while (this.ReadRow(streamReader, csvRow))
                     {
                         // If the description row is never reached, _descriptions stays unset.
@@ -85,6 +87,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                             if (!ValidateFirstRow(csvRow, index, out errorMessage))
                                 return false;
                             UpdateTableData(csvRow);
+                            firstRowRead = true;
                             // Stops here so the remaining rows are read by the loop below, which
                             // applies the stricter ValidateRow.
                             break;
@@ -97,7 +100,7 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                     // Reading ends at the first empty line or at the end of the file. Rows after a
                     // blank line are ignored.
                     csvRow = new CsvRow();
-                    while (ReadRow(streamReader, csvRow))
+                    while (firstRowRead && ReadRow(streamReader, csvRow))
                     {
                         index++;
                         if (!ValidateRow(csvRow, index, out errorMessage))
@@ -216,7 +219,18 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                 while (pos < row.LineText.Length && row.LineText[pos] != ',')
                     pos++;
                 if (pos < row.LineText.Length)
+                {
                     pos++;
+                    // A comma at the end of the line is followed by one more, empty field.
+                    if (pos == row.LineText.Length)
+                    {
+                        if (rows < row.Count)
+                            row[rows] = "";
+                        else
+                            row.Add("");
+                        rows++;
+                    }
+                }
             }
 
             // Drops slots left over from a longer previous line read into the same row.

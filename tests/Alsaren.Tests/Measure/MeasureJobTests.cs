@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Alsaren.DataTypes;
 using Alsaren.Models.Base.Functions;
@@ -139,6 +140,16 @@ namespace Alsaren.Tests.Measure
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void AGrowthTableWhoseLastColumnIsEmptyIsImported()
+        {
+            // A spreadsheet saves a row whose last cell (SD) is empty with a trailing comma.
+            var csv = Path.Combine(_setup.Settings.Root, "EFW.csv");
+            File.WriteAllText(csv, "Growth table\nFG,EFW,Tester,5%~95%,g,week,g\nIndex,GA,Min,Mean,Max,SD\n1,20,250,300,350,\n2,21,300,360,420,\n");
+            string error;
+            Assert.True(new CsvFileParser().ParserFile(csv, out error), error);
         }
     }
 }
