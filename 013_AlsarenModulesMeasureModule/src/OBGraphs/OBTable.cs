@@ -336,6 +336,11 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                 }
             }
 
+            if (index == 0)
+            {
+                return new TableLine { Datas = EmptyTableValues };
+            }
+
             return this._tableData[index - 1];
         }
 

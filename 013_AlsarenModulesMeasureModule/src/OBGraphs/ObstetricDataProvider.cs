@@ -353,8 +353,14 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
                     if (UnitExtension.TryConvertUnit(measureValue, measureValueUnit, baseUnit, out baseValue))
                     {
                         var tableLine = table.SearchByGrowthAge(gaInDays);
+                        // A table without rows gives an empty line, which has no SD.
+                        var sdValue = tableLine.Datas.Find(x => x.Description == "SD");
+                        if (sdValue == null)
+                        {
+                            return GrowthIndexValueStatus.Failed;
+                        }
                         var median = Convert.ToDouble(tableLine.MeasuredValue);
-                        var sd = Convert.ToDouble(tableLine.Datas.Find(x => x.Description == "SD").Value);
+                        var sd = Convert.ToDouble(sdValue.Value);
                         // A zero SD would make the normal CDF undefined, so the lookup fails
                         // rather than divides by zero.
                         if (sd == 0)

@@ -151,5 +151,14 @@ namespace Alsaren.Tests.Measure
             string error;
             Assert.True(new CsvFileParser().ParserFile(csv, out error), error);
         }
+
+        [Fact]
+        public void ASdTableWithoutRowsGivesNoPercentile()
+        {
+            // A table file whose Data is empty loads as a table without rows.
+            var table = new OBTable(Enumerable.Empty<OBTable.TableLine>(), new Dictionary<string, Unit> { { "MEAS", Unit.g }, { "MEAN", Unit.week }, { "SD", Unit.g } }) { TableType = TableType.SD };
+            float percentile, limitation;
+            Assert.Equal(GrowthIndexValueStatus.Failed, _setup.Service.ObstetricDataProvider.TryLookupPercentileFromTable(table, 300, Unit.g, 140, out percentile, out limitation));
+        }
     }
 }
