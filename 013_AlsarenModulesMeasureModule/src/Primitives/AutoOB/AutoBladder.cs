@@ -162,9 +162,10 @@ namespace Alsaren.Modules.MeasureModule.Primitives.AutoOB
 									}
 									else {
 										rg.UpdateValue(LineWKey,LineWKey, items[0], rg.XUnit);
-										// Image2 needs two lines; with only one, items[1] throws
-										// here.
-										rg.UpdateValue(LineHKey,LineHKey, items[1], rg.XUnit);
+										// Image2 needs two lines; with only one, H is not
+										// updated.
+										if(items.Count >= 2)
+											rg.UpdateValue(LineHKey,LineHKey, items[1], rg.XUnit);
 									}
 								}
 							}
