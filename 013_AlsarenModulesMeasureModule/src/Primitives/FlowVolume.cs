@@ -387,8 +387,8 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                     {
                         flowVol = GeneralFormulas.FlowVolTAMAX(flowArea, meanVelocity, RefItem.Coefficient.Value);
                         var tiEnvSeconds = GeneralFormulas.TiEnv(RefItem.TAMAX.GeoFeature.Points.ToList());
-                        // The flow per second is multiplied by 60 and reported in milliliters.
-                        // tiEnvSeconds is computed here but not used.
+                        // The flow per second is multiplied by 60 and reported in milliliters per
+                        // minute. tiEnvSeconds is computed here but not used.
                         flowVol *= 60.0f;
                     }
 
@@ -397,7 +397,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                         if (string.Equals(output.Name, "FLOW VOL"))
                         {
                             RefItem.Feature.UpdateValue(output, RoundValue(flowVol),
-                                Unit.ml);
+                                Unit.mlmin);
                         }
                         if (string.Equals(output.Name, "Flow Area"))
                         {
