@@ -51,7 +51,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives
             double splineTension = 0;
             if (splineTensionParam != null)
             {
-                double.TryParse(splineTensionParam.Value, out splineTension);
+                double.TryParse(splineTensionParam.Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out splineTension);
             }
             SplineTension = splineTension;
 
