@@ -353,8 +353,10 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                             switch (geo.GeometryType) {
                                 case AutoMeasureGeometryType.Ellipse:
                                     Point[] pts = geo.Points;
-                                    var ellipse = new EllipseFeature(pts[0], pts[1], pts[2], pts[3], rect.Creator, rect.XUnit, rect.YUnit);
-                                    childs.Add(ellipse);
+                                    if(pts != null && pts.Length == 4) {
+                                        var ellipse = new EllipseFeature(pts[0], pts[1], pts[2], pts[3], rect.Creator, rect.XUnit, rect.YUnit);
+                                        childs.Add(ellipse);
+                                    }
                                     // For ellipses the reported distance is the detector's first
                                     // value, not one computed from the points.
                                     if(result.Values.Count > 0) val = result.Values[0].Value;
