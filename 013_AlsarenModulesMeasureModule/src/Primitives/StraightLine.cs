@@ -146,9 +146,9 @@ namespace Alsaren.Modules.MeasureModule.Primitives
 
                         break;
                     case PointAction.LeftClick:
-                        // For pressure half-time the final click replaces the held Y with the
-                        // click's Y.
-                        GeoFeature.EndPoint = args.LogicPoint;
+                        // For pressure half-time the final click keeps the held Y and takes only
+                        // the click's X.
+                        GeoFeature.EndPoint = BaseType == MeasureTypes.Pht ? new Point(args.LogicPoint.X, GeoFeature.EndPoint.Y) : args.LogicPoint;
                         GeoFeature.ActivePointIndex = -1;
                         State = ItemStates.Finished;
                         // Only the locked or seeded types unlock the caliper here; the others show
