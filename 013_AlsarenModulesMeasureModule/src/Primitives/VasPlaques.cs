@@ -729,10 +729,11 @@ namespace Alsaren.Modules.MeasureModule.Primitives
                 : base(refItem, xUnit, yUnit)
             {
                 FeaturesInZones = new Dictionary<int, IList<VasPlaqueLineFeature>>();
-                if (refItem.Parent is VasPlaques)
+                if (refItem.Parent is VasPlaques && ((VasPlaques)refItem.Parent).Splitter != null && ((VasPlaques)refItem.Parent).Splitter.GeoFeature != null)
                 {
-                    // Zones are prefilled only when the parent is VasPlaques. A feature created
-                    // through deserialization starts empty, and its zones come from the XML.
+                    // Zones are prefilled only when the parent is VasPlaques and its splitter is
+                    // placed. A feature created through deserialization starts empty, and its zones
+                    // come from the XML.
                     for (int i = 1, zoneIndex = ((VasPlaques)refItem.Parent).Splitter.GeoFeature.CurrentZoneCount; i <= zoneIndex; i++)
                     {
                         FeaturesInZones.Add(i,new List<VasPlaqueLineFeature>());
