@@ -347,6 +347,7 @@ namespace Alsaren.Modules.MeasureModule.Results
             foreach (var featureRow in row.ChildFeatureRows)
             {
                 RemoveChildRow(featureRow);
+                _rows.Remove(featureRow);
             }
         }
 
