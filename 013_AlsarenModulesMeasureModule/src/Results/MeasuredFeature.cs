@@ -139,12 +139,12 @@ namespace Alsaren.Modules.MeasureModule.Results
 			}
 			this.Guid = Guid.NewGuid();
 			this.Creator = creator;
-			// When the creator sits under a MultiMethodItem, the names come from that parent, so
-			// features from different methods share one name; the description still comes from the
-			// direct creator.
+			// When the creator sits under a MultiMethodItem, the logical name comes from that parent, so
+			// features from different methods share one logical name; the creator name and description
+			// still come from the direct creator.
 			var mmitem = creator.Parent as MultiMethodItem;
 			var actualCreator = mmitem ?? creator;
-			this.CreatorName = actualCreator.Name;
+			this.CreatorName = creator.Name;
 			this.LogicalCreatorName = actualCreator.Name;
 			this.CreatorDescription = creator.Description;
 		}
