@@ -293,7 +293,10 @@ namespace Alsaren.Modules.MeasureModule.WorkSheets
                     // A missing unit attribute falls back to Unit.None.
                     var unit = SerializeHelper.ParseAttributeValue(xmlElement, "Unit", Unit.None);
 
-                    var vRow = new ValueRow(featureNode, parent, rowId, valueName, description, unit, briefDesc);
+                    var vRow = new ValueRow(featureNode, parent, rowId, valueName, description, unit, briefDesc)
+                    {
+                        IsWorking = isWorking
+                    };
                     parent.ChildValueRows.Add(vRow);
 
                     row = vRow;
