@@ -168,9 +168,10 @@ namespace Alsaren.Presentation.Controls.Commons {
                         break;
                     case ScrollType.NONE:
                         break;
+                    case ScrollType.SCROLL_FOR_ROW3_RSK_IMG:
+                        break;
                     default:
-                        // An unknown mode throws. SCROLL_FOR_ROW3_RSK_IMG is not listed in this
-                        // switch, so any visibility change in that mode throws.
+                        // An unknown mode throws.
                         throw new ArgumentOutOfRangeException();
                 }
             }
@@ -183,6 +184,8 @@ namespace Alsaren.Presentation.Controls.Commons {
                         VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
                         break;
                     case ScrollType.NONE:
+                        break;
+                    case ScrollType.SCROLL_FOR_ROW3_RSK_IMG:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
