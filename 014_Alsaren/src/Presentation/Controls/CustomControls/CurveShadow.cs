@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -88,7 +89,8 @@ namespace Alsaren.Presentation.Controls.CustomControls
             // Path from the bottom-right of the rectangle through a curve to the bottom
             // centre-left and back up the left edge. For example, with width 100 and height 40 the
             // rectangle is 30 high and the curve reaches y 40 between x 60 and x 40.
-            var geometryString = string.Format("M{0},{1} C{0},{2} {3},{4} {5},{4} {6},{4} 0,{2} 0,{1}",
+            var geometryString = string.Format(CultureInfo.InvariantCulture,
+                             "M{0},{1} C{0},{2} {3},{4} {5},{4} {6},{4} 0,{2} 0,{1}",
                              ActualWidth, curveHeight,
                              ActualHeight*0.95,
                              ActualWidth*0.6,
