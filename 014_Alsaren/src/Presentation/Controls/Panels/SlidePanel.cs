@@ -66,10 +66,14 @@ namespace Alsaren.Presentation.Controls.Panels
                 {
                     if (_nextRenderElement != null)
                     {
-                        // Removing the animation on the neighbour being replaced returns it to its
-                        // base value, so an interrupted drag does not leave a stale neighbour
-                        // stuck partly in view.
+                        // Removing the animation on the neighbour being replaced and parking it off
+                        // the right edge at 0, so an interrupted drag does not leave a stale
+                        // neighbour stuck partly in view.
                         _nextRenderElement.RenderTransform.BeginAnimation(TranslateTransform.XProperty, null);
+                        if (!Equals(_nextRenderElement, _renderedElement))
+                        {
+                            _nextRenderElement.RenderTransform.SetValue(TranslateTransform.XProperty, 0.0);
+                        }
                     }
                     _nextRenderElement = value;
                 }
@@ -105,7 +109,7 @@ namespace Alsaren.Presentation.Controls.Panels
             // elements that have left the panel.
             foreach (UIElement element in Children)
             {
-                if (element != null)
+                if (element != null && element.RenderTransform is TranslateTransform)
                 {
                     element.RenderTransform.BeginAnimation(TranslateTransform.XProperty, null);
                 }
@@ -147,6 +151,19 @@ namespace Alsaren.Presentation.Controls.Panels
                 }
             }
             return base.ArrangeOverride(finalSize);
+        }
+
+        protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
+        {
+            base.OnRenderSizeChanged(sizeInfo);
+            if (sizeInfo.WidthChanged && RenderedElement != null)
+            {
+                var transform = RenderedElement.RenderTransform as TranslateTransform;
+                if (transform != null)
+                {
+                    transform.SetValue(TranslateTransform.XProperty, -sizeInfo.NewSize.Width);
+                }
+            }
         }
 
         protected override Size MeasureOverride(Size availableSize)
