@@ -702,8 +702,8 @@ namespace Alsaren.Presentation.Controls.Panels
         }
 
         /// <summary>
-        /// Scrolls vertically by index times the cell height, so the result matches the item's row
-        /// only when there is one column.
+        /// Scrolls to the line that holds the item: its row times the cell height in Vertical mode,
+        /// or its column times the cell width in Horizontal mode.
         /// </summary>
         protected override void BringIndexIntoView(int index)
         {
@@ -715,7 +715,16 @@ namespace Alsaren.Presentation.Controls.Panels
                 {
                     if (index >= 0 && index < itemsOwner.Items.Count)
                     {
-                        SetVerticalOffset(index * _cellSize.Height);
+                        switch (this.Orientation)
+                        {
+                            case Orientation.Horizontal:
+                                SetHorizontalOffset((index / this.Rows) * _cellSize.Width);
+                                break;
+
+                            case Orientation.Vertical:
+                                SetVerticalOffset((index / this.Columns) * _cellSize.Height);
+                                break;
+                        }
                     }
                 }
             }
