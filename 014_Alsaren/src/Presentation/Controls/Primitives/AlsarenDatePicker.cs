@@ -181,6 +181,8 @@ namespace Alsaren.Presentation.Controls.Primitives
             Today = new ButtonCommand("Today", OnToTodayCommandExecuted);
             Reset = new ButtonCommand("Reset", OnResetCommandExecuted);
             SetDisplayMode = new ButtonCommand("DisplayMode", OnDisplayModeCommandExecuted);
+            YearItems = new ObservableCollection<YearVm>();
+            DecadeItems = new ObservableCollection<DecadeVm>();
         }
 
         private void OnDisplayModeCommandExecuted(object obj)
@@ -208,7 +210,10 @@ namespace Alsaren.Presentation.Controls.Primitives
 
         private void OnToTodayCommandExecuted(object obj)
         {
-            Calendar.SelectedDate = DateTime.Now;
+            if (Calendar != null)
+            {
+                Calendar.SelectedDate = DateTime.Now;
+            }
         }
 
         private void OnPreviousCommandExecuted(object obj)
