@@ -161,7 +161,8 @@ namespace Alsaren.Presentation.Controls.Primitives
                     // item that is no longer shown is forgotten instead.
                     if (FirstLocateItem != null && PresentationSource.FromVisual(FirstLocateItem) != null)
                     {
-                        FirstLocateItem.CaptureMouse();
+                        AlsarenListBoxItem locateItem = FirstLocateItem;
+                        locateItem.CaptureMouse();
 
                         // Deferred to Background priority so layout has finished and the item's
                         // screen position and size are final.
@@ -169,7 +170,7 @@ namespace Alsaren.Presentation.Controls.Primitives
                         {
                             try
                             {
-                                Point point = FirstLocateItem.PointToScreen(new Point(FirstLocateItem.ActualWidth / 2, FirstLocateItem.ActualHeight / 2));
+                                Point point = locateItem.PointToScreen(new Point(locateItem.ActualWidth / 2, locateItem.ActualHeight / 2));
                                 SetCursorPos((int)point.X, (int)point.Y);
                             }
                             catch (Exception ex)
@@ -180,7 +181,7 @@ namespace Alsaren.Presentation.Controls.Primitives
                             {
                                 // Always released, even when positioning fails, so the mouse is
                                 // never left captured.
-                                FirstLocateItem.ReleaseMouseCapture();
+                                locateItem.ReleaseMouseCapture();
                             }
 
                         }), DispatcherPriority.Background, new object[0]);
