@@ -75,23 +75,20 @@ namespace Alsaren.Presentation.Controls.Primitives
             if (_glow != null)
             {
                 _glow.BeginAnimation(FrameworkElement.MarginProperty, null);
+            }
 
-                if (_track != null)
-                {
-                    _track.SizeChanged -= OnTrackSizeChanged;
-                }
+            if (_track != null)
+            {
+                _track.SizeChanged -= OnTrackSizeChanged;
             }
 
             _track = GetTemplateChild(TrackTemplateName) as FrameworkElement;
             _indicator = GetTemplateChild(IndicatorTemplateName) as FrameworkElement;
             _glow = GetTemplateChild(GlowingRectTemplateName) as FrameworkElement;
 
-            if (_glow != null)
+            if (_track != null)
             {
-                if (_track != null)
-                {
-                    _track.SizeChanged += OnTrackSizeChanged;
-                }
+                _track.SizeChanged += OnTrackSizeChanged;
             }
         }
 
