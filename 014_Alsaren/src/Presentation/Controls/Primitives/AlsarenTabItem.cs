@@ -80,7 +80,7 @@ namespace Alsaren.Presentation.Controls.Primitives
         public ClickMode ClickMode
         {
             get { return (ClickMode)GetValue(ClickModeProperty); }
-            set { SetValue(ClickModeProperty, value); }
+            set { SetValue(ClickModePropertyKey, value); }
         }
 
         /// <summary>
@@ -322,6 +322,7 @@ namespace Alsaren.Presentation.Controls.Primitives
 
                 if (e.ButtonState == MouseButtonState.Pressed)
                 {
+                    CaptureMouse();
                     // Update the state to pressed.
                     if (!IsPressed)
                     {
@@ -377,6 +378,16 @@ namespace Alsaren.Presentation.Controls.Primitives
             }
 
             base.OnMouseLeftButtonUp(e);
+        }
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
+
+            // Releasing the capture ends the press.
+            if (e.OriginalSource == this && ClickMode != ClickMode.Hover)
+            {
+                SetIsPressed(false);
+            }
         }
         protected override void OnMouseMove(MouseEventArgs e)
         {
