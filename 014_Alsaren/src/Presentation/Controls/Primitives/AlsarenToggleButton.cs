@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using Alsaren.Infrastructure;
 
@@ -26,7 +27,7 @@ namespace Alsaren.Presentation.Controls.Primitives
             if (Command != null)
             {
                 _commandBackup = Command;
-                Command = null;
+                SetCurrentValue(CommandProperty, null);
             }
             else
             {
@@ -36,9 +37,14 @@ namespace Alsaren.Presentation.Controls.Primitives
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            if (_commandBackup != null)
+            var commandBinding = BindingOperations.GetBindingExpressionBase(this, CommandProperty);
+            if (commandBinding != null)
             {
-                Command = _commandBackup;
+                commandBinding.UpdateTarget();
+            }
+            else if (_commandBackup != null)
+            {
+                SetCurrentValue(CommandProperty, _commandBackup);
             }
             // The backup is cleared after every load, so a command is restored at most once.
             _commandBackup = null;
