@@ -96,7 +96,7 @@ namespace Alsaren.Presentation.Controls.Primitives
         {
             const string format = "User selects ChoicesControl Item:[{1} {0}]";
             AuditTrial trial = null;
-            if (_isUserOperate)
+            if (_isUserOperate && ParentChoicesControl != null)
             {
                 string description = string.Empty;
                 var viewModel = Content as ViewModel;
