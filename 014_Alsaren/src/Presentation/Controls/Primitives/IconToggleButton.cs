@@ -112,6 +112,8 @@ namespace Alsaren.Presentation.Controls.Primitives
 		
         private bool _isAutoBinding = true;
 
+        private bool _isToggleOverriddenByAutoBinding;
+
 		/// <summary>
 		/// Same rules as IconButton.IsAutoBinding, and here IsChecked is also cleared and rebound.
 		/// </summary>
@@ -242,6 +244,11 @@ namespace Alsaren.Presentation.Controls.Primitives
             BindingOperations.ClearBinding(this, CommandProperty); 
             BindingOperations.ClearBinding(this, IsCheckedProperty); 
             BindingOperations.ClearBinding(this, AdditionalTextProperty); 
+            if (_isToggleOverriddenByAutoBinding)
+            {
+                _isToggleOverriddenByAutoBinding = false;
+                OverrideToggleBehaviour = false;
+            }
         }
         
 		private void SetAutoBinding()
@@ -354,9 +361,13 @@ namespace Alsaren.Presentation.Controls.Primitives
                 {
                     // A read-only checked source gets a OneWay binding. The built-in toggle is
                     // turned off here because a click would set IsChecked locally and break the
-                    // binding. This stays true even after the DataContext changes or IsAutoBinding
-                    // is turned off.
-                    OverrideToggleBehaviour = true;
+                    // binding. It is reset when the DataContext changes or IsAutoBinding is turned
+                    // off.
+                    if (!OverrideToggleBehaviour)
+                    {
+                        OverrideToggleBehaviour = true;
+                        _isToggleOverriddenByAutoBinding = true;
+                    }
 
                     binding = new Binding("IsChecked")
                     {
