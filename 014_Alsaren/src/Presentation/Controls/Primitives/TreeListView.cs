@@ -131,6 +131,8 @@ namespace Alsaren.Presentation.Controls.Primitives
                 Interval = TimeSpan.FromMilliseconds(200.0)
             };
             _bringToViewTimer.Tick += OnBringToViewTimeOut;
+            SetCurrentValue(ColumnsProperty, new GridViewColumnCollection());
+            SetCurrentValue(IndexColumnsProperty, new GridViewColumnCollection());
             Loaded += OnLoaded;
         }
 
