@@ -2,6 +2,7 @@ using System.Windows.Controls;
 using Alsaren.Infrastructure;
 using System.Windows.Markup;
 using System.Windows;
+using System.Globalization;
 
 namespace Alsaren.Presentation.Shell.ClipboardModule
 {
@@ -21,8 +22,8 @@ namespace Alsaren.Presentation.Shell.ClipboardModule
             {
                 if (!_clipImageSize.HasValue)
                 {
-                    double aspectRatio = double.Parse(ResourceManager.AppSettings("ClipImage", "OnMainMonitorAspectRatio", "1.5"));
-                    double width = double.Parse(ResourceManager.AppSettings("ClipImage", "Width", "136"));
+                    double aspectRatio = double.Parse(ResourceManager.AppSettings("ClipImage", "OnMainMonitorAspectRatio", "1.5"), CultureInfo.InvariantCulture);
+                    double width = double.Parse(ResourceManager.AppSettings("ClipImage", "Width", "136"), CultureInfo.InvariantCulture);
                     double height = width / aspectRatio;
                     _clipImageSize = new Size(width, height);
                 }
