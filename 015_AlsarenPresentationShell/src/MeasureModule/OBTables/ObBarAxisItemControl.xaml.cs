@@ -20,8 +20,8 @@ namespace Alsaren.Presentation.Shell.MeasureModule.OBTables
         public void UpdateLocation(double parentWidth, double axisMax, double axisMin)
         {
             var left = 0.0;
-            // The margin stays 0 until the control has been measured and the axis range is usable.
-            if (parentWidth > 0 && ActualWidth > 0 && _location >= 0 && axisMin >= 0 && axisMax > axisMin)
+            // The margin stays 0 until the control has a width and the axis range is usable.
+            if (parentWidth > 0 && Width > 0 && _location >= 0 && axisMin >= 0 && axisMax > axisMin)
             {
                 // Centres the 60-wide label on its week. For example, location 20, axis 10 to 30
                 // and width 400 give 0.5 × 400 − 30 = 170.
