@@ -28,9 +28,8 @@ namespace Alsaren.Presentation.Shell.MeasureModule.WorkSheets
         public static readonly DependencyProperty TreeListViewStyleProperty =
             DependencyProperty.Register("TreeListViewStyle", typeof(Style), typeof(WorkSheetControlBase), new PropertyMetadata(null));
         /// <summary>
-        /// These column collection defaults are built once per property and shared by every
-        /// instance that never sets its own, so adding columns to a default changes them for all
-        /// such worksheets.
+        /// Each instance receives its own column collections in the constructor, so adding columns
+        /// on one worksheet does not change them for other worksheets.
         /// </summary>
         public static readonly DependencyProperty OBItemsColumnsProperty =
             DependencyProperty.Register("OBItemsColumns", typeof(GridViewColumnCollection), typeof(WorkSheetControlBase), new PropertyMetadata(new GridViewColumnCollection()));
@@ -74,6 +73,14 @@ namespace Alsaren.Presentation.Shell.MeasureModule.WorkSheets
 
         public static readonly DependencyProperty OBBPSItemsBackgroundColumnHeaderStyleProperty =
             DependencyProperty.Register("OBBPSItemsBackgroundColumnHeaderStyle", typeof(Style), typeof(WorkSheetControlBase), new PropertyMetadata(null));
+
+        public WorkSheetControlBase()
+        {
+            this.SetCurrentValue(OBItemsColumnsProperty, new GridViewColumnCollection());
+            this.SetCurrentValue(NormalItemsColumnsProperty, new GridViewColumnCollection());
+            this.SetCurrentValue(OBStatisticsColumsProperty, new GridViewColumnCollection());
+            this.SetCurrentValue(OBBPSColumnsProperty, new GridViewColumnCollection());
+        }
 
         public Visibility IsOBItemsVisible
         {
