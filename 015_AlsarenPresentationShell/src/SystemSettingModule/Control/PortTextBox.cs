@@ -44,6 +44,7 @@ namespace Alsaren.Presentation.Shell.SystemSettingModule.Control
         /// </summary>
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
+            base.OnTextChanged(e);
             var changes = new TextChange[e.Changes.Count];
             e.Changes.CopyTo(changes, 0);
             int index = changes[0].Offset;
