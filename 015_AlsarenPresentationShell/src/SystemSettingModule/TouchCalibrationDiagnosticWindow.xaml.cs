@@ -214,10 +214,20 @@ namespace Alsaren.Presentation.Shell.SystemSettingModule
             if (_activeProcess == null && _resetCalibrationCommand != null)
             {
                 UpdateBtnEabled(btnResetCalibration);
-                _activeProcess = Execute(_resetCalibrationCommand);
-                if (_activeProcess != null)
+                try
                 {
-                    _activeProcess.WaitForExit();
+                    _activeProcess = Execute(_resetCalibrationCommand);
+                    if (_activeProcess != null)
+                    {
+                        _activeProcess.WaitForExit();
+                    }
+                }
+                catch (Exception)
+                {
+                    // Execute has already shown the failure to the user.
+                }
+                finally
+                {
                     _activeProcess = null;
                 }
                 UpdateBtnEabled(null);
