@@ -32,6 +32,7 @@ namespace Alsaren.Presentation.Shell.SystemSettingModule
         /// </summary>
         private volatile Hashtable _index;
         private volatile string _documentUri;
+        private XpsDocument _xpsDoc;
         /// <summary>
         /// Parallel arrays with one entry per outline node: numeric level, generated path key,
         /// title and target.
@@ -152,7 +153,11 @@ namespace Alsaren.Presentation.Shell.SystemSettingModule
                     manualViewer.AllowDrop = true;
 
                     _documentUri = xpsDoc.Uri.AbsoluteUri;
-                    xpsDoc.Close();
+                    if (_xpsDoc != null)
+                    {
+                        _xpsDoc.Close();
+                    }
+                    _xpsDoc = xpsDoc;
                 }
             }
             catch (Exception ex)
@@ -456,6 +461,11 @@ namespace Alsaren.Presentation.Shell.SystemSettingModule
             // A new delegate over the same method still removes the handler, since delegates
             // compare by target and method.
             manualViewer.RemoveHandler(Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler(DocumentViewerRequestNavigate));
+            if (_xpsDoc != null)
+            {
+                _xpsDoc.Close();
+                _xpsDoc = null;
+            }
         }
         #endregion
     }
