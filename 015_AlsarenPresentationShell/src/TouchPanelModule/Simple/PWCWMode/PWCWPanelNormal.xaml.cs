@@ -27,7 +27,7 @@ namespace Alsaren.Presentation.Shell.TouchPanelModule.Simple.PWCWMode
             this.InitializeComponent();
             // First page of the live list in PWCWPanelCommon. PanelMode is assigned after
             // InitializeComponent, so no value from the XAML stays in place.
-            PanelMode = PanelViewModeEnum.Advanced2;
+            PanelMode = PanelViewModeEnum.Normal;
         }
     }
 }
