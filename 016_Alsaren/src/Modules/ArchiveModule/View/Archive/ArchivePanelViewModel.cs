@@ -392,11 +392,12 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
                     var patientInfo = patientManager.BeginLoadPatientWithExamProfile(patientProxy.PatientPrimaryKey, false);
                     ExamsPanel.SetSourceExams(patientInfo.ExamInfos);
                     RaisePropertyChanged(() => ExamsPanel);
+                    exams = ExamsPanel.ExamsWrapper.Exams;
                 }
             }
 
-            // This still holds the collection read before any reload, so exams loaded just above
-            // are not the ones searched here.
+            // This holds the collection read after any reload, so exams loaded just above are the
+            // ones searched here.
             if (exams != null)
             {
                 var runningExam = ServiceManager.Instance.GetService<IRunningExam>();
