@@ -19,7 +19,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Archive
         private double _totalSpace;
         private string _displayFormat;
 
-        private const string DefaultFormat = "({0}G / {1}G)";
+        private const string DefaultFormat = "Available/Total: ({0}G / {1}G)";
 
         private DispatcherTimer _diskMonitorTimer;
         private string _diskRootPath;
