@@ -82,7 +82,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Patient
             // Editing needs the caller's permission, an open record and a scene mode that matches
             // this window. The save buttons are hidden when neither the patient nor the exam can
             // be edited.
-            CanEditPatient = canEdit && Patient != null && !Patient.IsClosed && Patient.SceneMode == SceneMode;
+            CanEditPatient = canEdit && Patient != null && !_attachedPatient.IsClosed && Patient.SceneMode == SceneMode;
             CanEditExam = canEdit && Exam != null && !Exam.IsClosed && Exam.Patient != null && Exam.Patient.SceneMode == SceneMode;
             CanShowExam = canEdit && Exam != null;
             SaveAndExit.IsVisible = Submit.IsVisible = CanEditPatient || CanEditExam;
@@ -202,7 +202,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Patient
             if (_attachedPatient != null && Patient != null)
             {
                 var patientManager = ServiceManager.Instance.GetService<IPatientManager>();
-                if (!Patient.IsClosed)
+                if (!_attachedPatient.IsClosed)
                 {
                     CopyPatientInfo(_attachedPatient, Patient);
                     patientManager.UpdatePatientInfo(_attachedPatient, true, "Commit");
