@@ -289,8 +289,12 @@ namespace vCloud.Windows.Views.Live
                     _recordFolderSavePath = Path.GetDirectoryName(saveFileDialog.FileName);
                     LiveUsManager.ExportFilePath = _recordFolderSavePath;
                 }
+                else
+                {
+                    return;
+                }
 
-                // Recording stops whether or not the dialog was confirmed.
+                // Recording stops only once the dialog was confirmed.
                 StopRecord();
                 if (!string.IsNullOrEmpty(_recordFolderSavePath) && _recordFolderSavePath != _recordFolderCachePath)
                 {
@@ -304,7 +308,7 @@ namespace vCloud.Windows.Views.Live
                         // A single file keeps the chosen name.
                         if (files.Length > 1)
                         {
-                            videoName = video.Split('.')[0] + "_" + num + ".mp4";
+                            videoName = Path.GetFileNameWithoutExtension(video) + "_" + num + ".mp4";
                             num++;
                         }
                         var finalFilePath = Path.Combine(_recordFolderSavePath, videoName);
@@ -319,7 +323,7 @@ namespace vCloud.Windows.Views.Live
                 return;
             }
 
-            // The cache folder is deleted after every save attempt but one that threw, which
+            // The cache folder is deleted after every confirmed save but one that threw, which
             // leaves the recording in it. It sits outside the try, so a failure here propagates.
             Directory.Delete(_recordFolderCachePath, true);
         }
