@@ -124,6 +124,7 @@ namespace vCloud.Windows.Views.Community
 			// the caret.
 			if (Clipboard.ContainsText())
 			{
+				if (e != null) e.Handled = true;
 				var viewModel = DataContext as ChatTablePageViewModel;
 				if (viewModel != null)
 					viewModel.EditingText += Clipboard.GetText();
