@@ -181,9 +181,9 @@ namespace vCloud.Windows.Views.Community.Rtc
 
         private void OnCameraFrameDataReceived(object sender, VideoFrameData e)
         {
-            if (_isFirst)
+            if (_isFirst && e.Width > 0 && e.Height > 0)
             {
-                // The camera aspect ratio is taken from the first frame only, e.g. 640x480 gives
+                // The camera aspect ratio is taken from the first non-empty frame only, e.g. 640x480 gives
                 // 0.75; all later overlay sizing and the GetHeight/GetWidth pair use this value.
                 _actualRatio = ((double)e.Height/(double)e.Width);
 
