@@ -114,10 +114,10 @@ namespace vCloud.Windows.Views.Community.Rtc
         /// </summary>
         private void OnCameraFrameDataReceived(object sender, VideoFrameData e)
         {
-            // The first camera frame fixes the height/width ratio used for all later small-player
+            // The first non-empty camera frame fixes the height/width ratio used for all later small-player
             // sizing; for a 640x480 frame it is 480/640 = 0.75. Until it arrives, SizeChanged uses
             // the 0.75 default.
-            if (_isFirst)
+            if (_isFirst && e.Width > 0 && e.Height > 0)
             {
                 _actualRatio = e.Height * 1.0 / e.Width * 1.0;
                 // Frames arrive off the UI thread, so the dependency property is set through the
