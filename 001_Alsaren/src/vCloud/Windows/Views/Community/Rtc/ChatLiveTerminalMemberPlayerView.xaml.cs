@@ -283,9 +283,9 @@ namespace vCloud.Windows.Views.Community.Rtc
         }
         private void OnCameraFrameDataReceived(object sender, VideoFrameData e)
         {
-            if (_isFirst)
+            if (_isFirst && e.Width > 0 && e.Height > 0)
             {
-                // The first camera frame fixes the inset's aspect ratio as height over width, so a
+                // The first non-empty camera frame fixes the inset's aspect ratio as height over width, so a
                 // 640x480 camera gives 0.75. Every later inset size is derived from this ratio,
                 // and it is not measured again.
                 _actualRatio = (double)e.Height * 1 / e.Width * 1;
