@@ -546,11 +546,10 @@ namespace vCloud.Windows.Views.Live
             var userControl = sender as UserControl;
 
             // When the flag is false, the height is kept 50 below the control height and the width
-            // follows from the aspect. The flag is set back to true, so the next resize uses the
-            // simple branch.
+            // follows from the aspect. The first resize after a reset uses the simple branch and
+            // clears the flag.
             if (_isFirst == false)
             {
-                _isFirst = true;
                 var width = userControl.ActualWidth * _strentchRatio;
                 var height = width * _actualRatio;
 
@@ -579,6 +578,7 @@ namespace vCloud.Windows.Views.Live
             {
                 // Width follows the stored stretch ratio with a floor of 100, and height follows
                 // the aspect.
+                _isFirst = false;
                 SmallPlayerWidth = userControl.ActualWidth * _strentchRatio < 100 ? 100 : userControl.ActualWidth * _strentchRatio;
                 SmallPlayerHeight = SmallPlayerWidth * _actualRatio;
             }
