@@ -597,6 +597,7 @@ namespace vCloud.Windows.Views.Community.Rtc
                 _viewModel.CameraFrameDataReceived -= OnCameraFrameDataReceived;
                 _viewModel.CameraPositionChanged -= OnCameraPositionChanged;
                 _viewModel.TerminalInfoChangedWhileLiving -= OnTerminalInfoChangedWhieLiving;
+                _viewModel.CameraFrameDataReceived -= OnTerminalFrameDataReceived;
                 if (BigPlayer != null)
                 {
                     BigPlayer.Source = null;
