@@ -430,11 +430,13 @@ namespace vCloud.Windows.Views.Community
                     _recordFolderSavePath = saveFileDlg.SelectedPath;
                     _remoteDiagnosisManager.ExportFilePath = _recordFolderSavePath;
                 }
+                else
+                {
+                    return;
+                }
                 // Recording is stopped before the cached files are read, so the recorder no longer
                 // writes to them while they are copied.
                 StopRecord();
-                // When the dialog was cancelled, the save path is empty on a first save, and
-                // nothing is copied.
                 if (!string.IsNullOrEmpty(_recordFolderSavePath)&&_recordFolderSavePath!= _recordFolderCachePath)
                 {
                     string consultationId = await this._remoteDiagnosisManager.GetConsulationInfoByRoomIdRequest(this._viewModel.ParentViewModel.RoomId);
@@ -467,9 +469,9 @@ namespace vCloud.Windows.Views.Community
                 failed = true;
             }
 
-            // The cache folder is removed even when the dialog was cancelled, but not when saving
-            // threw: it then keeps the only copy of the recording. The outer call of a retry
-            // leaves it in place.
+            // A cancelled dialog returns before this, leaving the recording running. The cache
+            // folder is not removed when saving threw: it then keeps the only copy of the
+            // recording. The outer call of a retry leaves it in place.
             if (!retried && !failed)
             {
                 try
