@@ -113,8 +113,8 @@ namespace Alsaren.DataManager.Data
             if (eq)
             {
                 int dim = _dim;
-                // Only the first Dim components are compared with a tolerance, yet GetHashCode
-                // mixes all three raw fields; nearly equal vectors can therefore hash differently.
+                // Only the first Dim components are compared, with a tolerance; GetHashCode mixes
+                // the exact values of those components, so nearly equal vectors can hash differently.
                 if (dim >= 1)
                     eq = X.NearlyEqual(other.X);
                 if (eq && dim >= 2)
@@ -141,11 +141,10 @@ namespace Alsaren.DataManager.Data
         {
             unchecked
             {
-                // Includes unused components and _dim, so vectors built with Set(x) versus the
-                // four-argument constructor with junk y/z hash differently.
-                var hashCode = _x.GetHashCode();
-                hashCode = (hashCode * 397) ^ _y.GetHashCode();
-                hashCode = (hashCode * 397) ^ _z.GetHashCode();
+                // Hashes only the components within Dim, as Equals compares them.
+                var hashCode = _dim >= 1 ? _x.GetHashCode() : 0;
+                hashCode = (hashCode * 397) ^ (_dim >= 2 ? _y.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (_dim >= 3 ? _z.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ _dim.GetHashCode();
                 return hashCode;
             }
