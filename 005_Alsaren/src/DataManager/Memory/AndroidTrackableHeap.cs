@@ -59,12 +59,15 @@ namespace Alsaren.DataManager.Memory
         }
         public long GetItemSize(IntPtr address)
         {
-            if (_heapItems.ContainsKey(address))
+            lock (_syncObject)
             {
-                return _heapItems[address].Size.ToInt64();
-            }
+                if (_heapItems.ContainsKey(address))
+                {
+                    return _heapItems[address].Size.ToInt64();
+                }
 
-            return 0;
+                return 0;
+            }
         }
 
         private void CreateHeap(long sizeInBytes, long maxSize)
@@ -112,7 +115,7 @@ namespace Alsaren.DataManager.Memory
 
         public int Items
         {
-            get { return _heapItems.Count; }
+            get { lock (_syncObject) { return _heapItems.Count; } }
         }
 
         public string HeapName { get; set; }
