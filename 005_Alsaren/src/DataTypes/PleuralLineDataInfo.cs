@@ -107,8 +107,7 @@ namespace Alsaren.DataTypes
 
         /// <summary>
         /// List contents are copied by reference, so both objects share the same PleuralLinePoint
-        /// instances. Normalized arrays are not copied; the copy normalizes against its own Bounds
-        /// when needed.
+        /// instances. The normalized arrays are copied too, so data read by FromBytes survives.
         /// </summary>
         public PleuralLineDataInfo(PleuralLineDataInfo other) : this()
         {            
@@ -122,6 +121,9 @@ namespace Alsaren.DataTypes
             VerticalReverse = other.VerticalReverse;
             LateralReverse = other.LateralReverse;
             Version = other.Version;
+            _normalizePoints = other._normalizePoints;
+            _normalizeThicknessPoints = other._normalizeThicknessPoints;
+            _isNormalized = other._isNormalized;
         }
 
         /// <summary>
