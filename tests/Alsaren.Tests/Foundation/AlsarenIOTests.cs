@@ -59,5 +59,15 @@ namespace Alsaren.Tests.Foundation
             Assert.Throws<IOException>(() => AlsarenIO.MoveFile(source, dest));
             Assert.Equal("old", File.ReadAllText(dest));
         }
+
+        [Fact]
+        public void TheLastLinesOfAFileAreRead()
+        {
+            var path = Path.Combine(_work, "log.txt");
+            File.WriteAllText(path, "one\ntwo\nthree\n");
+
+            Assert.Equal("two\nthree\n", AlsarenFile.ReadLastLinesText(path, 2, null, "\n"));
+            Assert.Equal("one\ntwo\nthree\n", AlsarenFile.ReadLastLinesText(path, 10, null, "\n"));
+        }
     }
 }
