@@ -100,7 +100,7 @@ namespace Alsaren.Infrastructure.Collections {
         }
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item) {
-            return Remove(item.Key);
+            return Contains(item) && Remove(item.Key);
         }
 
         bool ICollection<KeyValuePair<TKey, TValue>>.IsReadOnly {
