@@ -26,10 +26,10 @@ namespace Alsaren.Infrastructure.Collections {
         public void Update(ValueChangedAction action, TValue newValue) {
             switch (Action) {
                 case ValueChangedAction.Added:
-                    // Replaced after Added, or Added after Removed or Replaced, contradicts the
-                    // earlier state and throws.
+                    // Replaced after Added stays Added with the new value; Replaced after Removed
+                    // or Added after Replaced contradicts the earlier state and throws.
                     if (action == ValueChangedAction.Replaced)
-                        throw new InvalidOperationException();
+                        action = ValueChangedAction.Added;
                     if (action == ValueChangedAction.Removed)
                         action = ValueChangedAction.Replaced;
                     break;
