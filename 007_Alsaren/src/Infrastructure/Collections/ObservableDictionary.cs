@@ -184,12 +184,9 @@ namespace Alsaren.Infrastructure.Collections
             return removed;
         }
 
-        /// <summary>
-        /// Only the key is compared; the pair is removed even if its value differs.
-        /// </summary>
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
-            return Remove(item.Key);
+            return Contains(item) && Remove(item.Key);
         }
 
         /// <summary>
