@@ -39,7 +39,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications {
                         appInfo.ProbeName = this.Name;
                         appInfo.IsUserDefined = false;
                         appInfo.Name = this.Application;
-                        appInfo.Id = this.Application;
+                        appInfo.Id = applicationId;
                         if (!String.IsNullOrEmpty(this.ApplicationName))
                             appInfo.Name = this.ApplicationName;
                         if (!String.IsNullOrEmpty(this.ApplicationCategoryName))
@@ -48,10 +48,7 @@ namespace Alsaren.Models.Base.ProbeAndApplications {
                     else {
                         appInfo = applicationInfo;
                     }
-                    // Cached under appInfo.Id, which for the placeholder is Application, not
-                    // PreferredApplication; a lookup by a preferred id that fell back therefore
-                    // misses the cache every time.
-                    this.ApplicationInfos[appInfo.Id] = appInfo;
+                    this.ApplicationInfos[applicationId] = appInfo;
                 }
                 return appInfo;
             }
