@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Alsaren.Models.Base.Parameters;
 
 namespace Alsaren.Models.Base.ParamMetas
@@ -72,7 +73,7 @@ namespace Alsaren.Models.Base.ParamMetas
         public override object GetDefault(string defaultValue)
         {
             var value = 0.0f;
-            if (float.TryParse(defaultValue, out value))
+            if (float.TryParse(defaultValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
             {
                 return value;
             }
