@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Alsaren.Models.Base.Parameters;
@@ -58,7 +59,7 @@ namespace Alsaren.Models.Base.ParamMetas
         public override object GetDefault(string defaultValue)
         {
             var value = 0.0f;
-            if (float.TryParse(defaultValue, out value))
+            if (float.TryParse(defaultValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
             {
                 return value;
             }
