@@ -73,8 +73,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
         }
 
         /// <summary>
-        /// The approximate comparison also checks the beam position, unlike EqualTo and
-        /// GetHashCode.
+        /// The approximate comparison also checks the beam position, unlike GetHashCode.
         /// </summary>
         public override bool AlmostEqualTo(BoundaryBase other, double precision)
         {
@@ -104,7 +103,8 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
                        && _depthEnd == convexBoundary._depthEnd
                        && _zeroRadius == convexBoundary._zeroRadius
                        && _originalRocx == convexBoundary._originalRocx
-                       && _originalZeroRadius == convexBoundary._originalZeroRadius;
+                       && _originalZeroRadius == convexBoundary._originalZeroRadius
+                       && _beamPosition == convexBoundary._beamPosition;
             }
 
             return false;
