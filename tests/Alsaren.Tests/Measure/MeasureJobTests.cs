@@ -93,6 +93,18 @@ namespace Alsaren.Tests.Measure
             Assert.Equal(0.8f, values.TryGetItem("RI").Value, 4);
             Assert.Equal(80f / 55f, values.TryGetItem("PI").Value, 4);
         }
+
+        [Fact]
+        public void TheMdOfEachCycleIsTakenWithinThatCycle()
+        {
+            // Two cardiac cycles: systole starts at 0, 4 and 8 and peaks at 1 and 5. The lowest
+            // velocity of the first cycle after its peak is 30 (at 4), of the second 10 (at 7).
+            var trace = new DopplerTraceGeometry { AvgHeartCycle = 2 };
+            var points = new[] { 20, 100, 60, 40, 30, 100, 50, 10, 20 }.Select((v, i) => new DPoint(i * 0.25, v)).ToList();
+            trace.Update(points, points, new List<int> { 0, 4, 8 }, new List<int> { 1, 5, 8 }, new List<Tuple<int, int>> { Tuple.Create(0, 8) });
+            var values = AutoMeasureProvider.CalculateDopplerTrace(trace);
+            Assert.Equal((30f + 10f) / 2, values.TryGetItem("MD").Value, 4);
+        }
     
         [Fact]
         public void TheGestationalAgeOfABpdIsReadFromTheTableItsSettingNames()
