@@ -45,6 +45,26 @@ namespace Alsaren.Tests.Models
         }
 
         [Fact]
+        public void DotDecimalRangesAndDefaultsAreReadWhateverTheMachinesCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var linear = (LinearMeta)ParamMetaSection.CreateMeta("[0.5,1.5,3]", "Range");
+                Assert.Equal(new[] { 0.5f, 1f, 1.5f }, linear.Values);
+                Assert.Equal(0.75f, linear.GetDefault("0.75"));
+                var array = (ArrayMeta)ParamMetaSection.CreateMeta("[0.01 0.5 1.0]", "Steps");
+                Assert.Equal(new[] { 0.01f, 0.5f, 1f }, array.Values);
+                Assert.Equal(0.5f, array.GetDefault("0.5"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void DefaultsLoadLeavesTheCallersStreamOpenOnlyWhenAsked()
         {
             var loader = new ParameterMetaLoader();
