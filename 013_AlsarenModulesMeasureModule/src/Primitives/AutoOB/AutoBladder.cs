@@ -52,7 +52,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.AutoOB
 			// to the formula default.
 			if (meta.Args.ContainsKey (MeasureParam.CoefficientKey)) {
 				double coefficient = 0.0;
-				if (double.TryParse (meta.Args [MeasureParam.CoefficientKey].Value, out coefficient)) {
+				if (double.TryParse (meta.Args [MeasureParam.CoefficientKey].Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out coefficient)) {
 					Coefficient = coefficient;
 				}
 			}
