@@ -530,8 +530,8 @@ namespace Alsaren.Modules.MeasureModule.Items
                     throw new FormatException(string.Format("Invalid data format: {0}, {1}", parameterKey, metaString));
                 }
 
-                float startValue = float.Parse(values[0]);
-                float step = float.Parse(values[1]);
+                float startValue = float.Parse(values[0], System.Globalization.CultureInfo.InvariantCulture);
+                float step = float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
                 int count = int.Parse(values[2]);
 
                 parameterMeta = new LinearMeta(parameterKey, startValue, step, count);
@@ -544,7 +544,7 @@ namespace Alsaren.Modules.MeasureModule.Items
                 param.Name = parameterKey;
 
                 float value;
-                if (!string.IsNullOrEmpty(defaultValueString) && float.TryParse(defaultValueString, out value))
+                if (!string.IsNullOrEmpty(defaultValueString) && float.TryParse(defaultValueString, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out value))
                 {
                     param.Value = value;
                 }
