@@ -746,7 +746,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                 metaSection.Attributes[xmlAttr.Name] = xmlAttr.Value;
             }
 
-            foreach (XmlElement node1 in node.ChildNodes)
+            foreach (XmlElement node1 in node.ChildNodes.OfType<XmlElement>())
             {
                 MeasureMetaSection calculatorSection = null;
 
@@ -790,7 +790,7 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                 calculatorSection.Attributes[xmlAttr.Name] = xmlAttr.Value;
             }
 
-            foreach (XmlElement node1 in node.ChildNodes)
+            foreach (XmlElement node1 in node.ChildNodes.OfType<XmlElement>())
             {
                 if (node1.Name == "OutPut")
                 {
