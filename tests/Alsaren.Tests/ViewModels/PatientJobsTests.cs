@@ -49,5 +49,25 @@ namespace Alsaren.Tests.ViewModels
                 Assert.False(wrapper.RemoveInvisibleSelectedPatient(proxies[45].PatientPrimaryKey));
             }
         }
+
+        [Fact]
+        public void TheCopyOfTheUnsavedPatientsExamStaysOpenLikeTheExam()
+        {
+            using (var shipped = new ShippedStart())
+            {
+                shipped.Start();
+                // The running default patient's exam, begun two days ago and still open.
+                var patient = new PatientInfo(Guid.NewGuid()) { IsDefault = true };
+                var exam = new Alsaren.Modules.ExamInfoModule.ExamInfo(patient) { IsDefault = true };
+                exam.ExamDate = DateTime.UtcNow.AddDays(-2);
+                Assert.False(exam.IsClosed);
+
+                // As the new-patient form's Exit copies it to a fresh default patient.
+                var copy = exam.Clone(new PatientInfo(patient.Pkey) { IsDefault = true });
+
+                Assert.False(copy.IsClosed);
+                Assert.True(copy.IsDefault);
+            }
+        }
     }
 }
