@@ -751,11 +751,13 @@ namespace Alsaren.Modules.RemoteDiagnosis
                     Logger.WriteLineError("OnImageFilesCreated file path is empty!");
                     return;
                 }
+                var saved = false;
                 try
                 {
                     try
                     {
                         SaveToUploadingFolder(savedFilePath, e.ClipImage);
+                        saved = true;
                     }
                     catch (Exception ex)
                     {
@@ -764,9 +766,9 @@ namespace Alsaren.Modules.RemoteDiagnosis
                 }
                 finally
                 {
-                    // The saved file is deleted unless the user asked to keep it, even when
-                    // queuing failed. In that case the image stays only where the copy succeeded.
-                    if (!e.KeepInLocalMachine)
+                    // The saved file is deleted only once it has been queued, unless the user
+                    // asked to keep it.
+                    if (saved && !e.KeepInLocalMachine)
                     {
                         try
                         {
