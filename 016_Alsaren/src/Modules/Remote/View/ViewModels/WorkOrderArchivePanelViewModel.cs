@@ -428,8 +428,6 @@ namespace Alsaren.Modules.Remote.View.ViewModels
             Container.SelectCurrent.Execute(null);
 
             ExamInfo examumnation = null;
-            // This captures the collection before SetSourceExams may replace it, so the fallback
-            // below picks from this captured list.
             var exams = ExamsPanel.ExamsWrapper.Exams;
 
             if (exams == null || exams.Count == 0)
@@ -439,6 +437,7 @@ namespace Alsaren.Modules.Remote.View.ViewModels
                 {
                     ExamsPanel.SetSourceExams(selectedPatientInfo.Patient.ExamInfos);
                     RaisePropertyChanged(() => ExamsPanel);
+                    exams = ExamsPanel.ExamsWrapper.Exams;
                 }
             }
 
