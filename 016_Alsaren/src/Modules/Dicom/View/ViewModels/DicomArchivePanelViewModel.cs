@@ -547,11 +547,12 @@ namespace Alsaren.Modules.Dicom.View.ViewModels
                 {
                     ExamsPanel.SetSourceExams(patient.Patient.ExamInfos);
                     RaisePropertyChanged(() => ExamsPanel);
+                    exams = ExamsPanel.ExamsWrapper.Exams;
                 }
             }
 
-            // The variable still holds the list read before reloading, so it is the running exam
-            // and newest exam from that list that get chosen.
+            // The variable holds the list read after any reload, so it is the running exam and
+            // newest exam from that list that get chosen.
             if (exams != null)
             {
                 var runningExam = ServiceManager.Instance.GetService<IRunningExam>();
