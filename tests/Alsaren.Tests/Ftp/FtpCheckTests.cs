@@ -1,3 +1,5 @@
+using System.Reflection;
+using Alsaren.Models.IO.Utilities;
 using Alsaren.Modules.FTP;
 using Alsaren.Tests.Models;
 using Xunit;
@@ -26,6 +28,29 @@ namespace Alsaren.Tests.Ftp
                 Assert.Contains(server.Commands, x => x.StartsWith("MKD") && x.EndsWith("/exports/Test"));
                 Assert.Contains(server.Commands, x => x.StartsWith("RMD") && x.EndsWith("/exports/Test"));
                 Assert.DoesNotContain("/exports/Test", server.Folders);
+            }
+        }
+
+        [Fact]
+        public void CheckingAnotherDestinationLeavesTheUploaderOfTheSavedOneInPlace()
+        {
+            using (new ModelSettings())
+            using (var saved = new LoopbackFtpServer("scanner", "secret"))
+            using (var other = new LoopbackFtpServer("scanner", "secret"))
+            {
+                saved.Folders.Add("/exports");
+                other.Folders.Add("/checks");
+                var service = new FtpServiceImplBase();
+                service.SetConnection("127.0.0.1", saved.Port, "exports", "scanner", "secret");
+
+                Assert.True(service.Test("127.0.0.1", other.Port, "checks", "scanner", "secret"));
+
+                var uploader = (FtpUploader)typeof(FtpServiceImplBase).GetField("FtpUploader", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
+                Assert.Equal(saved.Port, uploader.Port);
+                Assert.Equal("exports", uploader.Folder);
+                string currentFolder = null, serverVariableFolder = null;
+                Assert.False(uploader.FolderExists("Test", ref currentFolder, ref serverVariableFolder));
+                Assert.Contains(saved.Commands, x => x.StartsWith("CWD") || x.StartsWith("LIST"));
             }
         }
     }
