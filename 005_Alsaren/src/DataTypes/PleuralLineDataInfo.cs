@@ -107,8 +107,7 @@ namespace Alsaren.DataTypes
 
         /// <summary>
         /// List contents are copied by reference, so both objects share the same PleuralLinePoint
-        /// instances. Normalized arrays are not copied; the copy normalizes against its own Bounds
-        /// when needed.
+        /// instances. The normalized arrays are copied too, so data read by FromBytes survives.
         /// </summary>
         public PleuralLineDataInfo(PleuralLineDataInfo other) : this()
         {            
@@ -122,6 +121,9 @@ namespace Alsaren.DataTypes
             VerticalReverse = other.VerticalReverse;
             LateralReverse = other.LateralReverse;
             Version = other.Version;
+            _normalizePoints = other._normalizePoints;
+            _normalizeThicknessPoints = other._normalizeThicknessPoints;
+            _isNormalized = other._isNormalized;
         }
 
         /// <summary>
@@ -157,7 +159,7 @@ namespace Alsaren.DataTypes
         {
             // No data at all gives an empty array, while data that cannot be normalized
             // (zero-sized Bounds or no Points) gives null.
-            if (ExpandPoints.Count == 0 && Points.Count == 0)
+            if (ExpandPoints.Count == 0 && Points.Count == 0 && !_isNormalized)
             {
                 return Array.Empty<byte>();
             }
@@ -173,8 +175,8 @@ namespace Alsaren.DataTypes
             }
 
 
-            int tLen = ExpandPoints.Count;
-            int pLen = Points.Count;
+            int tLen = _normalizeThicknessPoints.GetLength(0);
+            int pLen = _normalizePoints.GetLength(0);
             var elLen = EachLineLength.Count;
             // The buffer is sized exactly: 30 header bytes, 32 per pleural point (four doubles),
             // 16 per expand point (two doubles) and 4 per line length. For 10 points, 5 expand

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using Alsaren.DataTypes;
 using Alsaren.Models.Base.Functions;
@@ -91,6 +93,18 @@ namespace Alsaren.Tests.Measure
             Assert.Equal(0.8f, values.TryGetItem("RI").Value, 4);
             Assert.Equal(80f / 55f, values.TryGetItem("PI").Value, 4);
         }
+
+        [Fact]
+        public void TheMdOfEachCycleIsTakenWithinThatCycle()
+        {
+            // Two cardiac cycles: systole starts at 0, 4 and 8 and peaks at 1 and 5. The lowest
+            // velocity of the first cycle after its peak is 30 (at 4), of the second 10 (at 7).
+            var trace = new DopplerTraceGeometry { AvgHeartCycle = 2 };
+            var points = new[] { 20, 100, 60, 40, 30, 100, 50, 10, 20 }.Select((v, i) => new DPoint(i * 0.25, v)).ToList();
+            trace.Update(points, points, new List<int> { 0, 4, 8 }, new List<int> { 1, 5, 8 }, new List<Tuple<int, int>> { Tuple.Create(0, 8) });
+            var values = AutoMeasureProvider.CalculateDopplerTrace(trace);
+            Assert.Equal((30f + 10f) / 2, values.TryGetItem("MD").Value, 4);
+        }
     
         [Fact]
         public void TheGestationalAgeOfABpdIsReadFromTheTableItsSettingNames()
@@ -120,6 +134,43 @@ namespace Alsaren.Tests.Measure
             metas.SaveMeasureAppMetas(app);
             var loaded = _setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager));
             Assert.Equal("Depth", loaded.Modes["Tissue"].AvailableFolders.First().DefaultItemParam.Value);
+        }
+
+        [Fact]
+        public void AMetaArgumentIsReadWithItsDotWhateverTheCulture()
+        {
+            // The shipped metas write numbers with the invariant culture ("0.75"); a workstation set to German reads them.
+            var meta = new ItemMeta("Flow Vol", MeasureTypes.Distance, DefinitionPriorityEnum.Root);
+            meta.Args.Add(new MeasureParam(MeasureParam.CoefficientKey, "0.75", DefinitionPriorityEnum.Root));
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(0.75f, meta.GetArgValue(MeasureParam.CoefficientKey, 0f));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AGrowthTableWhoseLastColumnIsEmptyIsImported()
+        {
+            // A spreadsheet saves a row whose last cell (SD) is empty with a trailing comma.
+            var csv = Path.Combine(_setup.Settings.Root, "EFW.csv");
+            File.WriteAllText(csv, "Growth table\nFG,EFW,Tester,5%~95%,g,week,g\nIndex,GA,Min,Mean,Max,SD\n1,20,250,300,350,\n2,21,300,360,420,\n");
+            string error;
+            Assert.True(new CsvFileParser().ParserFile(csv, out error), error);
+        }
+
+        [Fact]
+        public void ASdTableWithoutRowsGivesNoPercentile()
+        {
+            // A table file whose Data is empty loads as a table without rows.
+            var table = new OBTable(Enumerable.Empty<OBTable.TableLine>(), new Dictionary<string, Unit> { { "MEAS", Unit.g }, { "MEAN", Unit.week }, { "SD", Unit.g } }) { TableType = TableType.SD };
+            float percentile, limitation;
+            Assert.Equal(GrowthIndexValueStatus.Failed, _setup.Service.ObstetricDataProvider.TryLookupPercentileFromTable(table, 300, Unit.g, 140, out percentile, out limitation));
         }
     }
 }

@@ -73,8 +73,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
         }
 
         /// <summary>
-        /// The approximate comparison also checks the beam position, unlike EqualTo and
-        /// GetHashCode.
+        /// The approximate comparison also checks the beam position, unlike GetHashCode.
         /// </summary>
         public override bool AlmostEqualTo(BoundaryBase other, double precision)
         {
@@ -100,10 +99,12 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
             {
                 // These fields must stay in step with GetHashCode so equal boundaries hash alike.
                 return Angle == convexBoundary.Angle
+                       && _depthStart == convexBoundary._depthStart
                        && _depthEnd == convexBoundary._depthEnd
                        && _zeroRadius == convexBoundary._zeroRadius
                        && _originalRocx == convexBoundary._originalRocx
-                       && _originalZeroRadius == convexBoundary._originalZeroRadius;
+                       && _originalZeroRadius == convexBoundary._originalZeroRadius
+                       && _beamPosition == convexBoundary._beamPosition;
             }
 
             return false;
@@ -130,6 +131,7 @@ namespace Alsaren.Models.SpecificImpl.PhysicalCoordinates
         public override int GetHashCode()
         {
             return Angle.GetHashCode()
+                   ^ _depthStart.GetHashCode()
                    ^ _depthEnd.GetHashCode()
                    ^ _zeroRadius.GetHashCode()
                    ^ _originalRocx.GetHashCode()

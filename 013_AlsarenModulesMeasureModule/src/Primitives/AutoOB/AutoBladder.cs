@@ -52,7 +52,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.AutoOB
 			// to the formula default.
 			if (meta.Args.ContainsKey (MeasureParam.CoefficientKey)) {
 				double coefficient = 0.0;
-				if (double.TryParse (meta.Args [MeasureParam.CoefficientKey].Value, out coefficient)) {
+				if (double.TryParse (meta.Args [MeasureParam.CoefficientKey].Value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out coefficient)) {
 					Coefficient = coefficient;
 				}
 			}
@@ -162,9 +162,10 @@ namespace Alsaren.Modules.MeasureModule.Primitives.AutoOB
 									}
 									else {
 										rg.UpdateValue(LineWKey,LineWKey, items[0], rg.XUnit);
-										// Image2 needs two lines; with only one, items[1] throws
-										// here.
-										rg.UpdateValue(LineHKey,LineHKey, items[1], rg.XUnit);
+										// Image2 needs two lines; with only one, H is not
+										// updated.
+										if(items.Count >= 2)
+											rg.UpdateValue(LineHKey,LineHKey, items[1], rg.XUnit);
 									}
 								}
 							}

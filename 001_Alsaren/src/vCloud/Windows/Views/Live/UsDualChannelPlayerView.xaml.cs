@@ -515,6 +515,8 @@ namespace vCloud.Windows.Views.Live
             }
         }
 
+        private Stretch _smallPlayerDefaultStretch;
+
         private void OnSmallPlayerUniformOrNoneClick(object sender, RoutedEventArgs e)
         {
             // Each click flips between forcing Uniform and the default, and the button icon and
@@ -522,6 +524,7 @@ namespace vCloud.Windows.Views.Live
             _forceSmallPlayerUniform = !_forceSmallPlayerUniform;
             if (_forceSmallPlayerUniform)
             {
+                _smallPlayerDefaultStretch = SmallPlayer.Stretch;
                 SmallPlayer.Stretch = Stretch.Uniform;
                 var uriSource = new Uri("pack://application:,,,/Resources/Images/ResizeNone.png", UriKind.Absolute);
                 ((ImageButton)sender).ImageSource = new BitmapImage(uriSource);
@@ -529,6 +532,7 @@ namespace vCloud.Windows.Views.Live
             }
             else
             {
+                SmallPlayer.Stretch = _smallPlayerDefaultStretch;
                 var uriSource = new Uri("pack://application:,,,/Resources/Images/ResizeUniform.png", UriKind.Absolute);
                 ((ImageButton)sender).ImageSource = new BitmapImage(uriSource);
                 ((ImageButton)sender).ToolTip = TranslateHelper.Translate("ResizeUniform");
@@ -542,11 +546,10 @@ namespace vCloud.Windows.Views.Live
             var userControl = sender as UserControl;
 
             // When the flag is false, the height is kept 50 below the control height and the width
-            // follows from the aspect. The flag is set back to true, so the next resize uses the
-            // simple branch.
+            // follows from the aspect. The first resize after a reset uses the simple branch and
+            // clears the flag.
             if (_isFirst == false)
             {
-                _isFirst = true;
                 var width = userControl.ActualWidth * _strentchRatio;
                 var height = width * _actualRatio;
 
@@ -575,6 +578,7 @@ namespace vCloud.Windows.Views.Live
             {
                 // Width follows the stored stretch ratio with a floor of 100, and height follows
                 // the aspect.
+                _isFirst = false;
                 SmallPlayerWidth = userControl.ActualWidth * _strentchRatio < 100 ? 100 : userControl.ActualWidth * _strentchRatio;
                 SmallPlayerHeight = SmallPlayerWidth * _actualRatio;
             }

@@ -181,9 +181,9 @@ namespace vCloud.Windows.Views.Community.Rtc
 
         private void OnCameraFrameDataReceived(object sender, VideoFrameData e)
         {
-            if (_isFirst)
+            if (_isFirst && e.Width > 0 && e.Height > 0)
             {
-                // The camera aspect ratio is taken from the first frame only, e.g. 640x480 gives
+                // The camera aspect ratio is taken from the first non-empty frame only, e.g. 640x480 gives
                 // 0.75; all later overlay sizing and the GetHeight/GetWidth pair use this value.
                 _actualRatio = ((double)e.Height/(double)e.Width);
 
@@ -415,6 +415,7 @@ namespace vCloud.Windows.Views.Community.Rtc
             }
             else
             {
+                SmallPlayer.Stretch = Stretch.None;
                 var resizeNone =
                     new Uri("pack://application:,,,/Resources/Images/ResizeUniform.png", UriKind.Absolute);
                 ((Views.Controls.ImageButton)sender).ImageSource = new System.Windows.Media.Imaging.BitmapImage(resizeNone);
@@ -596,6 +597,7 @@ namespace vCloud.Windows.Views.Community.Rtc
                 _viewModel.CameraFrameDataReceived -= OnCameraFrameDataReceived;
                 _viewModel.CameraPositionChanged -= OnCameraPositionChanged;
                 _viewModel.TerminalInfoChangedWhileLiving -= OnTerminalInfoChangedWhieLiving;
+                _viewModel.CameraFrameDataReceived -= OnTerminalFrameDataReceived;
                 if (BigPlayer != null)
                 {
                     BigPlayer.Source = null;
@@ -737,6 +739,7 @@ namespace vCloud.Windows.Views.Community.Rtc
                 _viewModel.CameraFrameDataReceived -= OnCameraFrameDataReceived;
                 _viewModel.CameraPositionChanged -= OnCameraPositionChanged;
                 _viewModel.TerminalInfoChangedWhileLiving -= OnTerminalInfoChangedWhieLiving;
+                _viewModel.CameraFrameDataReceived -= OnTerminalFrameDataReceived;
             }
             CaptureControl.UnInit();
         }
