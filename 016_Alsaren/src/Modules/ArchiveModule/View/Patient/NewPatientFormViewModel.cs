@@ -85,8 +85,8 @@ namespace Alsaren.Modules.ArchiveModule.View.Patient
             if(examService.CurrentPatient == Patient)
             {
                 // The running patient is only replaced here when it was never saved. Swapping out
-                // a saved patient here would detach real data, so that case throws.
-                if (!Patient.IsDefault) { throw new InvalidOperationException(); }
+                // a saved patient here would detach real data, so that case only closes the form.
+                if (!Patient.IsDefault) { base.OnCancel(obj); return; }
                 // Same Pkey and CreateTime, but a fresh default object, so edits made in the form
                 // are dropped from the running exam while its scans and images are kept.
                 examService.CurrentPatient = new PatientInfo(Patient.Pkey)
@@ -321,7 +321,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Patient
                             var choice = ShowPatientMayExistMessageBox();
                             // "Yes" opens the archive filtered to the matches instead of saving.
                             // "No" falls through and saves normally.
-                            if (choice.Value == "Yes")
+                            if (choice != null && choice.Value == "Yes")
                             {
                                 saveNormal = false;
                                 var uiMan = ServiceManager.Instance.GetService<IUiService>();
@@ -334,7 +334,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Patient
                                 }
                                 uiMan.ShowUi(archiveWindow);
                             }
-                            else if (choice.Value == "Back")
+                            else if (choice == null || choice.Value == "Back")
                             {
                                 saveNormal = false;
                             }
