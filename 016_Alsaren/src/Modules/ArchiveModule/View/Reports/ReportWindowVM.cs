@@ -561,9 +561,9 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports
 						return;
 					}
 
-					// Builds a document from the selected images' snapshot files only when no
-					// preview exists.
-					if (fixedReportDocument == null)
+					// Builds a document from the selected images' snapshot files when no freshly
+					// built preview exists.
+					if (fixedReportDocument == null || !PreviewingReport.IsTemporary)
 					{
 						fixedReportDocument = new ReportDocument();
 
