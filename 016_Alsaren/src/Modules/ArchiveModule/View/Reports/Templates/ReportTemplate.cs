@@ -313,9 +313,8 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Templates
 
                     string strGA = string.Empty;
 
-                    // GA is read here without checking Result for null, unlike the result cells
-                    // above.
-                    if (PatientUtilities.IsValidGA(valueRow.Result.GAInDays))
+                    // GA is read only when a result exists, like the result cells above.
+                    if (valueRow.Result != null && PatientUtilities.IsValidGA(valueRow.Result.GAInDays))
                     {
                         if (UnitExtension.TryConvertUnit(valueRow.Result.GAInDays, Unit.day, MeasureSettingVM.Instance.GAUnit, out float gaValue))
                         {
@@ -333,7 +332,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Templates
                     if (ResourceManager.GetValue<int>("Product-GeneralSpecification", "SupportEDD", 1) == 1)
                     {
                         string strEDD = string.Empty;
-                        if (PatientUtilities.IsValidDateTime(valueRow.Result.EDD))
+                        if (valueRow.Result != null && PatientUtilities.IsValidDateTime(valueRow.Result.EDD))
                         {
                             var valid = valueRow.Result.EDD.Value;
                             // Dates with zero ticks are treated as having no EDD.
@@ -375,7 +374,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Templates
                         {
                             // This filter must match the one in the row loop below so the column
                             // count reflects only the nodes actually printed.
-                            if (true == workSheetVM.OBInfoVM.FetalCompare && null != fetusNode.WorkSheetNode && fetusNode.WorkSheetNode.FetusIndex >= 0)
+                            if (null != workSheetVM.OBInfoVM && true == workSheetVM.OBInfoVM.FetalCompare && null != fetusNode.WorkSheetNode && fetusNode.WorkSheetNode.FetusIndex >= 0)
                             {
                                 continue;
                             }
@@ -428,7 +427,7 @@ namespace Alsaren.Modules.ArchiveModule.View.Reports.Templates
 
                             foreach (var fetusNode in scanNode.ChildNodes.Where(x => null != x))
                             {
-                                if (true == workSheetVM.OBInfoVM.FetalCompare && null != fetusNode.WorkSheetNode && fetusNode.WorkSheetNode.FetusIndex >= 0)
+                                if (null != workSheetVM.OBInfoVM && true == workSheetVM.OBInfoVM.FetalCompare && null != fetusNode.WorkSheetNode && fetusNode.WorkSheetNode.FetusIndex >= 0)
                                 {
                                     continue;
                                 }
