@@ -394,11 +394,13 @@ namespace Alsaren.Modules.ArchiveModule.View.TransferImages
                 return;
             }
 
+            var selectedDevice = SelectedBluetoothDevice.Device;
+
             using (new PasueDiscoveringTranscation(this))
             {
                 var messageService = ServiceManager.Instance.GetService<IMessageBoxService>();
 
-                using (var controller = new BluetoothPairMessageBoxController(SelectedBluetoothDevice.Device,
+                using (var controller = new BluetoothPairMessageBoxController(selectedDevice,
                                                                               BluetoothAuthenicator.Instance))
                 {
                     messageService.ShowActionMessageBox(controller);
@@ -414,7 +416,7 @@ namespace Alsaren.Modules.ArchiveModule.View.TransferImages
                                 as BluetoothExporter;
                             if (bexporter != null)
                             {
-                                bexporter.SelectedBluetoothDevice = SelectedBluetoothDevice.Device;
+                                bexporter.SelectedBluetoothDevice = selectedDevice;
                                 SaveItemGroup itemGroup =
                                     new ImageItemGroup(_images.Where(x => x.IsSelected).Select(x => x.Image));
                                 archiveService.Save(itemGroup, StorageMedia.Bluetooth);
@@ -426,7 +428,7 @@ namespace Alsaren.Modules.ArchiveModule.View.TransferImages
                         }
                         finally
                         {
-                            BluetoothAuthenicator.Instance.RemoveDevice(SelectedBluetoothDevice.Device);
+                            BluetoothAuthenicator.Instance.RemoveDevice(selectedDevice);
                         }
                     }
                 }
