@@ -332,7 +332,7 @@ namespace Alsaren.Modules.BodyPatternModule.View
                 Visual.PrimaryTissueArea.ViewPort.Updated += OnViewPortUpdated;
                 Visual.DisplayModeChanged += OnVisualDisplayModeChanged;
 
-                _threeD = Visual.Tissue as IThreeD;
+                ThreeD = Visual.Tissue as IThreeD;
                 _hasTimeMotion = Visual.TimeMotion != null;
 
                 // The corner is computed once after subscribing, so the first layout does not wait
