@@ -235,10 +235,10 @@ namespace Alsaren.Modules.CBI.View
         private void UpdateAxis(Point[] points, bool updateAxisX)
         {
             // yAxisMin holds the top value, max Y plus 5 capped at 300. yAxisMax holds the bottom,
-            // min Y floored at 0. They are passed to UpdateYAxis in that order, so its max gets
-            // the top value.
+            // min Y floored at 0 and kept no higher than the top. They are passed to UpdateYAxis
+            // in that order, so its max gets the top value.
             var yAxisMin = (int) Math.Min(MaxYAxisValue, points.Max(point => point.Y) + 5);
-            var yAxisMax = (int) Math.Max(0, points.Min(point => point.Y));
+            var yAxisMax = (int) Math.Min(yAxisMin, Math.Max(0, points.Min(point => point.Y)));
 
             var yAxis = (LinearAxis)_seriesHost.Axes[1];
 
@@ -411,13 +411,13 @@ namespace Alsaren.Modules.CBI.View
             /// Picks a tick step near one tenth of the span, rounded to 1, 2 or 5 times a power of
             /// ten, or to tens above 10. A span of 0.3 gives 0.03 and is scaled up to 3, which
             /// becomes 2, so the result is 0.02. A span of 370 gives 37, which becomes 40. A zero
-            /// or negative span never leaves the loop.
+            /// or negative span gives 1.
             /// </summary>
             public double GetIntervalFromSpan(double min, double max)
             {
                 var span = (max - min)/10;
                 var multiplier = 1;
-                while(span < 1)
+                while(span > 0 && span < 1)
                 {
                     multiplier *= 10;
                     span *= 10;
