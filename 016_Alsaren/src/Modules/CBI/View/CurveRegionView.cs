@@ -51,6 +51,7 @@ namespace Alsaren.Modules.CBI.View
                 {
                     ((INotifyCollectionChanged)old.TracePoints).CollectionChanged -= CircleCentersOnCollectionChanged;
                 }
+                _geometry.Figures.Clear();
                 var viewModel = e.NewValue as CurveRegionViewModel;
                 if (viewModel != null)
                 {
