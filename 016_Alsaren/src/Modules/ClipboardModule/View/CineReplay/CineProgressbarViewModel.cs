@@ -243,8 +243,7 @@ namespace Alsaren.Modules.ClipboardModule.View.CineReplay
             }
             private set
             {
-                // Time fractions below 0.1 snap to 0, so the bar start jumps from 0 to 0.1.
-                if (value < 0.1)
+                if (value < 0)
                 {
                     value = 0;
                 }
