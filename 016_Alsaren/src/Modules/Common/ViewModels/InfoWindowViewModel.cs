@@ -62,6 +62,7 @@ namespace Alsaren.Modules.Common.ViewModels
             if (_specialReplayVisual != null)
             {
                 _specialReplayVisual.SpecialParametersChanged -= OnSpecialVisualSpecialParametersChanged;
+                _specialReplayVisual = null;
             }
 
             var s = sender as IScanImage;
