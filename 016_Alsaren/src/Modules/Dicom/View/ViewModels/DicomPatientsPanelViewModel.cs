@@ -387,6 +387,10 @@ namespace Alsaren.Modules.Dicom.View.ViewModels
                         var isFound = false;
                         foreach (var proxy in Patients)
                         {
+                            if (proxy == null || proxy.Patient == null)
+                            {
+                                continue;
+                            }
                             ReadOnlyObservableCollection<ExamInfo> examInfos = proxy.Patient.ExamInfos;
                             var sameExam = examInfos.FirstOrDefault(x => x.ExamId == exam.ExamId);
                             if (sameExam != null)
