@@ -84,6 +84,7 @@ namespace Alsaren.Modules.Dicom.View.ViewModels.Reports
                 formats.Add(new PrintFormatViewModel(format));
             }
             this.FormatList = formats;
+            this.Format = this.FormatList.FirstOrDefault();
 
             this.LoadConfig();
         }
@@ -112,7 +113,7 @@ namespace Alsaren.Modules.Dicom.View.ViewModels.Reports
         }
 
         /// <summary>
-        /// Format must already be set, or this throws; LoadConfig sets it only when the
+        /// Format starts as the first format in the list; LoadConfig replaces it only when the
         /// configuration exists.
         /// </summary>
         public override PrintConfiguration GetPrintConfiguration(string printerName)
