@@ -75,6 +75,7 @@ namespace Alsaren.Modules.FourD.View.MagicCut {
                 if (old != null) {
                     ((INotifyCollectionChanged)old.TracePoints).CollectionChanged -= CircleCentersOnCollectionChanged;
                 }
+                this._geometry.Figures.Clear();
                 var newValue = e.NewValue as CirclesEraseRegionViewModel;
                 if (newValue != null) {
                     ((INotifyCollectionChanged)newValue.TracePoints).CollectionChanged += CircleCentersOnCollectionChanged;
