@@ -371,11 +371,9 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
                     BottomKeys.Add(Transparency);
                 }
 
-                // Index 3 is taken as the gray-and-color render type, the only one with a Mix
-                // control. The count check stops a shortened list from sending a different entry
-                // to that slot. Speed is hidden under the same condition, so the two are shown in
-                // turn.
-                if (ColorRenderType.Values.Count >= 4 && ColorRenderType.SelectedIndex == 3)
+                // The gray-and-color render type is the only one with a Mix control. Speed is
+                // hidden under the same condition, so the two are shown in turn.
+                if (_renderType == RenderTypeEnum.GrayColor)
                 {
                     BottomKeys.Add(Mix);
                 }
@@ -452,7 +450,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
             }
 
             // The inverted gray type is offered only when the inversion option equals 1. Taking it
-            // out shortens the list, which matters for the index-3 checks.
+            // out shortens the list.
             if (!(1 == ResourceManager.GetValue<int>("Product-OptionalFeatures", "Inversion mode", 0)))
             {
                 var list = (ChoicesViewModel)Paras["ColorRenderType"];
@@ -695,7 +693,7 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
 
             Speed.IsVisible = ThreeDMode != null &&
                  (ThreeDMode.FourDState == ThreeDModeStates.Render3D || ThreeDMode.FourDState == FourDModeStates.Render34DLoaded)
-                && (ColorRenderType.Values.Count < 4 || (ColorRenderType.SelectedIndex == 3) == false);
+                && _renderType != RenderTypeEnum.GrayColor;
 
             RotationAngle.IsVisible = isEnable;
             MoveStep.IsVisible = isEnable;
