@@ -130,8 +130,11 @@ namespace Alsaren.Modules.FourD.View.ModeViewModels
             {
                 HQLightOn.IsChecked = !HQLightOn.IsChecked;
                 // _renderRoiFunction is set only while this view model is active and a
-                // Tissue4DFunction exists; otherwise this line throws.
-                _renderRoiFunction.HQLightOn = HQLightOn.IsChecked;
+                // Tissue4DFunction exists; otherwise it is skipped.
+                if (_renderRoiFunction != null)
+                {
+                    _renderRoiFunction.HQLightOn = HQLightOn.IsChecked;
+                }
                 // Turning lighting on hides a visible cursor through the hardkey action, because
                 // showing the cursor turns lighting off.
                 if (HQLightOn.IsChecked && _cursorService.ShowCursor)
