@@ -271,7 +271,7 @@ namespace Alsaren.Modules.LogonModule.Logon
 
             // While the countdown is still pending, submitting logs in the last user at once
             // without checking the password.
-            if (_autoLoginTimer != null)
+            if (_autoLoginTimer != null && _autoLoginTimer.IsEnabled)
             {
                 AutoLogin();
                 return;
