@@ -59,6 +59,9 @@ namespace Alsaren.Modules.MeasureModule.View.Config
 
         public override bool Load()
         {
+            _mode.FoldersChanged -= OnFoldersChanged;
+            _mode.DefaultFolderChanged -= OnDefaultFolderChanged;
+            _folders.Clear();
             _mode.FoldersChanged += OnFoldersChanged;
             _mode.DefaultFolderChanged += OnDefaultFolderChanged;
 
