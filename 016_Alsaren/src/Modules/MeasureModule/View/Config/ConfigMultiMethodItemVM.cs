@@ -18,7 +18,7 @@ namespace Alsaren.Modules.MeasureModule.View.Config
             get
             {
                 var multiItem = ConfigItem as ConfigMultiMethodItem;
-                if (multiItem != null)
+                if (multiItem != null && multiItem.WorkingMethod != null)
                 {
                     return AvailableMethods.FirstOrDefault(x => x.Name == multiItem.WorkingMethod.Name);
                 }
