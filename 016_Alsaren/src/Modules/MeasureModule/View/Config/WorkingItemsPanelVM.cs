@@ -57,6 +57,7 @@ namespace Alsaren.Modules.MeasureModule.View.Config
 
         public WorkingItemsPanelVM(MeasureConfigWindowVM configWindowVM)
         {
+            _configWindow = configWindowVM;
             _workingItems = new ObservableCollection<ConfigWorkingItemVM>();
             ItemDroppedCommand = new Command("ItemDropped", OnItemDroppedCommandExecuted);
         }
