@@ -331,7 +331,10 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
             if (data.ExamDate != null && lastMeasureDate != null)
                 gestationalAgeInDays = (int)(data.ExamDate.Value - lastMeasureDate.Value).Days;
 
-            return CreateMarkPoint(-1, gestationalAgeInDays, (float)data.MeasuredValue, true, _fetusIndexList.Count > 1);
+            var markPoint = CreateMarkPoint(-1, gestationalAgeInDays, (float)data.MeasuredValue, true, _fetusIndexList.Count > 1);
+            if (data.ExamDate != null)
+                markPoint.Item1.Description = data.ExamDate.Value.ToShortDateString();
+            return markPoint;
         }
 
         void OnHistoricalMeasureDataPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
