@@ -370,6 +370,8 @@ namespace Alsaren.Modules.MeasureModule.View
 
             // Any change of measure state collapses the expanded or editing window.
             EditCommand.IsChecked = false;
+            MaxHeight = _defaultMaxHeight;
+            MaxWidth = _defaultMaxWidth;
             UpdateResultWindowVisibility();
 
             IsEditingAutoItems = false;
