@@ -76,6 +76,7 @@ namespace Alsaren.Modules.MeasureModule.View.Results
                 {
                     featureVM.Dispose();
                 }
+                Features.Clear();
             }
         }
 
