@@ -123,7 +123,13 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
 
             // e.AddedItems.Last().EFWMethod 不能设置为空，其他地方会用到
             var lastNote = e.AddedItems.LastOrDefault(x => x != null && x.EFWMethod != null);
-            this.SelectedEFWMethod = lastNote != null ? lastNote.EFWMethod : this.EFWMethods.FirstOrDefault();
+            if (lastNote != null || this.SelectedEFWMethod == null)
+                this.SelectedEFWMethod = lastNote != null ? lastNote.EFWMethod : this.EFWMethods.FirstOrDefault();
+            foreach (var value in e.AddedItems)
+            {
+                if (value != null && value.EFWMethod == null && this.SelectedEFWMethod != null)
+                    value.EFWMethod = this.SelectedEFWMethod;
+            }
         }
 
         /// <summary>
