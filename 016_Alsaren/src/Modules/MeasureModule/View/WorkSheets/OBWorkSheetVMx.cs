@@ -297,7 +297,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
             }
             else
             {
-                Logger.WriteLineError("Update ObFetalRowVM cells error: fetus{0}}", fetusIndex);
+                Logger.WriteLineError("Update ObFetalRowVM cells error: fetus{0}", fetusIndex);
             }
         }
 
@@ -310,7 +310,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
             }
             else
             {
-                Logger.WriteLineError("Update ObFetalRowVM cells error: fetus{0}}", fetusIndex);
+                Logger.WriteLineError("Update ObFetalRowVM cells error: fetus{0}", fetusIndex);
             }
         }
 
