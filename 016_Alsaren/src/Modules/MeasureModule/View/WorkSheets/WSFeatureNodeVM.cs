@@ -145,12 +145,12 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
         }
 
         /// <summary>
-        /// Working-column events are acted on only while a locker exists, i.e. during editing;
-        /// outside editing the node's event is ignored here.
+        /// Working-column events are acted on only while no locker exists, i.e. outside editing;
+        /// during editing the node's event is ignored here and the locker's release refreshes.
         /// </summary>
         private void OnWorkingColumsChanged(object sender, EventArgs e)
         {
-            if (_locker != null)
+            if (_locker == null)
             {
                 OnWorkingColumsChanged();
             }
