@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 
 using Alsaren.Infrastructure.Collections;
@@ -50,6 +51,8 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
             foreach (var x in ChildNodes)
             {
                 x.IsActive = IsActive;
+                x.PropertyChanged -= OnChildVMPropertyChanged;
+                if (IsActive) x.PropertyChanged += OnChildVMPropertyChanged;
             }
 
             if (IsActive)
@@ -75,8 +78,18 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
             base.OnIsActiveChanged();
         }
 
+        private void OnChildVMPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "IsEmpty")
+                IsEmpty = !ChildNodes.Any(x => !x.IsEmpty);
+        }
+
         protected virtual void OnChildVMNodesChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.OldItems != null)
+                foreach (T x in e.OldItems) x.PropertyChanged -= OnChildVMPropertyChanged;
+            if (e.NewItems != null)
+                foreach (T x in e.NewItems) { x.PropertyChanged -= OnChildVMPropertyChanged; x.PropertyChanged += OnChildVMPropertyChanged; }
             // Empty when no child is non-empty, so a node with no children is empty.
             IsEmpty = !ChildNodes.Any(x => !x.IsEmpty);
         }
