@@ -1323,8 +1323,8 @@ namespace Alsaren.Modules.ProbApplicationModule.View
 
 
             // Only in edit mode: the boot-mode selector appears just for the application that is
-            // actually scanning. SelectedApplication must be non-null here.
-            if (unedit) BootupScanModeSelectorVisible = (SelectedApplication.ApplicationInfo.Id == CurrentApplicationUniqueId);
+            // actually scanning. It stays hidden while no application is selected.
+            if (unedit) BootupScanModeSelectorVisible = (SelectedApplication != null && SelectedApplication.ApplicationInfo.Id == CurrentApplicationUniqueId);
             else BootupScanModeSelectorVisible = false;
         }
 
