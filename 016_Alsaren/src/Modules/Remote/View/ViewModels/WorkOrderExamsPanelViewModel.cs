@@ -190,8 +190,8 @@ namespace Alsaren.Modules.Remote.View.ViewModels
             var scanImage = ServiceManager.Instance.GetService<IProbeManager>().ScanImage;
             var visuals = scanImage.CurrentVisuals.Values.OfType<IReplayVisual>()
                 .Where(visual => !string.IsNullOrEmpty(visual.ClipImageId)).ToList();
-            // The visual whose image ran first is the earliest by ImageFirstRunTimestamp; only the
-            // image with that id is marked as selected.
+            // The visual shown most recently has the latest ImageFirstRunTimestamp; only the image
+            // with that id is marked as selected.
             var firstClipImageId = visuals.MaxItems(visual => visual.ImageFirstRunTimestamp).FirstOrDefault();
             foreach (ViewModeImage image in this.SelectedClipImages)
             {
