@@ -408,6 +408,10 @@ namespace Alsaren.Modules.Remote.View.ViewModels
                     bool matchedWorkorder = false;
                     foreach (PatientInfoProxy patientProxy in this.Patients)
                     {
+                        if (patientProxy == null || patientProxy.Patient == null)
+                        {
+                            continue;
+                        }
                         var info = patientProxy.Patient.ExamInfos.FirstOrDefault(x => x.ExamId == runningExam.ExamId);
                         if (info != null)
                         {
