@@ -30,14 +30,14 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.Biopsy
         /// Identifies the <see cref="DottedBrush"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty DottedBrushProperty =
-            DependencyProperty.Register("DottedBrushProperty", typeof(Brush), typeof(BiopsyView),
+            DependencyProperty.Register("DottedBrush", typeof(Brush), typeof(BiopsyView),
             new FrameworkPropertyMetadata(DefaultValues.DefaultBrush, FrameworkPropertyMetadataOptions.AffectsRender));
 
         /// <summary>
         /// Identifies the <see cref="DottedRadius"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty DottedRadiusProperty =
-            DependencyProperty.Register("DottedRadiusProperty", typeof(double), typeof(BiopsyView),
+            DependencyProperty.Register("DottedRadius", typeof(double), typeof(BiopsyView),
             new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsRender));
 
         /// <summary>
