@@ -279,9 +279,9 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.Biopsy
             // through 10 are allocated.
             var count = (int)(1 / lengthRatio);
             var points = new Point[count + 1];
-            // The bound is the unrounded 1/ratio, so an exact fit writes the far endpoint at index
-            // count. Otherwise that last slot stays at the default (0,0) point.
-            for (var i = 0; i < 1 / lengthRatio; i++)
+            // Every slot up to and including index count is written, so an exact fit places the
+            // far endpoint at index count.
+            for (var i = 0; i <= count; i++)
             {
                 points[i] = new Point(linePoints.Item1.X + i * transformVector.X, linePoints.Item1.Y + i * transformVector.Y);
             }
