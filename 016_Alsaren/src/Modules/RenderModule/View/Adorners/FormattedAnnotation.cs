@@ -72,13 +72,14 @@ namespace Alsaren.Modules.RenderModule.View.Adorners
 
         public void Update(Typeface font, double fontSize, Brush foreground)
         {
+            Point shift = CalculatePosition(new Point());
+            Point anchor = new Point(Position.X - shift.X, Position.Y - shift.Y);
             _typeface = font;
             _fontSize = fontSize;
             _foreground = foreground;
             FormattedText = GenerateFormattedText(_annotation, _typeface, _fontSize, _foreground);
-            // Re-anchors from the already shifted Position, so each call moves the text again by
-            // the alignment offset.
-            Position = CalculatePosition(this.Position);
+            // Re-anchors from the original anchor point, so the alignment offset is applied once.
+            Position = CalculatePosition(anchor);
         }
 
         private FormattedText GenerateFormattedText(string annotation, Typeface font, double fontSize, Brush foreground)
