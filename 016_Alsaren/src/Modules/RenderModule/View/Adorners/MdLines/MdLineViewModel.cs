@@ -26,6 +26,8 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.MdLines
 
         protected override void OnUpdate(bool viewPortChanged)
         {
+            IsMAMSampleLine = Adorner.SampleVolumeBoundaries is MAMSampleLineBoundary[];
+
             Datas = Adorner.SampleVolumeBoundaries is MAMSampleLineBoundary[] ?
 
                 (Adorner.SampleVolumeBoundaries as MAMSampleLineBoundary[]).Select(x => new MdLineGeometry(x.Start, x.End, new Volume(x.SampleVolumeBoundary.Start, x.SampleVolumeBoundary.End), new Volume[] { }, x.SampleVolumeAngle)).ToArray() :
