@@ -28,7 +28,7 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.Rois
 
             // Updates are skipped while the view is hidden, so a rebuild is needed once it becomes
             // visible again.
-            if (e.Property == VisibilityProperty && IsVisible)
+            if (e.Property == IsVisibleProperty && IsVisible)
             {
                 TryUpdate();
             }
