@@ -53,8 +53,8 @@ namespace Alsaren.Modules.RenderModule.View.Adorners.Rois
 
             if (LineCount > 0)
             {
-                var topVector = (Geometry.TopRight - Geometry.TopLeft) / (LineCount - 1);
-                var bottomVector = (Geometry.BottomRight - Geometry.BottomLeft) / (LineCount - 1);
+                var topVector = (Geometry.TopRight - Geometry.TopLeft) / Math.Max(1, LineCount - 1);
+                var bottomVector = (Geometry.BottomRight - Geometry.BottomLeft) / Math.Max(1, LineCount - 1);
                 for (var i = 0; i < LineCount; i++)
                 {
                     using (var ctx = _scanLines[i].Open())
