@@ -284,11 +284,12 @@ namespace Alsaren.Modules.RenderModule.View.Adorners
                     return;
                 }
 
-                // A deferred update calls OnUpdate here, but not OnUpdated, so InvalidateVisual is
-                // not called from this path.
+                // A deferred update calls OnUpdate and then OnUpdated here, so the view is redrawn
+                // after the geometry is rebuilt.
                 if (IsModifed)
                 {
                     _owner.OnUpdate();
+                    _owner.OnUpdated();
                 }
 
                 // Detaching lets the next LockOnUpdating create a fresh locker with its count back
