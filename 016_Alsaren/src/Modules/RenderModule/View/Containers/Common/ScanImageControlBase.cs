@@ -29,7 +29,7 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
             DependencyProperty.RegisterAttached("Scale", typeof(double), typeof(ScanImageControlBase), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.Inherits));
 
         public static readonly DependencyProperty ContainerHeightProperty =
-            DependencyProperty.Register("ContainerHeight", typeof(double), typeof(ScanImageControlBase), new PropertyMetadata(0.0));
+            DependencyProperty.Register("ContainerHeight", typeof(double), typeof(ScanImageControlBase), new PropertyMetadata(0.0, OnRotationPropertyValueChanged));
 
         public static readonly DependencyProperty ContainerWidthProperty =
             DependencyProperty.Register("ContainerWidth", typeof(double), typeof(ScanImageControlBase), new PropertyMetadata(0.0));
