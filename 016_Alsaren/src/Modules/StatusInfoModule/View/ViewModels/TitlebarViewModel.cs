@@ -318,6 +318,11 @@ namespace Alsaren.Modules.StatusInfoModule.View.ViewModels
                     this.UpdateDepth();
                 }
             }
+            else if (this._activeVisual != null)
+            {
+                this._depthParameter.Update(this._activeVisual.Tissue);
+                this.UpdateDepth();
+            }
 
             this.UpdateDisplay();
         }
