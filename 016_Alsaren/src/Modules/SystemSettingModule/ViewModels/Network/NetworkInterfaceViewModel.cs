@@ -227,8 +227,8 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Network
         /// <param name="eventArgs">The event args </param>
         private void OnNetworkConfigureChanged(object sender, EventArgs eventArgs)
         {
-            // Unlike the activation path, this reads EnableDhcp.Value without a null check.
-            AutoConfigIpAddress.Index = _info.EnableDhcp.Value ? 1 : 0;
+            // As in the activation path, a null EnableDhcp counts as manual.
+            AutoConfigIpAddress.Index = _info.EnableDhcp != null && _info.EnableDhcp.Value ? 1 : 0;
 
             IpAddress.UpdateValue(_info.IpAddress.Value);
             SubnetMask.UpdateValue(_info.SubnetMask.Value);
