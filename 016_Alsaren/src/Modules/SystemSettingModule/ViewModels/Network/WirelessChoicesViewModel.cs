@@ -105,14 +105,15 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Network
                     _networks.Insert(0, vm);
                 }
                 // Selecting a network starts a connection attempt. If nothing is selected, the
-                // first inserted network is picked as well.
+                // first inserted network is marked as selected without starting a connection.
                 if (addedItem == _wirelessInterfaceInfo.CurrentWirelessNetwork)
                 {
                     SelectedNetwork = vm;
                 }
                 if (SelectedNetwork == null)
                 {
-                    SelectedNetwork = vm;
+                    _selectedNetwork = vm;
+                    RaisePropertyChanged(() => SelectedNetwork);
                 }
             }
 
