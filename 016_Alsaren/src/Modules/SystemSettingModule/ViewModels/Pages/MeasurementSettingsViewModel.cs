@@ -87,7 +87,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
         public ChoicesViewModel MinCursorDistance { get { return GroupViewModels[GroupKeyDisplay].Parameters[ParameterKeyMinCursorDistance].As<ChoicesViewModel>(); } }
         public ChoicesViewModel AutoSnapDistance { get { return GroupViewModels[GroupKeyDisplay].Parameters[ParameterKeyAutoSnapDistance].As<ChoicesViewModel>(); } }
         public ChoicesViewModel AnnotationFontSize { get { return GroupViewModels[GroupKeyDisplay].Parameters[ParameterKeyAnnotationFontSize].As<ChoicesViewModel>(); } }
-        public ChoicesViewModel ShowBriefAnnotation { get { return GroupViewModels[GroupKeyDisplay].Parameters[ParameterKeyShowBriefAnnotation].As<ChoicesViewModel>(); } }
+        public BoolViewModel ShowBriefAnnotation { get { return GroupViewModels[GroupKeyDisplay].Parameters[ParameterKeyShowBriefAnnotation].As<BoolViewModel>(); } }
         public BoolViewModel ShowProtocolInWorkSheet { get { return GroupViewModels[GroupKeyDisplay].Parameters[ParameterKeyShowProtocolInWorkSheet].As<BoolViewModel>(); } }
         public BoolViewModel ShowItemDetailedInfo { get { return GroupViewModels[GroupKeyDisplay].Parameters[ParameterKeyShowItemDetailedInfo].As<BoolViewModel>(); } }
         public BoolViewModel ShowGaAfterMeasure { get { return GroupViewModels[GroupOBMeasureGlobalConfig].Parameters[ParameterKeyShowGaAfterMeasure].As<BoolViewModel>(); } }
