@@ -32,9 +32,11 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
         {
             get
             {
-                // Throws if the "Server" key is missing or the group behind it is not a
-                // ServerPathGroupViewModel; no null check is made here.
-                return (SingleStringViewModel)((ServerPathGroupViewModel) GroupViewModels[GroupKeyServer]).Folder;
+                // The server group is looked up in the file server tab of the network features
+                // group; null is returned when it is not there.
+                var networkGroup = GroupViewModels.FirstOrDefault() as NetworkFeaturesGroupViewModel;
+                var server = networkGroup == null ? null : networkGroup.FileServerOptionVm.GroupViewModelItems.FirstOrDefault(x => x.Name == GroupKeyServer) as ServerPathGroupViewModel;
+                return server == null ? null : (SingleStringViewModel) server.Folder;
             }
         }
 
@@ -112,7 +114,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
         }
 
         /// <summary>
-        /// Always returns true, even when the base save fails or the network group is missing.
+        /// Returns false when the base save fails or the network group is missing.
         /// </summary>
         public override bool Save()
         {
@@ -128,6 +130,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
 
             try
             {
+                var saved = false;
                 var networkGroup = GroupViewModels.FirstOrDefault(x => x.Name == NetworkFeaturesGroupViewModel.NetworkFeatures) as NetworkFeaturesGroupViewModel;
                 if (networkGroup != null)
                 {
@@ -139,7 +142,8 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
                         rdVm.UpdateServersConfiguartion();
                     }
 
-                    if (base.Save())
+                    saved = base.Save();
+                    if (saved)
                     {
                         // The server path is saved separately, and only when the base save
                         // succeeds.
@@ -151,7 +155,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
                     }
                 }
 
-                return true;
+                return saved;
             }
             finally
             {
