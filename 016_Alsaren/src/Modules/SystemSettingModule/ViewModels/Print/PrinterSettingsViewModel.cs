@@ -99,7 +99,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
                         // Prefer the printer matching both name and provider of the saved action;
                         // fall back to the first listed printer when none matches.
                         SelectedPrinter = Printers.FirstOrDefault(p =>
-                                p.PrinterName == _printAction.PrintConfiguration.PrinterName && p.ProviderName == _printAction.PrinterProviderName)
+                                _printAction.PrintConfiguration != null && p.PrinterName == _printAction.PrintConfiguration.PrinterName && p.ProviderName == _printAction.PrinterProviderName)
                                 ?? Printers.FirstOrDefault();
                     }
 
