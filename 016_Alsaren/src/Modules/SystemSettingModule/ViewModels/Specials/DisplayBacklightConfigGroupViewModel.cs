@@ -91,11 +91,14 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Specials
         {
             if (monitor != null && _monitorService != null)
             {
-                // Assumes BackLightValue is set whenever the monitor exists; a null value throws
-                // and is caught by the caller.
-                screenRangeVm.MinValue = monitor.BackLightValue.MinValue;
-                screenRangeVm.MaxValue = monitor.BackLightValue.MaxValue;
-                screenRangeVm.CurrentValue = monitor.BackLightValue.CurrentValue;
+                // BackLightValue may be missing even when the monitor exists; the range values
+                // are then left as they are.
+                if (monitor.BackLightValue != null)
+                {
+                    screenRangeVm.MinValue = monitor.BackLightValue.MinValue;
+                    screenRangeVm.MaxValue = monitor.BackLightValue.MaxValue;
+                    screenRangeVm.CurrentValue = monitor.BackLightValue.CurrentValue;
+                }
                 screenRangeVm.SupportBacklight = monitor.IsSupportBacklight;
             }
         }
