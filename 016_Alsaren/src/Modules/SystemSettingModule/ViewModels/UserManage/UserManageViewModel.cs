@@ -142,7 +142,13 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.UserManage
                 _userRepository.AvailableUsers.Clear();
                 foreach (var item in AvailableUsers)
                 {
-                    _userRepository.AvailableUsers.Add(item);
+                    _userRepository.AvailableUsers.Add(new User()
+                    {
+                        UserName = item.UserName,
+                        Password = item.Password,
+                        Authority = item.Authority,
+                        IsAutoLogin = item.IsAutoLogin
+                    });
                 }
             }
         }
