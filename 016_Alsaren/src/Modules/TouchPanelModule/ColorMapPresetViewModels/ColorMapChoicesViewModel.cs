@@ -64,8 +64,9 @@ namespace Alsaren.Modules.TouchPanelModule.ColorMapPresetViewModels
                 // Freezing or unfreezing the live image re-checks config availability, so the
                 // button is hidden whenever configuration is not enabled.
                 probeManager.ScanImage.LiveVisual.FreezedChanged += OnLiveVisualFreezedChanged;
-                _ColorMapConfigFunction =
-                    activeVisual.SupportedFunctions.TryGetItem("ColorMapConfigFunction") as ColorMapConfigFunction;
+                if (activeVisual != null)
+                    _ColorMapConfigFunction =
+                        activeVisual.SupportedFunctions.TryGetItem("ColorMapConfigFunction") as ColorMapConfigFunction;
                 if (_ColorMapConfigFunction != null)
                     _ColorMapConfigFunction.ColorMapConfigEnableChanged += OnColormapConfigEnableChanged;
             }
