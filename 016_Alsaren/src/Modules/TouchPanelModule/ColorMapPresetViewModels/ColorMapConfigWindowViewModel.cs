@@ -562,8 +562,11 @@ namespace Alsaren.Modules.TouchPanelModule.ColorMapPresetViewModels
         /// </summary>
         public override void OnDeActive()
         {
-            _colorMapConfigFunction.IsColorMapsConfiging = false;
-            SetDefaultMapSelctedOnExit();
+            if (_colorMapConfigFunction != null)
+            {
+                _colorMapConfigFunction.IsColorMapsConfiging = false;
+                SetDefaultMapSelctedOnExit();
+            }
             base.OnDeActive();
         }
 
