@@ -94,8 +94,8 @@ namespace Alsaren.Modules.TouchPanelModule
         {
             if (this.ActivePanel == null)
                 return;
-            // This range admits ten keys, but only six triggers exist; a key from RotaryUpdownKey6
-            // upward is not in the dictionary.
+            // This range admits ten keys, but only six triggers exist; a key without a trigger is
+            // only logged below.
             if (key >= ManagedParamIds.Updown1 && key < ManagedParamIds.Updown1 + 10)
             {
                 // Each press restarts the watchdog, so repeats only continue while presses keep
@@ -115,9 +115,10 @@ namespace Alsaren.Modules.TouchPanelModule
                 int index = (int)key - (int)ManagedParamIds.Updown1;
                 // The active panel must have a bottom control at this index; for example index 3
                 // needs at least four BottomKeys.
-                if (this.ActivePanel.BottomKeys.Count > index)
+                RotarySoftTrigger spinTrigger;
+                if (this.ActivePanel.BottomKeys.Count > index && _spinButtonTriggers.TryGetValue(key, out spinTrigger))
                 {
-                    _spinButtonTriggers[key].Handle(value, keyDown);
+                    spinTrigger.Handle(value, keyDown);
                 }
                 else
                 {
@@ -175,10 +176,11 @@ namespace Alsaren.Modules.TouchPanelModule
         {
             // ActivePanel is read again here and may differ from the panel checked when the press
             // arrived.
-            if (index < 0 || index >= this.ActivePanel.BottomKeys.Count)
+            var panel = this.ActivePanel;
+            if (panel == null || index < 0 || index >= panel.BottomKeys.Count)
                 return;
 
-            var rotary = this.ActivePanel.BottomKeys[index];
+            var rotary = panel.BottomKeys[index];
             if (rotary == null || !rotary.IsEnabled || !rotary.IsVisible)
                 return;
 
