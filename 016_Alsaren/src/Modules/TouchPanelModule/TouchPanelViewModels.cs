@@ -124,14 +124,17 @@ namespace Alsaren.Modules.TouchPanelModule
         }
 
         /// <summary>
-        /// The same SpeechCommand instance is added to both command lists; Items.Add is called
-        /// separately on each list.
+        /// The same SpeechCommand instance is added to both command lists; when both refer to
+        /// one list, it is added only once.
         /// </summary>
         public void OnPostInitialized()
         {
             var speechCommand = new SpeechCommand(this);
             this.Modes.UniversalCommands.Items.Add(speechCommand);
-            this.UniversalCommands.Items.Add(speechCommand);
+            if (!ReferenceEquals(this.UniversalCommands.Items, this.Modes.UniversalCommands.Items))
+            {
+                this.UniversalCommands.Items.Add(speechCommand);
+            }
         }
     }
 }
