@@ -252,8 +252,8 @@ namespace Alsaren.Modules.TouchPanelModule.Tutorials
         private void TutorialServiceOnServiceStatusChanged(object sender, EventArgs e)
         {
             var isVisible = _tutorialsService.IsTutorialing;
-            IsVisible = isVisible;
-            if (!IsVisible)
+            OnUpdateState(this, EventArgs.Empty);
+            if (!isVisible)
             {
                 ReplayImage = null;
             }
