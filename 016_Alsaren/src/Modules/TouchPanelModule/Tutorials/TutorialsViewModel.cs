@@ -242,6 +242,10 @@ namespace Alsaren.Modules.TouchPanelModule.Tutorials
         protected override void OnIsActiveChanged()
         {
             base.OnIsActiveChanged();
+            if (_tutorialsService == null)
+            {
+                return;
+            }
             if (base.IsActive)
             {
                 _tutorialsService.ServiceStatusChanged += OnServiceStatusChanged;
