@@ -121,7 +121,10 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
                 // Writes the field directly so the setter does not treat the player's own move as
                 // a knob step and jump again.
                 this._index = index;
-                TargetViewModel.UpdateValue(index.ToString(CultureInfo.InvariantCulture), this.Index);
+                if (TargetViewModel != null)
+                {
+                    TargetViewModel.UpdateValue(index.ToString(CultureInfo.InvariantCulture), this.Index);
+                }
             }
         }
 
