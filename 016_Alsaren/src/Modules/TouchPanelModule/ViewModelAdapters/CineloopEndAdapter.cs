@@ -137,7 +137,7 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
         {
             // Any frame change arms the next knob input to pin the end to the current frame first.
             _jumpToCurrent = true;
-            if (_player != null)
+            if (_player != null && TargetViewModel != null)
             {
                 int index = _player.CustomizedEndFrame != null ? _player.CustomizedEndFrame.Index : 0;
                 if (index < 0 || index >= Int32.MaxValue) index = 0;
