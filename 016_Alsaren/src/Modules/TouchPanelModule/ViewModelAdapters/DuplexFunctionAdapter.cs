@@ -77,6 +77,10 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
             // Triplex is shown whenever the live visual has a flow component; a null Flow means
             // duplex. This also runs before a target view model is set only if the event fires
             // early, and then TargetViewModel would be null.
+            if (null == this.TargetViewModel)
+            {
+                return;
+            }
             var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
             this.TargetViewModel.Description = probeManager.ScanImage.LiveVisual.Flow == null ?
                 DuplexFunctionAdapter.DuplexName : DuplexFunctionAdapter.TriplexName;
@@ -89,6 +93,10 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
         /// <param name="e">update data with event args</param>
         private void OnIsDuplexEanbledChanged(object sender, EventArgs e)
         {
+            if (null == this.TargetViewModel)
+            {
+                return;
+            }
             var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
             var isTriplex = probeManager.ScanImage.LiveVisual.Flow != null;
             // Visibility follows whichever enable flag matches the current mode: IsTriplexEnabled
