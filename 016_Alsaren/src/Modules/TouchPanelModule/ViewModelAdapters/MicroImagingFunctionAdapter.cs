@@ -142,7 +142,10 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
             this.UpdateViewModelVisibility();
             // Passes no value text; the control gets only the index, 1 while running and 0
             // otherwise.
-            this.TargetViewModel.UpdateValue(null, this.Index);
+            if (null != this.TargetViewModel)
+            {
+                this.TargetViewModel.UpdateValue(null, this.Index);
+            }
         }
 
         #endregion
