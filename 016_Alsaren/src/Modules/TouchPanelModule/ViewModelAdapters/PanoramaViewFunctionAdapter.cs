@@ -113,8 +113,7 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
             {
                 oldFunction.StateChanged += OnPanoramaViewFunctionStateChanged;
             }
-            // TargetViewModel is dereferenced unguarded in the handler, so a swap that happens
-            // while no control is attached would throw.
+            // TargetViewModel may be null here; the handler skips it while no control is attached.
             OnPanoramaViewFunctionStateChanged(null, EventArgs.Empty);
         }
         #endregion
@@ -132,7 +131,10 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
             var pViewViewModel = this._modesContainer.Items.TryGetItem("PView") as PViewViewModel;
             if (isPView)
             {
-                this.TargetViewModel.IsVisible = true;
+                if (this.TargetViewModel != null)
+                {
+                    this.TargetViewModel.IsVisible = true;
+                }
                 if (pViewViewModel != null)
                 {
                     // While panorama is enabled, the PView mode view model is visible, active and
@@ -143,7 +145,10 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
                 }
                 // Running.ToString() uses the current culture, unlike the invariant-culture
                 // strings used by the other adapters.
-                this.TargetViewModel.UpdateValue(this.FunctionFacade.Function.Running.ToString(), this.Index);
+                if (this.TargetViewModel != null)
+                {
+                    this.TargetViewModel.UpdateValue(this.FunctionFacade.Function.Running.ToString(), this.Index);
+                }
             }
             else
             {
@@ -154,7 +159,10 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
                     pViewViewModel.IsVisible = false;
                     pViewViewModel.IsActive = false;
                 }
-                this.TargetViewModel.IsVisible = false;
+                if (this.TargetViewModel != null)
+                {
+                    this.TargetViewModel.IsVisible = false;
+                }
             }
         }
 
