@@ -267,6 +267,7 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
             if (this._mode != null && uiParamMeta != null)
             {
                 // A missing parameter yields null and detaches; the info lookup below still runs.
+                this.InfoParameter = null;
                 this.Parameter = mode.Parameters.TryGetItem(VName.ToEnum(uiParamMeta.ParamId));
               
                 if (!string.IsNullOrEmpty(uiParamMeta.Info))
