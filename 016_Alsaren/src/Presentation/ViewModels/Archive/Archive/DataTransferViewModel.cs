@@ -473,11 +473,11 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
 
         private void UpdateTransferFilesInfo()
         {
-            TransferFilesDescription = string.Format(TranslateHelper.Translate("TransferFilesCount", true, false), _selectedPatients.Count);
+            TransferFilesDescription = string.Format(TranslateHelper.Translate("TransferFilesCount", true, false), _selectedPatients.Count(patient => patient.Patient != null));
             // Adds the loaded ImageSize of each selected patient. This overwrites any per-image
             // total built by UpdatePatientImageFilesInfo, so the total goes back to whole-patient
             // sizes whenever it is called.
-            TransferFilesSize = _selectedPatients.Sum(patient => patient.Patient.ImageSize);
+            TransferFilesSize = _selectedPatients.Where(patient => patient.Patient != null).Sum(patient => patient.Patient.ImageSize);
         }
         #endregion
 
@@ -521,7 +521,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
                     Func<ClipImage, ViewModeImageTransfer, bool> predicate = (clipImage, viewModeImage) => clipImage == viewModeImage.Image;
 
                     var selectedPatient = _patientManager.LoadPatientInfoes(new[] { patientId },
-                        exams: false,
+                        exams: true,
                         includeDocuments: false, 
                         documentTrait: null).FirstOrDefault();
 
@@ -562,7 +562,13 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
 
                             var temp = image;
 
-                            ServiceManager.MainDispatcher.Invoke(new Action<ViewModeImageTransfer>(UpdateSelectedPatientImage), temp);
+                            ServiceManager.MainDispatcher.Invoke(new Action(() =>
+                            {
+                                if (SelectedPatient == patientImage)
+                                {
+                                    UpdateSelectedPatientImage(temp);
+                                }
+                            }));
                         }
                     }
                 }
