@@ -316,8 +316,10 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
                 ExportButtonCommand tmpCommand = null;
                 foreach (var tmpMedia in tmpMedias)
                 {
-                    // tmpCommand and tmpIndex carry over from the previous token when a name
-                    // matches no case, so an unknown name reuses the last matched command.
+                    // tmpCommand and tmpIndex are cleared for each token, so a name that matches
+                    // no case moves no command.
+                    tmpIndex = -1;
+                    tmpCommand = null;
                     switch (tmpMedia)
                     {
                         case "BackupToUsb":
@@ -359,8 +361,8 @@ namespace Alsaren.Presentation.ViewModels.Archive.Archive
                     }
 
                     // The command already sits at this position, so it is left in place. With no
-                    // match at all, IndexOf's -1 never equals index, and tmpCommand stays null for
-                    // leading unknown names.
+                    // match at all, IndexOf's -1 never equals index, and tmpCommand is null for
+                    // unknown names.
                     if (index == tmpIndex)
                     {
                         index++;
