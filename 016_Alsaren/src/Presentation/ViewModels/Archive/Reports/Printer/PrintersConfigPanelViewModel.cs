@@ -22,6 +22,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Reports.Printer
 
         private PrinterInfoViewModel _selecttedPrinter;
         private readonly PrintConfiguration _config;
+        private readonly List<PrinterInfoViewModel> _providerPrinters = new List<PrinterInfoViewModel>();
         #endregion
 
        #region Properties
@@ -115,6 +116,7 @@ namespace Alsaren.Presentation.ViewModels.Archive.Reports.Printer
                             printerinfo.PrintOrientation = printerinfo.SupportedPageOrientations.FirstOrDefault(x => x.Orientation == printer.DefaultPageOrientation);
                         }
                         printers.Add(printerinfo);
+                        _providerPrinters.Add(printerinfo);
                     }
                 }
             }
@@ -177,8 +179,8 @@ namespace Alsaren.Presentation.ViewModels.Archive.Reports.Printer
                 if (localprinters != null)
                 {
                     // Unlike the constructor, this match checks only the name and ignores the
-                    // saved provider. The rebuilt list holds only device-manager printers, so
-                    // provider printers drop out after a printer change.
+                    // saved provider. Provider printers found at construction are kept after the
+                    // rebuilt device-manager printers.
                     foreach (var localprinter in localprinters)
                     {
                         if (localprinter.FullName == config.PrinterName)
@@ -192,6 +194,8 @@ namespace Alsaren.Presentation.ViewModels.Archive.Reports.Printer
                     }
                 }
             }
+
+            printers.AddRange(_providerPrinters);
 
             Printers = new NotificationList<PrinterInfoViewModel>(printers);
 
