@@ -128,10 +128,9 @@ namespace Alsaren.Presentation.ViewModels.Measurement.Specifics
             }
 
             var alsVel = GetAliasingVelocity((AlsVelEnum)currentId);
-            // Values above 500 or below zero are refused with a warning; NaN fails both
-            // comparisons and so passes this check.
+            // Values above 500 or below zero, and NaN, are refused with a warning.
             double maxPisaAlsVel = 500d;
-            if (alsVel > maxPisaAlsVel || alsVel < 0)
+            if (float.IsNaN(alsVel) || alsVel > maxPisaAlsVel || alsVel < 0)
             {
                 var warningText = string.Format("MaxAlsVelWarning".Translate(), maxPisaAlsVel);
                 msgService.ShowMessageBox("Warning", warningText);
