@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using Alsaren.Infrastructure;
@@ -113,13 +114,13 @@ namespace Alsaren.Presentation.ViewModels.Measurement.WorkSheets
                     RightTableMinData = new Point[tableLeftMaxMeta.Values.Length];
                     for (int i = 0; i < tableLeftMaxMeta.Values.Length; i++)
                     {
-                        // double.Parse uses the current culture and throws on a value it cannot
-                        // read, so the settings values must be plain numbers in that culture.
-                        var age = double.Parse(ageMeta.Values[i]);
-                        LeftTableMaxData[i] = new Point(age, double.Parse(tableLeftMaxMeta.Values[i]));
-                        LeftTableMinData[i] = new Point(age, double.Parse(tableLeftMinMeta.Values[i]));
-                        RightTableMaxData[i] = new Point(age, double.Parse(tableRightMaxMeta.Values[i]));
-                        RightTableMinData[i] = new Point(age, double.Parse(tableRightMinMeta.Values[i]));
+                        // double.Parse uses the invariant culture and throws on a value it cannot
+                        // read, so the settings values must be plain dot-decimal numbers.
+                        var age = double.Parse(ageMeta.Values[i], CultureInfo.InvariantCulture);
+                        LeftTableMaxData[i] = new Point(age, double.Parse(tableLeftMaxMeta.Values[i], CultureInfo.InvariantCulture));
+                        LeftTableMinData[i] = new Point(age, double.Parse(tableLeftMinMeta.Values[i], CultureInfo.InvariantCulture));
+                        RightTableMaxData[i] = new Point(age, double.Parse(tableRightMaxMeta.Values[i], CultureInfo.InvariantCulture));
+                        RightTableMinData[i] = new Point(age, double.Parse(tableRightMinMeta.Values[i], CultureInfo.InvariantCulture));
                     }
                 }
             }
