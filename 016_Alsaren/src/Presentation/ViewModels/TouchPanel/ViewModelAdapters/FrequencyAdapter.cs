@@ -73,10 +73,13 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.ViewModelAdapters
                     if (this.InfoParameter != null && this.Mode != null)
                     {
                         parameter = this.InfoParameter;
-                        // First throws if the mode meta has no entry for the info parameter's
+                        // The mode meta may have no entry for the info parameter's
                         // name.
-                        paramMeta = this.Mode.Meta.UiParamMetas.First(match => match.ParamId == parameter.Name);
-                        values = UIParamMeta.GetParamValues(paramMeta, parameter);
+                        paramMeta = this.Mode.Meta.UiParamMetas.FirstOrDefault(match => match.ParamId == parameter.Name);
+                        if (paramMeta != null)
+                        {
+                            values = UIParamMeta.GetParamValues(paramMeta, parameter);
+                        }
                     }
                     if (values == null || values.Length ==0)
                     {
