@@ -56,6 +56,12 @@ namespace Alsaren.Services.SystemServices
                 for (uint loop = 0; loop < numTemp32; loop++)
                 {
                     UInt32 numTemp = DataConvert.HexDecStringToNumber(sTempArray[loop]);
+                    string sItem = sTempArray[loop].Trim();
+                    if (numTemp == 0 && (sItem.StartsWith("0x", StringComparison.Ordinal) || sItem.StartsWith("0X", StringComparison.Ordinal)))
+                    {
+                        // A 0 result for hex may mean a parse failure; this throws when the digits are malformed.
+                        Convert.ToUInt32(sItem.Substring(2), 16);
+                    }
                     if (numTemp > 0xff)
                     {
                         return false;
