@@ -335,7 +335,7 @@ namespace Alsaren.Services.SystemServices.ManagedNetwork
                 }
                 
                 Ping ping = new Ping();
-                if (!string.IsNullOrEmpty(serverName))
+                if (path.StartsWith(@"\\") && !string.IsNullOrEmpty(serverName))
                 {
                     // A 50 ms ping timeout, so a slow but reachable server fails the test.
                     PingReply reply = ping.Send(serverName, 50);
