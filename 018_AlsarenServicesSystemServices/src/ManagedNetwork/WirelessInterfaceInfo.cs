@@ -226,7 +226,8 @@ namespace Alsaren.Services.SystemServices.ManagedNetwork
                     {
                         WlanWin32Apis.WlanAvailableNetwork[] AvailableNetworks = _wlanInterface.GetAvailableNetworkList(WlanWin32Apis.WlanGetAvailableNetworkFlags.IncludeAllAdhocProfiles);
                         WlanWin32Apis.WlanAvailableNetwork selectNetwork = AvailableNetworks.FirstOrDefault(x => WlanClient.GetStringForSSID(x.dot11Ssid) == connection.Value.profileName);
-                        if (selectNetwork.networkConnectable == false || selectNetwork.wlanSignalQuality == 0)
+                        if (AvailableNetworks.Any(x => WlanClient.GetStringForSSID(x.dot11Ssid) == connection.Value.profileName) &&
+                            (selectNetwork.networkConnectable == false || selectNetwork.wlanSignalQuality == 0))
                         {
                             _wlanInterface.DeleteProfile(connection.Value.profileName);
                         }
