@@ -60,7 +60,7 @@ namespace Alsaren.Services.SystemServices.NetworkPrinter
             {
                 // Substring match against supported models; the first hit supplies the driver name
                 // and registry tweaks.
-                var printerInfo = SupportNetworkPrinterInformation.FirstOrDefault(p => p.Model.Contains(model));
+                var printerInfo = string.IsNullOrEmpty(model) ? null : SupportNetworkPrinterInformation.FirstOrDefault(p => p.Model.Contains(model));
                 if (printerInfo != null)
                 {
                     // Quotes and trailing backslashes are stripped because the name is embedded
@@ -167,9 +167,11 @@ namespace Alsaren.Services.SystemServices.NetworkPrinter
                 int index = barModelName.LastIndexOf('_') + 1;
                 if (index > 0)
                 {
-                    // int.Parse throws if the text after the last '_' is not numeric, such as a
-                    // model name containing '_'.
-                    newPrinterIndex = int.Parse(barModelName.Substring(index, barModelName.Length - index)) + 1;
+                    // If the text after the last '_' is not numeric, such as a model name
+                    // containing '_', the suffix 1 is used.
+                    int existingIndex;
+                    if (int.TryParse(barModelName.Substring(index, barModelName.Length - index), out existingIndex))
+                        newPrinterIndex = existingIndex + 1;
                 }
                 printerType = string.Format("{0}_{1}", printerType, newPrinterIndex);
             }
