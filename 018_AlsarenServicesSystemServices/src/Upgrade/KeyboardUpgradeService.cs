@@ -87,6 +87,7 @@ namespace Alsaren.Services.SystemServices.Upgrade
             catch (Exception ex)
             {
                 Logger.WriteLineError("Keyboard  firmware upgrade exception, detail {0}", ex);
+                taskProxy.Tag = -1;
             }
         }
 
