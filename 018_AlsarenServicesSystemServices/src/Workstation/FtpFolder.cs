@@ -67,7 +67,7 @@ namespace Alsaren.Services.SystemServices.Workstation
             // 依次序列化日期文件夹名、文件名、医院编号
             node.Attributes.Append(SerializeHelper.CreateAttribute(xmlDoc, "DateFolder", DateFolder));
             node.Attributes.Append(SerializeHelper.CreateAttribute(xmlDoc, "Files", Files));
-            node.Attributes.Append(SerializeHelper.CreateAttribute(xmlDoc, "HospitalId", (float)HospitalId));
+            node.Attributes.Append(SerializeHelper.CreateAttribute(xmlDoc, "HospitalId", HospitalId.ToString()));
 
             return node;
         }
