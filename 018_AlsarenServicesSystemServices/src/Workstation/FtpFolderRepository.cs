@@ -133,6 +133,7 @@ namespace Alsaren.Services.SystemServices.Workstation
             }
 
             var repository = new FtpFolderRepository();
+            repository._ftpFolders = new NotificationList<FtpFolder>();
             repository.Initailize(xmlElement, null);
             return repository;
         }
