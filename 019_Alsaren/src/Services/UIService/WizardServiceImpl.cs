@@ -268,8 +268,9 @@ namespace Alsaren.Services.UIService
 
                 if (autoClose)
                 {
-                    // The timer closes whatever window is current when it fires.
-                    DispatcherTimerHelper.StartNew(new CloseWindowHandler(this).Close, TimeSpan.FromSeconds(_defaultCountdown), DispatcherPriority.Normal);
+                    // The timer closes the window that is current when the close is requested.
+                    Window window = _wizardWindow;
+                    DispatcherTimerHelper.StartNew(() => CloseWindow(window), TimeSpan.FromSeconds(_defaultCountdown), DispatcherPriority.Normal);
                 }
             }
         }
