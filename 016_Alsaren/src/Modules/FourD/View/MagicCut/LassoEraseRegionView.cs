@@ -111,6 +111,7 @@ namespace Alsaren.Modules.FourD.View.MagicCut {
                 if (old != null) {
                     ((INotifyCollectionChanged)old.TracePoints).CollectionChanged -= CircleCentersOnCollectionChanged;
                 }
+                this._geometry.Figures.Clear();
                 var newValue = e.NewValue as LassoEraseRegionViewModel;
                 if (newValue != null) {
                     ((INotifyCollectionChanged)newValue.TracePoints).CollectionChanged += CircleCentersOnCollectionChanged;
