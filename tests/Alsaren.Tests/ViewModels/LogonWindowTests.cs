@@ -96,5 +96,28 @@ namespace Alsaren.Tests.ViewModels
             Assert.False(other.IsUserNameValid);
             Assert.False(other.CloseRequesting);
         }
+
+        [Fact]
+        public void TypingAPasswordStopsAutoLogonSoSubmitChecksIt()
+        {
+            var users = ServiceManager.Instance.GetService<ISystemSettingManager>().UserRepository;
+            users.AutoLogon("admin");
+            users.LastLoginUser.IsAutoLogin = true;
+            try
+            {
+                var login = new LoginWindowViewModel();
+
+                login.Password = Typed("wrong");
+                login.Submit.Execute(null);
+                Assert.False(login.IsPasswordCorrect);
+                Assert.False(login.CloseRequesting);
+            }
+            finally
+            {
+                // The user list is saved outside the test's folder, so auto logon is switched off again.
+                users.LastLoginUser.IsAutoLogin = false;
+                users.AutoLogon("admin");
+            }
+        }
     }
 }
