@@ -43,6 +43,7 @@ namespace Alsaren.Modules.MeasureModule.View.Results
                     // nodes.
                     folderVM.IsActive = false;
                 }
+                Folders.Clear();
             }
         }
 
