@@ -213,9 +213,8 @@ namespace vCloud.Windows.CartSystem.Network
 
         private void OnNetworkConfigureChanged(object sender, EventArgs eventArgs)
         {
-            // Unlike RefreshValue, this reads EnableDhcp without a null check and sets Index
-            // directly.
-            AutoConfigIpAddress.Index = Info.EnableDhcp.Value ? 1 : 0;
+            // As in RefreshValue, a null EnableDhcp counts as off.
+            AutoConfigIpAddress.Index = Info.EnableDhcp != null && Info.EnableDhcp.Value ? 1 : 0;
 
             IpAddress.UpdateValue(Info.IpAddress.Value, 0);
             SubnetMask.UpdateValue(Info.SubnetMask.Value, 0);
