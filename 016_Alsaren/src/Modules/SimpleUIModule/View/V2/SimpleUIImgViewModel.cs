@@ -132,12 +132,20 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
         /// <summary>
         /// Mode的Visible属性没有变化时，强制用当前的Visual的冻结/非冻结状态，恢复当前的State和NormalView。用于处理优先级更高的客户端的状态
         /// Warn: 注意，不应在父客户端不再处于前端时调用，不正确的调用也可能会影响父客户端应有的表现，影响简洁模式的正确恢复
-        /// Warn: 不应在调用CreateStateChangedBreaker之后调用。每次调用它都会改变当前StateChangedBreakerLevel的值（一般情况下会变成0），可能导致之前的CreateStateChangedBreaker被异常结束。
         /// </summary>
         public void ForceChangeState()
         {
             // Arguments do not matter
-            OnModeVisibleChanged(Mode, EventArgs.Empty);
+            int level = StateChangedBreakerLevel;
+            StateChangedBreakerLevel = 0;
+            try
+            {
+                OnModeVisibleChanged(Mode, EventArgs.Empty);
+            }
+            finally
+            {
+                StateChangedBreakerLevel = level;
+            }
         }
 
         #endregion
