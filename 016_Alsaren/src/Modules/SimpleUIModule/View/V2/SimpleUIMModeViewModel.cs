@@ -175,7 +175,16 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
         public void ForceChangeState()
         {
             // Arguments do not matter
-            OnModeVisibleChanged(Mode, EventArgs.Empty);
+            int level = StateChangedBreakerLevel;
+            StateChangedBreakerLevel = 0;
+            try
+            {
+                OnModeVisibleChanged(Mode, EventArgs.Empty);
+            }
+            finally
+            {
+                StateChangedBreakerLevel = level;
+            }
         }
     }
 }
