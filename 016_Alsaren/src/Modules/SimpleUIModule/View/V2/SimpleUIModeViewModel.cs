@@ -635,7 +635,16 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
       public void ForceChangeState()
       {
          // The current Mode is passed as the sender. The handler reads only the Mode property.
-         OnModeVisibleChanged(Mode, EventArgs.Empty);
+         int level = StateChangedBreakerLevel;
+         StateChangedBreakerLevel = 0;
+         try
+         {
+            OnModeVisibleChanged(Mode, EventArgs.Empty);
+         }
+         finally
+         {
+            StateChangedBreakerLevel = level;
+         }
       }
 
       #endregion
@@ -740,7 +749,16 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
 
       public void ForceChangeState()
       {
-         OnModeVisibleChanged(Mode, EventArgs.Empty);
+         int level = StateChangedBreakerLevel;
+         StateChangedBreakerLevel = 0;
+         try
+         {
+            OnModeVisibleChanged(Mode, EventArgs.Empty);
+         }
+         finally
+         {
+            StateChangedBreakerLevel = level;
+         }
       }
 
       #endregion
@@ -940,7 +958,16 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
 
       public void ForceChangeState()
       {
-         OnModeVisibleChanged(Mode, EventArgs.Empty);
+         int level = StateChangedBreakerLevel;
+         StateChangedBreakerLevel = 0;
+         try
+         {
+            OnModeVisibleChanged(Mode, EventArgs.Empty);
+         }
+         finally
+         {
+            StateChangedBreakerLevel = level;
+         }
       }
 
       #endregion
