@@ -1,6 +1,7 @@
 using System.Linq;
 using Alsaren.DataManager.Infrastructure;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
 using Alsaren.Modules.StatusInfoModule.View.ViewModels;
@@ -44,6 +45,30 @@ namespace Alsaren.Tests.ViewModels
                     Assert.Equal("12.00", titlebar.Depth);
                     mode.Visible = false;
                 }
+            }
+        }
+
+        [Fact]
+        public void TheTitleBarShowsTheDepthOfTheVisualMadeActive()
+        {
+            using (var shipped = new ShippedStart())
+            {
+                shipped.Start();
+                var manager = ServiceManager.Instance.GetService<IProbeManager>();
+                ((IPostInitialize)manager).PostInitialize();
+                var live = manager.ScanImage.LiveVisual;
+                var titlebar = new TitlebarViewModel(manager.ScanImage);
+                Assert.Equal("8.00", titlebar.Depth);
+
+                // A replay in the second area, made active: it has no B mode image (nothing decodes it here), so no depth.
+                manager.ScanImage.CurrentVisuals[ReferenceAreaEnum.B] = manager.ScanImage.CreateReplayVisual();
+                manager.ScanImage.UpdateMultiDisplayFormat(MultiDisplayFormatEnum.Dual, ReferenceAreaEnum.B);
+                Assert.Equal(string.Empty, titlebar.Depth);
+                // The live image made active again: its depth, and it follows it.
+                manager.ScanImage.ActiveImageArea = ReferenceAreaEnum.A;
+                Assert.Equal("8.00", titlebar.Depth);
+                live.Tissue.Parameters.TryGetItem(RecordParams.Depth).SetFromString("12");
+                Assert.Equal("12.00", titlebar.Depth);
             }
         }
     }
