@@ -129,7 +129,7 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
         {
             // Re-arms the jump to the current frame on every frame change, playback included.
             _jumpToCurrent = true;
-            if (_player != null)
+            if (_player != null && TargetViewModel != null)
             {
                 int index = _player.CustomizedStartFrame != null ? _player.CustomizedStartFrame.Index  : 0;
                 // Negative start indexes are shown as 0.
