@@ -92,7 +92,7 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
 
         private void OnCurrentFrameChanged(object sender, EventArgs e)
         {
-            if (_player != null)
+            if (_player != null && TargetViewModel != null)
             {
                 // SpeedValue is a multiplier that is truncated to a whole percentage. For example,
                 // 0.75 shows as "75%" and 1.999 as "199%".
