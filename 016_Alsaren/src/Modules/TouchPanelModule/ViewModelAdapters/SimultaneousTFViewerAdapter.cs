@@ -117,7 +117,7 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
             }
 
             // Refreshes the control after every swap, including a swap to null. TargetViewModel
-            // must be set by then, because OnStateChanged dereferences it.
+            // may be null here; OnStateChanged skips it while no control is attached.
             OnStateChanged(null, EventArgs.Empty);
         }
 
@@ -132,6 +132,10 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
         /// </param>
         private void OnStateChanged(object sender, EventArgs e)
         {
+            if (TargetViewModel == null)
+            {
+                return;
+            }
             TargetViewModel.IsVisible = _simultaneousTFViewerFacade.Function != null && _simultaneousTFViewerFacade.Function.Enabled;
             TargetViewModel.UpdateValue(null, Index);
         }
