@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
 using Alsaren.Modules.ArchiveModule;
@@ -69,6 +70,28 @@ namespace Alsaren.Tests.ViewModels
             Assert.True(backup.ShowExportFormat);
             Assert.Equal(new[] { "VRD", "DICOM" }, new[] { backup.VrdFormat.Name, backup.DicomFormat.Name });
             Assert.False(imagesOnly.ShowExportFormat);
+        }
+
+        [Fact]
+        public void ASavedOrderWithANameNoLongerKnownKeepsEveryButtonOnce()
+        {
+            // the order a user saved on leaving the panel, with a button name this version no longer has
+            Directory.CreateDirectory(ServiceManager.UserDefinedPath);
+            File.WriteAllText(Path.Combine(ServiceManager.UserDefinedPath, "ExportMedias.ini"),
+                "[MediasSetting]\r\nMedias = BackupToDvd;BackupToCloud;BackupToFileServer\r\n");
+
+            try
+            {
+                var panel = new ExportDataPanelViewModel(new ReadOnlyObservableCollection<PatientInfoProxy>(new ObservableCollection<PatientInfoProxy>()));
+
+                Assert.Same(panel.StoreToDvd, panel.Commands[0]);
+                Assert.Equal(9, panel.Commands.Distinct().Count());
+            }
+            finally
+            {
+                // the user folder is shared by the test run, and other panels read the order from it
+                File.Delete(Path.Combine(ServiceManager.UserDefinedPath, "ExportMedias.ini"));
+            }
         }
     }
 }
