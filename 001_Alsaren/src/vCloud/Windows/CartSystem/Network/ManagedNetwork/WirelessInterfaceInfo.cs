@@ -224,14 +224,16 @@ namespace vCloud.Windows.CartSystem.Network.ManagedNetwork
                         else
                         {
                             // The profile is not in the list yet, so it is checked against a fresh
-                            // scan: an unconnectable or zero-quality match, or no match at all
-                            // (default struct), deletes the profile instead of adding it.
-                            var result =
+                            // scan: an unconnectable or zero-quality match deletes the profile
+                            // instead of adding it; no match at all adds it.
+                            var networks =
                                 _wlanInterface.GetAvailableNetworkList(WlanWin32Apis.WlanGetAvailableNetworkFlags
-                                    .IncludeAllAdhocProfiles).FirstOrDefault(
+                                    .IncludeAllAdhocProfiles);
+                            var result = networks.FirstOrDefault(
                                     x => WlanClient.GetStringForSSID(x.dot11Ssid) == connection.profileName);
 
-                            if (!result.networkConnectable || result.wlanSignalQuality == 0)
+                            if (networks.Any(x => WlanClient.GetStringForSSID(x.dot11Ssid) == connection.profileName) &&
+                                (!result.networkConnectable || result.wlanSignalQuality == 0))
                             {
                                 _wlanInterface.DeleteProfile(connection.profileName);
                             }
