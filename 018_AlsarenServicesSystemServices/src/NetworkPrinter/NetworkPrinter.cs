@@ -60,7 +60,7 @@ namespace Alsaren.Services.SystemServices.NetworkPrinter
             {
                 var deviceManager = ServiceManager.Instance.GetService<IDeviceManager>();
                 if (deviceManager != null)
-                    return deviceManager.PrinterAdditionalInformations.Any(p => p.SupportNetworkPrinter && p.Model.Contains(this.Model));
+                    return !string.IsNullOrEmpty(this.Model) && deviceManager.PrinterAdditionalInformations.Any(p => p.SupportNetworkPrinter && p.Model.Contains(this.Model));
                 return false;
             }
         }
