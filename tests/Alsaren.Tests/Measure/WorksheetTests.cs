@@ -1,11 +1,15 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
+using System.Windows;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.RenderModule;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.MeasureModule.WorkSheets;
+using Alsaren.Presentation.ViewModels.Measurement.WorkSheets;
 using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
 using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
@@ -36,6 +40,24 @@ namespace Alsaren.Tests.Measure
 
             var row = scan.Single().Single().FeatureNodes.Single().Rows.OfType<ValueRow>().Single(x => x.ValueName == "Average");
             Assert.Equal(0.7f, ((FloatValue)row.Result).Value, 2);
+        }
+
+        [Fact]
+        public void TheImtTrendsNormalBandsAreReadAsWrittenWhateverTheMachinesCulture()
+        {
+            _setup.Settings.Services.RegisterService(typeof(IRunningExam), new RunningExamImpl());
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var window = new ImtWindowVm();
+                Assert.Equal(new Point(25, 0.612), window.LeftTableMaxData[0]);
+                Assert.Equal(new Point(75, 0.788), window.RightTableMinData[5]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
