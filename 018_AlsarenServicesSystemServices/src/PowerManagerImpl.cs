@@ -132,13 +132,14 @@ namespace Alsaren.Services.SystemServices
             {
                 foreach (var item in param.Values)
                 {
-                    // Each entry must be "temperature,rate"; entries with another number of parts
-                    // or that fail to parse are dropped silently.
+                    // Each entry must be "temperature,rate" with dot decimals; entries with another
+                    // number of parts or that fail to parse are dropped silently.
                     var itemResult = item.Split(new char[] {','});
                     if (itemResult.Length == 2)
                     {
                         double value, rate;
-                        if (Double.TryParse(itemResult[0], out value) && Double.TryParse(itemResult[1], out rate))
+                        if (Double.TryParse(itemResult[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value)
+                            && Double.TryParse(itemResult[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out rate))
                         {
                             array.Add(new Tuple<double, double>(value, rate));
                         }
