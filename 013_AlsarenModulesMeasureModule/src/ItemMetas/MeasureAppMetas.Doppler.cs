@@ -1,5 +1,5 @@
 // Written for the build: the Doppler mode's default folder, which the root application builds
-// (MeasureAppMetas.4) and no piece holds. It is made, as the other modes' folders are, from the
+// (MeasureAppMetas.RootAndCommonItems.cs) and no piece holds. It is made, as the other modes' folders are, from the
 // helpers the pieces keep for it and nothing else calls: a velocity, the velocity trace, the PI
 // trace, RI, the peak gradient and an A/B ratio of two velocities, with heart rate, time, slope and
 // pressure half-time.
