@@ -45,9 +45,9 @@ namespace vCloud.Server
         /// <summary>
         /// The leaves an account is logged on with, but the one given.
         /// </summary>
-        internal IEnumerable<CloudServerLeaf> LeavesOf(string accountId, CloudServerLeaf but)
+        internal IEnumerable<CloudServerLeaf> LeavesOf(string accountId, CloudServerLeaf except)
         {
-            return _leaves.Values.Where(leaf => leaf != but && leaf.AccountId == accountId).ToList();
+            return _leaves.Values.Where(leaf => leaf != except && leaf.AccountId == accountId).ToList();
         }
 
         private void Accept()

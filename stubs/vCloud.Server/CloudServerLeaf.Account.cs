@@ -67,7 +67,7 @@ namespace vCloud.Server
             if (FindTerminalByNameRequest.Convert(m) is FindTerminalByNameRequest find)
             {
                 var t = Data.Terminals.FirstOrDefault(x => x.Name == find.TerminalName);
-                return t == null ? (Message)new ErrorResult(1, "Terminal not found.") : new FindTerminalByNameResult(new TerminalMessage(t.Id, t.Description,
+                return t == null ? new ErrorResult(1, "Terminal not found.") : new FindTerminalByNameResult(new TerminalMessage(t.Id, t.Description,
                     t.CreateTime, t.Name, string.Empty, t.Model, t.OrganizationId, t.OrganizationName, t.OrganizationDescription, t.SupportLive, t.FileToken, t.AdminId));
             }
             if (AssignUserTerminalByNameRequest.Convert(m) is AssignUserTerminalByNameRequest assign)

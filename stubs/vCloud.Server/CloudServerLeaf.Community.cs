@@ -50,7 +50,7 @@ namespace vCloud.Server
             if (GetGroupAddressRequest.Convert(m) is GetGroupAddressRequest groupAddress)
             {
                 var g = Groups().FirstOrDefault(t => t.Id == groupAddress.AddressId);
-                return g == null ? (Message)CCR.GroupNotExist : new GetGroupAddressResult(new GroupAddressMessage(g.Id, g.Name));
+                return g == null ? CCR.GroupNotExist : new GetGroupAddressResult(new GroupAddressMessage(g.Id, g.Name));
             }
             if (FindUserAddressesRequest.Convert(m) is FindUserAddressesRequest find)
             {
@@ -64,7 +64,7 @@ namespace vCloud.Server
             if (GetUserAddressRequest.Convert(m) is GetUserAddressRequest user)
             {
                 var account = FindAccount(user.AddressId);
-                return account == null ? (Message)new ErrorResult(1, "Account not found.") : new GetUserAddressResult(UserAddress(account));
+                return account == null ? new ErrorResult(1, "Account not found.") : new GetUserAddressResult(UserAddress(account));
             }
             if (GetUserAddressDetailRequest.Convert(m) is GetUserAddressDetailRequest detail)
             {
@@ -379,7 +379,7 @@ namespace vCloud.Server
             if (FindCourseMembersRequest.Convert(m) is FindCourseMembersRequest members)
             {
                 var c = Data.Courses.FirstOrDefault(x => x.Id == members.CourseId);
-                return c == null ? (Message)new ErrorResult(1, "Course not found.") : new FindCourseMembersResult(c.TeacherId, Students(c));
+                return c == null ? new ErrorResult(1, "Course not found.") : new FindCourseMembersResult(c.TeacherId, Students(c));
             }
             if (FindCourseChannelsRequest.Convert(m) is FindCourseChannelsRequest channels)
             {
@@ -473,7 +473,7 @@ namespace vCloud.Server
             if (c == null) return new ErrorResult(1, "Course not found.");
             if (c.State != CourseState.NotStarted) return CCR.CourseAlreadyStarted;
             if (signUp && DateTime.UtcNow > c.Deadline) return CCR.CourseSignedUpDeadlineHasBeenUp;
-            if (signUp == c.Students.Contains(AccountId)) return signUp ? CCR.DuplicatedName : (Message)CCR.OK;
+            if (signUp == c.Students.Contains(AccountId)) return signUp ? CCR.DuplicatedName : CCR.OK;
             var table = Data.ChatTables.FirstOrDefault(t => t.Id == c.ChatTableId);
             if (signUp)
             {

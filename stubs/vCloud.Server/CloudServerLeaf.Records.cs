@@ -57,7 +57,7 @@ namespace vCloud.Server
             if (DeleteFinishedRecordRequest.Convert(m) is DeleteFinishedRecordRequest reopen) return Finish(reopen.TerminalRecordId, false);
             if (CheckFinishedRecordRequest.Convert(m) is CheckFinishedRecordRequest finished)
             {
-                return Data.Records.Any(r => r.Id == finished.TerminalRecordId && r.Finished) ? CCR.OK : (Message)new ErrorResult(1, "Not finished.");
+                return Data.Records.Any(r => r.Id == finished.TerminalRecordId && r.Finished) ? CCR.OK : new ErrorResult(1, "Not finished.");
             }
             if (GetReportServersRequest.Convert(m) is GetReportServersRequest servers) return ReportServers(servers);
             if (AddReportRequest.Convert(m) is AddReportRequest add) return StoreReport(add.TerminalRecordId, add.ReportInfo, false);
@@ -138,16 +138,15 @@ namespace vCloud.Server
                 stored = new StoredReport { Id = Guid.NewGuid().ToString("N"), RecordId = recordId, CreateUserId = AccountId, Code = Codes.Next(100000, 1000000).ToString() };
                 Data.Reports.Add(stored);
             }
-            var m = report;
             using (var content = new MemoryStream())
             {
-                new AsyncBufferWriter(content).WriteBufferAsync(new ReportInfoMessage(stored.Id, m.CreateTime, m.TerminalName, m.ExamId, m.AccessionNumber,
-                    m.TemplateName, m.Title, m.Age, m.ExamDate, m.UpdateTime, m.Descriptions, m.Summaries, m.OperatorPhysician, m.PerformingPhysician,
-                    m.ReferringPhysician, m.PatientInfo, m.Images, AccountId, m.DigitalSignature).GetBuffer()).GetAwaiter().GetResult();
+                new AsyncBufferWriter(content).WriteBufferAsync(new ReportInfoMessage(stored.Id, report.CreateTime, report.TerminalName, report.ExamId, report.AccessionNumber,
+                    report.TemplateName, report.Title, report.Age, report.ExamDate, report.UpdateTime, report.Descriptions, report.Summaries, report.OperatorPhysician, report.PerformingPhysician,
+                    report.ReferringPhysician, report.PatientInfo, report.Images, AccountId, report.DigitalSignature).GetBuffer()).GetAwaiter().GetResult();
                 stored.Content = Convert.ToBase64String(content.ToArray());
             }
             Data.SaveReports();
-            return update ? (Message)new UpdateReportSuccess(stored.Code) : new AddReportSuccess(stored.Code);
+            return update ? new UpdateReportSuccess(stored.Code) : new AddReportSuccess(stored.Code);
         }
 
         private static ReportInfoMessage ReportOf(StoredReport stored)
@@ -161,7 +160,7 @@ namespace vCloud.Server
         private Message Report(Func<StoredReport, bool> which)
         {
             var stored = Data.Reports.FirstOrDefault(which);
-            return stored == null ? (Message)new ErrorResult(1, "Report not found.") : new GetReportSuccess(ReportOf(stored));
+            return stored == null ? new ErrorResult(1, "Report not found.") : new GetReportSuccess(ReportOf(stored));
         }
 
         /// <summary>

@@ -96,7 +96,7 @@ namespace vCloud.Server
             if (GetUpgradeVersionRequest.Convert(m) is GetUpgradeVersionRequest version)
             {
                 var package = Data.FindPackage(version.Platform, version.Type);
-                return One(package == null ? (Message)new ErrorResult(1, "No package.")
+                return One(package == null ? new ErrorResult(1, "No package.")
                     : new GetUpgradeVersionResult(Address, package.Item2, new ByteBuffer(MD5.GetHash(File.ReadAllBytes(package.Item1))), DateTime.UtcNow));
             }
             if (GetVersionDescriptionRequest.Convert(m) is GetVersionDescriptionRequest description)
@@ -111,7 +111,7 @@ namespace vCloud.Server
 
             if (AnswerUpgradeFiles(m) is Message upgradeFiles) return One(upgradeFiles);
             if (AccountId == null) return One(TCR.SessionUnauthenticated);
-            if (HeartRateRequest.Convert(m) is HeartRateRequest beat) return One(beat.AccountSessionId == _sessionId ? CCR.OK : (Message)TCR.SessionUnauthenticated);
+            if (HeartRateRequest.Convert(m) is HeartRateRequest beat) return One(beat.AccountSessionId == _sessionId ? CCR.OK : TCR.SessionUnauthenticated);
             if (LogoffRequest.Convert(m) is LogoffRequest logoff) return One(LogOff(logoff));
             if (GetAccountInfoRequest.Convert(m) is GetAccountInfoRequest info) return One(AccountInfo(info.AccountId));
             if (FindTerminalsRequest.Convert(m) is FindTerminalsRequest terminals) return One(AssignedTerminals(terminals.FindString));
@@ -123,7 +123,7 @@ namespace vCloud.Server
             if (GetChatTableRequest.Convert(m) is GetChatTableRequest table)
             {
                 var found = MyChatTables(new[] { table.TableId }).FirstOrDefault();
-                return One(found == null ? (Message)CCR.TableNotExits
+                return One(found == null ? CCR.TableNotExits
                     : new GetChatTableResult(found.Id, found.Name, found.MasterId, found.IsGroup, found.Members.Select(ChatMember), Data.Courses.Any(c => c.ChatTableId == found.Id)));
             }
             if (GetChatTableByIdsRequest.Convert(m) is GetChatTableByIdsRequest tables)
@@ -252,13 +252,13 @@ namespace vCloud.Server
 
         private Message AccountInfo(string accountId)
         {
-            var me = Data.Accounts.FirstOrDefault(a => a.Id == accountId) ?? Me;
-            var terminals = me.Terminals.Select(Terminal).ToList();
-            return new GetAccountInfoSuccess(me.Id, me.Name, me == Me ? me.Password : string.Empty, me.NickName, me.LastName, me.FirstName, me.UserType,
-                me.Permission, me.Phone, me.Email, me.SmallAvatar, me.Avatar, GenderType.Unassigned, string.Empty, string.Empty, string.Empty,
+            var account = Data.Accounts.FirstOrDefault(a => a.Id == accountId) ?? Me;
+            var terminals = account.Terminals.Select(Terminal).ToList();
+            return new GetAccountInfoSuccess(account.Id, account.Name, account == Me ? account.Password : string.Empty, account.NickName, account.LastName, account.FirstName, account.UserType,
+                account.Permission, account.Phone, account.Email, account.SmallAvatar, account.Avatar, GenderType.Unassigned, string.Empty, string.Empty, string.Empty,
                 terminals.GroupBy(t => t.OrganizationId).Select(g => new OrganBaseInfoMessage(g.Key, g.First().OrganizationName, g.First().OrganizationDescription)),
                 terminals.Select(t => new TerminalBaseInfoMessage(t.Id, t.Name, t.Description, t.OrganizationId)),
-                me.Features.Select(f => new ApplicationInfoMessage(f, f)));
+                account.Features.Select(f => new ApplicationInfoMessage(f, f)));
         }
 
         private Message AssignedTerminals(string findString)

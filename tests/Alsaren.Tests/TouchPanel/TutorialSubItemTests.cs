@@ -45,7 +45,7 @@ namespace Alsaren.Tests.TouchPanel
         }
 
         [Fact]
-        public void ASubItemListsItsFolder_sMaterialsAndTheUsageInTheSettingsLanguage()
+        public void ASubItemListsItsFoldersMaterialsAndTheUsageInTheSettingsLanguage()
         {
             new Bootstrapper(Path.Combine(_root, "bin")).Start(Enumerable.Empty<ServiceRegistration>());
             var folder = Directory.CreateDirectory(Path.Combine(_root, "Media", "Abdomen", "Liver", "Dissect")).FullName;
