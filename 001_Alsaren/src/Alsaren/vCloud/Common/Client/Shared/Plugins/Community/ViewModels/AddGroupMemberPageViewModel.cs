@@ -37,8 +37,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 			}
 			set
 			{
-				bool flag = this._groupName == value;
-				if (flag)
+				if (this._groupName == value)
 				{
 					return;
 				}
@@ -55,8 +54,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 			}
 			set
 			{
-				bool flag = this._hasNoFriends == value;
-				if (flag)
+				if (this._hasNoFriends == value)
 				{
 					return;
 				}
@@ -99,16 +97,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 		{
 			this._uiManager = AppManager.Instance.GetManager<IUIManager>();
 			base.IsDeleteStatus = false;
-			bool flag = groupId != null;
-			if (flag)
+			if (groupId != null)
 			{
 				this._groupId = groupId;
 				this.CompleteCommand = new RelayCommand(new Action<object>(this.OnAddMemberExecute), null);
 				List<string> existMemberIds = new List<string>();
 				// A group absent from GroupMembers, or mapped to null, counts as having no
 				// members, so every contact is offered.
-				bool flag2 = GroupManager.GroupMembers.ContainsKey(groupId) && GroupManager.GroupMembers[groupId] != null;
-				if (flag2)
+				if (GroupManager.GroupMembers.ContainsKey(groupId) && GroupManager.GroupMembers[groupId] != null)
 				{
 					existMemberIds = (from c in GroupManager.GroupMembers[groupId]
 					select c.MemberId).ToList<string>();
@@ -158,13 +154,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 				where c.Checked
 				select c).ToList<UserAddressViewModel>()
 				select c.Address).ToList<LocalUserAddress>();
-				bool flag = list.Any<LocalUserAddress>();
-				if (flag)
+				if (list.Any<LocalUserAddress>())
 				{
 					// An empty or null name is rejected before the busy flag is set, so no request
 					// goes out.
-					bool flag2 = string.IsNullOrEmpty(this._groupName);
-					if (flag2)
+					if (string.IsNullOrEmpty(this._groupName))
 					{
 						this._uiManager.ShowHintMessage("EnterChatGroupName");
 					}
@@ -173,8 +167,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 						base.IsBusy = true;
 						CreateGroupOutcome outcome = await base.GroupManager.CreateGroupAsync(this._groupName, list);
 						base.IsBusy = false;
-						bool flag3 = outcome.CreateGroupStatus == CreateGroupStatus.Success;
-						if (flag3)
+						if (outcome.CreateGroupStatus == CreateGroupStatus.Success)
 						{
 							base.OnClosedRequest();
 						}
@@ -208,14 +201,12 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 				where c.Checked
 				select c).ToList<UserAddressViewModel>()
 				select c.Address).ToList<LocalUserAddress>();
-				bool flag = list.Any<LocalUserAddress>();
-				if (flag)
+				if (list.Any<LocalUserAddress>())
 				{
 					// The empty list means no members are removed; only the checked ones are
 					// added. A non-success status leaves the page open without a hint.
 					ChangeMemberStatus changeMemberStatus = await base.GroupManager.ChangeGroupMembersAsync(this._groupId, list, new List<LocalUserAddress>());
-					bool flag2 = changeMemberStatus == ChangeMemberStatus.Success;
-					if (flag2)
+					if (changeMemberStatus == ChangeMemberStatus.Success)
 					{
 						base.OnClosedRequest();
 					}
