@@ -38,8 +38,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 			}
 			set
 			{
-				bool flag = this._sendVerifyMessage == value;
-				if (!flag)
+				if (this._sendVerifyMessage != value)
 				{
 					this._sendVerifyMessage = value;
 					base.OnPropertyChanged("SendVerifyMessage");
@@ -55,8 +54,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 			}
 			set
 			{
-				bool flag = this._titleText == value;
-				if (!flag)
+				if (this._titleText != value)
 				{
 					this._titleText = value;
 					base.OnPropertyChanged("TitleText");
