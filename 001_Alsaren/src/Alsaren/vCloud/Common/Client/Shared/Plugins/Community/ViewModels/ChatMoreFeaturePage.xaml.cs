@@ -85,20 +85,16 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 
 			private void OnLorvizoPagePropertyChanged(object sender, PropertyChangedEventArgs e)
 			{
-				bool flag = e.PropertyName == "SelectedExamRecord";
-				if (flag)
+				if (e.PropertyName == "SelectedExamRecord")
 				{
 					LorvizoTabViewModel viewModel = sender as LorvizoTabViewModel;
-					bool flag2 = viewModel != null;
-					if (flag2)
+					if (viewModel != null)
 					{
 						// A cleared selection or an entry without an ExamRecord sends nothing.
-						bool flag3 = viewModel.SelectedExamRecord == null;
-						if (!flag3)
+						if (viewModel.SelectedExamRecord != null)
 						{
 							ExamRecord examRecord = viewModel.SelectedExamRecord.ExamRecord;
-							bool flag4 = examRecord != null;
-							if (flag4)
+							if (examRecord != null)
 							{
 								// Each message gets a fresh id from IdHelper, so resending the
 								// same record makes a separate message.
