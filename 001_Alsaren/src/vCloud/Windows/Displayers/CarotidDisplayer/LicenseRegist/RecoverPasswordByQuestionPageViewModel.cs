@@ -196,16 +196,16 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.LicenseRegist
         protected RecoverPasswordStatus ProCheck()
         {
             Regex pwdPattern = new Regex("^(?![0-9]+$)(?![a-zA-Z]+$)[0-9A-Za-z]{6,20}$");
-            bool flag = false;
+            bool failsAllInOnePattern = false;
             if (Password != null)
             {
-                flag = AppManager.Instance.GetManager<IClientConfigurationManager>().IsAllInOneVersion && !pwdPattern.IsMatch(Password);
+                failsAllInOnePattern = AppManager.Instance.GetManager<IClientConfigurationManager>().IsAllInOneVersion && !pwdPattern.IsMatch(Password);
             }
 
 
             if (_password.Length < 6
                 || _password.Length > 20
-                || flag)
+                || failsAllInOnePattern)
             {
                 return RecoverPasswordStatus.RegistPasswordErrorCheck;
 
