@@ -236,16 +236,16 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools
                     }
                     else
                     {
-                        bool flag = false;
+                        bool alreadyListed = false;
                         foreach (var distinctPoint in distinctEndPointList)
                         {
                             if(IsEqualVector3D(tmpPoint,distinctPoint))
                             {
-                                flag = true;
+                                alreadyListed = true;
                                 break;
                             }
                         }
-                        if(!flag)
+                        if(!alreadyListed)
                         {
                             distinctEndPointList.Add(tmpPoint);
                         }
