@@ -103,16 +103,16 @@ namespace vCloud.Windows.Views.AfterSales
           // can be an unrelated process started at the same time.
           for (int index1 = 0; index1 < processes.Length; ++index1)
           {
-            bool flag = false;
+            bool existedBefore = false;
             for (int index2 = 0; index2 < previousProcesses.Length; ++index2)
             {
               if (processes[index1].Id == previousProcesses[index2].Id)
               {
-                flag = true;
+                existedBefore = true;
                 break;
               }
             }
-            if (!flag)
+            if (!existedBefore)
             {
               afterProcess = processes[index1];
               break;
