@@ -39,8 +39,7 @@ namespace Alsaren.Models.Base.Utilities
 
 		public IWidget Unregister(IToken token)
 		{
-			bool flag = _tokens.Remove((Token)token);
-			if (flag)
+			if (_tokens.Remove((Token)token))
 			{
 				return ((Token)token).Widget;
 			}
