@@ -313,8 +313,7 @@ namespace Alsaren.Models.Base.ViewPorts
 		/// </summary>
 		public void CheckModify(UpdateIdEnum modificationType)
 		{
-			bool flag = OnCheckModification(modificationType);
-			if (flag)
+			if (OnCheckModification(modificationType))
 			{
 				IsDirty = true;
 			}
@@ -340,10 +339,10 @@ namespace Alsaren.Models.Base.ViewPorts
 					try
 					{
 						UpdateNormalizationCoordinate();
-						bool flag = Physical.Download(_visualArea, this);
-						PhysicalCoordinateReady = flag;
+						bool downloaded = Physical.Download(_visualArea, this);
+						PhysicalCoordinateReady = downloaded;
 						IsDirty = false;
-						if (!flag)
+						if (!downloaded)
 						{
 							Logger.WriteLineWarning("ViewPort on visual area:{0} download physicalcoordinate data from native failed!", _visualArea.VisualAreaType);
 							return false;
@@ -374,8 +373,7 @@ namespace Alsaren.Models.Base.ViewPorts
 		/// </summary>
 		public void UpdateNormalizationCoordinate()
 		{
-			bool flag = Normalization.Download(_visualArea);
-			if (flag)
+			if (Normalization.Download(_visualArea))
 			{
 				TryUpdate();
 			}
@@ -563,8 +561,7 @@ namespace Alsaren.Models.Base.ViewPorts
 							Region = new RectRegion(topLeft, bottomRight);
 							// Physical follows Region as a sibling, so it is looked up only after
 							// Region has been read.
-							bool flag = xmlReader.ReadToNextSibling("Physical");
-							if (flag)
+							if (xmlReader.ReadToNextSibling("Physical"))
 							{
 								string attribute2 = xmlReader.GetAttribute("Type");
 								Type physicalType = Type.GetType(attribute2);
