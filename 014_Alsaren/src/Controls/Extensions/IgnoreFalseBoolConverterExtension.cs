@@ -31,12 +31,12 @@ namespace Alsaren.Controls.Extensions
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The value must be a boxed bool; null makes the cast throw.
-            bool flag = (bool)value;
-            if (flag)
+            bool boolValue = (bool)value;
+            if (boolValue)
             {
                 // Only true passes through. False returns Binding.DoNothing, so the target keeps
                 // its current value.
-                return flag;
+                return boolValue;
             }
             else
                 return Binding.DoNothing;
@@ -45,10 +45,10 @@ namespace Alsaren.Controls.Extensions
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // The same rule applies in reverse: false from the target never reaches the source.
-            bool flag = (bool)value;
-            if (flag)
+            bool boolValue = (bool)value;
+            if (boolValue)
             {
-                return flag;
+                return boolValue;
             }
             else
                 return Binding.DoNothing;
