@@ -324,10 +324,9 @@ namespace Alsaren.Presentation.Controls.Commons {
             // then, because the log lines read its PanelMode.
             if (CanAutoAdjust && _isScrolling) {
                 Logger.WriteLineVerbose("begin OnPreviewMouseUp current RenderedWindow:{0}", RenderedWindow.PanelMode);
-                    bool flag = AdjustHorizontalScrollDistance();
                     // When a snap animation starts, the release is consumed and mouse capture is
                     // released, so child controls do not treat it as a click.
-                    if (flag) {
+                    if (AdjustHorizontalScrollDistance()) {
                         e.Handled = true;
                         Mouse.Capture(null);
                     }
