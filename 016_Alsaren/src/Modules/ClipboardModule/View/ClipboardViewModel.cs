@@ -411,7 +411,7 @@ namespace Alsaren.Modules.ClipboardModule.View
             if (cs.IsDisplayingClipImage)
                 return;
 
-            bool flag = false;
+            bool inThreeDView = false;
             var probeManager = ServiceManager.Instance.GetService<IProbeManager>();
             var scanImage = probeManager.ScanImage;
             if (scanImage == null) return;
@@ -426,7 +426,7 @@ namespace Alsaren.Modules.ClipboardModule.View
                     || threeDMode.FourDState == FourDModeStates.Render34DLoaded
                     || threeDMode.FourDState == SticModeStates.RenderStic)
                 {
-                    flag = true;
+                    inThreeDView = true;
 
                     var function = visual.SupportedFunctions.TryGetItem("Tissue4DFunction") as Alsaren.Models.Base.Functions.ITissue4DFunction;
                     if (function != null)
@@ -439,7 +439,7 @@ namespace Alsaren.Modules.ClipboardModule.View
             // Choosing a frame on leave needs a prior selection, the touch panel on top, and none
             // of the 3D or 4D view states above; once cleared it stays off until the next
             // selection.
-            _canStartChoosingFrame = _canStartChoosingFrame && uiSvc.Top == uiSvc.TouchPanelRoot && !flag;
+            _canStartChoosingFrame = _canStartChoosingFrame && uiSvc.Top == uiSvc.TouchPanelRoot && !inThreeDView;
 
             try
             {
