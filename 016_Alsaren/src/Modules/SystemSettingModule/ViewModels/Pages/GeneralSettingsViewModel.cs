@@ -212,8 +212,8 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
 			// The same "Portable" layout test also runs in CreateUIGroups. The resulting flag is
 			// passed both to the cine loop group and to the AutoFreezeTimeOut choices.
 			string value = ResourceManager.GetValue("Layouts_Themes", "Layout", "LayoutA");
-			bool flag = string.Equals(value, "Portable");
-			groupViewModel = new CineLoopTimeSpaneViewModel("Cinelooptimespane", "Cinelooptimespane", flag);
+			bool isPortableLayout = string.Equals(value, "Portable");
+			groupViewModel = new CineLoopTimeSpaneViewModel("Cinelooptimespane", "Cinelooptimespane", isPortableLayout);
 			base.GroupViewModels.Add(groupViewModel);
 			// Groups are added in the order the page lists them, so moving these calls reorders
 			// the sections. InitializeParameters must run last, after every group exists.
@@ -223,7 +223,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
 			CreateUIGroups();
 			CreateInputSettingGroup();
 			groupViewModel = new GroupViewModel("PowerSaving");
-			groupViewModel.Parameters.Add(new Alsaren.Infrastructure.ViewModels.RedefineViewModels.ChoicesViewModel("AutoFreezeTimeOut", flag));
+			groupViewModel.Parameters.Add(new Alsaren.Infrastructure.ViewModels.RedefineViewModels.ChoicesViewModel("AutoFreezeTimeOut", isPortableLayout));
 			groupViewModel.Parameters.Add(new Alsaren.Infrastructure.ViewModels.RedefineViewModels.BoolViewModel("AutoFreezeScreenOff"));
 			base.GroupViewModels.Add(groupViewModel);
 			InitializeParameters();
@@ -266,8 +266,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
 			{
 				groupViewModel.Parameters.Add(new SimpleUIViewModel());
 			}
-			bool flag = ResourceManager.AppSettings("PanelResources", "ChangeUITheme", "0") == "1";
-			if (flag)
+			if (ResourceManager.AppSettings("PanelResources", "ChangeUITheme", "0") == "1")
 			{
 				groupViewModel.Parameters.Add(new ThemesChoiceViewModel
 				{
@@ -400,8 +399,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
 
 		private void CreateCBISettingGroup()
 		{
-			bool flag = 1 == ResourceManager.GetValue("Product-GeneralSpecification", "SupportMultipleContrast", 0);
-			if (flag)
+			if (1 == ResourceManager.GetValue("Product-GeneralSpecification", "SupportMultipleContrast", 0))
 			{
 				GroupViewModel groupViewModel = new GroupViewModel("ContrastImaging");
 				_contrastType = new Alsaren.Infrastructure.ViewModels.RedefineViewModels.ChoicesViewModel("CBI_ContrastType", false);
@@ -555,17 +553,17 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
 
 		public override bool CheckValueIfChanged()
 		{
-			bool flag = base.CheckValueIfChanged();
-			if (!flag)
+			bool changed = base.CheckValueIfChanged();
+			if (!changed)
 			{
 				RangeViewModel item = base.GroupViewModels["UIStyles"].Parameters.GetItem<RangeViewModel>("BodyPatternSize");
 				FloatParameter item2 = SystemSettingManager.Parameters.GetItem<FloatParameter>(item.Name);
 				// The stored float is truncated to int before comparing, so a stored 4.7 against a
 				// current value of 4 counts as unchanged. The check only runs when the base found
 				// no change, because one changed item is enough to report the page as modified.
-				flag = ((int)item2.Value != item.CurrentValue);
+				changed = ((int)item2.Value != item.CurrentValue);
 			}
-			return flag;
+			return changed;
 		}
 
 		public override bool Save()
