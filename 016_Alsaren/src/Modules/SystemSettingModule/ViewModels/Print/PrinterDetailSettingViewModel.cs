@@ -136,7 +136,7 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
             // and PrintQRS are offered only for DICOM.
             foreach (var format in Enum.GetValues(typeof(PrintFormat)))
             {
-                bool flag = true;
+                bool offered = true;
                 switch ((PrintFormat)format)
                 {
                     case PrintFormat.JpegFile:
@@ -144,15 +144,15 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
                     case PrintFormat.XpsFile:
                         if (printConfiguration is DicomPrintConfiguration)
                         {
-                            flag = false;
+                            offered = false;
                         }
                         break;
                 }
                 if ((PrintFormat)format == PrintFormat.PrintLastPage || (PrintFormat)format == PrintFormat.PrintQRS)
                 {
-                    flag = printConfiguration is DicomPrintConfiguration;
+                    offered = printConfiguration is DicomPrintConfiguration;
                 }
-                if (flag)
+                if (offered)
                 {
                     formatList.Add(new PrintFormatViewModel((PrintFormat)format));
                 }
