@@ -286,19 +286,19 @@ namespace Alsaren.Modules.TouchPanelModule.ModeViewModels
             IScanImage scanImage = service.ScanImage;
             // Live means the active visual is the live visual and that visual is not frozen. Any
             // review of a stored visual counts as frozen here.
-            bool flag1 = scanImage.ActiveVisual == scanImage.LiveVisual && !scanImage.LiveVisual.Freezed;
+            bool isLive = scanImage.ActiveVisual == scanImage.LiveVisual && !scanImage.LiveVisual.Freezed;
             IMode mode = scanImage.ActiveVisual.Doppler;
             // Doppler acquisition controls also need an active Doppler mode, and the visual must
             // not be in the TissueUpdating state.
-            bool flag2 = flag1 && mode != null && scanImage.ActiveVisual.State != VisualStates.TissueUpdating;
-            bool flag3 = service.ActiveVisualProbe != null;
+            bool isDopplerLive = isLive && mode != null && scanImage.ActiveVisual.State != VisualStates.TissueUpdating;
+            bool hasProbe = service.ActiveVisualProbe != null;
             // Continuous-wave Doppler is detected by the mode name. If there is no mode, this is
             // false rather than a null dereference.
-            bool flag4 = mode != null && mode.Name == N.CWD;
+            bool isCwd = mode != null && mode.Name == N.CWD;
             // Power, frequency, PRF and wall filter are shown only when a probe is connected and
-            // Doppler is live and not tissue updating. flag2 already includes flag1, so the
-            // repeated flag1 does not change the result.
-            this.PowerOutput.IsVisible = this.Frequency.IsVisible = this.PRF.IsVisible = this.WallFilter.IsVisible = flag3 && flag1 && flag2;
+            // Doppler is live and not tissue updating. isDopplerLive already includes isLive, so the
+            // repeated isLive does not change the result.
+            this.PowerOutput.IsVisible = this.Frequency.IsVisible = this.PRF.IsVisible = this.WallFilter.IsVisible = hasProbe && isLive && isDopplerLive;
             ISystemSettingManager service2 = ServiceManager.Instance.GetService<ISystemSettingManager>();
             // Replayed Doppler audio needs both the user setting and the product option set to
             // exactly 1. If the resource entry is missing, the default of 0 turns the feature off.
@@ -308,17 +308,17 @@ namespace Alsaren.Modules.TouchPanelModule.ModeViewModels
             // During live imaging the volume control is shown whenever a probe and a Doppler mode
             // are present. When frozen, it is shown only if replay audio is available, because
             // otherwise there is nothing to hear.
-            if (flag1)
+            if (isLive)
             {
-                this.AudioVolume.IsVisible = flag3 && mode != null;
+                this.AudioVolume.IsVisible = hasProbe && mode != null;
             }
             else
             {
-                this.AudioVolume.IsVisible = flag3 && mode != null && boolean;
+                this.AudioVolume.IsVisible = hasProbe && mode != null && boolean;
             }
             // Sample volume is hidden in continuous-wave mode, as well as whenever the acquisition
             // controls are hidden.
-            this.SampleVolume.IsVisible = flag3 && flag1 && (flag2 && !flag4);
+            this.SampleVolume.IsVisible = hasProbe && isLive && (isDopplerLive && !isCwd);
         }
 
     }
