@@ -385,9 +385,9 @@ namespace vCloud.Windows.CartSystem.Printer
                 return false;
             }
 
-            string str1 = "Created/updated port " + name;
-            string str2 = "Added printer " + name;
-            return lines[3].Contains(str1) || lines[3].Contains(str2);
+            string portLine = "Created/updated port " + name;
+            string printerLine = "Added printer " + name;
+            return lines[3].Contains(portLine) || lines[3].Contains(printerLine);
         }
 
         private string RunScriptContent(string scriptName, string parameter)
