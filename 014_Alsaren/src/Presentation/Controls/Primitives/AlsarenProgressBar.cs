@@ -113,8 +113,8 @@ namespace Alsaren.Presentation.Controls.Primitives
                 // Fraction of the range that is filled; for example Minimum 0, Maximum 1, Value
                 // 0.25 and a 200 wide track give an indicator 50 wide. An empty or inverted range
                 // fills the whole track.
-                double num4 = max <= min ? 1.0 : ((value - min) / (max - min));
-                _indicator.Width = num4 * _track.ActualWidth;
+                double filledFraction = max <= min ? 1.0 : ((value - min) / (max - min));
+                _indicator.Width = filledFraction * _track.ActualWidth;
 
                 if (_glow != null)
                 {
