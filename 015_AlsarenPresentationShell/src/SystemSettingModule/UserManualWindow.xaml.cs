@@ -310,25 +310,25 @@ namespace Alsaren.Presentation.Shell.SystemSettingModule
         }
 
         //filling tree
-        private void FillTree(TreeViewItem parentItem, string[] str1, string[] str2)
+        private void FillTree(TreeViewItem parentItem, string[] outlineLevels, string[] descriptions)
         {
             var str = parentItem.Tag as string;
             if (str == null) return;
-            for (var i = 0; i < str1.Length; i++)
+            for (var i = 0; i < outlineLevels.Length; i++)
             {
                 // A child key is the parent key plus exactly one character; a null key, from a
                 // skipped level, throws here.
-                if (str1[i].IndexOf(str, System.StringComparison.Ordinal) == 0 &&
-                    str1[i].Length == str.Length + 1 &&
-                    str1[i].ElementAt(0).Equals(str.ElementAt(0)))
+                if (outlineLevels[i].IndexOf(str, System.StringComparison.Ordinal) == 0 &&
+                    outlineLevels[i].Length == str.Length + 1 &&
+                    outlineLevels[i].ElementAt(0).Equals(str.ElementAt(0)))
                 {
                     var childTvit = new TreeViewItem();
-                    childTvit.Header = str2[i];
-                    childTvit.Tag = str1[i];
+                    childTvit.Header = descriptions[i];
+                    childTvit.Tag = outlineLevels[i];
                     childTvit.Style = tvTree.ItemContainerStyle;
                     parentItem.Items.Add(childTvit);
                     parentItem.IsExpanded = false;
-                    FillTree(childTvit, str1, str2);
+                    FillTree(childTvit, outlineLevels, descriptions);
                 }
             }
         }
