@@ -999,17 +999,17 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools
             // rising X. Then come points by rising angle from the x axis (falling CosA). Last come
             // points on the y axis (X == 0), by falling Y. A negative result places point1
             // earlier.
-            const int flag1 = 1;//第一个点更大，但在排序函数中的返回值要为-1
-            const int flag2 = -1;//第二个点更大，但在排序函数中的返回值要为1
+            const int point1After = 1;//第一个点更大，但在排序函数中的返回值要为-1
+            const int point1Before = -1;//第二个点更大，但在排序函数中的返回值要为1
             // The origin check comes before every other rule, so (0,0) always sorts first,
             // whatever the other point is.
             if (point1.EndPoint2I.X == 0 && point1.EndPoint2I.Y == 0)
             {
-                return flag2;
+                return point1Before;
             }
             if (point2.EndPoint2I.X == 0 && point2.EndPoint2I.Y == 0)
             {
-                return flag1;
+                return point1After;
             }
             // Two points on the x axis are ordered by X alone, nearer first. If their X values are
             // equal, the later rules decide.
@@ -1017,11 +1017,11 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools
             {
                 if (point1.EndPoint2I.X < point2.EndPoint2I.X)
                 {
-                    return flag2;
+                    return point1Before;
                 }
                 if (point1.EndPoint2I.X > point2.EndPoint2I.X)
                 {
-                    return flag1;
+                    return point1After;
                 }
             }
             // Two points on the y axis are ordered with the larger Y first, so the walk runs down
@@ -1030,70 +1030,70 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.MathTools
             {
                 if (point1.EndPoint2I.Y < point2.EndPoint2I.Y)
                 {
-                    return flag1;
+                    return point1After;
                 }
                 if (point1.EndPoint2I.Y > point2.EndPoint2I.Y)
                 {
-                    return flag2;
+                    return point1Before;
                 }
             }
             if (point1.EndPoint2I.Y == 0 && point2.EndPoint2I.Y != 0)
             {
-                return flag2;
+                return point1Before;
             }
             if (point1.EndPoint2I.Y!=0 && point2.EndPoint2I.Y == 0)
             {
-                return flag1;
+                return point1After;
             }
             // A point on the y axis, away from the origin, sorts after any point that is off that
             // axis. This keeps the y axis edge at the end of the walk.
             if (point1.EndPoint2I.X == 0 && point1.EndPoint2I.Y != 0 && point2.EndPoint2I.X != 0)
             {
-                return flag1;
+                return point1After;
             }
             if (point2.EndPoint2I.X == 0 && point2.EndPoint2I.Y != 0 && point1.EndPoint2I.X != 0)
             {
-                return flag2;
+                return point1Before;
             }
             // A larger CosA means a smaller angle from the x axis, so that point sorts earlier.
             // The Precision band stops two nearly equal angles from being ordered by rounding
             // noise.
             if (point1.CosA - point2.CosA < MathToolsBasis.NegPrecision)
             {
-                return flag1;
+                return point1After;
             }
             if (point1.CosA-point2.CosA > MathToolsBasis.Precision)
             {
-                return flag2;
+                return point1Before;
             }
             // Fallback when CosA values fall within Precision: the cosines a1/b1 and a2/b2 are
             // compared by cross-multiplying their integer numerators and denominators. No division
             // is done. Denominator was truncated to int when it was built.
             if (point1.Molecule * point2.Denominator < point2.Molecule * point1.Denominator)
             {
-                return flag1;
+                return point1After;
             }
             if (point1.Molecule * point2.Denominator > point2.Molecule * point1.Denominator)
             {
-                return flag2;
+                return point1Before;
             }
             // Final tie breaks: smaller X first, then larger Y first. Only points with identical
             // 2D coordinates compare as 0.
             if (point1.EndPoint2I.X <point2.EndPoint2I.X)//当上边的条件不满足时进行这一条比较
             {
-                return flag2;
+                return point1Before;
             }
             if (point1.EndPoint2I.X >point2.EndPoint2I.X)
             {
-                return flag1;
+                return point1After;
             }
             if (point1.EndPoint2I.Y<point2.EndPoint2I.Y)
             {
-                return flag1;
+                return point1After;
             }
             if (point1.EndPoint2I.Y >point2.EndPoint2I.Y)
             {
-                return flag2;
+                return point1Before;
             }
             return 0;
         }
