@@ -91,7 +91,7 @@ namespace vCloud.Windows.CartSystem
 					return;
 				}));
 				InnerNetwork = System.Linq.Enumerable.FirstOrDefault<vCloud.Windows.CartSystem.Network.ManagedNetwork.NetworkInterfaceInfo>(_networkManager.NetworkInterfaceInfos, new System.Func<vCloud.Windows.CartSystem.Network.ManagedNetwork.NetworkInterfaceInfo, bool>((vCloud.Windows.CartSystem.Network.ManagedNetwork.NetworkInterfaceInfo m) => {
-					return !((object)m is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && m.Description.ToLower().Contains("usb");
+					return !(m is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && m.Description.ToLower().Contains("usb");
 				}));
 				if (InnerNetwork != null)
 				{
@@ -125,7 +125,7 @@ namespace vCloud.Windows.CartSystem
 			}
 			catch (System.Exception ex)
 			{
-				Alsaren.IUS.Common.Log.Logger.WriteLineError(string.Format("InitializeNetwork {0}", (object)ex));
+				Alsaren.IUS.Common.Log.Logger.WriteLineError(string.Format("InitializeNetwork {0}", ex));
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace vCloud.Windows.CartSystem
 				// Only the first wired adapter whose description contains "usb" becomes the inner
 				// network, and only while none is set. Every other adapter is watched for link
 				// changes instead.
-				if (!((object)addedItem is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && addedItem.Description.ToLower().Contains("usb") && InnerNetwork == null)
+				if (!(addedItem is vCloud.Windows.CartSystem.Network.ManagedNetwork.WirelessInterfaceInfo) && addedItem.Description.ToLower().Contains("usb") && InnerNetwork == null)
 				{
 					InnerNetwork = addedItem;
 					OutSideNetwork = null;
@@ -166,7 +166,7 @@ namespace vCloud.Windows.CartSystem
 
 		private void OnOperationStatusChanged(object sender, Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus e)
 		{
-			Alsaren.IUS.Common.Log.Logger.WriteLineInfo(string.Format("Operation Status Changed:{0}", (object)e));
+			Alsaren.IUS.Common.Log.Logger.WriteLineInfo(string.Format("Operation Status Changed:{0}", e));
 			if (e == Alsaren.Services.SystemServices.ManagedNetwork.OperationStatus.Connected)
 			{
 				CheckOutSideIpThread();
@@ -194,7 +194,7 @@ namespace vCloud.Windows.CartSystem
 						System.Threading.Thread.Sleep(tryCount * 1000);
 						if (string.IsNullOrEmpty(GetOutSideIPAddress()))
 						{
-							Alsaren.IUS.Common.Log.Logger.WriteLineError(string.Format("Try Get Out Side Ip Error:{0}", (object)tryCount));
+							Alsaren.IUS.Common.Log.Logger.WriteLineError(string.Format("Try Get Out Side Ip Error:{0}", tryCount));
 						}
 						else
 						{
@@ -204,7 +204,7 @@ namespace vCloud.Windows.CartSystem
 					}
 					catch (System.Exception ex)
 					{
-						Alsaren.IUS.Common.Log.Logger.WriteLineError(string.Format("CheckOutSideIp Error:{0}", (object)ex));
+						Alsaren.IUS.Common.Log.Logger.WriteLineError(string.Format("CheckOutSideIp Error:{0}", ex));
 					}
 				}
 				return;
@@ -338,7 +338,7 @@ namespace vCloud.Windows.CartSystem
 				}
 				catch (System.Exception ex)
 				{
-					Alsaren.IUS.Common.Log.Logger.WriteLineError(string.Format("UpdateNetworkShare failed {0}", (object)ex));
+					Alsaren.IUS.Common.Log.Logger.WriteLineError(string.Format("UpdateNetworkShare failed {0}", ex));
 				}
 				Alsaren.IUS.Common.Log.Logger.WriteLineInfo("End UpdateNetworkShare");
 			}
