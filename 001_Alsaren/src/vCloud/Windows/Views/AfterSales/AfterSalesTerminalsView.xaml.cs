@@ -41,7 +41,7 @@ namespace vCloud.Windows.Views.AfterSales
       // equal the scrollable height exactly.
       if (!(e.OriginalSource is ScrollViewer originalSource) || originalSource.ScrollableHeight <= 0.0 || !originalSource.ScrollableHeight.Equals(originalSource.VerticalOffset) || !(this.DataContext is AfterSalesPageViewModel dataContext))
         return;
-      dataContext.SearchMoreCommand.Execute((object) null);
+      dataContext.SearchMoreCommand.Execute(null);
     }
 
     /// <summary>
