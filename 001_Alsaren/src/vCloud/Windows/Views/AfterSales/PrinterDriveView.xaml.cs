@@ -131,7 +131,7 @@ namespace vCloud.Windows.Views.AfterSales
         catch (Exception ex)
         {
           // Failures are only logged; the user gets no message.
-          Logger.WriteLineError(string.Format("Run add printer drive exception: {0}", (object) ex));
+          Logger.WriteLineError(string.Format("Run add printer drive exception: {0}", ex));
         }
       }));
     }
