@@ -77,7 +77,7 @@ namespace Alsaren.Presentation.Controls.Commons
 
         public object Header
         {
-            get { return (object)GetValue(HeaderProperty); }
+            get { return GetValue(HeaderProperty); }
             set { SetValue(HeaderProperty, value); }
         }
 

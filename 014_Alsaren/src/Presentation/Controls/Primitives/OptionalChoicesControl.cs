@@ -14,7 +14,7 @@ namespace Alsaren.Presentation.Controls.Primitives
 
         public object OptionButtonDataContext
         {
-            get { return (object)GetValue(OptionButtonDataContextProperty); }
+            get { return GetValue(OptionButtonDataContextProperty); }
             set { SetValue(OptionButtonDataContextProperty, value); }
         }
     }
