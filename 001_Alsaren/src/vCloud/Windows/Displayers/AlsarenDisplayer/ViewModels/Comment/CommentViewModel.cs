@@ -301,7 +301,7 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Comment
 					return;
 				var viewModel = (VisualAreaViewModel)areaControl.DataContext;
 				var adornerViewModel = (IAdornerViewModel)fre.DataContext;
-				var annotation = (Annotation)(object)(adornerViewModel).Adorner;
+				var annotation = (Annotation)adornerViewModel.Adorner;
 				// The sequence entry is removed only when the adorner was actually on this area.
 				// This keeps undo/redo in step with what is drawn.
 				if (viewModel.VisualArea.Adorners.Remove(annotation))
