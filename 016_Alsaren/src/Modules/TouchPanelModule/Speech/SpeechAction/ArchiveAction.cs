@@ -44,7 +44,7 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
         /// </summary>
         public override void ExcuteAction()
         {
-            var archive = (ArchiveWindowHost)(object)TopViewModel;
+            var archive = (ArchiveWindowHost)TopViewModel;
             if (null != archive)
             {
                 switch (Id)
