@@ -332,7 +332,7 @@ namespace Alsaren.Models.Base.ViewPorts
 		/// </summary>
 		public bool Download()
 		{
-			if (IsDirty && (object)Physical != null)
+			if (IsDirty && Physical != null)
 			{
 				using (LockOnUpdating())
 				{
@@ -409,7 +409,7 @@ namespace Alsaren.Models.Base.ViewPorts
 
 		public bool CheckBoundary()
 		{
-			if ((object)Physical != null && ImageBoundary != null)
+			if (Physical != null && ImageBoundary != null)
 			{
 				return Physical.CheckBoundary(ImageBoundary);
 			}
@@ -423,7 +423,7 @@ namespace Alsaren.Models.Base.ViewPorts
 		/// </summary>
 		public void RegisterPhysicalCoordinate(T physicalCoordinate, bool isRegister)
 		{
-			if ((object)physicalCoordinate == null)
+			if (physicalCoordinate == null)
 			{
 				Logger.WriteLineError("Can't register/unregister a null instance physical coordinate!");
 				return;
@@ -440,7 +440,7 @@ namespace Alsaren.Models.Base.ViewPorts
 				return;
 			}
 			Logger.WriteLineInfo("UnReg coordinate {0}. visual area:{1}", physicalCoordinate.GetType().Name, _visualArea.VisualAreaType);
-			if ((object)Physical == physicalCoordinate)
+			if (Physical == physicalCoordinate)
 			{
 				Physical = _availablePhysicals.LastOrDefault();
 			}
@@ -516,7 +516,7 @@ namespace Alsaren.Models.Base.ViewPorts
 				xmlWriter.WriteAttributeString("TopLeft", _region.TopLeft.ToString());
 				xmlWriter.WriteAttributeString("BottomRight", _region.BottomRight.ToString());
 				xmlWriter.WriteEndElement();
-				if ((object)Physical != null)
+				if (Physical != null)
 				{
 					xmlWriter.WriteStartElement("Physical");
 					xmlWriter.WriteAttributeString("Type", Physical.GetType().AssemblyQualifiedName);
