@@ -304,7 +304,7 @@ namespace vCloud.Windows.Views.Display.AlsarenDisplayer
                     List<Tuple<SolidColorBrush, VcloudRectangle>> hasLabelRects = new List<Tuple<SolidColorBrush, VcloudRectangle>>();
                     foreach (var item in _currentAIRectInfos)
                     {
-                        if (item.Label != (AILabelEnum)0)
+                        if (item.Label != AILabelEnum.Invalid)
                         {
                             var brush = GetBrushColor(item.Label);
                             VcloudRectangle rect = null;
