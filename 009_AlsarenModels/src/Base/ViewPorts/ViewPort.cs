@@ -313,8 +313,7 @@ namespace Alsaren.Models.Base.ViewPorts
 		/// </summary>
 		public void CheckModify(UpdateIdEnum modificationType)
 		{
-			bool flag = OnCheckModification(modificationType);
-			if (flag)
+			if (OnCheckModification(modificationType))
 			{
 				IsDirty = true;
 			}
@@ -333,17 +332,17 @@ namespace Alsaren.Models.Base.ViewPorts
 		/// </summary>
 		public bool Download()
 		{
-			if (IsDirty && (object)Physical != null)
+			if (IsDirty && Physical != null)
 			{
 				using (LockOnUpdating())
 				{
 					try
 					{
 						UpdateNormalizationCoordinate();
-						bool flag = Physical.Download(_visualArea, this);
-						PhysicalCoordinateReady = flag;
+						bool downloaded = Physical.Download(_visualArea, this);
+						PhysicalCoordinateReady = downloaded;
 						IsDirty = false;
-						if (!flag)
+						if (!downloaded)
 						{
 							Logger.WriteLineWarning("ViewPort on visual area:{0} download physicalcoordinate data from native failed!", _visualArea.VisualAreaType);
 							return false;
@@ -374,8 +373,7 @@ namespace Alsaren.Models.Base.ViewPorts
 		/// </summary>
 		public void UpdateNormalizationCoordinate()
 		{
-			bool flag = Normalization.Download(_visualArea);
-			if (flag)
+			if (Normalization.Download(_visualArea))
 			{
 				TryUpdate();
 			}
@@ -411,7 +409,7 @@ namespace Alsaren.Models.Base.ViewPorts
 
 		public bool CheckBoundary()
 		{
-			if ((object)Physical != null && ImageBoundary != null)
+			if (Physical != null && ImageBoundary != null)
 			{
 				return Physical.CheckBoundary(ImageBoundary);
 			}
@@ -425,7 +423,7 @@ namespace Alsaren.Models.Base.ViewPorts
 		/// </summary>
 		public void RegisterPhysicalCoordinate(T physicalCoordinate, bool isRegister)
 		{
-			if ((object)physicalCoordinate == null)
+			if (physicalCoordinate == null)
 			{
 				Logger.WriteLineError("Can't register/unregister a null instance physical coordinate!");
 				return;
@@ -442,7 +440,7 @@ namespace Alsaren.Models.Base.ViewPorts
 				return;
 			}
 			Logger.WriteLineInfo("UnReg coordinate {0}. visual area:{1}", physicalCoordinate.GetType().Name, _visualArea.VisualAreaType);
-			if ((object)Physical == physicalCoordinate)
+			if (Physical == physicalCoordinate)
 			{
 				Physical = _availablePhysicals.LastOrDefault();
 			}
@@ -518,7 +516,7 @@ namespace Alsaren.Models.Base.ViewPorts
 				xmlWriter.WriteAttributeString("TopLeft", _region.TopLeft.ToString());
 				xmlWriter.WriteAttributeString("BottomRight", _region.BottomRight.ToString());
 				xmlWriter.WriteEndElement();
-				if ((object)Physical != null)
+				if (Physical != null)
 				{
 					xmlWriter.WriteStartElement("Physical");
 					xmlWriter.WriteAttributeString("Type", Physical.GetType().AssemblyQualifiedName);
@@ -563,8 +561,7 @@ namespace Alsaren.Models.Base.ViewPorts
 							Region = new RectRegion(topLeft, bottomRight);
 							// Physical follows Region as a sibling, so it is looked up only after
 							// Region has been read.
-							bool flag = xmlReader.ReadToNextSibling("Physical");
-							if (flag)
+							if (xmlReader.ReadToNextSibling("Physical"))
 							{
 								string attribute2 = xmlReader.GetAttribute("Type");
 								Type physicalType = Type.GetType(attribute2);
