@@ -97,7 +97,7 @@ namespace vCloud.Windows.Views.AfterSales
           // The one-second wait gives the installer time to appear in the process list and to
           // create its main window.
           await Task.Delay(1000);
-          Process afterProcess = (Process) null;
+          Process afterProcess = null;
           Process[] processes = Process.GetProcesses();
           // The first process whose Id was not in the earlier list counts as the installer. That
           // can be an unrelated process started at the same time.

@@ -26,7 +26,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static CheckPatchNameRequest Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.CheckPatchNameRequest ? (CheckPatchNameRequest)null : new CheckPatchNameRequest(message);
+            return message.Tag != AfterSalesTags.CheckPatchNameRequest ? null : new CheckPatchNameRequest(message);
         }
     }
 }

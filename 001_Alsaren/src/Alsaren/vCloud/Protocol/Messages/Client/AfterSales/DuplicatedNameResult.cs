@@ -23,7 +23,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
         /// </summary>
         public static DuplicatedNameResult Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.DuplicatedNameResult ? (DuplicatedNameResult)null : new DuplicatedNameResult(message);
+            return message.Tag != AfterSalesTags.DuplicatedNameResult ? null : new DuplicatedNameResult(message);
         }
     }
 }

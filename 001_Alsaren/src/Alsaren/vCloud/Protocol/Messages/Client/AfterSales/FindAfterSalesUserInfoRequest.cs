@@ -26,7 +26,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static FindAfterSalesUserInfoRequest Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.FindUserInfoRequest ? (FindAfterSalesUserInfoRequest)null : new FindAfterSalesUserInfoRequest(message);
+            return message.Tag != AfterSalesTags.FindUserInfoRequest ? null : new FindAfterSalesUserInfoRequest(message);
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static FindAfterSalesUserInfoResult Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.FindUserInfoResult ? (FindAfterSalesUserInfoResult)null : new FindAfterSalesUserInfoResult(message);
+            return message.Tag != AfterSalesTags.FindUserInfoResult ? null : new FindAfterSalesUserInfoResult(message);
         }
     }
 }

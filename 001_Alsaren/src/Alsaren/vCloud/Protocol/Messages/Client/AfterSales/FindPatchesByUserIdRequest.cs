@@ -32,7 +32,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static FindPatchesByUserIdRequest Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.FindPatchesRequest ? (FindPatchesByUserIdRequest)null : new FindPatchesByUserIdRequest(message);
+            return message.Tag != AfterSalesTags.FindPatchesRequest ? null : new FindPatchesByUserIdRequest(message);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static FindPatchesByUserIdResult Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.FindPatchesResult ? (FindPatchesByUserIdResult)null : new FindPatchesByUserIdResult(message);
+            return message.Tag != AfterSalesTags.FindPatchesResult ? null : new FindPatchesByUserIdResult(message);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static FindTerminalsBySalesUserRequest Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.FindTerminalsRequest ? (FindTerminalsBySalesUserRequest)null : new FindTerminalsBySalesUserRequest(message);
+            return message.Tag != AfterSalesTags.FindTerminalsRequest ? null : new FindTerminalsBySalesUserRequest(message);
         }
     }
 }

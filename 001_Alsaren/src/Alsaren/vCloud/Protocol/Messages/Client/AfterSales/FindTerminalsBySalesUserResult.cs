@@ -41,7 +41,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static FindTerminalsBySalesUserResult Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.FindTerminalsResult ? (FindTerminalsBySalesUserResult)null : new FindTerminalsBySalesUserResult(message);
+            return message.Tag != AfterSalesTags.FindTerminalsResult ? null : new FindTerminalsBySalesUserResult(message);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static FromTerminalNotification Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.FromTerminalNotification ? (FromTerminalNotification)null : new FromTerminalNotification(message);
+            return message.Tag != AfterSalesTags.FromTerminalNotification ? null : new FromTerminalNotification(message);
         }
     }
 }

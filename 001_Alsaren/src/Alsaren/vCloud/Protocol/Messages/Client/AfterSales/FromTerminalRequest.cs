@@ -32,7 +32,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static FromTerminalRequest Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.FromTerminalRequest ? (FromTerminalRequest)null : new FromTerminalRequest(message);
+            return message.Tag != AfterSalesTags.FromTerminalRequest ? null : new FromTerminalRequest(message);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
         public static GetAfterSalesStorageServerRequest Convert(Message message)
         {
             // Null unless the tag is GetStorageServer.
-            return message.Tag != AfterSalesTags.GetStorageServer ? (GetAfterSalesStorageServerRequest)null : new GetAfterSalesStorageServerRequest(message);
+            return message.Tag != AfterSalesTags.GetStorageServer ? null : new GetAfterSalesStorageServerRequest(message);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static GetAfterSalesStorageServerResult Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.GetStorageServerResult ? (GetAfterSalesStorageServerResult)null : new GetAfterSalesStorageServerResult(message);
+            return message.Tag != AfterSalesTags.GetStorageServerResult ? null : new GetAfterSalesStorageServerResult(message);
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static GetTerminalsStatusRequest Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.GetTerminalsStatusRequest ? (GetTerminalsStatusRequest)null : new GetTerminalsStatusRequest(message);
+            return message.Tag != AfterSalesTags.GetTerminalsStatusRequest ? null : new GetTerminalsStatusRequest(message);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
 
         public static GetTerminalsStatusResult Convert(Message message)
         {
-            return message.Tag != AfterSalesTags.GetTerminalsStatusResult ? (GetTerminalsStatusResult)null : new GetTerminalsStatusResult(message);
+            return message.Tag != AfterSalesTags.GetTerminalsStatusResult ? null : new GetTerminalsStatusResult(message);
         }
     }
 }

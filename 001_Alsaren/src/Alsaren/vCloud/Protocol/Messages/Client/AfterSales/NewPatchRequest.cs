@@ -73,7 +73,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AfterSales
         {
             // Matches only the NewPatch tag, not a name ending in Request, so the check must
             // follow this tag.
-            return message.Tag != AfterSalesTags.NewPatch ? (NewPatchRequest)null : new NewPatchRequest(message);
+            return message.Tag != AfterSalesTags.NewPatch ? null : new NewPatchRequest(message);
         }
     }
 }

@@ -13,12 +13,12 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
         public string TerminalId { get; }
 
         public DeleteUserTerminalRequest(string accountId, string terminalId)
-            : base((MessageTag)AssignTerminalTags.DeleteUserTerminalRequest)
+            : base(AssignTerminalTags.DeleteUserTerminalRequest)
         {
             this.AccountId = accountId;
-            this.AddMessage((MessageTag)AssignTerminalTags.AccountId, new StringElement(accountId));
+            this.AddMessage(AssignTerminalTags.AccountId, new StringElement(accountId));
             this.TerminalId = terminalId;
-            this.AddMessage((MessageTag)AssignTerminalTags.TerminalId, new StringElement(terminalId));
+            this.AddMessage(AssignTerminalTags.TerminalId, new StringElement(terminalId));
         }
 
         private DeleteUserTerminalRequest(Message message)
@@ -34,7 +34,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
         {
             // Returns null when the tag does not match, so callers can try several Convert methods
             // in turn and check for null.
-            return message.Tag != (MessageTag)AssignTerminalTags.DeleteUserTerminalRequest ? (DeleteUserTerminalRequest)null : new DeleteUserTerminalRequest(message);
+            return message.Tag != AssignTerminalTags.DeleteUserTerminalRequest ? null : new DeleteUserTerminalRequest(message);
         }
     }
 }

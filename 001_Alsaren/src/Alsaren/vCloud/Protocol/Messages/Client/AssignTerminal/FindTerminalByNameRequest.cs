@@ -10,10 +10,10 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
         public string TerminalName { get; }
 
         public FindTerminalByNameRequest(string terminalName)
-            : base((MessageTag)AssignTerminalTags.FindTerminalByNameRequest)
+            : base(AssignTerminalTags.FindTerminalByNameRequest)
         {
             this.TerminalName = terminalName;
-            this.AddMessage((MessageTag)AssignTerminalTags.TerminalName, new StringElement(terminalName));
+            this.AddMessage(AssignTerminalTags.TerminalName, new StringElement(terminalName));
         }
 
         private FindTerminalByNameRequest(Message message)
@@ -27,7 +27,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
         public static FindTerminalByNameRequest Convert(Message message)
         {
             // Returns null for any other tag instead of throwing.
-            return message.Tag != (MessageTag)AssignTerminalTags.FindTerminalByNameRequest ? (FindTerminalByNameRequest)null : new FindTerminalByNameRequest(message);
+            return message.Tag != AssignTerminalTags.FindTerminalByNameRequest ? null : new FindTerminalByNameRequest(message);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
         public TerminalMessage Termianl { get; }
 
         public FindTerminalByNameResult(TerminalMessage termianl)
-            : base((MessageTag)AssignTerminalTags.FindTerminalByNameResult)
+            : base(AssignTerminalTags.FindTerminalByNameResult)
         {
             this.Termianl = termianl;
             this.AddMessage((Message)termianl);
@@ -26,7 +26,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
 
         public static FindTerminalByNameResult Convert(Message message)
         {
-            return message.Tag != (MessageTag)AssignTerminalTags.FindTerminalByNameResult ? (FindTerminalByNameResult)null : new FindTerminalByNameResult(message);
+            return message.Tag != AssignTerminalTags.FindTerminalByNameResult ? null : new FindTerminalByNameResult(message);
         }
     }
 }

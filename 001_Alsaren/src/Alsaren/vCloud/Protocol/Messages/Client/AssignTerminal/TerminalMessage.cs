@@ -50,7 +50,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
           bool supportLive,
           string fileToken,
           string creatorUserId)
-          : base((MessageTag)AssignTerminalTags.TerminalMessage)
+          : base(AssignTerminalTags.TerminalMessage)
         {
             this.Id = id;
             this.Description = description;
@@ -67,22 +67,22 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
             this.OrganizationDescription = organizationDescription;
             // Every field is written as its own tagged element. The private constructor reads the
             // same tags, so a tag changed here must also change there.
-            this.AddMessage((MessageTag)AssignTerminalTags.TerminalId, new StringElement(this.Id));
-            this.AddMessage((MessageTag)AssignTerminalTags.Description, new StringElement(this.Description));
-            this.AddMessage((MessageTag)AssignTerminalTags.CreateTime, new DateTimeElement(this.CreateTime));
+            this.AddMessage(AssignTerminalTags.TerminalId, new StringElement(this.Id));
+            this.AddMessage(AssignTerminalTags.Description, new StringElement(this.Description));
+            this.AddMessage(AssignTerminalTags.CreateTime, new DateTimeElement(this.CreateTime));
             // The name is written under TerminalName, the same tag FindTerminalByNameRequest uses
             // for its search name.
-            this.AddMessage((MessageTag)AssignTerminalTags.TerminalName, new StringElement(name));
-            this.AddMessage((MessageTag)AssignTerminalTags.SerialNumber, new StringElement(this.SerialNumber));
-            this.AddMessage((MessageTag)AssignTerminalTags.TerminalModel, new StringElement(this.Model));
-            this.AddMessage((MessageTag)AssignTerminalTags.OrganizationId, new StringElement(organizationId));
-            this.AddMessage((MessageTag)AssignTerminalTags.OrganizationName, new StringElement(organizationName));
-            this.AddMessage((MessageTag)AssignTerminalTags.OrganizationDescription, new StringElement(organizationDescription));
+            this.AddMessage(AssignTerminalTags.TerminalName, new StringElement(name));
+            this.AddMessage(AssignTerminalTags.SerialNumber, new StringElement(this.SerialNumber));
+            this.AddMessage(AssignTerminalTags.TerminalModel, new StringElement(this.Model));
+            this.AddMessage(AssignTerminalTags.OrganizationId, new StringElement(organizationId));
+            this.AddMessage(AssignTerminalTags.OrganizationName, new StringElement(organizationName));
+            this.AddMessage(AssignTerminalTags.OrganizationDescription, new StringElement(organizationDescription));
             // SupportLive is sent as a BoolElement and CreateTime as a DateTimeElement. The reader
             // must ask for the same element types or GetElement will not match.
-            this.AddMessage((MessageTag)AssignTerminalTags.SupportLive, new BoolElement(supportLive));
-            this.AddMessage((MessageTag)AssignTerminalTags.FileToken, new StringElement(fileToken));
-            this.AddMessage((MessageTag)AssignTerminalTags.CreatorUserId, new StringElement(this.CreatorUserId));
+            this.AddMessage(AssignTerminalTags.SupportLive, new BoolElement(supportLive));
+            this.AddMessage(AssignTerminalTags.FileToken, new StringElement(fileToken));
+            this.AddMessage(AssignTerminalTags.CreatorUserId, new StringElement(this.CreatorUserId));
         }
 
         private TerminalMessage(Message message)
@@ -108,7 +108,7 @@ namespace Alsaren.vCloud.Protocol.Messages.Client.AssignTerminal
         {
             // Null on a tag mismatch. The list results map their items through this method, so any
             // foreign item becomes a null entry.
-            return message.Tag != (MessageTag)AssignTerminalTags.TerminalMessage ? (TerminalMessage)null : new TerminalMessage(message);
+            return message.Tag != AssignTerminalTags.TerminalMessage ? null : new TerminalMessage(message);
         }
     }
 }
