@@ -50,11 +50,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels
             {
                 try
                 {
-                    var url = fileToken.Split('/');
-                    var data = StorageFileHelper.DownloadFile(url[1], new TcpCreator(url[0]));
+                    var urlAndId = fileToken.Split('/');
+                    var data = StorageFileHelper.DownloadFile(urlAndId[1], new TcpCreator(urlAndId[0]));
                     if (data.Any())
                     {
-                        var path = Path.Combine(Path.GetTempPath(), url[1] + ".pdf");
+                        var path = Path.Combine(Path.GetTempPath(), urlAndId[1] + ".pdf");
                         File.WriteAllBytes(path, data);
                         OnPDFFileReady?.Invoke(path);
                     }
