@@ -12,7 +12,7 @@ namespace vCloud.Windows.Report.SaveAs
 
         public void ExecuteSave(FormatEnum format, FixedDocumentSequence xpsDocument, string destinationFilePath, string sourceFilePath)
         {
-            SaveAsFormat saver = format == FormatEnum.Pdf ? new SaveReportAsPdf() : (SaveAsFormat)new SaveReportAsImage();
+            SaveAsFormat saver = format == FormatEnum.Pdf ? new SaveReportAsPdf() : new SaveReportAsImage();
             saver.XpsDocument = xpsDocument;
             saver.DestinationFilePath = destinationFilePath;
             saver.SourceFilePath = sourceFilePath;
