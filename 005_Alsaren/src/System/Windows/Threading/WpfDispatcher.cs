@@ -20,7 +20,7 @@ namespace System.Windows.Threading
 
         private static DispatcherPriority Wpf(VDispatcherPriority priority)
         {
-            return (DispatcherPriority)(int)priority;
+            return (DispatcherPriority)priority;
         }
 
         public bool CheckAccess() => _dispatcher.CheckAccess();
