@@ -11,6 +11,7 @@ using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Infrastructure.ViewModels.RedefineViewModels;
 using Alsaren.Models.Base;
+using Alsaren.Models.Base.Functions;
 
 namespace Alsaren.Modules.CBI
 {
@@ -23,7 +24,7 @@ namespace Alsaren.Modules.CBI
 
         public CBIAnalysisFunction()
         {
-            Name = "CBIAnalysisFunction";
+            Name = FunctionIds.CBIAnalysisFunction;
             AnalysisResults = new NotificationList<AnalysisResult>(OnAnalysisResultsChanged);
             CopyRectSize = new BoolViewModel("CopyRectSize");
         }

@@ -14,7 +14,7 @@ namespace Alsaren.Modules.ECG
     {
         public ECGFunction(IVisual visual)
         {
-            Name = "ECGFunction";
+            Name = FunctionIds.ECGFunction;
             Visual = visual;
             IsEnabled = true;
         }

@@ -15,7 +15,7 @@ namespace Alsaren.Models.SpecificImpl.Functions.CBISync
 
         public CBISyncDisplayFunction(IVisual visual)
         {
-            Name = "CBISyncDisplayFunction";
+            Name = FunctionIds.CBISyncDisplayFunction;
             Visual = visual;
         }
 

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
+using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.Manager;
 using Alsaren.Models.SpecificImpl.Modes.CBI;
 
@@ -45,7 +46,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.CBI
 
         public PerfusionParametricImagingFunction()
         {
-            Name = "PerfusionParametricImagingFunction";
+            Name = FunctionIds.PerfusionParametricImagingFunction;
         }
 
         public bool Enabled
@@ -82,7 +83,7 @@ namespace Alsaren.Presentation.ViewModels.TouchPanel.CBI
 
         public PerfusionParametricImagingReplayFunction()
         {
-            Name = "PerfusionParametricImagingReplayFunction";
+            Name = FunctionIds.PerfusionParametricImagingReplayFunction;
         }
 
         public IEnumerable<ParametricImage> PPIImages
