@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using Alsaren.IUS.Common.ConfigModel.Parameters;
 
 namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
@@ -83,7 +84,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces
                 return false;
             }
             host = parts[0].Trim();
-            return int.TryParse(parts[1], out port) && port > 0 && port <= 65535;
+            return int.TryParse(parts[1], out port) && port > 0 && port <= IPEndPoint.MaxPort;
         }
     }
 }
