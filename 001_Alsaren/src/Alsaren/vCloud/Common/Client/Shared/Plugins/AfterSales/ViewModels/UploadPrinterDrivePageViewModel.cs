@@ -9,7 +9,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels
     /// </summary>
     public class UploadPrinterDrivePageViewModel : ModalPageViewModel, IUploadPrinterDrivePageViewModel
     {
-        private readonly CancellationTokenSource _uploading = new CancellationTokenSource();
+        private readonly CancellationTokenSource _uploadCancellation = new CancellationTokenSource();
         private string _errorMsg;
 
         public string ErrorMsg
@@ -27,7 +27,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.AfterSales.ViewModels
 
         public void CancelUploading()
         {
-            _uploading.Cancel();
+            _uploadCancellation.Cancel();
         }
     }
 }
