@@ -161,6 +161,21 @@ namespace vCloud.Windows.Tests.Views
             }
         }
 
+        /// <summary>
+        /// A report sent with its template's digital signature is given back with the signature.
+        /// </summary>
+        [Fact]
+        public async Task AReportsDigitalSignatureIsGivenBackWithIt()
+        {
+            using (new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var report = AppManager.Instance.GetManager<IvCloudClientManager>().Report;
+                var sent = new ReportInfo { PatientInfo = new PatientInfo(), DigitalSignature = new ImageInfo { Name = "sign-1", Type = ImageType.DigitalSignature } };
+                Assert.NotEmpty(await report.AddReportAsync("r1", sent));
+                Assert.Equal("sign-1", Assert.Single(await report.GetReportsAsync("r1")).DigitalSignature?.Name);
+            }
+        }
+
         [Fact]
         public void FinishingOneSharedRecordLeavesAnotherOpenRecordOpen()
         {

@@ -59,12 +59,12 @@ namespace Alsaren.vCloud.Protocol.Messages.Report
         }
 
         /// <summary>
-        /// Returns null when the tag is not ReportImageInfo, including for messages built with a
-        /// custom tag.
+        /// Returns null unless the tag is ReportImageInfo or DigitalSignature, the tag a report's
+        /// signature is built with.
         /// </summary>
         public static ReportImageInfoMessage Convert(Message message)
         {
-            if (message.Tag == ReportTags.ReportImageInfo)
+            if (message.Tag == ReportTags.ReportImageInfo || message.Tag == ReportTags.DigitalSignature)
             {
                 return new ReportImageInfoMessage(message);
             }
