@@ -27,10 +27,13 @@ namespace vCloud.Windows.Player
             _windowAddress = windowAddress;
 
             uint inputType = 3;
-            // Unlike SuperDevicePusher, unlisted audio modes including None open with mode 3.
+            // Unlike SuperDevicePusher, unlisted audio modes open with mode 3; None opens without audio.
             uint mode = 3;
             switch (audioMode)
             {
+                case AudioMode.None:
+                    mode = 0;
+                    break;
                 case AudioMode.VideoPlayerFirst:
                     mode = 2;
                     break;
