@@ -22,10 +22,10 @@ namespace vCloud.Windows.Player
             switch (audioMode)
             {
                 case AudioMode.NoInput:
-                    audioInputType = (uint)NTPublisherInputType.DesktopInput;
+                    audioInputType = (uint)NTPublisherInputType.NoneInput;
                     break;
                 case AudioMode.OutSound:
-                    audioInputType = (uint)NTPublisherInputType.NoneInput;
+                    audioInputType = (uint)NTPublisherInputType.DesktopInput;
                     break;
                 case AudioMode.MicroPhone:
                     audioInputType = (uint)NTPublisherInputType.DeviceInput;
