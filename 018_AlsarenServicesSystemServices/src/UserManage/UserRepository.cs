@@ -5,6 +5,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
+using System.Security.Cryptography;
+using System.Text;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base.ParamMetas;
 using System.Runtime;
@@ -40,6 +42,13 @@ namespace Alsaren.Services.SystemServices.UserManage
         /// 用户密码
         /// </summary>
         public const string KeyUserPassword = "Password";
+
+        /// <summary>
+        /// 保存的密码是其加盐哈希 "PBKDF2:盐:哈希"；不带此前缀的（如出厂文件中的）是明文
+        /// </summary>
+        public const string PasswordHashPrefix = "PBKDF2:";
+
+        private const int PasswordHashIterations = 10000;
 
         /// <summary>
         /// 用户权限
@@ -134,7 +143,7 @@ namespace Alsaren.Services.SystemServices.UserManage
                             var SectionName = SectionHeaderUserRecord + user.UserName;
                             writer.WriteLine("[{0}]", SectionName);
                             writer.WriteLine("\t{0} = {1}", KeyUserNameUser, user.UserName);
-                            writer.WriteLine("\t{0} = {1}", KeyUserPassword, user.Password);
+                            writer.WriteLine("\t{0} = {1}", KeyUserPassword, ProtectPassword(user.Password));
                             writer.WriteLine("\t{0} = {1}", KeyUserAuthority, user.Authority);
                             writer.WriteLine("\t{0} = {1}", KeyUserAutoLogin, user.IsAutoLogin);
                             writer.WriteLine();
@@ -146,7 +155,7 @@ namespace Alsaren.Services.SystemServices.UserManage
                             {
                                 writer.WriteLine("[{0}]", SectionLastLoginUser);
                                 writer.WriteLine("\t{0} = {1}", KeyUserNameUser, LastLoginUser.UserName);
-                                writer.WriteLine("\t{0} = {1}", KeyUserPassword, LastLoginUser.Password);
+                                writer.WriteLine("\t{0} = {1}", KeyUserPassword, ProtectPassword(LastLoginUser.Password));
                                 writer.WriteLine("\t{0} = {1}", KeyUserAuthority, LastLoginUser.Authority);
                                 writer.WriteLine();
                             }
@@ -219,6 +228,12 @@ namespace Alsaren.Services.SystemServices.UserManage
             using (var securePassword = new SecureString())
             {
                 var pwd = this.AvailableUsers.First(x => x.UserName == userName).Password;
+                if (pwd.StartsWith(PasswordHashPrefix, StringComparison.Ordinal))
+                {
+                    // A saved password is its salted hash: the typed one is hashed with the same salt.
+                    password = HashPassword(password, pwd.Split(':')[1]);
+                }
+
                 foreach (char c in pwd)
                 {
                     securePassword.AppendChar(c);
@@ -322,6 +337,55 @@ namespace Alsaren.Services.SystemServices.UserManage
                 {
                     Marshal.ZeroFreeBSTR(bstr2);
                 }
+            }
+        }
+
+        /// <summary>
+        /// 保存用的密码：明文换成其加盐哈希，已是哈希的原样保留
+        /// </summary>
+        private static string ProtectPassword(string password)
+        {
+            if (password != null && password.StartsWith(PasswordHashPrefix, StringComparison.Ordinal))
+            {
+                return password;
+            }
+
+            var salt = new byte[16];
+            using (var random = RandomNumberGenerator.Create())
+            {
+                random.GetBytes(salt);
+            }
+
+            return HashPassword(password, BitConverter.ToString(salt).Replace("-", string.Empty));
+        }
+
+        /// <summary>
+        /// 密码的加盐哈希 "PBKDF2:盐:哈希"（十六进制，不含 '=' 与 '#'，按 ini 值读回不变）
+        /// </summary>
+        private static string HashPassword(string password, string salt)
+        {
+            using (var pbkdf2 = new Rfc2898DeriveBytes(password ?? string.Empty, Encoding.ASCII.GetBytes(salt), PasswordHashIterations))
+            {
+                return PasswordHashPrefix + salt + ":" + BitConverter.ToString(pbkdf2.GetBytes(32)).Replace("-", string.Empty);
+            }
+        }
+
+        private static SecureString HashPassword(SecureString password, string salt)
+        {
+            IntPtr bstr = Marshal.SecureStringToBSTR(password);
+            try
+            {
+                var hashed = new SecureString();
+                foreach (char c in HashPassword(Marshal.PtrToStringBSTR(bstr), salt))
+                {
+                    hashed.AppendChar(c);
+                }
+
+                return hashed;
+            }
+            finally
+            {
+                Marshal.ZeroFreeBSTR(bstr);
             }
         }
 

@@ -46,6 +46,17 @@ namespace Alsaren.Tests.SystemServices
             Assert.True(File.Exists(_shipped.Etc(Path.Combine("systemsetting", "user.ini"))));
         }
 
+        [Fact]
+        public void APasswordIsSavedHashedAndStillLogsOn()
+        {
+            Assert.True(new UserRepository().Logon("admin", Secure("admin")));
+
+            Assert.DoesNotContain("Password = admin", File.ReadAllText(Path.Combine(_shipped.Root, "Userdefined", "user.ini")));
+            var repository = new UserRepository();
+            Assert.False(repository.Logon("admin", Secure("wrong")));
+            Assert.True(repository.Logon("admin", Secure("admin")));
+        }
+
         private static SecureString Secure(string text)
         {
             var secure = new SecureString();
