@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
+using Alsaren.DataManager.Memory;
 using Xunit;
 
 namespace Alsaren.Tests.Foundation
@@ -68,6 +70,12 @@ namespace Alsaren.Tests.Foundation
 
             Assert.Equal("two\nthree\n", AlsarenFile.ReadLastLinesText(path, 2, null, "\n"));
             Assert.Equal("one\ntwo\nthree\n", AlsarenFile.ReadLastLinesText(path, 10, null, "\n"));
+        }
+
+        [Fact]
+        public void AHeapEntrysRegionSizesFollowItsWordOfFlags()
+        {
+            Assert.Equal(IntPtr.Size + 8, Marshal.OffsetOf(typeof(PROCESS_HEAP_ENTRY), "dwCommittedSize").ToInt32());
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Alsaren.DataManager.Memory;
 /// operations.
 /// </summary>
 [Flags]
-public enum HeapFlags
+public enum HeapFlags : ushort
 {
     PROCESS_HEAP_REGION = 0x0001,
     PROCESS_HEAP_UNCOMMITTED_RANGE = 0x0002,
