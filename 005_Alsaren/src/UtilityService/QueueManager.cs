@@ -34,13 +34,13 @@ namespace UtilityService
             lock (((ICollection) _pendingItems).SyncRoot)
             {
                 _pendingItems.Enqueue(new QueueItem(data, method));
-            }
 
-            // This check runs outside the lock, so two threads enqueueing at once can each see a
-            // finished task.
-            if ((_runningTask == null) || (_runningTask.IsCompleted))
-            {
-                _runningTask = _taskManager.StartNewTaskProxy(_name, DoTask, FinishTask);
+                // Checked under the lock that the task finds the queue empty under, so an item
+                // queued after that starts a new task.
+                if ((_runningTask == null) || (_runningTask.IsCompleted))
+                {
+                    _runningTask = _taskManager.StartNewTaskProxy(_name, DoTask, FinishTask);
+                }
             }
         }
 
@@ -70,6 +70,9 @@ namespace UtilityService
                     item = _pendingItems.Dequeue();
                     return true;
                 }
+
+                // The task ends here: an item queued from now on needs a new one.
+                _runningTask = null;
             }
 
             item = null;
