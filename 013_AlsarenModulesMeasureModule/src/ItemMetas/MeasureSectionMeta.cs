@@ -148,6 +148,8 @@ namespace Alsaren.Modules.MeasureModule.ItemMetas
                     return "Formular";
                 case MeasureSectionType.Processor:
                     return "Processor";
+                case MeasureSectionType.TypeParams:
+                    return "TypeParams";
                 default:
                     return "None";
             }

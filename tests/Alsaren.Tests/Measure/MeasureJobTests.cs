@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Alsaren.DataTypes;
 using Alsaren.Models.Base.Functions;
+using Alsaren.Models.Base.Measure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.ExamInfoModule;
@@ -134,6 +135,12 @@ namespace Alsaren.Tests.Measure
             metas.SaveMeasureAppMetas(app);
             var loaded = _setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager));
             Assert.Equal("Depth", loaded.Modes["Tissue"].AvailableFolders.First().DefaultItemParam.Value);
+        }
+
+        [Fact]
+        public void ATypeParamsSectionIsSavedUnderItsOwnName()
+        {
+            Assert.Equal("TypeParams", MeasureSectionType.TypeParams.ConverterToString());
         }
 
         [Fact]

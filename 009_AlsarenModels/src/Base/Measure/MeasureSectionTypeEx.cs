@@ -46,6 +46,9 @@ namespace Alsaren.Models.Base.Measure
                 case MeasureSectionType.Processor:
                     return "Processor";
 
+                case MeasureSectionType.TypeParams:
+                    return "TypeParams";
+
                 // Values not listed here are written as "None".
                 default:
                     return "None";
