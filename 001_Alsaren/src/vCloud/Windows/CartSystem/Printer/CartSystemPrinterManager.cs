@@ -93,23 +93,23 @@ namespace vCloud.Windows.CartSystem.Printer
             Task.Run(() =>
             {
                 LocalNetworkPrinterDiscoverer discover = new LocalNetworkPrinterDiscoverer();
-                IPAddress address = IPAddress.Broadcast;
-                // With no ip, locally attached USB printers are listed as well and the network
-                // search broadcasts; with an ip only that address is queried.
-                if (string.IsNullOrEmpty(ip))
-                {
-                    FindLocalUninstaledPrinters();
-                }
-                else
-                {
-                    address = IPAddress.Parse(ip);
-                }
-
-                discover.SetIPAddress(address);
-                discover.PrinterFound += OnNetworkPrinterFound;
-                discover.DiscoverCompleted += OnNetworkPrinterDiscoverCompleted;
                 try
                 {
+                    IPAddress address = IPAddress.Broadcast;
+                    // With no ip, locally attached USB printers are listed as well and the network
+                    // search broadcasts; with an ip only that address is queried.
+                    if (string.IsNullOrEmpty(ip))
+                    {
+                        FindLocalUninstaledPrinters();
+                    }
+                    else
+                    {
+                        address = IPAddress.Parse(ip);
+                    }
+
+                    discover.SetIPAddress(address);
+                    discover.PrinterFound += OnNetworkPrinterFound;
+                    discover.DiscoverCompleted += OnNetworkPrinterDiscoverCompleted;
                     discover.Discover();
                 }
                 catch (Exception e)
@@ -118,8 +118,8 @@ namespace vCloud.Windows.CartSystem.Printer
                 }
                 finally
                 {
-                    // The completed event fires even when discovery throws, so listeners always
-                    // get an end signal.
+                    // The completed event fires even when the ip is not an address or discovery
+                    // throws, so listeners always get an end signal.
                     UninstalledPrinterFoundCompleted?.Invoke(this, null);
                     discover.PrinterFound -= OnNetworkPrinterFound;
                     discover.DiscoverCompleted -= OnNetworkPrinterDiscoverCompleted;
