@@ -1,10 +1,12 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using Alsaren.Infrastructure.DataTypes;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Carotid.CarotidMeasure.Data;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
+using vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima;
 using vCloud.Windows.Displayers.CarotidDisplayer.ViewModels.Results;
 using Xunit;
 
@@ -89,6 +91,22 @@ namespace vCloud.Windows.Tests.Displayers
             Drag(400, 300, 430, 340);
 
             Assert.Empty(_results.FeatureResults);
+        }
+
+        /// <summary>
+        /// The lower intima line smoothed against the upper one (CarotidLowerIntimaMeasurement): a two-point bulge
+        /// just before the last point is spread evenly between its neighbours.
+        /// </summary>
+        [Fact]
+        public void ATwoPointBulgeBeforeTheLastPointIsSpreadBetweenItsNeighbours()
+        {
+            var upper = new[] { 100, 100, 100, 62, 100 }.Select((y, x) => new Point(x, y)).ToList();
+            var lower = new[] { 100, 100, 170, 125, 130 }.Select((y, x) => new Point(x, y)).ToList();
+
+            Assert.Equal(CarotidIntimaMeasureErrorCode.Success, PointsSmooth.SmoothLowerIntimaTwoLine(upper, lower, out var smoothed));
+
+            Assert.Equal(new[] { 100, 100, 110, 120, 130 }, lower.Select(p => p.Y));
+            Assert.Equal(2, smoothed);
         }
     }
 }

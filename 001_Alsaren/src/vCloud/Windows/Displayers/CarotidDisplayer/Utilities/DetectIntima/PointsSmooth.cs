@@ -319,10 +319,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops short of the last two indexes. These appends copy those original
-                // points so the rebuilt list ends with the same last two points as the input.
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(lowerMeasureCarotidPoints.Take(count).Skip(tempNewPointList.Count));
 
                 lowerMeasureCarotidPoints.Clear();
                 lowerMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -381,11 +380,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops before the last three indexes, and these appends copy them over
-                // unchanged.
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 3]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(lowerMeasureCarotidPoints.Take(count).Skip(tempNewPointList.Count));
 
                 lowerMeasureCarotidPoints.Clear();
                 lowerMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -446,12 +443,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops before the last four indexes, and these appends copy them over
-                // unchanged.
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 4]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 3]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(lowerMeasureCarotidPoints.Take(count).Skip(tempNewPointList.Count));
 
                 lowerMeasureCarotidPoints.Clear();
                 lowerMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -514,13 +508,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops before the last five indexes, and these appends copy them over
-                // unchanged.
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 5]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 4]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 3]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(lowerMeasureCarotidPoints.Take(count).Skip(tempNewPointList.Count));
 
                 lowerMeasureCarotidPoints.Clear();
                 lowerMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -585,14 +575,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops before the last six indexes, and these appends copy them over
-                // unchanged.
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 6]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 5]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 4]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 3]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(lowerMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(lowerMeasureCarotidPoints.Take(count).Skip(tempNewPointList.Count));
 
                 lowerMeasureCarotidPoints.Clear();
                 lowerMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -731,10 +716,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops short of the last two indexes. These appends copy the original
-                // last two upper points.
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(upperMeasureCarotidPoints.Skip(tempNewPointList.Count));
 
                 upperMeasureCarotidPoints.Clear();
                 upperMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -789,11 +773,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops before the last three indexes, and these appends copy them over
-                // unchanged.
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 3]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(upperMeasureCarotidPoints.Skip(tempNewPointList.Count));
 
                 upperMeasureCarotidPoints.Clear();
                 upperMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -850,12 +832,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops before the last four indexes, and these appends copy them over
-                // unchanged.
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 4]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 3]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(upperMeasureCarotidPoints.Skip(tempNewPointList.Count));
 
                 upperMeasureCarotidPoints.Clear();
                 upperMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -914,13 +893,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops before the last five indexes, and these appends copy them over
-                // unchanged.
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 5]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 4]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 3]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(upperMeasureCarotidPoints.Skip(tempNewPointList.Count));
 
                 upperMeasureCarotidPoints.Clear();
                 upperMeasureCarotidPoints.AddRange(tempNewPointList);
@@ -981,14 +956,9 @@ namespace vCloud.Windows.Displayers.CarotidDisplayer.Utilities.DetectIntima
                     }
                 }
 
-                // The loop stops before the last six indexes, and these appends copy them over
-                // unchanged.
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 6]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 5]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 4]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 3]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 2]);
-                tempNewPointList.Add(upperMeasureCarotidPoints[count - 1]);
+                // The points past those already rebuilt are copied over unchanged, so a run rewritten
+                // up to the end is not added a second time.
+                tempNewPointList.AddRange(upperMeasureCarotidPoints.Skip(tempNewPointList.Count));
 
                 upperMeasureCarotidPoints.Clear();
                 upperMeasureCarotidPoints.AddRange(tempNewPointList);
