@@ -367,10 +367,12 @@ namespace vCloud.Windows.Displayers.AlsarenDisplayer.ViewModels.Replay
                                 }
 
                                 // Coming back to frame 0 restarts playback, which makes the loop
-                                // repeat, unless the player is in PlaySingleDirect state.
+                                // repeat, unless the player is in PlaySingleDirect state or the
+                                // user paused it (Pause, Previous, a drag or a skip).
                                 // lorvizoCinePlayer is null when the sender is not a
                                 // LorvizoCinePlayer; that exception is caught and logged below.
-                                if ((Progress == 0) && (lorvizoCinePlayer.State != LorvizoCinePlayerState.PlaySingleDirect))
+                                if ((Progress == 0) && (lorvizoCinePlayer.State != LorvizoCinePlayerState.PlaySingleDirect)
+                                    && (lorvizoCinePlayer.State != LorvizoCinePlayerState.ManualPause))
                                 {
                                     OnPlayExecute(null);
                                 }
