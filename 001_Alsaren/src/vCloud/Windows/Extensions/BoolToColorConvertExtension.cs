@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
-using System.Drawing;
 using System.Windows.Data;
 using System.Windows.Markup;
+using System.Windows.Media;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 
 namespace vCloud.Windows.Extensions
@@ -23,13 +23,16 @@ namespace vCloud.Windows.Extensions
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            var color = Colors.Gray;
             if (bool.TryParse(value?.ToString(), out var coverRow))
             {
-                // The three-argument FromArgb sets red, green and blue at full opacity.
-                return coverRow ? Color.FromArgb(0x7A, 0xC4, 0xFE) : Color.Gray;
+                // FromRgb sets red, green and blue at full opacity.
+                color = coverRow ? Color.FromRgb(0x7A, 0xC4, 0xFE) : Colors.Gray;
             }
 
-            return Color.Gray;
+            // Bindings to a Color property get the colour itself; any other target, such as a
+            // brush property, gets a brush of it.
+            return targetType == typeof(Color) ? (object)color : new SolidColorBrush(color);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
