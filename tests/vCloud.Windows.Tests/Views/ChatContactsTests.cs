@@ -86,5 +86,22 @@ namespace vCloud.Windows.Tests.Views
             Assert.Contains("hello bob", text.Content);
             Assert.True(_alice.Until(() => chat.Messages.SingleOrDefault() is MyTextMessageViewModel mine && mine.Text == "hello bob"));
         }
+
+        [Fact]
+        public void AFailedSearchLeavesTheSearchBarOpenForTheNextSearch()
+        {
+            ChatPageViewModel chatPage = null;
+            Assert.True(_alice.Until(() => (chatPage = _alice.MainPage.ChatPage) != null));
+            _alice.Ui(() => chatPage.ContactsTab.AddFriendCommand.Execute(null));
+            var addFriend = _alice.WaitShown<IAddFriendsPageViewModel, AddFriendsPageViewModel>();
+            // The server goes away, so the search's request fails.
+            _server.Server.Dispose();
+            _alice.Ui(() =>
+            {
+                addFriend.SearchViewModel.SearchBarText = "bob";
+                addFriend.SearchViewModel.SearchCommand.Execute(null);
+            });
+            Assert.True(_alice.Until(() => !addFriend.IsLoading && addFriend.SearchViewModel.IsEnabled));
+        }
     }
 }

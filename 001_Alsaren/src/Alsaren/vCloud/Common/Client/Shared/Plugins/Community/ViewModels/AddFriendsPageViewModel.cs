@@ -500,6 +500,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
             catch (Exception ex)
             {
                 Logger.WriteLineError($"Search friends error : {ex}");
+                IsLoading = false;
+                SearchViewModel.IsEnabled = true;
             }
         }
 
