@@ -58,6 +58,8 @@ namespace vCloud.Windows.Tests.Views
 
         public void Dispose()
         {
+            // The remote images' creator keeps the managers of the client that first used it, for the process.
+            typeof(Alsaren.vCloud.Common.Client.Shared.Managers.Report.LocalImageCreator).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             _server.Dispose();
         }
 
@@ -158,6 +160,34 @@ namespace vCloud.Windows.Tests.Views
                 doctor.Ui(() => review.Reports.Single().CopyCommand.Execute(null));
                 var qr = doctor.WaitShown<IReportQrCodePageViewModel, ReportQrCodePageViewModel>();
                 Assert.Equal(vCloud.Windows.Helpers.ImageHelper.CreateQrCodePng($"127.0.0.1:{_server.Server.Port}/{stored.Id}", 300), qr.QrCodeData);
+            }
+        }
+
+        [Fact]
+        public void APrintedReportOfANewEditorHoldsTheSelectedRemoteImage()
+        {
+            var frame = new byte[] { 0xFF, 0xD8, 1, 2, 3 };
+            File.WriteAllBytes(Path.Combine(_server.Folder, "files", "preview-1"), new byte[] { 9 });
+            using (var vid = new AlsarenImageData(Path.Combine(_server.Folder, "files", "vid-1"), OperationMode.Create))
+            {
+                vid.AddProbe(new AlsarenProbe("C5-2", AlsarenProbeType.Convex, new AlsarenApplication("abd", "abd0", "Abdomen", "General", false), 25));
+                vid.AddImage(new AlsarenImage(0, 2, 2, frame));
+            }
+            typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
+                ExamRecordViewModel row = null;
+                Assert.True(doctor.Until(() => (row = records.ExamRecords.SingleOrDefault()) != null));
+                doctor.Ui(() => records.SelectedExamRecord = row);
+                Assert.True(doctor.Until(() => records.ExamRecordDetail.ExamDatasViewModel.Groups.SelectMany(g => g.ExamDatas).Any()));
+                doctor.Ui(() => row.ReportCommand.Execute(null));
+                var editor = doctor.WaitShown<IReportEditorPageViewModel, ReportEditorPageViewModel>();
+                Assert.True(doctor.Until(() => !editor.IsBusy && editor.ImagesSection?.RemoteImages.Groups.SelectMany(g => g.ExamDatas).Count() == 1));
+                doctor.Ui(() => editor.ImagesSection.RemoteImages.Groups.SelectMany(g => g.ExamDatas).Single().IsSelected = true);
+                // Print prepares the report with the selected remote images downloaded.
+                editor.PrepareReport(true);
+                Assert.Equal(frame, editor.ReportViewModel.ImageSectionData.Single().ImageBuffer?.GetBytes());
             }
         }
 

@@ -321,10 +321,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Report.ViewModels
                     Type = ImageType.Remote,
                     ExamDataId = i.Id
                 }));
+                SelectedExamDatas = examDatas.ToList();
                 if(_downloadRemoteImages)
                     ProcessSelectedRemoteImages();
-
-                SelectedExamDatas = examDatas.ToList();
             }
         }
 
