@@ -5,6 +5,7 @@ using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
+using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using vCloud.Server;
 using vCloud.Windows.Tests.Common;
@@ -75,6 +76,23 @@ namespace vCloud.Windows.Tests.Views
                 Assert.Equal(LoginStatus.Success, tom.Login("tom", "t-pass", LoginSource.PersonalComputer));
                 Assert.True(tom.Teaching.LeaveClass("c-1").Result);
                 Assert.True(sue.Until(() => page.CourseStateMessage == "TeacherHasOffline"));
+            }
+        }
+
+        [Fact]
+        public void RotatingAPlayerInNormalModeTurnsTheScreenToLandscapeAndTheVideoFull()
+        {
+            using (var sue = new CloudClientRun(_server, "sue", "s-pass"))
+            {
+                LiveCourseViewModel player = null;
+                sue.Ui(() =>
+                {
+                    player = new LiveCourseViewModel("Terminal");
+                    player.RotateCommand.Execute(null);
+                });
+                Assert.Equal(ScreenStatus.Landscape, AppManager.Instance.GetManager<IScreenStatusManager>().CurrentScreenStatus);
+                Assert.True(player.IsFullScreen);
+                player.Dispose();
             }
         }
     }

@@ -181,9 +181,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
 
         private void RotateVideoScreen()
         {
-            // Asks the manager for the mode matching the current flag. The flag itself changes
-            // only when the manager raises ScreenStatusChanged.
-            _screenStatusManager?.ChangeScreenStatus(IsFullScreen ? ScreenStatus.Landscape : ScreenStatus.Portrait);
+            // Asks the manager for the other mode: landscape from normal, portrait from full
+            // screen. The flag itself changes only when the manager raises ScreenStatusChanged.
+            _screenStatusManager?.ChangeScreenStatus(IsFullScreen ? ScreenStatus.Portrait : ScreenStatus.Landscape);
         }
 
         private void HideOrShow()
