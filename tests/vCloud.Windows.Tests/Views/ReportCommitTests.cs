@@ -63,8 +63,10 @@ namespace vCloud.Windows.Tests.Views
             _server.Dispose();
         }
 
-        [Fact]
-        public async Task AReportWithAnImageAndATermIsCommittedFromTheRecordsPageListedThereAndReviewed()
+        /// <summary>
+        /// Writes r1's preview and its image data file of one frame, and gives the frame.
+        /// </summary>
+        private byte[] WriteRecordFiles()
         {
             var frame = new byte[] { 0xFF, 0xD8, 1, 2, 3 };
             File.WriteAllBytes(Path.Combine(_server.Folder, "files", "preview-1"), new byte[] { 9 });
@@ -76,6 +78,13 @@ namespace vCloud.Windows.Tests.Views
             // The client keeps the display server's address for the process (Lorvizo's static, from the first log-on);
             // other tests' servers came first in this one.
             typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            return frame;
+        }
+
+        [Fact]
+        public async Task AReportWithAnImageAndATermIsCommittedFromTheRecordsPageListedThereAndReviewed()
+        {
+            var frame = WriteRecordFiles();
             using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
             {
                 // The records page, the menu's first entry, lists the record; selected, it shows its exam data.
@@ -181,14 +190,7 @@ namespace vCloud.Windows.Tests.Views
         [Fact]
         public void APrintedReportOfANewEditorHoldsTheSelectedRemoteImage()
         {
-            var frame = new byte[] { 0xFF, 0xD8, 1, 2, 3 };
-            File.WriteAllBytes(Path.Combine(_server.Folder, "files", "preview-1"), new byte[] { 9 });
-            using (var vid = new AlsarenImageData(Path.Combine(_server.Folder, "files", "vid-1"), OperationMode.Create))
-            {
-                vid.AddProbe(new AlsarenProbe("C5-2", AlsarenProbeType.Convex, new AlsarenApplication("abd", "abd0", "Abdomen", "General", false), 25));
-                vid.AddImage(new AlsarenImage(0, 2, 2, frame));
-            }
-            typeof(Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient.Lorvizo).GetField("_displayServerUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            var frame = WriteRecordFiles();
             using (var doctor = new CloudClientRun(_server, "doctor", "secret"))
             {
                 var records = doctor.WaitShown<ILorvizoPageViewModel, LorvizoTabViewModel>();
