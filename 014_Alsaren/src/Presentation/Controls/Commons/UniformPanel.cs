@@ -66,6 +66,9 @@ namespace Alsaren.Presentation.Controls.Commons
                 // it.
                 int row = i / this.Columns;
                 sizeRow[row].Width += this.VisibleChildren[i].DesiredSize.Width;
+                // The height is taken at the cell width the child is arranged at, where wrapping
+                // content grows taller than its natural height.
+                this.VisibleChildren[i].Measure(new Size(sizeAvailable.Width / this.Columns, double.PositiveInfinity));
                 sizeRow[row].Height = Math.Max(sizeRow[row].Height, this.VisibleChildren[i].DesiredSize.Height);
             }
 
