@@ -1,9 +1,15 @@
+using System;
 using System.IO;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Collections;
 using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.CommentModule;
+using Alsaren.Modules.CommentModule.View;
+using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Foundation;
+using Alsaren.Tests.Models;
 using Xunit;
 
 namespace Alsaren.Tests.Measure
@@ -30,6 +36,22 @@ namespace Alsaren.Tests.Measure
                 var comments = ServiceManager.Instance.GetService<ICommentManager>();
                 ((IPostInitialize)comments).PostInitialize();
                 Assert.Equal(new[] { "Liver", "Kidney" }, comments.GetComments(application));
+            }
+        }
+
+        [Fact]
+        public void WithoutTheFontSizeSettingCommentsTakeTheDefaultSize()
+        {
+            using (var shipped = new ShippedStart())
+            {
+                shipped.Start();
+                // System settings of an older release, which had no comment font size.
+                ServiceManager.Instance.RegisterService(typeof(ISystemSettingManager), new InterfaceDouble<ISystemSettingManager>()
+                    .Answer("Parameters", new NamedList<ParameterBase>()).Object);
+
+                var fontSize = (CommentsFontSizeVM)Activator.CreateInstance(typeof(CommentsFontSizeVM), true);
+
+                Assert.Equal(21.333, fontSize.CommentFontSize);
             }
         }
     }

@@ -37,11 +37,11 @@ namespace Alsaren.Modules.CommentModule.View
         {
             ISystemSettingManager sm = ServiceManager.Instance.GetService<ISystemSettingManager>();
             ParameterBase fontSizeParameter = ((NamedList<string, ParameterBase>)sm.Parameters).TryGetItem("CommentFontSize");
-            // If the setting does not exist at creation, no handler is attached and
-            // CommentFontSize stays 0. The fallback is never applied in that case.
+            // The size is read at once, falling back when the setting does not exist; only an
+            // existing setting gets the handler.
+            OnCommentTextFontChanged(this, EventArgs.Empty);
             if (null != fontSizeParameter)
             {
-                OnCommentTextFontChanged(this, EventArgs.Empty);
                 fontSizeParameter.ValueChanged += OnCommentTextFontChanged;
             }
         }
