@@ -54,15 +54,8 @@ namespace Alsaren.Modules.FourD.View.MagicCut {
         }
 
         NativeArray ConvertToBitmapSource(int width, int height) {
-            // Closing and filling the figure only when the mask is requested turns the open trace
-            // into the area to erase.
-            if (this._geometry.Figures.Count > 0) {
-                this._geometry.Figures[0].IsClosed = true;
-                this._geometry.Figures[0].IsFilled = true;
-            }
-
-            // Rendering has to run on the main dispatcher, because the generator may be called
-            // from another thread.
+            // Closing the figure and rendering have to run on the main dispatcher, which owns the
+            // figure, because the generator may be called from another thread.
             var result = (NativeArray)ServiceManager.MainDispatcher.Invoke(DispatcherPriority.Render, new System.Func<Int32Size, NativeArray>(
                                 this.GenerateBitmap), new Int32Size(width, height));
 
@@ -71,6 +64,13 @@ namespace Alsaren.Modules.FourD.View.MagicCut {
         }
 
         NativeArray GenerateBitmap(Int32Size size) {
+            // Closing and filling the figure only when the mask is requested turns the open trace
+            // into the area to erase.
+            if (this._geometry.Figures.Count > 0) {
+                this._geometry.Figures[0].IsClosed = true;
+                this._geometry.Figures[0].IsFilled = true;
+            }
+
             bool reversed = false;
             var context = DataContext as LassoEraseRegionViewModel;
             if (context != null) {
