@@ -20,6 +20,7 @@ using Alsaren.Modules.MeasureModule.ItemMetas;
 using Alsaren.Modules.MeasureModule.Items;
 using Alsaren.Modules.MeasureModule.OBGraphs;
 using Alsaren.Modules.MeasureModule.Results;
+using Alsaren.Modules.MeasureModule.View.Config;
 using Alsaren.Modules.MeasureModule.View.Results;
 using Alsaren.Modules.RenderModule;
 using Xunit;
@@ -159,6 +160,18 @@ namespace Alsaren.Tests.Measure
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void AnArgumentWithoutAValueTakesTheChoicePickedInTheConfigWindow()
+        {
+            var arg = new MeasureParam("Method", null, DefinitionPriorityEnum.Root);
+            var choices = new MeasureParam("Method" + MeasureParam.ArgMetaPostfixKey, "Linear;Cubic", DefinitionPriorityEnum.Root);
+            var item = new ConfigurableArgItemVM(new ConfigurableArgItem(arg, choices));
+
+            item.Value = "Cubic";
+
+            Assert.Equal("Cubic", arg.Value);
         }
 
         [Fact]

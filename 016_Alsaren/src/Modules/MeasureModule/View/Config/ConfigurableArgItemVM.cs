@@ -28,11 +28,10 @@ namespace Alsaren.Modules.MeasureModule.View.Config
                 return _item.Value;
             }
 
-            // A write only goes through when the argument already holds a value; with a null
-            // current value the new value is dropped and no notification is raised.
+            // A null write (nothing picked) is dropped and no notification is raised.
             set
             {
-                if (_item.Value != null)
+                if (value != null)
                 {
                     _item.Value = value;
                     RaisePropertyChanged(() => Value);
