@@ -836,10 +836,9 @@ namespace Alsaren.Modules.RenderModule.View.Containers.Common
             {
                 var test = visualAreaControlBase.TranslatePoint(Region.TopLeft, scanImageControlBase);
                 var test2 = visualAreaControlBase.TranslatePoint(Region.BottomRight, scanImageControlBase);
-                // The third and fourth values are the normalized bottom-right coordinates, not a
-                // width and height, because Rect takes (x, y, width, height). For example, corners
-                // (100, 50) and (300, 250) on a 400x500 control give Rect(0.25, 0.1, 0.75, 0.5).
-                var visualAreaRectOnScanImage = new Rect(test.X / scanImageControlBase.ActualWidth, test.Y / scanImageControlBase.ActualHeight, test2.X / scanImageControlBase.ActualWidth, test2.Y / scanImageControlBase.ActualHeight);
+                // The rect spans the two corners, normalized to the scan image. For example, corners
+                // (100, 50) and (300, 250) on a 400x500 control give Rect(0.25, 0.1, 0.5, 0.4).
+                var visualAreaRectOnScanImage = new Rect(new Point(test.X / scanImageControlBase.ActualWidth, test.Y / scanImageControlBase.ActualHeight), new Point(test2.X / scanImageControlBase.ActualWidth, test2.Y / scanImageControlBase.ActualHeight));
                 return visualAreaRectOnScanImage;
             }
 
