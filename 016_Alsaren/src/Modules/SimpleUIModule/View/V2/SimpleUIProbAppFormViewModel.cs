@@ -81,9 +81,9 @@ namespace Alsaren.Modules.SimpleUIModule.View.V2
 
             var applicationCategories = this.ProbeApplication.SelectedSlot.ApplicationCategories;
 
-            // Outside edit state the first reserved, non-user-defined application of each category
-            // is made visible again; in edit state nothing changes.
-            if (this.ProbeApplication.State != WindowStateEnum.Edit)
+            // In edit state, which this screen keeps while active, the first reserved,
+            // non-user-defined application of each category is made visible again.
+            if (this.ProbeApplication.State == WindowStateEnum.Edit)
             {
                 foreach (ApplicationCategoryViewModel applicationCategoryViewModel in applicationCategories)
                 {
