@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces.Data;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Community.Interfaces;
@@ -102,6 +103,61 @@ namespace vCloud.Windows.Tests.Views
                 addFriend.SearchViewModel.SearchCommand.Execute(null);
             });
             Assert.True(_alice.Until(() => !addFriend.IsLoading && addFriend.SearchViewModel.IsEnabled));
+        }
+
+        [Fact]
+        public void AScannedAccountCodeWhoseSearchFailsThrowsNothingOut()
+        {
+            ChatPageViewModel chatPage = null;
+            Assert.True(_alice.Until(() => (chatPage = _alice.MainPage.ChatPage) != null));
+            _alice.Ui(() => chatPage.ContactsTab.AddFriendCommand.Execute(null));
+            var addFriend = _alice.WaitShown<IAddFriendsPageViewModel, AddFriendsPageViewModel>();
+            // The server goes away, so the search by the scanned name fails.
+            _server.Server.Dispose();
+
+            Assert.Null(ThrownOut(() => addFriend.OnScanAccountQrcode("acc-b", "bob")));
+            Assert.Null(ThrownOut(() => chatPage.OnScanAccountQrcode("acc-b", "bob")));
+        }
+
+        /// <summary>
+        /// What the async void method started by scan throws out of itself (to its context), or null once it ends.
+        /// </summary>
+        private static Exception ThrownOut(Action scan)
+        {
+            var context = new EndingContext();
+            var before = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                scan();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(before);
+            }
+            Assert.True(context.Ended.Wait(10000));
+            return context.Thrown;
+        }
+
+        private sealed class EndingContext : SynchronizationContext
+        {
+            public ManualResetEventSlim Ended { get; } = new ManualResetEventSlim();
+
+            public Exception Thrown { get; private set; }
+
+            public override void OperationCompleted() => Ended.Set();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                try
+                {
+                    d(state);
+                }
+                catch (Exception e)
+                {
+                    Thrown = e;
+                }
+            }
         }
     }
 }

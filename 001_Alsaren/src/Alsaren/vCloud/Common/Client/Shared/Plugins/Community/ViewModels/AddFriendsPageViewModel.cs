@@ -209,29 +209,36 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
 
         public async void OnScanAccountQrcode(string accountId, string accountName)
         {
-            IEnumerable<LocalUserAddress> users = await _contactsManager.SearchUserAddress(accountName);
-            // The name search can return several accounts. Only the one whose Id matches the
-            // scanned code is shown, and no match produces the "AccountNotExist" hint.
-            LocalUserAddress user = users.FirstOrDefault(x => x.Id == accountId);
-            IUIManager uiManager = AppManager.Instance.GetManager<IUIManager>();
-            if (user != null)
+            try
             {
-                byte[] imageData;
-                // An empty avatar array means the user has no avatar, so the default avatar is
-                // shown instead.
-                if (user.SmallAvatar.Any())
+                IEnumerable<LocalUserAddress> users = await _contactsManager.SearchUserAddress(accountName);
+                // The name search can return several accounts. Only the one whose Id matches the
+                // scanned code is shown, and no match produces the "AccountNotExist" hint.
+                LocalUserAddress user = users.FirstOrDefault(x => x.Id == accountId);
+                IUIManager uiManager = AppManager.Instance.GetManager<IUIManager>();
+                if (user != null)
                 {
-                    imageData = user.SmallAvatar;
+                    byte[] imageData;
+                    // An empty avatar array means the user has no avatar, so the default avatar is
+                    // shown instead.
+                    if (user.SmallAvatar.Any())
+                    {
+                        imageData = user.SmallAvatar;
+                    }
+                    else
+                    {
+                        imageData = LoadImageHelper.LoadDefaultUserAvatar();
+                    }
+                    await uiManager.ShowPageAsync<IContactProfilePageViewModel>(new ContactProfilePageViewModel(accountId, accountName, imageData, false));
                 }
                 else
                 {
-                    imageData = LoadImageHelper.LoadDefaultUserAvatar();
+                    uiManager.ShowHintMessage("AccountNotExist");
                 }
-                await uiManager.ShowPageAsync<IContactProfilePageViewModel>(new ContactProfilePageViewModel(accountId, accountName, imageData, false));
             }
-            else
+            catch (Exception e)
             {
-                uiManager.ShowHintMessage("AccountNotExist");
+                Logger.WriteLineError($"Scan account qrcode error : {e}");
             }
         }
 

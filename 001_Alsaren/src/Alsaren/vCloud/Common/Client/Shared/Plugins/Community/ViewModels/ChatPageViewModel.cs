@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Alsaren.IUS.Common.Log;
 using Alsaren.vCloud.Common.Client.Shared.Common.Utilities;
 using Alsaren.vCloud.Common.Client.Shared.Common.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
@@ -40,19 +41,26 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Community.ViewModels
         /// </summary>
         public async void OnScanAccountQrcode(string accountId, string accountName)
         {
-            var userAddress = (await _contactsManager.SearchUserAddress(accountName)).FirstOrDefault(x => x.Id == accountId);
-            var uiManager = AppManager.Instance.GetManager<IUIManager>();
-            if (userAddress != null)
+            try
             {
-                // A null or empty avatar is replaced by the default user image.
-                var smallAvatar = userAddress.SmallAvatar != null && userAddress.SmallAvatar.Any() ? userAddress.SmallAvatar : LoadImageHelper.LoadDefaultUserAvatar();
-                await uiManager.ShowPageAsync<IContactProfilePageViewModel>(new ContactProfilePageViewModel(accountId, accountName, smallAvatar as byte[],false), false);
+                var userAddress = (await _contactsManager.SearchUserAddress(accountName)).FirstOrDefault(x => x.Id == accountId);
+                var uiManager = AppManager.Instance.GetManager<IUIManager>();
+                if (userAddress != null)
+                {
+                    // A null or empty avatar is replaced by the default user image.
+                    var smallAvatar = userAddress.SmallAvatar != null && userAddress.SmallAvatar.Any() ? userAddress.SmallAvatar : LoadImageHelper.LoadDefaultUserAvatar();
+                    await uiManager.ShowPageAsync<IContactProfilePageViewModel>(new ContactProfilePageViewModel(accountId, accountName, smallAvatar as byte[],false), false);
+                }
+                else
+                {
+                    // Shown when no search result carries the scanned Id, including when the search
+                    // returns nothing.
+                    uiManager.ShowHintMessage("AccountNotExist");
+                }
             }
-            else
+            catch (Exception e)
             {
-                // Shown when no search result carries the scanned Id, including when the search
-                // returns nothing.
-                uiManager.ShowHintMessage("AccountNotExist");
+                Logger.WriteLineError($"Scan account qrcode error : {e}");
             }
         }
     }
