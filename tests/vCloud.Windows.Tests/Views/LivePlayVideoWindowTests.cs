@@ -78,5 +78,17 @@ namespace vCloud.Windows.Tests.Views
                 Assert.True(doctor.Until(() => !player.IsLive && string.IsNullOrEmpty(live.PlayingTerminalId)));
             }
         }
+
+        [Fact]
+        public void OpeningATerminalNotAssignedNorSharedIsRefused()
+        {
+            using (new CloudClientRun(_server, "doctor", "secret"))
+            using (var nurse = new ClientManager())
+            {
+                Assert.Equal(LoginStatus.Success, nurse.Login("nurse", "pass", LoginSource.PersonalComputer));
+
+                Assert.False(nurse.Live.PlayLiveVideoAsync("t1", LoginSource.PersonalComputer).Result);
+            }
+        }
     }
 }

@@ -63,9 +63,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         public async Task<bool> PlayLiveVideoAsync(string terminalId, LoginSource source)
         {
             var response = await _clientLeaf?.SendAsync(new OpenVideoRequest(_accountId, terminalId, source), 10000);
-            // Success only means the server sent a result message; the result code itself is not
-            // checked.
-            if (response != null && ResultMessage.Convert(response) != null)
+            // Success only means the server answered with the OK result; an error result is a failure.
+            if (response != null && ResultMessage.Convert(response) == CCR.OK)
             {
                 return true;
             }
@@ -78,7 +77,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         public async Task<bool> CloseLiveVideoAsync(string terminalId, LoginSource loginSource)
         {
             var response = await _clientLeaf.SendAsync(new CloseVideoRequest(_accountId, terminalId, loginSource), 10000);
-            if (response != null && ResultMessage.Convert(response) != null)
+            if (response != null && ResultMessage.Convert(response) == CCR.OK)
             {
                 return true;
             }
