@@ -44,8 +44,8 @@ namespace vCloud.Windows.Views.Live
         /// <summary>
         /// Always clears the last frame first. Going live subscribes to frames from the current
         /// DataContext and shows the loading indicator until the first frame is drawn. Going
-        /// offline unsubscribes from the current DataContext, so a model swapped in while live
-        /// keeps the old one subscribed.
+        /// offline unsubscribes the model subscribed when going live, even if the DataContext
+        /// has been swapped meanwhile.
         /// </summary>
         public void IsLiveChange()
         {
@@ -62,7 +62,6 @@ namespace vCloud.Windows.Views.Live
             }
             else
             {
-                _viewModel = DataContext as TerminalPlayerViewModel;
                 if (_viewModel != null)
                 {
                     _viewModel.TerminalFrameDataReceived -= OnTerminalFrameDataReceived;
