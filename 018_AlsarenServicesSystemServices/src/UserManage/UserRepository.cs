@@ -225,6 +225,11 @@ namespace Alsaren.Services.SystemServices.UserManage
         /// <returns>返回是否登陆成功</returns>
         public bool Logon(string userName, SecureString password)
         {
+            if (!IsUserNameValid(userName))
+            {
+                return false;
+            }
+
             using (var securePassword = new SecureString())
             {
                 var pwd = this.AvailableUsers.First(x => x.UserName == userName).Password;

@@ -57,6 +57,12 @@ namespace Alsaren.Tests.SystemServices
             Assert.True(repository.Logon("admin", Secure("admin")));
         }
 
+        [Fact]
+        public void LogonRefusesAnUnknownUser()
+        {
+            Assert.False(new UserRepository().Logon("nobody", Secure("admin")));
+        }
+
         private static SecureString Secure(string text)
         {
             var secure = new SecureString();
