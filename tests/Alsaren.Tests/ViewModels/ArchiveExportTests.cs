@@ -3,11 +3,16 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Collections;
+using Alsaren.Infrastructure.Enums;
 using Alsaren.Modules.ArchiveModule;
+using Alsaren.Modules.ArchiveModule.Exporters.V2;
 using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Presentation.ViewModels.Archive.Archive;
+using Alsaren.Presentation.ViewModels.StatusInfoModule;
 using Alsaren.Services.StorageVolumeService;
 using Alsaren.Tests.Foundation;
 using Alsaren.Tests.Models;
@@ -22,6 +27,7 @@ namespace Alsaren.Tests.ViewModels
     /// IDeviceManager is doubled: its implementation needs WPF's printing (System.Printing's PageOrientation).
     /// IArchiveService is doubled: its ShowView opens the window through the UI service, which needs
     /// PresentationFramework (Mono aborts making even a proxy of it).
+    /// A running export's question, shown in the status bar's export list, passes the user's answer on to the export.
     /// </summary>
     [Collection("Foundation statics")]
     public class ArchiveExportTests : IDisposable
@@ -92,6 +98,24 @@ namespace Alsaren.Tests.ViewModels
                 // the user folder is shared by the test run, and other panels read the order from it
                 File.Delete(Path.Combine(ServiceManager.UserDefinedPath, "ExportMedias.ini"));
             }
+        }
+
+        [Fact]
+        public void AnExportsYesNoCancelQuestionPassesACancelAnswerOnToTheJob()
+        {
+            var status = new ExportStatus("Export", s => { });
+            var item = new ExportItemViewModel(status);
+            var asked = new ManualResetEvent(false);
+            status.QueryInput += (s, e) => asked.Set();
+            // the export's thread asks and waits for the user's answer
+            var answer = Task.Run(() => status.AskInput("Export", "Replace the files?", WizardButtonEnum.Yes | WizardButtonEnum.No | WizardButtonEnum.Cancel));
+            Assert.True(asked.WaitOne(TimeSpan.FromSeconds(10)));
+            Assert.Equal(MessageBoxButtonEnum.YesNoCancel, item.PromptMessage.Button);
+
+            item.Continue(MessageBoxResultExtend.Cancel);
+
+            Assert.True(answer.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(WizardButtonEnum.Cancel, answer.Result);
         }
     }
 }

@@ -108,7 +108,7 @@ namespace Alsaren.Presentation.ViewModels.StatusInfoModule
         public PromptMessage PromptMessage { get; private set; }
 
         /// <summary>
-        /// Only Yes and No are passed on to the job. Any other result, Cancel included, throws.
+        /// Yes, No and Cancel are passed on to the job. Any other result throws.
         /// </summary>
         public void Continue(MessageBoxResultExtend result)
         {
@@ -119,6 +119,10 @@ namespace Alsaren.Presentation.ViewModels.StatusInfoModule
             else if (result == MessageBoxResultExtend.No)
             {
                 _item.Continue(WizardButtonEnum.No);
+            }
+            else if (result == MessageBoxResultExtend.Cancel)
+            {
+                _item.Continue(WizardButtonEnum.Cancel);
             }
             else
             {
