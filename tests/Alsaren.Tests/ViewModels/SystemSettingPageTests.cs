@@ -9,7 +9,7 @@ using Xunit;
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// A system-setting page has a control for each shipped setting and saves it.
+    /// A system-setting page has a control for each shipped setting and saves it; the about page shows its versions.
     /// </summary>
     [Collection("Foundation statics")]
     public class SystemSettingPageTests
@@ -29,6 +29,21 @@ namespace Alsaren.Tests.ViewModels
                 page.ResultWindowPosition.Index = page.ResultWindowPosition.Values.IndexOf("RB");
                 Assert.True(page.Save());
                 Assert.Equal("RB", shipped.Manager.Parameters["Location"].GetAsString());
+            }
+        }
+
+        [Fact]
+        public void TheAboutPageShowsItsVersionsWithoutAProbeManager()
+        {
+            using (var settings = new ModelSettings())
+            using (var shipped = new ShippedSettings(settings))
+            {
+                settings.Services.RegisterService(typeof(ILicenseManager), new InterfaceDouble<ILicenseManager>().Answer("DongleId", "D-1").Object);
+
+                var page = new AboutSettingsViewModel("About", null);
+
+                Assert.Equal("D-1", page.DongleId.Value);
+                Assert.True(string.IsNullOrEmpty(page.ProbeIpn.Value));
             }
         }
     }

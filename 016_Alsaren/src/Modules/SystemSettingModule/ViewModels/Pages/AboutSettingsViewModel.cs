@@ -350,9 +350,9 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Pages
                 {
                     slot.ProbeStateChanged += OnProbeStateChanged;
                 }
-            }
 
-            OnProbeStateChanged(null, EventArgs.Empty);
+                OnProbeStateChanged(null, EventArgs.Empty);
+            }
         }
 
         /// <summary>
