@@ -4,10 +4,15 @@ using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Infrastructure.Interfaces;
 using Alsaren.Models.Base;
+using Alsaren.Models.Base.Modes;
+using Alsaren.Models.Base.Visuals;
+using Alsaren.Models.SpecificImpl.Modes;
 using Alsaren.Modules.ArchiveModule;
 using Alsaren.Modules.CommentModule;
 using Alsaren.Modules.ProbApplicationModule;
 using Alsaren.Modules.TouchPanelModule;
+using Alsaren.Modules.TouchPanelModule.Speech.SpeechAction;
+using Alsaren.Services.InputServices;
 using Alsaren.Services.InputServices.CustomEventArgs;
 using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Foundation;
@@ -17,7 +22,8 @@ using Xunit;
 namespace Alsaren.Tests.TouchPanel
 {
     /// <summary>
-    /// The touch panel's command buttons over the services of the workstation's start, and its spin buttons.
+    /// The touch panel's command buttons over the services of the workstation's start, its spin buttons, and the speech
+    /// mode commands, which press the mode keys of the active image.
     /// The probe service, the system settings and the comment manager are doubled where their buttons open a
     /// window: they open it through IUiService, whose interface Mono can't load (PresentationFramework's Window).
     /// </summary>
@@ -81,6 +87,27 @@ namespace Alsaren.Tests.TouchPanel
             Assert.Equal(new[] { -1, 0 }, new[] { pressed[0].Value, pressed[1].Value });
             Assert.Equal(new[] { true, false }, new[] { pressed[0].KeyDown, pressed[1].KeyDown });
             Assert.Throws<ArgumentException>(() => trigger.Handle(2, true));
+        }
+
+        [Fact]
+        public void TheSpokenHarmonicCommandKeepsHarmonicTissueOnUnderAColourFlow()
+        {
+            using (var settings = new ModelSettings())
+            {
+                var pressed = new List<ManagedParamIds>();
+                var visual = new InterfaceDouble<IVisual>();
+                visual.Answer("Tissue", new HarMode("Har", visual.Object, new InterfaceDouble<IModeMeta>().Object))
+                    .Answer("Flow", new InterfaceDouble<IMode>().Object);
+                var scanImage = new InterfaceDouble<IScanImage>().Answer("ActiveVisual", visual.Object).Object;
+                settings.Services.RegisterService(typeof(IProbeManager), new InterfaceDouble<IProbeManager>().Answer("ScanImage", scanImage).Object);
+                settings.Services.RegisterService(typeof(IHardkeyboardService), new InterfaceDouble<IHardkeyboardService>()
+                    .Answer("ExecuteAction", args => { pressed.Add((ManagedParamIds)args[0]); return null; }).Object);
+
+                // the HAR key toggles: pressed on harmonic tissue it would go back to B
+                new ModeAction("HAR").ExcuteAction();
+
+                Assert.Empty(pressed);
+            }
         }
     }
 }

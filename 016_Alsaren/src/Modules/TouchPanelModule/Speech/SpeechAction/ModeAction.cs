@@ -70,8 +70,8 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
                     break;
                 case "HAR":
                     // With no overlays, HAR is pressed only from plain 2D, so an active harmonic
-                    // mode is not toggled off. With overlays present, the key is pressed
-                    // unconditionally.
+                    // mode is not toggled off. With overlays present, the key is pressed unless
+                    // harmonic tissue is already active.
                     if (probeManager.ScanImage.ActiveVisual.Flow == null&&probeManager.ScanImage.ActiveVisual.Doppler==null&&probeManager.ScanImage.ActiveVisual.TissueTimeMotion==null)
                     {
                         if (probeManager.ScanImage.ActiveVisual.Tissue is TwoDMode)
@@ -80,7 +80,7 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
                             IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
                         }
                     }
-                    else
+                    else if (!(probeManager.ScanImage.ActiveVisual.Tissue is HarMode))
                     {
                         _hardkeyboard.ExecuteAction(ManagedParamIds.KeyboardHarmonic,0,false,false);
                         IdleHelper.UnsafeWait(1, DispatcherPriority.Background);
