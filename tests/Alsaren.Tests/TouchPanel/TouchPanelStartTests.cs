@@ -6,6 +6,7 @@ using System.Threading;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base;
 using Alsaren.Models.SpecificImpl.Functions;
+using Alsaren.Models.TView;
 using Alsaren.Modules.TouchPanelModule.ModeViewModels;
 using Alsaren.Presentation.Shell.Startup;
 using Alsaren.Tests.Foundation;
@@ -71,6 +72,21 @@ namespace Alsaren.Tests.TouchPanel
             // no probe plugged in: the frozen image's cine button and the biopsy guides stay hidden
             Assert.False(buttons["Cine/Single"].IsVisible);
             Assert.False(buttons["Biopsy"].IsVisible);
+        }
+
+        [Fact]
+        public void EachTViewSwitchShowsTheStateOfItsOwnImage()
+        {
+            new Bootstrapper(Path.Combine(_root, "bin")).Start(Enumerable.Empty<ServiceRegistration>());
+            var manager = ServiceManager.Instance.GetService<IProbeManager>();
+            var modes = new ModesContainer();
+            modes.Initialize(manager);
+            var tView = (TViewFunction)manager.ScanImage.LiveVisual.SupportedFunctions["TViewFunction"];
+
+            tView.TissueTViewOn = true;
+
+            Assert.Equal("True", modes.Funtions["TissueTView"].Display);
+            Assert.Equal("False", modes.Funtions["FlowTView"].Display);
         }
     }
 }

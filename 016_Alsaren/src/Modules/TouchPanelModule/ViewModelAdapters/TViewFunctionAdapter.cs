@@ -68,9 +68,9 @@ namespace Alsaren.Modules.TouchPanelModule.ViewModelAdapters
 
         private void OnTViewStateChanged(object sender, TViewStateChangeEventArgs e)
         {
-            // The mode comes from the event arguments, but Index below uses _modeType; the two
-            // agree only when the event concerns this adapter's mode.
-            bool on = e.ModeType == ModeTypeEnum.Tissue ? _function.TissueTViewOn : _function.FlowTViewOn;
+            // The on state is this adapter's own mode's, as Index below is, whichever mode the
+            // event concerns.
+            bool on = _modeType == ModeTypeEnum.Tissue ? _function.TissueTViewOn : _function.FlowTViewOn;
             TargetViewModel.UpdateValue(on.ToString(CultureInfo.InvariantCulture), Index);
         }
 
