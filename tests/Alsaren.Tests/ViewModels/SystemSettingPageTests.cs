@@ -1,6 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using Alsaren.Modules.PrintModule;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Pages;
+using Alsaren.Modules.SystemSettingModule.ViewModels.Print;
 using Alsaren.Modules.SystemSettingModule.ViewModels.Specials;
+using Alsaren.Services.StorageVolumeService;
 using Alsaren.Services.SystemServices;
 using Alsaren.Tests.Models;
 using Alsaren.Tests.SystemServices;
@@ -9,7 +14,8 @@ using Xunit;
 namespace Alsaren.Tests.ViewModels
 {
     /// <summary>
-    /// A system-setting page has a control for each shipped setting and saves it; the about page shows its versions.
+    /// A system-setting page has a control for each shipped setting and saves it; the about page shows its versions,
+    /// and the print key's printer dialog follows the printers plugged in only while it is shown.
     /// </summary>
     [Collection("Foundation statics")]
     public class SystemSettingPageTests
@@ -44,6 +50,28 @@ namespace Alsaren.Tests.ViewModels
 
                 Assert.Equal("D-1", page.DongleId.Value);
                 Assert.True(string.IsNullOrEmpty(page.ProbeIpn.Value));
+            }
+        }
+
+        [Fact]
+        public void TheClosedPrinterDialogLetsGoOfThePrinterChangesAndTakesThemAgainWhenShown()
+        {
+            using (var settings = new ModelSettings())
+            {
+                var handlers = new List<Delegate>();
+                settings.Services.RegisterService(typeof(IDeviceManager), new InterfaceDouble<IDeviceManager>()
+                    .Answer("add_PrinterChanged", args => { handlers.Add((Delegate)args[0]); return null; })
+                    .Answer("remove_PrinterChanged", args => { handlers.Remove((Delegate)args[0]); return null; }).Object);
+                settings.Services.RegisterService(typeof(IPrintService), new InterfaceDouble<IPrintService>().Object);
+                var dialog = new PrinterSettingsViewModel();
+
+                // the UI service shows the dialog, closes it, and shows it again from the print key's details
+                dialog.OnActive();
+                Assert.Single(handlers);
+                dialog.OnDeActive();
+                Assert.Empty(handlers);
+                dialog.OnActive();
+                Assert.Single(handlers);
             }
         }
     }

@@ -118,9 +118,24 @@ namespace Alsaren.Modules.SystemSettingModule.ViewModels.Print
             this.Cancel.Description = "Back";
             this.Submit.Description = "ExtendedKeyConfirm";
             Alsaren.Services.StorageVolumeService.IDeviceManager manager = ServiceManager.Instance.GetService<Alsaren.Services.StorageVolumeService.IDeviceManager>();
-            // The handler is never removed here, so the device manager keeps this view model alive
-            // and keeps calling it after the dialog closes.
+            // OnDeActive removes the handler when the dialog closes and OnActive takes it again when
+            // the dialog shows, so the device manager does not keep a closed dialog alive.
             manager.PrinterChanged += DeviceOnPrinterChanged;
+        }
+
+        public override void OnActive()
+        {
+            base.OnActive();
+            var manager = ServiceManager.Instance.GetService<Alsaren.Services.StorageVolumeService.IDeviceManager>();
+            // Removed first, since the constructor has already added it for the first showing.
+            manager.PrinterChanged -= DeviceOnPrinterChanged;
+            manager.PrinterChanged += DeviceOnPrinterChanged;
+        }
+
+        public override void OnDeActive()
+        {
+            ServiceManager.Instance.GetService<Alsaren.Services.StorageVolumeService.IDeviceManager>().PrinterChanged -= DeviceOnPrinterChanged;
+            base.OnDeActive();
         }
 
         /// <summary>
