@@ -831,6 +831,7 @@ namespace Alsaren.Modules.Dicom
                     // and timeout failures are mapped to the MPPS exception types shown in the
                     // status bar.
                     _mppsItem.Complete();
+                    _mppsItem = null;
                 }
                 catch (SocketException)
                 {

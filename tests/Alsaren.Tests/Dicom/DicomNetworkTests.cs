@@ -13,6 +13,7 @@ using Alsaren.Models.Base;
 using Alsaren.Models.Base.ImageStorage;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Models.Base.Visuals;
+using Alsaren.Models.Dicom.Network.Scu.MPPS;
 using Alsaren.Models.Dicom.Storage;
 using Alsaren.Modules.Dicom;
 using Alsaren.Modules.ExamInfoModule;
@@ -103,6 +104,20 @@ namespace Alsaren.Tests.Dicom
             var bytes = File.ReadAllBytes(Directory.GetFiles(received).Single());
             Assert.Equal("DICM", Encoding.ASCII.GetString(bytes, 128, 4));
             Assert.Contains("Doe^John", Encoding.ASCII.GetString(bytes));
+        }
+
+        [Fact]
+        public void ACompletedProcedureIsNotCompletedAgainByTheNextClose()
+        {
+            // The next exam fails the worklist check, so no new item replaces the completed one.
+            var completions = 0;
+            var item = new InterfaceDouble<IMppsItem>().Answer("Complete", args => { completions++; return null; }).Object;
+            typeof(DicomServiceImpl).GetField("_mppsItem", Private).SetValue(_service, item);
+
+            _service.CloseMppsRequest();
+            _service.CloseMppsRequest();
+
+            Assert.Equal(1, completions);
         }
 
         private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
