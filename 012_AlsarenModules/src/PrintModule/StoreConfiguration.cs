@@ -239,9 +239,9 @@ namespace Alsaren.Modules.PrintModule
 
             set
             {
-                // While the destination is the local machine the flag cannot be changed, so it
-                // stays at whatever StoreDestination set on entering that mode.
-                if (value != _keepFileOnLocalMachine && StoreDestination != StoreDestinationEnum.LocalMachine)
+                // While the destination is the local machine the flag can only be turned on, so it
+                // stays true once StoreDestination sets it on entering that mode.
+                if (value != _keepFileOnLocalMachine && (value || StoreDestination != StoreDestinationEnum.LocalMachine))
                 {
                     _keepFileOnLocalMachine = value;
                     OnValueChanged(StoreConfigurationEntity.KeepFileOnLocalMachine);
@@ -281,8 +281,8 @@ namespace Alsaren.Modules.PrintModule
             }
 
             // Order matters: FileFormat is set to Dcm before the format list shrinks, and
-            // KeepFileOnLocalMachine is set while the destination is still local so the guard in
-            // its setter lets it through.
+            // KeepFileOnLocalMachine is set to true once the destination is local, which the guard
+            // in its setter lets through.
             set
             {
                 if (_storeDestination != value)

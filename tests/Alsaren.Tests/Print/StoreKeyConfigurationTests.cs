@@ -55,5 +55,19 @@ namespace Alsaren.Tests.Print
                 Assert.Equal(StoreFileFormat.AviOrImage, old.FileFormat);
             }
         }
+
+        [Fact]
+        public void MovingFromAServerToTheLocalMachineKeepsTheFileThere()
+        {
+            using (var shipped = new ShippedStart())
+            {
+                shipped.Start();
+                var configuration = new StoreConfiguration { StoreDestination = StoreDestinationEnum.DicomServer, KeepFileOnLocalMachine = false };
+
+                configuration.StoreDestination = StoreDestinationEnum.LocalMachine;
+
+                Assert.True(configuration.KeepFileOnLocalMachine);
+            }
+        }
     }
 }
