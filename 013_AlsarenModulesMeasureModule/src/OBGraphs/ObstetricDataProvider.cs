@@ -557,9 +557,9 @@ namespace Alsaren.Modules.MeasureModule.OBGraphs
 
         private Dictionary<string, List<OBTableDescription>> UpdateOBTables(OBTableCategory category, Dictionary<string, List<OBTableDescription>> rootTablesDict)
         {
-            // The copy is shallow. The lists are the root lists themselves, so adding user tables
-            // to an existing author also changes the root lists.
-            var tablesDict = rootTablesDict.ToDictionary(x => x.Key, x => x.Value);
+            // The lists are copied, so adding user tables to an existing author leaves the root
+            // lists as they were loaded.
+            var tablesDict = rootTablesDict.ToDictionary(x => x.Key, x => x.Value.ToList());
 
             //加载userdefined
             var userFoler = Path.Combine(ServiceManager.UserDefinedPath, ResourceManager.GetValue("PathManager", "OBTableFolder", "OBTables"));

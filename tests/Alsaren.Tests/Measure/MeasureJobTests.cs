@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Alsaren.DataTypes;
+using Alsaren.Infrastructure;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.Measure;
 using Alsaren.Infrastructure.Enums;
@@ -178,6 +179,29 @@ namespace Alsaren.Tests.Measure
             var table = new OBTable(Enumerable.Empty<OBTable.TableLine>(), new Dictionary<string, Unit> { { "MEAS", Unit.g }, { "MEAN", Unit.week }, { "SD", Unit.g } }) { TableType = TableType.SD };
             float percentile, limitation;
             Assert.Equal(GrowthIndexValueStatus.Failed, _setup.Service.ObstetricDataProvider.TryLookupPercentileFromTable(table, 300, Unit.g, 140, out percentile, out limitation));
+        }
+
+        [Fact]
+        public void AUserGrowthTableIsGoneOnceItIsDeleted()
+        {
+            // The user's own CRL table under Hadlock, who has shipped GA tables too (etc/OBTables/GA).
+            var provider = _setup.Service.ObstetricDataProvider;
+            var file = Path.Combine(ServiceManager.UserDefinedPath, "OBTables", "GA", "CRL", "Hadlock.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, string.Empty);
+            try
+            {
+                provider.UpdateOBTables();
+                Assert.True(provider.TableExists(OBTableCategory.GA, "Hadlock", "CRL"));
+            }
+            finally
+            {
+                // the user folder is shared by the test run
+                File.Delete(file);
+            }
+
+            provider.UpdateOBTables();
+            Assert.False(provider.TableExists(OBTableCategory.GA, "Hadlock", "CRL"));
         }
     }
 }
