@@ -11,6 +11,7 @@ using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Tests.Foundation;
+using Alsaren.Tests.Models;
 using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
 using PatientInfo = Alsaren.Modules.ExamInfoModule.PatientInfo;
 using Alsaren.Models.Base.Parameters;
@@ -179,6 +180,33 @@ namespace Alsaren.Tests.Measure
             var table = new OBTable(Enumerable.Empty<OBTable.TableLine>(), new Dictionary<string, Unit> { { "MEAS", Unit.g }, { "MEAN", Unit.week }, { "SD", Unit.g } }) { TableType = TableType.SD };
             float percentile, limitation;
             Assert.Equal(GrowthIndexValueStatus.Failed, _setup.Service.ObstetricDataProvider.TryLookupPercentileFromTable(table, 300, Unit.g, 140, out percentile, out limitation));
+        }
+
+        [Fact]
+        public void TheLeftVentricleMassIndexesAreMassesPerBodySurface()
+        {
+            // The tissue LV study with every result it offers chosen; its six lines (IVSd, LVIDd, ...) each 2 cm.
+            var lv = _setup.Item(_setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager)), "Tissue", "LV Study");
+            var calculator = ((MeasureItem)((TopItem)lv).AssociatedItem).Calculator;
+            calculator.EnableOutputs(calculator.AvailableOutputs.ToList(), true);
+            // The study reads the exam's BSA through the active visual's clip image, a type Mono can't load (its
+            // PresentationCore thumbnail): the service's settings are doubled to answer the default BSA.
+            var settings = new InterfaceDouble<IMeasurementSettings>().Answer("GetCurrentExamBSA", 1.8f).Answer("ResultDigits", 2).Object;
+            _setup.Settings.Services.RegisterService(typeof(IMeasureService), new InterfaceDouble<IMeasureService>().Answer("Settings", settings)
+                .Answer("Results", _setup.Service.Results).Answer("ObstetricDataProvider", _setup.Service.ObstetricDataProvider).Object);
+            for (var line = 0; line < 6; line++)
+            {
+                lv.Execute(_setup.Point(PointAction.MouseDown, 1, line));
+                lv.Execute(_setup.Point(PointAction.MouseMove, 3, line));
+                lv.Execute(_setup.Point(PointAction.MouseDown, 3, line));
+            }
+
+            // The masses are given in kg (FormulasTests), so their indexes in kg per m² of the body surface.
+            Assert.Equal(Unit.kg, ((FloatValue)lv.Feature.Values["LVd Mass"]).Unit);
+            foreach (var index in new[] { "LVd Mass Index", "LVd Mass Index(ASE)", "LVs Mass Index", "LVs Mass Index(ASE)" })
+            {
+                Assert.Equal(Unit.kgm2, ((FloatValue)lv.Feature.Values[index]).Unit);
+            }
         }
 
         [Fact]

@@ -267,7 +267,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
                         }
                         else if (string.Equals(output.Name, "LVd Mass Index"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvmassidx, Unit.cmm2);
+                            RefItem.Feature.UpdateValue(output, lvmassidx, Unit.kgm2);
                         }
                         else if (string.Equals(output.Name, "LVd Mass(ASE)"))
                         {
@@ -275,7 +275,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
                         }
                         else if (string.Equals(output.Name, "LVd Mass Index(ASE)"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvmassidxASE, Unit.cmm2);
+                            RefItem.Feature.UpdateValue(output, lvmassidxASE, Unit.kgm2);
                         }
                         else if (string.Equals(output.Name, "LVIDs Index"))
                         {
@@ -287,7 +287,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
                         }
                         else if (string.Equals(output.Name, "LVs Mass Index"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvsmassidx, Unit.cmm2);
+                            RefItem.Feature.UpdateValue(output, lvsmassidx, Unit.kgm2);
                         }
                         else if (string.Equals(output.Name, "LVs Mass(ASE)"))
                         {
@@ -295,7 +295,7 @@ namespace Alsaren.Modules.MeasureModule.Primitives.LvStudy
                         }
                         else if (string.Equals(output.Name, "LVs Mass Index(ASE)"))
                         {
-                            RefItem.Feature.UpdateValue(output, lvsmassidxASE, Unit.cmm2);
+                            RefItem.Feature.UpdateValue(output, lvsmassidxASE, Unit.kgm2);
                         }
                         else if (string.Equals(output.Name, "RWT"))
                         {
