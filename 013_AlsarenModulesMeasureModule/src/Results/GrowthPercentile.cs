@@ -76,8 +76,8 @@ namespace Alsaren.Modules.MeasureModule.Results
 
         public void Update(float gaInDays)
         {
-            // An unchanged age also resets, so calling Update twice with the same age leaves
-            // Failed and NaN. When the feature is disallowed, the result is reset but the age is
+            // An unchanged age keeps the result, so calling Update twice with the same age leaves
+            // it as it was. When the feature is disallowed, the result is reset but the age is
             // not stored.
             if (!_gaInDays.AlmostEquals(gaInDays, 1E-6F) && AllowUpdate())
             {
@@ -94,7 +94,7 @@ namespace Alsaren.Modules.MeasureModule.Results
                     Reset();
                 }
             }
-            else
+            else if (!AllowUpdate())
             {
                 Reset();
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Alsaren.DataTypes;
 using Alsaren.Infrastructure;
 using Alsaren.Models.Base.Functions;
@@ -207,6 +208,23 @@ namespace Alsaren.Tests.Measure
             {
                 Assert.Equal(Unit.kgm2, ((FloatValue)lv.Feature.Values[index]).Unit);
             }
+        }
+
+        [Fact]
+        public void APercentileReadBackKeepsItsValueWhenItsAgeIsGivenAgain()
+        {
+            // As a worksheet keeps a BPD's percentile: the 40th at 150 days.
+            var value = new FloatValue("BPD") { Value = 5.05f, Unit = Unit.cm };
+            var kept = new GrowthPercentile(OBTableCategory.FG, "Hadlock", value, "BPD").Serialize(new XmlDocument());
+            kept.SetAttribute("GAinDays", "150");
+            kept.SetAttribute("Status", ((int)GrowthIndexValueStatus.Success).ToString());
+            kept.SetAttribute("Value", "0.4");
+            var percentile = new GrowthPercentile(value, kept);
+
+            percentile.Update(150);
+
+            Assert.Equal(GrowthIndexValueStatus.Success, percentile.Status);
+            Assert.Equal(0.4f, percentile.Percentage);
         }
 
         [Fact]
