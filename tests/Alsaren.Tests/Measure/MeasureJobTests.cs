@@ -3,13 +3,16 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Alsaren.DataTypes;
+using Alsaren.Infrastructure;
 using Alsaren.Models.Base.Functions;
 using Alsaren.Models.Base.Measure;
 using Alsaren.Infrastructure.Enums;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Tests.Foundation;
+using Alsaren.Tests.Models;
 using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
 using PatientInfo = Alsaren.Modules.ExamInfoModule.PatientInfo;
 using Alsaren.Models.Base.Parameters;
@@ -191,6 +194,73 @@ namespace Alsaren.Tests.Measure
             var table = new OBTable(Enumerable.Empty<OBTable.TableLine>(), new Dictionary<string, Unit> { { "MEAS", Unit.g }, { "MEAN", Unit.week }, { "SD", Unit.g } }) { TableType = TableType.SD };
             float percentile, limitation;
             Assert.Equal(GrowthIndexValueStatus.Failed, _setup.Service.ObstetricDataProvider.TryLookupPercentileFromTable(table, 300, Unit.g, 140, out percentile, out limitation));
+        }
+
+        [Fact]
+        public void TheLeftVentricleMassIndexesAreMassesPerBodySurface()
+        {
+            // The tissue LV study with every result it offers chosen; its six lines (IVSd, LVIDd, ...) each 2 cm.
+            var lv = _setup.Item(_setup.LoadApplication(new MeasureAppMetas(_setup.Service, _setup.ProbeManager)), "Tissue", "LV Study");
+            var calculator = ((MeasureItem)((TopItem)lv).AssociatedItem).Calculator;
+            calculator.EnableOutputs(calculator.AvailableOutputs.ToList(), true);
+            // The study reads the exam's BSA through the active visual's clip image, a type Mono can't load (its
+            // PresentationCore thumbnail): the service's settings are doubled to answer the default BSA.
+            var settings = new InterfaceDouble<IMeasurementSettings>().Answer("GetCurrentExamBSA", 1.8f).Answer("ResultDigits", 2).Object;
+            _setup.Settings.Services.RegisterService(typeof(IMeasureService), new InterfaceDouble<IMeasureService>().Answer("Settings", settings)
+                .Answer("Results", _setup.Service.Results).Answer("ObstetricDataProvider", _setup.Service.ObstetricDataProvider).Object);
+            for (var line = 0; line < 6; line++)
+            {
+                lv.Execute(_setup.Point(PointAction.MouseDown, 1, line));
+                lv.Execute(_setup.Point(PointAction.MouseMove, 3, line));
+                lv.Execute(_setup.Point(PointAction.MouseDown, 3, line));
+            }
+
+            // The masses are given in kg (FormulasTests), so their indexes in kg per m² of the body surface.
+            Assert.Equal(Unit.kg, ((FloatValue)lv.Feature.Values["LVd Mass"]).Unit);
+            foreach (var index in new[] { "LVd Mass Index", "LVd Mass Index(ASE)", "LVs Mass Index", "LVs Mass Index(ASE)" })
+            {
+                Assert.Equal(Unit.kgm2, ((FloatValue)lv.Feature.Values[index]).Unit);
+            }
+        }
+
+        [Fact]
+        public void APercentileReadBackKeepsItsValueWhenItsAgeIsGivenAgain()
+        {
+            // As a worksheet keeps a BPD's percentile: the 40th at 150 days.
+            var value = new FloatValue("BPD") { Value = 5.05f, Unit = Unit.cm };
+            var kept = new GrowthPercentile(OBTableCategory.FG, "Hadlock", value, "BPD").Serialize(new XmlDocument());
+            kept.SetAttribute("GAinDays", "150");
+            kept.SetAttribute("Status", ((int)GrowthIndexValueStatus.Success).ToString());
+            kept.SetAttribute("Value", "0.4");
+            var percentile = new GrowthPercentile(value, kept);
+
+            percentile.Update(150);
+
+            Assert.Equal(GrowthIndexValueStatus.Success, percentile.Status);
+            Assert.Equal(0.4f, percentile.Percentage);
+        }
+
+        [Fact]
+        public void AUserGrowthTableIsGoneOnceItIsDeleted()
+        {
+            // The user's own CRL table under Hadlock, who has shipped GA tables too (etc/OBTables/GA).
+            var provider = _setup.Service.ObstetricDataProvider;
+            var file = Path.Combine(ServiceManager.UserDefinedPath, "OBTables", "GA", "CRL", "Hadlock.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, string.Empty);
+            try
+            {
+                provider.UpdateOBTables();
+                Assert.True(provider.TableExists(OBTableCategory.GA, "Hadlock", "CRL"));
+            }
+            finally
+            {
+                // the user folder is shared by the test run
+                File.Delete(file);
+            }
+
+            provider.UpdateOBTables();
+            Assert.False(provider.TableExists(OBTableCategory.GA, "Hadlock", "CRL"));
         }
     }
 }
