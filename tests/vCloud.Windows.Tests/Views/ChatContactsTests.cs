@@ -91,12 +91,7 @@ namespace vCloud.Windows.Tests.Views
         [Fact]
         public void AFailedSearchLeavesTheSearchBarOpenForTheNextSearch()
         {
-            ChatPageViewModel chatPage = null;
-            Assert.True(_alice.Until(() => (chatPage = _alice.MainPage.ChatPage) != null));
-            _alice.Ui(() => chatPage.ContactsTab.AddFriendCommand.Execute(null));
-            var addFriend = _alice.WaitShown<IAddFriendsPageViewModel, AddFriendsPageViewModel>();
-            // The server goes away, so the search's request fails.
-            _server.Server.Dispose();
+            var addFriend = AddFriendPageWithoutServer(out _);
             _alice.Ui(() =>
             {
                 addFriend.SearchViewModel.SearchBarText = "bob";
@@ -108,15 +103,24 @@ namespace vCloud.Windows.Tests.Views
         [Fact]
         public void AScannedAccountCodeWhoseSearchFailsThrowsNothingOut()
         {
-            ChatPageViewModel chatPage = null;
-            Assert.True(_alice.Until(() => (chatPage = _alice.MainPage.ChatPage) != null));
-            _alice.Ui(() => chatPage.ContactsTab.AddFriendCommand.Execute(null));
-            var addFriend = _alice.WaitShown<IAddFriendsPageViewModel, AddFriendsPageViewModel>();
-            // The server goes away, so the search by the scanned name fails.
-            _server.Server.Dispose();
+            var addFriend = AddFriendPageWithoutServer(out var chatPage);
 
             Assert.Null(ThrownOut(() => addFriend.OnScanAccountQrcode("acc-b", "bob")));
             Assert.Null(ThrownOut(() => chatPage.OnScanAccountQrcode("acc-b", "bob")));
+        }
+
+        /// <summary>
+        /// Opens the add-friend page from alice's contacts tab, then takes the server away, so each search fails.
+        /// </summary>
+        private AddFriendsPageViewModel AddFriendPageWithoutServer(out ChatPageViewModel chatPage)
+        {
+            ChatPageViewModel page = null;
+            Assert.True(_alice.Until(() => (page = _alice.MainPage.ChatPage) != null));
+            _alice.Ui(() => page.ContactsTab.AddFriendCommand.Execute(null));
+            var addFriend = _alice.WaitShown<IAddFriendsPageViewModel, AddFriendsPageViewModel>();
+            _server.Server.Dispose();
+            chatPage = page;
+            return addFriend;
         }
 
         /// <summary>
