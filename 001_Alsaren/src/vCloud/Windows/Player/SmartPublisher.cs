@@ -135,8 +135,10 @@ namespace vCloud.Windows.Player
             {
                 if (_enablePreview != value)
                 {
-                    _enablePreview = value;
+                    // As in EnableScreen, the flag changes only once the change is made, so while
+                    // pushing it keeps its value.
                     SetEnablePreviewState(value);
+                    _enablePreview = value;
                 }
             }
         }
