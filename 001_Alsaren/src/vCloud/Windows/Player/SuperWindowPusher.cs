@@ -31,7 +31,7 @@ namespace vCloud.Windows.Player
                     audioInputType = (uint)NTPublisherInputType.DeviceInput;
                     break;
                 case AudioMode.OutSoundAndMicrophone:
-                    audioInputType = (uint)NTPublisherInputType.DesktopInput;
+                    audioInputType = (uint)NTPublisherInputType.DesktopInput | (uint)NTPublisherInputType.DeviceInput;
                     break;
             }
 
