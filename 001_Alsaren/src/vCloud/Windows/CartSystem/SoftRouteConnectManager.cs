@@ -155,14 +155,14 @@ namespace vCloud.Windows.CartSystem
             var result = PowerShellHelper.DoPowerShell("dism", new Dictionary<string, object>
             {
                 { "/online", "/Get-FeatureInfo" },
-                { "/FeatureName:Microsoft-Hyper-V", "" }
+                { "/FeatureName:Microsoft-Hyper-V", "/English" }
             });
             var flag = false;
             foreach (var item in result)
             {
-                // Hyper-V counts as enabled only when some line of the dism output contains the
-                // localized "enabled" text.
-                flag = item.BaseObject.ToString().Contains("已启用");
+                // Hyper-V counts as enabled only when some line of the dism output, asked for in
+                // English whatever the system language, gives the state as enabled.
+                flag = item.BaseObject.ToString().Contains("State : Enabled");
                 if (flag)
                     break;
             }
