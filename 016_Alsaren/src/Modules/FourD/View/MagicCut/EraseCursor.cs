@@ -84,9 +84,8 @@ namespace Alsaren.Modules.FourD.View.MagicCut
             };
             SetBinding(ImageHeightProperty, binding);
 
-            // The converter is a shared per-thread instance, so setting its controls here also
-            // affects every other binding that uses it on this thread.
-            var converter = MouseLocationTransformExtension.Converter;
+            // Each cursor has its own converter, so its controls are not those of another cursor.
+            var converter = new MouseLocationTransformExtension();
             converter.ScanImage = control.GetParentObject<ScanImageControlBase>();
             converter.VisualArea = control;
 
