@@ -85,6 +85,22 @@ namespace Alsaren.Modules.TouchPanelModule.Speech.SpeechAction
                         archive.IsGroup2Expanded = true;
                         archive.DeleteExam.Execute(null);
                         break;
+                    case "Delete Patient":
+                        archive.IsGroup2Expanded = true;
+                        archive.DeletePatient.Execute(null);
+                        break;
+                    case "To Usb":
+                        archive.IsGroup2Expanded = true;
+                        archive.ExportDataPanelViewModel.StoreToUsb.Execute(null);
+                        break;
+                    case "To Server":
+                        archive.IsGroup2Expanded = true;
+                        archive.ExportDataPanelViewModel.StoreToFileServer.Execute(null);
+                        break;
+                    case "To Dvd":
+                        archive.IsGroup2Expanded = true;
+                        archive.ExportDataPanelViewModel.StoreToDvd.Execute(null);
+                        break;
                     case "Exit":
                         archive.IsGroup2Expanded = true;
                         archive.Cancel.Execute(null);
