@@ -36,9 +36,10 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
             {
                 WorkSheetNode.FeatureNodesChanged += OnFeatureNodesChanged;
                 // Replays the current feature nodes as additions so children are built on
-                // activation; existing children are skipped in SychAddFeatureNode.
+                // activation; existing children are skipped in SychAddFeatureNode. Children whose
+                // feature node went while inactive are replayed as removed.
                 OnFeatureNodesChanged(WorkSheetNode,
-                    new CollectionChangedArgs<FeatureNode>(null, WorkSheetNode.FeatureNodes.ToList()));
+                    new CollectionChangedArgs<FeatureNode>(ChildNodes.Select(x => x.WorkSheetNode).Where(x => !WorkSheetNode.FeatureNodes.Contains(x)).ToList(), WorkSheetNode.FeatureNodes.ToList()));
 
                 WorkSheetNode.IsWorkingChanged += OnWorkSheetNodeIsWorkingChanged;
                 OnWorkSheetNodeIsWorkingChanged(WorkSheetNode, EventArgs.Empty);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -16,6 +17,11 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
         where M : MeasureModule.Results.ResultsNode<C>
         where C : INamedObject<string>
     {
+        /// <summary>
+        /// The model's children when this node was last deactivated.
+        /// </summary>
+        private List<C> _childrenAtDeactivation = new List<C>();
+
         #region Constructors
         /// <summary>
         /// Nested nodes hide their header by default, unlike the base default of true.
@@ -44,7 +50,8 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
 
         /// <summary>
         /// Activation flows down to children first, then this node subscribes to the model and
-        /// replays its current state as if every child were just added.
+        /// replays its current state as if every child were just added, and every child gone since
+        /// the deactivation just removed.
         /// </summary>
         protected override void OnIsActiveChanged()
         {
@@ -61,10 +68,10 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
                 WorkSheetNode.ChildNodesChanged += OnChildNodesChanged;
                 ChildNodes.CollectionChanged += OnChildVMNodesChanged;
                 OnIsWorkingChanged(WorkSheetNode, EventArgs.Empty);
-                // Sending all current children as added items lets one handler rebuild the child
-                // view models.
+                // Sending all current children as added items, and those gone while inactive as
+                // removed, lets one handler rebuild the child view models.
                 OnChildNodesChanged(WorkSheetNode,
-                       new CollectionChangedArgs<C>(null, WorkSheetNode.ToList()));
+                       new CollectionChangedArgs<C>(_childrenAtDeactivation.Where(x => !WorkSheetNode.Contains(x)).ToList(), WorkSheetNode.ToList()));
             }
             else
             {
@@ -73,6 +80,7 @@ namespace Alsaren.Modules.MeasureModule.View.WorkSheets
                 WorkSheetNode.ChildNodesChanged -= OnChildNodesChanged;
                 ChildNodes.CollectionChanged -= OnChildVMNodesChanged;
                 WorkSheetNode.IsWorkingChanged -= OnIsWorkingChanged;
+                _childrenAtDeactivation = WorkSheetNode.ToList();
             }
 
             base.OnIsActiveChanged();
