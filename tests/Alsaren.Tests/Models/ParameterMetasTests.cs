@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Interfaces;
+using Alsaren.Models.Base;
 using Alsaren.Models.Base.ParamMetas;
 using Alsaren.Models.Base.Parameters;
 using Alsaren.Tests.Foundation;
@@ -61,6 +64,22 @@ namespace Alsaren.Tests.Models
             finally
             {
                 Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AModeMetasDotDecimalScaleIsReadWhateverTheMachinesCulture()
+        {
+            using (var shipped = new ShippedStart())
+            {
+                var file = shipped.Etc(Path.Combine("FactoryDefault", "tissue", "b_modemeta.xml"));
+                File.WriteAllText(file, File.ReadAllText(file).Replace("<UIParam key=\"VFusion\">", "<UIParam key=\"VFusion\" multiplay=\"0.5\">"));
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                shipped.Start();
+                var manager = ServiceManager.Instance.GetService<IProbeManager>();
+                ((IPostInitialize)manager).PostInitialize();
+
+                Assert.Equal(0.5f, manager.ScanImage.LiveVisual.Tissue.Meta.UiParamMetas["VFusion"].Multiplay);
             }
         }
 

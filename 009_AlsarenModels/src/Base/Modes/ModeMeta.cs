@@ -665,9 +665,9 @@ namespace Alsaren.Models.Base.Modes
 
               attribute = node.Attributes["baseValue"];
               if (attribute != null) {
-                // float.Parse and int.Parse use the current culture. Any parse failure drops the
+                // Decimals are read with a dot whatever the culture. Any parse failure drops the
                 // whole UIParam through the catch below.
-                baseValue = float.Parse(attribute.Value);
+                baseValue = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
               }
 
               attribute = node.Attributes["isIndex"];
@@ -682,7 +682,7 @@ namespace Alsaren.Models.Base.Modes
 
               attribute = node.Attributes["multiplay"];
               if (attribute != null) {
-                multiplay = float.Parse(attribute.Value);
+                multiplay = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
               }
 
               attribute = node.Attributes["displayEnabled"];
@@ -718,7 +718,7 @@ namespace Alsaren.Models.Base.Modes
               attribute = node.Attributes["accFactor"];
               if (attribute != null)
               {
-                accFactor = float.Parse(attribute.Value);
+                accFactor = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
               }
 
               attribute = node.Attributes["accIntervals"];
