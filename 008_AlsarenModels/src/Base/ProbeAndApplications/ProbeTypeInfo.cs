@@ -122,8 +122,9 @@ namespace Alsaren.Models.Base.ProbeAndApplications
                     return string.Empty;
 
                 // The family is the part of Id before the first underscore, e.g. "C5_2" gives
-                // "C5". An Id without an underscore makes IndexOf return -1 and Substring throw.
-                return Id.Substring(0, Id.IndexOf('_'));
+                // "C5"; an Id without an underscore is its own family.
+                var separatorIndex = Id.IndexOf('_');
+                return separatorIndex < 0 ? Id : Id.Substring(0, separatorIndex);
             }
         }
 
