@@ -48,7 +48,8 @@ namespace Alsaren.Infrastructure.Collections
 
         /// <summary>
         /// The first change for a key keeps its original old value; later changes for that key only
-        /// pass the new action and new value to Update.
+        /// pass the new action and new value to Update, except a removal of a key added in this
+        /// record, which drops its entry.
         /// </summary>
         public void OnUpdate(TKey key, ValueChangedAction action, TValue oldValue, TValue newValue)
         {
@@ -57,6 +58,11 @@ namespace Alsaren.Infrastructure.Collections
             {
 				valueArgs = new ValueChangedEventArgs<TKey, TValue>(key, action, oldValue, newValue);
                 _modifiedItems.Add(valueArgs);
+            }
+            else if (valueArgs.Action == ValueChangedAction.Added && action == ValueChangedAction.Removed)
+            {
+                // A key added and removed again was never there: the two cancel out.
+                _modifiedItems.Remove(valueArgs);
             }
             else
             {

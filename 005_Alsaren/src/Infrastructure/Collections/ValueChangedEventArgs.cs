@@ -19,9 +19,9 @@ namespace Alsaren.Infrastructure.Collections {
         }
 
         /// <summary>
-        /// Merging rules: Added followed by Removed becomes Replaced, Removed followed by Added
-        /// becomes Replaced, and Replaced takes the later action. OldValue is never changed, so the
-        /// first old value is kept.
+        /// Merging rules: Added followed by Removed becomes Replaced (DictionaryChangedArgs drops
+        /// such a pair instead), Removed followed by Added becomes Replaced, and Replaced takes the
+        /// later action. OldValue is never changed, so the first old value is kept.
         /// </summary>
         public void Update(ValueChangedAction action, TValue newValue) {
             switch (Action) {

@@ -30,8 +30,8 @@ namespace Alsaren.Infrastructure.Collections
 
         /// <summary>
         /// Merges a later change into this one while the old value is kept: Added then Removed
-        /// becomes Replaced, Removed then Added becomes Replaced, and a later Added on a Replaced
-        /// throws.
+        /// becomes Replaced (DictionaryChangedArgs drops such a pair instead), Removed then Added
+        /// becomes Replaced, and a later Added on a Replaced throws.
         /// </summary>
         public void Update(ValueChangedAction action, TValue newValue)
         {
@@ -102,6 +102,11 @@ namespace Alsaren.Infrastructure.Collections
             {
                 item = new ValueChangedEventArgs<TKey, TValue>(key, action, oldValue, newValue);
                 _modifiedItems.Add(item);
+            }
+            else if (item.Action == ValueChangedAction.Added && action == ValueChangedAction.Removed)
+            {
+                // A key added and removed again was never there: the two cancel out.
+                _modifiedItems.Remove(item);
             }
             else
             {
