@@ -26,8 +26,8 @@ namespace vCloud.Windows.Tests.Views
     /// The terms page (DiagnosisTermView over the DiagnosisTerm plugin's TermsViewViewModel, opened by the main tool
     /// bar's EntryEditor) on a second visit: an item added to the shipped template's application shows in its list,
     /// its Edit opens TermItemEditorWindow, whose Confirm changes it; leaving the page stores it, and the client
-    /// started again on its data folder shows it so on the page. An item's description is taken once per application,
-    /// also while the item search hides it.
+    /// started again on its data folder shows it so on the page; so does the summary given to an item of the old term file.
+    /// An item's description is taken once per application, also while the item search hides it.
     /// </summary>
     public class DiagnosisTermEditTests : IDisposable
     {
@@ -102,6 +102,38 @@ namespace vCloud.Windows.Tests.Views
             {
                 var terms = OpenTerms(third);
                 third.Ui(() => Assert.DoesNotContain(terms.TermTemplate.Categories.First().Applications.First().ShowItems, i => i.ItemDescription == "Small cyst, 4 mm"));
+            }
+        }
+
+        [Fact]
+        public void ASummaryGivenToAnItemOfTheOldTermFileIsKeptForTheNextStart()
+        {
+            // The old user term file (its descriptions become user items with an empty summary), read at the next start.
+            var xml = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserDefined", "DiagnosticTerms", "US", "Abdomen", "English.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(xml));
+            File.WriteAllText(xml, "<TermType><DiagnoseTerm Type=\"Description\"><Category Name=\"Mine\"><Application Name=\"Liver\"><Item Name=\"Fatty liver\" /></Application></Category></DiagnoseTerm></TermType>");
+            using (var tom = new CloudClientRun(_server, "tom", "t-pass", _folder))
+            {
+                var teaching = tom.WaitShown<ITeachingPageViewModel, TeachingPageViewModel>();
+                var terms = OpenTerms(tom);
+                TermItemViewModel item = null;
+                tom.Ui(() => item = terms.TermTemplate.Categories.Single(c => c.CategoryName == "Mine").Applications.Single().ShowItems.Single());
+                Assert.Equal("", item.ItemSummary);
+
+                tom.Ui(() => item.EditItem.Execute(null));
+                var editor = tom.WaitShown<ITermItemEditorWindowViewModel, TermItemEditorWindowViewModel>();
+                tom.Ui(() =>
+                {
+                    editor.TermSummary = "Steatosis";
+                    editor.ConfirCommand.Execute(null);
+                });
+                tom.Ui(() => teaching.ClickCommand.Execute(null));
+            }
+
+            using (var again = new CloudClientRun(_server, "tom", "t-pass", _folder))
+            {
+                var terms = OpenTerms(again);
+                again.Ui(() => Assert.Equal("Steatosis", terms.TermTemplate.Categories.Single(c => c.CategoryName == "Mine").Applications.Single().ShowItems.Single().ItemSummary));
             }
         }
 

@@ -42,7 +42,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels {
             get => _itemSummary;
             set {
                 if(_itemSummary != value) {
-                    if(_itemSummary != null) {
+                    // EditItem is made after the initial load, so loading persists nothing.
+                    if(EditItem != null) {
                         if(_termItem.Level == TermElementLevel.User && _termManager.CanSave) {
                             UpdateItemSummary(_itemSummary, value);
                         }
@@ -113,8 +114,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels {
             _termItem = itemInfo;
             _application = application;
 
-            // The description is assigned before the summary because both setters start from null
-            // and skip persistence. The summary is not known yet while the description loads.
+            // The description is assigned before the summary: its setter skips persistence while the
+            // old description is null, the summary's until EditItem is made below. The summary is
+            // not known yet while the description loads.
             ItemDescription = itemInfo.Description;
             ItemSummary = itemInfo.Summary;
 
@@ -150,7 +152,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.DiagnosisTerm.ViewModels {
         }
 
         private void UpdateItemSummary(string oldSummary, string newSummary) {
-            if(!string.IsNullOrEmpty(oldSummary) && !string.IsNullOrEmpty(newSummary))
+            if(!string.IsNullOrEmpty(newSummary))
                 _termManager.UpdateTerm(new TermItem(_itemDescription, oldSummary, TermElementLevel.User) { ParentName = _application.ApplicationName },
                                             new TermItem(_itemDescription, newSummary, TermElementLevel.User) { ParentName = _application.ApplicationName });
 
