@@ -154,11 +154,11 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Lorvizo.ViewModels
                 }
                 else
                 {
-                    // Otherwise the overall state follows this event alone, so any status other
-                    // than Downloading, including a single failure, shows as Downloaded.
-                    if (status == DownloadState.Downloading)
+                    // Otherwise the overall state follows this event alone: Downloading and a
+                    // failure show as such, any other status as Downloaded.
+                    if (status == DownloadState.Downloading || status == DownloadState.DownloadFailed)
                     {
-                        TotalStatus = DownloadState.Downloading;
+                        TotalStatus = status;
                     }
                     else
                     {
