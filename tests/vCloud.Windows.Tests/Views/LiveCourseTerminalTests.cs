@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using Alsaren.vCloud.Common.Client.Shared.Common.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Managers;
 using Alsaren.vCloud.Common.Client.Shared.Managers.Interfaces;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.Interfaces;
@@ -8,6 +11,7 @@ using Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels;
 using Alsaren.vCloud.Common.Client.Shared.Plugins.Training.ViewModels;
 using Alsaren.vCloud.Protocol.Infrastructures;
 using vCloud.Server;
+using vCloud.Windows.Player;
 using vCloud.Windows.Tests.Common;
 using Xunit;
 using Account = vCloud.Server.Account;
@@ -20,7 +24,8 @@ namespace vCloud.Windows.Tests.Views
     /// page (LiveUsCourseWindow's Start "Terminal", which picks his first terminal); his LiveTerminal gets the terminal's
     /// address and a student's connection the course's new terminal channel, and a terminal he may not open is refused.
     /// A student entering afterwards (StudentLiveCourseWindow) gets the terminal as her TerminalLive's address and the
-    /// desk as her DeskLive's, and her page shows that the teacher has left once he leaves the class.
+    /// desk as her DeskLive's, and her page shows that the teacher has left once he leaves the class. A course's player
+    /// shows its video as playing once the player program reports that it renders.
     /// </summary>
     public class LiveCourseTerminalTests : IDisposable
     {
@@ -76,6 +81,23 @@ namespace vCloud.Windows.Tests.Views
                 Assert.Equal(LoginStatus.Success, tom.Login("tom", "t-pass", LoginSource.PersonalComputer));
                 Assert.True(tom.Teaching.LeaveClass("c-1").Result);
                 Assert.True(sue.Until(() => page.CourseStateMessage == "TeacherHasOffline"));
+            }
+        }
+
+        [Fact]
+        public void APlayerWhoseVideoStartsRenderingIsShownPlaying()
+        {
+            using (var sue = new CloudClientRun(_server, "sue", "s-pass"))
+            {
+                LiveCourseViewModel player = null;
+                sue.Ui(() => player = new LiveCourseViewModel("Desk") { LiveUrl = "rtmp://c1" });
+                // The player program reports on its pipe (status, width, height, length) that the video renders.
+                var pipe = new MemoryStream(new[] { (int)PlayerStatus.VideoRenderingStart, 0, 0, 0 }.SelectMany(BitConverter.GetBytes).ToArray());
+                var started = (WindowsPlayerProcess)typeof(LiveVideoViewModelBase).GetField("_player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
+                started.ReadFrames(pipe);
+
+                Assert.Equal(ActivatorStatus.Success, player.VideoStatus);
+                player.Dispose();
             }
         }
 

@@ -297,6 +297,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
                     VideoStatus = ActivatorStatus.Fail;
                     break;
                 case PlayerStatus.VideoRenderingStart:
+                    VideoStatus = ActivatorStatus.Success;
+                    break;
                 case PlayerStatus.BufferingStart:
                     VideoStatus = ActivatorStatus.Loading;
                     break;
