@@ -35,13 +35,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
             private set
             {
                 // Swapping the leaf is a full teardown: heartbeat and connection keeper are
-                // stopped, the old leaf is closed and the modules are disposed before the new leaf
-                // is wired. Assigning the same instance again does nothing.
+                // stopped and dropped, the old leaf is closed and the modules are disposed before
+                // the new leaf is wired. Assigning the same instance again does nothing.
                 if (!ReferenceEquals(_leaf,  value))
                 {
                     if (_leaf != null)
                     {
                         _heartRateKeeper?.Stop();
+                        _heartRateKeeper = null;
 
                         if (_connectionKeeper != null)
                         {
@@ -49,6 +50,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                             // raise OnOfflined into a leaf that is already being replaced.
                             _connectionKeeper.Offlined -= OnOfflined;
                             _connectionKeeper.Stop();
+                            _connectionKeeper = null;
                         }
 
                         _leaf.MessageArrived -= OnMessageArrived;
@@ -70,9 +72,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                     if (_leaf != null)
                     {
                         _leaf.MessageArrived += OnMessageArrived;
-                        // Each new leaf gets its own connection keeper; the old keeper is stopped
-                        // above but its reference is only overwritten here, so after Leaf = null
-                        // it still points at the stopped keeper.
+                        // Each new leaf gets its own connection keeper; the old one was stopped and
+                        // dropped above.
                         _connectionKeeper = new ConnectionKeeper(Leaf);
                         _connectionKeeper.Offlined += OnOfflined;
                         _connectionKeeper.Start();
@@ -607,8 +608,8 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         }
 
         /// <summary>
-        /// Restarts whichever keepers exist without changing the leaf or session; a null heartbeat
-        /// keeper (not logged in or just offlined) is skipped.
+        /// Restarts whichever keepers exist without changing the leaf or session; a null keeper (no
+        /// leaf, not logged in on this leaf or just offlined) is skipped.
         /// </summary>
         public void StartBackgroundKeeper()
         {
