@@ -25,7 +25,7 @@ namespace vCloud.Windows.Tests.Views
     /// address and a student's connection the course's new terminal channel, and a terminal he may not open is refused.
     /// A student entering afterwards (StudentLiveCourseWindow) gets the terminal as her TerminalLive's address and the
     /// desk as her DeskLive's, and her page shows that the teacher has left once he leaves the class. A course's player
-    /// shows its video as playing once the player program reports that it renders.
+    /// shows its video as playing once the player program reports that it renders, and again once a buffering stall ends.
     /// </summary>
     public class LiveCourseTerminalTests : IDisposable
     {
@@ -92,10 +92,13 @@ namespace vCloud.Windows.Tests.Views
                 LiveCourseViewModel player = null;
                 sue.Ui(() => player = new LiveCourseViewModel("Desk") { LiveUrl = "rtmp://c1" });
                 // The player program reports on its pipe (status, width, height, length) that the video renders.
-                var pipe = new MemoryStream(new[] { (int)PlayerStatus.VideoRenderingStart, 0, 0, 0 }.SelectMany(BitConverter.GetBytes).ToArray());
+                Func<PlayerStatus[], MemoryStream> pipe = statuses => new MemoryStream(statuses.SelectMany(s => new[] { (int)s, 0, 0, 0 }).SelectMany(BitConverter.GetBytes).ToArray());
                 var started = (WindowsPlayerProcess)typeof(LiveVideoViewModelBase).GetField("_player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
-                started.ReadFrames(pipe);
+                started.ReadFrames(pipe(new[] { PlayerStatus.VideoRenderingStart }));
 
+                Assert.Equal(ActivatorStatus.Success, player.VideoStatus);
+                // A buffering stall shows loading until the player reports that buffering has ended.
+                started.ReadFrames(pipe(new[] { PlayerStatus.BufferingStart, PlayerStatus.BufferingEnd }));
                 Assert.Equal(ActivatorStatus.Success, player.VideoStatus);
                 player.Dispose();
             }

@@ -297,6 +297,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Plugins.Teaching.ViewModels
                     VideoStatus = ActivatorStatus.Fail;
                     break;
                 case PlayerStatus.VideoRenderingStart:
+                case PlayerStatus.BufferingEnd:
                     VideoStatus = ActivatorStatus.Success;
                     break;
                 case PlayerStatus.BufferingStart:
