@@ -66,8 +66,16 @@ namespace vCloud.Windows.Player
         ~SmartPublisher()
         {
             // The finalizer goes through the same guarded release as Dispose, so Close can run on
-            // the finalizer thread and any exception it throws escapes there.
-            ReleaseResources();
+            // the finalizer thread; an exception it throws is logged there, since escaping the
+            // finalizer thread would end the process.
+            try
+            {
+                ReleaseResources();
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLineError($"SmartPublisher finalize error {ex}");
+            }
         }
 
         /// <summary>
