@@ -92,5 +92,23 @@ namespace Alsaren.IUS.Common.Tests.IUS
         {
             Assert.Throws<Exception>(() => Load(Setting.Replace("\"ConnectionTimeout\": 30", "\"ConnectionTimeout\": \"soon\"")));
         }
+
+        // A setting named in two sections loads as the later section's, and the other settings load with it.
+        [Fact]
+        public void ASettingNamedInTwoSectionsDoesNotStopTheLoad()
+        {
+            var content = Setting.Replace("\"AutoPlayCine\": true", "\"ConnectionTimeout\": 60,\r\n        \"AutoPlayCine\": true");
+            var structs = Structs.Concat(new[] { new FileParameterStruct { SectionName = "GeneralInfo", ParameterName = "ConnectionTimeout", ValueType = typeof(int) } });
+            var analysis = new AnalysisSerializableParamter();
+            var sections = new[] { "ConnectInfo", "GeneralInfo" }
+                .Select(name => (ISerializableParameterSection)analysis.AnalyeseInfo(name, content, structs.Where(x => x.SectionName == name)))
+                .ToList();
+
+            var parameters = new ConvertSerislizableParameterToParameter().GetAllSectionParameters(sections);
+
+            Assert.Equal(60, ((IntParameter)parameters["ConnectionTimeout"]).Value);
+            Assert.Equal("127.0.0.1:8096", ((StringParameter)parameters["Server"]).Value);
+            Assert.True(((BoolParameter)parameters["AutoPlayCine"]).Value);
+        }
     }
 }

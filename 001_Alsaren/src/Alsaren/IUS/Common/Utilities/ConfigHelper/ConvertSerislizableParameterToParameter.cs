@@ -39,7 +39,7 @@ namespace Alsaren.IUS.Common.Utilities.ConfigHelper
 
         /// <summary>
         /// Adds every parameter of every section to the shared dictionary, keyed by parameter name
-        /// only, so the same name in two sections throws on the second add.
+        /// only, so of the same name in two sections the later section's setting is kept.
         /// </summary>
         public Dictionary<string, IParameter> GetAllSectionParameters(List<ISerializableParameterSection> sections)
         {
@@ -97,7 +97,7 @@ namespace Alsaren.IUS.Common.Utilities.ConfigHelper
                 // Marks the loaded value as the initial value, so later comparisons treat it as
                 // unchanged.
                 parameter.ChangeInitialValue();
-                Parameters.Add(item.Name, parameter);
+                Parameters[item.Name] = parameter;
             }
         }
 

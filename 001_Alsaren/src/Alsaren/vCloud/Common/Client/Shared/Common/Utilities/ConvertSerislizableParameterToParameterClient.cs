@@ -41,7 +41,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Utilities
         }
 
         /// <summary>
-        /// Parameter names are dictionary keys, so the same name in two sections throws on Add.
+        /// Parameter names are dictionary keys, so of the same name in two sections the later one is kept.
         /// </summary>
         private void LoadParameteterFromSetion(ISerializableParameterSection section)
         {
@@ -60,7 +60,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Common.Utilities
                 var parameter = FunsDictionary[type](item, sectionName);
                // Runs before the parameter is stored, so the loaded value becomes its baseline.
                parameter.ChangeInitialValue();
-                Parameters.Add(item.Name, parameter);
+                Parameters[item.Name] = parameter;
             }
         }
         /// <summary>
