@@ -82,6 +82,25 @@ namespace vCloud.Windows.Tests.Common
         }
 
         /// <summary>
+        /// With the connection dropped as a replaced session or a changed password drops it (SetLeafNull), sending a
+        /// register code, registering, checking a recovery code and setting a password answer as failed.
+        /// </summary>
+        [Fact]
+        public void WithoutAConnectionRegisteringAndRecoveringAnswerFailed()
+        {
+            using (new CloudClientRun(_server, "doctor", "secret"))
+            {
+                var client = AppManager.Instance.GetManager<IvCloudClientManager>();
+                client.SetLeafNull();
+
+                Assert.Equal(RegistAccountStatus.RegistFail, client.SendVerifyCode("intern@example.org", RegistInfoCategory.FromEmail, "English"));
+                Assert.Equal(RegistAccountStatus.RegistFail, client.RegistAccount("intern@example.org", "1234", "intern", "pw1234", RegistInfoCategory.FromEmail));
+                Assert.Equal(RegistAccountStatus.RegistFail, client.CheckVerifyCode("doctor", "1234", "doctor@example.org", RegistInfoCategory.FromEmail));
+                Assert.False(client.ChangeUserPassword("doctor", "pw1234"));
+            }
+        }
+
+        /// <summary>
         /// The records page lists the server's latest records and keeps them; with the connection gone, its filter (the
         /// last six and a half hours, then also a patient's id in the search box) is answered from the local store.
         /// </summary>

@@ -417,9 +417,9 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
         public RegistAccountStatus SendVerifyCode(string registInfo, RegistInfoCategory registInfoCategory, string clientLanguage)
         {
             var request = new SendVerifyCodeRequest(registInfo, registInfoCategory, clientLanguage);
-            // Needs no login, only an open leaf; any missing or unrecognised reply maps to
-            // RegistFail.
-            var reply = Leaf.Send(request, 10 * 1000);
+            // Needs no login, only an open leaf; no leaf, or any missing or unrecognised reply,
+            // maps to RegistFail.
+            var reply = Leaf?.Send(request, 10 * 1000);
             if (reply != null)
             {
                 var r = RegistAccountResult.Convert(reply);
@@ -436,7 +436,7 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
                 RegistInfoCategory registInfoCategory)
         {
             var request = new RegistAccountRequest(registInfo, verifyCode, userName, password, registInfoCategory);
-            var reply = Leaf.Send(request, 10 * 1000);
+            var reply = Leaf?.Send(request, 10 * 1000);
             if (reply != null)
             {
                 var r = RegistAccountResult.Convert(reply);
@@ -451,14 +451,14 @@ namespace Alsaren.vCloud.Common.Client.Shared.Managers.vCloudClient
 
         public RegistAccountStatus CheckVerifyCode(string userName, string verifyCode, string registInfo, RegistInfoCategory category)
         {
-            var reply = Leaf.Send(new CheckVerifyCodeRequest(userName, verifyCode, registInfo, category), 10 * 1000);
+            var reply = Leaf?.Send(new CheckVerifyCodeRequest(userName, verifyCode, registInfo, category), 10 * 1000);
             var r = reply == null ? null : CheckVerifyCodeResult.Convert(reply);
             return r?.RegistAccountStatus ?? RegistAccountStatus.RegistFail;
         }
 
         public bool ChangeUserPassword(string account, string password)
         {
-            var reply = Leaf.Send(new Alsaren.vCloud.Protocol.Messages.Admin.ChangeUserPasswordRequest(account, password), 10 * 1000);
+            var reply = Leaf?.Send(new Alsaren.vCloud.Protocol.Messages.Admin.ChangeUserPasswordRequest(account, password), 10 * 1000);
             return reply != null && ResultMessage.Convert(reply) == CCR.OK;
         }
 
