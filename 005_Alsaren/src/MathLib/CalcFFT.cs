@@ -161,7 +161,7 @@ namespace Alsaren.MathLib
                     {
                         double lpres;
                         // Index 2N-2 is the real part of the last bin. It gets the k=1 frequency
-                        // term with no attenuation factor.
+                        // term here; the loop below overwrites it with the attenuated k=1 weight.
                         re[N * 2 - 2] = lpres = System.Math.Pow(1.0 / (N * Ts) / fcent, ps);
                         re[1] = *((re + (N * 2 - 1))) = lpres = lpres;
                         // Bin 0 also takes the k=1 power term, because k=0 would give 0 (for
@@ -175,10 +175,9 @@ namespace Alsaren.MathLib
                     {
                         double lpres;
                         // The mirror writes run backwards from the end of the buffer, so bin k's
-                        // pair lands in reversed order near bin N-k. This is not an exact bin N-k
-                        // mapping, so the upper-half layout depends on these offsets.
-                        re[2 * index] = *(re + (N * 2 - 2 * index - 1)) = lpres = System.Math.Pow(10.0, -2.0 * alpha * index / (20.0 * N * Ts)) * System.Math.Pow(index / (N * Ts) / fcent, ps);
-                        re[2 * index + 1] = *(re + (N * 2 - 2 * index - 2)) = lpres = lpres;
+                        // pair lands in bin N-k.
+                        re[2 * index] = *(re + (N * 2 - 2 * index)) = lpres = System.Math.Pow(10.0, -2.0 * alpha * index / (20.0 * N * Ts)) * System.Math.Pow(index / (N * Ts) / fcent, ps);
+                        re[2 * index + 1] = *(re + (N * 2 - 2 * index + 1)) = lpres = lpres;
                     }
 
                     fixed (void* s = ((IRawData<Ipp64fc>)_data).Items)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using Alsaren.DataManager.Memory;
+using Alsaren.MathLib;
 using Xunit;
 
 namespace Alsaren.Tests.Foundation
@@ -76,6 +77,24 @@ namespace Alsaren.Tests.Foundation
         public void AHeapEntrysRegionSizesFollowItsWordOfFlags()
         {
             Assert.Equal(IntPtr.Size + 8, Marshal.OffsetOf(typeof(PROCESS_HEAP_ENTRY), "dwCommittedSize").ToInt32());
+        }
+
+        [Fact]
+        public void ASpectrumsUpperHalfMirrorsItsWeights()
+        {
+            var spectrum = new CalcFFT(8);
+            var result = new CalcFFT(8);
+            for (int k = 0; k < 8; k++)
+                spectrum._data[k] = new Ipp64fc(1.0, 1.0);
+
+            // 8 MHz sampling: bin k weighs 10^-k * k / 2.
+            Assert.True(spectrum.Propagate(1.0, 1.0E-5, 1.25E-7, result));
+            for (int k = 1; k < 4; k++)
+            {
+                Assert.Equal(System.Math.Pow(10.0, -k) * k / 2, result._data[k].re, 12);
+                Assert.Equal(result._data[k].re, result._data[8 - k].re, 12);
+                Assert.Equal(result._data[k].im, result._data[8 - k].im, 12);
+            }
         }
     }
 }
