@@ -130,11 +130,19 @@ namespace vCloud.Windows.Player
         }
 
         /// <summary>
-        /// Finalizer safety net; Dispose suppresses it once resources are released.
+        /// Finalizer safety net; Dispose suppresses it once resources are released. A failed native
+        /// stop or close is logged here, since escaping the finalizer thread would end the process.
         /// </summary>
         ~SmartPlayer()
         {
-            ReleaseResources();
+            try
+            {
+                ReleaseResources();
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLineError($"SmartPlayer finalize error {ex}");
+            }
         }
 
         /// <summary>
