@@ -443,7 +443,7 @@ namespace Alsaren.Services.SystemServices.UserManage
                 Logger.WriteLineError("Failed to parse file {0}. Ex:{1}", file, ex.Message);
             }
 
-            return new Dictionary<string, Dictionary<string, string>>();
+            return parameters;
         }
 
         /// <summary>

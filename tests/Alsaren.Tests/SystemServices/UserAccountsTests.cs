@@ -58,6 +58,20 @@ namespace Alsaren.Tests.SystemServices
         }
 
         [Fact]
+        public void TheFactoryUsersStayWhenTheUsersOwnFileCannotBeRead()
+        {
+            Assert.True(new UserRepository().Logon("admin", Secure("admin")));
+
+            // Another program holds the user's own file open, sharing it with no one.
+            using (new FileStream(Path.Combine(_shipped.Root, "Userdefined", "user.ini"), FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                var repository = new UserRepository();
+
+                Assert.True(repository.IsUserNameValid("admin"));
+            }
+        }
+
+        [Fact]
         public void LogonRefusesAnUnknownUser()
         {
             Assert.False(new UserRepository().Logon("nobody", Secure("admin")));
