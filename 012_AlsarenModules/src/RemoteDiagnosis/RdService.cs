@@ -712,7 +712,7 @@ namespace Alsaren.Modules.RemoteDiagnosis
                 catch (Exception ex)
                 {
                     Logger.WriteLineError("Open dicom file by RdService failed:{0}", ex);
-                    return;
+                    throw;
                 }
             }
             else
