@@ -57,7 +57,7 @@ namespace Alsaren.Services.ServiceManagerImpl
                     }
                     Logger.WriteLineInfoIf(_debugResourceManager, "Load file {0}", file.Name);
 
-                    using(var stream = new FileStream(file.FullName, FileMode.Open))
+                    using(var stream = new FileStream(file.FullName, FileMode.Open, FileAccess.Read))
                     {
                         var sections = reader.LoadDefaultValues(stream);
                         AddSections(sections);
@@ -164,7 +164,7 @@ namespace Alsaren.Services.ServiceManagerImpl
             var reader = new ParameterMetaLoader();
             try
             {
-                using(var stream = new FileStream(filePath, FileMode.Open))
+                using(var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     var sections = reader.LoadDefaultValues(stream);
                     // Product files override the base setup, so existing sections are merged key

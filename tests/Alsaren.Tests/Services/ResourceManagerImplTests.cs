@@ -67,5 +67,22 @@ namespace Alsaren.Tests.Services
             Assert.Equal(2, manager.GetValue("Product", "Depth", 0));
             Assert.Throws<NotSupportedException>(() => manager.RecurrenceLoadProducts(products, "\\EU", "Missing"));
         }
+
+        [Fact]
+        public void SettingsThatMayOnlyBeReadAreLoaded()
+        {
+            // Another reader holds the settings open and lets others only read them (as root here,
+            // a read-only file would not refuse writing).
+            Write("products/P1.ini", "[Product]\nName = base\n");
+            using (new FileStream(Path.Combine(_root, "etc", "Setup", "AppSetting.ini"), FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (new FileStream(Path.Combine(_root, "products", "P1.ini"), FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                var manager = new ResourceManagerImpl(_bin);
+                manager.RecurrenceLoadProducts(Path.Combine(_root, "products"), "", "P1");
+
+                Assert.Equal(7, manager.GetValue("Status", "MaxDisplayedTimeForText", 5));
+                Assert.Equal("base", manager.AppSettings("Product", "Name", null));
+            }
+        }
     }
 }
