@@ -1281,8 +1281,8 @@ namespace Alsaren.Modules.Dicom
 
         /// <summary>
         /// Splits a DICOM-style person name on '^'. The format string picks the part order. With
-        /// "FamilyName^FirstName", "Doe^John^Q" gives Family=Doe, Middle=John, First=Q. With any
-        /// other format the order is reversed: First=Doe, Middle=John, Family=Q. Parts after the
+        /// "FamilyName^FirstName", "Doe^John^Q" gives Family=Doe, First=John, Middle=Q. With any
+        /// other format the family name comes last: First=Doe, Middle=John, Family=Q. Parts after the
         /// third are ignored. A null or empty name leaves every name field untouched.
         /// </summary>
         private void ParseNameText(PatientInfo patient, string fullName, string format)
@@ -1321,8 +1321,8 @@ namespace Alsaren.Modules.Dicom
                     if (format == "FamilyName^FirstName")
                     {
                         patient.FamilyName = arr[0];
-                        patient.MiddleName = arr[1];
-                        patient.FirstName = arr[2];
+                        patient.FirstName = arr[1];
+                        patient.MiddleName = arr[2];
                     }
                     else
                     {

@@ -120,6 +120,18 @@ namespace Alsaren.Tests.Dicom
             Assert.Equal(1, completions);
         }
 
+        [Fact]
+        public void AWorklistNameOfThreePartsKeepsTheGivenNameAsFirstName()
+        {
+            // The shipped worklist name format, family name first.
+            Use("_worklistNameFormat", "FamilyName^FirstName");
+            var wlPatient = new Alsaren.Models.Dicom.Network.Scu.Worklist.Patient { PatientId = "P001", PatientName = "Doe^John^Quincy" };
+
+            var patient = (PatientInfo)typeof(DicomServiceImpl).GetMethod("TransferWorkListPatientToPatientInfo", Private).Invoke(_service, new object[] { wlPatient });
+
+            Assert.Equal(new[] { "Doe", "John", "Quincy" }, new[] { patient.FamilyName, patient.FirstName, patient.MiddleName });
+        }
+
         private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
         /// <summary>Hands the service a setting its PostInitialize would fetch.</summary>
