@@ -412,7 +412,7 @@ namespace Alsaren.Services.SystemServices.UserManage
             // Load param file
             try
             {
-                using (var fileStream = new FileStream(file, FileMode.Open))
+                using (var fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
                 {
                     var loader = new ParameterMetaLoader();
                     var defaultValues = loader.LoadDefaultValues(fileStream);
