@@ -3,7 +3,10 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Alsaren.Infrastructure;
+using Alsaren.Infrastructure.Enums;
+using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.ExamInfoModule;
+using Alsaren.Modules.MeasureModule.Results;
 using Alsaren.Modules.MeasureModule.View.OBGraphs;
 using Alsaren.Tests.Foundation;
 using Exam = Alsaren.Modules.ExamInfoModule.ExamInfo;
@@ -58,6 +61,31 @@ namespace Alsaren.Tests.Measure
 
             Assert.DoesNotContain(line, bar.MeasuredValues);
             Assert.True(bar.MeasuredValues.Single().IsEmptyLine);
+        }
+
+        [Fact]
+        public void TheGrowthBarFollowsTheUltrasoundAgeOfTheScanPicked()
+        {
+            // Two scans of the running exam, with a BPD whose age is 140 and 161 days, shown on a growth bar.
+            _graph.BarTypes.SelectedIndex = 0;
+            var exam = ServiceManager.Instance.GetService<IRunningExam>().CurrentExam;
+            foreach (var scanAge in new[] { Tuple.Create("OB", 140), Tuple.Create("GYN", 161) })
+            {
+                var scan = new ScanNode(exam, new ApplicationInfo { Id = scanAge.Item1, Name = scanAge.Item1, CategoryName = "OB" });
+                var bpd = new MeasuredFeature("BPD", "BPD");
+                bpd.UpdateValue("GA", "GA", scanAge.Item2, Unit.day);
+                scan.AddMeasuredFeature(0, scanAge.Item1, scanAge.Item1, "B", "Fetal Biometry", bpd);
+                exam.AddScanNode(scan);
+            }
+            typeof(ObGraphViewModel).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_graph, null);
+            _graph.GestationAgeOrigin = GestationalAgeOrigin.AverageUS;
+            var bar = (BarGraph)_graph.FetalGrowthViews.Single();
+            Assert.Equal(161 / 7.0, bar.GestationalAgeInWeek, 3);
+
+            _graph.SelectedScanNode = _graph.ScanNodes.First();
+
+            Assert.Equal(140, _graph.GestationAgeInDays);
+            Assert.Equal(140 / 7.0, bar.GestationalAgeInWeek, 3);
         }
     }
 }

@@ -1057,11 +1057,13 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
         void OnSelectedScanInfoChanged()
         {
             // Views are not refreshed per-property while GA changes during a scan node switch. The
-            // pause is meant to prevent redraws for intermediate values.
+            // pause is meant to prevent redraws for intermediate values; they are refreshed once
+            // it ends.
             using (_refreshFetalGrowthViewsBreaker.PauseProcessing())
             {
                 UpdateGAEDD();
             }
+            RefreshFetalGrowthViews();
         }
 
         /// <summary>
