@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using Alsaren.Infrastructure;
 using Alsaren.Infrastructure.Enums;
+using Alsaren.Infrastructure.Utilities;
 using Alsaren.Models.Base.ProbeAndApplications;
 using Alsaren.Modules.ExamInfoModule;
 using Alsaren.Modules.MeasureModule.Results;
@@ -86,6 +87,20 @@ namespace Alsaren.Tests.Measure
 
             Assert.Equal(140, _graph.GestationAgeInDays);
             Assert.Equal(140 / 7.0, bar.GestationalAgeInWeek, 3);
+        }
+
+        [Fact]
+        public void TheGaAndEddTitlesNameTheClinicalOriginTheExamTakesOn()
+        {
+            _graph.BarTypes.SelectedIndex = 0;
+            var obInfo = ServiceManager.Instance.GetService<IRunningExam>().CurrentExam.OBInfo;
+            obInfo.GestationalAgeOrigin = GestationalAgeOrigin.LMP;
+            Assert.Equal(TranslateHelper.Translate("GA") + "(" + TranslateHelper.Translate("LMP") + ")", _graph.GestationalAgeTitle);
+
+            // With the ultrasound age shown, as well.
+            _graph.GestationAgeOrigin = GestationalAgeOrigin.AverageUS;
+            obInfo.GestationalAgeOrigin = GestationalAgeOrigin.BBT;
+            Assert.Equal(TranslateHelper.Translate("EDD") + "(" + TranslateHelper.Translate("BBT") + ")", _graph.EstimateDueDateTitle);
         }
     }
 }

@@ -323,13 +323,18 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                     // follows the new clinical origin.
                     GestationalAgeOrigins.Remove(_clinicalGaOrigin);
                     GestationalAgeOrigins.Insert(0, value);
+                    _clinicalGaOrigin = value;
                     // The US selection is left alone, so a change in clinical dates does not
-                    // switch the displayed GA source away from ultrasound.
+                    // switch the displayed GA source away from ultrasound; the titles still
+                    // follow the new clinical origin.
                     if (GestationAgeOrigin != GestationalAgeOrigin.AverageUS)
                     {
                         GestationAgeOrigin = value;
                     }
-                    _clinicalGaOrigin = value;
+                    else
+                    {
+                        OnGestationalAgeOriginChanged();
+                    }
                     RaisePropertyChanged(() => ClinicalGAOrigin);
                     RaisePropertyChanged(() => IsShowBBTTitle);
                 }
