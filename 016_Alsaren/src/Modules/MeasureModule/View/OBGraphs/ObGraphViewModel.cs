@@ -913,10 +913,9 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                 {
                     Directory.CreateDirectory(directoryPath);
                 }
-                // An empty target file is created before the snapshot is saved. The FileStream
-                // that File.Create returns is not disposed here, so the handle stays open until
-                // finalization.
-                File.Create(expectedPath);
+                // An empty target file is created before the snapshot is saved, and its handle is
+                // closed at once.
+                File.Create(expectedPath).Dispose();
                 #endregion
 
                 var snapshot = clipboardService.TakeSnapShot(SnapshotType.OBGraph, false, true);
