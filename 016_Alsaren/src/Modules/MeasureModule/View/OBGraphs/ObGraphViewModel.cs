@@ -907,7 +907,8 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
 
                 #region Create directory and prepare for folder properties changed
 
-                var expectedPath = image.GetVisualDataFilePath(ReferenceAreaEnum.None, ObGraphImageType.Instance.FileExtension, null);
+                // The new clip has the single-image layout, whose one data file is area A.
+                var expectedPath = image.GetVisualDataFilePath(ReferenceAreaEnum.A, ObGraphImageType.Instance.FileExtension, null);
                 var directoryPath = Path.GetDirectoryName(expectedPath);
                 if (!Directory.Exists(directoryPath))
                 {
