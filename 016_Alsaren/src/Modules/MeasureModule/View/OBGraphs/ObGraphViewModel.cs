@@ -323,13 +323,18 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
                     // follows the new clinical origin.
                     GestationalAgeOrigins.Remove(_clinicalGaOrigin);
                     GestationalAgeOrigins.Insert(0, value);
+                    _clinicalGaOrigin = value;
                     // The US selection is left alone, so a change in clinical dates does not
-                    // switch the displayed GA source away from ultrasound.
+                    // switch the displayed GA source away from ultrasound; the titles still
+                    // follow the new clinical origin.
                     if (GestationAgeOrigin != GestationalAgeOrigin.AverageUS)
                     {
                         GestationAgeOrigin = value;
                     }
-                    _clinicalGaOrigin = value;
+                    else
+                    {
+                        OnGestationalAgeOriginChanged();
+                    }
                     RaisePropertyChanged(() => ClinicalGAOrigin);
                     RaisePropertyChanged(() => IsShowBBTTitle);
                 }
@@ -902,16 +907,16 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
 
                 #region Create directory and prepare for folder properties changed
 
-                var expectedPath = image.GetVisualDataFilePath(ReferenceAreaEnum.None, ObGraphImageType.Instance.FileExtension, null);
+                // The new clip has the single-image layout, whose one data file is area A.
+                var expectedPath = image.GetVisualDataFilePath(ReferenceAreaEnum.A, ObGraphImageType.Instance.FileExtension, null);
                 var directoryPath = Path.GetDirectoryName(expectedPath);
                 if (!Directory.Exists(directoryPath))
                 {
                     Directory.CreateDirectory(directoryPath);
                 }
-                // An empty target file is created before the snapshot is saved. The FileStream
-                // that File.Create returns is not disposed here, so the handle stays open until
-                // finalization.
-                File.Create(expectedPath);
+                // An empty target file is created before the snapshot is saved, and its handle is
+                // closed at once.
+                File.Create(expectedPath).Dispose();
                 #endregion
 
                 var snapshot = clipboardService.TakeSnapShot(SnapshotType.OBGraph, false, true);
@@ -1057,11 +1062,13 @@ namespace Alsaren.Modules.MeasureModule.View.OBGraphs
         void OnSelectedScanInfoChanged()
         {
             // Views are not refreshed per-property while GA changes during a scan node switch. The
-            // pause is meant to prevent redraws for intermediate values.
+            // pause is meant to prevent redraws for intermediate values; they are refreshed once
+            // it ends.
             using (_refreshFetalGrowthViewsBreaker.PauseProcessing())
             {
                 UpdateGAEDD();
             }
+            RefreshFetalGrowthViews();
         }
 
         /// <summary>
